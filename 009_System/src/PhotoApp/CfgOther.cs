@@ -1,0 +1,6 @@
+namespace PhotoApp
+{
+    public class CfgOther : ModelBase
+    {
+    }
+}

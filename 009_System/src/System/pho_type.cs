@@ -1,0 +1,27 @@
+using System.ComponentModel;
+
+namespace System
+{
+	/// <summary>
+	/// Zero means no product type and has no label, so label lookups must handle a missing
+	/// Description.
+	/// </summary>
+	public enum pho_type
+	{
+		None =0,
+
+        [Description("AI照片")] AIZP =1,
+
+		[Description("贴纸")] TZ =2,
+
+        [Description("冰箱贴")] BXT =3,
+
+        [Description("翻转画")] FZH =4,
+
+        [Description("AI抠像")] AIKX =5,
+
+        [Description("卡片")] KP =6,
+
+        [Description("AR签字")] ARSign=7,
+	}
+}

@@ -1,0 +1,37 @@
+using DRAVOVIA.Windows.Layout;
+using DRAVOVIA.Windows;
+using DRAVOVIA;
+using System;
+using Lib.Model.Jsonser;
+using Lib.CfgSet;
+using System.Windows.Controls;
+using Lib.Ui.Controls;
+using DRAVOVIA.Json;
+
+
+namespace PhotoApp
+{
+    public class Program
+    {
+        /// <summary>
+        /// WPF requires the startup thread to be single-threaded apartment; without this attribute
+        /// creating the window throws.
+        /// </summary>
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            AppHist app = new AppHist();
+            // Must run before Run so the application's markup resources are loaded.
+            app.InitializeComponent();
+            app.Run();
+        }
+    }
+
+    class PhoHistHelper
+    {
+       
+        public static bool UiInitDone { get; internal set; } = false;
+    }
+
+        
+}

@@ -1,0 +1,14 @@
+using PhotoApp.Models;
+using System.Collections.Generic;
+using Upload.Video;
+
+namespace PhotoApp.Models
+{
+    public class VideoLayerInfo
+    {
+        //视频组件层级
+        public string id { get; set; }
+        public bool muted { get; set; }
+        public List<VideoLayerActionInfo> actions { get; set; }        
+    }
+}

@@ -1,0 +1,188 @@
+using Lib.Interface;
+using PhotoApp.Enums;
+using PhotoApp.Logic;
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PhotoApp.Pages
+{
+    /// <summary>
+    /// Page_Set_Upload.xaml 的交互逻辑
+    /// </summary>
+    public partial class Page_Set_Upload : UserControl, IClose
+    {
+        public Action ActionClose;
+        public Page_Set_Upload()
+        {
+            InitializeComponent();
+
+             
+
+            DalmeroLang.trans(gridroot);
+            this.Loaded += Page_Set_FileName_Loaded;
+        }
+
+        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        {
+            load();
+        }
+        /// <summary>
+        /// Binds the page to the upload config read from the local file. Button_Click later saves
+        /// whatever object is bound here.
+        /// </summary>
+        bool load()
+        {
+            var cfg = LocalCfgGetter.GetCfg_Upload(GlobalInfo.file_localsett_upload);
+            this.DataContext = cfg;
+
+            return true;
+        }
+        /// <summary>
+        /// Saving goes through two warnings, and either one can cancel. The first fires when
+        /// DataCheck reports the settings as invalid. The second fires when the event name sp_dir
+        /// does not prefix the file-name part of both local file formats.
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            string err = "";
+            if (!DataCheck.IsValid(this.DataContext as CfgUploadInfo, out err))
+            {
+                if (MessageBoxExt.Show(DalmeroLang.trans("当前设置无效：") + err + DalmeroLang.trans("\r\n是否继续保存？"), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                else { return; }
+            }
+
+            { // 文件名前缀不一致提醒
+
+                var nowobj = this.DataContext as CfgUploadInfo;
+                var getter = LocalCfgGetter.GetCfg_FileName(GlobalInfo.file_localsett_filename);
+
+                if (nowobj != null && !string.IsNullOrWhiteSpace(nowobj.sp_dir))
+                {
+                    // Only the text after the last backslash is compared. For example, with sp_dir
+                    // "Show" and merge format "D:\out\Show_{n}", the merge part passes. The single
+                    // format must also start with "Show", or with "{a}", for the check to pass. An
+                    // empty or whitespace sp_dir skips this check.
+                    if (((getter.file_fullname_merge_fmt.Split('\\').LastOrDefault() ?? "").StartsWith(nowobj.sp_dir)
+                        || (getter.file_fullname_merge_fmt.Split('\\').LastOrDefault() ?? "").StartsWith("{a}"))
+                        && ((getter.file_fullname_single_fmt.Split('\\').LastOrDefault() ?? "").StartsWith(nowobj.sp_dir) || (getter.file_fullname_single_fmt.Split('\\').LastOrDefault() ?? "").StartsWith("{a}"))
+                        ) ;
+                    else
+                    {
+                        if (MessageBoxExt.Show(DalmeroLang.trans_fmt("当前的活动名称“{0}”与【本地文件】设置的文件名称前缀不一致，是否继续保存？", nowobj.sp_dir), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                        else { return; }
+                    }
+                }
+            }
+
+            // After a successful save, the global upload settings point at the bound object and a
+            // file-name change message is published with the current file-name settings, then the
+            // page closes. A failed save keeps the page open.
+            bool issucc = save();
+            if (issucc)
+            {
+                GlobalInfo.pho_group_set_upload = this.DataContext as CfgUploadInfo;
+                MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_FileName, GlobalInfo.pho_group_set_filename);
+                this.action_close?.Invoke(); ;
+
+            }
+            else
+                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+
+        }
+
+        /// <summary>
+        /// This property is what the buttons invoke. The ActionClose field is never called in this
+        /// class.
+        /// </summary>
+        public Action action_close { get; set; }
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            this.action_close?.Invoke(); 
+        }
+    }
+
+
+
+    /// <summary>
+    /// Page_Set_Upload_Simple.xaml 的交互逻辑
+    /// </summary>
+    public partial class Page_Set_Upload_Simple : UserControl, IClose
+    {
+        public Action ActionClose;
+        public Page_Set_Upload_Simple()
+        {
+            InitializeComponent();
+
+             
+
+            DalmeroLang.trans(gridroot);
+            this.Loaded += Page_Set_FileName_Loaded;
+        }
+
+        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        {
+            load();
+        }
+        bool load()
+        {
+            var cfg = LocalCfgGetter.GetCfg_Upload(GlobalInfo.file_localsett_upload);
+            this.DataContext = cfg;
+
+            return true;
+        }
+        /// <summary>
+        /// Same save flow as Page_Set_Upload: an invalidity warning, then the prefix warning, then
+        /// save, publish and close.
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            string err = "";
+            if (!DataCheck.IsValid(this.DataContext as CfgUploadInfo, out err))
+            {
+                if (MessageBoxExt.Show(DalmeroLang.trans("当前设置无效：") + err + DalmeroLang.trans("\r\n是否继续保存？"), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                else { return; }
+            }
+
+            { // 文件名前缀不一致提醒
+
+                var nowobj = this.DataContext as CfgUploadInfo;
+                var getter = LocalCfgGetter.GetCfg_FileName(GlobalInfo.file_localsett_filename);
+
+                if (nowobj != null && !string.IsNullOrWhiteSpace(nowobj.sp_dir))
+                {
+                    if (((getter.file_fullname_merge_fmt.Split('\\').LastOrDefault() ?? "").StartsWith(nowobj.sp_dir)
+                        || (getter.file_fullname_merge_fmt.Split('\\').LastOrDefault() ?? "").StartsWith("{a}"))
+                        && ((getter.file_fullname_single_fmt.Split('\\').LastOrDefault() ?? "").StartsWith(nowobj.sp_dir) || (getter.file_fullname_single_fmt.Split('\\').LastOrDefault() ?? "").StartsWith("{a}"))
+                        ) ;
+                    else
+                    {
+                        if (MessageBoxExt.Show(DalmeroLang.trans_fmt("当前的活动名称“{0}”与【本地文件】设置的文件名称前缀不一致，是否继续保存？", nowobj.sp_dir), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                        else { return; }
+                    }
+                }
+            }
+
+            bool issucc = save();
+            if (issucc)
+            {
+                GlobalInfo.pho_group_set_upload = this.DataContext as CfgUploadInfo;
+                MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_FileName, GlobalInfo.pho_group_set_filename);
+                this.action_close?.Invoke(); ;
+
+            }
+            else
+                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+
+        }
+
+        public Action action_close { get; set; }
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            this.action_close?.Invoke(); 
+        }
+    }
+}

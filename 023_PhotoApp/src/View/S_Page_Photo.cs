@@ -1,0 +1,14 @@
+using Lib.Type.Setting;
+using PhotoApp.View.S;
+using PhotoApp.ViewModel.S;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PhotoApp.View
+{
+    public partial class S_Page_Photo
+    {
+        public S_Page_Photo() {}
+    }
+    
+}

@@ -1,0 +1,2146 @@
+using System.Collections.Generic;
+
+namespace PhotoApp.View
+{
+    /// <summary>
+    /// Builds the "waiting to print" page as one tree of uiitem_base nodes. Other items and events
+    /// find nodes by their uicode strings, such as "curr_doprint", "opt-container" and
+    /// "page_to_print-real_1_close". Renaming any uicode here means updating every target_uicode,
+    /// val_uicode and condition that names it, including those in the load and layout events
+    /// further down.
+    /// </summary>
+    public class V_Page_Print
+    {
+        /// <summary>
+        /// Returns a newly built tree on each call. The root starts hidden (visible = false); the
+        /// load events and the slide-in animation make it visible. Child order matters: items
+        /// declared later are listed after earlier ones, so the background colour and images come
+        /// first and the home button comes last.
+        /// </summary>
+        public uiitem_base GetPage()
+        {
+            // The root uicode "page_to_print" is the page identity used by the shortcut conditions
+            // (curr_page_code must equal it), by the close animation, and by ClearItem when the
+            // page is torn down.
+            uiitem_base pageItem = new uiitem_base
+            {
+                id = "e7db6326-5bc3-4808-9af6-0cfb70e80443",
+                uicode = "page_to_print",
+                uiname = "等待打印",
+                visible = false,
+                fit_to_screen_scl = true,
+                ele_childs = new List<uiitem_base>()
+                {
+                    new uiitem_base
+                    {
+                        // A full-screen solid colour layer is declared first, so it sits
+                        // underneath every picture layer in this list and fills any area the
+                        // background images leave uncovered.
+                        id = "ee24d161-fea4-4649-b770-136a3a906e81",
+                        uicode ="pure-mask-print",
+                        layer_type = layertype.PureColorLayer,
+                        stretch = System.Windows.Media.Stretch.Fill,
+                        fit_to_screen_scl = true,
+                        bg_color =  "255,227,227,227",
+                    },
+
+                    new uiitem_base
+                    {
+                        id = "ae53ee3d-4978-48e8-a6b4-f590ec3890c2",
+                        uicode ="pho_mul_bg_toprint",
+                        layer_type = layertype.PictureLayer,
+                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        fit_to_screen_scl = true,
+                        bitmap_caling_mode = bitmap_caling_mode.UniformToFill,
+                        file_path = "solu_assets\\screen-ver\\none.png"
+                    },
+
+                    new uiitem_base
+                    {
+                        id = "7feff339-eae1-4530-a95c-84acec754555",
+                        uicode ="afb41576-8650-4e65-bd71-a822841b2dce",
+                        enable_viewbox_corner = true,
+                        horizontalAlignment = System.Windows.HorizontalAlignment.Center,
+                        verticalAlignment = System.Windows.VerticalAlignment.Center,
+                        width = 1080,
+                        height= 1920,
+                        enable_align_correct = true,
+                        ele_childs = new List<uiitem_base>
+                        {
+                            new uiitem_base
+                            {
+                                // This inner frame is 1080 x 1920, the same size as its parent
+                                // container, so all child coordinates below are in that 1080 x
+                                // 1920 design space. The parent sets enable_viewbox_corner and
+                                // fit_to_screen_scl so the page scales to other screen sizes.
+                                id = "adb752de-b052-4681-aba1-f5995c574703",
+                                uicode ="pho_mul_bg_toprint_inner",
+                                layer_type = layertype.PictureLayer,
+                                stretch = System.Windows.Media.Stretch.Fill,
+                                width = 1080,
+                                height= 1920,
+                                left = 1,
+                                top = 1,
+                                file_path = "solu_assets\\screen-hor\\none.png"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "a6810887-0788-4e7b-a5b3-645c11ee2b56",
+                                uicode ="img-title-prt",
+                                uiname = "顶部title图片",
+                                layer_type = layertype.PictureLayer,
+                                width = 464,
+                                height= 200,
+                                left = 310,
+                                top = 66,
+                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                file_path = "solu_assets\\screen-hor\\title-print.png"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "1926702f-5266-4f1f-9e44-9f19a8a60dc9",
+                                uicode ="img-lg-prt",
+                                uiname = "logo",
+                                layer_type = layertype.PictureLayer,
+                                width = 306,
+                                height= 63,
+                                left = 30,
+                                top = 30,
+                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                file_path = "solu_assets\\screen-hor\\dalmero-hor.png"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "0ff04852-7974-45a9-b89d-73371a9c3af6",
+                                uicode ="page-counter-prt",
+                                layer_type = layertype.CountDownEffectLayerText,
+
+                                stretch = System.Windows.Media.Stretch.UniformToFill,
+                                width = 76,
+                                height= 16,
+                                left = 916,
+                                top = 146,
+
+                                count_down_during_millsec = 60000,
+                                text_color = "255,255,255,255",
+
+                                text = "0:M1.72972,1.68115 Q1.82857,0.964467 2.38462,0.482558 Q2.94067,0.000650406 3.65735,0.000650406 L16.0387,0.000650406 L14.3088,12.382 Q14.1852,13.0987 13.6415,13.5806 Q13.0978,14.0625 12.3811,14.0625 L0,14.0625 L1.72972,1.68115 Z M6.35109,2.3237 L5.01658,11.7147 L9.68738,11.7147 L11.0219,2.3237 L6.35109,2.3237 Z;1:M5.06652 14.3086L0.371009 14.3086L1.92794 3.23705L0.000310659 3.50889L0.371009 0.938716L7.0683 -0.000389099L5.06652 14.3086Z;2:M10.8183 2.34713L6.0981 2.34713L5.87568 4.22534L1.18017 4.22534L1.77329 -0.00062561L15.8351 -0.00062561L14.6489 8.45131L4.7883 8.45131L4.34346 11.7382L13.2649 11.7382L14.3276 10.7991L13.8581 14.0859L1.47673 14.0859Q0.760042 14.0859 0.339917 13.604Q-0.0802079 13.1221 0.018645 12.4054L0.908322 6.10355L10.2746 6.10355L10.8183 2.34713Z;3:M10.2561 7.95832L1.80413 7.95832L2.1254 5.61056L10.5773 5.61056L11.0469 2.3237L1.65585 2.3237L1.97712 0.000650406L16.0637 0.000650406L14.309 12.382Q14.2102 13.0987 13.6541 13.5806Q13.0981 14.0625 12.4061 14.0625L6.20931e-05 14.0625L0.346047 11.7147L9.71237 11.7147L10.2561 7.95832Z;4:M2.27335 0.000650406L7.66083 0.000650406L5.09066 8.89742L8.74822 8.89742L9.88503 0.91504L9.06949 0.000650406L14.7041 0.000650406L13.4437 8.89742L15.3219 8.89742L15.0007 11.2452L13.1225 11.2452L12.727 14.0625L8.03153 14.0625L8.42694 11.2452L-0.000270963 11.2452L0.321001 8.89742L2.81704 0.593768L2.27335 0.000650406Z;5:M9.68738 11.664L10.3052 7.43799L0.914181 7.43799L1.85328 0.839545L1.03775 -0.000704765L16.0387 -0.000704765L15.7174 2.27291L6.35109 2.27291L5.93097 5.09023L15.322 5.09023L14.4076 11.664L14.3088 12.3312Q14.1852 13.0479 13.6415 13.5298Q13.0978 14.0117 12.3811 14.0117L-0.000208735 14.0117L0.44463 10.7248L1.26017 11.664L9.68738 11.664Z;6:M15.5138 2.3237L6.14753 2.3237L5.77683 4.91859L15.1431 4.91859L13.8828 14.0625L1.47673 14.0625Q0.760042 14.0625 0.339917 13.5806Q-0.0802079 13.0987 0.018645 12.382L1.77329 0.000650406L15.8351 0.000650406L15.5138 2.3237ZM5.45556 7.26635L4.81301 11.7147L9.50853 11.7147L10.1264 7.26635L5.45556 7.26635Z;7:M14.0863 2.34713L7.26542 14.0859L2.59462 14.0859L9.31662 2.34713L-0.000270963 2.34713L0.345714 -0.00062561L14.4075 -0.00062561L14.0863 2.34713Z;8:M1.72972 1.70459Q1.85328 0.987905 2.40933 0.493639Q2.96538 -0.00062561 3.65735 -0.00062561L16.0634 -0.00062561L14.3088 12.4054Q14.2099 13.1221 13.6539 13.604Q13.0978 14.0859 12.3811 14.0859L-0.000208735 14.0859L1.72972 1.70459ZM6.35109 2.34713L5.88154 5.634L10.5771 5.634L11.0466 2.34713L6.35109 2.34713ZM5.56027 7.98176L5.01658 11.7382L9.7121 11.7382L10.2558 7.98176L5.56027 7.98176Z;9:M10.108 8.89742L0.741646 8.89742L1.97731 0.000650406L16.0639 0.000650406L14.3092 12.382Q14.2104 13.0987 13.6543 13.5806Q13.0983 14.0625 12.4063 14.0625L0.000248373 14.0625L0.370947 11.7147L9.71255 11.7147L10.108 8.89742ZM6.35155 2.3237L5.73372 6.54966L10.454 6.54966L11.0471 2.3237L6.35155 2.3237Z;s:M7.36479 8.05721L7.58721 6.40142L0.4698 6.40142L1.43362 0.000686646L12.8017 0.000686646L12.3322 3.06513L8.22976 3.06513L8.3039 2.37316L5.46187 2.37316L5.21474 4.02895L12.1097 4.02895L11.6155 8.77389Q11.4425 9.49058 10.8246 9.96013Q10.2068 10.4297 9.49013 10.4297L0.000248373 10.4297L0.4698 7.1181L1.18648 8.05721L7.36479 8.05721Z;",
+                                events_after_pagetimeout = new List<condition_event_info>
+                                {
+                                    new condition_event_info
+                                    {
+                                        // Runs when the countdown on "page-counter-prt" reaches
+                                        // its end. count_down_during_millsec = 60000 gives 60
+                                        // seconds. The event fires the home button's own click
+                                        // chain, so a timeout leaves the page by exactly the same
+                                        // path as a manual tap.
+                                        id = "75ff63bf-82a4-440b-96bd-0870af9c87b1",
+                                        events = new List<do_event_info>
+                                        {
+                                            new do_event_info
+                                            {
+                                                // The target list names both the main-screen close
+                                                // button and the "s2-" close button. A timeout
+                                                // therefore closes the page on both screens at once,
+                                                // not only on the main one.
+                                                id = "07ba9c35-135e-44fd-b8dd-21d888efc0ac",
+                                                do_event = eventtype.CtrlPageState,
+
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "2c0b433c-f5aa-4536-9a58-df8da6305e59",
+                                                    target_uicode = "page_to_print-real_1_close,s2-page_to_print-real_1_close",
+                                                    ref_event_name = "events_after_click"
+                                                }
+                                            }
+                                        }
+                                    }
+                                },
+                                ext_1 = "16",
+                                ext_2 = "2",
+                                ext_3 = "80"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "d6c0891f-1b9c-4d02-a84d-42e167c765cc",
+                                uicode ="pho_mul_bg_toprint_inner-copy-copy",
+                                uiname = "内容区mask背景",
+                                visible = false,
+                                layer_type = layertype.PictureLayer,
+                                stretch = System.Windows.Media.Stretch.Fill,
+                                width = 1080,
+                                height= 1920,
+                                file_path = "solu_assets\\screen-hor\\print-inner-bg.png"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "60dc9575-93e8-4f3a-8c43-43ff545c1817",
+                                uicode ="curr_qr_printtmplt_bg",
+                                uiname = "二维码背景",
+                                stretch = System.Windows.Media.Stretch.Fill,
+                                width = 319,
+                                height= 341,
+                                left = 185,
+                                top = 1270 + 92 + 43,
+                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                ele_childs = new List<uiitem_base>
+                                {
+                                    new uiitem_base
+                                    {
+                                        // Children of the QR group use coordinates relative to the
+                                        // group. The group sits at left 185 and top 1270 + 92 + 43
+                                        // = 1405. The QR code itself (168 x 168 at 75,142) and the
+                                        // loading animation (148 x 148 at 85,152) share the same
+                                        // centre: 75 + 84 = 159 and 85 + 74 = 159. This lets the
+                                        // animation sit in the QR slot until the code is shown.
+                                        id = "8ec298a9-02f6-47db-b4a2-e7dc27d408c5",
+                                        uicode ="img_curr_qr_printtmplt_bg",
+                                        layer_type = layertype.PictureLayer,
+                                        width = 319,
+                                        height = 341,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        file_path = "solu_assets\\screen-ver-trans\\qr-bg.png",
+                                        bg_color = "255,182,182,182",
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "d6b3aaf9-8185-4ed7-abcf-86b5e902feb8",
+                                        uicode ="curr_qr_printtmplt",
+                                        uiname = "二维码",
+                                        visible = false,
+                                        layer_type = layertype.PictureLayer,
+                                        width = 168,
+                                        height= 168,
+                                        left = 75,
+                                        top = 142,
+                                        bitmap_caling_mode = bitmap_caling_mode.NonUniformFill,
+                                        bg_img_file_type = bg_img_file_type.BitmapPath_NOT_URL,
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "04da64cd-6d93-4b1e-a286-ee9226826da7",
+                                        uicode ="loading-when-qr",
+                                        uiname = "打印中",
+                                        layer_type = layertype.Animation2DLayer,
+                                        stretch = System.Windows.Media.Stretch.Fill,
+                                        width = 148,
+                                        height= 148,
+                                        left = 85,
+                                        top = 152,
+                                        file_path = "solu_assets\\screen-ver\\qr-bg.png",
+                                    },
+                                }
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "400f63d7-6fc4-485f-9939-c8dbadf783bc",
+                                uicode ="container-print-all",
+                                uiname = "打印操作总容器",
+                                width = 361,
+                                height= 313,
+                                left = 527 + 3,
+                                top = 1271 + 162 + 3,
+                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
+                                ele_childs = new List<uiitem_base>
+                                {
+                                    new uiitem_base
+                                    {
+                                        // The container is 470 wide inside a 361-wide parent, and
+                                        // clip_to_bounds = false stops the overflow from being cut
+                                        // off. The slide-out animation on the print button targets
+                                        // this container by its uicode "opt-container".
+                                        id = "302bcfd1-a470-484c-9d9a-7855463b9241",
+                                        uicode ="opt-container",
+                                        uiname = "加减容器",
+                                        stretch = System.Windows.Media.Stretch.Fill,
+                                        clip_to_bounds = false,
+                                        width = 470 ,
+                                        height = 313,
+                                        ele_childs = new List<uiitem_base>
+                                        {
+                                            new uiitem_base
+                                            {
+                                                // This layer is hidden and shares its size with the
+                                                // container. It does not affect layout while visible
+                                                // stays false.
+                                                id = "29297f42-8d3e-4a7c-8650-aec7d34efe58",
+                                                uicode ="3c33f968-d623-48fe-9420-e0e6fa21a47e",
+                                                uiname = "TEST",
+                                                visible = false,
+                                                layer_type = layertype.PureColorLayer,
+                                                width = 470,
+                                                height = 313,
+                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
+                                                text_color = "255,255,255,255",
+                                                text = "打印份数" ,
+                                                text_font = "HarmonyOS Sans SC",
+                                                ext_2 = "text-split:2",
+                                                ext_3 = "UC_Text_Split",
+                                            },
+
+                                            new uiitem_base
+                                            {
+                                                id = "7b80c11c-467c-44d3-97f2-bc0756515b44",
+                                                uicode ="text-printcount-1",
+                                                uiname = "文字：打印分数",
+                                                layer_type = layertype.TextLayer,
+                                                width = 172,
+                                                height = 50,
+                                                left = 80 + 12,
+                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
+                                                text_color = "255,255,255,255",
+                                                text = "打印份数",
+                                                text_font = "HarmonyOS Sans SC",
+                                                ext_2 = "text-split:2",
+                                                ext_3 = "UC_Text_Split",
+                                            },
+
+                                            new uiitem_base
+                                            {
+                                                id = "cef3a652-0310-40d8-9689-2c057fa0094c",
+                                                uicode ="bdde05d4-1e10-47c9-8b0f-314ba6c2c04a",
+                                                uiname = "加减操作的横条背景",
+                                                layer_type = layertype.PictureLayer,
+                                                stretch = System.Windows.Media.Stretch.Fill,
+                                                width = 357,
+                                                height= 82,
+                                                top = 67 + 8,
+                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                file_path = "solu_assets\\screen-ver-trans\\jia-jian-bg.png",
+                                                text_color = "255,255,255,255",
+                                                text = "打印份数",
+                                                text_font = "HarmonyOS Sans SC",
+                                                ext_2 = "text-split:2",
+                                                ext_3 = "UC_Text_Split",
+                                            },
+
+                                            new uiitem_base
+                                            {
+                                                id = "a2048f51-4fe1-47aa-a8cf-cb7ea4e6c8dd",
+                                                uicode ="curr_count_value",
+                                                layer_type = layertype.TextBoxLayer,
+                                                stretch = System.Windows.Media.Stretch.Fill,
+                                                width = 121,
+                                                height = 54,
+                                                left = 92 + 25,
+                                                top = 67 + 21,
+                                                text_size = 26,
+                                                max_print_count = 1,
+                                                text_color = "255,255,255,255",
+                                            },
+                                            new uiitem_base
+                                            {
+                                                id = "593a9c56-f707-4d83-9c37-b6abbb94f144",
+                                                uicode ="e180db5a-c459-4043-82c9-d80b4493abe5",
+                                                uiname = "-",
+                                                clip_to_bounds = false,
+                                                width = 54,
+                                                height = 54,
+                                                left = 67 - 25,
+                                                top = 67 + 21,
+                                                text_size = 26,
+                                                enable_btnstyle = true,
+                                                max_print_count = 1,
+                                                events_after_click = new List<condition_event_info>
+                                                {
+                                                    new condition_event_info
+                                                    {
+                                                        // The minus button runs SetValueDown. Both buttons
+                                                        // use max_print_count = 1. The lower and upper
+                                                        // limits on the copy count are enforced by whatever
+                                                        // handles these event types, not by anything
+                                                        // declared here.
+                                                        id = "50cb3981-0406-42ad-8cd8-762a85b6846c",
+                                                        events = new List<do_event_info>()
+                                                        {
+                                                            new do_event_info
+                                                            {
+                                                                // No target is given. The value being changed comes
+                                                                // from the handler's own context, presumably the
+                                                                // "curr_count_value" text box, which also carries
+                                                                // max_print_count = 1.
+                                                                id = "13ae2fa2-d17b-4434-aa24-1c77e0a33ff9",
+                                                                do_event = eventtype.SetValueDown,
+                                                            }
+                                                        }
+                                                    }
+                                                },
+                                                ele_childs = new List<uiitem_base>
+                                                {
+                                                    new uiitem_base
+                                                    {
+                                                        // All four corner radii are set to the same 16 as
+                                                        // the general corner value, so the icon is drawn
+                                                        // with the same rounding however the renderer picks
+                                                        // among these fields.
+                                                        id = "31b5650e-1f8e-4535-8ba6-d5b9e34b35c7",
+                                                        uicode ="code-img-jian",
+                                                        layer_type = layertype.PictureLayer,
+                                                        width = 54,
+                                                        height = 54,
+                                                        corner = 16,
+                                                        corner_topLeft = 16,
+                                                        corner_topRight = 16,
+                                                        corner_bottomRight = 16,
+                                                        corner_bottomLeft = 16,
+                                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                        text_size = 26,
+                                                        max_print_count = 1,
+                                                    }
+                                                },
+                                                text = "1",
+                                            },
+
+                                            new uiitem_base
+                                            {
+                                                id = "de35208f-3d00-40e8-8896-6fd59afa2da7",
+                                                uicode ="dad67f1e-d308-4f7e-ba41-982ec12b950b",
+                                                uiname = "+",
+                                                clip_to_bounds = false,
+                                                width = 54,
+                                                height = 54,
+                                                left = 260,
+                                                top = 67 + 21,
+                                                text_size = 26,
+                                                enable_btnstyle = true,
+                                                max_print_count = 1,
+                                                events_after_click = new List<condition_event_info>
+                                                {
+                                                    new condition_event_info
+                                                    {
+                                                        // The plus button mirrors the minus button: it uses
+                                                        // SetValueUp, has the same 54 x 54 size and sits at
+                                                        // the same top, 67 + 21 = 88. The minus button sits
+                                                        // at left 67 - 25 = 42 and the plus button at left
+                                                        // 260, either side of the count box at 92 + 25 =
+                                                        // 117, which is 121 wide.
+                                                        id = "257227c8-c84c-41bc-8041-eb2bd4d24705",
+                                                        events = new List<do_event_info>()
+                                                        {
+                                                            new do_event_info
+                                                            {
+                                                                // Repeated presses are counted somewhere in the
+                                                                // handler. The home button's
+                                                                // RESET_UpDown_CLICK_EVENT_COUNT step clears that
+                                                                // count when leaving the page.
+                                                                id = "e26601bd-c5ba-484e-b030-9f410f135f64",
+                                                                do_event = eventtype.SetValueUp,
+                                                            }
+                                                        }
+                                                    }
+                                                },
+                                                ele_childs = new List<uiitem_base>
+                                                {
+                                                    new uiitem_base
+                                                    {
+                                                        // The rounded corners repeat the minus icon's
+                                                        // values. Keep the two icons in step so the plus and
+                                                        // minus buttons look the same.
+                                                        id = "4614c716-87a1-4b01-8d66-a7eb6743f2db",
+                                                        uicode ="code-img-jia",
+                                                        layer_type = layertype.PictureLayer,
+                                                        width = 54,
+                                                        height = 54,
+                                                        corner = 16,
+                                                        corner_topLeft = 16,
+                                                        corner_topRight = 16,
+                                                        corner_bottomRight = 16,
+                                                        corner_bottomLeft = 16,
+                                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                        text_size = 26,
+                                                        max_print_count = 1,
+                                                    },
+                                                },
+                                                text = "1",
+                                            },
+                                        }
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "051a7615-274a-4e58-90ef-9a9d7a441975",
+                                        uicode ="loading-when-prt",
+                                        uiname = "打印中",
+                                        visible = false,
+                                        layer_type = layertype.Animation2DLayer,
+                                        stretch = System.Windows.Media.Stretch.Fill,
+                                        width = 102,
+                                        height= 102,
+                                        left = 127,
+                                        top = 168,
+                                        file_path = "solu_assets\\screen-ver\\qr-bg.png",
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "06f7e6b0-51b3-4fd5-8ec3-3083936d9b7d",
+                                        uicode ="curr_doprint",
+                                        uiname = "按钮：打印",
+                                        clip_to_bounds = false,
+                                        width = 260,
+                                        height = 71,
+                                        left = 50 - 2,
+                                        top = 162 + 43,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        enable_btnstyle = true,
+
+                                        events_after_click = new List<condition_event_info>{
+                                            new condition_event_info
+                                            {
+                                                // The print-button chain runs in the order declared.
+                                                // An authorisation check comes first, then the
+                                                // report timer, then the animations that swap the
+                                                // button for the "printing" state, then a 10 s
+                                                // delayed step that swaps to the finished text, and
+                                                // last the mirror to the second screen.
+                                                id = "bedf4064-cb94-4d67-8b89-ad2e706d0817",
+                                                events = new List<do_event_info>
+                                                {
+                                                    new do_event_info
+                                                    {
+                                                        // This is a blocking step (is_asyn = false). The val
+                                                        // "do-not-continue-if-not-success" makes it wait for
+                                                        // the "startprint" signal. Per its event_name, if
+                                                        // confirmation has not arrived, every later step in
+                                                        // this list is skipped: no animation, no print
+                                                        // report and no second-screen mirror. Moving any
+                                                        // step above this one would let that step run
+                                                        // without authorisation.
+                                                        id = "ev_check_auth_before_click_btn_prt",
+                                                        do_event = eventtype.StartForceDo,
+                                                        is_asyn = false,
+
+                                                        event_name = "阻塞执行：检测打印鉴权，当接收到指定的信号，才继续执行该事件的后续事件； " +
+                                                                    "，do-not-continue-if-not-success 如果当前未完成确认，则放弃后续事件的执行",
+                                                        event_ext_name = "stop-to-check-auth",
+                                                        do_event_param = new param_info{
+                                                            val = "do-not-continue-if-not-success",
+                                                            val_text = "startprint",
+                                                        },
+                                                    },
+
+                                                    new do_event_info
+                                                    {
+                                                        id = "cb263091-48f8-4a3a-8bff-930303edc20a",
+                                                        do_event = eventtype.WaitFor,
+                                                        do_event_delay = 500,
+                                                        events_after_done = new List<condition_event_info>
+                                                        {
+                                                            new condition_event_info
+                                                            {
+                                                                // Runs 500 ms after the authorisation step finishes.
+                                                                // The auto-close step in it is disabled (enable =
+                                                                // false), so only the "print-finish" report actually
+                                                                // runs. Setting enable to true would close the page
+                                                                // straight after reporting.
+                                                                id = "c159f1e8-2222-4302-87ff-ac425ca1ab8d",
+                                                                events = new List<do_event_info>
+                                                                {
+                                                                    new do_event_info
+                                                                    {
+                                                                        // This id matches the auto-close step declared in
+                                                                        // the load events. Keep the two ids distinct ("-2"
+                                                                        // here) so that toggling one by id does not switch
+                                                                        // the other.
+                                                                        id = "id-ev-autoclose-afterprint-2",
+                                                                        do_event = eventtype.CtrlPageState,
+                                                                        enable = false,
+                                                                        do_event_param = new param_info
+                                                                        {
+                                                                            id = "bb1df9ca-c94f-48bd-8bb0-322c07a770b9",
+                                                                            target_uicode = "page_to_print-real_1_close",
+                                                                            ref_event_name = "events_after_click"
+                                                                        }
+                                                                    },
+                                                                    new do_event_info
+                                                                    {
+                                                                        id = "b929e698-5128-45ab-bdc8-276e3ba5fef1",
+                                                                        do_event = eventtype.StartForceDo,
+                                                                        event_name = "上报打印完成",
+                                                                        event_ext_name = "print-finish",
+                                                                    },
+                                                                }
+                                                            }
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "id-ev-prt-1",
+                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event_delay = 100,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "28f4c6d6-c949-44b5-af8c-3e985b9a17f7",
+                                                            animation_type = ShaderEffectType.Average,
+                                                            visible_after_event = false,
+                                                            target_uicode = "curr_doprint",
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "a5688fb1-d6a4-48e9-b342-b0cab3308f59",
+                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event_delay = 100,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "4f8445cd-9656-4857-ad9a-126ed7c69c46",
+                                                            animation_type = ShaderEffectType.Slide_From_Right_Fade,
+                                                            visible_after_event = false,
+                                                            target_uicode = "opt-container",
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "527c1b85-4178-43b0-8fdd-88bb82a70656",
+                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event_delay = 200,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "bb1b65d5-053a-402e-acad-2fd843ed304f",
+                                                            animation_type = ShaderEffectType.Slide_From_Bottom_Size_To_Full,
+                                                            target_uicode = "loading-when-prt",
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "id-ev-prt-2",
+                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event_delay = 100,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "76e395a2-a3d3-471b-98ac-54372664c044",
+                                                            animation_type = ShaderEffectType.Average,
+                                                            visible_after_event = false,
+                                                            target_uicode = "img-tip-before-print",
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "id-ev-prt-3",
+                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event_delay = 400,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "3cb66ebb-c517-4763-b1f0-70bd0487f73f",
+                                                            animation_type = ShaderEffectType.Slide_From_Right_Visible,
+                                                            visible_after_event = true,
+                                                            target_uicode = "img-tip-after-print",
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "id-ev-prt-4",
+                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event_delay = 500,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "a36ebc8d-9789-4037-84e0-e288765e6b6d",
+                                                            animation_type = ShaderEffectType.Slide_From_Up_To_Normal_Secondary,
+                                                            visible_after_event = true,
+                                                            target_uicode = "img-tip-after-print-text",
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "id-ev-prt-5",
+                                                        do_event = eventtype.DelayDoEvents,
+                                                        do_event_delay = 10000,
+                                                        do_event_param = new param_info
+                                                        {
+                                                            id = "655f8bf0-1f93-4fc4-81cb-d3814d56abd9",
+
+                                                            do_events = new  do_event_info[]
+                                                            {
+                                                                new do_event_info
+                                                                {
+                                                                    // After do_event_delay = 10000, that is 10 s after
+                                                                    // the click chain reaches this step, the "printing"
+                                                                    // text is hidden, the "finished" text slides in from
+                                                                    // the left, and 100 ms later the print loading
+                                                                    // animation fades out. The two texts share the same
+                                                                    // slot (295 x 31 at 63,21), so the hide must come
+                                                                    // before the show.
+                                                                    do_event = eventtype.SetUIUnvisible,
+
+                                                                    do_event_param = new param_info
+                                                                    {
+                                                                        target_uicode = "img-tip-after-print-text" ,
+                                                                    }
+                                                                },
+                                                                new do_event_info
+                                                                {
+                                                                    id = "a66c357c-6009-448a-ab74-49c83c3cf444",
+                                                                    do_event = eventtype.AnimationEffect,
+                                                                    do_event_param = new param_info
+                                                                    {
+                                                                        id = "c21dbf41-e100-44f8-91e1-a79c9e24d7a5",
+                                                                        animation_type = ShaderEffectType.Slide_From_Left,
+                                                                        visible_after_event = true,
+                                                                        target_uicode = "img-tip-after-print-text2",
+                                                                    }
+                                                                },
+
+                                                                new do_event_info
+                                                                {
+                                                                    id = "67c5e9f1-572c-4946-8525-92665fd24f6f",
+                                                                    do_event = eventtype.AnimationEffect,
+                                                                    do_event_delay = 100,
+                                                                    do_event_param = new param_info
+                                                                    {
+                                                                        id = "5fa5de8f-4cc9-44d4-bb81-e1409289865f",
+                                                                        animation_type = ShaderEffectType.Slide_From_Right_Fade,
+                                                                        visible_after_event = false,
+                                                                        target_uicode = "loading-when-prt",
+                                                                    }
+                                                                },
+                                                            }
+                                                        }
+                                                    },
+                                                    new do_event_info
+                                                    {
+                                                        id = "847c3800-2604-425e-9d5d-77222a76293b",
+                                                        do_event_delay = 100,
+                                                        events_after_done = new List<condition_event_info>
+                                                        {
+                                                            new condition_event_info
+                                                            {
+                                                                // The print click is mirrored to the second screen
+                                                                // only when the SysConfig key "enable-screen2"
+                                                                // equals the string "true". Any other value,
+                                                                // including a missing key, keeps the mirror off. The
+                                                                // 100 ms delay on the parent step lets the
+                                                                // main-screen steps above start first.
+                                                                id = "37e4aa5c-d3c4-4865-9bbb-8135a0f0ebc1",
+                                                                name = "条件性执行：启用副屏 ",
+                                                                conditions = new List<do_event_conditon>
+                                                                {
+                                                                    new do_event_conditon
+                                                                    {
+                                                                        // The comparison is on the string "true", so a
+                                                                        // config value of "True" or "1" would not match.
+                                                                        id = "e2110bb8-e3c5-4316-abc8-a061c3762dba",
+                                                                        target_sysvar = condition_target_sysvar.SysConfig,
+                                                                        target_val = "true",
+                                                                        target_sysvar_param = "enable-screen2"
+                                                                    },
+                                                                },
+                                                                events = new List<do_event_info>
+                                                                {
+                                                                    new do_event_info
+                                                                    {
+                                                                        // This fires the click chain of "s2-curr_doprint".
+                                                                        // That chain has its own authorisation step, so the
+                                                                        // second screen is confirmed separately from this
+                                                                        // one.
+                                                                        id = "e53ffc10-eb11-422d-b895-04ff6cc38454",
+                                                                        do_event = eventtype.CtrlPageState,
+                                                                        do_event_param = new param_info
+                                                                        {
+                                                                            id = "a67c4105-6855-4168-8d66-6d9d74138477",
+                                                                            target_uicode = "s2-curr_doprint",
+                                                                            ref_event_name = "events_after_click"
+                                                                        }
+                                                                    },
+                                                                }
+                                                            },
+                                                        }
+                                                    },
+                                                }
+                                            },
+                                        },
+                                        ele_childs = new List<uiitem_base>
+                                        {
+                                            new uiitem_base
+                                            {
+                                                // This image is the visible face of the print button
+                                                // and has the same size, 260 x 71, as its parent.
+                                                // The button sits at left 50 - 2 = 48 and top 162 +
+                                                // 43 = 205 inside the print group. The first click
+                                                // animation hides the button by its uicode, which
+                                                // also hides this image.
+                                                id = "8c53eea5-c277-474f-9d48-9799f9ca7afb",
+                                                uicode ="img_curr_doprint",
+                                                layer_type = layertype.PictureLayer,
+                                                width = 260,
+                                                height = 71,
+                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                text_size = 26,
+                                                max_print_count = 1,
+                                                file_path = "solu_assets\\screen-ver\\img-prt.png",
+                                                effect_name = "DropShadowEffect;255,255,255,255;20;60;5;0.8",
+                                            },
+                                        },
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "cf44fb25-a372-4c6c-9b44-905b42b90b1a",
+                                        uicode ="img-tip-after-print",
+                                        visible = false,
+                                        clip_to_bounds = false,
+                                        width = 410,
+                                        height = 52,
+                                        top = 240 + 12,
+                                        re_sum_size = true,
+                                        ele_childs = new List<uiitem_base>
+                                        {
+                                            new uiitem_base
+                                            {
+                                                // Inside the tip row, the icon takes 57 px at the
+                                                // left and both texts start at left 63, so there is
+                                                // a 6 px gap after it. re_sum_size on the parent
+                                                // lets the 410 x 52 row adjust to its children.
+                                                id = "34c3f12d-7184-4d48-8972-0b930a9ce472",
+                                                uicode ="img-tip-after-print-bg",
+                                                layer_type = layertype.PictureLayer,
+                                                stretch = System.Windows.Media.Stretch.Fill,
+                                                width = 57,
+                                                height = 57,
+                                                file_path = "solu_assets\\screen-ver\\prt.png",
+                                            },
+
+                                            new uiitem_base
+                                            {
+                                                id = "ad17f168-79d2-47cf-b38a-0da2e9e1c421",
+                                                uicode ="img-tip-after-print-text",
+                                                layer_type = layertype.TextLayer,
+                                                width = 295,
+                                                height = 31,
+                                                left = 63,
+                                                top = 21,
+                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                enable_click = false,
+                                                text_color = "200,255,255,255",
+                                                text = "正在打印，请稍后......",
+                                                ext_3 = "PureText",
+                                            },
+
+                                            new uiitem_base
+                                            {
+                                                uicode ="img-tip-after-print-text2",
+                                                layer_type = layertype.TextLayer,
+                                                width = 295,
+                                                height = 31,
+                                                left = 63,
+                                                top = 21,
+                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                enable_click = false,
+                                                text_color = "200,255,255,255",
+                                                text = "打印已完成，请返回主页",
+                                                ext_3 = "PureText",
+                                            },
+                                        }
+                                    },
+                                },
+                                text_color = "255,255,255,255",
+                                text = "打印份数",
+                                text_font = "HarmonyOS Sans SC",
+                                ext_2 = "text-split:2",
+                                ext_3 = "UC_Text_Split",
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "bb89b654-2acf-42a3-80bb-a9050cd67d5a",
+                                uicode ="loading-when-aigcdoing",
+                                uiname = "ai 合成中",
+                                visible = false,
+                                layer_type = layertype.PictureLayer,
+                                width = 361,
+                                height= 313,
+                                left = 527 + 3,
+                                top = 1271 + 162 + 3,
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "9860552f-620b-4b60-b8be-d5330d751997",
+                                uicode ="bg-phoprt-v",
+                                uiname = "旋转背景-v",
+                                visible = false,
+                                layer_type = layertype.PictureLayer,
+                                width = 945,
+                                height= 1250,
+                                left = 70,
+                                top = 210,
+                                file_path = "solu_assets\\common\\bg-v-r.png",
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "c8a82148-6c2c-4ba4-8cf4-7bd07238710e",
+                                uicode ="bg-phoprt-hv",
+                                uiname = "旋转背景-hv",
+                                visible = false,
+                                layer_type = layertype.PictureLayer,
+                                width = 945,
+                                height= 1250,
+                                left = 70,
+                                top = 210,
+                                file_path = "solu_assets\\common\\bg-hv-r.png",
+                            },
+                            new uiitem_base
+                            {
+                                id = "ed5bc605-3c5a-4b32-86a4-52e4888d88a3",
+                                uicode ="bg-phoprt-h",
+                                uiname = "旋转背景-h",
+                                visible = false,
+                                layer_type = layertype.PictureLayer,
+                                width = 945,
+                                height= 1250,
+                                left = 70,
+                                top = 210,
+                                file_path = "solu_assets\\common\\bg-h-r.png",
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "0cb03c8f-9156-47be-9269-fa60105528c3",
+                                uicode = "d3-prt-common",
+                                uiname = "3D阴影背景-通用",
+                                layer_type = layertype.BackGroundForUIItemEffectLayer,
+                                width = 647,
+                                height= 952,
+                                left = 219,
+                                top = 359,
+                                ext_1 = "DropShadowEffectUwp;"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "ecf619bd-75f0-42b2-a908-06ea84e943ef",
+                                uicode ="container_prt_phoresult",
+                                uiname = "分组-结果图",
+                                clip_to_bounds = false,
+                                width = 647,
+                                height= 952,
+                                left = 219,
+                                top = 359,
+                                ele_childs = new List<uiitem_base>
+                                {
+                                    new uiitem_base
+                                    {
+                                        // This is a grey card rotated 4 degrees and pushed 20 px
+                                        // up and left behind the white frame, giving a
+                                        // stacked-photo look. It starts hidden. ext_1 =
+                                        // "OpacityMaskDisabled" is shared with the white
+                                        // background below, which has the same drop shadow.
+                                        id = "7a79f80f-9ee2-4f49-b234-5cbfcb77ac56",
+                                        uicode ="bg-white-merge-result-bg",
+                                        uiname = "原图背景",
+                                        visible = false,
+                                        layer_type = layertype.PureColorLayer,
+                                        width = 647,
+                                        height= 952,
+                                        left = -20,
+                                        top = -20,
+                                        corner = 14,
+                                        corner_topLeft = 14,
+                                        corner_topRight = 14,
+                                        corner_bottomRight = 14,
+                                        corner_bottomLeft = 14,
+                                        render_rotate_angle = 4,
+                                        bg_color = "255,204,204,204",
+                                        effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
+                                        ext_1 = "OpacityMaskDisabled"
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "e658bce2-5949-4946-9d4f-3dc0bc7e14d3",
+                                        uicode ="bg-white-merge-result",
+                                        uiname = "白色背景",
+                                        layer_type = layertype.PureColorLayer,
+                                        width = 647,
+                                        height= 952,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bg_color = "255,255,255,255",
+                                        effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
+                                        ext_1 = "OpacityMaskDisabled"
+                                    },
+                                    new uiitem_base
+                                    {
+                                        id = "b4e51b79-d62f-42a5-803f-b1ab8537f93c",
+                                        uicode ="print-curr_slt_printtmplt",
+                                        uiname = "结果图预览",
+                                        layer_type = layertype.BackGroundForUIItemEffectLayer,
+                                        width = 647,
+                                        height= 952,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        file_path = "{cache-dir-name}\\merge\\{mergename}.{key:merge-fmt-tail}",
+                                        effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
+                                        ext_1 = "UC_PrintAni",
+                                        ext_2 = "{cache-dir-name}\\init\\{mergename}-1.jpg,{cache-dir-name}\\merge\\{mergename}.{key:merge-fmt-tail}",
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        uicode ="print-curr_slt_printtmplt-ar2-video",
+                                        uiname = "结果图预览-视频",
+                                        layer_type = layertype.MediaElementLayer,
+                                        width = 647,
+                                        height= 952,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        file_path = "{cache-dir-name}\\merge-video\\{mergename}.mp4",
+                                    },
+                                },
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "9c4a02f8-9c17-4b9c-a934-f1f3be706802",
+                                uicode ="container_modeback_prt_phoinit",
+                                uiname = "分组-原图-后台模式",
+                                visible = false,
+                                clip_to_bounds = false,
+                                width = 647,
+                                height= 952,
+                                left = 219,
+                                top = 359,
+                                ele_childs = new List<uiitem_base>
+                                {
+                                    new uiitem_base
+                                    {
+                                        // The fill colour's first channel is 0 (assuming ARGB
+                                        // order, as the other colours follow), so this background
+                                        // is fully transparent. It still carries the same drop
+                                        // shadow and size as the visible result group, so both
+                                        // groups occupy the same 647 x 952 box at 219,359.
+                                        id = "1dc078c4-011c-44fe-82be-5311f9e04b59",
+                                        uicode ="bg-white-merge-result-back",
+                                        uiname = "白色背景",
+                                        layer_type = layertype.PureColorLayer,
+                                        width = 647,
+                                        height= 952,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bg_color = "0,255,255,255",
+                                        effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
+                                        ext_1 = "OpacityMaskDisabled"
+                                    },
+
+                                    /* 原图 */
+                                    new uiitem_base
+                                    {
+                                        id = "ed86aa9e-dc95-43f8-b002-c69c14db778f",
+                                        uicode ="print-curr_slt_printtmplt-init",
+                                        uiname = "原图预览",
+                                        layer_type = layertype.PictureLayer,
+                                        width = 647,
+                                        height= 952,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        file_path = "{cache-dir-name}\\thumb-blur\\init_20_{mergename}-1.jpg",
+                                        effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "d15610f7-5e1f-4b69-9b00-7e84f75a4c11",
+                                        uicode ="print-curr_slt_printtmplt-init2",
+                                        uiname = "原图预览-需要拉伸 UniformToFill，因为ai图可能与原图有少许的尺寸差异，避免盖不住原图的情况出现",
+                                        layer_type = layertype.PictureLayer,
+                                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                                        width = 647,
+                                        height= 952,
+                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        file_path = "{cache-dir-name}\\thumb-blur\\result_25_{mergename}.jpg",
+                                    },
+
+                                    new uiitem_base
+                                    {
+                                        id = "c885aa9f-210f-4b00-93b5-2f42ebf5893a",
+                                        uicode ="06fcd6d6-5831-4924-b24d-9950a3d3d8ce",
+                                        layer_type = layertype.PureColorLayer,
+                                        width = 647,
+                                        height= 952,
+                                        bg_color = "50,0,0,0",
+                                    },
+                                },
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "440fc0ef-23a9-4066-b0ca-bed6e378ee47",
+                                uicode ="loading-when-prt-init",
+                                uiname = "打印中",
+                                visible = false,
+                                layer_type = layertype.Animation2DLayer,
+                                stretch = System.Windows.Media.Stretch.Fill,
+                                width = 275,
+                                height= 275,
+                                left = 405,
+                                top = 697,
+                                ext_1 = "always-loading"
+                            },
+
+                            new uiitem_base
+                            {
+                                id = "3cd61b57-4cba-4dd5-b4d6-ddfe0922cb17",
+                                uicode ="page_to_print-real_1_close",
+                                uiname = "关闭按钮",
+                                layer_type = layertype.PictureLayer,
+                                width = 111,
+                                height= 111,
+                                left = 75,
+                                top = 105,
+                                enable_btnstyle = true,
+                                file_path = "solu_assets\\screen-hor\\home.png",
+                                bg_color =  "1,255,0,0",
+                                events_after_click = new List<condition_event_info>
+                                {
+                                    new condition_event_info
+                                    {
+                                        // The home button's chain is also reused by the countdown
+                                        // timeout and the home shortcut. The navigation confirm
+                                        // comes first, then back-transfer modes are cleared, then
+                                        // the default page is shown while the flow pages are
+                                        // hidden, then this page slides out, then the +/- counter
+                                        // is reset, and last the close is mirrored to the second
+                                        // screen.
+                                        id = "5bcf6a9c-24d4-4e41-b12d-014566747279",
+                                        events = new List<do_event_info>
+                                        {
+                                            new do_event_info
+                                            {
+                                                // ConfirmToGoPage with val "home" comes before every
+                                                // other step. Whatever it does to confirm or block
+                                                // navigation applies before anything else in this
+                                                // list changes the screen.
+                                                id = "331a10a0-2c98-44a3-8cec-4c8045bd6d7a",
+                                                do_event = eventtype.ConfirmToGoPage,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "39be089c-fb7e-49b5-a739-d7dafd8c1448",
+                                                    val = "home"
+                                                }
+                                            },
+                                            new do_event_info
+                                            {
+                                                id = "94e46e87-bc23-4d7f-9232-f19dbbf731c5",
+                                                do_event = eventtype.CLEAR_ALL_BACKTRAN_MODE,
+                                            },
+                                            new do_event_info
+                                            {
+                                                id = "e683f81b-d809-4b44-81a9-72308646f311",
+                                                do_event = eventtype.SetUIVisible,
+                                                is_asyn = false,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "bae45597-002f-4b47-8f35-8b0d67acdc6e",
+                                                    target_uicode = "page-default",
+                                                }
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "2ced36fa-b034-47f7-89cb-ecd199f83b4b",
+                                                do_event = eventtype.SetUIUnvisible,
+                                                is_asyn = false,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "8d621960-7cb1-42f4-96a4-18b6f5be6413",
+                                                    target_uicode = "page_slt_printtmplat,page_slt_printtmplat-edit,page-pho-main,page-pay,ai1-page_slt_comic_style,ai1-page_slt_pho_type",
+                                                }
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "8e62e16a-0bb1-45ef-b4fc-7597901df787",
+                                                do_event = eventtype.AnimationEffect,
+                                                do_event_delay = 200,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "3443010e-7bdc-40dc-ae9c-0119c63b8d3f",
+                                                    animation_type = ShaderEffectType.Slide_From_Right_Fade,
+                                                    animation_dur_millsec = 800 + 1,
+                                                    visible_after_event = false,
+                                                    target_uicode = "page_to_print",
+                                                },
+                                                events_after_done = new List<condition_event_info>
+                                                {
+                                                    new condition_event_info
+                                                    {
+                                                        // Runs only after the 801 ms slide-out (800 + 1) has
+                                                        // finished. Clearing "page_to_print" earlier would
+                                                        // remove the page in the middle of its animation.
+                                                        id = "b4d67ace-7285-493c-b505-53c896187726",
+                                                        events = new List<do_event_info> {
+                                                            new do_event_info
+                                                            {
+                                                                // Removes this page's tree. The next visit builds it
+                                                                // again from GetPage, so state set at runtime, such
+                                                                // as layout positions and enabled flags, does not
+                                                                // carry over.
+                                                                id = "6018be28-1cf4-4d2e-8ae4-44b6d762464f",
+                                                                do_event = eventtype.ClearItem,
+                                                                do_event_param = new param_info
+                                                                {
+                                                                    id = "f52d252a-b2cb-4693-8a92-748f52784977",
+                                                                    target_uicode = "page_to_print",
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "a986757d-f690-4dea-9766-0c420941e323",
+                                                do_event = eventtype.RESET_UpDown_CLICK_EVENT_COUNT,
+                                            },
+                                            new do_event_info
+                                            {
+                                                id = "5fa2acb4-1b51-471c-920b-430409608758",
+                                                do_event_delay = 100,
+                                                events_after_done = new List<condition_event_info>
+                                                {
+                                                    new condition_event_info
+                                                    {
+                                                        // Same second-screen check as the print button: the
+                                                        // SysConfig key "enable-screen2" must equal the
+                                                        // string "true". The delay of 100 ms lets the
+                                                        // main-screen close begin before the mirror runs.
+                                                        id = "bd2f836b-c0a9-48a8-a82c-e72bee32a178",
+                                                        name = "条件性执行：启用副屏 ",
+                                                        conditions = new List<do_event_conditon>
+                                                        {
+                                                            new do_event_conditon
+                                                            {
+                                                                // The string comparison is exact. Only the value
+                                                                // "true" mirrors the close to the second screen.
+                                                                id = "0d8a2d9d-a688-4986-8847-d7fe87f5b35f",
+                                                                target_sysvar = condition_target_sysvar.SysConfig,
+                                                                target_val = "true",
+                                                                target_sysvar_param = "enable-screen2"
+                                                            },
+                                                        },
+                                                        events = new List<do_event_info>
+                                                        {
+                                                            new do_event_info
+                                                            {
+                                                                // Firing the "s2-" close button's own click chain
+                                                                // keeps the second screen's teardown identical to a
+                                                                // tap on its home button.
+                                                                id = "0fbc93fe-d9e3-4eb1-8ff9-cfde19bdfdee",
+                                                                do_event = eventtype.CtrlPageState,
+                                                                do_event_param = new param_info
+                                                                {
+                                                                    id = "df3bbe4f-b268-47d4-99ba-783f2964258a",
+                                                                    target_uicode = "s2-page_to_print-real_1_close",
+                                                                    ref_event_name = "events_after_click"
+                                                                }
+                                                            },
+                                                        }
+                                                    },
+                                                }
+                                            },
+                                        }
+                                    },
+                                },
+                            },
+                        },
+                    },
+                },
+                events_after_subscribe = new List<condition_event_info>
+                {
+                    new condition_event_info
+                    {
+                        // Home shortcut. All four conditions in the list are given and are meant
+                        // to hold together: the "fastkey:page_prt_home" subscription, the
+                        // "fast-key-inpage-disable" flag equal to "1", curr_page_code equal to
+                        // "page_to_print", and the page being visible. The page checks guard
+                        // against the key acting while another page is current, or while this page
+                        // is loaded but hidden.
+                        id = "aa8c944e-e2b5-44fe-9ec6-99f5a0b0736b",
+                        name = "快捷键：返回首页",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // The subscriber type string must match the name the key source
+                                // publishes. The print shortcut uses "fastkey:page_prt_prt".
+                                id = "5aff8605-f6e4-4790-beda-78e47ff909c4",
+                                target_cat = condition_target_cat.SubscriberType,
+                                subscriber_type = "fastkey:page_prt_home"
+                            },
+
+                            new do_event_conditon
+                            {
+                                id = "5dc81cf9-51bb-4710-8611-8c87e3369813",
+                                name = "快捷键模式临时是否可用",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                compare_type = comppare_type.Equal,
+                                target_val = "1",
+                                target_sysvar_param = "fast-key-inpage-disable"
+                            },
+                            new do_event_conditon
+                            {
+                                id = "c848a73f-e9b9-4eb1-b2d2-4b44d1ad7bec",
+                                name = "指定页面可见",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_val = "page_to_print",
+                                target_sysvar_param = "curr_page_code"
+                            },
+                            new do_event_conditon
+                            {
+                                id = "d5393168-c115-47b9-a442-9abfa38d3038",
+                                target_cat = condition_target_cat.UIVisible,
+                                target_uicode = "page_to_print",
+                                target_val = "true"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Sets the "fastkey-doing" marker before the click chain runs, so
+                                // that, per its event_name, a repeated key press can be refused
+                                // while this one is still in progress.
+                                id = "571bd1f8-c9a7-4ed2-a488-82fc8eeac399",
+                                do_event = eventtype.StartForceDo,
+                                event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
+                                event_ext_name = "fastkey-doing",
+                            },
+                            new do_event_info
+                            {
+                                id = "98ef4628-2150-4fe8-85fa-5f41c3ebaf16",
+                                do_event = eventtype.CtrlPageState,
+                                do_event_param = new param_info
+                                {
+                                    id = "06a59f85-990d-419b-8c8f-bf682eae85f1",
+                                    target_uicode = "page_to_print-real_1_close",
+                                    ref_event_name = "events_after_click"
+                                }
+                            },
+                        }
+                    },
+
+                    new condition_event_info
+                    {
+                        id = "34385d0f-69fb-431a-8d66-667ff483aa93",
+                        name = "快捷键：打印",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // Print shortcut. It has the same four checks as the home
+                                // shortcut, plus one more: "curr_doprint" must be visible. The
+                                // print click hides that button at its first animation
+                                // (visible_after_event = false), so after the first press the
+                                // shortcut can no longer fire a second print on the same visit.
+                                id = "02284e46-013e-41b7-b637-8507bcaacc30",
+                                target_cat = condition_target_cat.SubscriberType,
+                                subscriber_type = "fastkey:page_prt_prt"
+                            },
+                            new do_event_conditon
+                            {
+                                id = "5f7c7a72-2854-47ba-96e4-576f4becc6be",
+                                name = "快捷键模式临时是否可用",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                compare_type = comppare_type.Equal,
+                                target_val = "1",
+                                target_sysvar_param = "fast-key-inpage-disable"
+                            },
+                            new do_event_conditon
+                            {
+                                id = "9a0e7d4b-0988-4488-8c75-dc02e40952c8",
+                                name = "指定页面可见",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_val = "page_to_print",
+                                target_sysvar_param = "curr_page_code"
+                            },
+                            new do_event_conditon
+                            {
+                                id = "725c5add-b32e-40a8-b11c-4dbb3e970d62",
+                                target_cat = condition_target_cat.UIVisible,
+                                target_uicode = "page_to_print",
+                                target_val = "true"
+                            },
+
+                            new do_event_conditon
+                            {
+                                id = "3abb1b84-cef0-444d-b6cd-2fb9117bf4ca",
+                                target_cat = condition_target_cat.UIVisible,
+                                target_uicode = "curr_doprint",
+                                target_val = "true"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Marks the shortcut as in progress first, then fires the print
+                                // button's own click chain, so the shortcut goes through the same
+                                // authorisation step as a tap.
+                                id = "c76cfd6f-d29f-4ac0-904d-1ee0bda770da",
+                                do_event = eventtype.StartForceDo,
+                                event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
+                                event_ext_name = "fastkey-doing",
+                            },
+                            new do_event_info
+                            {
+                                id = "70369e19-9e04-4d8f-b5f5-5e46b33bf2f8",
+                                do_event = eventtype.CtrlPageState,
+                                do_event_param = new param_info
+                                {
+                                    id = "48cd2746-d42c-4d26-81b5-337fc507bd6c",
+                                    target_uicode = "curr_doprint",
+                                    ref_event_name = "events_after_click"
+                                }
+                            },
+                        }
+                    },
+
+                    new condition_event_info
+                    {
+                        id = "7b3021e1-bada-4588-b80d-b78b795ab19b",
+                        name = "拍照图片的后背景，比例类型：竖",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // Portrait background. Exactly one of the three rotated
+                                // backgrounds ends up visible: this one is shown and the other two
+                                // are hidden. All three are the same 945 x 1250 at 70,210, so they
+                                // cover one another.
+                                id = "bc7708e9-597e-42dd-a81b-3396af038a06",
+                                target_cat = condition_target_cat.SubscriberType,
+                                subscriber_type = "bg-template-size-type-v"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Both the show and the hide wait do_event_delay = 1000 ms, so the
+                                // swap happens in the same tick, not with a frame where two
+                                // backgrounds, or none, are visible.
+                                id = "8d47eef8-3926-46e8-b53f-f7b48719b01c",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_delay = 1000,
+                                do_event_param = new param_info
+                                {
+                                    id = "b57f4eac-c132-4adc-9561-95fedbe6df5a",
+                                    target_uicode = "bg-phoprt-v"
+                                }
+                            },
+                            new do_event_info
+                            {
+                                id = "cd7b8687-3ae6-4276-806e-b02767b610da",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_delay = 1000,
+                                do_event_param = new param_info
+                                {
+                                    id = "ecfbde3a-c671-4c59-aaf9-14571a5a5e9f",
+                                    target_uicode = "bg-phoprt-h,bg-phoprt-hv,"
+                                }
+                            }
+                        }
+                    },
+                    new condition_event_info
+                    {
+                        id = "0319f5e4-0a7e-45a3-8f7c-8159252fc06c",
+                        name = "拍照图片的后背景，比例类型：横",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // Landscape background: shows "bg-phoprt-h" and hides "-hv" and
+                                // "-v". The trailing comma in the hide list means an empty uicode
+                                // is passed along with the two names.
+                                id = "654ce785-47cd-4dd0-ab76-a6d41b19e6d4",
+                                target_cat = condition_target_cat.SubscriberType,
+                                subscriber_type = "bg-template-size-type-h"
+                            }
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Uses the same 1000 ms delay as the paired hide below. Changing
+                                // one delay without the other would let two backgrounds overlap,
+                                // or leave a gap with none, for the difference.
+                                id = "94b4bafb-8d6f-4879-95e3-685808eedd57",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_delay = 1000,
+                                do_event_param = new param_info
+                                {
+                                    id = "674abf45-945f-4450-9ae4-39960ef5c279",
+                                    target_uicode = "bg-phoprt-h"
+                                }
+                            },
+                            new do_event_info
+                            {
+                                id = "7e0a01d7-e6d3-4fc5-aefb-8cff11b4ad3e",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_delay = 1000,
+                                do_event_param = new param_info
+                                {
+                                    id = "8a645b1c-3577-4ccc-99c4-76df9670ac47",
+                                    target_uicode = "bg-phoprt-hv,bg-phoprt-v,"
+                                }
+                            }
+                        }
+                    },
+                    new condition_event_info
+                    {
+                        id = "74af868b-3f57-489d-ab77-4d9d968063aa",
+                        name = "拍照图片的后背景，比例类型：横竖",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // Mixed orientation background: shows "bg-phoprt-hv" and hides the
+                                // portrait and landscape ones.
+                                id = "85146be9-ea1c-49c2-bc40-b2174b4eef44",
+                                target_cat = condition_target_cat.SubscriberType,
+                                subscriber_type = "bg-template-size-type-hv"
+                            }
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Keep this delay equal to the paired hide so the swap happens in
+                                // one step.
+                                id = "8f1339f9-bc71-4326-b047-88ff439aebc1",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_delay = 1000,
+                                do_event_param = new param_info
+                                {
+                                    id = "e3203e6d-48d5-4bd8-8113-9eb457ee9611",
+                                    target_uicode = "bg-phoprt-hv"
+                                }
+                            },
+                            new do_event_info
+                            {
+                                id = "b68dc7ea-e013-4d9c-8e23-b455957baf79",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_delay = 1000,
+                                do_event_param = new param_info
+                                {
+                                    id = "aea07355-c0e1-4145-94b8-f2ae13a7d722",
+                                    target_uicode = "bg-phoprt-h,bg-phoprt-v,"
+                                }
+                            }
+                        }
+                    },
+                },
+                events_after_loaded = new List<condition_event_info>
+                {
+                    new condition_event_info
+                    {
+                        // This is the first load event. After a 500 ms delay it blocks on the
+                        // "startprint-ready" authorisation signal. Per its event_name,
+                        // "do-not-continue-if-not-success" drops the steps after it in this list
+                        // when confirmation is missing. It has no conditions, so it runs on every
+                        // load.
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // The val_text "startprint-ready" differs from the print button's
+                                // "startprint". The two waits listen for different signals and
+                                // must not be renamed to match.
+                                id = "ev_check_auth_when_load_pageprt",
+                                do_event = eventtype.StartForceDo,
+                                do_event_delay = 500,
+                                event_name = "阻塞执行：检测打印鉴权，当接收到指定的信号，才继续执行该事件的后续事件； " +
+                                            "，do-not-continue-if-not-success 如果当前未完成确认，则放弃后续事件的执行",
+                                event_ext_name = "stop-to-check-auth",
+                                do_event_param = new param_info{
+                                    val = "do-not-continue-if-not-success",
+                                    val_text = "startprint-ready",
+                                },
+                            },
+                        }
+                    },
+
+                    new condition_event_info
+                    {
+                        id = "567aa7a6-a51b-4cd2-8aa1-c047049153c6",
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // This is the main load sequence, in order: pause all animations
+                                // except "container_set_items", set the socket poll interval to
+                                // 1000 ms, pause and then resume the two loading animations, reset
+                                // the print controls' animation state, check authorisation, then
+                                // run the block that resets and shows the page.
+                                id = "e48132f8-f27b-4809-8217-839b90ba2513",
+                                do_event = eventtype.SetSpeedRatio,
+                                is_asyn = false,
+                                do_event_param = new param_info
+                                {
+                                    id = "4fedb8df-371c-4680-a007-8ca33e1f5c9a",
+                                    val_text = "except:container_set_items"
+                                },
+                                event_name = "暂停所有动画",
+                            },
+
+                            new do_event_info
+                            {
+                                id = "b325482a-51b4-438f-b73e-b4bcd87ec093",
+                                do_event = eventtype.StartForceDo,
+                                do_event_param = new param_info
+                                {
+                                    id = "f1a26c2f-bbcc-46bc-b54f-1918272b9706",
+                                    val = "1000"
+                                },
+                                event_name = "更新socket数据获取频率",
+                                event_ext_name = "update-socket-interval"
+                            },
+
+                            new do_event_info
+                            {
+                                id = "5194da11-fc1a-4c8a-bd19-547f89fcedd3",
+                                do_event = eventtype.StartForceDo,
+                                is_asyn = false,
+                                event_ext_name ="pause-loading"
+                            },
+
+                            new do_event_info
+                            {
+                                id = "721e7233-84e7-4856-a56f-b287fd1c7c03",
+                                do_event = eventtype.StartForceDo,
+                                is_asyn = false,
+                                do_event_param = new param_info
+                                {
+                                    id = "aa672f60-7cff-4e94-8be1-c05d9c852bef",
+                                    target_uicode = "loading-when-qr,loading-when-prt"
+                                },
+                                event_ext_name ="resume-loading"
+                            },
+                            new do_event_info
+                            {
+                                id = "8b63111b-9996-4a1d-99fd-7d8c9744ff4b",
+                                do_event = eventtype.StartForceDo,
+                                is_asyn = false,
+                                do_event_param = new param_info
+                                {
+                                    id = "8337fc8d-95d2-4747-bab4-db130b9c1520",
+                                    target_uicode = "img-tip-before-print,curr_doprint,opt-container"
+                                },
+                                event_ext_name ="stop_all_animation_and_backstate"
+                            },
+
+                            new do_event_info
+                            {
+                                do_event = eventtype.ConfirmToGoPage,
+                                event_name = "检测打印鉴权",
+                                do_event_param = new param_info
+                                {
+                                    val = "check-print-auth",
+                                },
+                            },
+                            new do_event_info
+                            {
+                                id = "f059c82d-b80e-4c26-b189-b2c4f9be87c9",
+                                do_event = eventtype.StartForceDo,
+                                is_asyn = false,
+                                events_after_done = new List<condition_event_info>
+                                {
+                                    new condition_event_info
+                                    {
+                                        // Runs after the blocking "ver:block:page-print:loaded"
+                                        // step. Its steps put the page back to the pre-print state
+                                        // each time it loads: copy count 1, print controls shown,
+                                        // post-print tips hidden, the print animations cleared,
+                                        // and the countdown restarted.
+                                        id = "40b47feb-60ad-434c-bcf1-92b2e8ff9b93",
+                                        events = new List<do_event_info>
+                                        {
+                                            new do_event_info
+                                            {
+                                                // The copy count starts at "1" on every load,
+                                                // whatever was chosen on the last visit.
+                                                id = "631cc80f-5b4a-4606-9474-88772941ec18",
+                                                do_event = eventtype.SourceData,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "id-param-printcount-value-default",
+                                                    val = "1",
+                                                },
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "id-ev-show-print-ui",
+                                                do_event = eventtype.SetUIVisible,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "d0a4e632-db2f-40fb-9717-60d6ddd4f150",
+                                                    target_uicode = "img-tip-before-print,curr_doprint,opt-container",
+                                                }
+                                            },
+                                            new do_event_info
+                                            {
+                                                id = "5546a894-e3e9-4d4b-b73b-8f36d6613548",
+                                                do_event = eventtype.SetUIUnvisible,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "2b43fd07-46d3-4702-8b91-ec6be433e340",
+                                                    target_uicode = "img-tip-after-print,img-tip-after-print-text,img-tip-after-print-text2,loading-when-prt",
+                                                }
+                                            },
+                                            new do_event_info
+                                            {
+                                                id = "1718e34e-3352-441b-b94a-cac4ce0e1514",
+                                                do_event = eventtype.ClearAllAnimationState,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "84fa7ffb-cd74-4f88-84c6-2ff4af310516",
+                                                    target_uicode = "id-ev-prt-1,id-ev-prt-2,id-ev-prt-3,id-ev-prt-4,id-ev-prt-5,id-ev-prt-5,id-ev-prt-7"
+                                                }
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "d7702f34-9faf-4542-ab98-e545119deb5c",
+                                                do_event = eventtype.RESET_COUNTER_TO_WAIT_PRINT,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "70c4d6d1-389a-4574-86e5-cddd34f08fee",
+                                                    target_uicode = "page-counter-prt"
+                                                }
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "id-ev-autoprint",
+                                                do_event = eventtype.CtrlPageState,
+                                                do_event_delay = 1000,
+                                                enable = false,
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "d96ab511-a31d-48ae-95c3-428d4fc40f05",
+                                                    target_uicode = "curr_doprint",
+                                                    ref_event_name = "events_after_click"
+                                                },
+                                                events_after_done = new List<condition_event_info>
+                                                {
+                                                    new condition_event_info
+                                                    {
+                                                        // Auto-print is off: its parent step has enable =
+                                                        // false, and so does this auto-close step. Turning
+                                                        // on only the parent would print 1000 ms after load
+                                                        // but still leave the page open.
+                                                        id = "ef17cfa3-1d98-43ca-b27c-f8ff3397bf61",
+                                                        events = new List<do_event_info>
+                                                        {
+                                                            new  do_event_info
+                                                            {
+                                                                // This id differs from
+                                                                // "id-ev-autoclose-afterprint-2" in the print chain,
+                                                                // so each auto-close can be enabled by id on its
+                                                                // own.
+                                                                id = "id-ev-autoclose-afterprint",
+                                                                do_event = eventtype.CtrlPageState,
+                                                                enable = false,
+                                                                do_event_param = new param_info
+                                                                {
+                                                                    id = "84a10095-f200-4361-a6da-8b79cb1ff4e0",
+                                                                    target_uicode = "page_to_print-real_1_close",
+                                                                    ref_event_name = "events_after_click"
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            },
+
+                                            new do_event_info
+                                            {
+                                                id = "4a957604-9701-4e5f-962c-7bc098f1eb04",
+                                                do_event = eventtype.StartForceDo,
+
+                                                do_event_param = new param_info
+                                                {
+                                                    id = "9d64d1b5-3c7b-4790-b1c4-3d9376ffb2db",
+                                                    animation_type = ShaderEffectType.Slide_From_Bottom_Size_To_Full,
+                                                    animation_dur_millsec = 800 + 1,
+                                                    visible_after_event = true,
+                                                    target_uicode = "page_to_print",
+                                                    val = "animation_slide_fade_show_from_bottom",
+                                                    animation_viewold_code = "page_loading",
+                                                },
+                                                events_after_done = new List<condition_event_info>
+                                                {
+                                                    new condition_event_info
+                                                    {
+                                                        // Runs after the page's 801 ms slide-in from the
+                                                        // "page_loading" view. The edit and video-confirm
+                                                        // pages are cleared 1000 ms later and the loading
+                                                        // page 500 ms later. Clearing them before the
+                                                        // slide-in finishes would remove the view the
+                                                        // animation is moving away from.
+                                                        id = "271263fa-aa57-4a0d-9e15-15c8ab043299",
+                                                        events = new List<do_event_info> {
+                                                            new do_event_info
+                                                            {
+                                                                // The two ClearItem steps have different delays,
+                                                                // 1000 ms and 500 ms, so the loading page goes first
+                                                                // and the edit and video-confirm pages follow.
+                                                                id = "39337a45-8fa5-4739-bb2e-0b92fc3f9df7",
+                                                                do_event = eventtype.ClearItem,
+                                                                do_event_delay = 1000,
+                                                                do_event_param = new param_info
+                                                                {
+                                                                    id = "f3b25f7a-c11d-4c25-8f2c-214c792c5fea",
+                                                                    target_uicode = "page_slt_printtmplat-edit,page-pho-main-video-confirm"
+                                                                }
+                                                            },
+
+                                                            new do_event_info
+                                                            {
+                                                                id = "d932046b-863a-4bff-ad05-c5eff3624322",
+                                                                do_event = eventtype.ClearItem,
+                                                                do_event_delay = 500,
+                                                                do_event_param = new param_info
+                                                                {
+                                                                    id = "d8ea3e69-898b-4432-9ef9-018ef042fc04",
+                                                                    target_uicode = "page_loading"
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                },
+                                                event_ext_name = "animation_local"
+                                            },
+                                        }
+                                    }
+                                },
+                                event_ext_name = "ver:block:page-print:loaded"
+                            },
+                        }
+                    },
+
+                    new condition_event_info
+                    {
+                        id = "cc117d3a-31a4-4e45-a356-8581279d62aa",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // Layout when "enableprintqr" is "enableprintqr-all", meaning QR
+                                // and print are both shown. The QR group moves to left 185 and the
+                                // print group to left 530. That puts the 319-wide QR card at x 185
+                                // to 504 and the 361-wide print group at x 530 to 891. The last
+                                // step enables "id-ev-show-print-ui", so later loads show the
+                                // print controls again.
+                                id = "84d77503-1f72-40b8-bbfd-ce80f10740a9",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_val = "enableprintqr-all",
+                                target_sysvar_param = "enableprintqr"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // The list includes "text-printcount-2", which is not declared in
+                                // this tree. Only "text-printcount-1" exists here.
+                                id = "728a96be-1f83-4416-b7a8-4029a211e9df",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "b0a9db02-9d62-465d-99db-d5b8a526f855",
+                                    target_uicode = "curr_qr_printtmplt_bg,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
+                                },
+                                event_ext_name = "同时显示 二维码   和   打印",
+                            },
+                            new do_event_info
+                            {
+                                id = "3e9494ee-cecf-49df-9f9a-68d5135ff73c",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "83a2fcc6-db1c-42bc-a296-cf58f64d9573",
+                                    apiname = "updateui",
+                                    val_text = "185,530",
+                                    val_uicode = "curr_qr_printtmplt_bg,container-print-all",
+                                    val = "left,left",
+                                    val_api_param = "col-col-set",
+                                },
+                                event_name = "使二维码在左侧",
+                            },
+                            new do_event_info
+                            {
+                                id = "e1b25602-3587-4018-b6ea-c89fa3e64717",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "54128878-6a8b-4a79-97df-f81101e6d61b",
+                                    val_text = "true",
+                                    val_uicode = "id-ev-show-print-ui",
+                                    val = "enable",
+                                },
+                                event_name = "允许隐藏的动作被恢复",
+                            },
+                        }
+                    },
+
+                    new condition_event_info
+                    {
+                        id = "ca5cf7ef-378b-43e4-9342-c2e73e2ad11b",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // QR-only layout. The print controls and tips are hidden, the QR
+                                // card moves to left 370 (x 370 to 689, centred at 529.5), and
+                                // "id-ev-show-print-ui" is disabled. Without that last step, the
+                                // load block's SetUIVisible would bring the print button back on
+                                // the next load.
+                                id = "ef435e5c-f645-4404-a19f-7b4002d4aaed",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_val = "enableprintqr-qr",
+                                target_sysvar_param = "enableprintqr"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Only the QR card group is shown here. The QR image inside it
+                                // stays hidden (visible = false) until something else makes it
+                                // visible.
+                                id = "0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "f9f0d9f6-a0c3-4582-b026-b65fde874ac9",
+                                    target_uicode = "curr_qr_printtmplt_bg"
+                                },
+                                event_ext_name = "显示 二维码",
+                            },
+                            new do_event_info
+                            {
+                                id = "0d2c1570-220c-434d-beea-e0218054fc9a",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "5ba30dbe-848b-40ca-bb27-80b112f63c9d",
+                                    target_uicode = "img-tip-after-print,loading-when-prt,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
+                                }
+                            },
+                            new do_event_info
+                            {
+                                id = "ff001ef7-1d04-4158-9c01-52a50860e567",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "43f8d936-60b6-4ebb-b6b8-8adbfc4551c2",
+                                    apiname = "updateui",
+                                    val_text = "370",
+                                    val_uicode = "curr_qr_printtmplt_bg",
+                                    val = "left",
+                                },
+                                event_name = "使二维码居中",
+                            },
+                            new do_event_info
+                            {
+                                id = "fb861474-64c8-47de-8eee-2bc6ff9aa5e3",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "147963c4-428b-4e79-aadb-4a00bda809b2",
+                                    val_text = "false",
+                                    val_uicode = "id-ev-show-print-ui",
+                                    val = "enable",
+                                },
+                                event_name = "允许隐藏的动作被恢复",
+                            },
+                        }
+                    },
+                    new condition_event_info
+                    {
+                        id = "24aae44c-5a98-4e41-86f7-e7d1ca9a0a84",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // Print-only layout. The QR card is hidden, the print group moves
+                                // to left 330 (x 330 to 691), and "id-ev-show-print-ui" is enabled
+                                // so the print controls are shown again on every load.
+                                id = "7b36e235-45da-4e8f-a79f-7d0d610509cb",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_val = "enableprintqr-print",
+                                target_sysvar_param = "enableprintqr"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // Hides the QR card and then shows the print controls. The
+                                // event_ext_name describes what the layout ends up as, not this
+                                // single step.
+                                id = "0cae4e13-299b-4646-9068-7294fe4c9611",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",
+                                    target_uicode = "curr_qr_printtmplt_bg"
+                                },
+                                event_ext_name = "显示 打印",
+                            },
+                            new do_event_info
+                            {
+                                id = "24183638-61ef-43ee-91ee-fc0c36d11667",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "4d461fc5-8f07-493f-875a-d93c57e5306b",
+                                    target_uicode = "curr_doprint,opt-container,text-printcount-1,text-printcount-2"
+                                }
+                            },
+                            new do_event_info
+                            {
+                                id = "e689fde1-0679-4bae-8251-e62759f824bb",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "ee91e116-83e0-4572-867d-67281104d662",
+                                    apiname = "updateui",
+                                    val_text = "330",
+                                    val_uicode = "container-print-all",
+                                    val = "left",
+                                    val_api_param = "col-col-set",
+                                },
+                                event_name = "使打印居中",
+                            },
+                            new do_event_info
+                            {
+                                id = "44203d86-bffc-475b-b562-0fe744801b21",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "cead715b-72c8-4159-8464-4a8168e7b53e",
+                                    val_text = "true",
+                                    val_uicode = "id-ev-show-print-ui",
+                                    val = "enable",
+                                },
+                                event_name = "允许隐藏的动作被恢复",
+                            },
+                        }
+                    },
+
+                    new condition_event_info
+                    {
+                        id = "5d86a219-be8a-47b8-b790-13a29589db9e",
+                        conditions = new List<do_event_conditon>
+                        {
+                            new do_event_conditon
+                            {
+                                // No-QR, no-print layout. Both groups and their tips are hidden
+                                // and "id-ev-show-print-ui" is disabled, so the load block does
+                                // not show the print controls again. The print shortcut then never
+                                // fires, because it requires "curr_doprint" to be visible.
+                                id = "547ec41e-d77e-483d-84a7-2181662bdb10",
+                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_val = "enableprintqr-none",
+                                target_sysvar_param = "enableprintqr"
+                            },
+                        },
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // The hide list matches the union of the QR-only and print-only
+                                // hide lists, so nothing from either option is left showing.
+                                id = "1eeb6bf0-1673-46fb-a647-765a7393b67f",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "f136ef23-7bf1-4188-b890-03de82ce4e31",
+                                    target_uicode = "curr_qr_printtmplt_bg,img-tip-after-print,loading-when-prt,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
+                                },
+                                event_ext_name = "隐藏 二维码  和  打印",
+                            },
+                            new do_event_info
+                            {
+                                id = "3508457c-12ea-4cf4-b2b3-3bd1da362ff3",
+                                do_event = eventtype.OtherUIPara_Update,
+                                do_event_param = new param_info
+                                {
+                                    id = "6bac9657-4aba-4c3f-8c80-c8c6890fbedf",
+                                    val_text = "false",
+                                    val_uicode = "id-ev-show-print-ui",
+                                    val = "enable",
+                                },
+                                event_name = "允许隐藏的动作被恢复",
+                            },
+                        }
+                    },
+                },
+
+                events_after_removed = new List<condition_event_info>
+                {
+                    new condition_event_info
+                    {
+                        // Runs when the page is removed. It stops the named print animations,
+                        // shows "loading-when-qr" again, and hides the QR image. This returns both
+                        // to the same state they are declared with (the loading animation visible,
+                        // the QR image hidden) for the next time the page is built or shown.
+                        id = "ea72f7b2-8be7-424f-ba6e-e2061c1b254c",
+                        events = new List<do_event_info>
+                        {
+                            new do_event_info
+                            {
+                                // The id list matches the one passed to ClearAllAnimationState on
+                                // load, so the same print animations are cleared on entry and on
+                                // removal.
+                                id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86",
+                                do_event = eventtype.ClearAllAnimation,
+                                do_event_param = new param_info
+                                {
+                                    id = "19ffb766-3dd9-44ed-83d9-66cc3db08cd1",
+                                    target_uicode = "id-ev-prt-1,id-ev-prt-2,id-ev-prt-3,id-ev-prt-4,id-ev-prt-5,id-ev-prt-5,id-ev-prt-7"
+                                }
+                            },
+
+                            new do_event_info
+                            {
+                                id = "90aecea1-2753-4eac-98f1-27f818844cdb",
+                                do_event = eventtype.SetUIVisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "d03ecb8e-f948-4961-ab4c-8e76bf9abf88",
+                                    target_uicode = "loading-when-qr",
+                                }
+                            },
+
+                            new do_event_info
+                            {
+                                id = "479b8ac0-f005-4336-aba3-50fe4c7c5bcb",
+                                do_event = eventtype.SetUIUnvisible,
+                                do_event_param = new param_info
+                                {
+                                    id = "ae4879f4-92f0-4e12-b513-77cd6328e729",
+                                    target_uicode = "curr_qr_printtmplt",
+                                }
+                            },
+                        },
+                    },
+                },
+            };
+
+            // The caller receives the whole tree, root hidden. Showing it is left to the load
+            // events and the slide-in step.
+            return pageItem;
+        }
+    }
+}

@@ -1,0 +1,702 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Threading;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+using Microsoft.VisualBasic.CompilerServices;
+
+namespace QuaviNor
+{
+	/// <summary>
+	/// Wraps one printer through late-bound calls on Cx2APIWrapper.PrgEnv. InitSDK must run first,
+	/// because it stores the handle in DS620 that every later call passes.
+	/// </summary>
+	public class DS_620Control
+	{
+		private int DS620;
+
+		private string PortName;
+
+		private string PrinterName_U;
+
+		public int OS_Version;
+
+		public const int OSV_NotCompatible = 0;
+
+		private bool xPrint_Cancel;
+
+		private PrinterControler sPrintCtrl;
+
+		private Bitmap sBmpSrc;
+
+		private Bitmap[] sBmpPanoramaTbl;
+
+		private const int PAPER_SIZE_WIDTH_6x8 = 2436;
+
+		private const int PAPER_SIZE_HEIGHT_6x8 = 1844;
+
+		private int PAPER_SIZE_WIDTH;
+
+		private int PAPER_SIZE_HEIGHT;
+
+		/// <summary>
+		/// Overlap between panorama panels, multiplied by 300 to get pixels. The default of 2 gives
+		/// 600 pixels.
+		/// </summary>
+		private float Numeric_OverlapWidth;
+
+		public DS_620Control()
+		{
+			xPrint_Cancel = false;
+			this.sBmpSrc = null;
+			this.sBmpPanoramaTbl = null;
+			this.PAPER_SIZE_WIDTH = PAPER_SIZE_WIDTH_6x8;
+			this.PAPER_SIZE_HEIGHT = PAPER_SIZE_HEIGHT_6x8;
+			this.Numeric_OverlapWidth = 2f;
+		}
+
+		/// <summary>
+		/// Returns -2 when the printer has no port name. Otherwise it returns the PortInitialize
+		/// result, which is also kept in DS620.
+		/// </summary>
+		public int InitSDK(string PrinterName)
+		{
+			PrinterName_U = PrinterName;
+			PortName = GetPrinterPort.GetPortName(ref PrinterName);
+			int result;
+			if (string.IsNullOrEmpty(PortName))
+			{
+				result = -2;
+			}
+			else
+			{
+				// Picks the driver classes by process bitness, not by the OS, so a 32-bit process
+				// on 64-bit Windows gets the x86 classes.
+				int num = this.CheckEnvironment();
+				if (num == 32)
+				{
+					PanoramaModule.PanoEnv = new ClassPanoramaModule_x86();
+					Cx2APIWrapper.PrgEnv = new ClassForDS620_x86();
+				}
+				else
+				{
+					PanoramaModule.PanoEnv = new ClassPanoramaModule_x64();
+					Cx2APIWrapper.PrgEnv = new ClassForDS620_x64();
+				}
+				this.sPrintCtrl = new PrinterControler();
+				if (Cx2APIWrapper.PrgEnv != null)
+				{
+					NewLateBinding.LateCall(Cx2APIWrapper.PrgEnv, null, "Dispose", new object[0], null, null, null, true);
+				}
+				this.sPrintCtrl.OpenPort(ref PrinterName, ref PortName);
+				object prgEnv = Cx2APIWrapper.PrgEnv;
+				string memberName = "PortInitialize";
+				object[] array = new object[]
+				{
+					PortName
+				};
+				object[] array2 = array;
+				bool[] array3 = new bool[1];
+				array3[0] = true;
+				bool[] array4 = array3;
+				// The bool array marks the argument as by-ref. When the binder sets the flag, the
+				// callee's updated value is copied back into PortName.
+				object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
+				if (array4[0])
+				{
+					PortName = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(string));
+				}
+				this.DS620 = Conversions.ToInteger(obj);
+				result = this.DS620;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// OS_Version holds the NT major version, or 0 (OSV_NotCompatible) on non-NT platforms.
+		/// Returns 32 or 64 from IntPtr.Size.
+		/// </summary>
+		public int CheckEnvironment()
+		{
+			OperatingSystem oSVersion = Environment.OSVersion;
+			if (oSVersion.Platform == PlatformID.Win32NT)
+			{
+				this.OS_Version = oSVersion.Version.Major;
+			}
+			else
+			{
+				this.OS_Version = 0;
+			}
+			int result;
+			if (IntPtr.Size == 4)
+			{
+				result = 32;
+			}
+			else
+			{
+				result = 64;
+			}
+			return result;
+		}
+
+		public int SetCut2ND(int d)
+		{
+			object prgEnv = Cx2APIWrapper.PrgEnv;
+			string memberName = "SetCutterMode";
+			object[] array = new object[]
+			{
+				this.DS620,
+				d
+			};
+			object[] array2 = array;
+			bool[] array3 = new bool[]
+			{
+				true,
+				true
+			};
+			bool[] array4 = array3;
+			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
+			if (array4[0])
+			{
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+			}
+			if (array4[1])
+			{
+				d = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[1]), typeof(int));
+			}
+			int result = Conversions.ToInteger(obj);
+			return result;
+		}
+
+		public int GetPICNmuber()
+		{
+			object prgEnv = Cx2APIWrapper.PrgEnv;
+			string memberName = "GetMediaCounter";
+			object[] array = new object[]
+			{
+				this.DS620
+			};
+			object[] array2 = array;
+			bool[] array3 = new bool[1];
+			array3[0] = true;
+			bool[] array4 = array3;
+			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
+			if (array4[0])
+			{
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+			}
+			int result = Conversions.ToInteger(obj);
+			return result;
+		}
+
+		public int GetMediaCounterH_C()
+		{
+			object prgEnv = Cx2APIWrapper.PrgEnv;
+			string memberName = "GetMediaCounterH";
+			object[] array = new object[]
+			{
+				this.DS620
+			};
+			object[] array2 = array;
+			bool[] array3 = new bool[1];
+			array3[0] = true;
+			bool[] array4 = array3;
+			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
+			if (array4[0])
+			{
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+			}
+			int result = Conversions.ToInteger(obj);
+			return result;
+		}
+
+		/// <summary>
+		/// The group bits are tested in order and the first one set wins. A code whose group bit is
+		/// set but is not listed returns null, and so does a code with none of these bits.
+		/// </summary>
+		public string GetPrintStatus()
+		{
+			string text = null;
+			object prgEnv = Cx2APIWrapper.PrgEnv;
+			string memberName = "GetStatus";
+			object[] array = new object[]
+			{
+				this.DS620
+			};
+			object[] array2 = array;
+			bool[] array3 = new bool[1];
+			array3[0] = true;
+			bool[] array4 = array3;
+			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
+			if (array4[0])
+			{
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+			}
+			int num = Conversions.ToInteger(obj);
+			// int.MinValue is checked before the bit tests, since its value would fail every group
+			// bit test and fall through to null.
+			if (num == int.MinValue)
+			{
+				text = "ERROR!";
+			}
+			else if ((num & 65536) != 0)
+			{
+				switch (num)
+				{
+				case 65537:
+					text = "空闲";
+					break;
+				case 65538:
+					text = "打印中";
+					break;
+				case 65540:
+					text = "暂停";
+					break;
+				case 65544:
+					text = "纸张结束";
+					break;
+				case 65552:
+					text = "色彩结束";
+					break;
+				case 65568:
+					text = "头部冷却";
+					break;
+				case 65600:
+					text = "电机冷却";
+					break;
+				case 98304:
+					text = "待机模式";
+					break;
+				}
+			}
+			else if ((num & 131072) != 0)
+			{
+				switch (num)
+				{
+				case 131073:
+					text = "盖子打开";
+					break;
+				case 131074:
+					text = "卡纸";
+					break;
+				case 131076:
+					text = "功能区错误";
+					break;
+				case 131080:
+					text = "纸张定义错误";
+					break;
+				case 131088:
+					text = "数据错误";
+					break;
+				case 131104:
+					text = "废料箱错误";
+					break;
+				}
+			}
+			else if ((num & 262144) != 0)
+			{
+				switch (num)
+				{
+				case 262145:
+					text = "磁头电压错误";
+					break;
+				case 262146:
+					text = "头部位置错误";
+					break;
+				case 262148:
+					text = "风扇停止错误";
+					break;
+				case 262152:
+					text = "刀具错误";
+					break;
+				case 262160:
+					text = "夹辊错误";
+					break;
+				case 262176:
+					text = "头部温度异常";
+					break;
+				case 262208:
+					text = "介质温度异常";
+					break;
+				case 262272:
+					text = "色带张力错误";
+					break;
+				case 262400:
+					text = "RFID模块错误";
+					break;
+				case 262656:
+					text = "电机温度异常";
+					break;
+				}
+			}
+			else if ((num & 524288) != 0)
+			{
+				text = "系统错误";
+			}
+			else if ((num & 1048576) != 0)
+			{
+				text = "FLSH编程模式";
+			}
+			return text;
+		}
+
+		/// <summary>
+		/// PrintType 0, 1 or 2 prints 1, 2 or 3 panels. Any other value loads the image but prints
+		/// nothing.
+		/// </summary>
+		public int SetPrint(int PrintType, string ImgPath, string iccTblFilename, string LUTFilename, string CorrFilename)
+		{
+
+			this.LoadSourceFile(ImgPath);
+
+			if (PrintType == 0)
+			{
+				this.DevidePanoramaImage(1);
+				this.MakePanoramaImage(iccTblFilename, 1, LUTFilename, CorrFilename);
+			}
+			
+			if (PrintType == 1)
+			{
+				this.DevidePanoramaImage(2);
+				this.MakePanoramaImage(iccTblFilename, 2, LUTFilename, CorrFilename);
+			}
+			
+			if (PrintType == 2)
+			{
+				this.DevidePanoramaImage(3);
+				this.MakePanoramaImage(iccTblFilename, 3, LUTFilename, CorrFilename);
+			}
+
+			int result = new int();
+			return result;
+		}
+
+		/// <summary>
+		/// Polls once a second, first until the status becomes 65538 and then until it leaves it.
+		/// Returns true only if the final status is 65537, 65568 or 65600, and false on cancel. It
+		/// polls PrinterGlobal.sPortNo, not DS620.
+		/// </summary>
+		private bool WaitingStatusTransition()
+		{
+			object[] array = new object[]
+			{
+				PrinterGlobal.sPortNo
+			};
+			bool[] array2 = new bool[]
+			{
+				true
+			};
+			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
+			if (array2[0])
+			{
+				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+			}
+			while (Operators.ConditionalCompareObjectNotEqual(obj, 65538, false))
+			{
+				if (this.xPrint_Cancel)
+				{
+					return false;
+				}
+				Thread.Sleep(1000);
+				// DoEvents keeps the form responsive, so a cancel can set xPrint_Cancel during the
+				// wait.
+				Application.DoEvents();
+				array = new object[]
+				{
+					PrinterGlobal.sPortNo
+				};
+				array2 = new bool[]
+				{
+					true
+				};
+				obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
+				if (array2[0])
+				{
+					PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+				}
+			}
+			array = new object[]
+			{
+				PrinterGlobal.sPortNo
+			};
+			array2 = new bool[]
+			{
+				true
+			};
+			obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
+			if (array2[0])
+			{
+				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+			}
+			while (Operators.ConditionalCompareObjectEqual(obj, 65538, false))
+			{
+				if (this.xPrint_Cancel)
+				{
+					return false;
+				}
+				Thread.Sleep(1000);
+				Application.DoEvents();
+				array = new object[]
+				{
+					PrinterGlobal.sPortNo
+				};
+				array2 = new bool[]
+				{
+					true
+				};
+				obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
+				if (array2[0])
+				{
+					PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+				}
+			}
+			array = new object[]
+			{
+				PrinterGlobal.sPortNo
+			};
+			array2 = new bool[]
+			{
+				true
+			};
+			obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
+			if (array2[0])
+			{
+				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+			}
+			int num2 = Conversions.ToInteger(obj);
+			return num2 == 65537 || num2 == 65568 || num2 == 65600;
+		}
+
+		private object CheckPanoramaEnable(bool wait)
+		{
+			int num = this.sPrintCtrl.GetMediaRemainCount();
+			string errorStr = null;
+			if (num < 2)
+			{
+				return false;
+			}
+			if (wait)
+			{
+				while (!Cx2APIWrapper.PRINTER_INFO_PanoramaPrint(ref errorStr))
+				{
+					if (this.xPrint_Cancel)
+					{
+						return false;
+					}
+					Thread.Sleep(1000);
+					Application.DoEvents();
+				}
+			}
+			else if (!Cx2APIWrapper.PRINTER_INFO_PanoramaPrint(ref errorStr))
+			{
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The parameter holds the image path. On any failure sBmpSrc is left null.
+		/// </summary>
+		public void LoadSourceFile(string PrintType)
+		{
+			Bitmap bitmap = null;
+			try
+			{
+				if (this.sBmpSrc != null)
+				{
+					this.sBmpSrc.Dispose();
+					this.sBmpSrc = null;
+				}
+				bitmap = (Bitmap)Image.FromFile(PrintType);
+				Rectangle rect = new Rectangle();
+				rect.X = 0;
+				rect.Y = 0;
+				checked
+				{
+					// Width is cut down to a multiple of 4, so 2437 becomes 2436. Height is
+					// unchanged.
+					rect.Width = bitmap.Width - bitmap.Width % 4;
+					rect.Height = bitmap.Height;
+					this.sBmpSrc = bitmap.Clone(rect, PixelFormat.Format32bppRgb);
+					// The test uses the loaded image, so a portrait source is rotated to landscape
+					// after cropping.
+					if (bitmap.Width < bitmap.Height)
+					{
+						this.sBmpSrc.RotateFlip(RotateFlipType.Rotate270FlipNone);
+					}
+					bitmap.Dispose();
+				}
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				if (this.sBmpSrc != null)
+				{
+					this.sBmpSrc.Dispose();
+					this.sBmpSrc = null;
+				}
+				ProjectData.ClearProjectError();
+			}
+		}
+
+		private bool SetPaperSizeInformation()
+		{
+			bool result = true;
+			this.sPrintCtrl = new PrinterControler();
+
+			this.PAPER_SIZE_WIDTH = PAPER_SIZE_WIDTH_6x8;
+			this.PAPER_SIZE_HEIGHT = PAPER_SIZE_HEIGHT_6x8;
+			this.sPrintCtrl.SetPprSize(Paper.PAPER_A5);
+
+			return result;
+		}
+		/// <summary>
+		/// Panels are sent from the last index down to 0. result turns true only for index 0, so
+		/// SetPanoramaSetting gets true for the final panel sent.
+		/// </summary>
+		private bool MakePanoramaImage(string iccTblFilename, int NumofDiv, string LUTFilename, string CorrFilename)
+		{
+			bool result = false;
+			int num = Conversions.ToInteger(NewLateBinding.LateGet(PanoramaModule.PanoEnv, null, "PP_Reset", new object[0], null, null, null));
+			num = this.SetEnvironmentCorrection(CorrFilename);
+			checked
+			{
+				if (num >= 0)
+				{
+					ClassPanoramaCommon.StructPanoramaImageParam structPanoramaImageParam;
+					// 2 * 300 = 600 pixels of overlap, the same value DevidePanoramaImage uses.
+					structPanoramaImageParam.overlapWidth = (uint)((int)Math.Round(unchecked((double)this.Numeric_OverlapWidth * 300.0)));
+					structPanoramaImageParam.srcWidth = (uint)this.PAPER_SIZE_WIDTH;
+					structPanoramaImageParam.srcHeight = (uint)this.PAPER_SIZE_HEIGHT;
+					this.PrintSetting();
+					int num2 = NumofDiv - 1;
+					for (int i = num2; i >= 0; i--)
+					{
+						if (i == 0)
+						{
+							result = true;
+						}
+						// Each panel waits for free printer buffer. A cancel or a refused panorama
+						// setting stops the remaining panels.
+						if (!this.WaitingForReceiveBuffer())
+						{
+							break;
+						}
+						bool flag = this.sPrintCtrl.SetPanoramaSetting(result, this.Numeric_OverlapWidth);
+						if (flag)
+						{
+							this.sPrintCtrl.DoPrint(ref this.sBmpPanoramaTbl[i], false);
+							Thread.Sleep(5000);
+						}
+						else
+						{
+							break;
+						}
+					}
+				}
+				return num >= 0;
+			}
+		}
+
+		private bool WaitingForReceiveBuffer()
+		{
+			while (true)
+			{
+				if (this.xPrint_Cancel)
+				{
+					return false;
+				}
+				if (this.sPrintCtrl.CheckFreeBuffer() > 0)
+				{
+					break;
+				}
+				Application.DoEvents();
+				Thread.Sleep(1000);
+			}
+			return true;
+		}
+
+		private void PrintSetting()
+		{
+			this.sPrintCtrl.SetResolution(300);
+			this.sPrintCtrl.SetHighDensityMode(0);
+			this.sPrintCtrl.SetOvercoat(0);
+		}
+
+		/// <summary>
+		/// Reopens the port before reading sensors. When not connected, temperature and humidity
+		/// stay 0.0 and are still passed to the correction.
+		/// </summary>
+		private int SetEnvironmentCorrection(string CorrFilename)
+		{
+			int result = new int();
+
+			int num = 0;
+		
+			this.sPrintCtrl.OpenPort(ref this.PrinterName_U, ref this.PortName);
+
+			double temp = 0.0;
+			double hmdty = 0.0;
+
+			if (this.sPrintCtrl.IsConnected())
+			{
+				PrinterControler printCtrl = this.sPrintCtrl;
+				float sensorTemp = (float)temp;
+				float sensorHumidity = (float)hmdty;
+				printCtrl.GetSensorValue(ref sensorTemp, ref sensorHumidity);
+				hmdty = sensorHumidity;
+				temp = sensorTemp;
+			}
+			num = PanoramaModule.Pano_SetCorrectionParam(temp, hmdty, CorrFilename);
+			return result;
+		}
+
+		/// <summary>
+		/// Earlier panels are disposed before d new bitmaps of paper size are allocated. The
+		/// checked uint casts throw if any size is negative.
+		/// </summary>
+		private int DevidePanoramaImage(int d)
+		{
+			this.ClearPanoramaImage(false);
+			PanoramaModule.Pano_AllocBitmap(ref this.sBmpPanoramaTbl, this.PAPER_SIZE_WIDTH, this.PAPER_SIZE_HEIGHT, d);
+			
+			checked
+			{
+				int result;
+				ClassPanoramaCommon.StructDivideParam structDivideParam;
+				structDivideParam.numOfDiv = (uint)d;
+				structDivideParam.overlapWidth = (uint)((int)Math.Round(unchecked((double)this.Numeric_OverlapWidth * 300.0)));
+				structDivideParam.srcWidth = (uint)this.sBmpSrc.Width;
+				structDivideParam.srcHeight = (uint)this.sBmpSrc.Height;
+				structDivideParam.dstWidth = (uint)this.PAPER_SIZE_WIDTH;
+				structDivideParam.dstHeight = (uint)this.PAPER_SIZE_HEIGHT;
+				int num = PanoramaModule.Pano_DivImage(ref this.sBmpPanoramaTbl, ref this.sBmpSrc, ref structDivideParam);
+				result = num;
+				return result;
+			}
+		}
+
+		/// <summary>
+		/// Disposes each panel and drops the array. The bUpdateButton parameter is not read.
+		/// </summary>
+		private void ClearPanoramaImage(bool bUpdateButton = true)
+		{
+			if (this.sBmpPanoramaTbl != null)
+			{
+				int num = this.sBmpPanoramaTbl.Length - 1;
+				checked
+				{
+					for (int num2 = 0; num2 <= num; num2++)
+					{
+						if (this.sBmpPanoramaTbl[num2] != null)
+						{
+							this.sBmpPanoramaTbl[num2].Dispose();
+						}
+					}
+					this.sBmpPanoramaTbl = null;
+				}
+			}
+		}
+	}
+}

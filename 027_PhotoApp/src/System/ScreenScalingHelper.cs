@@ -1,0 +1,96 @@
+using System;
+using System.Drawing;
+using System.Windows;
+using System.Windows.Forms;
+using System.Windows.Media;
+using System.Windows.Interop;
+using System.Runtime.InteropServices;
+
+namespace System
+{
+
+    /// <summary>
+    /// Scaling is the effective DPI divided by 96 and rounded to two decimals. For example, 144 DPI
+    /// gives 1.5 and 120 DPI gives 1.25.
+    /// </summary>
+    public class ScreenScalingHelper
+    {
+        [DllImport("user32.dll", EntryPoint = "MonitorFromPoint")]
+        public static extern IntPtr MonitorFromPoint([In] System.Drawing.Point pt, [In] uint dwFlags);
+
+        [DllImport("shcore.dll", EntryPoint = "GetDpiForMonitor")]
+        public static extern int GetDpiForMonitor([In] IntPtr hmonitor, [In] int dpiType, out uint dpiX, out uint dpiY);
+
+        // 常量
+        const int MONITOR_DEFAULTTONEAREST = 2;
+        /// <summary>
+        /// Effective DPI follows the user's display scaling setting.
+        /// </summary>
+        const int MDT_EFFECTIVE_DPI = 0;
+
+        /// <summary>
+        /// screenIdx is the position in Screen.AllScreens. An index that is out of range returns 1.
+        /// </summary>
+        public static double GetMonitorScaling(int screenIdx)
+        {
+            int __screenIdx = -1;
+            foreach (var it in Screen.AllScreens)
+            {
+                __screenIdx++;
+                if (__screenIdx == screenIdx)
+                {
+                    uint xxx;
+                    uint yyy;
+                    // The screen's centre point picks the monitor. A point outside every monitor
+                    // resolves to the nearest one.
+                    GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(it.Bounds.Left + it.Bounds.Width / 2, it.Bounds.Top + it.Bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
+                    return Math.Round(xxx * 100d / 96d) / 100d;
+                }
+            }
+            return 1;
+        }
+        /// <summary>
+        /// The name must equal DeviceName exactly. With no match, the result is 1.
+        /// </summary>
+        public static double GetMonitorScaling(string screenName)
+        {
+
+            foreach (var it in Screen.AllScreens)
+            {
+                if(it.DeviceName != screenName)
+                    continue;
+                
+                uint xxx;
+                uint yyy;
+                GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(it.Bounds.Left + it.Bounds.Width / 2, it.Bounds.Top + it.Bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
+                return Math.Round(xxx * 100d / 96d) / 100d;
+            }
+            return 1;
+        }
+        /// <summary>
+        /// MousePosition is in screen pixel coordinates.
+        /// </summary>
+        public static double GetMonitorScaling_Cursor()
+        {
+            uint xxx;
+            uint yyy;
+            GetDpiForMonitor(MonitorFromPoint(System.Windows.Forms.Control.MousePosition, MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
+            return Math.Round(xxx * 100d / 96d) / 100d;
+        }
+        public static double GetMonitorScaling(System.Drawing.Point keyPoint)
+        {
+            uint xxx;
+            uint yyy;
+            GetDpiForMonitor(MonitorFromPoint(keyPoint, MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
+            return Math.Round(xxx * 100d / 96d) / 100d;
+        }
+        public static double GetMonitorScaling(Window win)
+        {
+            uint xxx;
+            uint yyy;
+            // The window centre is cast to int, which truncates toward zero.
+            GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point((int)(win.Left + win.Width / 2), (int)(win.Top + win.Height / 2)), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
+            return Math.Round(xxx * 100d / 96d) / 100d;
+        }
+    }
+}
