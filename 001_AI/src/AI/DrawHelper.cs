@@ -14,8 +14,8 @@ namespace AI
     {
 
         DrawParamInfo curr_param_info = null;
-        string url_draw = "https://ai.bravavex.com/aiapi/v1/draw";
-        string url_draw_result = "https://ai.bravavex.com/aiapi/v1/task/detail";
+        string url_draw = Program.ApiUrl("https://ai.bravavex.com/aiapi/v1/draw");
+        string url_draw_result = Program.ApiUrl("https://ai.bravavex.com/aiapi/v1/task/detail");
 
         HttpClient httpClient = new HttpClient();
 

@@ -11,8 +11,8 @@ namespace AI
     public class DrawHelperMJ
     {
         DrawParamInfo curr_param_info = null;
-        string url_draw = "https://ai.huashi6.com/aiapi/v1/mj/draw";
-        string url_draw_result = "https://ai.huashi6.com/aiapi/v1/mj/task/progress";
+        string url_draw = Program.ApiUrl("https://ai.huashi6.com/aiapi/v1/mj/draw");
+        string url_draw_result = Program.ApiUrl("https://ai.huashi6.com/aiapi/v1/mj/task/progress");
 
         HttpClient httpClient = new HttpClient();
 

@@ -464,6 +464,17 @@ namespace AI
         }
 
         /// <summary>
+        /// The service address: the first line of api.base.txt beside the exe (for example
+        /// http://127.0.0.1:5005) replaces the scheme and host of the address in the code.
+        /// </summary>
+        public static string ApiUrl(string url)
+        {
+            string f = AppDomain.CurrentDomain.BaseDirectory + "api.base.txt";
+            string b = System.IO.File.Exists(f) ? System.IO.File.ReadAllLines(f).FirstOrDefault()?.Trim() : null;
+            return string.IsNullOrEmpty(b) ? url : b.TrimEnd('/') + new Uri(url).PathAndQuery;
+        }
+
+        /// <summary>
         /// 从Base64转为对于的字符串
         /// </summary>
         /// <param name="input"></param>

@@ -22,9 +22,9 @@ namespace GALNEVIA
 
         DrawParamInfo curr_param_info = null;
 
-        private string url_draw_run = "https://ai.paintservice.example/aiapi/workflow/run";
+        private string url_draw_run = Program.ApiUrl("https://ai.paintservice.example/aiapi/workflow/run");
 
-        private string url_draw_result = "https://ai.paintservice.example/aiapi/workflow/task/detail";
+        private string url_draw_result = Program.ApiUrl("https://ai.paintservice.example/aiapi/workflow/task/detail");
 
         private HttpClient httpClient = new HttpClient();
 
