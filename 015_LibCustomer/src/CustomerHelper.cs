@@ -75,7 +75,7 @@ namespace Lib.Customer
             var loading_img_show_delay_millsec = 2500;
             var dur_millsec = 2200;
 
-            var show_slide_from_right = ShaderEffectType.Slide_Show_From_Right;
+            var show_slide_from_right = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight;
 
 
             var animation_type = "Show_Slide_From_Right";
@@ -84,7 +84,7 @@ namespace Lib.Customer
             {
                 id = "217e6135-76f0-4422-996a-fc6815804ae5",
                 uicode = loading_uicode,
-                layer_type = layertype.容器,
+                layer_type = layertype.BG_Container,
                 width = left_top_area.Width,
                 height = left_top_area.Height,
                 left = left_top_area.Left,
@@ -95,7 +95,7 @@ namespace Lib.Customer
                     {
                         id = "f4506999-3ca6-4125-9240-c903e3374d37",
                         uicode = loading_img_1_uicode,
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         width = left_top_area.Width,
                         height = left_top_area.Height,
                         stretch = Stretch.UniformToFill,
@@ -105,7 +105,7 @@ namespace Lib.Customer
                     {
                         id = "197be3f1-72a1-4d9b-be57-4c0ba43ddd29",
                         uicode = loading_img_2_uicode,
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         width = left_top_area.Width,
                         height = left_top_area.Height,
                         stretch = Stretch.UniformToFill,
@@ -115,7 +115,7 @@ namespace Lib.Customer
                     {
                         id = "b8606293-6b27-4989-9a52-5c0ce1c1c923",
                         uicode = loading_img_3_uicode,
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         width = left_top_area.Width,
                         height = left_top_area.Height,
                         stretch = Stretch.UniformToFill,
@@ -130,7 +130,7 @@ namespace Lib.Customer
                             // after the delay. This starts the loop.
                             events = new List<do_event_info> {
                                 new do_event_info { //显示第一张图片
-                                    do_event = eventtype.代码控制消息,
+                                    do_event = eventtype.publish_subscriber,
                                     do_event_delay = loading_img_show_delay_millsec,
                                     do_event_param =new param_info { val=$"aigcloading-show-{loading_img_1_uicode}" }
                                 }
@@ -147,7 +147,7 @@ namespace Lib.Customer
                         name="显示轮循1",
                             conditions = new List<do_event_conditon> {
                                 new do_event_conditon {
-                                    target_cat=condition_target_cat.代码通知信息,
+                                    target_cat=condition_target_cat.Subscriber,
                                     subscriber_type= $"aigcloading-show-{loading_img_1_uicode}"
                                 }
                             },
@@ -164,12 +164,12 @@ namespace Lib.Customer
                                                         // Images 2 and 3 are both made visible here in one
                                                         // call, since the target holds two uicodes separated
                                                         // by a comma.
-                                                        do_event = eventtype.显示图层,
+                                                        do_event = eventtype.visible,
                                                         do_event_param =new param_info {
                                                             target_uicode= $"{loading_img_2_uicode},{loading_img_3_uicode}"}
                                                     },
                                                      new do_event_info { //动画隐藏第一张图片===
-                                                        do_event = eventtype.播放动画,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name="animation_local",
                                                         do_event_param =new param_info {
                                                             animation_type= show_slide_from_right,
@@ -183,7 +183,7 @@ namespace Lib.Customer
                                     }
                                 },
                                 new do_event_info { //从第二张开始,持续显示效果===
-                                    do_event = eventtype.代码控制消息,
+                                    do_event = eventtype.publish_subscriber,
                                     do_event_delay = loading_img_show_delay_millsec,
                                     do_event_param =new param_info { val=$"aigcloading-show-{loading_img_2_uicode}" }
                                 }
@@ -194,7 +194,7 @@ namespace Lib.Customer
                         name="显示轮循2",
                             conditions = new List<do_event_conditon> {
                                 new do_event_conditon {
-                                    target_cat=condition_target_cat.代码通知信息,
+                                    target_cat=condition_target_cat.Subscriber,
                                     subscriber_type= $"aigcloading-show-{loading_img_2_uicode}"
                                 }
                             },
@@ -205,7 +205,7 @@ namespace Lib.Customer
                                         {
                                                 events = new List<do_event_info> {
                                                      new do_event_info { //动画隐藏第二张图片===
-                                                        do_event = eventtype.播放动画,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name="animation_local",
                                                         do_event_param =new param_info {
                                                             animation_type= show_slide_from_right,
@@ -219,7 +219,7 @@ namespace Lib.Customer
                                     }
                                 },
                                 new do_event_info { //从第三张开始,持续显示效果===
-                                    do_event = eventtype.代码控制消息,
+                                    do_event = eventtype.publish_subscriber,
                                     do_event_delay = loading_img_show_delay_millsec,
                                     do_event_param =new param_info { val=$"aigcloading-show-{loading_img_3_uicode}" }
                                 }
@@ -230,7 +230,7 @@ namespace Lib.Customer
                         name="显示轮循3",
                             conditions = new List<do_event_conditon> {
                                 new do_event_conditon {
-                                    target_cat=condition_target_cat.代码通知信息,
+                                    target_cat=condition_target_cat.Subscriber,
                                     subscriber_type= $"aigcloading-show-{loading_img_3_uicode}"
                                 }
                             },
@@ -244,7 +244,7 @@ namespace Lib.Customer
                                         {
                                                 events = new List<do_event_info> {
                                                     new do_event_info { //图层完成后显示下一个动画
-                                                        do_event = eventtype.播放动画,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name="animation_local",
                                                         do_event_param =new param_info {
                                                             animation_type= show_slide_from_right,
@@ -258,7 +258,7 @@ namespace Lib.Customer
                                     }
                                 },
                                 new do_event_info { //从第一张开始
-                                    do_event = eventtype.代码控制消息,
+                                    do_event = eventtype.publish_subscriber,
                                     do_event_delay = loading_img_show_delay_millsec,
                                     do_event_param =new param_info { val=$"aigcloading-show-{loading_img_1_uicode}" }
                                 }
@@ -316,7 +316,7 @@ namespace Lib.Customer
             {
                 id = "213d6357-3dd6-4978-9ad3-3be8cd0021a0",
                 uicode = "uicode-uifollow-btn-h5",
-                layer_type = layertype.图片,
+                layer_type = layertype.Img,
                 width = btn_h5_width,
                 height = btn_h5_height,
                 left = btn_h5_left,
@@ -336,7 +336,7 @@ namespace Lib.Customer
                                     // That URL may be a web address, a full local path, or the raw
                                     // line from url.txt.
                                     id="818d227d-89ed-43dc-b1f4-b20942a31e75",
-                                    do_event = eventtype.代码控制消息,
+                                    do_event = eventtype.publish_subscriber,
                                     do_event_param =new param_info { val="show-webpage",val_text= URL}
                                 }
                             }

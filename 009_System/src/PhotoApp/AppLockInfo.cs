@@ -110,6 +110,20 @@ namespace PhotoApp
             }
         }
 
+        private int _aivideo_show_type = 0;
+        public int aivideo_show_type
+        {
+            get
+            {
+                return _aivideo_show_type;
+            }
+            set
+            {
+                _aivideo_show_type = value;
+                cc();
+            }
+        }
+
         #region screenhist
         private int _screenhist_loc_left;
         public int screenhist_loc_left 

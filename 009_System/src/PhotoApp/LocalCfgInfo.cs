@@ -95,6 +95,10 @@ namespace PhotoApp
         public System.Drawing.Size Camera_Pho_Size_Init { get; set; }
         public System.Drawing.Size Camera_Live_Size { get; set; }
         public System.Drawing.Size Camera_Live_Size_Init { get; set; }
+        /// <summary>Photos are taken by the camera device itself (remote camera).</summary>
+        public bool pho_by_device { get; set; }
+        public string remote_device_ip { get; set; }
+        public int remote_device_port { get; set; }
         public int Camera_Pho_Cut_Width { get { return this._Camera_Pho_Cut_Width; } set { this._Camera_Pho_Cut_Width = value; } }
         public int Camera_Pho_Cut_Height { get { return this._Camera_Pho_Cut_Height; } set { this._Camera_Pho_Cut_Height = value; } }
 

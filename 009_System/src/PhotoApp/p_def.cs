@@ -9,7 +9,10 @@ namespace PhotoApp
     public enum Camera_Type {
         Digital,
         USB,
-        CanonNative
+        CanonNative,
+        // Members below: names the PhotoApp and its tools use that had no member here; numbered after
+        // the existing ones (numbers are stored).
+        Remote
     }
 
     

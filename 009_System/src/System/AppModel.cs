@@ -1,7 +1,5 @@
-using BingLibrary.WPFMtryCatch;
 using Lib.Model;
 using Lib.Model.PhoSet;
-using Lib.Model.Print;
 using System.Windows;
 
 namespace System

@@ -181,6 +181,34 @@ namespace System
         /// 96 to avoid clashing.
         /// </summary>
         Local_LocX = 96,
-        Local = 600
+        Local = 600,
+        // Members below: names the PhotoApp and its tools use that had no member here; numbered after
+        // the existing ones (numbers are stored).
+        FastShow = 601,
+        FastHide = 602,
+        FastShow_ScaleTo005_Easing_Out = 603,
+        Anima_FadeOut = 604,
+        BlurAnimatedTransition = 605,
+        CircleIn = 606,
+        FlyToTopWithScale = 607,
+        RadialWipe = 608,
+        RadialWipe2 = 609,
+        ShaderEffectFOC = 610,
+        ShineImage2LAndImage1R = 611,
+        Zoom2 = 612,
+        ZoomIn = 613,
+        dark_eff_color = 614,
+        dlt_selected = 615,
+        dlt_selected_off = 616,
+        fade_up = 617,
+        localanimationbase_za_hidetophalfleft = 618,
+        right_next_swipe_repeat_up = 619,
+        rotationZ3DShdrBag = 620,
+        taper_h = 621,
+        taper_v = 622,
+        toolAni_fade_show_from_left = 623,
+        toolAni_fade_show_to_right = 624,
+        ui_close_scaleversion_keepposition = 625,
+        ui_open_scaleversion_keepposition = 626
     }
 }

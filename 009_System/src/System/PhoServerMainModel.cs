@@ -1,8 +1,6 @@
-using BingLibrary.WPFMtryCatch;
 using Lib.Model;
 using Lib.Model.PhoSet;
 using Newtonsoft.Json;
-using PPWDLib;
 using System;
 
 namespace System
@@ -435,6 +433,22 @@ namespace System
         /// No initializer, so this stays null unless it is assigned or deserialized.
         /// </summary>
         public System.Collections.Generic.List<pho_type> adapt_to_photypes { get; set; }
+
+        /// <summary>Sub-categories chosen per photo type.</summary>
+        public System.Collections.Generic.Dictionary<pho_type, string[]> adapt_to_photypes_detail { get; set; }
+
+        /// <summary>Id of the printer setting this one is grouped under; empty for a top-level setting.</summary>
+        public string group_id { get; set; }
+
+        /// <summary>
+        /// Whether this printer takes part when its group prints (PrintPool picks the group's
+        /// printers by it, the group's own setting included), so a setting saved without it prints.
+        /// </summary>
+        public bool child_enable { get; set; } = true;
+
+        public int uv_type { get; set; }
+
+        public int uv_upload_type { get; set; }
 
         public bool isCommon { get; set; }
         public int gc_linetype_h_hv { get; set; }

@@ -1,8 +1,6 @@
-using BingLibrary.WPFMtryCatch;
 using Lib.Model;
 using Lib.Model.PhoSet;
 using Newtonsoft.Json;
-using PPWDLib;
 using System.Collections.Generic;
 using System.Text;
 
@@ -273,6 +271,23 @@ namespace System
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
         public bool is_del_into_cache { get; set; }
+
+        // Members the PhotoApp sets and reads on events (AI result tasks, pay info, grouping).
+        public string aigc_mergename { get; set; }
+        [NonSerialized]
+        object _ginfo;
+        /// <summary>The GlobalInfoInst the event runs for; null means the global instance.</summary>
+        [JsonIgnore]
+        public object ginfo { get { return _ginfo; } set { _ginfo = value; } }
+        public string group_code { get; set; }
+        public string group_token { get; set; }
+        public string group_uid { get; set; }
+        public string paramssz { get; set; }
+        public object ex_info { get; set; }
+        [NonSerialized]
+        System.Threading.ThreadStart _subscriber_todo;
+        [JsonIgnore]
+        public System.Threading.ThreadStart subscriber_todo { get { return _subscriber_todo; } set { _subscriber_todo = value; } }
     }
     /// <summary>
     /// 条件-事件惯用法

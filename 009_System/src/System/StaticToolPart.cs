@@ -6,7 +6,7 @@ namespace System
     /// <summary>
     /// Reflection helpers that copy values between objects by property name.
     /// </summary>
-    public static class StaticToolPart
+    public static partial class StaticToolPart
     {
         /// <summary>
         /// 赋值属性相同的值给另一个类。

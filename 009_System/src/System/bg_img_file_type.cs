@@ -61,7 +61,12 @@ namespace System
         file_from_pho_large,
 
         capture_pho_last,
-        capture_pho_last_small
+        capture_pho_last_small,
+        // Members below: names the PhotoApp and its tools use that had no member here; numbered after
+        // the existing ones (numbers are stored).
+        takepho_largeBeauty_by_pageidx_param,
+        takepho_smallBeauty_by_pageidx_param,
+        transparent_bg_opaque_photo
     }
 
 }

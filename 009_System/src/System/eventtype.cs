@@ -172,5 +172,14 @@ namespace System
         [Description("暂停动画")] pause_animation=300,
         [Description("恢复动画")] resume_animation=301,
         [Description("停止动画")] stop_animation=302,
+        // Members below: names the PhotoApp and its tools use that had no member here; numbered after
+        // the existing ones (numbers are stored).
+        cam_live_view_open = 303,
+        pho_check_blur_usedesign = 304,
+        timer_fun = 305,
+        timer_init = 306,
+        up = 307,
+        open_folder_showme = 308,
+        event_write_log = 309,
     }
 }

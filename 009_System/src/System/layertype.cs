@@ -61,5 +61,10 @@ namespace System
          Img_Guide1 = 901,
          Img_Guide2 = 902,
          Img_Guide3 = 903,
+        // Members below: names the PhotoApp and its tools use that had no member here; numbered after
+        // the existing ones (numbers are stored).
+        save_child_fe = 904,
+        input_vectorlib_onlyinsert = 905,
+        re_ele_input_no_imgbase = 906,
     }
 }

@@ -23,5 +23,11 @@ namespace System
         [Description("卡片")] KP =6,
 
         [Description("AR签字")] ARSign=7,
+        // Members below: names the PhotoApp and its tools use that had no member here; numbered after
+        // the existing ones (numbers are stored).
+        传统照相 = 8,
+        videolayerscustomize = 9,
+        Size3P = 10,
+        idx_p1_1_8_a4_bigpic = 11,
 	}
 }

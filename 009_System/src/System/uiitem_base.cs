@@ -1023,6 +1023,27 @@ namespace System
         public int ext_int_2 { get; set; }
         public int ext_int_3 { get; set; }
 
+        // Members the PhotoApp reads and writes on items (AI layouts, animation groups, paging,
+        // multi-photo cut areas).
+        public string ext_str { get; set; }
+        public string temp_1 { get; set; }
+        public string layout_id { get; set; }
+        public string pho_work_dir { get; set; }
+        public bool is_download { get; set; }
+        public List<string> grp_uicodes { get; set; }
+        public bool go_page { get; set; }
+        public int cut_area_unit_multi_count_x { get; set; }
+        public int cut_area_unit_multi_count_y { get; set; }
+
+        /// <summary>The element built for this item; not saved and not cloned.</summary>
+        [field: NonSerialized]
+        [JsonIgnore]
+        public FrameworkElement ElementUI { get; set; }
+
+        [field: NonSerialized]
+        [JsonIgnore]
+        public System.Windows.Controls.UserControl wpfUserControl { get; set; }
+
 
         public int render_type { get; set; }
 

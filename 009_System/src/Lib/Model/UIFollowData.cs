@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using static Lib.Define.Const;
 namespace Lib.Model
 {
 	public class UIFollowData
