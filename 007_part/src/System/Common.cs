@@ -251,4 +251,9 @@ namespace System
         public int print_content_inner_top { get; set; }
         public int print_content_inner_bottom { get; set; }
     }
+    public struct SizeItem
+    {
+        public float len { get; set; }
+        public PUnitType len_unit { get; set; }
+    }
 }

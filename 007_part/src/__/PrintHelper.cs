@@ -43,7 +43,7 @@ namespace 切割
             foreach (String str in PrinterSettings.InstalledPrinters)
             {
                 if (!string.IsNullOrWhiteSpace(printername) && printername != str) continue;
-                PrinterResolutionCollection prClt = new PrinterSettings() { PrinterName = str }.PrinterResolutions;
+                PrinterSettings.PrinterResolutionCollection prClt = new PrinterSettings() { PrinterName = str }.PrinterResolutions;
                 var ls = prClt.Cast<PrinterResolution>().ToList();
                 return ls;
             }
@@ -383,8 +383,8 @@ namespace 切割
                         image.Dispose();
                         image = newIm;
                         e.Graphics.DrawImage(image, dstRect, srcRect, GraphicsUnit.Pixel);
-                        image.Dispose();
                         gNew.Dispose();
+                        image.Dispose();
 
                         // The overlay uses the background's pixel size and the same rectangles, so
                         // it lines up with the background.
@@ -399,6 +399,7 @@ namespace 切割
                             fgimg.Dispose();
                             fgimg = newIm;
                             e.Graphics.DrawImage(fgimg, dstRect, srcRect, GraphicsUnit.Pixel);
+                            gNew.Dispose();
                             fgimg.Dispose();
                         }
 
@@ -411,7 +412,6 @@ namespace 切割
                     }
 
                     image.Dispose();
-                    e.Graphics.Dispose();
                     Loger.info("绘制完成");
 
 
