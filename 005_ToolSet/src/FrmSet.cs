@@ -165,7 +165,7 @@ namespace Tool.Set
 				// The border.white reads sit inside the aigc-q existence check, so they run only
 				// when aigc-q exists.
 				text4 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\border.white";
-				source = File.ReadAllLines(text4, Encoding.Default);
+				source = File.Exists(text4) ? File.ReadAllLines(text4, Encoding.Default) : new string[0];
 				text2 = source.FirstOrDefault((string a) => a.StartsWith("适用拍照类型"));
 				if (!string.IsNullOrEmpty(text2))
 				{
@@ -409,7 +409,7 @@ namespace Tool.Set
 				}
 			}
 			comboBox1.SelectedItem = text11;
-			domainUpDown16.Value = int.Parse(text12);
+			domainUpDown16.Value = int.TryParse(text12, out int crf) ? crf : 18;
 			checkBox15.Checked = enable_audio;
 			textBox3.Text = num14.ToString();
 			checkBox28.Checked = checked15;
@@ -760,6 +760,93 @@ namespace Tool.Set
 				{
 				}
 			}
+		}
+		private void Load_CommonSet_Number(string[] lns, System.Windows.Forms.NumericUpDown nud, string key)
+		{
+			// A missing key, unparsable text or a number outside the control's range keeps the
+			// control's current value.
+			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(text))
+			{
+				try
+				{
+					int num = text.LastIndexOf(":");
+					if (num != -1)
+					{
+						nud.Value = int.Parse(text.Substring(num + 1));
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+		private void Load_CommonSet_Combobox(string[] lns, System.Windows.Forms.ComboBox cb, string key)
+		{
+			// The value is the item index. An index outside the list keeps the current selection.
+			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(text))
+			{
+				try
+				{
+					int num = text.LastIndexOf(":");
+					if (num != -1)
+					{
+						cb.SelectedIndex = int.Parse(text.Substring(num + 1));
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+		/// <summary>
+		/// is_end_threeDot: the value runs to the end of the line and may itself hold colons. Otherwise
+		/// the value is the text after the last colon, as in the other Load_CommonSet_* methods.
+		/// </summary>
+		private void Load_CommonSet_Text(string[] lns, System.Windows.Forms.TextBox tb, string key, bool is_end_threeDot)
+		{
+			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(text))
+			{
+				int num = is_end_threeDot ? key.Length : text.LastIndexOf(":");
+				tb.Text = text.Substring(num + 1).Trim();
+			}
+		}
+		/// <summary>
+		/// The six Qiniu domain boxes are editable only while the target-domain box is checked.
+		/// </summary>
+		private void SetQiniuDomainEnable()
+		{
+			bool enabled = cb_qiniu_domain_enable.Checked;
+			tb_qiniu_domain_1.Enabled = enabled;
+			tb_qiniu_domain_2.Enabled = enabled;
+			tb_qiniu_domain_3.Enabled = enabled;
+			tb_qiniu_domain_4.Enabled = enabled;
+			tb_qiniu_domain_5.Enabled = enabled;
+			tb_qiniu_domain_6.Enabled = enabled;
+		}
+		/// <summary>
+		/// Loads the scheme list of the type the list shows (0, landscape, at start).
+		/// </summary>
+		private void load_desgin_change()
+		{
+			uC_SoluList1.load_data();
+		}
+		/// <summary>
+		/// The output format (mp4 or gif) counts only while template gif-to-video is enabled.
+		/// </summary>
+		private void update_gif2vd_enable()
+		{
+			rb_gif2vd_mp4.Enabled = checkBox35.Checked;
+			rb_gif2vd_gif.Enabled = checkBox35.Checked;
+		}
+		/// <summary>
+		/// Border type 2 takes the border image from cache-cfg\ai2.border.png: show that path only then.
+		/// </summary>
+		private void update_ui_by_ai2bordertype()
+		{
+			lb_ai2_border_file.Visible = comboBox2.SelectedIndex == 2;
 		}
 	}
 }
