@@ -12,6 +12,7 @@ using System.Drawing.Printing;
 using System.Drawing.Drawing2D;
 using Microsoft.Win32;
 using Microsoft.VisualBasic.CompilerServices;
+using QuaviNor;
 
 namespace PanoramaPrintSample
 {
@@ -2491,6 +2492,8 @@ namespace PanoramaPrintSample
                 catch (Exception ex)
                 {
                     Console.WriteLine("[错误] 读取任务文件失败: " + ex.Message);
+                    this.WriteResultFile(false, ex.Message);
+                    this.Close();
                 }
             }
 
@@ -2841,14 +2844,17 @@ namespace PanoramaPrintSample
 
             Console.WriteLine("[打印] 设置纸张尺寸信息...");
             // An unknown ComboBox1 text stops here, before any control is disabled. This path
-            // writes the result file, but the job-mode Close at the end of the method is not
-            // reached from it.
+            // writes the result file and, in job mode, closes as the end of the method does.
             if (!this.SetPaperSizeInformation())
             {
                 Console.WriteLine("[错误] 设置纸张尺寸失败");
                 flag = false;
                 errorMessage = "设置纸张尺寸失败: 未知的纸张尺寸 " + this.ComboBox1.Text;
                 this.WriteResultFile(flag, errorMessage);
+                if (IsThirdPartyProcessMode)
+                {
+                    this.Close();
+                }
             }
             else
             {
@@ -3318,6 +3324,7 @@ namespace PanoramaPrintSample
             if (!string.IsNullOrEmpty(str) && !string.IsNullOrEmpty(str2))
             {
                 Console.WriteLine("[打印机] 初始化API...");
+                My.MyProject.Forms.DlgPortSelecter.SetPrinterInfo(str, str2);
                 this.InitializeAPIWithPrinter(str);
                 Console.WriteLine("[打印机] 打开打印机端口...");
                 this.sPrintCtrl.OpenPort(ref str, ref str2);

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic.CompilerServices;
+using PanoramaPrintSample;
 
 namespace QuaviNor
 {
