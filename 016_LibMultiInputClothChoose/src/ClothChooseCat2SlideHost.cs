@@ -42,6 +42,26 @@ namespace Lib.MultiInput.ClothChoose
         private DispatcherTimer _safetyTimer;
         private Storyboard _activeStoryboard;
 
+        public ClothChooseCat2SlideHost()
+        {
+            _translate = new TranslateTransform();
+            // The track is as wide as all panels together. It sits in a Canvas so layout does not
+            // cut it to the host's width; the host's own clip shows one panel slot.
+            _track = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                HorizontalAlignment = HorizontalAlignment.Left,
+                VerticalAlignment = VerticalAlignment.Top,
+                RenderTransform = _translate
+            };
+            var trackCanvas = new Canvas();
+            trackCanvas.Children.Add(_track);
+            _clipGeometry = new RectangleGeometry();
+            Clip = _clipGeometry;
+            Children.Add(trackCanvas);
+            SizeChanged += OnSizeChanged;
+        }
+
         public int PanelCount => _panels.Count;
 
         public int CurrentIndex => _currentIndex;

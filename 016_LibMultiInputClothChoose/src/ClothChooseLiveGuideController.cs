@@ -3,20 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
-using Lib.Core;
 
 namespace Lib.MultiInput.ClothChoose
 {
-    /// <summary>引导流程阶段。</summary>
-    internal enum ClothChooseGuidePhase
-    {
-        Idle,
-        Banner,
-        Items,
-        DoneDelay,
-        DoneBanner,
-    }
-
     /// <summary>换装「选择」页：行进引导。</summary>
     internal sealed class ClothChooseLiveGuideController
     {
@@ -557,9 +546,9 @@ namespace Lib.MultiInput.ClothChoose
             }
 
             ClothChoosePageHelper.UpdateCat2TabOpacity(cat2Stack, cat2Idx);
-            // restartGuide is false because this controller schedules its own attention sequence
-            // in the callback.
-            ClothChoosePageHelper.SelectCat2Tab(contentHost, cat2Idx, animate, restartGuide: false, onComplete);
+            // No forced entrance: this controller schedules its own attention sequence in the
+            // callback.
+            ClothChoosePageHelper.SelectCat2Tab(contentHost, cat2Idx, animate, false, onComplete);
         }
 
         private void UpdateChrome()

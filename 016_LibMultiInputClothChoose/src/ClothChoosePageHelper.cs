@@ -1,4 +1,3 @@
-using Lib.MultiInput.Cat;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using System;
@@ -488,7 +487,7 @@ namespace Lib.MultiInput.ClothChoose
                         cat.children[i].cat_name,
                         i + 1,
                         Cat2TabRightMargin);
-                    var iconHost = ClothChooseRequiredBadgeFactory.WrapIconWithBadge(icoControl);
+                    var iconHost = ClothChooseRequiredBadgeFactory.WrapIconWithBadge(icoControl, ClothChooseRequiredBadgeFactory.Cat2BadgeSize, false);
                     var titleBorder = new Border
                     {
                         Child = iconHost,

@@ -9,6 +9,9 @@ namespace Lib.MultiInput.ClothChoose
         FitNatural,
 
         /// <summary>等比放大铺满显示区域，可能裁切（用于鼠标指针等固定区域）</summary>
-        FillClip
+        FillClip,
+
+        /// <summary>等比缩放到容器内完整显示（Contain），四周留出外框</summary>
+        ContainerFit
     }
 }

@@ -45,6 +45,53 @@ namespace Lib.MultiInput.ClothChoose
         private ClothChooseLiveGuideController _guideController;
         private int _validationNoticeGeneration;
 
+        /// <summary>
+        /// Left: the Cat1 icon rail; right: one panel per Cat1 (tab strip + Cat2 slides). The
+        /// completion overlay covers both. The bottom band is left to the host's footer buttons.
+        /// </summary>
+        public UC_ClothChoose_PageMul(List<Cat1Info> cat1lst = null)
+        {
+            _cat1NavBorders = new List<Border>();
+            _cat1IconHosts = new List<Grid>();
+            _mediaRegistry = new ClothChooseMediaRegistry();
+            _overlay = new ClothChooseAllCompleteOverlay();
+
+            gridroot = new Grid();
+            gridroot.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            gridroot.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+
+            sp_lst_cat1 = new StackPanel
+            {
+                Orientation = Orientation.Vertical,
+                VerticalAlignment = VerticalAlignment.Top,
+                Margin = new Thickness(0, 10, 0, 0)
+            };
+            var railScroll = new ScrollViewer
+            {
+                VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
+                HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
+                Content = sp_lst_cat1
+            };
+            Grid.SetColumn(railScroll, 0);
+            gridroot.Children.Add(railScroll);
+
+            gridrootcontent = new Grid
+            {
+                VerticalAlignment = VerticalAlignment.Top,
+                Height = PageVisibleHeight - FooterButtonAreaHeight
+            };
+            Grid.SetColumn(gridrootcontent, 1);
+            gridroot.Children.Add(gridrootcontent);
+
+            Grid.SetColumnSpan(_overlay, 2);
+            gridroot.Children.Add(_overlay);
+            Content = gridroot;
+            SizeChanged += OnPageSizeChanged;
+
+            if (cat1lst != null)
+                LoadContent(cat1lst);
+        }
+
         public event RoutedEventHandler NextStepCompleted;
         public event RoutedEventHandler NextStepCancel;
 
@@ -497,7 +544,7 @@ namespace Lib.MultiInput.ClothChoose
                     ClothChoosePageHelper.PlayCat2ContentEntrance(
                         gridrootcontent.Children[index] as Grid,
                         _selectedCat2Index,
-                        isCat1Switch: true);
+                        forceEntrance: true);
                 }
 
                 _mediaRegistry.RefreshSourcesIfEnabled();

@@ -1,6 +1,4 @@
-using Lib.Common.CommonUtils;
 using Lib.MultiInput.ClothChoose;
-using Lib.MultiInput.MultiChoose;
 using System;
 using System.Collections.Generic;
 using Field = System.Reflection.FieldInfo;
@@ -74,6 +72,63 @@ namespace Lib.MultiInput.ClothChoose
 
         //所有动作均已完成
         public event TRoutedEventHandler AllStepsCompleted;
+
+        /// <summary>
+        /// Row 0: the cat1 slide host (one panel per cat1); row 1: the "上一步"/"下一步" buttons. The
+        /// completion overlay covers both rows.
+        /// </summary>
+        public UC_ClothChoose_PageSingle()
+        {
+            _mediaRegistry = new ClothChooseMediaRegistry();
+            _overlay = new ClothChooseAllCompleteOverlay();
+
+            gridroot = new TGrid();
+            gridroot.RowDefinitions.Add(new Windows.UI.Xaml.Controls.RowDefinition { Height = new Windows.UI.Xaml.GridLength(1, Windows.UI.Xaml.GridUnitType.Star) });
+            gridroot.RowDefinitions.Add(new Windows.UI.Xaml.Controls.RowDefinition { Height = Windows.UI.Xaml.GridLength.Auto });
+
+            _cat1SlideHost = new ClothChooseCat2SlideHost
+            {
+                VerticalAlignment = TVerticalAlignment.Top,
+                Margin = new TThickness(0, 0, 0, Cat1SlideBottomMargin)
+            };
+            TGrid.SetRow(_cat1SlideHost, 0);
+            gridroot.Children.Add(_cat1SlideHost);
+
+            btnPrev = CreateStepButton("上一步");
+            btnNext = CreateStepButton("下一步");
+            btnPrev.Click += Button_Prev_Click;
+            btnNext.Click += Button_Next_Click;
+            var footer = new TStackPanel
+            {
+                Orientation = Windows.UI.Xaml.Controls.Orientation.Horizontal,
+                HorizontalAlignment = THorizontalAlignment.Center,
+                Margin = new TMargin(0, 0, 0, FooterButtonsBottomMargin)
+            };
+            btnNext.Margin = new TThickness(60, 0, 0, 0);
+            footer.Children.Add(btnPrev);
+            footer.Children.Add(btnNext);
+            TGrid.SetRow(footer, 1);
+            gridroot.Children.Add(footer);
+
+            TGrid.SetRowSpan(_overlay, 2);
+            gridroot.Children.Add(_overlay);
+            Content = gridroot;
+            SizeChanged += OnPageSizeChanged;
+            UpdateStepButtons(false);
+        }
+
+        private static TButton CreateStepButton(string text)
+        {
+            return new TButton
+            {
+                Content = text,
+                MinWidth = 260,
+                Height = 100,
+                FontSize = 40,
+                Foreground = new TSolidColorBrush(TColors.White),
+                Background = new TSolidColorBrush(Windows.UI.Color.FromArgb(200, 40, 40, 40))
+            };
+        }
 
         private void OnPageSizeChanged(object sender, TSizeChangedEventArgs e)
         {
@@ -160,8 +215,7 @@ namespace Lib.MultiInput.ClothChoose
             {
                 var panel = ClothChoosePageHelper.BuildCat1Panel(
                     cat1lst[i], cw, ch, _mediaRegistry,
-                    bottomReserve: 0.0,
-                    onTabSwitchedByUser: OnCat2TabSwitchedByUser);
+                    afterCat2TabSwitch: OnCat2TabSwitchedByUser);
 
                 _cat1SlideHost.AddPanel(panel);
             }
@@ -183,17 +237,17 @@ namespace Lib.MultiInput.ClothChoose
         {
             _guideController = new ClothChooseLiveGuideController(
                 _cat1SlideHost, _cat1List, _mediaRegistry,
+                progressBar: null,
+                overlay: _overlay,
+                isPageMul: false,
+                cat1NavBorders: null,
                 getCat1Index: () => _selectedCat1Index,
                 getCat2Index: GetSelectedCat2Index,
-                getCat2Count: null,
-                selectCat1: SelectCat1WithCallback,
+                selectCat1Mul: null,
+                selectCat1Single: SelectCat1WithCallback,
                 refreshBadges: RefreshRequiredBadges,
-                updateStepButtons: null,
-                onDoGuide: (is_focus_from_other) => { UpdateStepButtons(IsCurrentCat1Complete()); },
-                nextButton: btnNext,
-                overlay: _overlay,
-                isMainPage: false,
-                invokeOnUiThread: null);
+                updateNextButtonState: (is_focus_from_other) => { UpdateStepButtons(IsCurrentCat1Complete()); },
+                primaryButton: btnNext);
         }
 
         private void OnCat2TabSwitchedByUser()

@@ -1,4 +1,3 @@
-using Lib.MultiInput.MultiChoose;
 using System;
 using System.IO;
 using Windows.UI.Xaml;

@@ -36,6 +36,68 @@ namespace Lib.MultiInput.ClothChoose
 
         public Action<Color> colorChangeAction;
 
+        /// <summary>
+        /// Preset rings on the left, the custom ring (rainbow ring, swatch and plus badge) on the
+        /// right. The rings are built once the width is known (Loaded / SizeChanged).
+        /// </summary>
+        public UC_ClothItem_Draw_Color(uiitem_base item, DrawConfigInfo drawCfgInfo)
+        {
+            curr_group = drawCfgInfo ?? new DrawConfigInfo();
+            selectedColor = curr_group.ColorDefault;
+            Background = ClothChooseTransparentUi.TransparentBrush;
+            Height = ClothDrawToolsLayout.ColorRowHeight;
+            Margin = new Thickness(ClothDrawToolsLayout.ColorRowMarginLeft, 0, ClothDrawToolsLayout.ColorRowMarginRight, 0);
+            ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+            sp_colorlist = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                VerticalAlignment = VerticalAlignment.Center,
+                HorizontalAlignment = HorizontalAlignment.Left
+            };
+            Children.Add(sp_colorlist);
+
+            customColorRing = new Ellipse
+            {
+                Width = ClothDrawToolsLayout.CustomColorRingSize,
+                Height = ClothDrawToolsLayout.CustomColorRingSize,
+                StrokeThickness = ClothDrawToolsLayout.CustomColorRingStroke,
+                Fill = new SolidColorBrush(Windows.UI.Colors.Transparent),
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center
+            };
+            customColorInner = new Ellipse
+            {
+                Width = ClothDrawToolsLayout.CustomColorInnerSize,
+                Height = ClothDrawToolsLayout.CustomColorInnerSize,
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
+                IsHitTestVisible = false
+            };
+            customColorPlusBadge = ClothChoosePlusBadgeFactory.Create(
+                ClothChoosePlusBadgeFactory.PlusBadgeSize.Small,
+                ClothChoosePlusBadgeFactory.PlusBadgePlacement.CornerTopRight);
+            customColorHost = new Grid
+            {
+                Width = ClothDrawToolsLayout.CustomColorHostWidth,
+                Height = ClothDrawToolsLayout.CustomColorHostHeight,
+                Margin = ClothDrawToolsLayout.CustomColorHostMargin(),
+                VerticalAlignment = VerticalAlignment.Center,
+                Background = ClothChooseTransparentUi.TransparentBrush
+            };
+            customColorHost.Children.Add(customColorRing);
+            customColorHost.Children.Add(customColorInner);
+            customColorHost.Children.Add(customColorPlusBadge);
+            Grid.SetColumn(customColorHost, 1);
+            Children.Add(customColorHost);
+
+            UpdateCustomColorVisual(active: false);
+            customColorHost.PointerPressed += CustomColor_PointerPressed;
+            Loaded += Slt_Loaded;
+            SizeChanged += Slt_SizeChanged;
+        }
+
         private void Slt_Loaded(object sender, RoutedEventArgs e)
         {
             ReloadColorItems();

@@ -135,7 +135,7 @@ namespace Lib.MultiInput.ClothChoose
                 {
                     Height = ClothDrawToolsLayout.PenCellHeight,
                     HorizontalAlignment = HorizontalAlignment.Stretch,
-                    Margin = ClothDrawToolsLayout.PenCellMargin(isLastColumn: true),
+                    Margin = ClothDrawToolsLayout.PenCellMargin(lastColumn: true),
                     Background = ClothChooseTransparentUi.TransparentBrush,
                     BorderThickness = new Thickness(0),
                     Child = moreButtonVisual

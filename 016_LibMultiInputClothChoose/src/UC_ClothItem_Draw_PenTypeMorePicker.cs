@@ -67,6 +67,86 @@ namespace Lib.MultiInput.ClothChoose
         private Visual shellVisual;
         private Compositor shellCompositor;
 
+        /// <summary>
+        /// Full-size dimmed layer; a press outside the centred dialog closes it. The dialog has a
+        /// title row with a close button and a scroll area of pen cards (two per row, three rows
+        /// visible) with a "more below" hint at its bottom.
+        /// </summary>
+        public UC_ClothItem_Draw_PenTypeMorePicker()
+        {
+            Background = new SolidColorBrush(Color.FromArgb(110, 0, 0, 0));
+            PointerPressed += OnOutsidePointerPressed;
+            Loaded += OnLoaded;
+
+            dialogShell = new Grid
+            {
+                Width = DialogWidth,
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
+                Padding = new Thickness(16),
+                CornerRadius = new CornerRadius(28),
+                Background = new SolidColorBrush(Color.FromArgb(235, 36, 32, 40))
+            };
+            dialogShell.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            dialogShell.RowDefinitions.Add(new RowDefinition { Height = new GridLength(ScrollAreaHeight) });
+            dialogShell.SizeChanged += DialogShell_SizeChanged;
+
+            var header = new Grid { Margin = new Thickness(8, 0, 0, 8) };
+            header.Children.Add(new TextBlock
+            {
+                Text = "更多画笔",
+                FontSize = 24,
+                FontWeight = Windows.UI.Text.FontWeights.Bold,
+                Foreground = new SolidColorBrush(Colors.White),
+                VerticalAlignment = VerticalAlignment.Center
+            });
+            var closeButton = new Button
+            {
+                Content = "关闭",
+                HorizontalAlignment = HorizontalAlignment.Right,
+                FontSize = 18
+            };
+            closeButton.Click += CloseButton_Click;
+            header.Children.Add(closeButton);
+            dialogShell.Children.Add(header);
+
+            itemsGrid = new Grid();
+            scrollViewer = new ScrollViewer
+            {
+                HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
+                VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
+                Content = itemsGrid
+            };
+            scrollViewer.ViewChanged += ScrollViewer_ViewChanged;
+            Grid.SetRow(scrollViewer, 1);
+            dialogShell.Children.Add(scrollViewer);
+
+            scrollHintHost = new Border
+            {
+                Height = 56,
+                Padding = new Thickness(24, 0, 24, 0),
+                CornerRadius = new CornerRadius(28),
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Bottom,
+                Margin = new Thickness(0, 0, 0, 12),
+                Background = new SolidColorBrush(Color.FromArgb(150, 20, 16, 12)),
+                Visibility = Visibility.Collapsed,
+                IsHitTestVisible = false,
+                Child = new TextBlock
+                {
+                    Text = "下滑查看更多",
+                    FontSize = 16,
+                    Foreground = new SolidColorBrush(Color.FromArgb(210, 255, 255, 255)),
+                    VerticalAlignment = VerticalAlignment.Center
+                }
+            };
+            scrollHintHost.Tapped += ScrollHint_Tapped;
+            Grid.SetRow(scrollHintHost, 1);
+            dialogShell.Children.Add(scrollHintHost);
+
+            Children.Add(dialogShell);
+        }
+
         public void BindItems(IReadOnlyList<ClothPenTypeImageEntry> penItems, ClothPenTypeImageEntry current)
         {
             items = penItems ?? Array.Empty<ClothPenTypeImageEntry>();

@@ -8,6 +8,8 @@ namespace Lib.MultiInput.ClothChoose
 	using Windows.UI.Xaml.Markup;
 	using Windows.UI.Xaml.Media;
 	using Windows.UI.Xaml.Shapes;
+	using HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment;
+	using VerticalAlignment = Windows.UI.Xaml.VerticalAlignment;
 
 	public sealed partial class UC_ClothItem_Draw_Thickness : Grid,  IInputCheck
 	{

@@ -18,6 +18,38 @@ namespace Lib.MultiInput.ClothChoose
 		private readonly ScrollViewer _scroll;
 
 		public event EventHandler InputStateChanged;
+
+		/// <summary>
+		/// A scrollable canvas of input rows with the "下滑查看更多" hint over it, sized to the
+		/// item's viewport.
+		/// </summary>
+		public UC_ClothItem_Input(uiitem_base item, InputGroup group)
+		{
+			curr_item = item;
+			curr_group = group;
+			Background = ClothChooseTransparentUi.TransparentBrush;
+
+			cv = new Canvas();
+			_scroll = new ScrollViewer
+			{
+				HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
+				VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
+				VerticalScrollMode = ScrollMode.Enabled,
+				Content = cv
+			};
+			Children.Add(_scroll);
+			// Attached after the content is set, so the hint also watches the canvas size.
+			_scrollHint = ClothChooseListScrollHint.Attach(this, _scroll);
+
+			Loaded += OnLoaded;
+			RegisterPropertyChangedCallback(VisibilityProperty, OnVisibilityPropertyChanged);
+			_scroll.SizeChanged += Scroll_SizeChanged;
+			cv.SizeChanged += Canvas_SizeChanged;
+			SizeChanged += Root_SizeChanged;
+
+			ApplyRootContentHeight(curr_item.height);
+			load_items();
+		}
 		/// <summary>
 		/// The scroll hint is refreshed after load, when the control's sizes are known.
 		/// </summary>
@@ -99,7 +131,7 @@ namespace Lib.MultiInput.ClothChoose
 
 				// Only input_type 0 (text) and 1 (colour) create a control. Other children still
 				// use up a grid cell, because the column is advanced before this check.
-				if (item.layer_type == layertype.re_ele_input_no_imgbase)
+				if (item.layer_type == layertype.TextInput)
 				{
 					if (item.input_type == 0)
 					{

@@ -22,6 +22,84 @@ namespace Lib.MultiInput.ClothChoose
 
         public event EventHandler InputValueChanged;
 
+        /// <summary>
+        /// Same row layout as the text input: caption (250) | swatch and "选择" button. Both the
+        /// swatch and the button open the colour picker.
+        /// </summary>
+        public UC_ClothItem_Input_Color(InputGroupItem inputGroupItem)
+        {
+            this.inputGroupItem = inputGroupItem;
+
+            ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(250) });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+
+            tb_des = new TextBlock
+            {
+                Text = inputGroupItem.key ?? string.Empty,
+                VerticalAlignment = VerticalAlignment.Center,
+                HorizontalAlignment = HorizontalAlignment.Center,
+                FontSize = 50,
+                Foreground = new SolidColorBrush(Colors.White),
+                FontWeight = Windows.UI.Text.FontWeights.Bold
+            };
+            Children.Add(tb_des);
+
+            var borderInput = new Border
+            {
+                Background = new SolidColorBrush(Color.FromArgb(153, 89, 89, 89)),
+                CornerRadius = new CornerRadius(15),
+                Margin = new Thickness(0, 35, 35, 35)
+            };
+            Grid.SetColumn(borderInput, 1);
+
+            var innerGrid = new Grid { Margin = new Thickness(16, 10, 10, 10) };
+            innerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            innerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+            rt_color = new Rectangle
+            {
+                RadiusX = 10,
+                RadiusY = 10,
+                Stroke = new SolidColorBrush(Color.FromArgb(255, 177, 177, 175)),
+                StrokeThickness = 2,
+                VerticalAlignment = VerticalAlignment.Center,
+                HorizontalAlignment = HorizontalAlignment.Stretch,
+                Fill = new SolidColorBrush(Colors.Transparent)
+            };
+            innerGrid.Children.Add(rt_color);
+
+            btnchoose = new Button
+            {
+                Content = "选择",
+                FontSize = 36,
+                MinWidth = 140,
+                Margin = new Thickness(12, 0, 0, 0),
+                VerticalAlignment = VerticalAlignment.Stretch
+            };
+            Grid.SetColumn(btnchoose, 1);
+            innerGrid.Children.Add(btnchoose);
+
+            tb_inputforce = new TextBlock
+            {
+                Text = "*",
+                Foreground = new SolidColorBrush(Colors.Red),
+                FontSize = 50,
+                VerticalAlignment = VerticalAlignment.Center,
+                Margin = new Thickness(-51, 20, 0, 0),
+                HorizontalAlignment = HorizontalAlignment.Left,
+                Visibility = inputGroupItem.force_input ? Visibility.Visible : Visibility.Collapsed,
+                IsHitTestVisible = false
+            };
+            innerGrid.Children.Add(tb_inputforce);
+
+            borderInput.Child = innerGrid;
+            Children.Add(borderInput);
+
+            btnchoose.Click += gj;
+            rt_color.PointerPressed += gk;
+            Loaded += gl;
+        }
+
         public void ApplyItemBackground(double width, double height)
         {
             Background = BgSizeHelper.PickNormalBrush(width, height, BgSizeHelper.BgUsage.Input);

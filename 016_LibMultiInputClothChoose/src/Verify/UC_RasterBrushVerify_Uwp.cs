@@ -82,6 +82,59 @@ namespace Lib.MultiInput.ClothChoose.Verify
 
         #endregion
 
+        /// <summary>
+        /// Toolbar row (raster brushes, ink pens, reset) above the white drawing area. Bottom to top
+        /// in the drawing area: committed layers, the live raster canvas with its preview image,
+        /// the InkCanvas.
+        /// </summary>
+        public UC_RasterBrushVerify_Uwp()
+        {
+            mainRootGrid = new Grid();
+            mainRootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            mainRootGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+
+            var toolbar = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                Margin = new Thickness(10)
+            };
+            toolbar.Children.Add(CreateToolbarButton("柔边印章", () => SelectGraphicBrush(ClothPenTypeCatalog.Watercolor)));
+            toolbar.Children.Add(CreateToolbarButton("荧光笔", () => SelectGraphicBrush(ClothPenTypeCatalog.Fluorescent), 8));
+            toolbar.Children.Add(CreateToolbarButton("喷枪", () => SelectGraphicBrush(ClothPenTypeCatalog.Spray), 8));
+            toolbar.Children.Add(CreateToolbarButton("钢笔", () => SelectInkBrush(1), 24));
+            toolbar.Children.Add(CreateToolbarButton("马克笔", () => SelectInkBrush(2), 8));
+            toolbar.Children.Add(CreateToolbarButton("重置", ResetAll, 24));
+            Grid.SetRow(toolbar, 0);
+            mainRootGrid.Children.Add(toolbar);
+
+            drawLayerGrid = new Grid
+            {
+                Margin = new Thickness(10),
+                Background = new SolidColorBrush(Colors.White)
+            };
+            committedCanvas = new Canvas { IsHitTestVisible = false };
+            livePreviewImage = new Image { Stretch = Stretch.Fill, IsHitTestVisible = false };
+            liveCanvas = new Canvas { Background = new SolidColorBrush(Colors.Transparent) };
+            liveCanvas.Children.Add(livePreviewImage);
+            whiteboard = new InkCanvas();
+            drawLayerGrid.Children.Add(committedCanvas);
+            drawLayerGrid.Children.Add(liveCanvas);
+            drawLayerGrid.Children.Add(whiteboard);
+            Grid.SetRow(drawLayerGrid, 1);
+            mainRootGrid.Children.Add(drawLayerGrid);
+            Children.Add(mainRootGrid);
+
+            drawLayerGrid.SizeChanged += DrawLayerGrid_SizeChanged;
+            liveCanvas.PointerPressed += LiveCanvas_PointerPressed;
+            liveCanvas.PointerMoved += LiveCanvas_PointerMoved;
+            liveCanvas.PointerReleased += LiveCanvas_PointerReleased;
+            whiteboard.InkPresenter.StrokesCollected += OnInkStrokesCollected;
+            whiteboard.InkPresenter.StrokeInput.StrokeEnded += OnInkStrokeEnded;
+
+            ApplyInkAttributes(inkLineVariant);
+            ApplyLowerDrawMode();
+        }
+
         private static Button CreateToolbarButton(
             string content,
             Action onClick,
