@@ -1,10 +1,9 @@
 using System;
-using System.Web.Script.Serialization;
 
 namespace Demo.BadgePrint.WPF
 {
     /// <summary>
-    /// Saved with the JavaScriptSerializer from System.Web.Extensions. [Serializable] only matters
+    /// Saved with Newtonsoft JsonConvert (AppSettingsManager). [Serializable] only matters
     /// for binary or other formatters.
     /// </summary>
     [Serializable]

@@ -3,14 +3,13 @@ namespace Demo.BadgePrint.WPF
     using System;
     using System.IO;
     using System.Drawing.Imaging;
-    using System.Web.Script.Serialization;
+    using Newtonsoft.Json;
     using System.Collections.Generic;
     public class AppSettingsManager
     {
         private static AppSettingsManager _instance;
         private static readonly object _lock = new object();
         private readonly string _settingsFilePath;
-        private readonly JavaScriptSerializer _serializer;
         private AppSettings _currentSettings;
         static Dictionary<string, AppSettingsManager> inst_dict = new Dictionary<string, AppSettingsManager>();
         /// <summary>
@@ -41,7 +40,6 @@ namespace Demo.BadgePrint.WPF
                 cfgid = "default";
             }
             this.curr_cfg_id = cfgid;
-            _serializer = new JavaScriptSerializer();
 
             // 配置文件路径
             _settingsFilePath = Path.Combine(
@@ -109,7 +107,7 @@ namespace Demo.BadgePrint.WPF
                 if (File.Exists(_settingsFilePath))
                 {
                     string json = File.ReadAllText(_settingsFilePath, System.Text.Encoding.UTF8);
-                    AppSettings settings = _serializer.Deserialize<AppSettings>(json);
+                    AppSettings settings = JsonConvert.DeserializeObject<AppSettings>(json);
 
                     if (settings != null)
                     {
@@ -179,7 +177,7 @@ namespace Demo.BadgePrint.WPF
                 }
 
                 // 序列化配置
-                string json = this._serializer.Serialize( this._currentSettings );
+                string json = JsonConvert.SerializeObject( this._currentSettings );
 
                 // 写入文件（格式化JSON以便人类阅读）
                 json = this.FormatJson( json );

@@ -999,7 +999,7 @@ namespace Demo.BadgePrint.WPF
 
             try
             {
-                Process.Start(file);
+                Process.Start(new ProcessStartInfo(file) { UseShellExecute = true });
             }
             catch (Exception)
             {

@@ -1017,7 +1017,7 @@ namespace Demo.BadgePrint.WPF
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(file);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
                 }
                 catch (Exception exp)
                 {

@@ -65,18 +65,18 @@ namespace Demo.BadgePrint.WPF
             {
                 callback?.Invoke("开始创建打印任务...".trans());
                 // Size and margins are fixed for every job. Only order, image, white flag and
-                // channel vary. PrintWhite is sent as isCheckAlign "1" or "0".
+                // channel vary. PrintWhite is sent as whiteInk "1" or "0".
                 var createResponse = await _printerClient.CreatePrintTaskAsync(
-                        syncOrderId: pinfo.OrderId,
-                        orderName: pinfo.OrderName,
-                        containerId: pinfo.ImgFile,
+                        orderId: pinfo.OrderId,
+                        name: pinfo.OrderName,
+                        file: pinfo.ImgFile,
                         width: "185",
                         height: "140",
-                        marginTop: "0",
-                        marginLeft: "0",
-                        isCheckAlign: pinfo.PrintWhite ? "1" : "0",
+                        top: "0",
+                        left: "0",
+                        whiteInk: pinfo.PrintWhite ? "1" : "0",
                         channelType: pinfo.ChannelType,
-                        channelNo: pinfo.Channel
+                        channel: pinfo.Channel
                     );
                 // ok is exactly the service's boolean answer. A false answer comes back with no
                 // message and no callback.

@@ -226,19 +226,20 @@ namespace Demo.BadgePrint.WPF
                 var old_uvenable = settingsManager.Settings.MainWindow.EnableUV;
 
                 bool success = settingsManager.SaveMainWindowSettings(
-                    templatePath: file_templt,
-                    userPath: file_user,
+                    templateImagePath: file_templt,
+                    userImagePath: file_user,
                     channelType: tb_hdlx.Text.Trim(),
                     channel: tb_hd.Text.Trim(),
                     printWhite: cb_white.IsChecked == true,
                     badgeLocations: badgeLocations.ToArray(),
-                    PrintIP: txtPrinterIP.Text,
-                    PrintPort: txtPrinterPort.Text, cb_enable_uv.IsChecked==true
+                    ip: txtPrinterIP.Text,
+                    port: txtPrinterPort.Text, cb_enable_uv.IsChecked==true,
+                    settingsManager.Settings.MainWindow.MM_Wd, settingsManager.Settings.MainWindow.MM_Ht
                 );
 
                 if (success)
                 {
-                    QueuePrintHelper.Refresh_Config();
+                    QueuePrintHelper_Manual.Refresh_Config();
                     // Only a change to the enable switch, IP or port requires a service check;
                     // channel and white-ink edits just refresh the config.
                     var needcheckservice = old_uvenable != (cb_enable_uv.IsChecked == true) || old_ip != txtPrinterIP.Text || old_port != txtPrinterPort.Text;

@@ -1305,24 +1305,24 @@ namespace Demo.BadgePrint.WPF
             {
                 // The state is set again after 200 ms on a background delegate. This lets the
                 // click's own toggle finish first, so the host's decision is the final state.
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     Thread.Sleep(200);
                     this.Dispatcher.Invoke(() =>
                     {
                         (sender as CheckBox).IsChecked = false;
                     });
-                }).BeginInvoke(null, null);
+                }));
             }
             else
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     Thread.Sleep(200);
                     this.Dispatcher.Invoke(() =>
                     {
                         (sender as CheckBox).IsChecked = true;
                     });
-                }).BeginInvoke(null, null);
+                }));
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -1361,25 +1361,25 @@ namespace Demo.BadgePrint.WPF
             bool bl = ActionEnableChangedCanContinue(curr_cfg_id);
             if (!bl)
             {
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     System.Threading.Thread.Sleep(200);
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         (sender as CheckBox).IsChecked = false;
                     }));
-                }).BeginInvoke(null, null);
+                }));
                  
             }
             else
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     System.Threading.Thread.Sleep(200);
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         (sender as CheckBox).IsChecked = true;
                     }));
-                }).BeginInvoke(null, null);
+                }));
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -1,3 +1,4 @@
+using System;
 using Demo.BadgePrint.WPF.Pages;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,5 @@
 using Demo.BadgePrint.WPF.Pages;
-using System.UiTransExt;
+using static System.UiTransExt;
 using System.Windows;
 using System.Windows.Controls;
 

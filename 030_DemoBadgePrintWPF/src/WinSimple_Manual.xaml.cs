@@ -1,6 +1,4 @@
-using Demo.BadgePrint.WPF.Class;
-using device.prt;
-using System.UiTransExt;
+using static System.UiTransExt;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -823,7 +823,7 @@ namespace Demo.BadgePrint.WPF
                 }
 
                 // 采用非模态窗口
-                var mainWindow = new MainWindow_Auto();
+                var mainWindow = new MainWindowV_Auto();
                 mainWindow.Show();
                 AddLog("已打开打印窗口");
             }

@@ -115,7 +115,7 @@ namespace Demo.BadgePrint.WPF.Pages
                 // connected, or the upload failed. A PrintInfo with SendCommandOk false means the
                 // print call itself failed.
                 ImgErrorType filecheckrst = ImgHelperB.IsFileValidImg(imgfilerst);
-                if (filecheckrst != ImgErrorType.NoError)
+                if (filecheckrst != ImgErrorType.Valid)
                 {
                     msgCallback?.Invoke("打印图无效：" + StaticHelper1.GetEnumDescriptionUv(filecheckrst));
                     return null;
@@ -288,7 +288,7 @@ namespace Demo.BadgePrint.WPF.Pages
 
             string mdoule_file = settings.TemplateImagePath;
             ImgErrorType rst2 = ImgHelperB.IsFileValidImg(mdoule_file);
-            if (rst2 != ImgErrorType.NoError)
+            if (rst2 != ImgErrorType.Valid)
             {
                 msg = "模版图无效：" + StaticHelper1.GetEnumDescriptionUv(rst2);
                 return false;
@@ -314,7 +314,7 @@ namespace Demo.BadgePrint.WPF.Pages
             // A path without ':' is treated as relative to the application base directory.
             if (!img_module.Contains(":")) img_module = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, img_module);
             ImgErrorType rst2 = ImgHelperB.IsFileValidImg(img_module);
-            if (rst2 != ImgErrorType.NoError)
+            if (rst2 != ImgErrorType.Valid)
             {
                 msg = "模版图无效：" + StaticHelper1.GetEnumDescriptionUv(rst2);
                 return false;

@@ -173,7 +173,7 @@ namespace Demo.BadgePrint.WPF.Pages
             try
             {
                 ImgErrorType filecheckrst = ImgHelperB.IsFileValidImg(imgfilerst);
-                if (filecheckrst != ImgErrorType.None)
+                if (filecheckrst != ImgErrorType.Valid)
                 {
                     LogerUv.info($"[SendPrintFileToDeviceAsync-auto] 图片文件无效: {filecheckrst.GetEnumDescriptionUv()}");
                     msgCallback?.Invoke(UiTransExt.trans_fmt("打印图无效：{0}", filecheckrst.GetEnumDescriptionUv()));
@@ -520,7 +520,7 @@ namespace Demo.BadgePrint.WPF.Pages
 
             // 检查模板图是否存在
             ImgErrorType checktempltresult = ImgHelperB.IsFileValidImg(img_templt);
-            if (checktempltresult != ImgErrorType.None)
+            if (checktempltresult != ImgErrorType.Valid)
             {
                 LogerUv.info($"[MakePrintFile_FromSavedConfig-auto] 模版图无效: {checktempltresult.GetEnumDescriptionUv()}");
                 msg = $"模版图无效：{checktempltresult.GetEnumDescriptionUv()}";

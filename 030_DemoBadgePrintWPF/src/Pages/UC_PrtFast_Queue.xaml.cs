@@ -61,11 +61,11 @@ namespace Demo.BadgePrint.WPF.Pages
             // The helper raises no change event at construction, so after a one-second pause on a
             // worker thread the panel is filled from curr_print_item. update_print_item_state
             // switches to the UI thread through Dispatcher.Invoke, so it can run here.
-            new Action(() =>
+            System.Threading.Tasks.Task.Run(new Action(() =>
             {
                 System.Threading.Thread.Sleep(1000);
                 update_print_item_state(QueuePrintHelper.curr_print_item, "");
-            }).BeginInvoke(null, null);
+            }));
 
         }
         private void SubscribeQueuePrintHelperEvents()
@@ -504,7 +504,7 @@ namespace Demo.BadgePrint.WPF.Pages
                 // The device cancel runs off the UI thread so the click returns at once.
                 // Exceptions are caught inside because nothing waits on the result. Only the
                 // clicked task's device_task_id is cancelled.
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
                     try
                     {
@@ -525,7 +525,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     {
                         LogerUv.error(ex);
                     }
-                }).BeginInvoke(null, null);
+                }));
             }
         }
 

@@ -23,7 +23,7 @@ namespace Demo.BadgePrint.WPF.Pages
     /// </summary>
     public partial class UC_PrtFast_Queue_Simple : Grid
     {
-        private QueuePrintHelper QueuePrintHelper = null;
+        private QueuePrintHelper_Manual QueuePrintHelper = null;
         private bool _eventsSubscribed = false;
         private bool first_show_print_item = true;
         internal bool PrtSettingChanged = false;
@@ -37,7 +37,7 @@ namespace Demo.BadgePrint.WPF.Pages
             this.Loaded += UC_PrtFast_Queue_Loaded;
             this.Unloaded += UC_PrtFast_Queue_Unloaded;
             
-            QueuePrintHelper = QueuePrintHelper.instance;
+            QueuePrintHelper = QueuePrintHelper_Manual.instance;
             
             // 订阅事件
             SubscribeQueuePrintHelperEvents();
@@ -66,11 +66,11 @@ namespace Demo.BadgePrint.WPF.Pages
                 // The first state update is delayed by one second on a worker thread so the page
                 // has time to build its visual tree before update_print_item_state marshals to the
                 // dispatcher.
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     Thread.Sleep(1000);
                     update_print_item_state(QueuePrintHelper.curr_print_item);
-                }).BeginInvoke(null, null);
+                }));
 
             }
 
@@ -557,13 +557,13 @@ namespace Demo.BadgePrint.WPF.Pages
             }
 
              
-            QueuePrintHelper.instance.update_device_data(listprintend);
+            QueuePrintHelper_Manual.instance.update_device_data(listprintend);
 
             // The printer cancel runs off the UI thread after the local state is already saved, so
             // a failed or slow cancel command does not undo the local cancellation.
             if (isInHardware)
             {
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
                     try
                     {
@@ -583,7 +583,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     catch (Exception)
                     {
                     }
-                }).BeginInvoke(null, null);
+                }));
 
             }
         }

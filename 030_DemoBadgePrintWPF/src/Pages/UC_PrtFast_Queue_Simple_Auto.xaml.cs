@@ -67,11 +67,11 @@ namespace Demo.BadgePrint.WPF.Pages
                 // thread, so the status panel is filled without blocking the constructor. This is
                 // safe off the UI thread only because update_print_item_state marshals its UI
                 // writes through the Dispatcher.
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     System.Threading.Thread.Sleep(1000);
                     update_print_item_state(QueuePrintHelper.curr_print_item);
-                }).BeginInvoke(null, null);
+                }));
             }
         }
         
@@ -519,7 +519,7 @@ namespace Demo.BadgePrint.WPF.Pages
             if (isPrinting)
             {
                 // 异步发送取消打印命令
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
                     try
                     {
@@ -545,7 +545,7 @@ namespace Demo.BadgePrint.WPF.Pages
                         // 记录异常日志
                         LogerUv.error(ex);
                     }
-                }).BeginInvoke(null, null);
+                }));
             }
         }
 

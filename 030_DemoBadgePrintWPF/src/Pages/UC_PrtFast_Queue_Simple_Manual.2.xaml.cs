@@ -1,5 +1,4 @@
 using Demo.BadgePrint.WPF.Tool;
-using Demo.BadgePrint.WPF.Tool.Dialogs;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;

@@ -29,12 +29,12 @@ namespace Demo.BadgePrint.WPF.Pages
 
         private void UC_PrtFast_SelectImg_Loaded(object sender, RoutedEventArgs e)
         {
-            new Action(() => {
+            System.Threading.Tasks.Task.Run(new Action(() => {
                 // The check runs on a pool thread after a 500 ms delay, and any dialog it shows
                 // goes through the Dispatcher.
                 Thread.Sleep(500);
                 check_change_prtsetting();
-            }).BeginInvoke(null, null);
+            }));
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Demo.BadgePrint.WPF.Pages
                 PrinterClientManager.Instance.OnTaskStatusChanged += Instance_OnTaskStatusChanged;
                 // The send is started without being awaited, so the finally block below re-enables
                 // the button as soon as the job is started, not when it completes.
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
 
                     var prtInfo = await Prt_Common.SendPrintFileToDeviceAsync(imgfile, (msg) =>
@@ -139,7 +139,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     // The confirmation handler compares against this, so events that arrive before
                     // it is set are ignored.
                     prtInfo_fast_slt = prtInfo;
-                }).BeginInvoke(null, null);
+                }));
 
             }
             catch (Exception ex)
@@ -181,7 +181,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     {
                         var logmsg = "收到了打印机的反馈：打印任务已创建成功！\r\n任务编号：" + e.task_id + "\r\n订单编号：" + prtInfo_fast_slt.OrderId;
                         LogToUI(tb_log_prtfast_slt, logmsg);
-                        new Action(() =>
+                        System.Threading.Tasks.Task.Run(new Action(() =>
                         {
                             // The 1-second pause lets the log line render before the modal box
                             // appears and the mask is hidden.
@@ -191,7 +191,7 @@ namespace Demo.BadgePrint.WPF.Pages
                                 MessageBox.Show(logmsg, "操作成功", MessageBoxButton.OK, MessageBoxImage.Information);
                                 bdmask_prtfast_slt.Visibility = Visibility.Collapsed;
                             }));//还原层级
-                        }).BeginInvoke(null, null);
+                        }));
                     }));
                   
                 }
@@ -222,7 +222,7 @@ namespace Demo.BadgePrint.WPF.Pages
                 PrtSettingChanged = false;
                 var imgfile = curr_slt_userfile;
                 ImgErrorType rst1 = ImgHelperB.IsFileValidImg(imgfile);
-                if (rst1 != ImgErrorType.NoError) { 
+                if (rst1 != ImgErrorType.Valid) { 
                     return;
                 }
 

@@ -60,10 +60,10 @@ namespace Demo.BadgePrint.WPF.Pages
                 // subscription and the handler fires once per event.
                 PrinterClientManager.Instance.OnTaskStatusChanged -= Instance_OnTaskStatusChanged;
                 PrinterClientManager.Instance.OnTaskStatusChanged += Instance_OnTaskStatusChanged;
-                // The async body runs off the UI thread through delegate BeginInvoke. The
+                // The async body runs off the UI thread through Task.Run. The
                 // surrounding catch only covers the synchronous checks above, so a failure after
                 // the first await never reaches it.
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
 
                     var prtInfo = await Prt_Common.SendPrintFileToDeviceAsync(imgfile, (msg) =>
@@ -77,7 +77,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     }
                     LogToUI(tb_log_prtfast_slt, "发送命令成功！正在等待打印机反馈..");
                     prtInfo_fast_slt = prtInfo;
-                    new Action(() =>
+                    System.Threading.Tasks.Task.Run(new Action(() =>
                     {
                         // This is a watchdog on a pool thread. If no matching "01" confirmation
                         // has set printSuccess within 5 seconds of a successful send, the window
@@ -91,8 +91,8 @@ namespace Demo.BadgePrint.WPF.Pages
                                 Close();
                             }));
                         }
-                    }).BeginInvoke(null, null);
-                }).BeginInvoke(null, null);
+                    }));
+                }));
             }
             catch (Exception ex)
             {
@@ -136,7 +136,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     {
                         var logmsg = "收到了打印机的反馈：打印任务已创建成功！\r\n任务编号：" + e.task_id + "\r\n订单编号：" + prtInfo_fast_slt?.OrderId;
                         LogToUI(tb_log_prtfast_slt, logmsg);
-                        new Action(() =>
+                        System.Threading.Tasks.Task.Run(new Action(() =>
                         {
                             // The 1-second pause lets the log line render before the modal box
                             // blocks the window.
@@ -146,7 +146,7 @@ namespace Demo.BadgePrint.WPF.Pages
                                 MessageBox.Show(logmsg, "操作成功", MessageBoxButton.OK, MessageBoxImage.Information);
                                 Close();
                             }));
-                        }).BeginInvoke(null, null);
+                        }));
                     }));
 
                 }

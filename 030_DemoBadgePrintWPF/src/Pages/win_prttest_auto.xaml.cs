@@ -61,7 +61,7 @@ namespace Demo.BadgePrint.WPF.Pages
 
                 // The send runs off the UI thread; every UI update from here on goes through the
                 // Dispatcher, which LogToUI does.
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
                     PrintInfo prtInfo = await Prt_Common_Auto.SendPrintFileToDeviceAsync(imgfile, this.img_fastslt_imgrst_locinfo,
                         msg => { LogToUI(tb_log_prtfast_slt, msg); });
@@ -79,7 +79,7 @@ namespace Demo.BadgePrint.WPF.Pages
                     LogToUI(tb_log_prtfast_slt, trans("发送命令成功！正在等待打印机反馈.."));
 
                     prtInfo_fast_slt = prtInfo;
-                    new Action(() =>
+                    System.Threading.Tasks.Task.Run(new Action(() =>
                     {
                         // Waits 5 seconds on a background thread; if no matching "01" event has
                         // set printSuccess by then, the job is reported as failed and the window
@@ -94,9 +94,9 @@ namespace Demo.BadgePrint.WPF.Pages
                                 Close();
                             }));
                         }
-                    }).BeginInvoke(null, null);
+                    }));
 
-                }).BeginInvoke(null, null);
+                }));
             }
             catch (Exception ex)
             {
@@ -152,7 +152,7 @@ namespace Demo.BadgePrint.WPF.Pages
                             e.task_id, prtInfo_fast_slt?.OrderId);
                         LogToUI(tb_log_prtfast_slt, smsg);
 
-                        new Action(() =>
+                        System.Threading.Tasks.Task.Run(new Action(() =>
                         {
                             // The 1-second pause lets the log line appear before the modal success
                             // box blocks the window.
@@ -162,7 +162,7 @@ namespace Demo.BadgePrint.WPF.Pages
                                 MessageBoxTrans.Show(smsg, trans("操作成功"), MessageBoxButton.OK, MessageBoxImage.Information);
                                 this.Close();
                             }));
-                        }).BeginInvoke(null, null);
+                        }));
                     }));
                 }
             }

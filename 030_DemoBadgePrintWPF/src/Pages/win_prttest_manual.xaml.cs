@@ -68,7 +68,7 @@ namespace Demo.BadgePrint.WPF.Pages
                 PrinterClientManager.Instance.OnTaskStatusChanged += Instance_OnTaskStatusChanged;
                 // The async send runs off the load handler, so exceptions thrown inside it are not
                 // caught by the surrounding try block.
-                new Action(async () =>
+                System.Threading.Tasks.Task.Run(new Action(async () =>
                {
                    var prtInfo = await Prt_Common_Manual.SendPrintFileToDeviceAsync(imgfile, (msg) =>
                    {
@@ -82,7 +82,7 @@ namespace Demo.BadgePrint.WPF.Pages
                    LogToUI(tb_log_prtfast_slt, trans("发送命令成功！正在等待打印机反馈.."));
                    prtInfo_fast_slt = prtInfo;
                    //5秒后判断是否完成打印任务
-                   new Action(() =>
+                   System.Threading.Tasks.Task.Run(new Action(() =>
                    {
                        // The sleep runs on a pool thread; the check only happens once, so a
                        // confirmation arriving after five seconds finds the window already
@@ -97,8 +97,8 @@ namespace Demo.BadgePrint.WPF.Pages
                            }));
                        }
 
-                   }).BeginInvoke(null, null);
-               }).BeginInvoke(null, null);
+                   }));
+               }));
             }
             catch (Exception ex)
             {
@@ -160,7 +160,7 @@ namespace Demo.BadgePrint.WPF.Pages
                         var msg = trans_fmt("收到了打印机的反馈：打印任务已创建成功！\r\n任务编号：{0}\r\n订单编号：{1}", e.task_id, prtInfo_fast_slt?.OrderId);
                         LogToUI(tb_log_prtfast_slt, msg);
                         //延迟1秒关闭窗口
-                        new Action(() =>
+                        System.Threading.Tasks.Task.Run(new Action(() =>
                         {
                             // Waits one second on a pool thread so the logged confirmation is
                             // visible before the success box and close; sleeping inside the
@@ -171,7 +171,7 @@ namespace Demo.BadgePrint.WPF.Pages
                                 MessageBoxTrans.Show(msg, trans("操作成功"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                 this.Close();
                             }));
-                        }).BeginInvoke(null, null);
+                        }));
 
                     }));
                 }

@@ -64,12 +64,12 @@ namespace System
             {
                 try
                 {
-                    new Action(() =>
+                    System.Threading.Tasks.Task.Run(new Action(() =>
                     {
                         // Each handler runs on a thread-pool thread. Exceptions thrown inside it
                         // are not caught by the surrounding try, which only covers starting it.
                         act.Invoke(args);
-                    }).BeginInvoke(null, null);
+                    }));
                 }
                 catch (Exception e)
                 {
@@ -110,7 +110,7 @@ namespace System
                 // Only one waiting worker per key; later calls just move its deadline and return.
                 if (plan_to_pub_camera_list_change_time_taskgoing.ContainsKey(key) && plan_to_pub_camera_list_change_time_taskgoing[key]) return;
                 plan_to_pub_camera_list_change_time_taskgoing[key] = true;
-                new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     try
                     {
@@ -139,7 +139,7 @@ namespace System
                         }
                     }
                     finally { plan_to_pub_camera_list_change_time_taskgoing[key] = false; }
-                }).BeginInvoke(null, null);
+                }));
             }
 
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Web.Script.Serialization;
 using Newtonsoft.Json;
 using Demo.BadgePrint.WPF.Pages;
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data.SQLite;
 using System.IO;
 using System.Threading.Tasks;
-using System.Web.Script.Serialization;
 
 namespace Demo.BadgePrint.WPF.Tool
 {

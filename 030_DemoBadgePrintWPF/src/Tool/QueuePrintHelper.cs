@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Demo.BadgePrint.WPF.Pages;
-using Demo.BadgePrint.WPF.Tool.Dialogs;
 
 namespace Demo.BadgePrint.WPF.Tool
 {

@@ -557,7 +557,7 @@ namespace Demo.BadgePrint.WPF.Tool
                 {
                     // The cancel is started without waiting, so clear_data returns before the
                     // printer answers. The result is only reported through the message events.
-                    new Action(async () =>
+                    System.Threading.Tasks.Task.Run(new Action(async () =>
                     {
                         try
                         {
@@ -580,7 +580,7 @@ namespace Demo.BadgePrint.WPF.Tool
 
                             ActionWhenMsgError?.Invoke(UiTransExt.trans_fmt("发送取消命令失败：{0}", iminfo.device_task_id));
                         }
-                    }).BeginInvoke(null, null);
+                    }));
                 }
             }
 

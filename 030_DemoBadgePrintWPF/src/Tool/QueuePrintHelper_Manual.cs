@@ -387,7 +387,7 @@ namespace Demo.BadgePrint.WPF.Tool
                 {
                     // The cancel runs in the background, so the clear does not wait on the
                     // printer. The result is only reported through the message events.
-                    new Action(async () =>
+                    System.Threading.Tasks.Task.Run(new Action(async () =>
                     {
                         try
                         {
@@ -407,7 +407,7 @@ namespace Demo.BadgePrint.WPF.Tool
                             LogerUv.error(ex);
                             ActionWhenMsgError?.Invoke(UiTransExt.trans_fmt("发送取消命令失败：{0}", iminfo.device_task_id));
                         }
-                    }).BeginInvoke(null, null);
+                    }));
                 }
             }
             // Queued status 3 is seen by the worker loops through the "status == 3" skips, even

@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Web.Script.Serialization;
+using Newtonsoft.Json;
 
 namespace Demo.BadgePrint
 {
@@ -54,7 +54,6 @@ namespace Demo.BadgePrint
         /// newer session.
         /// </summary>
         private long _generation;
-        private readonly JavaScriptSerializer _serializer = new JavaScriptSerializer();
 
         /// <summary>
         /// 工印打印机地址
@@ -530,7 +529,7 @@ namespace Demo.BadgePrint
                             });
                         }
 
-                        await SendJsonAsync(session, new JavaScriptSerializer().Serialize(new HeartbeatRequest()), true).ConfigureAwait(false);
+                        await SendJsonAsync(session, JsonConvert.SerializeObject(new HeartbeatRequest()), true).ConfigureAwait(false);
                         await Task.Delay(heart_beat_inteval, token).ConfigureAwait(false);
                     }
                 }
@@ -645,7 +644,7 @@ namespace Demo.BadgePrint
         {
             // Heartbeat sends are kept out of the log and the message echo unless
             // EnableHeartbeatPrt is set.
-            return SendCurrentJsonAsync(new JavaScriptSerializer().Serialize(request), request.@event == "00");
+            return SendCurrentJsonAsync(JsonConvert.SerializeObject(request), request.@event == "00");
         }
 
         private Task<bool> SendCurrentJsonAsync(string json, bool heartbeat)
@@ -766,7 +765,7 @@ namespace Demo.BadgePrint
                             // Pre-parsed here to refresh the pong timer on the socket thread,
                             // because a delayed notification queue must not make the link look
                             // dead.
-                            var reply = new JavaScriptSerializer().Deserialize<PrintHeartBeatCallback>(json);
+                            var reply = JsonConvert.DeserializeObject<PrintHeartBeatCallback>(json);
                             heartbeat = reply.@event == "00";
                             // Task events 01, 02 and 03 go to their own queue; all other events go
                             // through TryParseMessage.
@@ -786,7 +785,7 @@ namespace Demo.BadgePrint
                             {
                                 // Parsed inside the queue, so a bad payload is logged by the queue
                                 // and does not break the receive loop.
-                                var reply = new JavaScriptSerializer().Deserialize<PrintTaskStatusCallback>(json);
+                                var reply = JsonConvert.DeserializeObject<PrintTaskStatusCallback>(json);
                                 OnTaskStatusChanged?.Invoke(this, reply);
                             });
                             Post(() => OnMessageReceived?.Invoke(this, "接收: " + json));
@@ -820,7 +819,7 @@ namespace Demo.BadgePrint
             try
             {
                 //阶段1：提取事件类型（仅解析基础结构）
-                var baseResponse = _serializer.Deserialize<BaseResponse>(message);
+                var baseResponse = JsonConvert.DeserializeObject<BaseResponse>(message);
 
                 // 触发原始消息事件
                 try { OnMessageReceived?.Invoke(this, $"接收: {message}"); } catch { }
@@ -833,7 +832,7 @@ namespace Demo.BadgePrint
                         {
                             if (EnableHeartbeat)
                             {
-                                var heartbeat = _serializer.Deserialize<PrintHeartBeatCallback>(message);
+                                var heartbeat = JsonConvert.DeserializeObject<PrintHeartBeatCallback>(message);
 
                                 if (heartbeat != null)
                                 {
@@ -850,7 +849,7 @@ namespace Demo.BadgePrint
                     case "03": // 状态主动回调
                         try
                         {
-                            var taskStatus = _serializer.Deserialize<PrintTaskStatusCallback>(message);
+                            var taskStatus = JsonConvert.DeserializeObject<PrintTaskStatusCallback>(message);
                             OnTaskStatusChanged?.Invoke(this, taskStatus);
                         }
                         catch { }
@@ -859,7 +858,7 @@ namespace Demo.BadgePrint
                     case "04": // 打印机状态主动通知
                         try
                         {
-                            var printerStatus = _serializer.Deserialize<PrinterStatusCallback>(message);
+                            var printerStatus = JsonConvert.DeserializeObject<PrinterStatusCallback>(message);
                             // The printer status listener is called only on a change, but
                             // OnPrinterStatusChanged fires for every push.
                             if (devicepush_printer_status_last != printerStatus.status)
@@ -879,7 +878,7 @@ namespace Demo.BadgePrint
                     case "05": // 打印机墨水状态主动通知
                         try
                         {
-                            var inkStatus = _serializer.Deserialize<PrinterInkCallback>(message);
+                            var inkStatus = JsonConvert.DeserializeObject<PrinterInkCallback>(message);
                             if (devicepush_printerink_status_last != inkStatus.code)
                             {
                                 state_change_time_printerink = DateTime.Now;
