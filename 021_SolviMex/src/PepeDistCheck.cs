@@ -62,7 +62,7 @@ namespace SolviMex
         /// </summary>
         public bool Mobile = true;
         public bool X86 = true;
-        public string Pepe = "";
+        public string Dalmero = "";
         public string Report = "";       // 导出报告的路径
         public string Selected = "";
         public string Preview = "";
@@ -80,7 +80,7 @@ namespace SolviMex
             // a/b// " becomes "a/b".
             foreach (string a in args)
             {
-                // --silent also sets Install. --pepe64 takes Base64 of UTF-8 text, and malformed
+                // --silent also sets Install. --dalmero64 takes Base64 of UTF-8 text, and malformed
                 // Base64 throws FormatException.
                 if (a == "--install") o.Install = true;
                 else if (a == "--silent") { o.Silent = true; o.Install = true; }
@@ -89,7 +89,7 @@ namespace SolviMex
                 else if (a == "--self-test") o.SelfTest = true;
                 else if (a == "--no-mobile") o.Mobile = false;
                 else if (a == "--no-x86") o.X86 = false;
-                else if (a.StartsWith("--pepe64=")) o.Pepe = Encoding.UTF8.GetString(Convert.FromBase64String(a.Substring(9)));
+                else if (a.StartsWith("--dalmero64=")) o.Dalmero = Encoding.UTF8.GetString(Convert.FromBase64String(a.Substring(12)));
                 else if (a.StartsWith("--report=")) o.Report = a.Substring(9);
                 else if (a.StartsWith("--selected=")) o.Selected = a.Substring(11);
                 else if (a.StartsWith("--preview=")) o.Preview = a.Substring(10);

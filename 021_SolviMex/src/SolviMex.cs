@@ -183,7 +183,7 @@ namespace SolviMex
             string oddPepe = @"D:\带 空格\Pepe's";
             // The path travels Base64-encoded, so spaces, quotes and non-ASCII characters survive
             // relaunch arguments without shell quoting.
-            Check(Options.Parse(new[] { "--pepe64=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(oddPepe)) }).Pepe == oddPepe, "UAC path roundtrip without shell interpolation");
+            Check(Options.Parse(new[] { "--dalmero64=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(oddPepe)) }).Dalmero == oddPepe, "UAC path roundtrip without shell interpolation");
             bool rejected = false; try { Options.Parse(new[] { "--bad" }); } catch (ArgumentException) { rejected = true; }
             Check(rejected, "unknown arguments fail closed");
             var o2 = Options.Parse(new[] { "--plat=https://pepe3.mibetra.com/api/", "--regnum=9D65B7" });
@@ -263,7 +263,7 @@ namespace SolviMex
             Check(PrinterDetector.Describe(drivers, queues, null, null)[0].Installed == "版本未提供", "unknown version not invented from driver model version");
 
             var engine = new Engine(AppDomain.CurrentDomain.BaseDirectory);
-            using (var grid = new MainForm(engine, new Options { Pepe = AppDomain.CurrentDomain.BaseDirectory }))
+            using (var grid = new MainForm(engine, new Options { Dalmero = AppDomain.CurrentDomain.BaseDirectory }))
             {
                 grid.VerifyGridForSelfTest();
             }

@@ -1,4 +1,3 @@
-using OpenCvSharp.Blob;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,7 +9,7 @@ namespace Tool.VMerge
     /// Decoded frames for one source file. Frames holds file paths in name order, and
     /// DurationMillsec of 0 means the duration is unknown.
     /// </summary>
-    public class FrameCache
+    public partial class FrameCache
     {
         public string FilePath { get; set; }
         public int DurationMillsec { get; set; }

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,7 +11,8 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using OpenCvSharp.Extensions;
 using System.Text;
-using vmerge;
+using PhotoApp.Enums;
+using Size = System.Drawing.Size;
 
 namespace Tool.VMerge
 {
@@ -603,7 +603,7 @@ namespace Tool.VMerge
             videoHeight = (int)(Math.Round(videoHeight / 10.0) * 10);
 
             // 创建临时目录存储帧
-            string tempDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cachedir\\PEPEVD_VMerge_Video_" + Guid.NewGuid().ToString() + "\\");
+            string tempDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cachedir" + Path.DirectorySeparatorChar + "PEPEVD_VMerge_Video_" + Guid.NewGuid().ToString() + Path.DirectorySeparatorChar);
             CheckDir(tempDir);
             // Registered for deletion by the next run, in case the finally block below cannot
             // remove it.
@@ -749,7 +749,7 @@ namespace Tool.VMerge
                     {
                         string tmpoutputPath =outputPath + ".tmp.mp4";
                         System.Loger.info("准备恢复文件比例："+base_ratio.ToString());
-                        scale_video(outputPath, tmpoutputPath, base_ratio);
+                        scale_video(outputPath, tmpoutputPath, 1 / base_ratio);
                         System.IO.File.Delete(outputPath);
                         System.IO.File.Move(tmpoutputPath, outputPath);
                         System.Loger.info("结束恢复文件比例到文件：" + outputPath);
@@ -1274,7 +1274,7 @@ namespace Tool.VMerge
 
 
 
-                    string tempDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cachedir\\PEPEVD_VMerge_Video_" + Guid.NewGuid().ToString() + "\\");
+                    string tempDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cachedir" + Path.DirectorySeparatorChar + "PEPEVD_VMerge_Video_" + Guid.NewGuid().ToString() + Path.DirectorySeparatorChar);
                     CheckDir(tempDir);
                     cache_temp_dir_lst.Add(tempDir);
 
@@ -1428,7 +1428,7 @@ namespace Tool.VMerge
 
 
 
-                    string tempDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cachedir\\PEPEVD_VMerge_Video_" + Guid.NewGuid().ToString() + "\\");
+                    string tempDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cachedir" + Path.DirectorySeparatorChar + "PEPEVD_VMerge_Video_" + Guid.NewGuid().ToString() + Path.DirectorySeparatorChar);
                     CheckDir(tempDir);
                     cache_temp_dir_lst.Add(tempDir);
 
@@ -1562,18 +1562,18 @@ namespace Tool.VMerge
         }
 
         /// <summary>
-        /// Creates each ancestor directory of a backslash-separated path. The last segment is
+        /// Creates each ancestor directory of a backslash- (or platform-) separated path. The last segment is
         /// skipped, so the path must end with a backslash for its final directory to be created.
         /// Relative or rooted forms are not handled specially.
         /// </summary>
         public static bool CheckDir(this string str)
         {
             if (string.IsNullOrWhiteSpace(str)) return true;
-            string[] strs = str.Trim().Split('\\');
+            string[] strs = str.Trim().Split('\\', Path.DirectorySeparatorChar);
             if (strs.Length < 2) return true;
             for (int i = 1; i < strs.Length - 1; i++)
             {
-                var d = String.Join("\\", strs.Take(i + 1));
+                var d = String.Join(Path.DirectorySeparatorChar.ToString(), strs.Take(i + 1));
                 if (!Directory.Exists(d)) Directory.CreateDirectory(d);
             }
             return true;

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using PhotoApp.Enums;
 
 namespace Tool.VMerge
 {
