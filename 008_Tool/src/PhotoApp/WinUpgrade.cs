@@ -217,7 +217,7 @@ namespace PhotoApp
                 {
                     var dIIk = new param_info()
                     {
-                        animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft,
+                        animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                         visible_after_event = true,
                         animation_dur_millsec = 1000,
                     };
@@ -226,7 +226,7 @@ namespace PhotoApp
             }
 
             this.do_thread_action(async () => {
-                await Tool.Upgrade3.UpgradeHelper.do_main(
+                await global::Tool.Upgrade3.UpgradeHelper.do_main(
                     () =>
                     {
                         this.begin_do_ui(() => {
@@ -238,7 +238,7 @@ namespace PhotoApp
                             Environment.Exit(0);
                         }, 500);
                     },
-                    (Tool.Upgrade3.UpgradeTipInfo newVersion) => {
+                    (global::Tool.Upgrade3.UpgradeTipInfo newVersion) => {
                         this.do_ui(() =>
                         {
                             bd_no_upgrade.Visibility = Visibility.Collapsed;
@@ -251,19 +251,19 @@ namespace PhotoApp
                         {
                             Thread.Sleep(100);
                         }
-                        if(Tool.Upgrade.App.is_start_from_photoapp && curr_readme_result != MessageBoxResult.Yes)
+                        if(global::Tool.Upgrade.App.is_start_from_photoapp && curr_readme_result != MessageBoxResult.Yes)
                         {
                             Environment.Exit(0);
                         }
                         return curr_readme_result;
                     },
-                    (Tool.Upgrade3.UpgradeTipInfo newVersion) => {
+                    (global::Tool.Upgrade3.UpgradeTipInfo newVersion) => {
                         do_upgrade(newVersion);
                         while(curr_readme_result == MessageBoxResult.None)
                         {
                             Thread.Sleep(100);
                         }
-                        if(Tool.Upgrade.App.is_start_from_photoapp && curr_readme_result != MessageBoxResult.Yes)
+                        if(global::Tool.Upgrade.App.is_start_from_photoapp && curr_readme_result != MessageBoxResult.Yes)
                         {
                             Environment.Exit(0);
                         }
@@ -280,7 +280,7 @@ namespace PhotoApp
                             tb_upgrade_sizeall.Text = "( " + upgrade_filesize.ToString("F2") + " M )";
                             var dIIk = new param_info()
                             {
-                                animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft,
+                                animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                 visible_after_event = true,
 
                             };
@@ -288,7 +288,7 @@ namespace PhotoApp
                         });
                     },
                     () => {
-                        if (Tool.Upgrade.App.is_start_from_photoapp)
+                        if (global::Tool.Upgrade.App.is_start_from_photoapp)
                         {
                             this.begin_do_ui(() => {
                                 tb_tip.Foreground = System.Windows.Media.Brushes.Red;
@@ -296,7 +296,7 @@ namespace PhotoApp
                                 tb_tip.Text = DalmeroLang.trans("获取最新版本失败");
                                 var dIIk = new param_info()
                                 {
-                                    animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft,
+                                    animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                     visible_after_event = true,
                                     animation_dur_millsec = 1000,
                                 };
@@ -306,13 +306,13 @@ namespace PhotoApp
                         }
                     },
                     () => {
-                        if (Tool.Upgrade.App.is_start_from_photoapp)
+                        if (global::Tool.Upgrade.App.is_start_from_photoapp)
                         {
                             this.begin_do_ui(() => {
                                 tb_tip.Text = DalmeroLang.trans("当前已是最新版本");
                                 var dIIk = new param_info()
                                 {
-                                    animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft,
+                                    animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                     visible_after_event = true,
                                     animation_dur_millsec = 1000,
                                 };
@@ -324,7 +324,7 @@ namespace PhotoApp
             });
         }
 
-        void do_upgrade(Tool.Upgrade3.UpgradeTipInfo newVersion)
+        void do_upgrade(global::Tool.Upgrade3.UpgradeTipInfo newVersion)
         {
             this.begin_do_ui(() => {
                 set_version(newVersion.versionName);
@@ -345,16 +345,16 @@ namespace PhotoApp
                 tb_tip.Foreground = System.Windows.Media.Brushes.Red;
                 var dIIk = new param_info()
                 {
-                    animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft,
+                    animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                     visible_after_event = true,
                     animation_dur_millsec = 1000,
                 };
                 AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_tip, null, () => {
                     this.begin_do_ui(() => {
                         Environment.Exit(0);
-                    }, millsec: 1500);
+                    }, delayMillSec: 1500);
                 });
-            }, millsec: 100);
+            }, delayMillSec: 100);
         }
 
         void on_success()
@@ -416,7 +416,7 @@ namespace PhotoApp
             this.do_ui(() => {
                 var dIIk = new param_info()
                 {
-                    animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Hide_ToUp,
+                    animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp,
                     visible_after_event = false,
                     animation_dur_millsec = 500,
                 };
@@ -425,7 +425,7 @@ namespace PhotoApp
 
             this.do_thread_action(() => {
                 curr_readme_result = MessageBoxResult.No;
-            },millsec:500);
+            },delayMillSec:500);
         }
 
         private void Border_MouseLeftButtonDow2(object sender, MouseButtonEventArgs e)
@@ -437,7 +437,7 @@ namespace PhotoApp
             this.do_ui(() => {
                 var dIIk = new param_info()
                 {
-                    animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Hide_ToUp,
+                    animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp,
                     visible_after_event = false,
                     animation_dur_millsec = 500,
                 };
@@ -446,7 +446,7 @@ namespace PhotoApp
 
             this.do_thread_action(() => {
                 curr_readme_result = MessageBoxResult.Yes;
-            }, millsec: 500);
+            }, delayMillSec: 500);
 
             tb_tip_container.Visibility = Visibility.Collapsed;
             grid_checking.Visibility = Visibility.Visible;
@@ -454,7 +454,7 @@ namespace PhotoApp
             this.begin_do_ui(() => {
                 var dIIk = new param_info()
                 {
-                    animation_type = ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft,
+                    animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                     visible_after_event = true,
                     animation_dur_millsec = 1000,
                 };

@@ -1,4 +1,3 @@
-using device;
 using System.IO;
 using System.Windows;
 using System.Collections.Generic;
@@ -13,7 +12,7 @@ using System.Globalization;
 
 namespace System
 {
-    public static class PepeLang
+    public static class DalmeroLang
     {
         // 获取可用语言列表
         public static List<string> AvailableLanguages { get; private set; }

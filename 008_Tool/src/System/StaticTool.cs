@@ -185,12 +185,12 @@ namespace System
         {
             Action ath = new Action(() =>
             {
-                // The sleep runs even for a delay of 0. Delegate BeginInvoke runs the lambda on a
+                // The sleep runs even for a delay of 0. Task.Run runs the lambda on a
                 // thread-pool thread, so a long delay holds that thread.
                 System.Threading.Thread.Sleep(delayMillSec);
                 try { act(); } catch (Exception) { };
             });
-            ath.BeginInvoke(null, null);
+            Task.Run(ath);
         }
         /// <summary>
         /// do
@@ -202,7 +202,7 @@ namespace System
                 System.Threading.Thread.Sleep(delayMillSec);
                 try { act(); } catch (Exception) { };
             });
-            ath.BeginInvoke(null, null);
+            Task.Run(ath);
         }
         /// <summary>
         /// do
@@ -221,7 +221,7 @@ namespace System
                         try { act(); } catch (Exception) { }
                     });
                 };
-                ath.BeginInvoke(null, null);
+                Task.Run(ath);
             }
             else
             {
@@ -247,7 +247,7 @@ namespace System
                         try { act(); } catch (Exception) { }
                     });
                 };
-                ath.BeginInvoke(null, null);
+                Task.Run(ath);
             }
             else
             {
@@ -289,7 +289,7 @@ namespace System
                         try { obj.Dispatcher.Invoke(act); } catch (Exception) { }
                     }
                 };
-                ath.BeginInvoke(null, null);
+                Task.Run(ath);
             }
         }
         /// <summary>
@@ -339,7 +339,7 @@ namespace System
                         }
                     }
                 };
-                ath.BeginInvoke(null, null);
+                Task.Run(ath);
             }
         }
         /// <summary>
@@ -386,7 +386,7 @@ namespace System
                         }
                     }
                 };
-                ath.BeginInvoke(null, null);
+                Task.Run(ath);
             }
         }
         /// <summary>
@@ -435,7 +435,7 @@ namespace System
                         }
                     }
                 };
-                ath.BeginInvoke(null, null);
+                Task.Run(ath);
             }
         }
         #endregion ui
@@ -674,8 +674,8 @@ namespace System
             PropertyInfo[] propertyInfos = classType.GetProperties();
             string rtn = "";
 
-            // pvs starts empty. The Select only fixes its element type.
-            var pvs = new List<string>().Select((a)=> new d<string, string>("","")).ToList();
+            // pvs starts empty. The Select only fixes its element type (an anonymous pname/pvalue pair).
+            var pvs = new List<string>().Select((a)=> new { pname = "", pvalue = "" }).ToList();
            foreach(PropertyInfo p in propertyInfos) 
            {
                 String pname = p.Name;
@@ -683,7 +683,7 @@ namespace System
                 object pvalue = v == null ? "" : v.ToString();
                 string msg = string.Format("{0}: {1}{2}", pname, pvalue, Environment.NewLine);
                 rtn += msg;
-                pvs.Add( new d<string, string>(pname, pvalue.ToString() ) );
+                pvs.Add( new { pname = pname, pvalue = pvalue.ToString() } );
            }
            // Non-blank values sort first, then longer values before shorter, then alphabetically.
            // Blank values go last.

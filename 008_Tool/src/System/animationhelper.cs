@@ -1,4 +1,6 @@
 using Newtonsoft.Json.Linq;
+using PhotoApp.Enums;
+using PhotoApp.Models;
 using Shazzam.Shaders;
 using System;
 using System.Collections.Generic;
@@ -51,12 +53,12 @@ namespace System
         {
 
 
-            if (!pinfo.visible_after_event)
+            if (pinfo.visible_after_event == false)
             {
                 uc_new_container.Visibility = System.Windows.Visibility.Hidden;
 
             }
-            else if (pinfo.visible_after_event)
+            else if (pinfo.visible_after_event == true)
             {
                 return;
             }
@@ -103,11 +105,11 @@ namespace System
             // the storyboard.
             sbd.Completed += delegate (object sender, EventArgs e)
             {
-                if (!pinfo.visible_after_event)
+                if (pinfo.visible_after_event == false)
                 {
                     uc_new_container.Visibility = System.Windows.Visibility.Hidden;
                 }
-                else if (pinfo.visible_after_event)
+                else if (pinfo.visible_after_event == true)
                 {
 
                     uc_new_container.Visibility = System.Windows.Visibility.Visible;
@@ -1217,7 +1219,7 @@ namespace System
             #endregion
 
             #region 自定义鼠标动画
-            else if (task_animation == ShaderEffectType.Evtanor_MirrorAngle_Show_FromUp)
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Show_FromUp)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1233,7 +1235,7 @@ namespace System
 
                 }); uc_new.BeginAnimation(Shazzam.Shaders.MirrorAngleEffect.RelativeHeightProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_MirrorAngle_Hide_ToUp)
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Hide_ToUp)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1249,7 +1251,7 @@ namespace System
 
                 }); uc_new.BeginAnimation(Shazzam.Shaders.MirrorAngleEffect.RelativeHeightProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_MultiInputShift_Show_Fade)
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Show_Fade)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1270,7 +1272,7 @@ namespace System
 
                 }); uc_new.BeginAnimation(Shazzam.Shaders.MultiInput_ShiftEffect.RatioProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_MultiInputShift_Hide_Fade)
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Hide_Fade)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1289,7 +1291,7 @@ namespace System
 
                 }); uc_new.BeginAnimation(Shazzam.Shaders.MultiInput_ShiftEffect.RatioProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Fade_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Show)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1311,7 +1313,7 @@ namespace System
 
                 }); uc_new.BeginAnimation(Shazzam.Shaders.Transition_FadeEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Fade_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Hide)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1331,7 +1333,7 @@ namespace System
 
                 }); uc_new.BeginAnimation(Shazzam.Shaders.Transition_FadeEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromUp)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1359,7 +1361,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Hide_ToUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1385,7 +1387,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1411,7 +1413,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Hide_ToLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToLeft)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1437,7 +1439,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_MostBright_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Show)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1457,7 +1459,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_MostBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_MostBright_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Hide)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1477,7 +1479,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_MostBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_RadialBlur_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Show)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1497,7 +1499,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RadialBlurEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_RadialBlur_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Hide)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1517,7 +1519,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RadialBlurEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Ripple_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Show)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1537,7 +1539,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RippleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Ripple_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Hide)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1557,7 +1559,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RippleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Saturate_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Show)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1577,7 +1579,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SaturateEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Saturate_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Hide)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1597,7 +1599,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SaturateEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromRight)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1621,7 +1623,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToRight)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1642,7 +1644,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1663,7 +1665,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToLeft)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1684,7 +1686,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromBottom)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1705,7 +1707,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToBottom)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1726,7 +1728,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToUp)
             {
                 // Hide_ToUp and Show_FromUp share SlideAmount (0, -1) and differ only in the
                 // direction of Progress.
@@ -1749,7 +1751,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromUp)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1770,7 +1772,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_PixelateIn_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Show)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -1787,7 +1789,7 @@ namespace System
                 });
                 uc_new.BeginAnimation(Shazzam.Shaders.PixelateInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Evtanor_PixelateIn_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Hide)
             {
                 if (!type_effect_dict.ContainsKey(key))
                 {
@@ -2525,43 +2527,43 @@ namespace System
             #endregion
 
             #region 自定义鼠标动画
-            else if (task_animation == ShaderEffectType.Evtanor_MirrorAngle_Show_FromUp)
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Show_FromUp)
             {
                 effect = new Shazzam.Shaders.MirrorAngleEffect();
             }
-            else if (task_animation == ShaderEffectType.Evtanor_MirrorAngle_Hide_ToUp)
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Hide_ToUp)
             {
                 effect = new Shazzam.Shaders.MirrorAngleEffect();
             }
-            else if (task_animation == ShaderEffectType.Evtanor_MultiInputShift_Show_Fade)
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Show_Fade)
             {
                 effect = new Shazzam.Shaders.MultiInput_ShiftEffect()
                 {
                     Texture1 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_MultiInputShift_Hide_Fade)
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Hide_Fade)
             {
                 effect = new Shazzam.Shaders.MultiInput_ShiftEffect()
                 {
                     Texture1 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Fade_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Show)
             {
                 effect = new Shazzam.Shaders.Transition_FadeEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Fade_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Hide)
             {
                 effect = new Shazzam.Shaders.Transition_FadeEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromUp)
             {
                 effect = new Shazzam.Shaders.Transition_LineRevealEffect()
                 {
@@ -2574,7 +2576,7 @@ namespace System
 
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Hide_ToUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp)
             {
                 effect = new Shazzam.Shaders.Transition_LineRevealEffect()
                 {
@@ -2587,7 +2589,7 @@ namespace System
 
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Show_FromLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft)
             {
                 effect = new Shazzam.Shaders.Transition_LineRevealEffect()
                 {
@@ -2600,7 +2602,7 @@ namespace System
 
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_LineReveal_Hide_ToLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToLeft)
             {
                 effect = new Shazzam.Shaders.Transition_LineRevealEffect()
                 {
@@ -2613,63 +2615,63 @@ namespace System
 
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_MostBright_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Show)
             {
                 effect = new Shazzam.Shaders.Transition_MostBrightEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_MostBright_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Hide)
             {
                 effect = new Shazzam.Shaders.Transition_MostBrightEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_RadialBlur_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Show)
             {
                 effect = new Shazzam.Shaders.Transition_RadialBlurEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_RadialBlur_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Hide)
             {
                 effect = new Shazzam.Shaders.Transition_RadialBlurEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Ripple_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Show)
             {
                 effect = new Shazzam.Shaders.Transition_RippleEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Ripple_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Hide)
             {
                 effect = new Shazzam.Shaders.Transition_RippleEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Saturate_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Show)
             {
                 effect = new Shazzam.Shaders.Transition_SaturateEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_Saturate_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Hide)
             {
                 effect = new Shazzam.Shaders.Transition_SaturateEffect()
                 {
                     Texture2 = new VisualBrush(uc_old),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromRight)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2677,7 +2679,7 @@ namespace System
                     SlideAmount = new Point(1, 0),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToRight)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2685,7 +2687,7 @@ namespace System
                     SlideAmount = new Point(1, 0),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2693,7 +2695,7 @@ namespace System
                     SlideAmount = new Point(-1, 0),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToLeft)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToLeft)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2701,7 +2703,7 @@ namespace System
                     SlideAmount = new Point(-1, 0),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromBottom)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2709,7 +2711,7 @@ namespace System
                     SlideAmount = new Point(0, 1),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToBottom)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2717,7 +2719,7 @@ namespace System
                     SlideAmount = new Point(0, 1),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Hide_ToUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToUp)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2725,7 +2727,7 @@ namespace System
                     SlideAmount = new Point(0, -1),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_Transition_SlideIn_Show_FromUp)
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromUp)
             {
                 effect = new Shazzam.Shaders.Transition_SlideInEffect()
                 {
@@ -2733,11 +2735,11 @@ namespace System
                     SlideAmount = new Point(0, -1),
                 };
             }
-            else if (task_animation == ShaderEffectType.Evtanor_PixelateIn_Show)
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Show)
             {
                 effect = new Shazzam.Shaders.PixelateInEffect();
             }
-            else if (task_animation == ShaderEffectType.Evtanor_PixelateIn_Hide)
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Hide)
             {
                 effect = new Shazzam.Shaders.PixelateInEffect();
             }

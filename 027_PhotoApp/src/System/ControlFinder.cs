@@ -5,10 +5,10 @@ using System.Windows.Controls;
 
 namespace System
 {
-    class ControlFinder
+    static class ControlFinder
     {
         // 递归查找所有指定类型的子控件的辅助方法
-        public static List<T> FindAllChildrenOfType<T>(DependencyObject parent) where T : DependencyObject
+        public static List<T> FindAllChildrenOfType<T>(this DependencyObject parent) where T : DependencyObject
         {
             // Depth-first walk of the visual tree. Parent comes before its descendants and is
             // included if it is T. A GroupBox with no visual children is searched through its

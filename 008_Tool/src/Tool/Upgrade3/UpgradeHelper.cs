@@ -142,8 +142,8 @@ namespace Tool.Upgrade3
 
                 url_getversion = cfgpath;
 
-                //先获取版本
-                var assemblyName = AssemblyName.GetAssemblyName(appFile);
+                //先获取版本 (on .NET 8 PhotoApp.exe is the launcher; the assembly with the version is PhotoApp.dll)
+                var assemblyName = AssemblyName.GetAssemblyName(Path.ChangeExtension(appFile, ".dll"));
                 Version version = assemblyName.Version;
                 int[] version_arr = { version.Major, version.Minor, version.Build, version.Revision };
                 var version_curr = String.Join(".", version_arr);
@@ -225,7 +225,7 @@ namespace Tool.Upgrade3
                             download_count = task_hash_download_fromserver.Count;
                             megabytes = task_hash_download_fromserver.Sum(a => a.FileSize) / (1024.0 * 1024);
                             var download_size = megabytes.ToString("F2");
-                            download_size_tip_str = PepeLang.trans_fmt("( {0} 个更新文件，大小 {1}M）", download_count, download_size);
+                            download_size_tip_str = DalmeroLang.trans_fmt("( {0} 个更新文件，大小 {1}M）", download_count, download_size);
                             Loger.info(HELP_WORD, ("计划下载文件：" + string.Join(",", task_hash_download_fromserver.Select(b => b.FilePath))));
 
                             update_lst_download_filecount = download_count;
@@ -298,7 +298,7 @@ namespace Tool.Upgrade3
                     {
                         upgrade_pct = 15.0;
                         action_upgrade_pct_ok(upgrade_pct, "");
-                        var copy_dir = appDir.TrimEnd('\\') + "-" + PepeLang.trans("备份") + "-" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                        var copy_dir = appDir.TrimEnd('\\') + "-" + DalmeroLang.trans("备份") + "-" + DateTime.Now.ToString("yyyyMMddHHmmss");
                         Loger.info(HELP_WORD, ("准备备份旧版软件目录：" + appDir + "到" + copy_dir));
                         ok = true;
                         if (Directory.Exists(copy_dir))

@@ -259,7 +259,7 @@ namespace Tool.Ani
 
         public void StartCounter(object obj)
         {
-            
+            StartCounter(obj as LoadingPInfo);
         }
     }
     public class LoadingPInfo

@@ -86,15 +86,4 @@ namespace msg.tool
         public event Action<string> MessageReceived;
     }
 
-    public class TipMsgDetail
-    {
-        public int MsgType { get; set; }
-        public int MsgResultType { get; set; }
-        public string Msg { get; set; }
-        public string DownloadUrl { get; set; }
-        public int DownloadAllErrorCount { get; set; }
-        public int DownloadCountDone { get; set; }
-        public int DownloadCountAll { get; set; }
-        public int DownloadSecAll { get; set; }
-    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Drawing;
 using System.Threading;
@@ -51,7 +52,7 @@ namespace PhotoApp.UC
             Top /= (bmp_tmp.VerticalResolution / 96.0);
             bmp_tmp.Dispose();
 
-            new Action(check_heatbeat).BeginInvoke(null, null);
+            Task.Run(new Action(check_heatbeat));
         }
 
         private void check_heatbeat()
@@ -95,7 +96,7 @@ namespace PhotoApp.UC
                 _messageService.StartListening();
 
                 //进度条加载控制
-                new Action(start_video_timer).BeginInvoke(null, null);
+                Task.Run(new Action(start_video_timer));
             }
             catch (Exception)
             {

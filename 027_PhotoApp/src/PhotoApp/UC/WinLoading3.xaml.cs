@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.InteropServices;
@@ -10,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
+using msg.tool;
 
 namespace PhotoApp.UC
 {
@@ -48,8 +50,8 @@ namespace PhotoApp.UC
             InitializeComponent();
 
             //手动刷新文字翻译
-            System.PepeLang.trans(bdroot);
-            System.PepeLang.trans(tb_nice);
+            System.DalmeroLang.trans(bdroot);
+            System.DalmeroLang.trans(tb_nice);
 
             //隐藏错误消息
             cvmsgdetail.Visibility = Visibility.Hidden;
@@ -81,7 +83,7 @@ namespace PhotoApp.UC
             stf.ScaleX = d;
             stf.ScaleY = d;
 
-            new Action(check_heatbeat).BeginInvoke(null, null);
+            Task.Run(new Action(check_heatbeat));
 
             // The detail panel was set Hidden above, so this toggle makes it visible at startup;
             // the order of the two matters.
@@ -131,7 +133,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                new Action(
+                Task.Run(new Action(
                     () =>
                     {
                         // The 200 ms wait gives layout time to measure the track before its
@@ -150,9 +152,9 @@ namespace PhotoApp.UC
                         _messageService.MessageReceived += OnMessageReceived;
                         _messageService.StartListening();
 
-                        new Action(start_video_timer).BeginInvoke(null, null);
+                        Task.Run(new Action(start_video_timer));
                     }
-                    ).BeginInvoke(null, null);
+                    ));
             }
             catch (Exception)
             {
@@ -267,7 +269,7 @@ namespace PhotoApp.UC
                 // Completed is attached only once because the loop breaks here.
                 if (pct_done_all >= 1)
                 {
-                    new Action(
+                    Task.Run(new Action(
                         () =>
                         {
                             this.Dispatcher.Invoke(new Action(
@@ -278,7 +280,7 @@ namespace PhotoApp.UC
                                     sb.Begin();
                                 }));
                         }
-                        ).BeginInvoke(null, null);
+                        ));
                     break;
                 }
                 System.Threading.Thread.Sleep(intervalms);
@@ -291,7 +293,7 @@ namespace PhotoApp.UC
         /// </summary>
         private void Sb_Completed(object sender, EventArgs e)
         {
-            new Action(
+            Task.Run(new Action(
                 () =>
                 {
                     System.Threading.Thread.Sleep(2000);
@@ -304,7 +306,7 @@ namespace PhotoApp.UC
 
                     Environment.Exit(0);
                 }
-                ).BeginInvoke(null, null);
+                ));
         }
 
         /// <summary>
@@ -354,7 +356,7 @@ namespace PhotoApp.UC
                 //直接通知
                 var lan = d.Msg;
 
-                System.PepeLang.ChangeLanguage(lan);
+                System.DalmeroLang.ChangeLanguage(lan);
             }
             catch (Exception)
             {
@@ -369,16 +371,16 @@ namespace PhotoApp.UC
         private void set_msg_detail(TipMsgDetail d)
         {
             //多语言刷新时要检测
-            var curr_lan = System.PepeLang.LoadDefaultLan();
+            var curr_lan = System.DalmeroLang.LoadDefaultLan();
             // Re-translates the fixed texts only when the language differs from the last one seen,
             // not on every message.
             if (lanLast != curr_lan)
             {
                 lanLast = curr_lan;
                 //多语言刷新
-                System.PepeLang.reset_lan();
-                System.PepeLang.trans(bdroot);
-                System.PepeLang.trans(tb_nice);
+                System.DalmeroLang.reset_lan();
+                System.DalmeroLang.trans(bdroot);
+                System.DalmeroLang.trans(tb_nice);
             }
 
             //0-文本 1-下载
@@ -416,18 +418,18 @@ namespace PhotoApp.UC
                     this.tb_msg_detail3.Visibility = Visibility.Hidden;
                     this.tb_msg_detail2.Visibility = Visibility.Visible;
                     tb_down_url_2.Text = d.DownloadUrl;
-                    tb_down_count_2.Text = System.PepeLang.trans_fmt("下载文件数 {0} / {1}", d.DownloadCountDone, d.DownloadCountAll);
+                    tb_down_count_2.Text = System.DalmeroLang.trans_fmt("下载文件数 {0} / {1}", d.DownloadCountDone, d.DownloadCountAll);
 
                     if (!string.IsNullOrWhiteSpace(downloadAllUseTime))
                     {
-                        tb_down_usetime_2.Text = System.PepeLang.trans_fmt("已用时 {0}", downloadAllUseTime) + " ";
+                        tb_down_usetime_2.Text = System.DalmeroLang.trans_fmt("已用时 {0}", downloadAllUseTime) + " ";
                     }
                     else
                     {
                         tb_down_usetime_2.Text = "";
                     }
 
-                    tb_down_error_2.Text = System.PepeLang.trans_fmt("下载失败 {0} 个文件，网络较差或文件错误", d.DownloadAllErrorCount);
+                    tb_down_error_2.Text = System.DalmeroLang.trans_fmt("下载失败 {0} 个文件，网络较差或文件错误", d.DownloadAllErrorCount);
                 }
                 else
                 {
@@ -436,11 +438,11 @@ namespace PhotoApp.UC
                     this.tb_msg_detail3.Visibility = Visibility.Hidden;
                     this.tb_msg_detail1.Visibility = Visibility.Visible;
                     tb_down_url_1.Text = d.DownloadUrl;
-                    tb_down_count_1.Text = System.PepeLang.trans_fmt("下载文件数 {0} / {1}", d.DownloadCountDone, d.DownloadCountAll);
+                    tb_down_count_1.Text = System.DalmeroLang.trans_fmt("下载文件数 {0} / {1}", d.DownloadCountDone, d.DownloadCountAll);
 
                     if (!string.IsNullOrWhiteSpace(downloadAllUseTime))
                     {
-                        tb_down_usetime_1.Text = System.PepeLang.trans_fmt("已用时 {0}", downloadAllUseTime) + " ";
+                        tb_down_usetime_1.Text = System.DalmeroLang.trans_fmt("已用时 {0}", downloadAllUseTime) + " ";
                     }
                     else
                     {
@@ -457,7 +459,7 @@ namespace PhotoApp.UC
         {
             if (downloadSecAll < 60)
             {
-                return downloadSecAll + " " + System.PepeLang.trans("秒");
+                return downloadSecAll + " " + System.DalmeroLang.trans("秒");
             }
 
             var min = downloadSecAll / 60;
@@ -465,10 +467,10 @@ namespace PhotoApp.UC
 
             if (sec == 0)
             {
-                return min + " " + System.PepeLang.trans("分钟");
+                return min + " " + System.DalmeroLang.trans("分钟");
             }
 
-            return min + " " + System.PepeLang.trans("分钟") + " " + sec + " " + System.PepeLang.trans("秒");
+            return min + " " + System.DalmeroLang.trans("分钟") + " " + sec + " " + System.DalmeroLang.trans("秒");
         }
 
         /// <summary>
@@ -482,12 +484,12 @@ namespace PhotoApp.UC
             {
                 try
                 {
-                    new Action(
+                    Task.Run(new Action(
                     () =>
                     {
                         ShellExecute(IntPtr.Zero, "open", url, null, null, 1);
                     }
-                    ).BeginInvoke(null, null);
+                    ));
                 }
                 catch (Exception)
                 {

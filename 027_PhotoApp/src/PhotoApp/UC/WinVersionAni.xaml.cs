@@ -48,10 +48,10 @@ namespace PhotoApp.UC
                 this.Topmost = true;
                 Show();
                 
-                // Delegate BeginInvoke runs this on a pool thread. The 100 ms wait lets the window
+                // Task.Run runs this on a pool thread. The 100 ms wait lets the window
                 // appear before the animation starts, and the storyboard must go back through the
                 // Dispatcher because it touches UI elements.
-                new Action(()=>{
+                Task.Run(new Action(()=>{
                     Thread.Sleep(100); 
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -67,7 +67,7 @@ namespace PhotoApp.UC
                         catch(Exception)
                         {}
                     }));
-                }).BeginInvoke(null, null);
+                }));
                 
                 // Ends the whole process 2.5 s after construction whatever the animation state.
                 // With 0.1 s delay plus 0.4 s animation, the notice rests about 2 s.

@@ -15,7 +15,7 @@ namespace msg.tool
         // 收到消息时触发
         public event Action<string> MessageReceived;
 
-        public PipeMessageService(string pipeName = "pipe-dalmero-tip-msg")
+        public PipeMessageService(string pipeName = "pipe-pepe-tip-msg")
         {
             _pipeName = pipeName;
         }
@@ -64,7 +64,7 @@ namespace msg.tool
         }
 
         // 静态发送方法
-        public static async Task SendMessage(string message, string pipeName = "pipe-dalmero-tip-msg")
+        public static async Task SendMessage(string message, string pipeName = "pipe-pepe-tip-msg")
         {
             try
             {
