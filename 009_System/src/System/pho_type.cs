@@ -29,5 +29,6 @@ namespace System
         videolayerscustomize = 9,
         Size3P = 10,
         idx_p1_1_8_a4_bigpic = 11,
+        merge = 12,
 	}
 }

@@ -1034,6 +1034,9 @@ namespace System
         public bool go_page { get; set; }
         public int cut_area_unit_multi_count_x { get; set; }
         public int cut_area_unit_multi_count_y { get; set; }
+        public int mul_pho_count { get; set; }
+        /// <summary>A sound group's pages (items of the "sound_grp" type).</summary>
+        public List<PSolu> sound_grp_items { get; set; }
 
         /// <summary>The element built for this item; not saved and not cloned.</summary>
         [field: NonSerialized]
