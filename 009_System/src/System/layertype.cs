@@ -66,5 +66,7 @@ namespace System
         save_child_fe = 904,
         input_vectorlib_onlyinsert = 905,
         re_ele_input_no_imgbase = 906,
+        counter_download_release = 907,
+        BUTTON = 908,
     }
 }

@@ -9,6 +9,8 @@ namespace Lib.Model
 		public Dictionary<string, string> uicode_followcodes_locsize = new Dictionary<string, string>();
 		public Dictionary<string, string> uicode_followcodes_size = new Dictionary<string, string>();
 		public List<string> DesignUiCodes = new List<string>();
+		/// <summary>Per group uid, the template size-type slots.</summary>
+		public Dictionary<string, List<int>> list_tmplate_size_type_dic = new Dictionary<string, List<int>>();
 		public void AddToCanDesign(System.uiitem_base itm)
 		{
 			// The public list can be set to null from outside, so it is recreated before adding.
