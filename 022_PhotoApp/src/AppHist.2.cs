@@ -154,7 +154,7 @@ namespace PhotoApp
                 // view is in place.
                 UI_INST.do_events(new do_event_info
                 {
-                    do_event = eventtype.local_action,
+                    do_event = eventtype.event_ext,
                     do_event_delay = 1500,
                     do_event_param = new param_info { target_uicode = "hist-lst" },
                     event_ext_name = "reload_hist_data",
@@ -292,7 +292,7 @@ namespace PhotoApp
 
                 // Every image item whose uicode is listed becomes a video layer. A uicode listed
                 // more than once has the same effect as listing it once.
-                foreach (var item in imgitems.Where(a => uicodes_to_replace.Contains(a.uicode))) item.layer_type = layertype.video;
+                foreach (var item in imgitems.Where(a => uicodes_to_replace.Contains(a.uicode))) item.layer_type = layertype.Media;
             }
             catch (Exception ex)
             {
@@ -326,10 +326,10 @@ namespace PhotoApp
                     {
                         events = new List<do_event_info>
                         {
-                            new do_event_info{ do_event = eventtype.block_touch, is_asyn=false, do_event_param= new param_info{  target_uicode = "page_epho" } },
+                            new do_event_info{ do_event = eventtype.enable_click_false, is_asyn=false, do_event_param= new param_info{  target_uicode = "page_epho" } },
                             new do_event_info //标签页动画显示
                             {
-                                do_event= eventtype.local_action, do_event_delay = 0, do_event_param= new param_info{ animation_dur_millsec= 801, visible_after_event = true, target_uicode="page_epho", val= "animation_slide_fade_show_from_bottom"  },
+                                do_event= eventtype.event_ext, do_event_delay = 0, do_event_param= new param_info{ animation_dur_millsec= 801, visible_after_event = true, target_uicode="page_epho", val= "animation_slide_fade_show_from_bottom"  },
                                 event_ext_name = "animation_local"
                             }
                         }

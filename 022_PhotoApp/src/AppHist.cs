@@ -225,10 +225,10 @@ namespace PhotoApp
 
                 if (!start_from_host)
                 {
-                    // Standalone only: winloc is cleared on the UI about 500 ms later.
+                    // Standalone only: about 500 ms later the window is placed on the configured history screen.
                     StaticTool.begin_do_ui(this, () =>
                     {
-                        mainwin2.winloc = false;
+                        mainwin2.set_winloc(false);
 
                     }, 500);
                 }
@@ -248,7 +248,7 @@ namespace PhotoApp
 
                 // Reloads the "hist-lst" data after a 200 ms delay.
                 UI_INST.do_events(new List<do_event_info>() {
-                    new do_event_info(){ do_event=eventtype.do_statistic,
+                    new do_event_info(){ do_event=eventtype.event_ext,
                         do_event_delay=200,
                         do_event_param=new param_info()
                         {
@@ -328,6 +328,16 @@ namespace PhotoApp
 
 
 
+
+
+                //测试代码
+                if (System.Diagnostics.Debugger.IsAttached)
+                {
+                    StaticTool.do_ui(Application.Current, () =>
+                    {
+                        goto_dev_mode();
+                    }, 2000);
+                }
 
 
                 base.OnStartup(e);
@@ -415,7 +425,7 @@ namespace PhotoApp
 
                 foreach (uiitem_base imgitem in imgitems.Where(a=> uicodes_to_replace.Contains(a.uicode)))
                 {
-                   imgitem.layer_type = layertype.img_gif_allow;
+                   imgitem.layer_type = layertype.Gif;
                 }
 
 
@@ -459,12 +469,12 @@ namespace PhotoApp
                 UI_INST.do_events(new List<condition_event_info>() { new condition_event_info()
                 {   events=new List<do_event_info>(){new do_event_info()
                 {
-                    do_event=eventtype.set_visible,
+                    do_event=eventtype.visible,
                     is_asyn=false,
                     do_event_param=new param_info(){ target_uicode="page_epho"},
                 },new do_event_info()
                                     {
-                                        do_event=eventtype.do_statistic,
+                                        do_event=eventtype.event_ext,
                                         do_event_delay=0,
                                         do_event_param=new param_info()
                                         {

@@ -1,12 +1,5 @@
-using DRAVOVIA.Windows.Layout;
-using DRAVOVIA.Windows;
-using DRAVOVIA;
 using System;
-using Lib.Model.Jsonser;
-using Lib.CfgSet;
 using System.Windows.Controls;
-using Lib.Ui.Controls;
-using DRAVOVIA.Json;
 
 
 namespace PhotoApp

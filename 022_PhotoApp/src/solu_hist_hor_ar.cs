@@ -41,7 +41,7 @@ namespace PhotoApp
                 width = 1920,
                 height = 1080,
                 fit_to_screen_scl = true,
-                solution_type = UISoluType.接待方案
+                solution_type = UISoluType.Customer
             };
             rootItem.ele_childs = new List<uiitem_base>();
             #endregion
@@ -70,7 +70,7 @@ namespace PhotoApp
             {
                 id = "5e581220-86fc-45ad-ade6-12f9176fbfe1",
                 uicode = "pure-mask-loading-copy",
-                layer_type = layertype.文本层,
+                layer_type = layertype.Text,
                 stretch=Stretch.Fill,
                 width = 1920,
                 height = 1080,
@@ -85,7 +85,7 @@ namespace PhotoApp
             {
                 id = "fea5e116-b529-42c3-9e67-a75c5d5cd233",
                 uicode = "pho_bg_hist",
-                layer_type = layertype.图片层,
+                layer_type = layertype.Img,
                 stretch = Stretch.UniformToFill,
                 width = 1920,
                 height = 1080,
@@ -130,12 +130,12 @@ namespace PhotoApp
                 id = "fa3baea0-c20c-42f5-a309-88cc2c5c05c7",
                 uicode = "img-title-hist",
                 uiname = "顶部title图片",
-                layer_type = layertype.图片层,
+                layer_type = layertype.Img,
                 width = 356,
                 height = 128,
                 left = 814,
                 top = 48,
-                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐
+                bitmap_caling_mode = bitmap_caling_mode.Unspecified
             });
             #endregion
             #region logo
@@ -145,12 +145,12 @@ namespace PhotoApp
                 uicode = "img-lg-waiting-copy",
                 uiname = "logo",
                 visible = false,
-                layer_type = layertype.图片层,
+                layer_type = layertype.Img,
                 width = 250,
                 height = 63,
                 left = 57,
                 top = 81,
-                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                 file_path = "solu_assets\\common\\dalmero-hor.png"
             });
             #endregion
@@ -164,7 +164,7 @@ namespace PhotoApp
                 uicode = "img_btn_home_hist",
                 uiname = "返回主页",
                 visible = true,
-                layer_type = layertype.图片层,
+                layer_type = layertype.Img,
                 width = 76,
                 height = 76,
                 left = 650,
@@ -187,7 +187,7 @@ namespace PhotoApp
                                                 new do_event_info(){
                                                     // event 89 with page_epho_close is the only step
                                                     // that closes the page here.
-                                                    do_event=89,
+                                                    do_event=(eventtype)89,
                                                     event_ext_name= "page_epho_close",
                                                 }
                                             }
@@ -210,7 +210,7 @@ namespace PhotoApp
                 height = 63,
                 left = 197,
                 top = 213,
-                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                 ele_childs = new List<uiitem_base>()
             });
             #region 按钮-正在生成
@@ -225,7 +225,7 @@ namespace PhotoApp
                 uiname = "按钮-正在生成",
                 width = 180,
                 height = 63,
-                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                 ele_childs = new List<uiitem_base>(){
                     new uiitem_base{
                         // The unselected look starts hidden, while the selected look below starts
@@ -237,7 +237,7 @@ namespace PhotoApp
                         visible=false,
                         width = 180,
                         height = 63,
-                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                         ele_childs = new List<uiitem_base>(){
                             new uiitem_base{
                                 // The colour strings appear to be "a,r,g,b". Here 128 gives a
@@ -246,7 +246,7 @@ namespace PhotoApp
                                 id = "dddbcd84-7faa-49da-b127-77e063d1d7a0",
                                 uicode = "5e67db35-6a00-417f-998b-e89af85e3219",
                                 uiname = "底背景",
-                                layer_type = layertype.文本层,
+                                layer_type = layertype.Text,
                                 width = 180,
                                 height = 63,
                                 corner = 30,
@@ -254,14 +254,14 @@ namespace PhotoApp
                                 corner_topRight =30,
                                 corner_bottomRight =30,
                                 corner_bottomLeft =30,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 bg_color = "128,0,0,0"
                             },
                             new uiitem_base{
                                 id ="fdb95c49-0985-4e4d-81b8-bbd1fcbb788a",
                                 uicode ="7f34a114-4669-410b-90de-1ebfcb09b12a",
                                 uiname ="圆点",
-                                layer_type =layertype.文本层,
+                                layer_type =layertype.Text,
                                 width =25,
                                 height =25,
                                 left =14,
@@ -271,7 +271,7 @@ namespace PhotoApp
                                 corner_topRight =12,
                                 corner_bottomRight =12,
                                 corner_bottomLeft =12,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 border_thickness="2",
                                 border_color="100,255,255,255"
                             },
@@ -279,12 +279,12 @@ namespace PhotoApp
                                 id = "8d415318-632e-4da7-a496-e11aef6d8c4e",
                                 uicode= "b439e2f6-810b-4e57-8fcf-7d4d6afa44a9",
                                 uiname= "文字",
-                                layer_type=   layertype.静态文本,
+                                layer_type=   layertype.Text,
                                 width= 113,
                                 height= 41,
                                 left= 50,
                                 top= 9,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 text_color= "100,255,255,255",
                                 text= "生成中"
                             },
@@ -292,10 +292,10 @@ namespace PhotoApp
                                 id = "2afb91c7-3a9a-49ee-842e-f6613aa4ce7d",
                                 uicode= "d41dae3d-8bbb-4991-8877-4dea43a95176",
                                 uiname= "操作层",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 180,
                                 height= 63,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 bg_color= "1,0,0,0",
                                 events_after_click = new List<condition_event_info>()
                                 { new condition_event_info(){
@@ -303,7 +303,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "9e91d065-0753-4995-a27e-4577c4baa017",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="ebf456e2-bb90-4036-a3bf-c86e8b701f1a",
                                                 animation_type = ShaderEffectType.FastHide,
@@ -313,7 +313,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "ecb9cbdd-78df-4643-9fb6-70c5e421e894",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="fb2b3536-b860-412f-bc89-d5f822adcfb1",
                                                 animation_type = ShaderEffectType.FastShow,
@@ -324,7 +324,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "8a65b515-31f8-408b-8b01-8c9bc4694b51",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="0f0c4a82-0d99-4363-b914-ba5d3d018093",
                                                 animation_dur_millsec =1000,
@@ -336,7 +336,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "73bfd026-324f-4228-a12c-21cc0964605e",
-                                            do_event = 61,
+                                            do_event = (eventtype)61,
                                             is_asyn = false,
                                             do_event_param = new param_info{
                                                 id ="2b13f0d5-6e3e-44ce-9905-3c696abe9450",
@@ -346,7 +346,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "c40d02a0-fcae-4665-93ac-8d04afe63a31",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="464718d5-5ae5-4c2b-ab17-7f6f72b22c44",
                                                 target_uicode = "hist-lst",
@@ -364,13 +364,13 @@ namespace PhotoApp
                         uiname = "选中",
                         width = 180,
                         height = 63,
-                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                         ele_childs = new List<uiitem_base>(){
                             new uiitem_base{
                                 id = "22e5309d-1e9d-43bb-bbc6-c5176fcfca23",
                                 uicode = "d220c394-6776-4fc7-be0f-64dffb66160d",
                                 uiname = "底背景",
-                                layer_type = layertype.文本层,
+                                layer_type = layertype.Text,
                                 width = 180,
                                 height = 63,
                                 corner = 30,
@@ -378,7 +378,7 @@ namespace PhotoApp
                                 corner_topRight =30,
                                 corner_bottomRight =30,
                                 corner_bottomLeft =30,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 bg_color ="128,0,0,0",
                             },
                             new uiitem_base{
@@ -389,13 +389,13 @@ namespace PhotoApp
                                 height=25,
                                 left=14,
                                 top=17,
-                                bitmap_caling_mode=bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                 ele_childs=new List<uiitem_base>(){
                                     new uiitem_base{
                                         id = "af9da4ca-7db5-4076-83c1-7f5fa6008400",
                                         uicode ="569630fb-e20e-48b5-978d-1385bc299d92",
                                         uiname ="圆点",
-                                        layer_type =layertype.文本层,
+                                        layer_type =layertype.Text,
                                         width =25,
                                         height =25,
                                         corner =12,
@@ -403,7 +403,7 @@ namespace PhotoApp
                                         corner_topRight =12,
                                         corner_bottomRight =12,
                                         corner_bottomLeft =12,
-                                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         border_thickness="2",
                                         border_color="255,255,255,255"
                                     },
@@ -411,7 +411,7 @@ namespace PhotoApp
                                         id = "b9705ca9-3246-417f-8241-e281617f3daa",
                                         uicode ="f7c43b62-170b-4620-afdb-5d18fd58627a",
                                         uiname ="圆点",
-                                        layer_type =layertype.文本层,
+                                        layer_type =layertype.Text,
                                         width =17,
                                         height =17,
                                         left =4,
@@ -421,7 +421,7 @@ namespace PhotoApp
                                         corner_topRight =12,
                                         corner_bottomRight =12,
                                         corner_bottomLeft =12,
-                                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         border_thickness="0",
                                         bg_color="255,255,255,255"
                                     }
@@ -431,12 +431,12 @@ namespace PhotoApp
                                 id = "a224db51-b1d8-46b9-aec0-a301d53cd933",
                                 uicode= "def8e375-93eb-48f7-a7dd-14d1867675ff",
                                 uiname= "文字",
-                                layer_type=   layertype.静态文本,
+                                layer_type=   layertype.Text,
                                 width= 113,
                                 height= 41,
                                 left= 50,
                                 top= 9,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 text_color= "255,255,255,255",
                                 text= "生成中"
                             },
@@ -444,10 +444,10 @@ namespace PhotoApp
                                 id = "ef6aac0c-4fc9-4045-9a8f-e0f118c36550",
                                 uicode= "bd35a923-c9b5-4f32-a313-74efb9e78427",
                                 uiname= "操作层",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 180,
                                 height= 63,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 bg_color= "1,0,0,0",
                                 events_after_click = new List<condition_event_info>
                                 { new condition_event_info(){
@@ -455,7 +455,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "2bdb765c-fca9-4339-9f79-daf1dabee16d",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="0cf39ec4-5a26-4ed3-975b-8b8af4131544",
                                                 animation_type = ShaderEffectType.FastShow,
@@ -465,7 +465,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "b5cb1a0c-b286-4f42-93d0-277f86b00b22",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="09d53c01-5707-404e-9950-18182adec482",
                                                 animation_type = ShaderEffectType.FastHide,
@@ -475,7 +475,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "ed40eef9-0682-488b-b783-b2ed119d0548",
-                                            do_event = 61,
+                                            do_event = (eventtype)61,
                                             is_asyn = false,
                                             do_event_param = new param_info{
                                                 id ="6afb1723-e427-4a2c-81ba-d21616c42fbb",
@@ -485,7 +485,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "ede14947-aff8-4785-a5fe-db56b50f5434",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="1e34594c-33fa-41f1-8923-ee00152fa9cd",
                                                 target_uicode = "hist-lst",
@@ -511,7 +511,7 @@ namespace PhotoApp
                 width = 180,
                 height = 63,
                 left = 205,
-                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                 ele_childs = new List<uiitem_base>(){
                     new uiitem_base{
                         id = "19d149d6-cff3-4f2d-861a-59af27e866fc",
@@ -520,13 +520,13 @@ namespace PhotoApp
                         visible=false,
                         width = 180,
                         height = 63,
-                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                         ele_childs = new List<uiitem_base>(){
                             new uiitem_base{
                                 id ="544f9457-913f-4dcd-9d30-ded0891dc608",
                                 uicode ="4fb8e743-c06b-4aad-9b20-5ee142ae0334",
                                 uiname ="底背景",
-                                layer_type =layertype.文本层,
+                                layer_type =layertype.Text,
                                 width =180,
                                 height =63,
                                 corner =30,
@@ -534,14 +534,14 @@ namespace PhotoApp
                                 corner_topRight =30,
                                 corner_bottomRight =30,
                                 corner_bottomLeft =30,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 bg_color = "128,0,0,0"
                             },
                             new uiitem_base{
                                 id = "2cfbee95-4fa1-457a-82d4-fd7d3cb1d21e",
                                 uicode= "48da4de6-4204-4a77-8d78-69d190b5f236",
                                 uiname= "圆点",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 25,
                                 height= 25,
                                 left= 14,
@@ -551,7 +551,7 @@ namespace PhotoApp
                                 corner_topRight =12,
                                 corner_bottomRight =12,
                                 corner_bottomLeft =12,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 border_thickness="2",
                                 border_color="100,255,255,255"
                             },
@@ -559,12 +559,12 @@ namespace PhotoApp
                                 id = "495d3c7b-3fd9-4ae6-8777-327af3565706",
                                 uicode= "ac69994d-5661-448b-82e6-e09fafda0dc6",
                                 uiname= "文字",
-                                layer_type=   layertype.静态文本,
+                                layer_type=   layertype.Text,
                                 width= 113,
                                 height= 41,
                                 left= 50,
                                 top= 9,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 text_color= "100,255,255,255",
                                 text= "已完成"
                             },
@@ -572,10 +572,10 @@ namespace PhotoApp
                                 id = "d0a9c295-ac2e-42b9-b5c2-994d1a05d435",
                                 uicode= "9284c7fe-e557-4f1f-b5c4-2de97dbcc34f",
                                 uiname= "操作层",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 180,
                                 height= 63,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 bg_color= "1,0,0,0",
                                 events_after_click = new List<condition_event_info>()
                                 { new condition_event_info(){
@@ -583,7 +583,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "f1947915-897e-48ac-8197-426193fee538",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="dde7d6d9-f2fd-4274-999e-2b137f5857d5",
                                                 animation_type = ShaderEffectType.FastHide,
@@ -593,7 +593,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "95a73697-3d95-4835-8af2-0164e2bcd87d",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="6bd297e9-861f-4fcb-bef5-8c7be09960dc",
                                                 animation_type = ShaderEffectType.FastShow,
@@ -604,7 +604,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "6d637e8d-5f94-4b40-a2ae-ae7883658ea0",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="7721e6f2-4f94-414c-9f19-4d8d50590af8",
                                                 animation_dur_millsec =1000,
@@ -616,7 +616,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "2cdd0136-b60a-4314-9a76-e608d717223d",
-                                            do_event = 61,
+                                            do_event = (eventtype)61,
                                             is_asyn = false,
                                             do_event_param = new param_info{
                                                 id ="b4a6e1ed-dd56-44c3-be63-2ad8b2351162",
@@ -626,7 +626,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "df0bb908-1b2f-4684-8176-53392ce59280",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="23df3708-e1a9-40e3-92b2-14282b260980",
                                                 target_uicode = "hist-lst",
@@ -644,13 +644,13 @@ namespace PhotoApp
                         uiname = "选中",
                         width = 180,
                         height = 63,
-                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                         ele_childs = new List<uiitem_base>(){
                             new uiitem_base{
                                 id ="1e8d2b72-f9ea-4c9e-bf0a-7f206fd7413c",
                                 uicode ="11ab1e79-160f-4484-9606-3f639b1fa178",
                                 uiname ="底背景",
-                                layer_type =layertype.文本层,
+                                layer_type =layertype.Text,
                                 width =180,
                                 height =63,
                                 corner =30,
@@ -658,7 +658,7 @@ namespace PhotoApp
                                 corner_topRight =30,
                                 corner_bottomRight =30,
                                 corner_bottomLeft =30,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 bg_color = "128,0,0,0"
                             },
                             new uiitem_base{
@@ -669,13 +669,13 @@ namespace PhotoApp
                                 height=25,
                                 left=14,
                                 top=17,
-                                bitmap_caling_mode=bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                 ele_childs=new List<uiitem_base>(){
                                     new uiitem_base{
                                         id = "8a8e4c81-cdd3-423c-9b61-f0582c5c09ed",
                                         uicode= "6200b89b-5991-4e47-ac37-f10c7bfd00a5",
                                         uiname= "圆点",
-                                        layer_type=   layertype.文本层,
+                                        layer_type=   layertype.Text,
                                         width= 25,
                                         height= 25,
                                         corner= 12,
@@ -683,7 +683,7 @@ namespace PhotoApp
                                         corner_topRight =12,
                                         corner_bottomRight =12,
                                         corner_bottomLeft =12,
-                                        bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                        bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                         border_thickness="2",
                                         border_color="255,255,255,255"
                                     },
@@ -691,7 +691,7 @@ namespace PhotoApp
                                         id = "f7d93e1e-7bef-4617-b6c8-fa0a970127e5",
                                         uicode= "f25f0a2a-b9b6-40a1-9047-e22b04c66343",
                                         uiname= "圆点",
-                                        layer_type=   layertype.文本层,
+                                        layer_type=   layertype.Text,
                                         width= 17,
                                         height= 17,
                                         left= 4,
@@ -701,7 +701,7 @@ namespace PhotoApp
                                         corner_topRight =12,
                                         corner_bottomRight =12,
                                         corner_bottomLeft =12,
-                                        bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                        bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                         border_thickness="0",
                                         bg_color="255,255,255,255"
                                     }
@@ -711,12 +711,12 @@ namespace PhotoApp
                                 id = "9a957fea-500a-4774-8594-286deaabb1d7",
                                 uicode= "478581af-c8be-4b20-81c7-cbcd12dff18d",
                                 uiname= "文字",
-                                layer_type=   layertype.静态文本,
+                                layer_type=   layertype.Text,
                                 width= 113,
                                 height= 41,
                                 left= 50,
                                 top= 9,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 text_color= "255,255,255,255",
                                 text= "已完成"
                             },
@@ -724,10 +724,10 @@ namespace PhotoApp
                                 id = "a472e96a-5c53-49a8-8344-8713e01244a4",
                                 uicode= "8d263427-d961-4803-b18c-21905f2c1702",
                                 uiname= "操作层",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 180,
                                 height= 63,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 bg_color= "1,0,0,0",
                                 events_after_click = new List<condition_event_info>()
                                 { new condition_event_info(){
@@ -735,7 +735,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "a3834380-7d58-46e7-ad8d-2e74a470b9eb",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="ce10dc11-d181-4f73-b05e-c798cdc23e16",
                                                 animation_type = ShaderEffectType.FastShow,
@@ -745,7 +745,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "edbd7d07-8feb-4985-89a3-587729edbb76",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="0adb4506-dd56-4151-8ded-35ace6caa232",
                                                 animation_type = ShaderEffectType.FastHide,
@@ -755,7 +755,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "93620796-92ab-41b4-a607-570b6cd350c8",
-                                            do_event = 61,
+                                            do_event = (eventtype)61,
                                             is_asyn = false,
                                             do_event_param = new param_info{
                                                 id ="0006a4b1-8888-4792-a0d4-2b27b7fc437b",
@@ -765,7 +765,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "ed4efa87-4e2c-4d10-b0a0-f4db834faa1b",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="b7696c59-eaef-467b-a6ea-336b01e0841d",
                                                 target_uicode = "hist-lst",
@@ -791,7 +791,7 @@ namespace PhotoApp
                 width = 180,
                 height = 63,
                 left = 410,
-                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                 ele_childs = new List<uiitem_base>(){
                     new uiitem_base{
                         id = "507a9163-a5f8-40cb-836b-fb45a1e108a3",
@@ -800,13 +800,13 @@ namespace PhotoApp
                         visible=false,
                         width = 180,
                         height = 63,
-                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                         ele_childs = new List<uiitem_base>(){
                             new uiitem_base{
                                 id = "ee774709-561b-4b6c-8193-2bc8de06b008",
                                 uicode = "118c41b9-0dbb-4413-9670-1f749d5b521d",
                                 uiname = "底背景",
-                                layer_type = layertype.文本层,
+                                layer_type = layertype.Text,
                                 width = 180,
                                 height = 63,
                                 corner = 30,
@@ -814,14 +814,14 @@ namespace PhotoApp
                                 corner_topRight =30,
                                 corner_bottomRight =30,
                                 corner_bottomLeft =30,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 bg_color = "128,0,0,0"
                             },
                             new uiitem_base{
                                 id = "4a32b459-935d-4fee-b43c-d06843eb0b37",
                                 uicode= "913fa880-359d-4014-a1fb-c3030f46adc2",
                                 uiname= "圆点",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 25,
                                 height= 25,
                                 left= 14,
@@ -831,7 +831,7 @@ namespace PhotoApp
                                 corner_topRight =12,
                                 corner_bottomRight =12,
                                 corner_bottomLeft =12,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 border_thickness="2",
                                 border_color="100,255,255,255"
                             },
@@ -839,12 +839,12 @@ namespace PhotoApp
                                 id = "151403dc-7202-412a-ba40-ef3f12fb4966",
                                 uicode= "3eae3c4d-a565-42aa-b00c-366cc581fbc8",
                                 uiname= "文字",
-                                layer_type=   layertype.静态文本,
+                                layer_type=   layertype.Text,
                                 width= 113,
                                 height= 41,
                                 left= 50,
                                 top= 9,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 text_color= "100,255,255,255",
                                 text= "未打印"
                             },
@@ -852,10 +852,10 @@ namespace PhotoApp
                                 id = "454fcacb-0049-4cfc-9da3-22769ed3895b",
                                 uicode= "158b2861-f852-47fb-adf8-c31c0d55df0b",
                                 uiname= "操作层",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 180,
                                 height= 63,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 bg_color= "1,0,0,0",
                                 events_after_click = new List<condition_event_info>()
                                 { new condition_event_info(){
@@ -863,7 +863,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "005d7784-5cfd-415a-a772-b2c86f814de8",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="7dc21fbe-d7aa-4aeb-850e-a310ce61f5b6",
                                                 animation_type = ShaderEffectType.FastHide,
@@ -873,7 +873,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "16ec2f90-4b87-4dd0-8913-2696a867bf42",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="bcba7684-b3a4-4e98-9166-56ed19e7f0e7",
                                                 animation_type = ShaderEffectType.FastShow,
@@ -884,7 +884,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "54c12f26-87df-4b19-a322-033320f3f40c",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="49f12550-a7ba-4e62-b712-80a3edc5a25b",
                                                 animation_dur_millsec =1000,
@@ -896,7 +896,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "3c00b609-d13d-4b62-8891-a8fed418e774",
-                                            do_event = 61,
+                                            do_event = (eventtype)61,
                                             is_asyn = false,
                                             do_event_param = new param_info{
                                                 id ="16f3da75-c331-482b-a132-9dad8bc5be48",
@@ -906,7 +906,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "b20a2da5-d394-46c9-bdcd-0196593f0e99",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="6b3e988f-0d05-4991-9b9a-c00cd5d6b3ad",
                                                 target_uicode = "hist-lst",
@@ -924,13 +924,13 @@ namespace PhotoApp
                         uiname = "选中",
                         width = 180,
                         height = 63,
-                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                         ele_childs = new List<uiitem_base>(){
                             new uiitem_base{
                                 id = "e47ef613-7f1e-4a43-a653-66d927927402",
                                 uicode = "0e3e81ae-4d45-4cd7-9361-870f31c47fd8",
                                 uiname = "底背景",
-                                layer_type = layertype.文本层,
+                                layer_type = layertype.Text,
                                 width = 180,
                                 height = 63,
                                 corner = 30,
@@ -938,7 +938,7 @@ namespace PhotoApp
                                 corner_topRight =30,
                                 corner_bottomRight =30,
                                 corner_bottomLeft =30,
-                                bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                 bg_color ="128,0,0,0",
                             },
                             new uiitem_base{
@@ -949,13 +949,13 @@ namespace PhotoApp
                                 height=25,
                                 left=14,
                                 top=17,
-                                bitmap_caling_mode=bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                 ele_childs=new List<uiitem_base>(){
                                     new uiitem_base{
                                         id = "9efd1a31-fb88-45b7-994b-f2a30c15a229",
                                         uicode ="f92bd4c9-eb10-49d2-801f-98901d84f2d9",
                                         uiname ="圆点",
-                                        layer_type =layertype.文本层,
+                                        layer_type =layertype.Text,
                                         width =25,
                                         height =25,
                                         corner =12,
@@ -963,7 +963,7 @@ namespace PhotoApp
                                         corner_topRight =12,
                                         corner_bottomRight =12,
                                         corner_bottomLeft =12,
-                                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         border_thickness="2",
                                         border_color="255,255,255,255"
                                     },
@@ -971,7 +971,7 @@ namespace PhotoApp
                                         id = "146af8b0-323d-4cfd-ba78-d4350b71281d",
                                         uicode ="1f54d748-1883-4e38-87bf-06f751820e4e",
                                         uiname ="圆点",
-                                        layer_type =layertype.文本层,
+                                        layer_type =layertype.Text,
                                         width =17,
                                         height =17,
                                         left =4,
@@ -981,7 +981,7 @@ namespace PhotoApp
                                         corner_topRight =12,
                                         corner_bottomRight =12,
                                         corner_bottomLeft =12,
-                                        bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         border_thickness="0",
                                         bg_color="255,255,255,255"
                                     }
@@ -991,12 +991,12 @@ namespace PhotoApp
                                 id = "110ae958-8691-4154-bee9-25c879437fcc",
                                 uicode= "ed061e7b-71a7-46c5-8242-ca75ebba6b91",
                                 uiname= "文字",
-                                layer_type=   layertype.静态文本,
+                                layer_type=   layertype.Text,
                                 width= 113,
                                 height= 41,
                                 left= 50,
                                 top= 9,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 text_color= "255,255,255,255",
                                 text= "未打印"
                             },
@@ -1004,10 +1004,10 @@ namespace PhotoApp
                                 id = "4ee9a1e3-b602-45b9-80ba-c0d9d6dd3009",
                                 uicode= "4b7dc4ff-2ac5-4a14-9a8d-e36ba47c5316",
                                 uiname= "操作层",
-                                layer_type=   layertype.文本层,
+                                layer_type=   layertype.Text,
                                 width= 180,
                                 height= 63,
-                                bitmap_caling_mode=   bitmap_caling_mode.等比缩放_小边对齐,
+                                bitmap_caling_mode=   bitmap_caling_mode.Unspecified,
                                 bg_color= "1,0,0,0",
                                 events_after_click = new List<condition_event_info>()
                                 { new condition_event_info(){
@@ -1015,7 +1015,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "5aecc391-887b-4a6e-a9b9-d17396f395cd",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="47e36968-629b-4b69-9f56-5c749c198d94",
                                                 animation_type = ShaderEffectType.FastShow,
@@ -1025,7 +1025,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "4ccf3f0e-559a-4e89-902c-aeddad65045d",
-                                            do_event = 3,
+                                            do_event = (eventtype)3,
                                             do_event_param = new param_info{
                                                 id ="bcb1cc7d-e376-4922-9f1d-92a6e8dee080",
                                                 animation_type = ShaderEffectType.FastHide,
@@ -1035,7 +1035,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "3ef1981f-4ebb-4510-a249-ad1bc2bdc32f",
-                                            do_event = 61,
+                                            do_event = (eventtype)61,
                                             is_asyn = false,
                                             do_event_param = new param_info{
                                                 id ="b444904c-d6f5-4367-9747-de316fcabe83",
@@ -1045,7 +1045,7 @@ namespace PhotoApp
                                         },
                                         new do_event_info(){
                                             id = "4e46ede2-1780-468a-bb98-146d503ce785",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             do_event_param = new param_info{
                                                 id ="8b0b461c-2572-4262-9a29-d74de851313a",
                                                 target_uicode = "hist-lst",
@@ -1068,7 +1068,7 @@ namespace PhotoApp
             {
                 id = "189c7236-a7b1-4b93-ac9d-6607cbdb3f59",
                 uicode = "hist-lst",
-                layer_type = layertype.动态列表,
+                layer_type = layertype.List,
                 width = 1720,
                 height = 720,
                 left = 150,
@@ -1085,7 +1085,7 @@ namespace PhotoApp
                             new do_event_info()
                             {
                                 id = "5bcfc5d9-89c7-4970-8dde-2fed10389098",
-                                do_event = 26,
+                                do_event = (eventtype)26,
                                 is_asyn = false,
                                 do_event_param = new param_info{
                                     id = "71da14cd-a43d-4c9a-8b31-b67e37c75318",
@@ -1096,7 +1096,7 @@ namespace PhotoApp
                             new do_event_info()
                             {
                                 id = "d0012e17-7f67-45b7-b072-e313e0771c4e",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 is_asyn = false,
                                 do_event_param = new param_info{
                                     id = "7016486a-4f80-42d2-8e22-1fb0c25ccd12",
@@ -1107,7 +1107,7 @@ namespace PhotoApp
                             new do_event_info()
                             {
                                 id = "a8eee170-438f-4da0-8328-87118d1e3599",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 is_asyn = false,
                                 do_event_param = new param_info{
                                     id = "5c4c3184-7f7f-43df-a592-5b94b9aa96fe",
@@ -1119,7 +1119,7 @@ namespace PhotoApp
                             new do_event_info()
                             {
                                 id = "6fe3a97d-3f16-4f9a-b1bc-3e635421ef91",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 do_event_delay=500,
                                 do_event_param = new param_info{
                                     id = "f664d342-2632-4e09-9257-ef471832e94a",
@@ -1131,7 +1131,7 @@ namespace PhotoApp
                             new do_event_info()
                             {
                                 id = "401de5a4-b056-4667-a9f7-0a99497af958",
-                                do_event = 3,
+                                do_event = (eventtype)3,
                                 is_asyn = false,
                                 do_event_param = new param_info{
                                     id = "8aa17d65-e6b8-494d-bec5-567ce33eb97f",
@@ -1154,7 +1154,7 @@ namespace PhotoApp
                             events = new List<do_event_info>(){
                                 new do_event_info(){
                                     id = "88b46fd6-f908-46fe-b1b1-f3e583db054a",
-                                    do_event=24,
+                                    do_event=(eventtype)24,
                                     do_event_param=new param_info(){
                                         id = "1018ca68-93d7-47a3-8dba-ee14a198d2de",
                                         target_uicode ="loading-when-prt-hist,img-tip-after-print-hist,"
@@ -1162,7 +1162,7 @@ namespace PhotoApp
                                 },
                                 new do_event_info(){
                                     id = "e5d20a51-c28c-4fee-af7a-3b7b60900add",
-                                    do_event=89,
+                                    do_event=(eventtype)89,
                                     is_asyn=false,
                                     do_event_param=new param_info(){
                                         id="cb921819-622d-403e-ac19-9501f962b5d7",
@@ -1172,7 +1172,7 @@ namespace PhotoApp
                                 },
                                 new do_event_info(){
                                     id = "3f90576d-5518-4ffd-83e6-1d1108ae04cb",
-                                    do_event=23,
+                                    do_event=(eventtype)23,
                                     do_event_param=new param_info(){
                                         id="015d7b9f-933a-4ecc-b33d-a14c6173a69d",
                                         target_uicode ="curr_doprint-hist,"
@@ -1192,7 +1192,7 @@ namespace PhotoApp
                 id = "837e0256-040b-4c33-83a9-274bf8d1c0f2",
                 uiname = "辅助设计",
                 visible = false,
-                layer_type = layertype.文本层,
+                layer_type = layertype.Text,
                 stretch = Stretch.Fill,
                 width = 1720,
                 height = 885,
@@ -1223,7 +1223,7 @@ namespace PhotoApp
                             id = "d71ec7b0-cbcb-4d95-ac0e-080df0bf4543",
                             uicode = "img-hist-item-bg-blur",
                             uiname = "弹出框的模糊背景",
-                            layer_type = layertype.图片层,
+                            layer_type = layertype.Img,
                             stretch = Stretch.Fill,
                             width = 1920,
                             height = 1080,
@@ -1235,7 +1235,7 @@ namespace PhotoApp
                             uicode = "container-print-all-hist-bg-copy-copy",
                             uiname = "辅助设计",
                             visible = false,
-                            layer_type = layertype.文本层,
+                            layer_type = layertype.Text,
                             stretch = Stretch.Fill,
                             width = 1720,
                             height = 925,
@@ -1245,12 +1245,12 @@ namespace PhotoApp
                         {
                             id = "9aae1086-8869-4f51-8da9-0513b839b269",
                             uiname = "上半透明",
-                            layer_type = layertype.图片层,
+                            layer_type = layertype.Img,
                             stretch = Stretch.Fill,
                             width = 1320,
                             height = 925,
                             left = 200,
-                            bitmap_caling_mode = bitmap_caling_mode.等比缩放_左上角定位缩放,
+                            bitmap_caling_mode = bitmap_caling_mode.NearestNeighbor,
                             file_path = "solu_assets\\screen-ver\\hst-item-hor-1.png",
                             bg_color = "255,209,209,209"
                         },
@@ -1266,7 +1266,7 @@ namespace PhotoApp
                             left= 875,
                             top= 511,
                             ext_3= "511,336",
-                            bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                             ele_childs = new List<uiitem_base> {
                                 #region img_curr_qr_printtmplt_bg_hist
                                 new uiitem_base
@@ -1276,7 +1276,7 @@ namespace PhotoApp
                                     // clip_to_bounds is false on both levels.
                                     id = "71896ff7-8721-4dfc-9a76-6cb8a2f6fb10",
                                     uicode = "img_curr_qr_printtmplt_bg_hist",
-                                    layer_type = layertype.图片层,
+                                    layer_type = layertype.Img,
                                     clip_to_bounds=false,
                                     width=192,
                                     height=268,
@@ -1284,7 +1284,7 @@ namespace PhotoApp
                                     top=2,
                                     corner_topLeft=26,
                                     corner_topRight=26,
-                                    bitmap_caling_mode=  bitmap_caling_mode.等比缩放_小边对齐,
+                                    bitmap_caling_mode=  bitmap_caling_mode.Unspecified,
                                     file_path="solu_assets\\screen-ver\\qr-bg.png",
                                     bg_color= "255,182,182,182",
                                 },
@@ -1292,13 +1292,13 @@ namespace PhotoApp
                                     id = "c32b5892-26bc-4f57-acce-60fe016a6502",
                                     uicode = "curr_qr_hst",
                                     uiname = "二维码",
-                                    layer_type = layertype.图片层,
+                                    layer_type = layertype.Img,
                                     width= 116,
                                     height= 116,
                                     left= 36,
                                     top= 112,
-                                    bitmap_caling_mode=          bitmap_caling_mode.等比缩放_动态计算,
-                                    bg_img_file_type = Lib.Model.Utils.bg_img_file_type.qr_code,
+                                    bitmap_caling_mode=          bitmap_caling_mode.HighQuality,
+                                    bg_img_file_type = bg_img_file_type.file_qr,
                                 }
                                 #endregion
                             }
@@ -1310,12 +1310,12 @@ namespace PhotoApp
                             id = "643a5b86-41ef-4b72-84c2-f154e0e4a2c6",
                             uicode = "curr_merge_hst",
                             uiname = "结果图预览-选中图片-2",
-                            layer_type = layertype.动态列表,
+                            layer_type = layertype.List,
                             width = 530,
                             height = 745,
                             left = 295,
                             top = 105,
-                            bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                             file_path= "{key:slt-hst-item-path-merge}",
                             effect_name="DropShadowEffect;255,0,0,0;10;315;8;0.3",
 
@@ -1328,13 +1328,13 @@ namespace PhotoApp
                         {
                             id = "f15544b0-473d-4973-82c6-26a00a9365a4",
                             uiname = "返回按钮",
-                            layer_type = layertype.图片层,
+                            layer_type = layertype.Img,
                             stretch = Stretch.Fill,
                             width = 80,
                             height = 80,
                             left = 1573,
                             top = 400,
-                            bitmap_caling_mode = bitmap_caling_mode.等比缩放_左上角定位缩放,
+                            bitmap_caling_mode = bitmap_caling_mode.NearestNeighbor,
                             file_path = "solu_assets\\screen-ver\\hst-item-back.png",
                             bg_color = "255,209,209,209",
                             enable_btnstyle = true,
@@ -1345,7 +1345,7 @@ namespace PhotoApp
                                     events = new List<do_event_info>(){
                                         new do_event_info(){
                                             id = "365d0609-f927-4c34-abbb-df6abf6e66a5",
-                                            do_event= 24,
+                                            do_event= (eventtype)24,
                                             do_event_param= new  param_info(){
                                                 id="726fd45d-bc27-4d62-ba3e-702a4572e3f4",
                                                 target_uicode = "container-pho-done-all-outter"
@@ -1361,7 +1361,7 @@ namespace PhotoApp
                             id = "fd2afb8f-c215-46ac-a269-6b62cf10b039",
                             uicode = "hist-item-slt-border",
                             uiname = "边框列表",
-                            layer_type = layertype.动态列表,
+                            layer_type = layertype.List,
                             width = 544,
                             height = 320,
                             left = 866,
@@ -1379,7 +1379,7 @@ namespace PhotoApp
                                         new do_event_info
                                         {
                                             id = "dcf8c34a-7d7c-44ce-8b1b-021739249779",
-                                            do_event = 89,
+                                            do_event = (eventtype)89,
                                             is_asyn = false,
                                             do_event_param = new param_info
                                             {
@@ -1406,7 +1406,7 @@ namespace PhotoApp
                             left= 1075,
                             top= 511,
                             ext_3= "511,336",
-                            bitmap_caling_mode = bitmap_caling_mode.等比缩放_小边对齐,
+                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                             file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
                             text_color="255,255,255,255",
                             text = "打印份数",
@@ -1431,12 +1431,12 @@ namespace PhotoApp
                     uicode= "a0377594-8f76-493a-ba22-461f3c8076bf",
                     uiname= "TEST",
                     visible=false,
-                    layer_type= layertype.文本层,
+                    layer_type= layertype.Text,
                     width=  448,
                     height=298,
                     left=-1,
                     top=1,
-                    bitmap_caling_mode=  bitmap_caling_mode.等比缩放_小边对齐,
+                    bitmap_caling_mode=  bitmap_caling_mode.Unspecified,
                     file_path= "solu_assets\\screen-ver-trans\\char-dyfs.png",
                     text_color= "255,255,255,255",
                     text= "打印份数",
@@ -1448,12 +1448,12 @@ namespace PhotoApp
                     id= "af32037b-0cfa-4e9f-99ef-1a4894f9bdd0",
                     uicode= "bbe31ceb-d4c8-4d1c-9d5a-80c98b77e071",
                     uiname= "文字：打印分数",
-                    layer_type= layertype.静态文本,
+                    layer_type= layertype.Text,
                     width=  136,
                     height= 48,
                     left= 104,
                     top= 12,
-                    bitmap_caling_mode=  bitmap_caling_mode.等比缩放_小边对齐,
+                    bitmap_caling_mode=  bitmap_caling_mode.Unspecified,
                     file_path="solu_assets\\screen-ver-trans\\char-dyfs.png",
                     text_color="255,255,255,255",
                     text="打印份数",
@@ -1464,7 +1464,7 @@ namespace PhotoApp
                 new uiitem_base{
                     id= "96125262-a7d5-474a-b550-c302ad814151",
                     uicode= "fc8e145b-9c93-4616-8b92-bbab1ff69dce",
-                    layer_type= layertype.文本层,
+                    layer_type= layertype.Text,
                     width= 168,
                     height=48,
                     left= 92,
@@ -1479,7 +1479,7 @@ namespace PhotoApp
                 new uiitem_base{
                     id="cf777c4b-ec8f-4385-8888-7e39fe853178",
                     uicode="curr_count_value-hist",
-                    layer_type=layertype.单行文本框,
+                    layer_type=layertype.TextInput,
                     stretch=Stretch.Fill,
                     width=168,
                     height=48,
@@ -1514,7 +1514,7 @@ namespace PhotoApp
                                     // box. "-" spans 24–72, the box spans 92–260 and "+" spans
                                     // 284–332, leaving 20 px and 24 px gaps.
                                     id ="0f7420e4-e694-44f6-b6c7-241edcb32603",
-                                    do_event=19
+                                    do_event=(eventtype)19
                                 }
                             }
                         }
@@ -1525,7 +1525,7 @@ namespace PhotoApp
                         {
                             id="eeb4a2ef-d58b-44d3-86bf-01711dbc8cf7",
                             uicode="code-img-jian-hist",
-                            layer_type=layertype.图片层,
+                            layer_type=layertype.Img,
                             width=48,
                             height=48,
                             corner=16,
@@ -1533,7 +1533,7 @@ namespace PhotoApp
                             corner_topRight=16,
                             corner_bottomRight=16,
                             corner_bottomLeft=16,
-                            bitmap_caling_mode=bitmap_caling_mode.等比缩放_小边对齐,
+                            bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                             text_size=26,
                             max_print_count=1
                         }
@@ -1561,7 +1561,7 @@ namespace PhotoApp
                                 new do_event_info
                                 {
                                     id ="dbe265be-fe17-4958-b381-512a58862011",
-                                    do_event=20
+                                    do_event=(eventtype)20
                                 }
                             }
                         }
@@ -1572,7 +1572,7 @@ namespace PhotoApp
                         {
                             id="028168ba-3a4c-4b1b-bff4-cc36967bde36",
                             uicode="code-img-jia-hist",
-                            layer_type=layertype.图片层,
+                            layer_type=layertype.Img,
                             width=48,
                             height=48,
                             corner=16,
@@ -1580,7 +1580,7 @@ namespace PhotoApp
                             corner_topRight=16,
                             corner_bottomRight=16,
                             corner_bottomLeft=16,
-                            bitmap_caling_mode=bitmap_caling_mode.等比缩放_小边对齐,
+                            bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                             text_size=26,
                             max_print_count=1
                         }
@@ -1596,7 +1596,7 @@ namespace PhotoApp
                                     uicode = "loading-when-prt-hist",
                                     uiname = "打印中",
                                     visible = false,
-                                    layer_type = layertype.动态内容,
+                                    layer_type = layertype.Gif,
                                     stretch = Stretch.Fill,
                                     width = 98,
                                     height = 98,
@@ -1616,7 +1616,7 @@ namespace PhotoApp
                                     height= 54,
                                     left=84,
                                     top=188,
-                                    bitmap_caling_mode= bitmap_caling_mode.等比缩放_小边对齐,
+                                    bitmap_caling_mode= bitmap_caling_mode.Unspecified,
                                     enable_btnstyle=true,
                                     events_after_click=new List<condition_event_info>()
                                     {
@@ -1629,7 +1629,7 @@ namespace PhotoApp
                                                     // reset is in place before prt_hist starts 50 ms
                                                     // later.
                                                     id = "9c8f032d-2b54-48fb-b43d-9b9c52d93749",
-                                                    do_event=61,
+                                                    do_event=(eventtype)61,
                                                     is_asyn=false,
                                                     do_event_param=new param_info(){
                                                         id="cb9c1896-ca0d-409e-9543-276399873232",
@@ -1639,7 +1639,7 @@ namespace PhotoApp
                                                 },
                                                 new do_event_info(){
                                                     id = "1668d132-aac8-49ca-b99a-d30196f086ad",
-                                                    do_event = 89,
+                                                    do_event = (eventtype)89,
                                                     do_event_delay = 50,
                                                     events_after_done=new List<condition_event_info>(){
                                                         new condition_event_info(){
@@ -1648,7 +1648,7 @@ namespace PhotoApp
                                                             {
                                                                 new do_event_conditon(){
                                                                     id = "ce0aba03-0398-47ce-8d13-2358f42d5db4",
-                                                                    target_sysvar = condition_target_sysvar.auto_match_sysvar,
+                                                                    target_sysvar = condition_target_sysvar.KeyValueDict,
                                                                     target_val = "true",
                                                                     target_sysvar_param = "slt-hist-can-print"
                                                                 }
@@ -1662,7 +1662,7 @@ namespace PhotoApp
                                                                     // loading animation. Reordering or shortening them
                                                                     // changes what overlaps on screen.
                                                                     id = "554f9f07-6571-4fe0-b4db-5dbb4637a500",
-                                                                    do_event=3,
+                                                                    do_event=(eventtype)3,
                                                                     do_event_delay = 100,
                                                                     do_event_param = new param_info(){
                                                                         id = "d6568b71-e7bb-4f7b-b793-43a787914339",
@@ -1673,7 +1673,7 @@ namespace PhotoApp
                                                                 },
                                                                 new do_event_info(){
                                                                     id = "2fd71cb4-7b71-4848-ac88-df336a0e547a",
-                                                                    do_event=3,
+                                                                    do_event=(eventtype)3,
                                                                     do_event_delay = 200,
                                                                     do_event_param = new param_info(){
                                                                         id = "b319c915-293c-488b-af5d-c48289d60e25",
@@ -1684,7 +1684,7 @@ namespace PhotoApp
                                                                 },
                                                                 new do_event_info(){
                                                                     id = "7f664c31-2683-4256-a243-2706688d42fe",
-                                                                    do_event=89,
+                                                                    do_event=(eventtype)89,
                                                                     event_ext_name="resume-loading",
                                                                     do_event_param = new param_info(){
                                                                         id = "9826e296-66ee-4bb9-ac79-60f99d1ba840",
@@ -1693,7 +1693,7 @@ namespace PhotoApp
                                                                 },
                                                                 new do_event_info(){
                                                                     id = "9d8c9166-77a3-4409-bc5b-7961551df828",
-                                                                    do_event=3,
+                                                                    do_event=(eventtype)3,
                                                                     do_event_delay = 400,
                                                                     do_event_param = new param_info(){
                                                                         id = "3d55ce8d-6ee4-4408-a0ea-f588e1d92e43",
@@ -1705,7 +1705,7 @@ namespace PhotoApp
                                                                 },
                                                                 new do_event_info(){
                                                                     id = "0fd8aea5-7a0f-444a-881f-b4d03128955b",
-                                                                    do_event=3,
+                                                                    do_event=(eventtype)3,
                                                                     do_event_delay = 1500,
                                                                     do_event_param = new param_info(){
                                                                         id = "925236d5-4d02-402f-a0c7-e197bc2ddd1b",
@@ -1717,7 +1717,7 @@ namespace PhotoApp
                                                                 },
                                                                 new do_event_info(){
                                                                     id = "a364b8e5-6d94-4254-b000-971efa1b8007",
-                                                                    do_event=89,
+                                                                    do_event=(eventtype)89,
                                                                     do_event_delay=2000,
                                                                     event_ext_name="pause-loading",
                                                                     do_event_param = new param_info(){
@@ -1737,10 +1737,10 @@ namespace PhotoApp
                                         new uiitem_base(){
                                             id = "7fc5eb65-6532-4415-8ab3-a62394b3371c",
                                             uicode = "img_curr_doprint-hist",
-                                            layer_type = layertype.图片层,
+                                            layer_type = layertype.Img,
                                             width=184,
                                             height= 54,
-                                            bitmap_caling_mode= bitmap_caling_mode.等比缩放_小边对齐,
+                                            bitmap_caling_mode= bitmap_caling_mode.Unspecified,
                                             text_size=26,
                                             max_print_count=1,
                                             file_path= "solu_assets\\screen-ver\\img-prt.png",
@@ -1765,7 +1765,7 @@ namespace PhotoApp
                                             // which starts at left 60.
                                             id="eb53fc19-1fbd-47d7-afff-65bb0c544e22",
                                             uicode="img-tip-after-print-bg-hist",
-                                            layer_type= layertype.图片层,
+                                            layer_type= layertype.Img,
                                             stretch = Stretch.Fill,
                                             width=54,
                                             height=54,
@@ -1774,13 +1774,13 @@ namespace PhotoApp
                                         new uiitem_base() {
                                             id="312a1ba1-2e9f-4e9a-ae0f-b7b43675d794",
                                             uicode= "img-tip-after-print-text-hist",
-                                            layer_type= layertype.静态文本,
+                                            layer_type= layertype.Text,
                                             horizontalAlignment = HorizontalAlignment.Left,
                                             width = 282,
                                             height= 46,
                                             left = 60,
                                             top= 17,
-                                            bitmap_caling_mode= bitmap_caling_mode.等比缩放_小边对齐,
+                                            bitmap_caling_mode= bitmap_caling_mode.Unspecified,
                                             enable_click = false,
                                             text_color = "200,255,255,255",
                                             text = "正在打印，请稍后......"
@@ -1812,7 +1812,7 @@ namespace PhotoApp
                             {
                                 id = "4c0b9bc4-bcb0-4194-b5ba-ed75f5e68842",
                                 uicode = "standby-bg-color",
-                                layer_type = layertype.文本层,
+                                layer_type = layertype.Text,
                                 width = 1920,
                                 height = 1080,
                                 fit_to_screen_scl = true,
@@ -1824,7 +1824,7 @@ namespace PhotoApp
                             new uiitem_base {
                                 id = "e23e03d7-c517-419e-8bde-5bd4d6ff3cbf",
                                 uicode = "standby-bg-img",
-                                layer_type = layertype.图片层,
+                                layer_type = layertype.Img,
                                 is_auto_play = true,
                                 is_audio_enable = false,
                                 stretch = Stretch.UniformToFill,
@@ -1852,7 +1852,7 @@ namespace PhotoApp
                                         // the same 1320×880 box at 300,100, which is centred: 300
                                         // + 1320 + 300 = 1920.
                                         uicode="pho_bg_epho_show_next",
-                                        layer_type=layertype.图片层,
+                                        layer_type=layertype.Img,
                                         stretch= Stretch.Uniform,
                                         width=1320,
                                         height=880
@@ -1873,7 +1873,7 @@ namespace PhotoApp
                                 ele_childs=new List<uiitem_base>{
                                     new uiitem_base{
                                         uicode="pho_bg_epho_show_curr",
-                                        layer_type=layertype.图片层,
+                                        layer_type=layertype.Img,
                                         stretch= Stretch.Uniform,
                                         width=1320,
                                         height=880
@@ -1890,28 +1890,28 @@ namespace PhotoApp
                         // and exists_playdata is "1".
                         conditions=new List<do_event_conditon>(){
                             new do_event_conditon(){
-                                target_cat = condition_target_cat.subscriber,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type="standby-screen-mode-start"
                             },
                             new do_event_conditon(){
                                 name="页面不可见",
-                                target_cat=condition_target_cat.widget,
+                                target_cat=condition_target_cat.CustomEle,
                                 target_uicode="page_epho_show",
-                                compare_type= comppare_type.not_equal,
+                                compare_type= comppare_type.SameNot,
                                 target_val="true"
                             },
                             new do_event_conditon(){
                                 name="必须有轮播内容",
-                                target_cat=condition_target_cat.sys_var,
-                                target_sysvar = condition_target_sysvar.auto_match_sysvar,
+                                target_cat=condition_target_cat.SysVar,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val="0",
                                 target_sysvar_param="standby_pho_from_type",
-                                compare_type= comppare_type.not_equal
+                                compare_type= comppare_type.SameNot
                             },
                             new do_event_conditon(){
                                 name="必须有轮播内容",
-                                target_cat=condition_target_cat.sys_var,
-                                target_sysvar = condition_target_sysvar.auto_match_sysvar,
+                                target_cat=condition_target_cat.SysVar,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val="1",
                                 target_sysvar_param="exists_playdata"
                             }
@@ -1921,7 +1921,7 @@ namespace PhotoApp
                                 // The stand-by-mode-go flag is set 3000 ms after the trigger,
                                 // while the 2000 ms fade-in starts at once. The flag therefore
                                 // changes after the page has finished appearing.
-                                do_event=61,
+                                do_event=(eventtype)61,
                                 do_event_delay=3000,
                                 do_event_param =new param_info(){
                                     val="1",
@@ -1929,7 +1929,7 @@ namespace PhotoApp
                                 }
                             },
                             new do_event_info(){
-                                do_event=3,
+                                do_event=(eventtype)3,
                                 do_event_param =new param_info(){
                                     target_uicode="page_epho_show",
                                     animation_dur_millsec=2000,
@@ -1945,36 +1945,36 @@ namespace PhotoApp
                                 // Stop requires the page to be visible and standby_pho_from_type
                                 // not to be "0". exists_playdata is not checked here, so standby
                                 // can end even when no content is left.
-                                target_cat = condition_target_cat.subscriber,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type="standby-screen-mode-stop"
                             },
                             new do_event_conditon(){
                                 name="页面可见",
-                                target_cat=condition_target_cat.widget,
+                                target_cat=condition_target_cat.CustomEle,
                                 target_uicode="page_epho_show",
                                 target_val="true"
                             },
                             new do_event_conditon(){
                                 name="必须有轮播内容",
-                                target_cat=condition_target_cat.sys_var,
-                                target_sysvar = condition_target_sysvar.auto_match_sysvar,
+                                target_cat=condition_target_cat.SysVar,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val="0",
                                 target_sysvar_param="standby_pho_from_type",
-                                compare_type= comppare_type.not_equal
+                                compare_type= comppare_type.SameNot
                             }
                         },
                         events = new List<do_event_info>(){
                             new do_event_info(){
                                 // This sets no delay, so the flag clears immediately, unlike the
                                 // 3000 ms delay on start.
-                                do_event=61,
+                                do_event=(eventtype)61,
                                 do_event_param =new param_info(){
                                     val="0",
                                     key="stand-by-mode-go"
                                 }
                             },
                             new do_event_info(){
-                                do_event=24,
+                                do_event=(eventtype)24,
                                 event_name="直接隐藏，避免当前已隐藏的情况下看到动画",
                                 do_event_param =new param_info(){
                                     target_uicode="page_epho_show",
@@ -2001,7 +2001,7 @@ namespace PhotoApp
                             new do_event_info(){
                                 // val is the new interval as a string, here 1000.
                                 id = "11379e84-cac4-47cf-a935-0032fd4e01e5",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 do_event_param = new param_info(){
                                     id = "437d47d1-ac94-4f3c-beb3-ecedf2b4a8ea",
                                     val = "1000"
@@ -2011,13 +2011,13 @@ namespace PhotoApp
                             },
                             new do_event_info(){
                                 id = "2ea78ada-0d0e-4b2c-b690-5ff3f0c7172b",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 is_asyn = false,
                                 event_ext_name= "pause-loading"
                             },
                             new do_event_info(){
                                 id = "d3fa5fd9-4244-495e-a2c9-26a658ef5ad7",
-                                do_event = 74,
+                                do_event = (eventtype)74,
                                 do_event_param = new param_info(){
                                     id = "4d75ec9e-5799-4fd5-834a-d43e648e866c",
                                     val="1"
@@ -2025,7 +2025,7 @@ namespace PhotoApp
                             },
                             new do_event_info(){
                                 id = "5cf27d19-98f4-43c2-884a-ab6e602f48c2",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 do_event_param =new param_info(){
                                     id = "f5ca9d06-7b2a-4319-9e57-721cc7a6e192",
                                     animation_dur_millsec=801,
@@ -2037,7 +2037,7 @@ namespace PhotoApp
                             },
                             new do_event_info(){
                                 id = "ac4f361b-9708-4085-a6f3-c2b14185b3dc",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 do_event_delay = 200,
                                 do_event_param =new param_info(){
                                     id = "055c69e2-03b3-4437-b464-e03dfcfda6b9",
@@ -2048,7 +2048,7 @@ namespace PhotoApp
                             },
                             new do_event_info(){
                                 id = "a5a316ce-5fd3-4074-820a-55b1265d8bb2",
-                                do_event = 89,
+                                do_event = (eventtype)89,
                                 do_event_delay = 350,
                                 enable=false,
                                 do_event_param =new param_info(){

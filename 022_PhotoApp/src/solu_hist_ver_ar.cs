@@ -17,7 +17,6 @@ using System.Net.NetworkInformation;
 
 using Lib.Model;
 
-using LibWinFormTest;
 using Microsoft.Win32;
 using System.Drawing.Imaging;
 using System.Windows.Controls;
@@ -26,7 +25,6 @@ using System.Drawing.Drawing2D;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using PhotoApp;
-using Lib.Model.Meta.DataFilter;
 using QRCoder;
 
 namespace PhotoApp
@@ -56,7 +54,7 @@ namespace PhotoApp
                 width = 1080,
                 height = 1920,
                 fit_to_screen_scl = true,//是否进行放大缩小
-                solution_type = UISoluType.customer,//方案类型
+                solution_type = UISoluType.Customer,//方案类型
                 ele_childs = new List<uiitem_base>{
                     new uiitem_base
                     {
@@ -81,7 +79,7 @@ namespace PhotoApp
                                 // resized again when the screen resolution changes.
                                 id="fea5e116-b529-42c3-9e67-a75c5d5cd233",
                                 uicode="pho_bg_hist",
-                                layer_type=layertype.@bitmap,
+                                layer_type=layertype.Img,
                                 stretch =Stretch.UniformToFill,
                                 width=1080,
                                 height=1920,
@@ -118,12 +116,12 @@ namespace PhotoApp
                                                 id="fa3baea0-c20c-42f5-a309-88cc2c5c05c7",
                                                 uicode="img-title-hist",
                                                 uiname="顶部title图片",
-                                                layer_type=layertype.@bitmap,
+                                                layer_type=layertype.Img,
                                                 width=450,
                                                 height=162,
                                                 left=300,
                                                 top=85,
-                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                             },
 
                                             new uiitem_base
@@ -133,12 +131,12 @@ namespace PhotoApp
                                                 uiname="logo",
                                                 visible=false,
 
-                                                layer_type=layertype.@bitmap,
+                                                layer_type=layertype.Img,
                                                 width=306,
                                                 height=63,
                                                 left=30,
                                                 top=30,
-                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                 file_path=@"solu_assets\common\dalmero-hor.png",
                                             },
 
@@ -147,7 +145,7 @@ namespace PhotoApp
                                                 id="0210dea1-8e13-41a2-9bfa-5a4a94372f49",
                                                 uicode="img_btn_home_hist",
                                                 uiname="返回主页",
-                                                layer_type=layertype.@bitmap,
+                                                layer_type=layertype.Img,
 
                                                 width=111,
                                                 height=111,
@@ -188,7 +186,7 @@ namespace PhotoApp
                                                                                                 // This closes the album page. It is at the bottom of
                                                                                                 // three nested events_after_done levels, so it runs
                                                                                                 // only after each step above it has finished.
-                                                                                                do_event=eventtype.animation_local,
+                                                                                                do_event=eventtype.event_ext,
                                                                                                 event_ext_name="page_epho_close",
                                                                                             },
                                                                                         }
@@ -214,7 +212,7 @@ namespace PhotoApp
                                                 height=63,
                                                 left=242,
                                                 top=284,
-                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                 ele_childs=new List<uiitem_base>{
                                                     new uiitem_base
@@ -227,7 +225,7 @@ namespace PhotoApp
                                                         uiname="按钮-正在生成",
                                                         width=180,
                                                         height=63,
-                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                         ele_childs=new List<uiitem_base>{//第一步 生成中
                                                             new uiitem_base
                                                             {
@@ -241,7 +239,7 @@ namespace PhotoApp
 
                                                                 width=180,
                                                                 height=63,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                 ele_childs=new List<uiitem_base>{
                                                                     new uiitem_base
@@ -251,7 +249,7 @@ namespace PhotoApp
                                                                         id="dddbcd84-7faa-49da-b127-77e063d1d7a0",
                                                                         uicode="5e67db35-6a00-417f-998b-e89af85e3219",
                                                                         uiname="底背景",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
@@ -261,7 +259,7 @@ namespace PhotoApp
                                                                         corner_bottomRight=30,
                                                                         corner_bottomLeft=30,
 
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         bg_color="128,0,0,0",
                                                                     },
@@ -270,7 +268,7 @@ namespace PhotoApp
                                                                         id="fdb95c49-0985-4e4d-81b8-bbd1fcbb788a",
                                                                         uicode="7f34a114-4669-410b-90de-1ebfcb09b12a",
                                                                         uiname="圆点",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=25,
                                                                         height=25,
@@ -281,7 +279,7 @@ namespace PhotoApp
                                                                         corner_topRight=12,
                                                                         corner_bottomRight=12,
                                                                         corner_bottomLeft=12,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         border_thickness="2",
                                                                         border_color="100,255,255,255",
@@ -291,13 +289,13 @@ namespace PhotoApp
                                                                         id="8d415318-632e-4da7-a496-e11aef6d8c4e",
                                                                         uicode="b439e2f6-810b-4e57-8fcf-7d4d6afa44a9",
                                                                         uiname="文字",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=113,
                                                                         height=41,
                                                                         left=50,
                                                                         top=9,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         text_color="100,255,255,255",
                                                                         text="生成中",
@@ -307,11 +305,11 @@ namespace PhotoApp
                                                                         id="2afb91c7-3a9a-49ee-842e-f6613aa4ce7d",
                                                                         uicode="d41dae3d-8bbb-4991-8877-4dea43a95176",
                                                                         uiname="操作层",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         bg_color="1,0,0,0",
 
                                                                         events_after_click=new List<condition_event_info>{
@@ -330,11 +328,11 @@ namespace PhotoApp
                                                                                         // ms, so the two styles swap almost at once in the
                                                                                         // same spot.
                                                                                         id="9e91d065-0753-4995-a27e-4577c4baa017",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="ebf456e2-bb90-4036-a3bf-c86e8b701f1a",
-                                                                                            animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                                                            animation_type=ShaderEffectType.FastHide,
                                                                                             visible_after_event=false,
                                                                                             target_uicode="filter-1-default",
                                                                                         },
@@ -342,11 +340,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="ecb9cbdd-78df-4643-9fb6-70c5e421e894",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="fb2b3536-b860-412f-bc89-d5f822adcfb1",
-                                                                                            animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                            animation_type=ShaderEffectType.FastShow,
                                                                                             animation_dur_millsec=50,
                                                                                             visible_after_event=true,
                                                                                             target_uicode="filter-1-slt",
@@ -356,7 +354,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="8a65b515-31f8-408b-8b01-8c9bc4694b51",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
 
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -372,7 +370,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="73bfd026-324f-4228-a12c-21cc0964605e",
-                                                                                        do_event=eventtype.set_sysvar,
+                                                                                        do_event=eventtype.keyvalue_changed,
                                                                                         is_asyn=false,
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -385,7 +383,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="c40d02a0-fcae-4665-93ac-8d04afe63a31",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
                                                                                         event_ext_name="reload_hist_data",//触发动画执行
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -406,7 +404,7 @@ namespace PhotoApp
                                                                 uiname="选中",
                                                                 width=180,
                                                                 height=63,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                 ele_childs=new List<uiitem_base>{
                                                                     new uiitem_base
@@ -414,7 +412,7 @@ namespace PhotoApp
                                                                         id="22e5309d-1e9d-43bb-bbc6-c5176fcfca23",
                                                                         uicode="d220c394-6776-4fc7-be0f-64dffb66160d",
                                                                         uiname="底背景",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
@@ -424,7 +422,7 @@ namespace PhotoApp
                                                                         corner_bottomRight=30,
                                                                         corner_bottomLeft=30,
 
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         bg_color="128,0,0,0",
                                                                     },
@@ -438,7 +436,7 @@ namespace PhotoApp
                                                                         height=25,
                                                                         left=14,
                                                                         top=17,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         ele_childs=new List<uiitem_base>{
                                                                             //外圈点
@@ -449,7 +447,7 @@ namespace PhotoApp
                                                                                 id="af9da4ca-7db5-4076-83c1-7f5fa6008400",
                                                                                 uicode="569630fb-e20e-48b5-978d-1385bc299d92",
                                                                                 uiname="圆点",
-                                                                                layer_type=layertype.@ele,
+                                                                                layer_type=layertype.PureColor,
 
                                                                                 width=25,
                                                                                 height=25,
@@ -458,7 +456,7 @@ namespace PhotoApp
                                                                                 corner_topRight=12,
                                                                                 corner_bottomRight=12,
                                                                                 corner_bottomLeft=12,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                                 border_thickness="2",
                                                                                 border_color="255,255,255,255",
@@ -470,7 +468,7 @@ namespace PhotoApp
                                                                                 id="b9705ca9-3246-417f-8241-e281617f3daa",
                                                                                 uicode="f7c43b62-170b-4620-afdb-5d18fd58627a",
                                                                                 uiname="圆点",
-                                                                                layer_type=layertype.@ele,
+                                                                                layer_type=layertype.PureColor,
 
                                                                                 width=17,
                                                                                 height=17,
@@ -481,7 +479,7 @@ namespace PhotoApp
                                                                                 corner_topRight=12,
                                                                                 corner_bottomRight=12,
                                                                                 corner_bottomLeft=12,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                                 border_thickness="0",
                                                                                 bg_color="255,255,255,255",
@@ -494,13 +492,13 @@ namespace PhotoApp
                                                                         id="a224db51-b1d8-46b9-aec0-a301d53cd933",
                                                                         uicode="def8e375-93eb-48f7-a7dd-14d1867675ff",
                                                                         uiname="文字",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=113,
                                                                         height=41,
                                                                         left=50,
                                                                         top=9,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         text_color="255,255,255,255",
                                                                         text="生成中",
@@ -510,11 +508,11 @@ namespace PhotoApp
                                                                         id="ef6aac0c-4fc9-4045-9a8f-e0f118c36550",
                                                                         uicode="bd35a923-c9b5-4f32-a313-74efb9e78427",
                                                                         uiname="操作层",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         bg_color="1,0,0,0",
 
                                                                         events_after_click=new List<condition_event_info>{
@@ -528,11 +526,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="2bdb765c-fca9-4339-9f79-daf1dabee16d",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="0cf39ec4-5a26-4ed3-975b-8b8af4131544",
-                                                                                            animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                            animation_type=ShaderEffectType.FastShow,
                                                                                             visible_after_event=true,
                                                                                             target_uicode="filter-1-default",
                                                                                         },
@@ -540,11 +538,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="b5cb1a0c-b286-4f42-93d0-277f86b00b22",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="09d53c01-5707-404e-9950-18182adec482",
-                                                                                            animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                                                            animation_type=ShaderEffectType.FastHide,
                                                                                             visible_after_event=false,
                                                                                             target_uicode="filter-1-slt",
                                                                                         },
@@ -553,7 +551,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="ed40eef9-0682-488b-b783-b2ed119d0548",
-                                                                                        do_event=eventtype.set_sysvar,
+                                                                                        do_event=eventtype.keyvalue_changed,
                                                                                         is_asyn=false,
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -566,7 +564,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="ede14947-aff8-4785-a5fe-db56b50f5434",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
                                                                                         event_ext_name="reload_hist_data",//触发动画执行
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -592,7 +590,7 @@ namespace PhotoApp
                                                         width=180,
                                                         height=63,
                                                         left=205,
-                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                         ele_childs=new List<uiitem_base>{
                                                             new uiitem_base
@@ -608,7 +606,7 @@ namespace PhotoApp
 
                                                                 width=180,
                                                                 height=63,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                 ele_childs=new List<uiitem_base>{
                                                                     new uiitem_base
@@ -616,7 +614,7 @@ namespace PhotoApp
                                                                         id="544f9457-913f-4dcd-9d30-ded0891dc608",
                                                                         uicode="4fb8e743-c06b-4aad-9b20-5ee142ae0334",
                                                                         uiname="底背景",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
@@ -626,7 +624,7 @@ namespace PhotoApp
                                                                         corner_bottomRight=30,
                                                                         corner_bottomLeft=30,
 
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         bg_color="128,0,0,0",
                                                                     },
@@ -635,7 +633,7 @@ namespace PhotoApp
                                                                         id="2cfbee95-4fa1-457a-82d4-fd7d3cb1d21e",
                                                                         uicode="48da4de6-4204-4a77-8d78-69d190b5f236",
                                                                         uiname="圆点",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=25,
                                                                         height=25,
@@ -646,7 +644,7 @@ namespace PhotoApp
                                                                         corner_topRight=12,
                                                                         corner_bottomRight=12,
                                                                         corner_bottomLeft=12,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         border_thickness="2",
                                                                         border_color="100,255,255,255",
@@ -656,13 +654,13 @@ namespace PhotoApp
                                                                         id="495d3c7b-3fd9-4ae6-8777-327af3565706",
                                                                         uicode="ac69994d-5661-448b-82e6-e09fafda0dc6",
                                                                         uiname="文字",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=113,
                                                                         height=41,
                                                                         left=50,
                                                                         top=9,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         text_color="100,255,255,255",
                                                                         text="已完成",
@@ -672,11 +670,11 @@ namespace PhotoApp
                                                                         id="d0a9c295-ac2e-42b9-b5c2-994d1a05d435",
                                                                         uicode="9284c7fe-e557-4f1f-b5c4-2de97dbcc34f",
                                                                         uiname="操作层",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         bg_color="1,0,0,0",
 
                                                                         events_after_click=new List<condition_event_info>{
@@ -687,11 +685,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="f1947915-897e-48ac-8197-426193fee538",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="dde7d6d9-f2fd-4274-999e-2b137f5857d5",
-                                                                                            animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                                                            animation_type=ShaderEffectType.FastHide,
                                                                                             visible_after_event=false,
                                                                                             target_uicode="filter-2-default",
                                                                                         },
@@ -699,11 +697,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="95a73697-3d95-4835-8af2-0164e2bcd87d",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="6bd297e9-861f-4fcb-bef5-8c7be09960dc",
-                                                                                            animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                            animation_type=ShaderEffectType.FastShow,
                                                                                             animation_dur_millsec=50,
                                                                                             visible_after_event=true,
                                                                                             target_uicode="filter-2-slt",
@@ -713,7 +711,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="6d637e8d-5f94-4b40-a2ae-ae7883658ea0",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
 
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -729,7 +727,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="2cdd0136-b60a-4314-9a76-e608d717223d",
-                                                                                        do_event=eventtype.set_sysvar,
+                                                                                        do_event=eventtype.keyvalue_changed,
                                                                                         is_asyn=false,
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -742,7 +740,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="df0bb908-1b2f-4684-8176-53392ce59280",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
                                                                                         event_ext_name="reload_hist_data",//触发动画执行
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -763,7 +761,7 @@ namespace PhotoApp
                                                                 uiname="选中",
                                                                 width=180,
                                                                 height=63,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                 ele_childs=new List<uiitem_base>{
                                                                     new uiitem_base
@@ -771,7 +769,7 @@ namespace PhotoApp
                                                                         id="1e8d2b72-f9ea-4c9e-bf0a-7f206fd7413c",
                                                                         uicode="11ab1e79-160f-4484-9606-3f639b1fa178",
                                                                         uiname="底背景",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
@@ -781,7 +779,7 @@ namespace PhotoApp
                                                                         corner_bottomRight=30,
                                                                         corner_bottomLeft=30,
 
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         bg_color="128,0,0,0",
                                                                     },
@@ -795,7 +793,7 @@ namespace PhotoApp
                                                                         height=25,
                                                                         left=14,
                                                                         top=17,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         ele_childs=new List<uiitem_base>{
                                                                             //外圈点
@@ -804,7 +802,7 @@ namespace PhotoApp
                                                                                 id="8a8e4c81-cdd3-423c-9b61-f0582c5c09ed",
                                                                                 uicode="6200b89b-5991-4e47-ac37-f10c7bfd00a5",
                                                                                 uiname="圆点",
-                                                                                layer_type=layertype.@ele,
+                                                                                layer_type=layertype.PureColor,
 
                                                                                 width=25,
                                                                                 height=25,
@@ -813,7 +811,7 @@ namespace PhotoApp
                                                                                 corner_topRight=12,
                                                                                 corner_bottomRight=12,
                                                                                 corner_bottomLeft=12,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                                 border_thickness="2",
                                                                                 border_color="255,255,255,255",
@@ -825,7 +823,7 @@ namespace PhotoApp
                                                                                 id="f7d93e1e-7bef-4617-b6c8-fa0a970127e5",
                                                                                 uicode="f25f0a2a-b9b6-40a1-9047-e22b04c66343",
                                                                                 uiname="圆点",
-                                                                                layer_type=layertype.@ele,
+                                                                                layer_type=layertype.PureColor,
 
                                                                                 width=17,
                                                                                 height=17,
@@ -836,7 +834,7 @@ namespace PhotoApp
                                                                                 corner_topRight=12,
                                                                                 corner_bottomRight=12,
                                                                                 corner_bottomLeft=12,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                                 border_thickness="0",
                                                                                 bg_color="255,255,255,255",
@@ -849,13 +847,13 @@ namespace PhotoApp
                                                                         id="9a957fea-500a-4774-8594-286deaabb1d7",
                                                                         uicode="478581af-c8be-4b20-81c7-cbcd12dff18d",
                                                                         uiname="文字",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=113,
                                                                         height=41,
                                                                         left=50,
                                                                         top=9,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         text_color="255,255,255,255",
                                                                         text="已完成",
@@ -865,11 +863,11 @@ namespace PhotoApp
                                                                         id="a472e96a-5c53-49a8-8344-8713e01244a4",
                                                                         uicode="8d263427-d961-4803-b18c-21905f2c1702",
                                                                         uiname="操作层",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         bg_color="1,0,0,0",
 
                                                                         events_after_click=new List<condition_event_info>{
@@ -880,11 +878,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="a3834380-7d58-46e7-ad8d-2e74a470b9eb",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="ce10dc11-d181-4f73-b05e-c798cdc23e16",
-                                                                                            animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                            animation_type=ShaderEffectType.FastShow,
                                                                                             visible_after_event=true,
                                                                                             target_uicode="filter-2-default",
                                                                                         },
@@ -892,11 +890,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="edbd7d07-8feb-4985-89a3-587729edbb76",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="0adb4506-dd56-4151-8ded-35ace6caa232",
-                                                                                            animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                                                            animation_type=ShaderEffectType.FastHide,
                                                                                             visible_after_event=false,
                                                                                             target_uicode="filter-2-slt",
                                                                                         },
@@ -905,7 +903,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="93620796-92ab-41b4-a607-570b6cd350c8",
-                                                                                        do_event=eventtype.set_sysvar,
+                                                                                        do_event=eventtype.keyvalue_changed,
                                                                                         is_asyn=false,
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -918,7 +916,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="ed4efa87-4e2c-4d10-b0a0-f4db834faa1b",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
                                                                                         event_ext_name="reload_hist_data",//触发动画执行
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -943,7 +941,7 @@ namespace PhotoApp
                                                         width=180,
                                                         height=63,
                                                         left=410,
-                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                         ele_childs=new List<uiitem_base>{
                                                             new uiitem_base
@@ -957,7 +955,7 @@ namespace PhotoApp
 
                                                                 width=180,
                                                                 height=63,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                 ele_childs=new List<uiitem_base>{
                                                                     new uiitem_base
@@ -965,7 +963,7 @@ namespace PhotoApp
                                                                         id="ee774709-561b-4b6c-8193-2bc8de06b008",
                                                                         uicode="118c41b9-0dbb-4413-9670-1f749d5b521d",
                                                                         uiname="底背景",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
@@ -975,7 +973,7 @@ namespace PhotoApp
                                                                         corner_bottomRight=30,
                                                                         corner_bottomLeft=30,
 
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         bg_color="128,0,0,0",
                                                                     },
@@ -984,7 +982,7 @@ namespace PhotoApp
                                                                         id="4a32b459-935d-4fee-b43c-d06843eb0b37",
                                                                         uicode="913fa880-359d-4014-a1fb-c3030f46adc2",
                                                                         uiname="圆点",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=25,
                                                                         height=25,
@@ -995,7 +993,7 @@ namespace PhotoApp
                                                                         corner_topRight=12,
                                                                         corner_bottomRight=12,
                                                                         corner_bottomLeft=12,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         border_thickness="2",
                                                                         border_color="100,255,255,255",
@@ -1005,13 +1003,13 @@ namespace PhotoApp
                                                                         id="151403dc-7202-412a-ba40-ef3f12fb4966",
                                                                         uicode="3eae3c4d-a565-42aa-b00c-366cc581fbc8",
                                                                         uiname="文字",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=113,
                                                                         height=41,
                                                                         left=50,
                                                                         top=9,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         text_color="100,255,255,255",
                                                                         text="未打印",
@@ -1021,11 +1019,11 @@ namespace PhotoApp
                                                                         id="454fcacb-0049-4cfc-9da3-22769ed3895b",
                                                                         uicode="158b2861-f852-47fb-adf8-c31c0d55df0b",
                                                                         uiname="操作层",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         bg_color="1,0,0,0",
 
                                                                         events_after_click=new List<condition_event_info>{
@@ -1036,11 +1034,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="005d7784-5cfd-415a-a772-b2c86f814de8",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="7dc21fbe-d7aa-4aeb-850e-a310ce61f5b6",
-                                                                                            animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                                                            animation_type=ShaderEffectType.FastHide,
                                                                                             visible_after_event=false,
                                                                                             target_uicode="filter-3-default",
                                                                                         },
@@ -1048,11 +1046,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="16ec2f90-4b87-4dd0-8913-2696a867bf42",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="bcba7684-b3a4-4e98-9166-56ed19e7f0e7",
-                                                                                            animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                            animation_type=ShaderEffectType.FastShow,
                                                                                             animation_dur_millsec=50,
                                                                                             visible_after_event=true,
                                                                                             target_uicode="filter-3-slt",
@@ -1062,7 +1060,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="54c12f26-87df-4b19-a322-033320f3f40c",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
 
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -1078,7 +1076,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="3c00b609-d13d-4b62-8891-a8fed418e774",
-                                                                                        do_event=eventtype.set_sysvar,
+                                                                                        do_event=eventtype.keyvalue_changed,
                                                                                         is_asyn=false,
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -1090,7 +1088,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="b20a2da5-d394-46c9-bdcd-0196593f0e99",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
                                                                                         event_ext_name="reload_hist_data",//触发动画执行
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -1111,7 +1109,7 @@ namespace PhotoApp
                                                                 uiname="选中",
                                                                 width=180,
                                                                 height=63,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                 ele_childs=new List<uiitem_base>{
                                                                     new uiitem_base
@@ -1119,7 +1117,7 @@ namespace PhotoApp
                                                                         id="e47ef613-7f1e-4a43-a653-66d927927402",
                                                                         uicode="0e3e81ae-4d45-4cd7-9361-870f31c47fd8",
                                                                         uiname="底背景",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
@@ -1129,7 +1127,7 @@ namespace PhotoApp
                                                                         corner_bottomRight=30,
                                                                         corner_bottomLeft=30,
 
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         bg_color="128,0,0,0",
                                                                     },
@@ -1143,7 +1141,7 @@ namespace PhotoApp
                                                                         height=25,
                                                                         left=14,
                                                                         top=17,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         ele_childs=new List<uiitem_base>{
                                                                             //外圈点
@@ -1152,7 +1150,7 @@ namespace PhotoApp
                                                                                 id="9efd1a31-fb88-45b7-994b-f2a30c15a229",
                                                                                 uicode="f92bd4c9-eb10-49d2-801f-98901d84f2d9",
                                                                                 uiname="圆点",
-                                                                                layer_type=layertype.@ele,
+                                                                                layer_type=layertype.PureColor,
 
                                                                                 width=25,
                                                                                 height=25,
@@ -1161,7 +1159,7 @@ namespace PhotoApp
                                                                                 corner_topRight=12,
                                                                                 corner_bottomRight=12,
                                                                                 corner_bottomLeft=12,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                                 border_thickness="2",
                                                                                 border_color="255,255,255,255",
@@ -1173,7 +1171,7 @@ namespace PhotoApp
                                                                                 id="146af8b0-323d-4cfd-ba78-d4350b71281d",
                                                                                 uicode="1f54d748-1883-4e38-87bf-06f751820e4e",
                                                                                 uiname="圆点",
-                                                                                layer_type=layertype.@ele,
+                                                                                layer_type=layertype.PureColor,
 
                                                                                 width=17,
                                                                                 height=17,
@@ -1184,7 +1182,7 @@ namespace PhotoApp
                                                                                 corner_topRight=12,
                                                                                 corner_bottomRight=12,
                                                                                 corner_bottomLeft=12,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                                 border_thickness="0",
                                                                                 bg_color="255,255,255,255",
@@ -1197,13 +1195,13 @@ namespace PhotoApp
                                                                         id="110ae958-8691-4154-bee9-25c879437fcc",
                                                                         uicode="ed061e7b-71a7-46c5-8242-ca75ebba6b91",
                                                                         uiname="文字",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=113,
                                                                         height=41,
                                                                         left=50,
                                                                         top=9,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
 
                                                                         text_color="255,255,255,255",
                                                                         text="未打印",
@@ -1213,11 +1211,11 @@ namespace PhotoApp
                                                                         id="4ee9a1e3-b602-45b9-80ba-c0d9d6dd3009",
                                                                         uicode="4b7dc4ff-2ac5-4a14-9a8d-e36ba47c5316",
                                                                         uiname="操作层",
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=180,
                                                                         height=63,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         bg_color="1,0,0,0",
 
                                                                         events_after_click=new List<condition_event_info>{
@@ -1230,11 +1228,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="5aecc391-887b-4a6e-a9b9-d17396f395cd",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="47e36968-629b-4b69-9f56-5c749c198d94",
-                                                                                            animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                            animation_type=ShaderEffectType.FastShow,
                                                                                             visible_after_event=true,
                                                                                             target_uicode="filter-3-default",
                                                                                         },
@@ -1242,11 +1240,11 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="4ccf3f0e-559a-4e89-902c-aeddad65045d",
-                                                                                        do_event=eventtype.replace_bitmap,
+                                                                                        do_event=eventtype.do_animation,
                                                                                         do_event_param=new param_info
                                                                                         {
                                                                                             id="bcb1cc7d-e376-4922-9f1d-92a6e8dee080",
-                                                                                            animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                                                            animation_type=ShaderEffectType.FastHide,
                                                                                             visible_after_event=false,
                                                                                             target_uicode="filter-3-slt",
                                                                                         },
@@ -1255,7 +1253,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="3ef1981f-4ebb-4510-a249-ad1bc2bdc32f",
-                                                                                        do_event=eventtype.set_sysvar,
+                                                                                        do_event=eventtype.keyvalue_changed,
                                                                                         is_asyn=false,
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -1268,7 +1266,7 @@ namespace PhotoApp
                                                                                     new do_event_info
                                                                                     {
                                                                                         id="4e46ede2-1780-468a-bb98-146d503ce785",
-                                                                                        do_event=eventtype.animation_local,
+                                                                                        do_event=eventtype.event_ext,
                                                                                         event_ext_name="reload_hist_data",//触发动画执行
                                                                                         do_event_param=new param_info
                                                                                         {
@@ -1292,7 +1290,7 @@ namespace PhotoApp
                                                 id="189c7236-a7b1-4b93-ac9d-6607cbdb3f59",
 
                                                 uicode="hist-lst",
-                                                layer_type= layertype.hst_lst,
+                                                layer_type= layertype.List,
 
                                                 width=1000,
                                                 height=1530,
@@ -1320,7 +1318,7 @@ namespace PhotoApp
 
                                                             new do_event_info
                                                             {
-                                                                do_event=eventtype.animation_local,
+                                                                do_event=eventtype.event_ext,
                                                                 is_asyn=false,
                                                                 event_ext_name="update_img_source-print",
                                                                 do_event_param=new param_info
@@ -1333,7 +1331,7 @@ namespace PhotoApp
                                                             new do_event_info
                                                             {
                                                                 event_name="重置打印页效果",
-                                                                do_event=eventtype.animation_local,
+                                                                do_event=eventtype.event_ext,
                                                                 is_asyn=false,
                                                                 event_ext_name="reset-animation-print",
                                                                 do_event_param=new param_info
@@ -1345,7 +1343,7 @@ namespace PhotoApp
                                                             {
                                                                 event_name="播放打印页效果",
                                                                 do_event_delay=500,
-                                                                do_event=eventtype.animation_local,
+                                                                do_event=eventtype.event_ext,
                                                                 event_ext_name="play-animation-print",
                                                                 do_event_param=new param_info
                                                                 {
@@ -1355,12 +1353,12 @@ namespace PhotoApp
 
                                                             new do_event_info
                                                             {
-                                                                do_event=eventtype.replace_bitmap,
+                                                                do_event=eventtype.do_animation,
                                                                 is_asyn=false,
                                                                 do_event_param=new param_info
                                                                 {
                                                                    target_uicode="container-pho-done-all-outter",
-                                                                   animation_type=  ShaderEffectType.slide_fade_show_from_bottom,
+                                                                   animation_type=  ShaderEffectType.FastShow,
                                                                    animation_dur_millsec=1000,
                                                                 }
                                                             },
@@ -1382,7 +1380,7 @@ namespace PhotoApp
                                                                 // Targets are a comma-separated list of uicodes. The
                                                                 // trailing comma gives an empty last entry.
                                                                 id="88b46fd6-f908-46fe-b1b1-f3e583db054a",
-                                                                do_event=eventtype.ele_invisible,
+                                                                do_event=eventtype.hide,
                                                                 do_event_param=new param_info
                                                                 {
                                                                     id ="1018ca68-93d7-47a3-8dba-ee14a198d2de",
@@ -1393,7 +1391,7 @@ namespace PhotoApp
                                                             new do_event_info
                                                             {
                                                                 id="e5d20a51-c28c-4fee-af7a-3b7b60900add",
-                                                                do_event=eventtype.animation_local,
+                                                                do_event=eventtype.event_ext,
                                                                 is_asyn=false,
                                                                 event_ext_name="stop_all_animation_and_backstate",
                                                                 do_event_param=new param_info
@@ -1406,7 +1404,7 @@ namespace PhotoApp
                                                             new do_event_info
                                                             {
                                                                 id="3f90576d-5518-4ffd-83e6-1d1108ae04cb",
-                                                                do_event=eventtype.ele_rese_upd,
+                                                                do_event=eventtype.reset_operate,
                                                                 do_event_param=new param_info
                                                                 {
                                                                     id ="015d7b9f-933a-4ecc-b33d-a14c6173a69d",
@@ -1436,7 +1434,7 @@ namespace PhotoApp
                                                     {
                                                         uicode="img-hist-item-bg-blur",
                                                         uiname="弹出框的模糊背景",
-                                                        layer_type=layertype.@bitmap,
+                                                        layer_type=layertype.Img,
                                                         stretch =Stretch.Fill,
                                                         width=1080,
                                                         height=1920,
@@ -1449,7 +1447,7 @@ namespace PhotoApp
                                                         id="326f79b9-8bfb-4bc4-ac83-38f318b1bb9c",
                                                         uicode="container-print-all-hist-bg-copy-copy",
                                                         uiname="辅助设计",
-                                                        layer_type=layertype.@ele,
+                                                        layer_type=layertype.PureColor,
                                                         stretch =Stretch.Fill,
                                                         width=974,
                                                         height=902,
@@ -1464,13 +1462,13 @@ namespace PhotoApp
                                                         id="9aae1086-8869-4f51-8da9-0513b839b269",
                                                         uicode="container-print-all-hist-bg-copy-copy-copy-copy",
                                                         uiname="上半透明",
-                                                        layer_type=layertype.@bitmap,
+                                                        layer_type=layertype.Img,
                                                         stretch =Stretch.Fill,
                                                         width=1020,
                                                         height=940,
                                                         left=30,
                                                         top=-30,
-                                                        bitmap_caling_mode=bitmap_caling_mode.exactly_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                                                         file_path=@"solu_assets\screen-ver\hst-item-up.png",
                                                         bg_color="255,209,209,209",
                                                     },
@@ -1479,13 +1477,13 @@ namespace PhotoApp
                                                         id="edb3d2f6-ead5-40c0-9b90-fa34f2d56fb9",
                                                         uicode="container-print-all-hist-bg-copy-copy",
                                                         uiname="下半透明",
-                                                        layer_type=layertype.@bitmap,
+                                                        layer_type=layertype.Img,
                                                         stretch =Stretch.Fill,
                                                         width=1120,
                                                         height=850,
                                                         left=-20,
                                                         top=800,
-                                                        bitmap_caling_mode=bitmap_caling_mode.exactly_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                                                         file_path=@"solu_assets\screen-ver\hst-item-dn.png",
                                                         bg_color="255,209,209,209",
                                                     },
@@ -1504,7 +1502,7 @@ namespace PhotoApp
                                                         height=335,
                                                         left= 185,
                                                         top=1267,
-                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                         ele_childs=new List<uiitem_base>{
                                                             new uiitem_base
                                                             {
@@ -1513,7 +1511,7 @@ namespace PhotoApp
                                                                 // edge visible.
                                                                 id="71896ff7-8721-4dfc-9a76-6cb8a2f6fb10",
                                                                 uicode="img_curr_qr_printtmplt_bg_hist",
-                                                                layer_type=layertype.@bitmap,
+                                                                layer_type=layertype.Img,
 
                                                                 clip_to_bounds=false,
 
@@ -1523,7 +1521,7 @@ namespace PhotoApp
                                                                 top=3,
                                                                 corner_topLeft=26,
                                                                 corner_topRight=26,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                 file_path=@"solu_assets\screen-ver\qr-bg.png",
                                                                 bg_color="255,182,182,182",
                                                             },
@@ -1533,14 +1531,14 @@ namespace PhotoApp
                                                                 id="c32b5892-26bc-4f57-acce-60fe016a6502",
                                                                 uicode="curr_qr_hst",
                                                                 uiname="二维码",
-                                                                layer_type=layertype.@bitmap,
+                                                                layer_type=layertype.Img,
 
                                                                 width=145,
                                                                 height=145,
                                                                 left=45,
                                                                 top=140,
-                                                                bitmap_caling_mode=bitmap_caling_mode.uni_fill,
-                                                                bg_img_file_type=bg_img_file_type.二维码地址,
+                                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
+                                                                bg_img_file_type=bg_img_file_type.file_qr,
                                                             },
                                                         },
                                                     },
@@ -1550,12 +1548,12 @@ namespace PhotoApp
                                                         id="643a5b86-41ef-4b72-84c2-f154e0e4a2c6",
                                                         uicode="curr_merge_hst",
                                                         uiname="结果图预览-选中图片-2",
-                                                        layer_type=layertype.hst_lst,
+                                                        layer_type=layertype.List,
                                                         width=675,
                                                         height=740,
                                                         left=200,
                                                         top=50,
-                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                         file_path= "{key:slt-hst-item-path-merge}",
                                                         effect_name="DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                                         ext_1="UC_PrintAni",//创建动画效果的关键
@@ -1567,13 +1565,13 @@ namespace PhotoApp
                                                         id="f15544b0-473d-4973-82c6-26a00a9365a4",
                                                         uicode="container-print-all-hist-bg-copy-copy-copy-copy",
                                                         uiname="返回按钮",
-                                                        layer_type=layertype.@bitmap,
+                                                        layer_type=layertype.Img,
                                                         stretch =Stretch.Fill,
                                                         width=80,
                                                         height=80,
                                                         left=894,
                                                         top=364,
-                                                        bitmap_caling_mode=bitmap_caling_mode.exactly_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                                                         file_path=@"solu_assets\screen-ver\hst-item-back.png",
                                                         bg_color="255,209,209,209",
 
@@ -1589,7 +1587,7 @@ namespace PhotoApp
                                                                 events=new List<do_event_info>{
                                                                     new do_event_info
                                                                     {
-                                                                        do_event=eventtype.ele_invisible,
+                                                                        do_event=eventtype.hide,
                                                                         do_event_param=new param_info
                                                                         {
                                                                             target_uicode="container-pho-done-all-outter",
@@ -1606,7 +1604,7 @@ namespace PhotoApp
                                                         uicode="hist-item-slt-border",
                                                         uiname="边框列表",
                                                         ext_1="HistSltBorder",
-                                                        layer_type=layertype.hst_lst,
+                                                        layer_type=layertype.List,
                                                         width=850,
                                                         height=360,
                                                         left=110,
@@ -1624,7 +1622,7 @@ namespace PhotoApp
                                                                     new do_event_info
                                                                     {
                                                                         event_name="重置打印页效果",
-                                                                        do_event=eventtype.animation_local,
+                                                                        do_event=eventtype.event_ext,
                                                                         is_asyn=false,
                                                                         event_ext_name="update_img_source-print-border",
                                                                         do_event_param=new param_info
@@ -1646,7 +1644,7 @@ namespace PhotoApp
                                                         height=373,
                                                         left=488,
                                                         top=1267,
-                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                         file_path=@"solu_assets\screen-ver-trans\char-dyfs.png",
                                                         ele_childs=new List<uiitem_base>{
 
@@ -1675,9 +1673,9 @@ namespace PhotoApp
                                                                         uicode="a0377594-8f76-493a-ba22-461f3c8076bf",
                                                                         uiname="TEST",
                                                                         visible =false,
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
                                                                         width=560,height=373,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         file_path=@"solu_assets\screen-ver-trans\char-dyfs.png",
                                                                         text_color="255,255,255,255",
                                                                         text="打印份数",
@@ -1691,11 +1689,11 @@ namespace PhotoApp
                                                                         id="af32037b-0cfa-4e9f-99ef-1a4894f9bdd0",
                                                                         uicode="bbe31ceb-d4c8-4d1c-9d5a-80c98b77e071",
                                                                         uiname="文字：打印分数",
-                                                                        layer_type=layertype.@text,
+                                                                        layer_type=layertype.Text,
 
                                                                         width=170,height=60,
                                                                         left=130,top=15,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         file_path=@"solu_assets\screen-ver-trans\char-dyfs.png",
                                                                         text_color="255,255,255,255",
                                                                         text="打印份数",
@@ -1707,7 +1705,7 @@ namespace PhotoApp
 
                                                                     new uiitem_base//-  数量框背景色，背景色加上绿底背景才是最终效果
                                                                     {
-                                                                        layer_type=layertype.@ele,
+                                                                        layer_type=layertype.PureColor,
 
                                                                         width=210,height=60,
                                                                         left=115,top=105,
@@ -1720,7 +1718,7 @@ namespace PhotoApp
                                                                     {
                                                                         id="cf777c4b-ec8f-4385-8888-7e39fe853178",
                                                                         uicode="curr_count_value-hist",
-                                                                        layer_type=layertype.@textbox,
+                                                                        layer_type=layertype.TextInput,
                                                                         stretch =Stretch.Fill,
 
                                                                         width=210,height=60,
@@ -1761,7 +1759,7 @@ namespace PhotoApp
                                                                                         // type. Limits such as max_print_count=1 are applied
                                                                                         // by its handler, not here.
                                                                                         id="0f7420e4-e694-44f6-b6c7-241edcb32603",
-                                                                                        do_event=eventtype.action_print_count_minus
+                                                                                        do_event=eventtype.printcount_lower
                                                                                     }
                                                                                 }
                                                                             }
@@ -1771,7 +1769,7 @@ namespace PhotoApp
                                                                             {
                                                                                 id="eeb4a2ef-d58b-44d3-86bf-01711dbc8cf7",
                                                                                 uicode="code-img-jian-hist",
-                                                                                layer_type=layertype.@bitmap,
+                                                                                layer_type=layertype.Img,
 
                                                                                 width=60,height=60,
                                                                                 text_size=26,
@@ -1782,7 +1780,7 @@ namespace PhotoApp
                                                                                 corner_topRight=16,
                                                                                 corner_bottomRight=16,
                                                                                 corner_bottomLeft=16,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                             }
                                                                         }
                                                                     },
@@ -1812,7 +1810,7 @@ namespace PhotoApp
                                                                                     {
                                                                                         // Same as minus, but adds to the count.
                                                                                         id="dbe265be-fe17-4958-b381-512a58862011",
-                                                                                        do_event=eventtype.action_print_count_add
+                                                                                        do_event=eventtype.printcount_upper
                                                                                     }
                                                                                 }
                                                                             }
@@ -1822,7 +1820,7 @@ namespace PhotoApp
                                                                             {
                                                                                 id="028168ba-3a4c-4b1b-bff4-cc36967bde36",
                                                                                 uicode="code-img-jia-hist",
-                                                                                layer_type=layertype.@bitmap,
+                                                                                layer_type=layertype.Img,
 
                                                                                 width=60,height=60,
                                                                                 text_size=26,
@@ -1833,7 +1831,7 @@ namespace PhotoApp
                                                                                 corner_topRight=16,
                                                                                 corner_bottomRight=16,
                                                                                 corner_bottomLeft=16,
-                                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                             }
                                                                         }
                                                                     },
@@ -1847,7 +1845,7 @@ namespace PhotoApp
                                                                 uiname="打印中",
                                                                 visible=false,
 
-                                                                layer_type=layertype.@loading,
+                                                                layer_type=layertype.PageLoading,
                                                                 stretch =Stretch.Fill,
 
                                                                 width=122,
@@ -1870,7 +1868,7 @@ namespace PhotoApp
                                                                 height=68,
                                                                 left=105,
                                                                 top=235,
-                                                                bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                 enable_btnstyle=true,//enable_btnstyle
                                                                 events_after_click=new List<condition_event_info>{
                                                                     new condition_event_info
@@ -1888,7 +1886,7 @@ namespace PhotoApp
                                                                                 // refused.
                                                                                 id="9c8f032d-2b54-48fb-b43d-9b9c52d93749",
                                                                                 is_asyn=false,
-                                                                                do_event=eventtype.set_sysvar,
+                                                                                do_event=eventtype.keyvalue_changed,
                                                                                 do_event_param=new param_info
                                                                                 {
                                                                                     id="cb9c1896-ca0d-409e-9543-276399873232",
@@ -1901,7 +1899,7 @@ namespace PhotoApp
                                                                             {
                                                                                 id="1668d132-aac8-49ca-b99a-d30196f086ad",
                                                                                 do_event_delay=50,
-                                                                                do_event=eventtype.animation_local,
+                                                                                do_event=eventtype.event_ext,
                                                                                 event_ext_name="prt_hist",
                                                                                 events_after_done=new List<condition_event_info>{
                                                                                     new condition_event_info
@@ -1918,7 +1916,7 @@ namespace PhotoApp
                                                                                                 // set_sysvar steps write "true" or "false" as text,
                                                                                                 // so the spelling has to match exactly.
                                                                                                 id="ce0aba03-0398-47ce-8d13-2358f42d5db4",
-                                                                                                target_sysvar=condition_target_sysvar.Value,
+                                                                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                                                 target_val="true",
                                                                                                 target_sysvar_param="slt-hist-can-print",
                                                                                             }
@@ -1933,12 +1931,12 @@ namespace PhotoApp
                                                                                                 // spinner slides away, and loading is paused.
                                                                                                 // Changing one delay can reorder these steps.
                                                                                                 id="554f9f07-6571-4fe0-b4db-5dbb4637a500",
-                                                                                                do_event=eventtype.replace_bitmap,
+                                                                                                do_event=eventtype.do_animation,
                                                                                                 do_event_delay=100,
                                                                                                 do_event_param=new param_info
                                                                                                 {
                                                                                                     id="d6568b71-e7bb-4f7b-b793-43a787914339",
-                                                                                                    animation_type= ShaderEffectType.change_print_to_loading,
+                                                                                                    animation_type= ShaderEffectType.Anima_FadeOut,
                                                                                                     visible_after_event=false,
                                                                                                     target_uicode="curr_doprint-hist",
                                                                                                 },
@@ -1947,12 +1945,12 @@ namespace PhotoApp
                                                                                             new do_event_info
                                                                                             {
                                                                                                 id="2fd71cb4-7b71-4848-ac88-df336a0e547a",
-                                                                                                do_event=eventtype.replace_bitmap,
+                                                                                                do_event=eventtype.do_animation,
                                                                                                 do_event_delay=200, //需要设置过渡，将打印机的图和image进行动画切换
                                                                                                 do_event_param=new param_info
                                                                                                 {
                                                                                                     id="b319c915-293c-488b-af5d-c48289d60e25",
-                                                                                                    animation_type= ShaderEffectType.slide_fade_show_from_bottom,
+                                                                                                    animation_type= ShaderEffectType.FastShow,
                                                                                                     animation_dur_millsec=1000,
                                                                                                     target_uicode="loading-when-prt-hist",
 
@@ -1962,7 +1960,7 @@ namespace PhotoApp
                                                                                             new do_event_info
                                                                                             {
                                                                                                 id="7f664c31-2683-4256-a243-2706688d42fe",
-                                                                                                do_event=eventtype.animation_local,
+                                                                                                do_event=eventtype.event_ext,
                                                                                                 event_ext_name="resume-loading",
                                                                                                 do_event_param=new param_info
                                                                                                 {
@@ -1973,12 +1971,12 @@ namespace PhotoApp
                                                                                             new do_event_info
                                                                                             {
                                                                                                 id="9d8c9166-77a3-4409-bc5b-7961551df828",  //如果set_sysvar == false，则表示打印机状态正常，执行以下动画
-                                                                                                do_event=eventtype.replace_bitmap,
+                                                                                                do_event=eventtype.do_animation,
                                                                                                 do_event_delay=400, //需要设置过渡
                                                                                                 do_event_param=new param_info
                                                                                                 {
                                                                                                     id="3d55ce8d-6ee4-4408-a0ea-f588e1d92e43",
-                                                                                                    animation_type= ShaderEffectType.fade_show,
+                                                                                                    animation_type= ShaderEffectType.FastShow_ScaleTo005_Easing_Out,
                                                                                                     animation_dur_millsec=1000,
                                                                                                     visible_after_event=true,
                                                                                                     target_uicode="img-tip-after-print-hist",
@@ -1989,12 +1987,12 @@ namespace PhotoApp
                                                                                             new do_event_info
                                                                                             {
                                                                                                 id="0fd8aea5-7a0f-444a-881f-b4d03128955b",
-                                                                                                do_event=eventtype.replace_bitmap,
+                                                                                                do_event=eventtype.do_animation,
                                                                                                 do_event_delay=1500, //需要设置过渡，将打印机的图和image进行动画切换
                                                                                                 do_event_param=new param_info
                                                                                                 {
                                                                                                     id="925236d5-4d02-402f-a0c7-e197bc2ddd1b",
-                                                                                                    animation_type= ShaderEffectType.slide_fade_hide_from_top,
+                                                                                                    animation_type= ShaderEffectType.FastHide,
                                                                                                     animation_dur_millsec=1000,
                                                                                                     visible_after_event=false,
                                                                                                     target_uicode="loading-when-prt-hist",
@@ -2004,7 +2002,7 @@ namespace PhotoApp
                                                                                             new do_event_info
                                                                                             {
                                                                                                 id="a364b8e5-6d94-4254-b000-971efa1b8007",
-                                                                                                do_event=eventtype.animation_local,
+                                                                                                do_event=eventtype.event_ext,
                                                                                                 do_event_delay=2000, //需要设置过渡，将打印机的图和image进行动画切换
                                                                                                 event_ext_name="pause-loading",
                                                                                                 do_event_param=new param_info
@@ -2030,11 +2028,11 @@ namespace PhotoApp
                                                                         // button's place when they swap.
                                                                         id="7fc5eb65-6532-4415-8ab3-a62394b3371c",
                                                                         uicode="img_curr_doprint-hist",
-                                                                        layer_type=layertype.@bitmap,
+                                                                        layer_type=layertype.Img,
 
                                                                         width=230,
                                                                         height=68,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                         text_size=26,
                                                                         max_print_count=1,
                                                                         file_path = @"solu_assets\screen-ver\img-prt.png",
@@ -2065,7 +2063,7 @@ namespace PhotoApp
                                                                         // text from 75 to 427.
                                                                         id= "eb53fc19-1fbd-47d7-afff-65bb0c544e22",
                                                                         uicode="img-tip-after-print-bg-hist",
-                                                                        layer_type= layertype.bitmap,
+                                                                        layer_type= layertype.Img,
                                                                         stretch =Stretch.Fill,
 
                                                                         width=68,
@@ -2077,7 +2075,7 @@ namespace PhotoApp
                                                                     {
                                                                         id="312a1ba1-2e9f-4e9a-ae0f-b7b43675d794",
                                                                         uicode="img-tip-after-print-text-hist",
-                                                                        layer_type= layertype.@text,
+                                                                        layer_type= layertype.Text,
 
                                                                         enable_click=false,
                                                                         text_color="200,255,255,255",
@@ -2088,7 +2086,7 @@ namespace PhotoApp
                                                                         height=57,
                                                                         left=75,
                                                                         top=21,
-                                                                        bitmap_caling_mode=bitmap_caling_mode.img_fit,
+                                                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                                                     },
                                                                 },
                                                             },
@@ -2121,7 +2119,7 @@ namespace PhotoApp
                                         // A black layer behind the slideshow that starts hidden.
                                         id="4c0b9bc4-bcb0-4194-b5ba-ed75f5e68842",
                                         uicode="standby-bg-color",
-                                        layer_type=layertype.@ele,
+                                        layer_type=layertype.PureColor,
                                         width=1080,
                                         height=1920,
                                         fit_to_screen_scl = true,
@@ -2132,7 +2130,7 @@ namespace PhotoApp
                                     {
                                         id="e23e03d7-c517-419e-8bde-5bd4d6ff3cbf",
                                         uicode="standby-bg-img",
-                                        layer_type=layertype.@bitmap,
+                                        layer_type=layertype.Img,
                                         is_auto_play=true,
                                         is_audio_enable=false,
                                         stretch =Stretch.UniformToFill,
@@ -2145,7 +2143,7 @@ namespace PhotoApp
                                     new uiitem_base
                                     {
                                         uicode="pho_bg_epho_show_next_container",
-                                        layer_type=layertype.container,
+                                        layer_type=layertype.BG_Container,
                                         width=880,
                                         height=1320,
                                         left=100,
@@ -2159,7 +2157,7 @@ namespace PhotoApp
                                                 // The next frame is declared before the current one,
                                                 // so the current frame draws on top.
                                                 uicode="pho_bg_epho_show_next",
-                                                layer_type=layertype.@bitmap,
+                                                layer_type=layertype.Img,
                                                 stretch =Stretch.Uniform,
                                                 width=880,
                                                 height=1320,
@@ -2169,7 +2167,7 @@ namespace PhotoApp
                                     new uiitem_base
                                     {
                                         uicode="pho_bg_epho_show_curr_container",
-                                        layer_type=layertype.container,
+                                        layer_type=layertype.BG_Container,
                                         width=880,
                                         height=1320,
                                         left=100,
@@ -2181,7 +2179,7 @@ namespace PhotoApp
                                             new uiitem_base
                                             {
                                                 uicode="pho_bg_epho_show_curr",
-                                                layer_type=layertype.@bitmap,
+                                                layer_type=layertype.Img,
                                                 stretch =Stretch.Uniform,
                                                 width=880,
                                                 height=1320,
@@ -2203,31 +2201,31 @@ namespace PhotoApp
                                                 // standby-screen-mode-start message. The other
                                                 // conditions stop the page from being shown twice or
                                                 // shown with nothing to play.
-                                                target_cat=condition_target_cat.subscriber,
+                                                target_cat=condition_target_cat.Subscriber,
                                                 subscriber_type="standby-screen-mode-start",
                                             },
                                             new do_event_conditon
                                             {
                                                 name="页面不可见",
-                                                target_cat=condition_target_cat.ele,
+                                                target_cat=condition_target_cat.CustomEle,
                                                 target_uicode="page_epho_show",
-                                                compare_type=comppare_type.not_equal,
+                                                compare_type=comppare_type.SameNot,
                                                 target_val="true",
                                             },
                                             new do_event_conditon
                                             {
                                                 name="必须有轮播内容",
-                                                target_cat=condition_target_cat.sysvar,
-                                                target_sysvar=condition_target_sysvar.Value,
+                                                target_cat=condition_target_cat.SysVar,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="0",
                                                 target_sysvar_param="standby_pho_from_type",
-                                                compare_type=comppare_type.not_equal,
+                                                compare_type=comppare_type.SameNot,
                                             },
                                             new do_event_conditon
                                             {
                                                 name="必须有轮播内容",
-                                                target_cat=condition_target_cat.sysvar,
-                                                target_sysvar=condition_target_sysvar.Value,
+                                                target_cat=condition_target_cat.SysVar,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="1",
                                                 target_sysvar_param="exists_playdata",
                                             },
@@ -2238,7 +2236,7 @@ namespace PhotoApp
                                                 // This waits 3000 ms, the same length as the
                                                 // slide-in below, so stand-by-mode-go only becomes
                                                 // "1" once the page has fully appeared.
-                                                do_event=eventtype.set_sysvar,
+                                                do_event=eventtype.keyvalue_changed,
                                                 do_event_delay=3000,
                                                 do_event_param=new param_info
                                                 {
@@ -2248,13 +2246,13 @@ namespace PhotoApp
                                             },
                                             new do_event_info
                                             {
-                                                do_event=eventtype.replace_bitmap,
+                                                do_event=eventtype.do_animation,
                                                 do_event_param=new param_info
                                                 {
                                                     target_uicode="page_epho_show",
                                                     animation_dur_millsec=3000,
                                                     visible_after_event=true,
-                                                    animation_type=ShaderEffectType.slide_fade_show_from_bottom,
+                                                    animation_type=ShaderEffectType.FastShow,
                                                 }
                                             },
                                         }
@@ -2268,24 +2266,24 @@ namespace PhotoApp
                                                 // being visible and a standby source other than "0".
                                                 // Playback data is not checked, so standby can
                                                 // always be left.
-                                                target_cat=condition_target_cat.subscriber,
+                                                target_cat=condition_target_cat.Subscriber,
                                                 subscriber_type="standby-screen-mode-stop",
                                             },
                                             new do_event_conditon
                                             {
                                                 name="页面可见",
-                                                target_cat=condition_target_cat.ele,
+                                                target_cat=condition_target_cat.CustomEle,
                                                 target_uicode="page_epho_show",
                                                 target_val="true",
                                             },
                                             new do_event_conditon
                                             {
                                                 name="必须有轮播内容",
-                                                target_cat=condition_target_cat.sysvar,
-                                                target_sysvar=condition_target_sysvar.Value,
+                                                target_cat=condition_target_cat.SysVar,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="0",
                                                 target_sysvar_param="standby_pho_from_type",
-                                                compare_type=comppare_type.not_equal,
+                                                compare_type=comppare_type.SameNot,
                                             },
                                         },
                                         events=new List<do_event_info>{
@@ -2294,7 +2292,7 @@ namespace PhotoApp
                                                 // The flag is cleared with no delay, before the page
                                                 // hides, so anything reading it sees standby as over
                                                 // right away.
-                                                do_event=eventtype.set_sysvar,
+                                                do_event=eventtype.keyvalue_changed,
                                                 do_event_param=new param_info
                                                 {
                                                     val="0",
@@ -2303,14 +2301,14 @@ namespace PhotoApp
                                             },
                                             new do_event_info
                                             {
-                                                do_event=eventtype.ele_invisible,
+                                                do_event=eventtype.hide,
                                                 event_name="直接隐藏，避免当前已隐藏的情况下看到动画",
                                                 do_event_param=new param_info
                                                 {
                                                     target_uicode="page_epho_show",
                                                     animation_dur_millsec=500,
                                                     visible_after_event=false,
-                                                    animation_type=ShaderEffectType.slide_fade_hide_from_top,
+                                                    animation_type=ShaderEffectType.FastHide,
                                                 }
                                             },
                                         }
@@ -2331,7 +2329,7 @@ namespace PhotoApp
                                         // The interval value is "1000". Its unit is set by the
                                         // handler.
                                         id="11379e84-cac4-47cf-a935-0032fd4e01e5",
-                                        do_event=eventtype.animation_local,
+                                        do_event=eventtype.event_ext,
                                         do_event_param=new param_info
                                         {
                                             id="437d47d1-ac94-4f3c-beb3-ecedf2b4a8ea",
@@ -2343,14 +2341,14 @@ namespace PhotoApp
                                     new do_event_info
                                     {
                                         id="2ea78ada-0d0e-4b2c-b690-5ff3f0c7172b",
-                                        do_event=eventtype.animation_local,
+                                        do_event=eventtype.event_ext,
                                         is_asyn=false,
                                         event_ext_name="pause-loading",
                                     },
                                     new do_event_info
                                     {
                                         id="d3fa5fd9-4244-495e-a2c9-26a658ef5ad7",
-                                        do_event=eventtype.set_print_count,
+                                        do_event=eventtype.printcount_value,
                                         do_event_param=new param_info
                                         {
                                             id="4d75ec9e-5799-4fd5-834a-d43e648e866c",
@@ -2360,7 +2358,7 @@ namespace PhotoApp
                                     new do_event_info
                                     {
                                         id="5cf27d19-98f4-43c2-884a-ab6e602f48c2",
-                                        do_event=eventtype.animation_local,
+                                        do_event=eventtype.event_ext,
                                         do_event_param=new param_info
                                         {
                                             id="f5ca9d06-7b2a-4319-9e57-721cc7a6e192",
@@ -2374,7 +2372,7 @@ namespace PhotoApp
                                     new do_event_info
                                     {
                                         id="ac4f361b-9708-4085-a6f3-c2b14185b3dc",
-                                        do_event=eventtype.animation_local,
+                                        do_event=eventtype.event_ext,
                                         do_event_delay=200,
                                         do_event_param=new param_info
                                         {
@@ -2389,7 +2387,7 @@ namespace PhotoApp
                                         id="a5a316ce-5fd3-4074-820a-55b1265d8bb2",
                                         enable=false,
                                         event_name="禁用，默认不选中任何项",
-                                        do_event=eventtype.animation_local,
+                                        do_event=eventtype.event_ext,
                                         do_event_delay=350,
                                         do_event_param=new param_info
                                         {

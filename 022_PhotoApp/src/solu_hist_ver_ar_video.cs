@@ -43,7 +43,7 @@ namespace PhotoApp
                         // "is_screen_bg" is shared with the image above it.
                         id = "5e581220-86fc-45ad-ade6-12f9176fbfe1",
                         uicode = "pure-mask-loading-copy",
-                        layer_type=System.layertype.img_pure_bg,
+                        layer_type=System.layertype.Img,
                         stretch=System.Stretch.Fill,
                         width=1080,
                         height=1920,fit_to_screen_scl=true,
@@ -54,7 +54,7 @@ namespace PhotoApp
                     {
                         id = "fea5e116-b529-42c3-9e67-a75c5d5cd233",
                         uicode = "pho_bg_hist",
-                        layer_type=System.layertype.img_asset, stretch=System.Stretch.UniformToFill,
+                        layer_type=System.layertype.Img, stretch=System.Stretch.UniformToFill,
                         width=1080,height=1920,fit_to_screen_scl=true,
                         file_path = "solu_assets\\screen-ver\\none.png",
 
@@ -90,11 +90,11 @@ namespace PhotoApp
                                         id = "fa3baea0-c20c-42f5-a309-88cc2c5c05c7",
                                         uicode = "img-title-hist",
                                         uiname = "顶部title图片",
-                                        layer_type=System.layertype.img_asset,
+                                        layer_type=System.layertype.Img,
                                         width=525,
                                         height=40,
                                         left=270,top=55,
-                                        bitmap_caling_mode=System.bitmap_caling_mode.Fill,
+                                        bitmap_caling_mode=System.bitmap_caling_mode.LowQuality,
                                     },
 
                                     new System.uiitem_base()
@@ -102,7 +102,7 @@ namespace PhotoApp
                                         id = "189c7236-a7b1-4b93-ac9d-6607cbdb3f59",
                                         uicode = "hist-lst",
 
-                                        layer_type=System.layertype.Lst_Hist,
+                                        layer_type=System.layertype.List,
                                         width=990,height=1670,left=50,top=165,
 
                                         events_after_sltone= new List<System.condition_event_info>()
@@ -128,7 +128,7 @@ namespace PhotoApp
                                                         // image, so the value is fetched rather than read
                                                         // from solu_assets.
                                                         id = "5bcfc5d9-89c7-4970-8dde-2fed10389098",
-                                                         do_event = System.eventtype.BIND_VAR_TO_UIVAL_HTTPSOCKET,
+                                                         do_event = System.eventtype.update_img_source,
                                                          is_asyn=false,
                                                         do_event_param=   new System.param_info()
                                                         {
@@ -141,7 +141,7 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                         id = "400624b0-51cf-4956-aed9-655c05d13df8",
-                                                       do_event= System.eventtype.CALL_EXTENSION_FUN,
+                                                       do_event= System.eventtype.event_ext,
 
                                                        is_asyn=false,
                                                          do_event_param = new System.param_info()
@@ -155,7 +155,7 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                          id = "4fcf9c25-6e67-481d-886f-b07ed8727f6c",
-                                                         do_event = System.eventtype.CALL_EXTENSION_FUN,
+                                                         do_event = System.eventtype.event_ext,
                                                          is_asyn=false,
                                                          do_event_param = new System.param_info()
                                                          {
@@ -169,7 +169,7 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                          id = "32c27dad-ea11-440e-a3d7-8cf0b8bf88b0",
-                                                         do_event = System.eventtype.CALL_EXTENSION_FUN,
+                                                         do_event = System.eventtype.event_ext,
                                                          do_event_delay=500,
                                                          do_event_param = new System.param_info()
                                                          {
@@ -183,12 +183,12 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                         id = "b8fcaca0-7d76-414c-abe1-d8bf263972ce",
-                                                         do_event = System.eventtype.A_ANIMATION,
+                                                         do_event = System.eventtype.do_animation,
                                                          is_asyn=false,
                                                          do_event_param = new System.param_info()
                                                          {
                                                             id = "9cf8ee05-3719-48cc-bce1-c9699a1efbca",
-                                                            animation_type = System.ShaderEffectType.animation_slide_fade_show_from_bottom,
+                                                            animation_type = System.ShaderEffectType.FastShow,
 
                                                             animation_dur_millsec=1000,
                                                             target_uicode = "container-pho-done-all-outter",
@@ -225,7 +225,7 @@ namespace PhotoApp
                                                         // here; the spinner and the tip must end up hidden
                                                         // for the print area to look fresh.
                                                         id = "88b46fd6-f908-46fe-b1b1-f3e583db054a",
-                                                         do_event = System.eventtype.SET_ELE_VISIBLE,
+                                                         do_event = System.eventtype.hide,
                                                          do_event_param = new System.param_info()
                                                          {
                                                             id = "1018ca68-93d7-47a3-8dba-ee14a198d2de",
@@ -236,7 +236,7 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                         id = "e5d20a51-c28c-4fee-af7a-3b7b60900add",
-                                                        do_event= System.eventtype.CALL_EXTENSION_FUN,
+                                                        do_event= System.eventtype.event_ext,
                                                         is_asyn=false,
                                                          do_event_param = new System.param_info()
                                                          {
@@ -247,7 +247,7 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                         id = "3f90576d-5518-4ffd-83e6-1d1108ae04cb",
-                                                         do_event = System.eventtype.REVERT_UIVAL,
+                                                         do_event = System.eventtype.reset_operate,
                                                          do_event_param = new System.param_info()
                                                          {
                                                             id = "015d7b9f-933a-4ecc-b33d-a14c6173a69d",
@@ -264,7 +264,7 @@ namespace PhotoApp
                                         id = "0210dea1-8e13-41a2-9bfa-5a4a94372f49",
                                         uicode = "img_btn_home_hist",
                                         uiname = "返回主页",
-                                        layer_type=System.layertype.img_asset,
+                                        layer_type=System.layertype.Img,
                                         width=50,height=50,
                                         left=990,top=935,
                                         enable_btnstyle=true,
@@ -319,7 +319,7 @@ namespace PhotoApp
                                                                                               // y 935 to 985, on the right edge at the vertical
                                                                                               // middle.
                                                                                               id = "ceba4b71-7505-4337-ba9f-3ad27d6c6c01",
-                                                                                              do_event = System.eventtype.CALL_EXTENSION_FUN,
+                                                                                              do_event = System.eventtype.event_ext,
                                                                                              event_ext_name="page_epho_close",
                                                                                       }
                                                                                   }
@@ -355,7 +355,7 @@ namespace PhotoApp
                                                 id = "fc1ef3b4-fccc-4012-893a-cce87385b386",
                                                 uicode = "31a20062-996f-421c-b8b7-86af79845199",
 
-                                                layer_type=System.layertype.img_pure_bg,
+                                                layer_type=System.layertype.Img,
                                                 stretch=System.Stretch.Fill,
                                                 width=1080,
                                                 height=1920,
@@ -372,7 +372,7 @@ namespace PhotoApp
                                                         id = "74492fc5-f4b5-42fd-b65b-16d75666da8e",
                                                         uicode = "9a91f489-0336-4eab-9eb2-7ca830e650eb",
 
-                                                        layer_type=System.layertype.img_pure_bg,
+                                                        layer_type=System.layertype.Img,
                                                         stretch=System.Stretch.Fill,
                                                         width=1080,
                                                         height=1920,
@@ -385,10 +385,10 @@ namespace PhotoApp
                                                 id = "643a5b86-41ef-4b72-84c2-f154e0e4a2c6",
                                                 uicode = "curr_merge_hst",
                                                 uiname = "结果图预览-选中图片-2",
-                                                layer_type=System.layertype.Lst_Hist,
+                                                layer_type=System.layertype.List,
                                                 width=1080,
                                                 height=1920,
-                                                 bitmap_caling_mode = System.bitmap_caling_mode.Fill,
+                                                 bitmap_caling_mode = System.bitmap_caling_mode.LowQuality,
                                                  file_path="{key:slt-hst-item-path-merge}",
                                                  effect_name="DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                                 ext_1 = "UC_PrintAni",
@@ -404,7 +404,7 @@ namespace PhotoApp
                                                 left=715,
                                                 top=1145,
                                                 stretch = System.Stretch.Fill,clip_to_bounds=false,
-                                                bitmap_caling_mode = System.bitmap_caling_mode.Fill,
+                                                bitmap_caling_mode = System.bitmap_caling_mode.LowQuality,
                                                 ele_childs = new List<System.uiitem_base>()
                                                 {
                                                     new System.uiitem_base()
@@ -414,13 +414,13 @@ namespace PhotoApp
                                                         // parent, at x 715 to 1030, y 1145 to 1755.
                                                         id = "71896ff7-8721-4dfc-9a76-6cb8a2f6fb10",
                                                         uicode = "img_curr_qr_printtmplt_bg_hist",
-                                                        layer_type=System.layertype.img_asset,
+                                                        layer_type=System.layertype.Img,
                                                         stretch = System.Stretch.Fill,clip_to_bounds=false,
                                                         width=315,
                                                         height=610,
 
                                                         corner_topLeft=26,corner_topRight=26,
-                                                        bitmap_caling_mode = System.bitmap_caling_mode.Fill,
+                                                        bitmap_caling_mode = System.bitmap_caling_mode.LowQuality,
                                                         file_path = "solu_assets\\screen-ver-video\\hist-qr-bg.png",
                                                         opacity=0.6,
                                                     },
@@ -430,13 +430,13 @@ namespace PhotoApp
                                                         uicode = "curr_qr_hst",
                                                         uiname = "二维码",
 
-                                                        layer_type=System.layertype.img_asset,
+                                                        layer_type=System.layertype.Img,
                                                         width=160,
                                                         height=160,
                                                         left=75,top=95,
-                                                         bitmap_caling_mode = System.bitmap_caling_mode.UniformToFill,
+                                                         bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
 
-                                                     bg_img_file_type=System.bg_img_file_type.网络图,
+                                                     bg_img_file_type=System.bg_img_file_type.file_key_from_server,
                                                     },
 
                                                 }
@@ -453,7 +453,7 @@ namespace PhotoApp
 
                                                 left=742,
                                                 top=1504,
-                                                bitmap_caling_mode=  System.bitmap_caling_mode.Fill,
+                                                bitmap_caling_mode=  System.bitmap_caling_mode.LowQuality,
                                                 file_path="solu_assets\\screen-ver-trans\\char-dyfs.png",
 
                                                 ele_childs = new List<System.uiitem_base>()
@@ -482,12 +482,12 @@ namespace PhotoApp
                                                                 id = "af32037b-0cfa-4e9f-99ef-1a4894f9bdd0",
                                                                 uicode = "bbe31ceb-d4c8-4d1c-9d5a-80c98b77e071",
                                                                 uiname="文字：打印分数",
-                                                                layer_type=System.layertype.Txt,
+                                                                layer_type=System.layertype.Text,
                                                                 width=104,
                                                                 height=37,
                                                                 left=79,
                                                                 top=9,
-                                                                bitmap_caling_mode=  System.bitmap_caling_mode.Fill,
+                                                                bitmap_caling_mode=  System.bitmap_caling_mode.LowQuality,
                                                                 file_path="solu_assets\\screen-ver-trans\\char-dyfs.png",
                                                                 text_color="255,255,255,255",
                                                                 text="打印份数",
@@ -500,7 +500,7 @@ namespace PhotoApp
                                                             {
                                                                 id = "53e84e5d-69c2-4497-8147-a8a806e15682",
                                                                 uicode = "7761717f-7885-4731-a227-7b627f4adfe7",
-                                                                layer_type=System.layertype.img_pure_bg,
+                                                                layer_type=System.layertype.Img,
                                                                 width=128,
                                                                 height=37,
                                                                 left=70,
@@ -515,7 +515,7 @@ namespace PhotoApp
                                                             {
                                                                 id = "cf777c4b-ec8f-4385-8888-7e39fe853178",
                                                                 uicode = "curr_count_value-hist",
-                                                                layer_type = System.layertype.Txt_Ref_Var,
+                                                                layer_type = System.layertype.Text,
                                                                 stretch = System.Stretch.Fill,
                                                                 width = 128,
                                                                 height = 37,
@@ -552,14 +552,14 @@ namespace PhotoApp
                                                                         // square gives an almost round button.
                                                                         id = "eeb4a2ef-d58b-44d3-86bf-01711dbc8cf7",
                                                                         uicode = "code-img-jian-hist",
-                                                                        layer_type=System.layertype.img_asset,
+                                                                        layer_type=System.layertype.Img,
                                                                         width = 37,
                                                                         height = 37,
                                                                         corner = 16,
                                                                         corner_topLeft = 16,
                                                                         corner_topRight = 16,corner_bottomRight = 16,
                                                                         corner_bottomLeft = 16,
-                                                                        bitmap_caling_mode=System.bitmap_caling_mode.Fill,
+                                                                        bitmap_caling_mode=System.bitmap_caling_mode.LowQuality,
                                                                         text_size=26,
                                                                         //最大的开关
                                                                         max_print_count=1,
@@ -581,7 +581,7 @@ namespace PhotoApp
                                                                                 // Decrements the value of this control. The limits
                                                                                 // are not set in this file beyond max_print_count=1.
                                                                                 id = "0f7420e4-e694-44f6-b6c7-241edcb32603",
-                                                                                do_event = System.eventtype.A_UIVAL_MIN1
+                                                                                do_event = System.eventtype.printcount_lower
                                                                             }
                                                                         }
 
@@ -613,14 +613,14 @@ namespace PhotoApp
                                                                         // so the two buttons match.
                                                                         id = "028168ba-3a4c-4b1b-bff4-cc36967bde36",
                                                                         uicode = "code-img-jia-hist",
-                                                                        layer_type=System.layertype.img_asset,
+                                                                        layer_type=System.layertype.Img,
                                                                         width = 37,
                                                                         height = 37,
                                                                         corner = 16,
                                                                         corner_topLeft = 16,
                                                                         corner_topRight = 16,corner_bottomRight = 16,
                                                                         corner_bottomLeft = 16,
-                                                                        bitmap_caling_mode=System.bitmap_caling_mode.Fill,
+                                                                        bitmap_caling_mode=System.bitmap_caling_mode.LowQuality,
                                                                         text_size=26,
                                                                         //最大的开关
                                                                         max_print_count=1,
@@ -640,7 +640,7 @@ namespace PhotoApp
                                                                             {
                                                                                 // Increments the value of this control.
                                                                                 id = "dbe265be-fe17-4958-b381-512a58862011",
-                                                                                do_event = System.eventtype.A_UIVAL_ADD1
+                                                                                do_event = System.eventtype.printcount_upper
                                                                             }
                                                                         }
 
@@ -658,7 +658,7 @@ namespace PhotoApp
                                                         uicode = "loading-when-prt-hist",
                                                         uiname="打印中",
                                                         visible=false,
-                                                        layer_type=System.layertype.img_loading_dynimg,
+                                                        layer_type=System.layertype.Gif,
 
                                                         stretch=System.Stretch.Fill,
                                                         width=74,
@@ -679,7 +679,7 @@ namespace PhotoApp
                                                          height=41,
                                                          left=64,
                                                          top=143,
-                                                           bitmap_caling_mode = System.bitmap_caling_mode.Fill,
+                                                           bitmap_caling_mode = System.bitmap_caling_mode.LowQuality,
                                                            enable_btnstyle=true,
                                                            //点击事件 1. 禁止再次点击
                                                            events_after_click = new List<System.condition_event_info>()
@@ -706,7 +706,7 @@ namespace PhotoApp
                                                                             // asynchronous, lets the condition on the follow-up
                                                                             // chain read a stale "true".
                                                                             id = "9c8f032d-2b54-48fb-b43d-9b9c52d93749",
-                                                                            do_event = System.eventtype.SET_SYSINT_VAR_VAL,
+                                                                            do_event = System.eventtype.keyvalue_changed,
                                                                             is_asyn=false,
                                                                             do_event_param = new System.param_info()
                                                                             {
@@ -718,7 +718,7 @@ namespace PhotoApp
                                                                         new System.do_event_info()
                                                                         {
                                                                             id = "1668d132-aac8-49ca-b99a-d30196f086ad",
-                                                                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                                                                            do_event = System.eventtype.event_ext,
                                                                             do_event_delay=50,
                                                                             event_ext_name="prt_hist",
                                                                             events_after_done = new List<System.condition_event_info>()
@@ -740,7 +740,7 @@ namespace PhotoApp
                                                                                             // inequality, so this reads as "equals true".
                                                                                             id = "ce0aba03-0398-47ce-8d13-2358f42d5db4",
                                                                                             target_val="true",
-                                                                                              target_sysvar=System.condition_target_sysvar.系统变量类型,
+                                                                                              target_sysvar=System.condition_target_sysvar.KeyValueDict,
                                                                                               target_sysvar_param="slt-hist-can-print",
                                                                                         }
                                                                                     },
@@ -758,12 +758,12 @@ namespace PhotoApp
                                                                                             // 2000 ms, so it is already out of view when it
                                                                                             // stops.
                                                                                             id = "554f9f07-6571-4fe0-b4db-5dbb4637a500",
-                                                                                            do_event = System.eventtype.A_ANIMATION,
+                                                                                            do_event = System.eventtype.do_animation,
                                                                                             do_event_delay=100,
                                                                                             do_event_param = new System.param_info()
                                                                                             {
                                                                                                 id = "d6568b71-e7bb-4f7b-b793-43a787914339",
-                                                                                                  animation_type=System.ShaderEffectType.animation_img_fadeout_fadein,
+                                                                                                  animation_type=System.ShaderEffectType.Anima_FadeOut,
                                                                                                   visible_after_event=false,
                                                                                                  target_uicode="curr_doprint-hist"
 
@@ -772,12 +772,12 @@ namespace PhotoApp
                                                                                         new System.do_event_info()
                                                                                         {
                                                                                             id = "2fd71cb4-7b71-4848-ac88-df336a0e547a",
-                                                                                            do_event = System.eventtype.A_ANIMATION,
+                                                                                            do_event = System.eventtype.do_animation,
                                                                                             do_event_delay=200,
                                                                                             do_event_param = new System.param_info()
                                                                                             {
                                                                                                 id = "b319c915-293c-488b-af5d-c48289d60e25",
-                                                                                                  animation_type=System.ShaderEffectType.animation_slide_fade_show_from_bottom,
+                                                                                                  animation_type=System.ShaderEffectType.FastShow,
                                                                                                        animation_dur_millsec=1000,
                                                                                                  target_uicode="loading-when-prt-hist"
 
@@ -787,7 +787,7 @@ namespace PhotoApp
                                                                                         new System.do_event_info()
                                                                                         {
                                                                                             id = "7f664c31-2683-4256-a243-2706688d42fe",
-                                                                                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                                                                                            do_event = System.eventtype.event_ext,
                                                                                               do_event_param = new System.param_info()
                                                                                             {
                                                                                                 id = "9826e296-66ee-4bb9-ac79-60f99d1ba840",
@@ -798,12 +798,12 @@ namespace PhotoApp
                                                                                         new System.do_event_info()
                                                                                         {
                                                                                             id = "9d8c9166-77a3-4409-bc5b-7961551df828",
-                                                                                            do_event = System.eventtype.A_ANIMATION,
+                                                                                            do_event = System.eventtype.do_animation,
                                                                                             do_event_delay=400,
                                                                                             do_event_param = new System.param_info()
                                                                                             {
                                                                                                 id = "3d55ce8d-6ee4-4408-a0ea-f588e1d92e43",
-                                                                                                  animation_type=System.ShaderEffectType.animation_fade_show,
+                                                                                                  animation_type=System.ShaderEffectType.FastShow_ScaleTo005_Easing_Out,
                                                                                                        animation_dur_millsec=1000,
                                                                                                  target_uicode="img-tip-after-print-hist",
                                                                                                  visible_after_event=true
@@ -812,12 +812,12 @@ namespace PhotoApp
                                                                                         new System.do_event_info()
                                                                                         {
                                                                                             id = "0fd8aea5-7a0f-444a-881f-b4d03128955b",
-                                                                                            do_event = System.eventtype.A_ANIMATION,
+                                                                                            do_event = System.eventtype.do_animation,
                                                                                             do_event_delay=1500,
                                                                                             do_event_param = new System.param_info()
                                                                                             {
                                                                                                 id = "925236d5-4d02-402f-a0c7-e197bc2ddd1b",
-                                                                                                  animation_type=System.ShaderEffectType.back_img_visible_false_fadeout,
+                                                                                                  animation_type=System.ShaderEffectType.FastHide,
                                                                                                        animation_dur_millsec=1000,
                                                                                                  target_uicode="loading-when-prt-hist",
                                                                                                  visible_after_event=false
@@ -827,7 +827,7 @@ namespace PhotoApp
                                                                                         new System.do_event_info()
                                                                                         {
                                                                                             id = "a364b8e5-6d94-4254-b000-971efa1b8007",
-                                                                                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                                                                                            do_event = System.eventtype.event_ext,
                                                                                              do_event_delay=2000,
                                                                                               do_event_param = new System.param_info()
                                                                                             {
@@ -851,10 +851,10 @@ namespace PhotoApp
                                                                 // ';'-separated string in effect_name.
                                                                 id = "7fc5eb65-6532-4415-8ab3-a62394b3371c",
                                                                 uicode = "img_curr_doprint-hist",
-                                                                layer_type=System.layertype.img_asset,
+                                                                layer_type=System.layertype.Img,
                                                                 width=140,
                                                                 height=41,
-                                                                bitmap_caling_mode=  System.bitmap_caling_mode.Fill,
+                                                                bitmap_caling_mode=  System.bitmap_caling_mode.LowQuality,
                                                                text_size=26,
                                                                //最大的开关
                                                                max_print_count=1,
@@ -877,13 +877,13 @@ namespace PhotoApp
                                                 id = "f15544b0-473d-4973-82c6-26a00a9365a4",
                                                 uicode = "img_btn_back_detail_hist",
                                                 uiname="返回按钮",
-                                                layer_type=System.layertype.img_asset,
+                                                layer_type=System.layertype.Img,
                                                 stretch = System.Stretch.Fill,
                                                 width=50,
                                                 height=50,
                                                 left=846,
                                                 top=1773,
-                                                bitmap_caling_mode=  System.bitmap_caling_mode.Uniform,
+                                                bitmap_caling_mode=  System.bitmap_caling_mode.Unspecified,
                                                 enable_btnstyle=true,
                                                 file_path = "solu_assets\\screen-ver\\hst-item-back.png",bg_color="255,209,209,209",
                                                events_after_click = new List<System.condition_event_info>()
@@ -904,7 +904,7 @@ namespace PhotoApp
                                                                 // were on the next slide-in, unless the list reset
                                                                 // runs first.
                                                                 id = "bc2b9aa7-7bd3-41a0-94e8-8f03b1f8116b",
-                                                                 do_event = System.eventtype.SET_ELE_VISIBLE,
+                                                                 do_event = System.eventtype.hide,
                                                                  do_event_param = new System.param_info()
                                                                  {
                                                                      id = "1c0c3003-a9e0-410d-94de-1210f947b385",
@@ -945,7 +945,7 @@ namespace PhotoApp
                                 id = "4c0b9bc4-bcb0-4194-b5ba-ed75f5e68842",
                                 uicode = "standby-bg-color",
                                      visible=false,
-                                layer_type=System.layertype.img_pure_bg,
+                                layer_type=System.layertype.Img,
                                 width=1080,
                                 height=1920,fit_to_screen_scl=true,
                                 bg_color = "255,0,0,0",
@@ -954,7 +954,7 @@ namespace PhotoApp
                             {
                                 id = "e23e03d7-c517-419e-8bde-5bd4d6ff3cbf",
                                 uicode = "standby-bg-img",
-                                layer_type=System.layertype.img_asset, stretch=System.Stretch.UniformToFill,
+                                layer_type=System.layertype.Img, stretch=System.Stretch.UniformToFill,
                                 width=1080,height=1920,fit_to_screen_scl=true,
                                 is_audio_enable=false,
                             },
@@ -981,7 +981,7 @@ namespace PhotoApp
                                         // swapped.
                                         id = "18ce8c6d-f7c0-4a2f-b503-c27ef29ccb99",
                                         uicode = "pho_bg_epho_show_next",
-                                        layer_type=System.layertype.img_asset,
+                                        layer_type=System.layertype.Img,
                                         width=880,
                                         height=1320,
                                     }
@@ -1007,7 +1007,7 @@ namespace PhotoApp
                                         // above it.
                                         id = "9adae3f6-6688-4ed2-9fe1-3b7197c6985d",
                                         uicode = "pho_bg_epho_show_curr",
-                                        layer_type=System.layertype.img_asset,
+                                        layer_type=System.layertype.Img,
                                         width=880,
                                         height=1320,
                                     }
@@ -1034,15 +1034,15 @@ namespace PhotoApp
                                         // subscriber message name, not on a UI value. The other
                                         // conditions in the list must also pass.
                                         id = "12e3f3a8-abf4-4b04-a914-339ed953aaaa",
-                                         target_cat=System.condition_target_cat.订阅者类型,
+                                         target_cat=System.condition_target_cat.Subscriber,
                                          subscriber_type="standby-screen-mode-start",
                                     },
                                     new System.do_event_conditon()
                                     {
                                         id = "86c46948-aea4-45f9-99d8-2301c9807766",
                                         name="页面不可见",
-                                         target_cat=System.condition_target_cat.UI控件,
-                                         compare_type=System.comppare_type.不等于,
+                                         target_cat=System.condition_target_cat.CustomEle,
+                                         compare_type=System.comppare_type.SameNot,
                                          target_uicode="page_epho_show",
                                          target_val="true",
                                     },
@@ -1050,8 +1050,8 @@ namespace PhotoApp
                                     {
                                         id = "f5d2f5eb-8b09-4dd4-8e22-c7a328d081ab",
                                         name="必须有轮播内容",
-                                         target_sysvar=System.condition_target_sysvar.系统变量类型,
-                                         compare_type=System.comppare_type.不等于,
+                                         target_sysvar=System.condition_target_sysvar.KeyValueDict,
+                                         compare_type=System.comppare_type.SameNot,
                                          target_val="0",
                                          target_sysvar_param="standby_pho_from_type",
                                     },
@@ -1059,7 +1059,7 @@ namespace PhotoApp
                                     {
                                         id = "c6df9aac-e75b-401a-9866-a4b86a9342de",
                                         name="必须有轮播内容",
-                                         target_sysvar=System.condition_target_sysvar.系统变量类型,
+                                         target_sysvar=System.condition_target_sysvar.KeyValueDict,
                                          target_val="1",
                                          target_sysvar_param="exists_playdata",
                                     },
@@ -1074,7 +1074,7 @@ namespace PhotoApp
                                         // delay. Anything that keys off that flag therefore starts
                                         // only once the page has finished appearing.
                                         id = "6e0d141c-66ae-4810-a9dc-1abb271b2a0b",
-                                         do_event= System.eventtype.SET_SYSINT_VAR_VAL,
+                                         do_event= System.eventtype.keyvalue_changed,
                                           do_event_param = new System.param_info()
                                         {
                                             id = "859e2c98-de2b-4266-9d4f-dd466917930c",
@@ -1086,11 +1086,11 @@ namespace PhotoApp
                                     new System.do_event_info()
                                     {
                                         id = "c352939e-3b38-445a-b16d-066c87b80578",
-                                          do_event= System.eventtype.A_ANIMATION,
+                                          do_event= System.eventtype.do_animation,
                                           do_event_param = new System.param_info()
                                         {
                                             id = "793bf725-f718-46bc-8260-2e06629871b5",
-                                            animation_type=System.ShaderEffectType.animation_slide_fade_show_from_bottom,
+                                            animation_type=System.ShaderEffectType.FastShow,
                                             animation_dur_millsec=3000,
                                             visible_after_event=true,
                                             target_uicode="page_epho_show",
@@ -1110,14 +1110,14 @@ namespace PhotoApp
                                         // not check "exists_playdata", so exit does not depend on
                                         // play data still being there.
                                         id = "c90c6f2b-524b-454a-8673-0d8883d06172",
-                                         target_cat=System.condition_target_cat.订阅者类型,
+                                         target_cat=System.condition_target_cat.Subscriber,
                                          subscriber_type="standby-screen-mode-stop",
                                     },
                                     new System.do_event_conditon()
                                     {
                                         id = "47e6fa1c-755d-4c93-93c0-cc60ae6a41bb",
                                         name="页面可见",
-                                         target_cat=System.condition_target_cat.UI控件,
+                                         target_cat=System.condition_target_cat.CustomEle,
                                          target_uicode="page_epho_show",
                                          target_val="true",
                                     },
@@ -1125,8 +1125,8 @@ namespace PhotoApp
                                     {
                                         id = "5544d0f9-ce08-4627-b88b-f6b5a9b63f38",
                                         name="必须有轮播内容",
-                                         target_sysvar=System.condition_target_sysvar.系统变量类型,
-                                         compare_type=System.comppare_type.不等于,
+                                         target_sysvar=System.condition_target_sysvar.KeyValueDict,
+                                         compare_type=System.comppare_type.SameNot,
                                          target_val="0",
                                          target_sysvar_param="standby_pho_from_type",
                                     },
@@ -1139,7 +1139,7 @@ namespace PhotoApp
                                         // delay on entry, so slideshow-driven work stops before
                                         // the page hides.
                                         id = "f22905eb-f2df-4613-923d-b074f8340c5b",
-                                         do_event= System.eventtype.SET_SYSINT_VAR_VAL,
+                                         do_event= System.eventtype.keyvalue_changed,
                                           do_event_param = new System.param_info()
                                         {
                                             id = "9abd1efb-5c93-4b0b-9bc2-4a1866b0fa5f",
@@ -1150,12 +1150,12 @@ namespace PhotoApp
                                     new System.do_event_info()
                                     {
                                         id = "647496e2-21e7-44fe-b588-5f3edaccbd9d",
-                                          do_event= System.eventtype.SET_ELE_VISIBLE,
+                                          do_event= System.eventtype.hide,
                                           event_name="直接隐藏，避免当前已隐藏的情况下看到动画",
                                           do_event_param = new System.param_info()
                                         {
                                             id = "084bbd9f-29bf-4c9b-a032-16ef12c9866e",
-                                            animation_type=System.ShaderEffectType.back_img_visible_false_fadeout,
+                                            animation_type=System.ShaderEffectType.FastHide,
                                             visible_after_event=false,
                                             target_uicode="page_epho_show",
                                         },
@@ -1188,7 +1188,7 @@ namespace PhotoApp
                             // the event name, it is the socket data fetch frequency; the unit is
                             // whatever "update-socket-interval" expects.
                             id = "11379e84-cac4-47cf-a935-0032fd4e01e5",
-                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                            do_event = System.eventtype.event_ext,
                             do_event_param=new System.param_info()
                             {
                                  id = "437d47d1-ac94-4f3c-beb3-ecedf2b4a8ea",
@@ -1201,13 +1201,13 @@ namespace PhotoApp
                         new System.do_event_info()
                         {
                             id = "2ea78ada-0d0e-4b2c-b690-5ff3f0c7172b",
-                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                            do_event = System.eventtype.event_ext,
                             is_asyn=false,event_ext_name="pause-loading",
                         },
                         new System.do_event_info()
                         {
                             id = "d3fa5fd9-4244-495e-a2c9-26a658ef5ad7",
-                            do_event = System.eventtype.RES_SET_PARAM,
+                            do_event = System.eventtype.printcount_value,
                             do_event_param=new System.param_info()
                             {
                                  id = "4d75ec9e-5799-4fd5-834a-d43e648e866c",
@@ -1219,7 +1219,7 @@ namespace PhotoApp
                         new System.do_event_info()
                         {
                             id = "5cf27d19-98f4-43c2-884a-ab6e602f48c2",
-                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                            do_event = System.eventtype.event_ext,
                           do_event_param=new System.param_info()
                           {
                              id = "f5ca9d06-7b2a-4319-9e57-721cc7a6e192",
@@ -1233,7 +1233,7 @@ namespace PhotoApp
                         new System.do_event_info()
                         {
                             id = "ac4f361b-9708-4085-a6f3-c2b14185b3dc",
-                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                            do_event = System.eventtype.event_ext,
                           do_event_param=new System.param_info()
                           {
                              id = "055c69e2-03b3-4437-b464-e03dfcfda6b9",
@@ -1245,7 +1245,7 @@ namespace PhotoApp
                         new System.do_event_info()
                         {
                             id = "a5a316ce-5fd3-4074-820a-55b1265d8bb2",
-                            do_event = System.eventtype.CALL_EXTENSION_FUN,
+                            do_event = System.eventtype.event_ext,
                           do_event_param=new System.param_info()
                           {
                              id = "713b916f-9c97-40a0-80d4-e283e8396e28",

@@ -312,7 +312,7 @@ namespace PhotoApp
 			}
 			// After the reverse, the angles run from -1764 up to 0 in 36 degree steps, so each
 			// step turns the element forward by 36 degrees.
-			value_arr = value_arr.Reverse().ToArray();
+			value_arr = Enumerable.Reverse(value_arr).ToArray();
 			for (var i = 0; i < progress_arr.Length; i++)
 			{
 				animation1.InsertKeyFrame(progress_arr[i], value_arr[i], stepFunction);

@@ -241,7 +241,7 @@ namespace PhotoApp
             var ani_type = pinfo.animation_type;
             // A trigger_animation with no shader type skips animating entirely: visibility,
             // follow-up events and callback all run at once on the calling thread.
-            if (d_info.do_event == eventtype.trigger_animation && ani_type == ShaderEffectType.none)
+            if (d_info.do_event == eventtype.do_animation && ani_type == ShaderEffectType.None)
             {
                 set_visible_after_animation(uc_new_container as FrameworkElement, pinfo);
                 UI_INST.do_events(event_after_done);

@@ -21,11 +21,11 @@ namespace PhotoApp
                 // The send runs asynchronously so the polling loop below starts at once. The key
                 // is reset to "false" on the next step, so a reply that arrives very quickly can
                 // be overwritten by that reset.
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     PhoHistClient.Face_Msg_Server.Start(false);
-                    PhoHistClient.Face_Msg_Server.TellClient_RegistFace(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(GlobalInfo.capture_pho_last, "",null)));
-                }).BeginInvoke(null, null);
+                    PhoHistClient.Face_Msg_Server.TellClient_RegistFace(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(GlobalInfo.capture_pho_last, "")));
+                }));
 
                 //make key
                 var key = "regist-auth-face";
@@ -214,11 +214,11 @@ namespace PhotoApp
             {
                 string eventid = "event-excute-result-" + ev_info.id;
 
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     PhoHistClient.Face_Msg_Server.Start(false);
-                    PhoHistClient.Face_Msg_Server.TellClient_CheckExists(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(GlobalInfo.capture_pho_last, "",null)));
-                }).BeginInvoke(null, null);
+                    PhoHistClient.Face_Msg_Server.TellClient_CheckExists(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(GlobalInfo.capture_pho_last, "")));
+                }));
 
                 //make key
                 var key = "finish-auth-face";

@@ -215,7 +215,7 @@
                               {
                                   UI_INST.do_events(new do_event_info
                                   {
-                                      do_event = eventtype.stop_to_check_auth,
+                                      do_event = eventtype.event_ext,
                                       do_event_delay = 300,
                                       event_name = "阻塞执行：检测鉴权，当接收到指定的信号，才继续执行该事件的后续事件； ，do-not-continue-if-not-success 如果当前未完成确认，则放弃后续事件的执行",
                                       event_ext_name = "stop-to-check-auth",
@@ -382,7 +382,7 @@
                                   {
                                       UI_INST.do_events(new do_event_info
                                       {
-                                          do_event = eventtype.stop_to_check_auth,
+                                          do_event = eventtype.event_ext,
                                           do_event_delay = 500,
                                           event_name = "阻塞执行：检测鉴权，当接收到指定的信号，才继续执行该事件的后续事件； ，do-not-continue-if-not-success 如果当前未完成确认，则放弃后续事件的执行",
                                           event_ext_name = "stop-to-check-auth",

@@ -1,19 +1,16 @@
 using CameraControl.Devices;
 using Newtonsoft.Json;
-using PhotoApp.Controllers;
 using PhotoApp.Enums;
 using PhotoApp.Models;
 using PhotoApp.ModelsServer;
 using PhotoApp.UC;
-using PhotoApp.V3_X64_Uwp.Server;
-using PhotoApp.V3_X64_Uwp.Server.Impl;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using tool.device;
+using PhotoApp.V3_X64_Uwp.ModelsServer.ApiModels;
 using Lib.CameraRemote;
 namespace PhotoApp
 {
@@ -50,10 +47,10 @@ namespace PhotoApp
 
                 try
                 {
-                    // BeginInvoke runs the handler on a thread-pool thread so the UI queue is not
+                    // Task.Run runs the handler on a thread-pool thread so the UI queue is not
                     // blocked. The try only catches failures to start it, not exceptions thrown
                     // inside the handler.
-                    func.BeginInvoke(null, null);
+                    Task.Run(func);
                 }
                 catch (Exception ex)
                 {

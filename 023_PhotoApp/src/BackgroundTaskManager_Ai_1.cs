@@ -1,4 +1,3 @@
-using Lib.Interface;
 using Lib.Model;
 using Lib.Trans;
 using Newtonsoft.Json;
@@ -49,8 +48,8 @@ namespace PhotoApp
             // when the live session moves on.
             GlobalInfoInst ginfo = JsonConvert.DeserializeObject<GlobalInfoInst>(FileNameHelper.GetFmtNameForJsonStringValues(ImgHelper.ToJsonStr(StaticTool.DeepCopy(GlobalInfo.Instance))));
             //【修复-20260321】 后台跑发送AIGC请求时，改掉缓存目录常量，否则容易和实时的互相覆盖影响
-            ginfo.key_val_dict["{cache-dir-name}"] = FileNameHelper.GetFmtName("{cache-dir-name}", "", null);
-            ginfo.key_val_dict["{cache-dir-path}"] = FileNameHelper.GetFmtName("{cache-dir-path}", "", null);
+            ginfo.key_val_dict["{cache-dir-name}"] = FileNameHelper.GetFmtName("{cache-dir-name}", "");
+            ginfo.key_val_dict["{cache-dir-path}"] = FileNameHelper.GetFmtName("{cache-dir-path}", "");
             // 【2026-04-01 光栅化改造 P1】预构建光栅化快照
             // 此时 ginfo 包含本轮拍摄+用户选择的模板，快照为"第一次"展示值
             bool rasterPrepared = RasterHelper.PrepareBackgroundRasterEvent(ginfo, ev_api3d, print_param_lst, out var ev_api3d_raster, out var rasterErrorMsg);
@@ -86,14 +85,14 @@ namespace PhotoApp
             {
                 do_aigc_group_finish(ginfo, groupnum);
             };
-            UI_INST.do_events(new do_event_info() { do_event = eventtype.EVENT_UWP_EVENT_EXT, do_event_delay = 50, do_event_param = new param_info() { target_uicode = "hist-lst" }, event_ext_name = "reload_hist_data" });//刷新历史记录列表
-            result = MainWindow.winmain.EVENT_update_img_source_uwp(new do_event_info() { do_event = eventtype.EVENT_UPDATE_IMAGE_SOURCE_UWP, is_asyn= false, do_event_param = new param_info() { target_uicode = "curr_qr_printtmplt,s2-curr_qr_printtmplt,print-curr_slt_printtmplt-init,print-curr_slt_printtmplt-init2," } }, ginfo);
-            result = MainWindow.winmain.EVENT_hide_uwp(new do_event_info() { do_event = eventtype.EVENT_HIDE_UWP, do_event_param = new param_info() { target_uicode = "loading-when-qr,s2-loading-when-qr,container_prt_phoresult,container-print-all" } }, ginfo);
-            result = MainWindow.winmain.EVENT_visible_uwp(new do_event_info() { do_event = eventtype.EVENT_VISIBLE_UWP, do_event_param = new param_info() { target_uicode = "curr_qr_printtmplt,s2-curr_qr_printtmplt,container_modeback_prt_phoinit,loading-when-aigcdoing,loading-when-prt-init" } }, ginfo);
-            result = MainWindow.winmain.EVENT_add_page(new do_event_info() { do_event = eventtype.EVENT_ADD_PAGE, do_event_param = new param_info() { target_uicode = "page_to_print" } }, ginfo);
+            UI_INST.do_events(new do_event_info() { do_event = eventtype.event_ext, do_event_delay = 50, do_event_param = new param_info() { target_uicode = "hist-lst" }, event_ext_name = "reload_hist_data" });//刷新历史记录列表
+            result = MainWindow.winmain.EVENT_update_img_source_uwp(new do_event_info() { do_event = eventtype.update_img_source, is_asyn= false, do_event_param = new param_info() { target_uicode = "curr_qr_printtmplt,s2-curr_qr_printtmplt,print-curr_slt_printtmplt-init,print-curr_slt_printtmplt-init2," } }, ginfo);
+            result = MainWindow.winmain.EVENT_hide_uwp(new do_event_info() { do_event = eventtype.hide, do_event_param = new param_info() { target_uicode = "loading-when-qr,s2-loading-when-qr,container_prt_phoresult,container-print-all" } }, ginfo);
+            result = MainWindow.winmain.EVENT_visible_uwp(new do_event_info() { do_event = eventtype.visible, do_event_param = new param_info() { target_uicode = "curr_qr_printtmplt,s2-curr_qr_printtmplt,container_modeback_prt_phoinit,loading-when-aigcdoing,loading-when-prt-init" } }, ginfo);
+            result = MainWindow.winmain.EVENT_add_page(new do_event_info() { do_event = eventtype.add_page, do_event_param = new param_info() { target_uicode = "page_to_print" } }, ginfo);
             // Delayed by 1000 ms so it runs after the print page opens, which would otherwise
             // pause the loading animation.
-            result = MainWindow.winmain.EVENT_event_ext_uwp(new do_event_info() { do_event = eventtype.EVENT_UWP_EVENT_EXT, do_event_delay = 1000, event_name = "延迟于页面打开，防止被暂停所有动画", do_event_param = new param_info() { target_uicode = "loading-when-prt-init" }, event_ext_name = "resume-loading" }, ginfo);
+            result = MainWindow.winmain.EVENT_event_ext_uwp(new do_event_info() { do_event = eventtype.event_ext, do_event_delay = 1000, event_name = "延迟于页面打开，防止被暂停所有动画", do_event_param = new param_info() { target_uicode = "loading-when-prt-init" }, event_ext_name = "resume-loading" }, ginfo);
             Task.Run(()=> 
             {
                 try
@@ -142,8 +141,8 @@ namespace PhotoApp
                 return;
             }
 
-            // 使用 new Action 然后 BeginInvoke 的方式执行异步操作
-            new Action(() =>
+            // 使用 new Action 然后 Task.Run 的方式执行异步操作
+            Task.Run(new Action(() =>
             {
                 // Short pause before the first save.
                 Thread.Sleep(200);
@@ -261,11 +260,11 @@ namespace PhotoApp
                     var code = FileNameHelper.GetFmtName("{mergename}", "", ginfo);
                     // Printing is queued on another thread so a slow print queue does not block
                     // the remaining steps; its errors are logged and never fail the task.
-                    new Action(() =>
+                    Task.Run(new Action(() =>
                     {
                         try { BackgroundTaskManager.AddPrintTask(code); }
                         catch (Exception ex) { Loger.error(ex); }
-                    }).BeginInvoke(null, null);
+                    }));
 
                     detailedLog.AppendLine("[步骤6] 设置上下文状态为LayoutMergeDone");
                     // Set only after the print task is dispatched, not after it completes.
@@ -332,7 +331,7 @@ namespace PhotoApp
                     // escape the background delegate; no restore is done on this path.
                     Loger.error(exx);
                 }
-            }).BeginInvoke(null, null);
+            }));
         }
         /// <summary>
         /// 还原task

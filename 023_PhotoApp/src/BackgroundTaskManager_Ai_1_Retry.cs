@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Lib.Interface;
 using PhotoApp.ModelsServer;
 using PhotoApp.Enums;
 using PhotoApp.Tool;
@@ -62,7 +61,7 @@ namespace PhotoApp
             // dispatcher.
             UI_INST.do_events(new do_event_info()
             {
-                do_event = eventtype.api_no,
+                do_event = eventtype.event_ext,
                 do_event_delay = 50,
                 do_event_param = new param_info()
                 {
@@ -95,7 +94,7 @@ namespace PhotoApp
                 return;
             }
 
-            new Action(
+            Task.Run(new Action(
                 () =>
                 {
                     // The 200 ms pause before the first step lets the caller's own updates to the
@@ -106,7 +105,7 @@ namespace PhotoApp
                     {
                         detailedLog.AppendLine($"[步骤1] 设置上下文状态为AigcDone");
                         // The steps match do_group_finish, but run on a thread-pool thread started
-                        // by BeginInvoke, so any caller returns at once.
+                        // by Task.Run, so any caller returns at once.
                         ginfo.ContextProcessState = PhotoApp.Enums.ContextProcessState.AigcDone;
 
                         detailedLog.AppendLine($"[步骤2] 保存AIGC任务到本地");
@@ -234,7 +233,7 @@ namespace PhotoApp
                             {
                                 // Printing is queued before the final save, so a failing save
                                 // still leaves a queued print.
-                                string mergename = FileNameHelper.GetFmtName("{mergename}", "", ginfo); new Action(() =>
+                                string mergename = FileNameHelper.GetFmtName("{mergename}", "", ginfo); Task.Run(new Action(() =>
                                 {
                                     try
                                     {
@@ -244,7 +243,7 @@ namespace PhotoApp
                                     {
                                         Loger.error(ex);
                                     }
-                                }).BeginInvoke(null, null);
+                                }));
                             }
                             detailedLog.AppendLine($"[步骤6] 设置上下文状态为LayoutMergeDone");
                             ginfo.ContextProcessState = PhotoApp.Enums.ContextProcessState.LayoutMergeDone;
@@ -317,7 +316,7 @@ namespace PhotoApp
                         Loger.error(ex);
                     }
                 }
-                ).BeginInvoke(null, null);
+                ));
         }
 
         /// <summary>

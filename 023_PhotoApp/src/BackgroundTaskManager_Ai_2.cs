@@ -143,7 +143,7 @@ namespace PhotoApp
             // 刷新历史列表
             UI_INST.do_events(new do_event_info
             {
-                do_event = eventtype.do_ext,
+                do_event = eventtype.event_ext,
                 do_event_delay = 50,
                 do_event_param = new param_info
                 {
@@ -159,7 +159,7 @@ namespace PhotoApp
             // rather than against whatever GlobalInfo.Instance holds by then.
             r = MainWindow.winmain.EVENT_update_img_source_uwp(new do_event_info
             {
-                do_event = eventtype.do_img_source_update_uwp,
+                do_event = eventtype.update_img_source,
                 is_asyn = false,
                 do_event_param = new param_info
                 {
@@ -170,7 +170,7 @@ namespace PhotoApp
             // 隐藏加载页面
             r = MainWindow.winmain.EVENT_hide_uwp(new do_event_info()
             {
-                do_event = eventtype.do_hide,
+                do_event = eventtype.hide,
                 do_event_param = new param_info
                 {
                     target_uicode = "loading-when-qr,s2-loading-when-qr,container_prt_phoresult,container-print-all",
@@ -179,7 +179,7 @@ namespace PhotoApp
             // 开启二维码页面
             r = MainWindow.winmain.EVENT_visible_uwp(new do_event_info()
             {
-                do_event = eventtype.do_visible,
+                do_event = eventtype.visible,
                 do_event_param = new param_info
                 {
                     target_uicode = "curr_qr_printtmplt,s2-curr_qr_printtmplt,container_modeback_prt_phoinit,loading-when-aigcdoing,loading-when-prt-init",
@@ -189,7 +189,7 @@ namespace PhotoApp
             // 打开结果页面
             r = MainWindow.winmain.EVENT_add_page(new do_event_info()
             {
-                do_event = eventtype.do_add_page,
+                do_event = eventtype.add_page,
                 do_event_param = new param_info
                 {
                     target_uicode = "page_to_print"
@@ -199,7 +199,7 @@ namespace PhotoApp
             // 延迟恢复加载动画，跨过页面跳转动画时长
             r = MainWindow.winmain.EVENT_event_ext_uwp(new do_event_info()
             {
-                do_event = eventtype.do_ext,
+                do_event = eventtype.event_ext,
                 do_event_delay = 1000,
                 event_name = "延迟于页面打开，防止被暂停所有动画",
                 do_event_param = new param_info
@@ -308,7 +308,7 @@ namespace PhotoApp
                      new condition_event_info {events=new List<do_event_info>{
                          new do_event_info()
                  {
-                     do_event=eventtype.do_img_source_update,
+                     do_event=eventtype.update_img_source,
                      do_event_param=new param_info
                      {
                          id="774fa453-ef35-4ea3-b714-ab5e827e1234",
@@ -318,7 +318,7 @@ namespace PhotoApp
                  },
                          new do_event_info()
                  {
-                     do_event=eventtype.do_visible,
+                     do_event=eventtype.visible,
                      do_event_param=new param_info
                      {
                          id="774fa453-ef35-4ea3-b714-ab5e827e1234",
@@ -328,7 +328,7 @@ namespace PhotoApp
                  ,
                          new do_event_info()
                  {
-                     do_event=eventtype.do_visible,
+                     do_event=eventtype.visible,
                      do_event_param=new param_info
                      {
                          id="0cb03c8f-9156-47be-9269-fa60105528c9",
@@ -362,7 +362,7 @@ namespace PhotoApp
                     {
                         new do_event_info
                         {
-                            do_event=eventtype.do_visible_effect,
+                            do_event=eventtype.do_animation,
                             do_event_param=new param_info
                             {
                                 id = "id-show-btn-backtask",
@@ -423,7 +423,7 @@ namespace PhotoApp
                             {
                                 UI_INST.do_events(new do_event_info
                                 {
-                                    do_event = eventtype.do_ext,
+                                    do_event = eventtype.event_ext,
                                     do_event_delay = 50,
                                     do_event_param = new param_info
                                     {
@@ -456,7 +456,7 @@ namespace PhotoApp
                         // 报等待超时
                         ModelsServer.Step_Watch.Failed_AI_2_Mode1_Result_Wait(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "等待二次ai结果超时，超过了" + timewaitai_start.ToString() + "秒或者15分钟");
                         Loger.error("二次ai合成超时，没有等到结果:" + print_path);
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("二次AI合成超时：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("二次AI合成超时：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
 
                         rstGlbinfo = glbinfo;
                         return false;
@@ -470,7 +470,7 @@ namespace PhotoApp
 
                         if (!string.IsNullOrWhiteSpace(hecMergePath))
                         {
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("二次AI合成成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("二次AI合成成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                             if (ModelsServer.Step_Watch.Success_AI_2_Mode1_Result_Wait(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), hecMergePath, "等待二次ai结果成功：" + hecMergePath) == 2)
                             {
                                 Loger.info(FileNameHelper.GetFmtName("{mergename}", "", glbinfo) + " 任务被取消了，不再继续执行");
@@ -640,7 +640,7 @@ namespace PhotoApp
                         }
                         UI_INST.do_events(new do_event_info
                         {
-                            do_event = eventtype.do_ext,
+                            do_event = eventtype.event_ext,
                             do_event_delay = 50,
                             do_event_param = new param_info
                             {
@@ -655,7 +655,7 @@ namespace PhotoApp
                         {
                             UI_INST.do_events(new do_event_info
                             {
-                                do_event = eventtype.do_add_page,
+                                do_event = eventtype.add_page,
                                 do_event_param = new param_info
                                 {
                                     target_uicode = "page-default"
@@ -769,19 +769,19 @@ namespace PhotoApp
                             {
                                 UI_INST.do_events(new do_event_info
                                 {
-                                    do_event = eventtype.do_add_page,
+                                    do_event = eventtype.add_page,
                                     do_event_param = new param_info
                                     {
                                         target_uicode = "page-default"
                                     }
                                 });
                             }
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans(apiError.UserFriendlyMessage));
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans(apiError.UserFriendlyMessage));
                             UI_INST.do_events(new List<do_event_info>
                             {
                                 new do_event_info
                                 {
-                                    do_event = eventtype.do_hide,
+                                    do_event = eventtype.hide,
                                     do_event_param = new param_info
                                     {
                                         target_uicode = "print-curr_slt_printtmplt-ar2-video",
@@ -807,7 +807,7 @@ namespace PhotoApp
                                 // Visibility follows the SecondAIIsVideo value from before this
                                 // response. The flag is updated from the response only on the next
                                 // line.
-                                do_event = glbinfo.SecondAIIsVideo ? eventtype.do_visible : eventtype.do_hide,
+                                do_event = glbinfo.SecondAIIsVideo ? eventtype.visible : eventtype.hide,
                                 do_event_param = new param_info
                                 {
                                     target_uicode = "print-curr_slt_printtmplt-ar2-video",
@@ -817,7 +817,7 @@ namespace PhotoApp
                         // The video flag is a plain substring match on "isvideo":true with no
                         // spaces, so differently formatted JSON reads as false.
                         glbinfo.SecondAIIsVideo = StaticTool.ValStr(ret_uri2).Contains(@"""isvideo"":true");
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("二次AI请求成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("二次AI请求成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                         // The fast path is marked ready only after a successful request. Until
                         // then, the loop below does not call QueryTask.
                         PlatHelper.MarkForegroundSecondAiFastPathReady(glbinfo.SecondAIGroupID);
@@ -837,7 +837,7 @@ namespace PhotoApp
                                 {
                                     new do_event_info
                                     {
-                                        do_event=eventtype.do_visible_effect,
+                                        do_event=eventtype.do_animation,
                                         do_event_param=new param_info
                                         {
                                             id = "id-show-btn-backtask",
@@ -881,7 +881,7 @@ namespace PhotoApp
                                 {
                                     UI_INST.do_events(new do_event_info
                                     {
-                                        do_event = eventtype.do_ext,
+                                        do_event = eventtype.event_ext,
                                         do_event_delay = 50,
                                         do_event_param = new param_info
                                         {
@@ -915,7 +915,7 @@ namespace PhotoApp
                             // 报等待超时
                             ModelsServer.Step_Watch.Failed_AI_2_Mode2_Result_Wait(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "等待二次ai结果超时，超过了" + result_wait_time.ToString() + "秒或者15分钟");
                             Loger.error("二次ai合成超时，，没有等到结果:" + print_path);
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("二次AI合成超时：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("二次AI合成超时：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
 
                             rstGlbinfo = glbinfo;
                             return false;
@@ -927,7 +927,7 @@ namespace PhotoApp
 
                             if (!string.IsNullOrWhiteSpace(hecMergePath))
                             {
-                                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("二次AI合成成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("二次AI合成成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                                 if (ModelsServer.Step_Watch.Success_AI_2_Mode2_Result_Wait(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), hecMergePath, "等待二次ai结果成功：" + hecMergePath) == 2)
                                 {
                                     Loger.info(FileNameHelper.GetFmtName("{mergename}", "", glbinfo) + " 任务被取消了，不再继续执行");
@@ -992,11 +992,11 @@ namespace PhotoApp
                                 // already returned false in the else branch above.
                                 if (File.Exists(print_path))
                                 {
-                                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("成功下载了二次AI图片：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("成功下载了二次AI图片：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                                 }
                                 else
                                 {
-                                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("下载二次AI图片失败：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("下载二次AI图片失败：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                                 }
                             }
 
@@ -1074,7 +1074,7 @@ namespace PhotoApp
                             }
                             UI_INST.do_events(new do_event_info
                             {
-                                do_event = eventtype.do_ext,
+                                do_event = eventtype.event_ext,
                                 do_event_delay = 50,
                                 do_event_param = new param_info
                                 {
@@ -1089,7 +1089,7 @@ namespace PhotoApp
                             {
                                 UI_INST.do_events(new do_event_info
                                 {
-                                    do_event = eventtype.do_add_page,
+                                    do_event = eventtype.add_page,
                                     do_event_param = new param_info
                                     {
                                         target_uicode = "page-default"
@@ -1169,7 +1169,7 @@ namespace PhotoApp
             {
                 ModelsServer.Step_Watch.Failed_AI_2_Mode1_Result_WaitVideo(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "该任务可能已经失效");
                 Loger.error("二次ai视频合成异常，该任务可能已经失效:" + print_path);
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("该任务可能已经失效：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("该任务可能已经失效：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                 rstGlbinfo = glbinfo;
                 return false;
             }
@@ -1184,7 +1184,7 @@ namespace PhotoApp
                 // 报等待超时
                 ModelsServer.Step_Watch.Failed_AI_2_Mode1_Result_WaitVideo(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "等待二次ai视频结果超时，超过了15分钟");
                 Loger.error("二次ai视频合成超时，没有等到结果:" + print_path);
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("二次ai视频合成超时：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("二次ai视频合成超时：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
 
                 rstGlbinfo = glbinfo;
                 return false;
@@ -1196,7 +1196,7 @@ namespace PhotoApp
 
                 if (!string.IsNullOrWhiteSpace(video_url))
                 {
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("二次ai视频合成成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("二次ai视频合成成功：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                     if (ModelsServer.Step_Watch.Success_AI_2_Mode1_Result_WaitVideo(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "等待二次ai视频结果成功：" + video_url) == 2)
                     {
                         Loger.info(FileNameHelper.GetFmtName("{mergename}", "", glbinfo) + " 任务被取消了，不再继续执行");
@@ -1241,7 +1241,7 @@ namespace PhotoApp
             }
             UI_INST.do_events(new do_event_info
             {
-                do_event = eventtype.do_ext,
+                do_event = eventtype.event_ext,
                 do_event_delay = 50,
                 do_event_param = new param_info
                 {
@@ -1276,12 +1276,12 @@ namespace PhotoApp
                 DownloadImageAsync(resultURL, pt);
                 if (File.Exists(pt))
                 {
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("成功下载了二次AI视频：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("成功下载了二次AI视频：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                     UI_INST.do_events(new List<do_event_info>()
                     {
                         new do_event_info
                         {
-                            do_event = eventtype.do_img_source_update,
+                            do_event = eventtype.update_img_source,
                             do_event_param = new param_info
                             {
                                 target_uicode = "print-curr_slt_printtmplt-ar2-video",
@@ -1293,7 +1293,7 @@ namespace PhotoApp
                 }
                 else
                 {
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("下载二次AI视频失败：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("下载二次AI视频失败：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                 }
             }
         }
@@ -1312,12 +1312,12 @@ namespace PhotoApp
                 DownloadImageAsync(resultURL, pt);
                 if (File.Exists(pt))
                 {
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("成功下载了二次AI视频：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("成功下载了二次AI视频：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                     UI_INST.do_events(new List<do_event_info>()
                     {
                         new do_event_info
                         {
-                            do_event = eventtype.do_img_source_update,
+                            do_event = eventtype.update_img_source,
                             do_event_param = new param_info
                             {
                                 target_uicode = "print-curr_slt_printtmplt-ar2-video",
@@ -1329,7 +1329,7 @@ namespace PhotoApp
                 }
                 else
                 {
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("下载二次AI视频失败：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("下载二次AI视频失败：") + FileNameHelper.GetFmtName("{mergename}", "", glbinfo));
                 }
             }
         }
@@ -1616,7 +1616,7 @@ namespace PhotoApp
                 }
                 var src_view = target_ele;
                 // 深拷贝(树结构)目标元素
-                var json_str = ImgHelper.ToJsonStr(src_view, formatting: Formatting.None, tostring_depth: 3);
+                var json_str = ImgHelper.ToJsonStr(src_view, Formatting.None, 3);
                 var v = JsonConvert.DeserializeObject<uiitem_base>(json_str);
 
                 var tmp_dict = new Dictionary<string, uiitem_base>();
@@ -1648,7 +1648,7 @@ namespace PhotoApp
                     {
                         // Child image layers backed by local files are dropped when the file no
                         // longer exists, so rendering does not fail on a missing file.
-                        item.ele_childs = item.ele_childs.Where(a => !(a.layer_type == layertype.image && a.bg_img_file_type == bg_img_file_type.local_file) ||
+                        item.ele_childs = item.ele_childs.Where(a => !(a.layer_type == layertype.Img && a.bg_img_file_type == bg_img_file_type.file_path_normal) ||
                                                                          File.Exists(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(StaticTool.ValStr(a.file_path), "", glbinfo)))).ToList();
                     }
                     if (tmp_dict.ContainsKey(item.uicode) && tmp_dict[item.uicode] != null)
@@ -1689,12 +1689,12 @@ namespace PhotoApp
                     item.width_init = -1;
                     item.height_init = -1;
                     #endregion 挪位不挪大小，坐标需要正确，不然会导致实际结果输出周边有白色漏区
-                    if (item.layer_type == layertype.image && item.bg_img_file_type != bg_img_file_type.local_file)
+                    if (item.layer_type == layertype.Img && item.bg_img_file_type != bg_img_file_type.file_path_normal)
                     {
                         // Remote images are resolved to a local path, so rendering and the
                         // background upload read from disk.
                         item.file_path = UI_INST.GetBgImgPath(item);
-                        item.bg_img_file_type = bg_img_file_type.local_file;
+                        item.bg_img_file_type = bg_img_file_type.file_path_normal;
                     }
                     item.id = Guid.NewGuid().ToString();
 
@@ -1704,7 +1704,7 @@ namespace PhotoApp
                     item.can_delete = false;
 
                     // 取消默认文字元素的默认内容
-                    if (item.layer_type == layertype.input)
+                    if (item.layer_type == layertype.TextInput)
                     {
                         item.layer_type = layertype.input_vectorlib_onlyinsert;
                         if (UC_TextSelect.default_text_dict.ContainsKey(StaticTool.ValStr(item.file_path)) && item.text == UC_TextSelect.default_text_dict[StaticTool.ValStr(item.file_path)])
@@ -1772,7 +1772,7 @@ namespace PhotoApp
                 catch (Exception ex)
                 {
                     Step_Watch.Failed_AI_2_Mode1_Phomaker(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "合成发生了异常：" + ex.Message);
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, DalmeroLang.trans("照片合成异常!") + ex.Message);
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, PepeLang.trans("照片合成异常!") + ex.Message);
                     Loger.error("照片合成异常!" + ex);
                     return false;
                 }
@@ -1812,7 +1812,7 @@ namespace PhotoApp
                     // by Check.
                     Step_Watch.Report_Error_InGroup(target_uicode, apiError);
                     Loger.error(apiError.ErrorMessage);
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans(apiError.UserFriendlyMessage));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans(apiError.UserFriendlyMessage));
                     return false;
                 }
                 if (Step_Watch.Success_AI_2_Mode1_Upload_ForeImg(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), fg_print_path, tmp_merge_qr_url, "上传成功：" + fg_print_path) == 2)
@@ -1841,7 +1841,7 @@ namespace PhotoApp
                     };
                     Step_Watch.Report_Error_InGroup(target_uicode, apiError);
                     Loger.error(apiError.ErrorMessage);
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans(apiError.UserFriendlyMessage));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans(apiError.UserFriendlyMessage));
                     return false;
                 }
                 if (Step_Watch.Success_AI_2_Mode1_Upload_BackImg(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), fg_print_path, tmp_bg_url, "上传失败：" + fg_print_path) == 2)
@@ -1882,7 +1882,7 @@ namespace PhotoApp
                     };
                     Step_Watch.Report_Error_InGroup(target_uicode, apiError);
                     Loger.error(apiError.ErrorMessage);
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans(apiError.UserFriendlyMessage));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans(apiError.UserFriendlyMessage));
                     return false;
                 }
                 if (Step_Watch.Success_AI_2_Mode1_CallClienttasklist(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), ai_ret_json_str, ret_uri2, "请求二次合成成功：" + fg_print_path) == 2)
@@ -1895,7 +1895,7 @@ namespace PhotoApp
             catch (Exception ex)
             {
                 Step_Watch.Failed_AI_2_Mode1_Phomaker(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "合成时异常：" + ex.Message);
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, DalmeroLang.trans("照片合成异常!") + ex.Message);
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, PepeLang.trans("照片合成异常!") + ex.Message);
                 Loger.error("照片合成异常!" + ex);
                 return false;
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Lib.Interface;
 using PhotoApp.ModelsServer;
 using PhotoApp.Enums;
 using PhotoApp.Tool;
@@ -249,12 +248,12 @@ namespace PhotoApp
                     {
                         // Printing is started asynchronously before the final save, so a print is
                         // queued even if that save fails.
-                        string mergename = FileNameHelper.GetFmtName("{mergename}", "", ginfo); new Action(() =>
+                        string mergename = FileNameHelper.GetFmtName("{mergename}", "", ginfo); Task.Run(new Action(() =>
                         {
                             try
                             {
                                 // Exceptions from queueing the print are caught inside the
-                                // delegate, because a BeginInvoke with no EndInvoke would
+                                // delegate, because a Task.Run task that nobody awaits would
                                 // otherwise lose them.
                                 BackgroundTaskManager.AddPrintTask(mergename);
                             }
@@ -262,7 +261,7 @@ namespace PhotoApp
                             {
                                 Loger.error(ex);
                             }
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                     
                     detailedLog.AppendLine($"[步骤6] 设置上下文状态为LayoutMergeDone");

@@ -1,4 +1,3 @@
-using Camera_NET;
 using System;
 using System.Linq;
 using System.Windows;

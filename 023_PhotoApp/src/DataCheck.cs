@@ -16,21 +16,21 @@ namespace PhotoApp
             if (info == null) return false;
             if (info.width_single_small < 1)
             {
-                msg = DalmeroLang.trans("缩略图高度无效，不能小于1！");
+                msg = PepeLang.trans("缩略图高度无效，不能小于1！");
                 return false;
             }
             if (info.qr_width< 1)
             {
-                msg = DalmeroLang.trans("二维码宽度，不能小于1！");
+                msg = PepeLang.trans("二维码宽度，不能小于1！");
                 return false;
             }
             // Each pair holds the translated label used in messages and the property name read by
             // reflection.
             foreach (var item in new[] {
-                new ap<string,string>(DalmeroLang.trans("组内单张 - 原图 - 存储路径及名称 - 格式") ,"file_fullname_single_fmt" )
-                ,new ap<string,string>( DalmeroLang.trans("组内单张 - 缩略图 - 存储路径及名称 - 格式") ,"file_fullname_single_small_fmt" )
-                ,new ap<string,string>( DalmeroLang.trans("合成图 - 存储路径及名称 - 格式") ,"file_fullname_merge_fmt" )
-                ,new ap<string,string>( DalmeroLang.trans("存储路径及名称 - 格式") ,"file_fullname_qr_fmt" )
+                new ap<string,string>(PepeLang.trans("组内单张 - 原图 - 存储路径及名称 - 格式") ,"file_fullname_single_fmt" )
+                ,new ap<string,string>( PepeLang.trans("组内单张 - 缩略图 - 存储路径及名称 - 格式") ,"file_fullname_single_small_fmt" )
+                ,new ap<string,string>( PepeLang.trans("合成图 - 存储路径及名称 - 格式") ,"file_fullname_merge_fmt" )
+                ,new ap<string,string>( PepeLang.trans("存储路径及名称 - 格式") ,"file_fullname_qr_fmt" )
                 })
             {
                 var pval = StaticTool.GetPropertyValue<string>(info, item.pname);
@@ -39,7 +39,7 @@ namespace PhotoApp
                 pval = pval.Trim();
                 if (string.IsNullOrWhiteSpace(pval))
                 {
-                    msg = DalmeroLang.trans("设置无效：") + item.tipmsg;
+                    msg = PepeLang.trans("设置无效：") + item.tipmsg;
                     return false;
                 }
                 if (item.pname == "file_fullname_single_fmt" || item.pname == "file_fullname_single_small_fmt" || item.pname == "file_fullname_merge_fmt" || item.pname == "file_fullname_qr_fmt")
@@ -64,7 +64,7 @@ namespace PhotoApp
                     // "out", "a", "".
                     if (string.IsNullOrWhiteSpace(arrs.Last()))
                     {
-                        msg = DalmeroLang.trans("设置无效：") + item.tipmsg + DalmeroLang.trans("，因为路径末尾必须为有效的字符，不能以\\结尾");
+                        msg = PepeLang.trans("设置无效：") + item.tipmsg + PepeLang.trans("，因为路径末尾必须为有效的字符，不能以\\结尾");
                         return false;
                     } 
                 }
@@ -80,24 +80,24 @@ namespace PhotoApp
             if (info == null) return false;
             if (string.IsNullOrWhiteSpace(info.printer_name))
             {
-                msg = DalmeroLang.trans("打印机无效");
+                msg = PepeLang.trans("打印机无效");
                 return false;
             }
             if (info.paper_size_type <= 0)
             {
-                msg = DalmeroLang.trans("打印纸张大小无效");
+                msg = PepeLang.trans("打印纸张大小无效");
                 return false;
             }
             // Width and height are compared after conversion to inches and must both be above
             // zero.
             if (SizeHelper.val_inch(info.paper_size_hor) <= 0)
             {
-                msg = DalmeroLang.trans("纸张大小-宽度 无效");
+                msg = PepeLang.trans("纸张大小-宽度 无效");
                 return false;
             }
             if (SizeHelper.val_inch(info.paper_size_ver) <= 0)
             {
-                msg = DalmeroLang.trans("纸张大小-高度 无效");
+                msg = PepeLang.trans("纸张大小-高度 无效");
                 return false;
             }
 
@@ -121,7 +121,7 @@ namespace PhotoApp
             {
                 if (!Directory.Exists(info.watch_dir))
                 {
-                    msg = DalmeroLang.trans("监控目录无效");
+                    msg = PepeLang.trans("监控目录无效");
                     return false;
 
                 }

@@ -7,7 +7,6 @@ using Windows.UI.Notifications;
 using Windows.UI.Xaml.Controls;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using Points;
 using PrintDialog = System.Windows.Controls.PrintDialog;
  
 using PhotoApp.Enums;
@@ -239,7 +238,7 @@ namespace PhotoApp
                             ImgPathMerge4 = Path.Combine(parent_folder, $"merge-ai\\{groupname}-4.jpg"),
                             ImgPathInit = Path.Combine(parent_folder, $"init\\{groupname}-1.jpg"),
                             ImgPathInitAi2 = Path.Combine(parent_folder, $"thumb\\{groupname}-ai2.jpg"),
-                            pho_type = pho_type_dict.ContainsKey(groupname) ? pho_type_dict[groupname] : pho_type.变形,
+                            pho_type = pho_type_dict.ContainsKey(groupname) ? pho_type_dict[groupname] : pho_type.AIZP,
                             MergeWidth = 0,
                             MergeHeight = 0,
                             ImgPathBg = filebg,
@@ -289,7 +288,7 @@ namespace PhotoApp
                         {
                             UI_INST.do_events(new do_event_info
                             {
-                                do_event = eventtype.更新UI,
+                                do_event = eventtype.event_ext,
                                 do_event_delay = 50,
                                 do_event_param = new param_info { target_uicode = "hist-lst" },
                                 event_ext_name = "reload_hist_data",

@@ -1,6 +1,4 @@
-using Lib.Communal.Enum_Def.MachineHardMode;
 using PhotoApp.Models;
-using PhotoApp.ViewModels;
 using System;
 using System.Web;
 using System.ComponentModel;
@@ -11,45 +9,24 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using tool.ani;
 using Newtonsoft.Json;
 using System.Net.Http;
-using tool.prt.uv;
-using Gma.QrCodeNet.Encoding;
-using Img.Windows;
 using System.Drawing.Imaging;
 
 using System.Data;
 using System.Windows.Forms;
-using tool.device;
 using System.Windows.Threading;
-using Lib.Communal;
-using DirectShowLib;
 using System.Drawing;
 using System.Windows.Media.Effects;
-using Lib.Communal.Enum_Def.TransMothed;
 using OpenCvSharp;
-using ImageProcessor.Imaging;
-using Lib.CameraSdk;
-using Lib.Communal.ResultEntity;
 using Point = System.Windows.Point;
 using System.Drawing.Drawing2D;
 using System.IO.Compression;
-using Lib.Communal.Attribute;
-using Lib.CameraRemote.ImageProcessing;
-using Lib.Communal.Model;
-using Lib.Communal.Enum_Def;
 using Color = System.Windows.Media.Color;
 using Brushes = System.Windows.Media.Brushes;
 using Matrix = System.Windows.Media.Matrix;
 using Window = System.Windows.Window;
 using Application = System.Windows.Application;
-using Lib.Communal.FileSystem;
-using Lib.Communal.Model.ResourceModel;
-using Lib.Communal.Model.FrameModel;
-using PhotoApp.Extension;
-using Lib.Communal.Enum_Def.UI;
-using Lib.Communal.Enum_Def.Filter;
 
 namespace PhotoApp {
     /// <summary>
@@ -186,7 +163,7 @@ namespace PhotoApp {
                             }
 
                             // 调用控件的动画；
-                            AnimationHelper.apply_animation_for_ui(ani_info, uc_start, ev_info.events_after_done, val_text: ani_info.val_text);
+                            AnimationHelper.apply_animation_for_ui(ani_info, uc_start, ev_info.events_after_done, param_text: ani_info.val_text);
                             Loger.ev(ev_info.id + "事件中，成功启动了" + tcode + "的动画。");
                         }
                         catch (Exception ex) {

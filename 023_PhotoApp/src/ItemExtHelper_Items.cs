@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 namespace PhotoApp {
-    partial class ItemExtHelper {
+    static partial class ItemExtHelper {
         /// <summary>
         /// Shared across every caller of this class; nothing in these files reads or writes it.
         /// </summary>
@@ -10,12 +10,12 @@ namespace PhotoApp {
         /// <summary>
         /// Pass-through hook; returning the argument leaves the element as created.
         /// </summary>
-        public static uiitem_base Ext_After_UiitemInitDone(uiitem_base uiitem) {
+        public static uiitem_base Ext_After_UiitemInitDone(this uiitem_base uiitem) {
             return uiitem;
         }
 
 
-        public static uiitem_base Ext_Before_SetFeWhenCreate(uiitem_base uiitem) {
+        public static uiitem_base Ext_Before_SetFeWhenCreate(this uiitem_base uiitem) {
             return uiitem;
         }
 
@@ -23,7 +23,7 @@ namespace PhotoApp {
         /// Runs after an element's properties are set at creation, so hiding here overrides
         /// whatever the layout set for visible.
         /// </summary>
-        public static uiitem_base Ext_After_SetFeWhenCreate(uiitem_base uiitem) {
+        public static uiitem_base Ext_After_SetFeWhenCreate(this uiitem_base uiitem) {
             // page_slt_border_sum is treated as the left panel of the signing page and
             // pan-all-container as the right one.
             if (uiitem.uicode == "page_slt_border_sum") {
@@ -51,75 +51,75 @@ namespace PhotoApp {
         /// Pass-through hooks run before each control type is built; each returns its input
         /// unchanged.
         /// </summary>
-        public static uiitem_base Ext_Before_EleCreate_UC_Text_Uwp(uiitem_base uiitem) {
+        public static uiitem_base Ext_Before_EleCreate_UC_Text_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_Viewbox_Corner_Visual_Uwp(uiitem_base uiinfo) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_Viewbox_Corner_Visual_Uwp(this uiitem_base uiinfo) {
             return uiinfo;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_TextSelect_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_TextSelect_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_TextInput_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_TextInput_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_Text_Stroke_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_Text_Stroke_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_Text_Split_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_Text_Split_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_TakePho_Uwp(uiitem_base uiinfo) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_TakePho_Uwp(this uiitem_base uiinfo) {
             return uiinfo;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_StyleList_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_StyleList_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_PrintCountValue_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_PrintCountValue_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_PageCountDownPath_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_PageCountDownPath_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_Loading6_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_Loading6_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_Loading5_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_Loading5_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_DrawingName_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_DrawingName_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_BG_ViewBox_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_BG_ViewBox_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_BG_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_BG_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_BG_Scroll_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_BG_Scroll_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_EleCreate_UC_BG_List_Uwp(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_EleCreate_UC_BG_List_Uwp(this uiitem_base uiitem) {
             return uiitem;
         }
 
-        internal static uiitem_base Ext_Before_correct_fe_update_to_itemval(uiitem_base uiitem) {
+        internal static uiitem_base Ext_Before_correct_fe_update_to_itemval(this uiitem_base uiitem) {
             return uiitem;
         }
     }

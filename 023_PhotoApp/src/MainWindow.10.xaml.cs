@@ -22,8 +22,6 @@ using System.Web;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Windows.Media;
-using Gma.QrCodeNet.Encoding;
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -42,7 +40,6 @@ using Rectangle = System.Drawing.Rectangle;
 using Image2 = System.Drawing.Image;
 using Image3 = System.Windows.Controls.Image;
 using System.Drawing.Drawing2D;
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Security.Cryptography;
 using System.Linq.Expressions;
 using System.Text.Json;
@@ -54,19 +51,12 @@ using System.Media;
 
 using System.CodeDom.Compiler;
 using System.Windows.Documents;
-using System.Web.Mail;
 
 using System.Data.SQLite;
 using Lib.Trans;
-using Lib.Net;
-using System.Web.UI.WebControls;
 using Microsoft.Win32;
 using Microsoft.Web.WebView2.Wpf;
 using System.Net.Http;
-using Lib.ESLR;
-using Platform;
-using Lib.Img;
-using WmTouchDevice;
 using Windows.Graphics.DirectX.Direct3D11;
 using Windows.UI.Xaml.Media.Animation;
 using Path = System.IO.Path;
@@ -161,7 +151,7 @@ namespace PhotoApp
 
                     // A raster item is updated itself. A composite layer updates only its raster
                     // children, and a layer without an entry in the child map updates nothing.
-                    if (target_group.layer_type == layertype.raster)
+                    if (target_group.layer_type == layertype.Img)
                     {// 如果当前需要更新的元素本身就是抠像点，那么直接加进去
                         items_to_update.Add(target_group);
                     }
@@ -169,7 +159,7 @@ namespace PhotoApp
                     {// 如果需要更新的合成图层，那么更新下级的所有抠像点txt
                         if (solu_itemid_childs_dict.ContainsKey(target_group.id))
                         {
-                            List<String> ids_childs = solu_itemid_childs_dict[target_group.id].Where(a => a.layer_type == layertype.raster).Select(a => a.id).ToList();
+                            List<String> ids_childs = solu_itemid_childs_dict[target_group.id].Where(a => a.layer_type == layertype.Img).Select(a => a.id).ToList();
                             List<uiitem_base> uis = UI_INST.uielement_uiitem.Values.Where(a => ids_childs.Contains(a.id)).ToList();
                             if (uis.Any())
                             {
@@ -229,7 +219,7 @@ namespace PhotoApp
                     var target_group = UI_INST_Uwp.uielement_uiitem_uicode_item[code].FirstOrDefault();
                     var items_to_update = new List<uiitem_base>();
 
-                    if (target_group.layer_type == layertype.raster)
+                    if (target_group.layer_type == layertype.Img)
                     {// 如果当前需要更新的元素本身就是抠像点，那么直接加进去
                         items_to_update.Add(target_group);
                     }
@@ -237,7 +227,7 @@ namespace PhotoApp
                     {// 如果需要更新的合成图层，那么更新下级的所有抠像点txt
                         if (solu_itemid_childs_dict.ContainsKey(target_group.id))
                         {
-                            List<String> ids_childs = solu_itemid_childs_dict[target_group.id].Where(a => a.layer_type == layertype.raster).Select(a => a.id).ToList();
+                            List<String> ids_childs = solu_itemid_childs_dict[target_group.id].Where(a => a.layer_type == layertype.Img).Select(a => a.id).ToList();
                             var uis = UI_INST_Uwp.uielement_uiitem.Values.Where(a => ids_childs.Contains(a.id)).ToList();
                             if (uis.Any())
                             {
@@ -344,7 +334,7 @@ namespace PhotoApp
                             StaticTool.FindAllUIItem(uc_to_remove.DataContext as uiitem_base, ref uilst);
                             foreach (uiitem_base it in uilst)
                             {// 删除所有的通过音频控件创建出来的语音播放对象
-                                if (it.layer_type == layertype.audio)
+                                if (it.layer_type == layertype.Audio)
                                 {
                                 }
                                 else
@@ -416,7 +406,7 @@ namespace PhotoApp
                         StaticTool.FindAllUIItem(uc_to_remove.DataContext as uiitem_base, ref uilst);
                         foreach (uiitem_base it in uilst)
                         {// 删除所有的通过音频控件创建出来的语音播放对象
-                            if (it.layer_type == layertype.audio)
+                            if (it.layer_type == layertype.Audio)
                             {
                             }
                             else
@@ -616,7 +606,7 @@ namespace PhotoApp
                 string result = p.StandardOutput.ReadToEnd(); times1.Stop(); times1.Close(); times1.Dispose();
                 if (string.IsNullOrWhiteSpace(result))
                 {
-                    msg = DalmeroLang.trans("处理可能被中断");
+                    msg = PepeLang.trans("处理可能被中断");
                     return false;
                 }
                 // The expected output is at least three lines split on CR: a success flag, the
@@ -625,7 +615,7 @@ namespace PhotoApp
                 var ss = result.Trim().Split('\r').Select(a => a.Trim()).ToArray();
                 if (ss.Length < 3)
                 {
-                    msg = DalmeroLang.trans("返回结果错误");
+                    msg = PepeLang.trans("返回结果错误");
                     return false;
                 }
                 // Success holds only when the first line decodes to "true", compared without

@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
+using PhotoApp.Tool;
 using Application = System.Windows.Application;
 using Keys = System.Windows.Forms.Keys;
 using Point = System.Windows.Point;
@@ -363,7 +364,7 @@ namespace PhotoApp
                     // while the loop runs.
                     var uis = UI_INST.uielement_uiitem.ToList();
                     var eles = uis.Where(a => a.Value != null).Select(a => a.Key).ToList();
-                    foreach (FrameworkElement fe_current in eles) remove_element(fe_current, force: true); //退出当前页面。执行强制退出，
+                    foreach (FrameworkElement fe_current in eles) remove_element(fe_current, clear_level_all: true); //退出当前页面。执行强制退出，
                 }
                 // The first non-null child of the default solution is taken as the start page. If
                 // there is none, nothing is shown.
@@ -566,7 +567,7 @@ namespace PhotoApp
                     {
                         MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info()
                         {
-                            do_event = eventtype.show_menudia,
+                            do_event = eventtype.show_cfg_multi,
                             do_event_param = new param_info() { val_text = "快捷键", val = "enbale_focus_animation" }
                         });
                     }

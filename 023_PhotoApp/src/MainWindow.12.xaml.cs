@@ -53,7 +53,7 @@ namespace PhotoApp
                             if (GlobalInfo.IsUwp)
                             {
                                 StaticTool.do_ui(this, () => {
-                                    this.winmain.gridroot.Visibility = Visibility.Collapsed;
+                                    winmain.gridroot.Visibility = Visibility.Collapsed;
                                     UI_INST_Uwp.curr_win_uwp.Show();
                                 }, 100);
                             }
@@ -77,7 +77,7 @@ namespace PhotoApp
                             if (GlobalInfo.IsUwp)
                             {
                                 StaticTool.do_ui(this, () => {
-                                    this.winmain.gridroot.Visibility = Visibility.Collapsed;
+                                    winmain.gridroot.Visibility = Visibility.Collapsed;
                                     UI_INST_Uwp.curr_win_uwp.Show();
                                 }, 100);
                             }

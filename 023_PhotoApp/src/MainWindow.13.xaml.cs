@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Shell;
 using PhotoApp.Tool;
 using PhotoApp.UC;
-using static PhotoApp.Enums;
+using PhotoApp.Enums;
 using static System.StaticTool;
 
 
@@ -106,7 +106,7 @@ namespace PhotoApp
             if (!re)
             {
                 if (MessageBoxExt.Show(
-                    $"{DalmeroLang.trans("向服务器请求资源失败，是否继续重新启动")}？",
+                    $"{PepeLang.trans("向服务器请求资源失败，是否继续重新启动")}？",
                     "重启确认", MessageBoxButton.YesNo) !=
                     MessageBoxResult.Yes)
                 {
@@ -195,7 +195,7 @@ namespace PhotoApp
                         {
                             try
                             {
-                                var page_to_uc = goto_page(page_to);
+                                var page_to_uc = goto_page(page_to, true);
                                 if (page_to_uc != null)
                                 {
                                     glbinfo.uipage_last.Add(page_to_uc);
@@ -213,7 +213,7 @@ namespace PhotoApp
                         // The page-change report runs on the thread pool with a delay of 200.
                         StaticTool.do_thread_from_pool(this, () =>
                         {
-                            ServerVersionHelper.do_ext_curr_page_code_pageup();
+                            ServerVersionHelper.do_ext_curr_page_code_pageup(new do_event_info(), GlobalInfo.Instance);
                         }, 200);
                     }
                     else
@@ -310,7 +310,7 @@ namespace PhotoApp
                                             if (GlobalInfo.WinViewLocationDict.ContainsValue((ContentControl)win_view) &&
                                                 UI_INST.IsFirstTime(temp_uc.ElementUI, ui_item_targeted: pageitem, isInit: true))
                                             {
-                                                UI_INST.apply_animation_for_ui(GetShowAnimationType(-1, pageitem),
+                                                AnimationHelper.apply_animation_for_ui(GetShowAnimationType(-1, pageitem),
                                                     uc.wpfUserControl, null, null, false, "");
                                             }
 
@@ -427,7 +427,7 @@ namespace PhotoApp
                                 {
                                     this.AddControlUwp(uwpContainer, uc);
 
-                                    uc_start = uc.wpfUserControl;
+                                    uc_start = UI_INST_Uwp.uielement_uiitem_uicode_fe[uc.uicode].FirstOrDefault();
                                 }
                             }
                         }
@@ -472,14 +472,14 @@ namespace PhotoApp
                 // The current state is read from the translated button caption, so the comparison
                 // depends on the same translation being returned.
                 var txt = (sender as Button).Content.ToString();
-                if (txt == DalmeroLang.trans("页面弹出"))
+                if (txt == PepeLang.trans("页面弹出"))
                 {
-                    btn.Content = DalmeroLang.trans("页面不弹出");
+                    btn.Content = PepeLang.trans("页面不弹出");
                     UI_INST.Test_ShowView = true;
                 }
                 else
                 {
-                    btn.Content = DalmeroLang.trans("页面弹出");
+                    btn.Content = PepeLang.trans("页面弹出");
                     UI_INST.Test_ShowView = false;;
                 }
             }
@@ -535,13 +535,13 @@ namespace PhotoApp
                     }
                     else
                     {
-                        this.winmain.gridroot.Visibility = Visibility.Collapsed;
+                        winmain.gridroot.Visibility = Visibility.Collapsed;
 
                         StaticTool.do_ui(this, () =>
                         {
                             fe_bg.Visibility = Visibility.Collapsed;
                             fe.Visibility = Visibility.Collapsed;
-                            this.winmain.Visibility = Visibility.Collapsed;
+                            winmain.Visibility = Visibility.Collapsed;
                             UI_INST_Uwp.curr_win_uwp.Show();
 
                             callback?.Invoke();
@@ -583,10 +583,10 @@ namespace PhotoApp
 
                         do_set_uwp_content_win_loc();
 
-                        this.winmain.Show();
+                        winmain.Show();
                         StaticTool.do_ui(this, async () =>
                         {
-                            this.winmain.gridroot.Visibility = Visibility.Visible;
+                            winmain.gridroot.Visibility = Visibility.Visible;
                             this.menuCameraSet.cv_camera.Visibility = Visibility.Visible;
                             await AnimationHelper.Do_Local_Animation_Show(fe,"animation_slide_fade_show_from_left_cfgCamera");
                         }, 100);
@@ -648,7 +648,7 @@ namespace PhotoApp
                             // Closing stops the live view before the hide animation. The settings
                             // refresh only when the result is true.
                             MsgManager.PublishMsgAsyn(PubMsgType.Stop_LiveView);
-                            begin_do_ui(this, () =>
+                            StaticTool.begin_do_ui(this, () =>
                             {
                                 AnimationHelper.apply_animation_for_ui(new param_info
                                 {
@@ -669,7 +669,7 @@ namespace PhotoApp
                 }
 
                 // The manual-area controls are hidden when the whole frame is used.
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.FullUse)
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto)
                     ((cv_test_pho.Children[cv_test_pho.Children.Count - 1] as UC.UC_SelectArea_Pho)).sp_set_manual.Visibility = Visibility.Collapsed;
                 else
                     ((cv_test_pho.Children[cv_test_pho.Children.Count - 1] as UC.UC_SelectArea_Pho)).sp_set_manual.Visibility = Visibility.Visible;
@@ -677,11 +677,11 @@ namespace PhotoApp
                 List<condition_event_info> evs = new List<condition_event_info>()
                             {
                                 new condition_event_info {events = new List<do_event_info>(){
-                                    new do_event_info{do_event = eventtype.multi_input, is_asyn=false,do_event_param = new param_info{key="pho-tag",val="test" } },
-                                    new do_event_info{ is_asyn=false, do_event = eventtype.cam_list_init} ,
+                                    new do_event_info{do_event = eventtype.keyvalue_changed, is_asyn=false,do_event_param = new param_info{key="pho-tag",val="test" } },
+                                    new do_event_info{ is_asyn=false, do_event = eventtype.pho_mul_init} ,
                                     new do_event_info{ is_asyn=false,do_event = eventtype.pho_check_blur_usedesign} ,
                                     new do_event_info{ is_asyn=false,do_event = eventtype.timer_fun} ,
-                                    new do_event_info{ is_asyn=false,do_event = eventtype.pho_filter_select_change, do_event_param = new param_info { val="0"} },
+                                    new do_event_info{ is_asyn=false,do_event = eventtype.pho_idx_changed, do_event_param = new param_info { val="0"} },
                                     new do_event_info{ is_asyn=false,do_event = eventtype.timer_init},
 
                                 }}
@@ -726,7 +726,7 @@ namespace PhotoApp
                     cv_test_live.Height = Math.Max(768, r.Height);
 
 
-                    var pho = new UC.UC_SelectArea_Live()
+                    var pho = new UC.UC_SelectArea_Pho()
                     {
                         Width = cv_test_live.Width,
                         Height = cv_test_live.Height,
@@ -734,7 +734,7 @@ namespace PhotoApp
                         {
                             MsgManager.PublishMsgAsyn(PubMsgType.Stop_LiveView, "test");
 
-                            begin_do_ui(this, () =>
+                            StaticTool.begin_do_ui(this, () =>
                             {
                                 try
                                 {
@@ -761,10 +761,10 @@ namespace PhotoApp
                     cv_test_live.Children.Add(pho);
                 }
 
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.FullUse)
-                    ((cv_test_live.Children[cv_test_live.Children.Count - 1] as UC.UC_SelectArea_Live)).sp_set_manual.Visibility = Visibility.Collapsed;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto)
+                    ((cv_test_live.Children[cv_test_live.Children.Count - 1] as UC.UC_SelectArea_Pho)).sp_set_manual.Visibility = Visibility.Collapsed;
                 else
-                    ((cv_test_live.Children[cv_test_live.Children.Count - 1] as UC.UC_SelectArea_Live)).sp_set_manual.Visibility = Visibility.Visible;
+                    ((cv_test_live.Children[cv_test_live.Children.Count - 1] as UC.UC_SelectArea_Pho)).sp_set_manual.Visibility = Visibility.Visible;
 
 
 
@@ -773,14 +773,14 @@ namespace PhotoApp
                 List<condition_event_info> evs = new List<condition_event_info>()
                             {
                                 new condition_event_info {events = new List<do_event_info>(){
-                                    new do_event_info{do_event = eventtype.multi_input, is_asyn=false,do_event_param = new param_info{key="pho-tag",val="test" } },
-                                    new do_event_info{ do_event = eventtype.cam_list_init} ,
-                                    new do_event_info{do_event_delay=0, do_event = eventtype.cam_open, do_event_param = new param_info{target_uicode="test" } } ,
+                                    new do_event_info{do_event = eventtype.keyvalue_changed, is_asyn=false,do_event_param = new param_info{key="pho-tag",val="test" } },
+                                    new do_event_info{ do_event = eventtype.pho_mul_init} ,
+                                    new do_event_info{do_event_delay=0, do_event = eventtype.start_real_liveview, do_event_param = new param_info{target_uicode="test" } } ,
                                     new do_event_info{ is_asyn=false,do_event = eventtype.cam_live_view_open  , do_event_param = new param_info{target_uicode="test" }}
                                 }}
                             };
 
-                ((cv_test_live.Children[0] as UC.UC_SelectArea_Live)).DoInit();
+                ((cv_test_live.Children[0] as UC.UC_SelectArea_Pho)).DoInit();
                 AnimationHelper.apply_animation_for_ui(new param_info
                 {
                     animation_type = ShaderEffectType.toolAni_fade_show_from_left,

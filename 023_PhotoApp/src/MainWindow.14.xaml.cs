@@ -1,13 +1,6 @@
-using ImageProcessor;
-using ImageProcessor.Imaging;
-using ImageProcessor.Imaging.Filters.Photo;
-using Lib.Canon.NativeLib.TakePho;
-using Lib.Img;
-using Lib.MultiInput;
 using Lib.Trans;
 using Newtonsoft.Json;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using PhotoApp.Enums;
 using PhotoApp.Models;
 using PhotoApp.Tool;
@@ -26,8 +19,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Input;
-using tool;
-using tool.network;
 using Windows.ApplicationModel;
 using Windows.Data.Json;
 using Windows.Foundation;
@@ -328,7 +319,7 @@ namespace PhotoApp
         /// <summary>
         /// These event types are listed as handled by the window itself once an action finishes.
         /// </summary>
-        public static eventtype[] events_selfdo_afterdone = new eventtype[] { eventtype.dotemplate_default, eventtype.goto_page };
+        public static eventtype[] events_selfdo_afterdone = new eventtype[] { eventtype.do_animation, eventtype.add_page };
 
         #region 底部状态栏
         /// <summary>
@@ -340,12 +331,12 @@ namespace PhotoApp
             // objects matched by DeviceName; Usb lists plain names. A null list counts as not
             // connected. For any other camera type, the previous live and photo status values are
             // kept unchanged.
-            if (GlobalInfo.Curr_Camera_Type == Camera_Type.Dig || GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+            if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital || GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
             {
                 GlobalInfo.DeviceStatus_Camera_Live = GlobalInfo.curr_camera_lst_dig != null && GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Live);
                 GlobalInfo.DeviceStatus_Camera_Pho = GlobalInfo.curr_camera_lst_dig != null && GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Pho);
             }
-            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.Usb)
+            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.USB)
             {
                 GlobalInfo.DeviceStatus_Camera_Live = GlobalInfo.curr_camera_lst_usb != null && GlobalInfo.curr_camera_lst_usb.Any(a => a == GlobalInfo.curr_localcfg.Camera_Live);
                 GlobalInfo.DeviceStatus_Camera_Pho = GlobalInfo.curr_camera_lst_usb != null && GlobalInfo.curr_camera_lst_usb.Any(a => a == GlobalInfo.curr_localcfg.Camera_Pho);

@@ -97,7 +97,7 @@ namespace PhotoApp
             }
         }
 
-        private async void MainWindow_LoadedAsync(object sender, RoutedEventArgs e)
+        private async void MainWindow_LoadedAsync_SmartControl(object sender, RoutedEventArgs e)
         {
             // 【白屏优化】将重量级初始化操作移到异步方法中，减少主线程阻塞时间
             // 之前的问题：所有同步操作在Loaded阶段执行，导致窗口显示被延迟，用户只看到白屏
@@ -111,7 +111,7 @@ namespace PhotoApp
             }
             catch (Exception ex)
             {
-                Loger.error($"【白屏优化】MainWindow_LoadedAsync执行异常：{ex}");
+                Loger.error($"【白屏优化】MainWindow_LoadedAsync_SmartControl执行异常：{ex}");
                 // Any failure of the background start-up, including the remote-control service,
                 // ends up here.
                 RecoverFromAsyncInitFailure();

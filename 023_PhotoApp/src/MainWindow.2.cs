@@ -37,7 +37,6 @@ using System.Xml.Serialization;
 using Windows.UI.Xaml.Automation.Peers;
 using Newtonsoft.Json;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using Lib.Model;
 using PhotoApp.Enums;
 using PhotoApp.Models;
@@ -50,11 +49,6 @@ namespace PhotoApp
 
         internal MainWindow win;
 
-        public System.Windows.Controls.Canvas gridContainer;
-
-
-        private System.KeyboardHook key;
-
 
         #region 事件部分完整版本......
 
@@ -66,7 +60,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 // The event's own ginfo wins over the argument. If ginfo is not a GlobalInfoInst,
@@ -195,7 +189,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 if (ev_info.ginfo != null) glbinfo = ev_info.ginfo as GlobalInfoInst;
@@ -302,7 +296,7 @@ namespace PhotoApp
 
                 var find_uis = content_uis.Where((a) =>
                 {
-                    return a.bg_img_file_type == bg_img_file_type.web_qr;
+                    return a.bg_img_file_type == bg_img_file_type.file_qr;
                 }).ToList();
                 if (find_uis.Any())
                 {
@@ -417,7 +411,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                 {
                     PrintFlowDiagnostics.Log("EVENT_print-rejected-by-LogMethodCall", glbinfo, "eventId=" + ev_info?.id);
                     return false;
@@ -520,7 +514,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 if (ev_info.ginfo != null) glbinfo = ev_info.ginfo as GlobalInfoInst;
@@ -563,7 +557,7 @@ namespace PhotoApp
         {
             try
             {
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 if (ev_info.ginfo != null) glbinfo = ev_info.ginfo as GlobalInfoInst;
@@ -657,7 +651,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 if (ev_info.ginfo != null) glbinfo = ev_info.ginfo as GlobalInfoInst;
@@ -701,7 +695,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 if (ev_info.ginfo != null) glbinfo = ev_info.ginfo as GlobalInfoInst;
@@ -734,7 +728,7 @@ namespace PhotoApp
             try
             {
 
-                if (!this.LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info))
                     return false;
 
                 if (ev_info.ginfo != null) glbinfo = ev_info.ginfo as GlobalInfoInst;

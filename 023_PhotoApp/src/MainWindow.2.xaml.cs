@@ -1,4 +1,3 @@
-using DirectShowLib.MediaFramework;
 using PhotoApp.Enums;
 using PhotoApp.UC;
 using System;
@@ -11,9 +10,7 @@ using System.Windows.Controls;
 using System.Threading;
 using System.Windows.Input;
 using System.Drawing;
-using PhotoApp.Properties;
 using System.Windows.Media;
-using PresentationControls;
 using System.Reflection;
 using Brushes = System.Windows.Media.Brushes;
 using Point = System.Windows.Point;
@@ -21,8 +18,8 @@ using Image = System.Windows.Controls.Image;
 using msg.tool;
 using Newtonsoft.Json;
 using System.Data.Common;
-using System.Windows.Interop;
 using static DisplaySystem;
+using System.Windows.Interop;
 using System.Windows.Forms;
 using Application = System.Windows.Application;
 
@@ -44,6 +41,8 @@ namespace PhotoApp
             MsgManager.SubscribeAdd(PubMsgType.PressKeyChanged, OnPressKeyChanged);
             MsgManager.SubscribeAdd(PubMsgType.GoToNextPhoTake, OnGoToNextPhoTake);
             MsgManager.SubscribeAdd(PubMsgType.StartCapturePhoTimer, OnStartCapturePhoTimer);
+            MsgManager.SubscribeAdd(PubMsgType.FinishCapturePho, OnFinishCapturePhoOne);
+            MsgManager.SubscribeAdd(PubMsgType.FinishCapturePhoSmall, OnFinishCapturePhoOneSmall);
             MsgManager.SubscribeAdd(PubMsgType.DoAnimation, OnDoAnimation);
             MsgManager.SubscribeAdd(PubMsgType.SysDataChanged_FileName, OnSysDataChanged_FileName);
             MsgManager.SubscribeAdd(PubMsgType.Message, OnMessage);
@@ -82,7 +81,7 @@ namespace PhotoApp
 
                     // Nested searchable items are collected from every registered element, not
                     // just the top-level ones.
-                    var uiitem_all_with_eveent = UI_INST.uielement_uiitem.Values.SelectMany(a => a.SearchObjectsWithAttribute<uiitem_base, SearchableAttribute>()).ToList();
+                    var uiitem_all_with_eveent = UI_INST.uielement_uiitem.Values.SelectMany(a => a.SearchObjectsWithAttribute<uiitem_base, Lib.Model.SearchableAttribute>()).ToList();
                     using (var it = uiitem_all_with_eveent.Where(a => a.events_after_filecome != null).GetEnumerator())
                         while (it.MoveNext())
                         {
@@ -224,14 +223,14 @@ namespace PhotoApp
                 int currphoidx = (int)param[1];
                 bg_img_file_type[] file_type_lst = new bg_img_file_type[] { };
                 GlobalInfo.CurrPhoGroupDict_Large[currphoidx] = phopath;
-                file_type_lst = new bg_img_file_type[] { bg_img_file_type.pho_one_large };
+                file_type_lst = new bg_img_file_type[] { bg_img_file_type.file_from_pho_large };
                 MsgManager.PublishMsg(PubMsgType.Message, new object[] { LogMessageType.Back_OK, PepeLang.trans("完成拍照：") + (phopath ?? "").Split('\\').LastOrDefault() });
 
                 // The dictionary is copied first, so later changes to it do not affect this pass.
                 var uielelist = UI_INST.uielement_uiitem.ToList();
                 // Only cut-area layers showing the large single photo of this shot index are
                 // refreshed.
-                var mathcedList = uielelist.Where(a => a.Value.layer_type == layertype.cut_area && file_type_lst.Contains(a.Value.bg_img_file_type) && a.Value.takepho_idx == currphoidx).ToList();
+                var mathcedList = uielelist.Where(a => a.Value.layer_type == layertype.Img && file_type_lst.Contains(a.Value.bg_img_file_type) && a.Value.takepho_idx == currphoidx).ToList();
 
                 foreach (var uiitem_match in mathcedList)
                 {
@@ -282,13 +281,13 @@ namespace PhotoApp
                 int currphoidx = (int)param[1];
                 bg_img_file_type[] file_type_lst = new bg_img_file_type[] { };
                 GlobalInfo.CurrPhoGroupDict_Small[currphoidx] = phopath;
-                file_type_lst = new bg_img_file_type[] { bg_img_file_type.pho_one_small };
+                file_type_lst = new bg_img_file_type[] { bg_img_file_type.capture_pho_last_small };
                 MsgManager.PublishMsg(PubMsgType.Message, new object[] { LogMessageType.Back_OK, PepeLang.trans("完成拍照小：") + (phopath ?? "").Split('\\').LastOrDefault() });
 
                 var uielelist = UI_INST.uielement_uiitem.ToList();
                 // Only cut-area layers showing the small single photo of this shot index are
                 // refreshed.
-                var mathcedList = uielelist.Where(a => a.Value.layer_type == layertype.cut_area && file_type_lst.Contains(a.Value.bg_img_file_type) && a.Value.takepho_idx == currphoidx).ToList();
+                var mathcedList = uielelist.Where(a => a.Value.layer_type == layertype.Img && file_type_lst.Contains(a.Value.bg_img_file_type) && a.Value.takepho_idx == currphoidx).ToList();
 
                 foreach (var uiitem_match in mathcedList)
                 {
@@ -335,10 +334,10 @@ namespace PhotoApp
         /// <param name="ev_info_copy"></param>
         private void change_refevent_to_static(object ev_info_copy)
         {
-            var all_uiitems = ev_info_copy.SearchObjectsWithAttribute<uiitem_base, SearchableAttribute>();
-            var all_ev = ev_info_copy.SearchObjectsWithAttribute<do_event_info, SearchableAttribute>();
+            var all_uiitems = ev_info_copy.SearchObjectsWithAttribute<uiitem_base, Lib.Model.SearchableAttribute>();
+            var all_ev = ev_info_copy.SearchObjectsWithAttribute<do_event_info, Lib.Model.SearchableAttribute>();
 
-            foreach (var ev_info in all_ev.Where(a => a.do_event == eventtype.ref_event))
+            foreach (var ev_info in all_ev.Where(a => a.do_event == eventtype.do_event_ref))
             {
                 if (ev_info.do_event_param == null) { continue; }
                 // The event becomes none even when the target, the property or its list cannot be

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Shazzam.Shaders;
 
 namespace PhotoApp
 {

@@ -1,30 +1,9 @@
 using CameraControl.Devices;
-using CameraControl.Devices.Classes;
-using CGPCls;
-using CustomizedCtrl;
-using FloatingCtrl;
-using Gma.QrCodeNet.Encoding;
-using ImageProcessor;
-using ImageProcessor.Imaging.Formats;
 using Lib.CanonNative;
-using Lib.CfgSet;
 using Newtonsoft.Json.Linq;
-using PhotoApp.CallSvr;
-using PhotoApp.Chosen;
-using PhotoApp.Device;
-using PhotoApp.Effect;
-using PhotoApp.Effect.Arithmetic;
 using PhotoApp.Enums;
-using PhotoApp.NumberAdd;
-using PhotoApp.Printer;
-using PhotoApp.ResPublic;
-using PhotoApp.Rotation;
-using PhotoApp.Signin;
-using PhotoApp.Signin.Modes;
-using PhotoApp.Timer;
 using PhotoApp.Tool;
 using PhotoApp.UC;
-using PhotoApp.UC.Modes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -48,10 +27,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using static PhotoApp.Dialog.UC.UC_PhotoTemplateBack;
-using WPFCameraConfig;
-using static PhotoApp.function_manager;
-using static PhotoApp.GlobalInfo;
 using Color = System.Drawing.Color;
 using Image = System.Drawing.Image;
 
@@ -555,8 +530,8 @@ namespace PhotoApp
                     return false;
                 }
                 //将翻译显示到目标元素中
-                bool istrans_textbox = uiinfo_new.layer_type == layertype.TransTextBox && uiinfo_new.ext_1 == "TransTextBox";
-                if (uiinfo_new.layer_type == layertype.TextBox || uiinfo_new.layer_type == layertype.Image || istrans_textbox)
+                bool istrans_textbox = uiinfo_new.layer_type == layertype.Ext && uiinfo_new.ext_1 == "TransTextBox";
+                if (uiinfo_new.layer_type == layertype.TextInput || uiinfo_new.layer_type == layertype.Img || istrans_textbox)
                 {
                     // The text is first expanded through GetFmtName and then translated. Colour
                     // and font are only expanded, not translated.

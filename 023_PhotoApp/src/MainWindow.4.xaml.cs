@@ -74,9 +74,9 @@ namespace PhotoApp
                 uiinfo_new.parent_uicode = uiitem.uicode;
                 // Items on the animation layer are removed together when that layer is cleared,
                 // which is why added pictures are put there.
-                uiinfo_new.layer_type = layertype.animateele;//用动画层，便于处理，比如清空时，会自动删除动画层中的所有元素
+                uiinfo_new.layer_type = layertype.BG_Container;//用动画层，便于处理，比如清空时，会自动删除动画层中的所有元素
                 uiinfo_new.file_path = UI_INST.GetBgImgPath(uiinfo_new);
-                uiinfo_new.bg_img_file_type = bg_img_file_type.file_path;
+                uiinfo_new.bg_img_file_type = bg_img_file_type.file_path_normal;
                 // Invoke blocks until the UI thread has run the block. The data changes above are
                 // therefore done before the visual tree is touched, and the method returns only
                 // after placement.
@@ -213,9 +213,9 @@ namespace PhotoApp
                 }
 
                 uiinfo_new.parent_uicode = uiitem.uicode;
-                uiinfo_new.layer_type = layertype.animateele;//用动画层，便于处理，比如清空时，会自动删除动画层中的所有元素
+                uiinfo_new.layer_type = layertype.BG_Container;//用动画层，便于处理，比如清空时，会自动删除动画层中的所有元素
                 uiinfo_new.file_path = UI_INST.GetBgImgPath(uiinfo_new);
-                uiinfo_new.bg_img_file_type = bg_img_file_type.file_path;
+                uiinfo_new.bg_img_file_type = bg_img_file_type.file_path_normal;
                 // Items whose ext_1 is "face" are drawn at twice the fitted size. All others keep
                 // the fitted size.
                 keep_img_size_scale(uiinfo_new, uiinfo_new.ext_1.ValStr() == "face" ? 2 : 1);

@@ -1,12 +1,5 @@
-using Lib.device;
-using Lib.img;
-using Lib.model;
-using Lib.trans;
-using Lib.Interface;
-using PhotoApp.Comm;
 using PhotoApp.Tool;
 using PhotoApp.UC;
-using StaticUtil;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,9 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Application = System.Windows.Application;
-using static StaticUtil.StaticTool;
-using static StaticUtil.CameraHelper;
-using static StaticUtil.GlobalInfo;
 
 namespace PhotoApp
 {
@@ -142,7 +132,7 @@ namespace PhotoApp
                 // gets the new text.
                 if (item_code_lst.Count==0)
                 {
-                    item_code_lst = UI_INST.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.TextBlock || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
+                    item_code_lst = UI_INST.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.Text || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
                 }
 
                 // The update is queued on the UI dispatcher, so the method returns true and logs
@@ -217,7 +207,7 @@ namespace PhotoApp
                 // No target codes means every TextBlock and TextInput item is refreshed.
                 if (item_code_lst.Count == 0)
                 {
-                    item_code_lst = UI_INST.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.TextBlock || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
+                    item_code_lst = UI_INST.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.Text || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
                 }
 
                 Dispatcher.BeginInvoke(new Action(() =>
@@ -292,7 +282,7 @@ namespace PhotoApp
                 // item table.
                 if (item_code_lst.Count == 0)
                 {
-                    item_code_lst = UI_INST_Uwp.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.TextBlock || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
+                    item_code_lst = UI_INST_Uwp.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.Text || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
                 }
 
                 // The work is marshalled through the current newer-UI window's grid container, so
@@ -527,7 +517,7 @@ namespace PhotoApp
                     }
                     // Focus runs through do_ui on the application's UI context. The success log is
                     // written there, not on the calling thread.
-                    do_ui(Application.Current, () =>
+                    StaticTool.do_ui(Application.Current, () =>
                     {
                         btn.tb.Focus();
                         Loger.ev(ev_info.id + "事件中，目标对象" + tcode + "成功执行ele_focus。");
@@ -581,7 +571,7 @@ namespace PhotoApp
                         Loger.ev("※※※" + ev_info.id + "事件中，目标对象" + item.id + "不存在,ele_focus。");
                         return false;
                     }
-                    do_ui(Application.Current, () =>
+                    StaticTool.do_ui(Application.Current, () =>
                     {
                         // Focus on the newer UI layer uses the Pointer focus state.
                         btn.tb.Focus(Windows.UI.Xaml.FocusState.Pointer);
@@ -643,7 +633,7 @@ namespace PhotoApp
                     // Codes without a registered element are skipped rather than failing the
                     // event.
                     var tcodes = FileNameHelper.GetFmtName(ev_info.do_event_param.target_uicode, "", glbinfo).Split(',');
-                    begin_do_ui(Application.Current, () =>
+                    StaticTool.begin_do_ui(Application.Current, () =>
                     {
                         foreach (var tcode in tcodes)
                         {
@@ -699,7 +689,7 @@ namespace PhotoApp
                         // target.
                         anitmp.Stop();
                         AnimationHelper.animation_stop_dict[anitmp] = true;
-                        begin_do_ui(Application.Current, () =>
+                        StaticTool.begin_do_ui(Application.Current, () =>
                         {
                             AnimationHelper.animation_stop_dict[anitmp] = false;
                             foreach (var tcode in tcodes)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Camera_NET;
 using System.Diagnostics.Eventing;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -29,7 +28,6 @@ using Microsoft.Web.WebView2.Wpf;
 
 using MessageBox = System.Windows.MessageBox;
 using DrawingPoint = System.Drawing.Point;
-using Kernel32 = PhotoApp.NativeMethods.Kernel32;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
 using Rectangle = System.Drawing.Rectangle;
@@ -37,14 +35,11 @@ using Timer = System.Windows.Forms.Timer;
 using Label = System.Windows.Controls.Label;
 using System.ServiceModel;
 
-using PhotoApp.WorkFlowsInterface;
 using PhotoApp.Enums;
-using PhotoApp.CBases;
 
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using jalvonex;
 
 using System.Threading;
 using System;
@@ -54,54 +49,38 @@ using System.Windows.Controls;
 using Newtonsoft.Json;
 using PhotoApp.Enums;
 using PhotoApp;
-using Lib.Http;
 
-using Camera_NET;
 
 using System.Data.OleDb;
-using AxSHDocVw;
 
-using WebSocket4Net;
    
-using SuperSocket.ClientEngine;
 using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
-using CaptureImageAndSave.Services;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using System.Speech.Synthesis;
 using PhotoApp.UC;
 using System.Windows.Media.Effects;
-using win_out = PhotoApp.ManageWindow;
 using uw = System.Windows;
 using uc = System.Windows.Controls;
 using System.Windows.Shell;
 using System.Collections.Concurrent;
-using UMPP_print.UC;
 using PhotoApp.ModelsServer;
-using AForge.Video.DirectShow;
 
-using CaptureImageAndSave;
-using CaptureImageAndSave.Services;
 using System.IO;
-using SharpVectors.Dom.Events;
 using Newtonsoft.Json;
 using System.Drawing;
 using System.Windows;
-using SharpVectors.Runtime;
 
 
 using System;
 
 
 
-using PhotoApp.Widgets;
 using PhotoApp;
 
-using PhotoApp.Widgets;
 
 using System.ComponentModel;
 using CameraControl.Devices;
@@ -131,9 +110,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media;
 using System.Windows.Threading;
-using CameraControl.Devices.Classes;
 
-using Lib.Base;
 
 using System;
 using System.Collections.Generic;
@@ -161,73 +138,38 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-using CoordinateSharp;
 
-using DirectShowLib;
-using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Presentation;
-using DocumentFormat.OpenXml.Wordprocessing;
 
-using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Forms;
-using Gma.QrCodeNet.Encoding.Windows.Render;
-using HtmlAgilityPack;
-using ImageProcessor;
-using ImageProcessor.Effects;
-using ImageProcessor.Imaging;
-using ImageProcessor.Imaging.Colors;
-using ImageProcessor.Imaging.Filters.EdgeDetection;
-using ImageProcessor.Imaging.Formats;
 
 using Lib.CameraRemote;
-using Lib.Img;
-using Lib.Utilities;
-using Lib.WebServer;
-using Lib.MultiInput;
-using Lib.Tray;
 using Lib.Trans;
-using Lib.CfgSet;
 
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
 
 using Newtonsoft.Json;
 
-using NGit;
-using NGit.Api;
 
-using NHotkey;
-using NHotkey.Wpf;
 
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 
 using PhotoApp;
-using PhotoApp.Net;
 
-using PhotoApp.UMAXCLIENTWpf;
 
 using PhotoApp.UC;
-using PhotoApp.Widgets;
 using Enums = PhotoApp.Enums;
 
 
 
 using PhotoApp;
 
-using PhotoApp.CBases;
 using PhotoApp.Enums;
-using PhotoApp.Utilities;
 
-using Shazzam;
 
 using SizeF = System.Drawing.SizeF;
 using Size = System.Drawing.Size;
 
 
 using System;
-using jalvonex;
 
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -250,7 +192,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using jalvonex;
 
 using System;
 using System.Windows.Controls;
@@ -267,7 +208,6 @@ using System.Windows.Controls;
 using System.IO;
 using PhotoApp;
 
-using Canon.Eos.Framework;
 
 using System.IO;
 using System.IO.Compression;
@@ -277,16 +217,7 @@ using System.Linq;
 
 using NAudio.Wave;
 
-using ImageProcessor;
-using ImageProcessor.Imaging;
-using ImageProcessor.Imaging.Filters.EdgeDetection;
-using ImageProcessor.Imaging.Formats;
 using Brush = System.Windows.Media.Brush;
-using SkiaSharp.Extended;
-using SkiaSharp;
-using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Render;
-using Gma.QrCodeNet.Encoding.Windows.Forms;
 using PhotoApp;
 
 
@@ -294,17 +225,11 @@ using System.Web;
 using System.Net.Http;
 using System.IO;
 using Newtonsoft.Json;
-using ImageProcessor;
-using ImageProcessor.Imaging;
-using ImageProcessor.Imaging.Filters.EdgeDetection;
-using ImageProcessor.Imaging.Formats;
-using PhotoApp.CBases;
 using PhotoApp.Enums;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using Newtonsoft.Json;
-using PhotoApp.CBases;
 using Lib.Model;
 using Lib.Trans;
 using System.Collections.Generic;
@@ -346,13 +271,11 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Threading;
 
-using Lib.Interface;
 
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using Lib.Model;
-using Lib.Defines;
 
 using System.Drawing;
 using System.Drawing.Drawing2D;

@@ -1,20 +1,12 @@
-using Camera_NET;
 using Lib.Model;
 using Lib.Trans;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
-using PhotoApp.Big;
-using PhotoApp.Business;
 using PhotoApp.Enums;
-using PhotoApp.Etc.EtcEx;
 using PhotoApp.Models;
 using PhotoApp.ModelsServer;
-using PhotoApp.Servers;
-using PhotoApp.Small;
-using PhotoApp.Theme;
 using PhotoApp.Tool;
-using PhotoApp.Windows;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,8 +24,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using tool.ani;
-using 图文混印2;
 using Forms = System.Windows.Forms;
 using Timer = System.Timers.Timer;
 
@@ -236,7 +226,7 @@ namespace PhotoApp
                                 //子层里的所有视频层，还要从子层中排除掉。
 
                                 List<uiitem_base> childlist_this_layer = StaticTool.SearchObjectsWithAttribute<uiitem_base>(ele_layer);
-                                List<uiitem_base> childvideo_list2 = childlist_this_layer.Where(a => a.layer_type == layertype.web && a.is_dynamic).ToList();
+                                List<uiitem_base> childvideo_list2 = childlist_this_layer.Where(a => a.layer_type == layertype.Media && a.is_dynamic).ToList();
                                 foreach (uiitem_base childvideo in childvideo_list2)
                                 {
                                     childvideo.visible = false;
@@ -364,7 +354,7 @@ namespace PhotoApp
                     // an infinite factor here.
                     double scale = StaticTool.ValDb(itemobj);
                     var uilist_final = StaticTool.SearchObjectsWithAttribute<uiitem_base>(merge_item_2.view);
-                    var uitemp_cms = uilist_final.Where(a => a.bg_img_file_type == bg_img_file_type.cms6qr).Any();
+                    var uitemp_cms = uilist_final.Where(a => a.bg_img_file_type == bg_img_file_type.file_qr).Any();
                     // QR codes are only added when some element's background type is cms6qr. A
                     // failure here fails the job, but a QR that was not written does not, since
                     // that is only logged.
@@ -411,14 +401,14 @@ namespace PhotoApp
 
                 }
 
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_OK, DalmeroLang.trans("照片合成成功!"));
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_OK, PepeLang.trans("照片合成成功!"));
                 Loger.info(ev_info.id + "事件中，模板合成成功。");
 
                 ret = true;
             }
             catch (Exception e1)
             {
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, DalmeroLang.trans("照片合成异常!") + e1.Message);
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, PepeLang.trans("照片合成异常!") + e1.Message);
                 Loger.error("照片合成异常!" + e1);
                 ret = false;
             }
@@ -446,7 +436,7 @@ namespace PhotoApp
                     return true;
                 }
 
-                if (glbinfo.curr_recording_type != recording_type.None)
+                if (glbinfo.curr_recording_type != RecordingType.None)
                 {
                     return true;
                 }
@@ -507,7 +497,7 @@ namespace PhotoApp
                     bool has_video_gif_element = StaticTool.SearchObjectsWithAttribute<uiitem_base>(itemMakeInfo.view)
                         .Any(a => a != null
                             && a.visible
-                            && (a.layer_type == layertype.web || (int)a.layer_type == 204)
+                            && (a.layer_type == layertype.Media || (int)a.layer_type == 204)
                             && a.file_path.ValStr().EndsWith(".gif", StringComparison.OrdinalIgnoreCase));
                     if (has_video_gif_element)
                     {
@@ -607,14 +597,14 @@ namespace PhotoApp
                       }.Select(ha => ha.ToString().AddYinhaoLeftRig())), 8000);
                         if (!ok)
                         {
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, DalmeroLang.trans("调色失败") + ":" + item_make_info.print_path.Split('\\').Last());
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, PepeLang.trans("调色失败") + ":" + item_make_info.print_path.Split('\\').Last());
                             Loger.error("对图像调色失败：" + item_make_info.print_path);
                         }
                         else
                         {
                             Loger.error("对图像调色成功：" + item_make_info.print_path);
 
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("调色成功") + ":" + item_make_info.print_path.Split('\\').Last());
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("调色成功") + ":" + item_make_info.print_path.Split('\\').Last());
                         }
 
                         ind = item_make_info.small_path.LastIndexOf(".");
@@ -630,14 +620,14 @@ namespace PhotoApp
                       }.Select(ha => ha.ToString().AddYinhaoLeftRig())), 8000);
                         if (!ok)
                         {
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, DalmeroLang.trans("调色失败") + ":" + item_make_info.small_path.Split('\\').Last());
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, PepeLang.trans("调色失败") + ":" + item_make_info.small_path.Split('\\').Last());
                             Loger.error("对图像调色失败：" + item_make_info.small_path);
                         }
                         else
                         {
                             Loger.error("对图像调色成功：" + item_make_info.small_path);
 
-                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("调色成功") + ":" + item_make_info.small_path.Split('\\').Last());
+                            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("调色成功") + ":" + item_make_info.small_path.Split('\\').Last());
                         }
                     }
                 }
@@ -646,7 +636,7 @@ namespace PhotoApp
             {
                 // Like a failed call, an exception here only raises a warning. Composition
                 // continues either way.
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, DalmeroLang.trans("调色异常") + ":" + item_make_info.small_path.Split('\\').Last());
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, PepeLang.trans("调色异常") + ":" + item_make_info.small_path.Split('\\').Last());
                 Loger.error("对图像调色异常：" + ex);
             }
 

@@ -1,7 +1,4 @@
-using ImageProcessor;
-using ImageProcessor.Imaging.Formats;
 using Lib;
-using Lib.QRCode;
 using System;
 using System.IO;
 using System.ComponentModel;
@@ -16,12 +13,10 @@ using System.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using FileInstallation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Lib.Trans;
 using System.Data.SQLite;
-using ActiveDevelop.EventHookDemo;
 using System.Web;
 using System.Security.Cryptography;
 using System.Windows.Interop;
@@ -33,7 +28,6 @@ using Lib.Model;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Media.TextFormatting;
-using Lib.TimerTask;
 
 namespace PhotoApp
 {
@@ -215,11 +209,11 @@ namespace PhotoApp
             var item = new uiitem_base
             {
                 id = Guid.NewGuid().ToString(), uicode = Guid.NewGuid().ToString(), parent_id = parent?.id, parent_uicode = parent?.uicode,
-                layer_type = layertype.image, bg_img_file_type = bg_img_file_type.path, file_path = layer.LocalPath,
+                layer_type = layertype.Img, bg_img_file_type = bg_img_file_type.file_path_normal, file_path = layer.LocalPath,
                 left = baseLeft + layer.Left * scaleX, top = baseTop + layer.Top * scaleY,
                 width = layer.W * scaleX, height = layer.H * scaleY, z_idx = baseItem.z_idx + layer.Index,
-                horizontalAlignment = System.Windows.HorizontalAlignment.Left, verticalAlignment = System.Windows.VerticalAlignment.Top,
-                stretch = System.Windows.Media.Stretch.Fill, render_type = 0, visible = true,
+                horizontalAlignment = System.HorizontalAlignment.Left, verticalAlignment = System.VerticalAlignment.Top,
+                stretch = System.Stretch.Fill, render_type = 0, visible = true,
                 isHitTestVisible = editable, can_move = editable && baseItem.can_move, can_scale = editable && baseItem.can_scale, can_rotate = editable && baseItem.can_rotate,
                 can_delete = false, ext_10 = marker, ext_4 = editable ? baseItem.ext_4 : string.Empty,
                 ext_3 = string.Empty, enable_img_decode_scl = false
@@ -262,16 +256,16 @@ namespace PhotoApp
             if (item == null || parent == null) return item?.left ?? 0;
             // Converts an alignment-relative offset into a left-edge offset. For example, with
             // parent 1000, item 200 and left 10, Center gives 410 and Right gives 810.
-            if (item.horizontalAlignment == System.Windows.HorizontalAlignment.Center) return item.left + (parent.width - item.width) / 2.0;
-            if (item.horizontalAlignment == System.Windows.HorizontalAlignment.Right) return item.left + parent.width - item.width;
+            if (item.horizontalAlignment == System.HorizontalAlignment.Center) return item.left + (parent.width - item.width) / 2.0;
+            if (item.horizontalAlignment == System.HorizontalAlignment.Right) return item.left + parent.width - item.width;
             return item.left;
         }
 
         internal static double GetAlignedTop(uiitem_base item, uiitem_base parent)
         {
             if (item == null || parent == null) return item?.top ?? 0;
-            if (item.verticalAlignment == System.Windows.VerticalAlignment.Center) return item.top + (parent.height - item.height) / 2.0;
-            if (item.verticalAlignment == System.Windows.VerticalAlignment.Bottom) return item.top + parent.height - item.height;
+            if (item.verticalAlignment == System.VerticalAlignment.Center) return item.top + (parent.height - item.height) / 2.0;
+            if (item.verticalAlignment == System.VerticalAlignment.Bottom) return item.top + parent.height - item.height;
             return item.top;
         }
 

@@ -383,7 +383,7 @@ namespace PhotoApp
             RemoveUicodeRegistration(System.UI_INST.uielement_uiitem_uicode_item, item.uicode, item);
             RemoveUicodeRegistration(System.UI_INST.uielement_uiitem_uicode_fe, item.uicode, element);
             System.UI_INST.item_loading_dict.Remove(item);
-            System.UI_INST.item_printani_dict.Remove(item);
+            UI_INST_Uwp.item_printani_dict.Remove(item);
             System.UI_INST.item_parent_dict.Remove(item.id);
             System.UI_INST.itemid_can_operate_movescalerotate.RemoveAll(a => a == item.id);
         }

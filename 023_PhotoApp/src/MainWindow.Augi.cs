@@ -1,5 +1,4 @@
 using PhotoApp.Enums;
-using PhotoApp.Model;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -495,7 +494,7 @@ namespace PhotoApp
                             {
                                 var item = fe.DataContext as uiitem_base;
                                 // Elements of other layer types under the same code are ignored.
-                                if (item.layer_type == uielement_type.gifimage)
+                                if (item.layer_type == layertype.Gif)
                                 {
                                     // Animated images are driven through a player kept per item
                                     // id. An item without a registered player is left as it is.
@@ -551,7 +550,7 @@ namespace PhotoApp
                                 var item = fe.DataContext as uiitem_base;
                                 // Elements without a uiitem_base data context are skipped here.
                                 if (item == null) continue;
-                                if (item.layer_type == uielement_type.gifimage)
+                                if (item.layer_type == layertype.Gif)
                                 {
                                     // The control is looked up again by the item's own code. Stop
                                     // is called only when the first element registered under that
@@ -605,7 +604,7 @@ namespace PhotoApp
                             foreach (var fe in fes)
                             {
                                 var item = fe.DataContext as uiitem_base;
-                                if (item.layer_type == uielement_type.gifimage)
+                                if (item.layer_type == layertype.Gif)
                                 {
                                     // An item without a registered player is not started.
                                     if (UI_INST.itemid_gifmagic_dict.ContainsKey(item.id))
@@ -658,7 +657,7 @@ namespace PhotoApp
                             {
                                 var item = fe.DataContext as uiitem_base;
                                 if (item == null) continue;
-                                if (item.layer_type == uielement_type.gifimage)
+                                if (item.layer_type == layertype.Gif)
                                 {
                                     // This applies the same rule as the stop handler: only a
                                     // UC_GifImage registered first under the item's code is

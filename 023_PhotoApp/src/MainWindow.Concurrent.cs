@@ -1,5 +1,4 @@
 using Lib.Model;
-using Lib.MultiInput;
 using Lib.Trans;
 using Newtonsoft.Json;
 using PhotoApp.ModelsServer;

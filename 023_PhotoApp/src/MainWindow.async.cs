@@ -3,6 +3,7 @@ using PhotoApp.Enums;
 using PhotoApp.功能;
 using PhotoApp.Models;
 using PhotoApp.Tool;
+using Tool.Upgrade3;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -45,6 +46,7 @@ namespace PhotoApp
                     return;
 
                 load_done = true;
+                MainWindow_LoadedAsync_SmartControl(sender, e);
 
                 if (enable_pre_loading)
                     start_exe_loading();
@@ -52,9 +54,9 @@ namespace PhotoApp
 
                 await LocalCfg_Load();
 
-                PipeMessageService.SendMessage_Loading_MsgDetail_Common(DalmeroLang.trans("正在加载AI任务缓存.."));
+                PipeMessageService.SendMessage_Loading_MsgDetail_Common(PepeLang.trans("正在加载AI任务缓存.."));
                 PlatHelper.load_context_global_cache();
-                PipeMessageService.SendMessage_Loading_MsgDetail_Common(DalmeroLang.trans("完成加载AI任务缓存"));
+                PipeMessageService.SendMessage_Loading_MsgDetail_Common(PepeLang.trans("完成加载AI任务缓存"));
 
                 #region 具体的方案操作
                 GlobalInfo.Instance.key_val_dict["enable-screen2"] = GlobalInfo.enable_screen2.ToString().ToLower();
@@ -90,8 +92,8 @@ namespace PhotoApp
                     }
                     catch (Exception ex1)
                     {
-                        PipeMessageService.SendMessage_Loading_MsgDetail_Common_Error(DalmeroLang.trans("连接到服务器失败！"));
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("连接到服务器失败！"));
+                        PipeMessageService.SendMessage_Loading_MsgDetail_Common_Error(PepeLang.trans("连接到服务器失败！"));
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("连接到服务器失败！"));
                         Loger.error(ex1);
                     }
                 }, 1000);
@@ -100,13 +102,13 @@ namespace PhotoApp
                 #region 启动相机
                 progress_goto(0.1);
                 {
-                    PipeMessageService.SendMessage_Loading_MsgDetail_Common(DalmeroLang.trans("正在启动相机.."));
+                    PipeMessageService.SendMessage_Loading_MsgDetail_Common(PepeLang.trans("正在启动相机.."));
                     CameraManager curr_camManager = new CameraManager();
                     curr_camManager.InitEvent();
                     Loger.info("开始启动相机管理-Digital，相机模式：" + GlobalInfo.Instance.Curr_Camera_Type);
-                    if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.WebCam ||
-                        GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.IOS ||
-                        GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.OPENCV)
+                    if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.Digital ||
+                        GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.CanonNative ||
+                        GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.Remote)
                     {
                         StaticTool.do_thread_action(this, () =>
                         {
@@ -159,14 +161,14 @@ namespace PhotoApp
 
                 progress_goto(1);
 
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     for (int i = 0; i < 5; i++)
                     {
                         System.Threading.Thread.Sleep(100 * (i + 1));
                         progress_goto(1);
                     }
-                }).BeginInvoke(null, null);
+                }));
                 #endregion
 
                 Loger.info("开始加载设置..");
@@ -176,7 +178,7 @@ namespace PhotoApp
                 {
                     StaticTool.do_thread_action(this, () =>
                     {
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, DalmeroLang.trans("请检查相机设置！确保原始尺寸有效！"));
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_Error, PepeLang.trans("请检查相机设置！确保原始尺寸有效！"));
                     }, 1000);
                 }
                 Loger.info("完成加载设置..");
@@ -232,7 +234,7 @@ namespace PhotoApp
 
                     var cfg = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
 
-                    UI_INST.do_events(new List<condition_event_info>() { new condition_event_info() { events = new List<do_event_info>() { new do_event_info() { do_event_delay = 100, do_event = eventtype.do_eventraise_byuid, do_event_param = new param_info() { target_uicode = "container-lock-copy-copy", ref_event_name = "events_after_click" } } } } });
+                    UI_INST.do_events(new List<condition_event_info>() { new condition_event_info() { events = new List<do_event_info>() { new do_event_info() { do_event_delay = 100, do_event = eventtype.do_event_ref, do_event_param = new param_info() { target_uicode = "container-lock-copy-copy", ref_event_name = "events_after_click" } } } } });
 
                     PlatHelper.start_query_aigc_loop();
 
@@ -320,7 +322,7 @@ namespace PhotoApp
                 #region 版本升级
                 if (GlobalInfo.is_startnew_by_upgrade)
                 {
-                    new Action(() =>
+                    Task.Run(new Action(() =>
                     {
                         System.Threading.Thread.Sleep(300);
                         try
@@ -334,7 +336,7 @@ namespace PhotoApp
                         {
                             Loger.error(ex1);
                         }
-                    }).BeginInvoke(null, null);
+                    }));
                 }
 
 
@@ -371,7 +373,7 @@ namespace PhotoApp
                             var codelst = lst.SelectMany(a => a.Value.Where(b => b.pcount > 0)).Select(a => a.code + "=>" + a.pcount + "份");
                             StaticTool.begin_do_ui(this, () =>
                             {
-                                if (MessageBoxExt.Show(DalmeroLang.trans_fmt("检测到有 【{0}】 份待打印的照片，\r\n包含：{1}，\r\n如果本次不打印，则将丢弃！！！\r\n是否继续打印？", task_count_sum, string.Join("、", codelst)), DalmeroLang.trans("打印任务提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                if (MessageBoxExt.Show(PepeLang.trans_fmt("检测到有 【{0}】 份待打印的照片，\r\n包含：{1}，\r\n如果本次不打印，则将丢弃！！！\r\n是否继续打印？", task_count_sum, string.Join("、", codelst)), PepeLang.trans("打印任务提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                 {
                                     foreach (var it in lst)
                                     {
@@ -386,7 +388,7 @@ namespace PhotoApp
                                     {
                                         PrintPool.start_print_queue_processor(cp);
                                     }
-                                    MessageBoxExt.Show(DalmeroLang.trans("成功添加到了打印队列，请注意打印机！"));
+                                    MessageBoxExt.Show(PepeLang.trans("成功添加到了打印队列，请注意打印机！"));
                                 }
                                 else
                                 {
@@ -551,21 +553,21 @@ namespace PhotoApp
                     string tipstr = "";
                     if (tmp_scale.ToString("0.0") != pho_scale.ToString("0.0"))
                     {
-                        tipstr = DalmeroLang.trans("拍照区域");
+                        tipstr = PepeLang.trans("拍照区域");
                     }
                     if (tmp_scale.ToString("0.0") != live_scale.ToString("0.0"))
                     {
-                        tipstr += DalmeroLang.trans("、预览区域");
+                        tipstr += PepeLang.trans("、预览区域");
                     }
                     tipstr = tipstr.Trim('、');
                     if (!string.IsNullOrWhiteSpace(tipstr))
                     {
                         StaticTool.begin_do_ui(this, () =>
                         {
-                            MessageBoxExt.Show(DalmeroLang.trans_fmt("当前 {0} 中的截取区域比例与照片模板中不一致，请尽快更正设置！", tipstr));
+                            MessageBoxExt.Show(PepeLang.trans_fmt("当前 {0} 中的截取区域比例与照片模板中不一致，请尽快更正设置！", tipstr));
                         });
 
-                        MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.show_cfg_set });
+                        MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.show_cfg_multi });
                     }
                 }, 1500);
             }
@@ -623,12 +625,12 @@ namespace PhotoApp
         {
             StaticTool.begin_do_ui(this, () =>
             {
-                var result = MessageBoxExt.Show(DalmeroLang.trans(tip) + msg, "", MessageBoxButton.YesNo, MessageBoxImage.None, false, null, false, "", DalmeroLang.trans("前往设置"), DalmeroLang.trans("稍后设置"));
+                var result = MessageBoxExt.Show(PepeLang.trans(tip) + msg, "", MessageBoxButton.YesNo, MessageBoxImage.None, false, null, false, "", PepeLang.trans("前往设置"), PepeLang.trans("稍后设置"));
 
                 if (result != MessageBoxResult.Yes)
                     return;
 
-                MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.show_cfg_set_target, do_event_param = new param_info() { val_text = set_cat, val = nameof(GlobalInfo.enbale_focus_animation) } });
+                MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.show_cfg_multi, do_event_param = new param_info() { val_text = set_cat, val = nameof(GlobalInfo.enbale_focus_animation) } });
             });
         }
     }

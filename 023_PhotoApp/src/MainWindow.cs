@@ -4,35 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static PhotoApp.Enums;
-using Lib.Service;
-using cg = Lib.Model.CfgHelper;
+using PhotoApp.Enums;
 using System.Linq.Expressions;
 using System.Dynamic;
-using System.Numerics.Hashing;
-using Lib.Base;
-using Lib.Spec;
-using Lib.IO;
-using Lib.Comm;
-using tool.img;
-using Lib.Uid;
-using Lib.Str;
 using System.ComponentModel;
-using Lib.Err;
 using System.Runtime.ConstrainedExecution;
-using Lib.Plat;
-using tool.device;
 using CameraControl.Devices;
-using tool;
-using tool.file;
-using Shazzam.Shaders;
-using static Lib.Base.BaseHelper;
-using static Lib.Action.ActDbManager;
-using Lib.Action;
 using PhotoApp.Tool;
-using WmTouchDevice;
-using tool.prt;
-using tool.net.tcpclient;
 
 namespace PhotoApp
 {
@@ -72,7 +50,7 @@ namespace PhotoApp
                 // An empty codearr means "every element with a cut area". A non-empty list narrows
                 // the set to those uicodes. For example, a target of "p1,p2" keeps only cut-area
                 // elements whose uicode is p1 or p2. A blank target keeps all of them.
-                var tar_ele_arr = !codearr.Any() ? ui_arr.Where(a => a.Value.cut_area_type != cut_area_type.NONE).Select(a => a.Key).ToList() : ui_arr.Where(a => a.Value.cut_area_type != cut_area_type.NONE && codearr.Contains(a.Value.uicode))
+                var tar_ele_arr = !codearr.Any() ? ui_arr.Where(a => a.Value.cut_area_type != cut_area_type.none).Select(a => a.Key).ToList() : ui_arr.Where(a => a.Value.cut_area_type != cut_area_type.none && codearr.Contains(a.Value.uicode))
                             .Select(a => a.Key).ToList();
                 Loger.ev("成功处理了:" + "EVENT_update_cut_area:" + ev_info.id);
                 return true;

@@ -1,15 +1,8 @@
 using Camera_NET;
-using DirectShowLib;
-using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Render;
-using Lib.CfgSet;
 using Lib.Model;
 using Newtonsoft.Json;
-using PhotoApp.Common;
 using PhotoApp.Tool;
 using PhotoApp.UC_Uwp;
-using PhotoModel;
-using Shazzam.Shaders;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,7 +14,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Timers;
-using System.Web.UI;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -54,7 +46,6 @@ namespace PhotoApp
         #endregion
         #endregion
         #region 按键
-        private KeyboardHook key;
         #endregion
 
         #region 事件实现
@@ -323,7 +314,7 @@ namespace PhotoApp
                 // With no target code given, the new text goes to every rectangular and circular
                 // text layer on the page.
                 if (tcode_set.Count == 0)
-                    tcode_set = UI_INST_Uwp.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.TEXT_RECHTANGLE || a.layer_type == layertype.TEXT_CIRCLE).Select(a => a.uicode).ToList();
+                    tcode_set = UI_INST_Uwp.uielement_uiitem_uicode_item.Values.SelectMany(a => a).Where(a => a.layer_type == layertype.Text || a.layer_type == layertype.TextInput).Select(a => a.uicode).ToList();
                 foreach (string k in tcode_set)
                 {
                     List<Windows.UI.Xaml.FrameworkElement> les = new List<Windows.UI.Xaml.FrameworkElement>();
@@ -372,7 +363,7 @@ namespace PhotoApp
         /// Returns true when the event was passed to the child window because its target belongs to
         /// a page category other than the current one; false means the caller handles it here.
         /// </summary>
-        bool check_event_page_outter(PhotoApp.Models.do_event_info ev_info, string key)
+        bool check_event_page_outter(System.do_event_info ev_info, string key)
         {
             string destCode = "";
             var param = ev_info.do_event_param;

@@ -20,7 +20,6 @@ using System.Windows.Markup;
 using System.Windows.Resources;
 
 
-using Lib.device;
 using Microsoft.Win32;
 
 using Newtonsoft.Json;
@@ -37,16 +36,6 @@ namespace PhotoApp
 {
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
-        //key is method name ,value is method info
-        Dictionary<string, System.Reflection.MethodInfo> name_method_dict = new Dictionary<string, System.Reflection.MethodInfo>();
-
-        public Canvas gridContainer;
-
-
-        /// <summary> 完成已定义操作后,不再执行子事件
-        /// </summary> 
-        public static eventtype[] events_selfdo_afterdone = { eventtype.event_condition, eventtype.event_group };
-        internal static Dictionary<string, uiitem_base> solu_code_item_dict = new Dictionary<string, uiitem_base>();
 
         /// <summary>
         /// 页面向下
@@ -421,9 +410,9 @@ namespace PhotoApp
                                 // sub-events that threw do not make it false.
                                 if (re && !re_one) re = false;
 
-                                // Condition and group events drive their own follow-up chains, so
-                                // events_after_done is run here only for other event types and
-                                // only if the handler did not already run them.
+                                // Event types in events_selfdo_afterdone drive their own follow-up
+                                // chains, so events_after_done is run here only for other event
+                                // types and only if the handler did not already run them.
                                 if (!events_selfdo_afterdone.Contains(v_chk.do_event)
                         && !v_chk.events_after_done_processed
                         )
@@ -639,7 +628,7 @@ namespace PhotoApp
                 var evs = UI_INST.uielement_uiitem.Values.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info, Lib.Model.SearchableAttribute>(a)).ToList();
                 // Only ajax events whose id is listed in target_uicode are changed; an empty or
                 // missing target list changes nothing.
-                var evs2 = evs.Where(a => a.do_event == eventtype.event_do_ah_ajax && ids.Contains(a.id)).ToList();
+                var evs2 = evs.Where(a => a.do_event == eventtype.pho_process_by_api && ids.Contains(a.id)).ToList();
                 foreach (var v_oneev in evs2)
                 {
                     // The api name, path and parameter are copied onto the matched events, so the

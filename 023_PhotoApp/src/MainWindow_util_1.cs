@@ -1,11 +1,8 @@
-using DirectShowLib;
 using Lib.Model;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PhotoApp.CustomerControl;
 using PhotoApp.Enums;
-using PhotoApp.Http;
 using PhotoApp.Models;
 using PhotoApp.UC;
 using System;
@@ -25,6 +22,8 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace PhotoApp
 {
@@ -83,18 +82,18 @@ namespace PhotoApp
                 foreach (uiitem_base item in res)
                 {
                     item.render_type = 0; //RenderOptions.BitmapScalingModeProperty
-                    if (item.layer_type == layertype.pic ||
+                    if (item.layer_type == layertype.Img ||
                        (int)item.layer_type == 204)
                     {
-                        item.horizontalAlignment = HorizontalAlignment.Center;
-                        item.verticalAlignment = VerticalAlignment.Center;
+                        item.horizontalAlignment = System.HorizontalAlignment.Center;
+                        item.verticalAlignment = System.VerticalAlignment.Center;
                     }
                     if (item.ele_childs != null)
                     {
                         // Keeps every child except "init" picture layers whose file is missing, so
                         // the renderer is never handed a path that does not exist.
                         item.ele_childs = item.ele_childs.Where(a =>
-                      !(a.layer_type == layertype.pic && a.bg_img_file_type == bg_img_file_type.init) ||
+                      !(a.layer_type == layertype.Img && a.bg_img_file_type == bg_img_file_type.file_path_normal) ||
                         File.Exists(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(StaticTool.ValStr(a.file_path), "", glbinfo)))
                     ).ToList();
                     }
@@ -143,12 +142,12 @@ namespace PhotoApp
                     item.width_init = -1;
                     item.height_init = -1;
 
-                    if (item.layer_type == layertype.pic && (int)item.bg_img_file_type != 0)
+                    if (item.layer_type == layertype.Img && (int)item.bg_img_file_type != 0)
                     {
                         // Any non-init image source is resolved to a concrete path here and marked
                         // as init, so the renderer does not depend on runtime image sources.
                         item.file_path = UI_INST.GetBgImgPath(item, null);
-                        item.bg_img_file_type = bg_img_file_type.init;
+                        item.bg_img_file_type = bg_img_file_type.file_path_normal;
                     }
                     // Every item gets a fresh id, so the frozen copy cannot collide with live UI
                     // items looked up by id.
@@ -160,14 +159,14 @@ namespace PhotoApp
 
                     if ((int)item.layer_type == 205)
                     {
-                        item.layer_type = layertype.txt;
+                        item.layer_type = layertype.Text;
                         // Placeholder text that still equals the default text for that key is
                         // cleared, so it is not printed.
                         if (UC_TextSelect_Uwp.default_text_dict.ContainsKey(StaticTool.ValStr(item.file_path)) && item.text == UC_TextSelect_Uwp.default_text_dict[StaticTool.ValStr(item.file_path)]) item.text = "";
                     }
-                    if (item.layer_type == layertype.txtSelect && item.enable_click == false)
+                    if (item.layer_type == layertype.TextSelect && item.enable_click == false)
                     {
-                        item.layer_type = layertype.txt;
+                        item.layer_type = layertype.Text;
                     }
                     // The measured on-screen size replaces the stored size for this text box;
                     // index 0 is width and index 1 is height.
@@ -276,7 +275,7 @@ namespace PhotoApp
                 {
                     // When both the init and init-cut versions of a visible picture exist, the cut
                     // version is used.
-                    List<uiitem_base> all_ele = res.Where(a => a.layer_type == layertype.pic && a.visible && StaticTool.ValStr(a.file_path).Contains("\\init\\")).ToList();
+                    List<uiitem_base> all_ele = res.Where(a => a.layer_type == layertype.Img && a.visible && StaticTool.ValStr(a.file_path).Contains("\\init\\")).ToList();
                     foreach (uiitem_base itm in all_ele)
                     {
                         string script1 = itm.file_path;
@@ -305,7 +304,7 @@ namespace PhotoApp
                     }
                     else
                     {
-                        uiitem_base pic_item = res.FirstOrDefault(a => a.layer_type == layertype.pic && a.visible && a.width > 0 &&
+                        uiitem_base pic_item = res.FirstOrDefault(a => a.layer_type == layertype.Img && a.visible && a.width > 0 &&
                         StaticTool.ValStr(a.file_path).Contains("{mergename}"));
                         if (pic_item != null)
                         {
@@ -361,7 +360,7 @@ namespace PhotoApp
                         {
                             Loger.info("该模板需要添加底背景：" + ai_style);
                             List<uiitem_base> li = StaticTool.SearchObjectsWithAttribute<uiitem_base>(board);
-                            var itm_person = li.FirstOrDefault(a => a.layer_type == layertype.pic &&
+                            var itm_person = li.FirstOrDefault(a => a.layer_type == layertype.Img &&
                             StaticTool.ValStr(a.file_path).Contains("{cache-dir-name}\\ai\\AI_{mergename}_")
                             );
                             if (itm_person != null)
@@ -402,7 +401,7 @@ namespace PhotoApp
                 {
                     board.ele_childs.Insert(0, new uiitem_base()
                     {
-                        layer_type = layertype.uc_canvas,
+                        layer_type = layertype.PureColor,
                         bg_color = "255,255,255,255",
                         width = board.width,
                         height = board.height,
@@ -418,8 +417,8 @@ namespace PhotoApp
                     {
                         width = board.width,
                         height = board.height,
-                        layer_type = layertype.pic,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = System.Stretch.UniformToFill,
                         isHitTestVisible = false,
                         file_path = "solu_assets\\common\\user.pp"
                     });

@@ -8,7 +8,7 @@ namespace PhotoApp
     /// </summary>
     static class PageLoadHelper
     {
-         internal static void CheckPageLoad(List<Lib.model.uiitem_base> ele_childs)
+         internal static void CheckPageLoad(List<uiitem_base> ele_childs)
         {
      
             // Each check is independent, so their order does not matter.
@@ -51,7 +51,7 @@ namespace PhotoApp
            return true;
         }
 
-        private static void donot_load_page(List<Lib.model.uiitem_base> ele_childs, params string[] uicodes)
+        private static void donot_load_page(List<uiitem_base> ele_childs, params string[] uicodes)
         {
             foreach (var uicode in uicodes)
             {

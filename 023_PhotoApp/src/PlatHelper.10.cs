@@ -1,8 +1,6 @@
-using Lib.Hardware;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PhotoApp.Enums;
-using PrintUtility;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Diagnostics;
@@ -19,14 +17,12 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Web;
-using System.Web.Script.Serialization;
+
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows;
 using System;
-using tool.device;
-using static PhotoApp.MyEnum;
 
 namespace PhotoApp
 {

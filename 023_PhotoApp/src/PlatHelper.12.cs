@@ -2,20 +2,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OpenCvSharp.Flann;
 using PhotoApp;
-using PhotoApp.CameraDeal;
-using PhotoApp.Custom;
-using PhotoApp.CustomUI;
 using PhotoApp.Enums;
-using PhotoApp.Lang;
-using PhotoApp.Model_Json;
 using PhotoApp.ModelsServer;
 using PhotoApp.Tool;
-using PhotoApp.UIwind.Wind2;
-using PhotoApp.UIwind.Wind3;
-using PhotoApp.ViewModels;
-using PhotoApp.WindowsReComponent;
-using ShareX.HelpersLib;
-using ShareXUpload.Uploaders;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,7 +12,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using static PhotoApp.GlobalWindows;
 
 namespace PhotoApp;
 
@@ -283,9 +271,9 @@ public static partial class PlatHelper
                                                 // load event is not published here.
                                                 if (!PhotoApp.ModelsServer.AiMultiResultHelper.NeedMultiSltOne_OnlyGet(gcResult, true, inst))
                                                 {
-                                                    System.MsgManager.PublishMsgAsyn(PubMsgType.事件通知, new System.do_event_info
+                                                    System.MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new System.do_event_info
                                                     {
-                                                        do_event = System.eventtype.载入图像成功,
+                                                        do_event = System.eventtype.event_ext,
                                                         event_ext_name = "aigc-server-success",
                                                         subscriber_data = new object[] { gcResult, true, inst }
                                                     });
@@ -309,9 +297,9 @@ public static partial class PlatHelper
                                         // 此处已经是 ok了
                                         if (!PhotoApp.ModelsServer.AiMultiResultHelper.NeedMultiSltOne_OnlyGet(gcResult, true, inst))
                                         {
-                                            System.MsgManager.PublishMsgAsyn(PubMsgType.事件通知, new System.do_event_info
+                                            System.MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new System.do_event_info
                                             {
-                                                do_event = System.eventtype.载入图像成功,
+                                                do_event = System.eventtype.event_ext,
                                                 event_ext_name = "aigc-server-success",
                                                 subscriber_data = new object[] { gcResult, true, inst }
                                             });

@@ -1,4 +1,3 @@
-using Gma.QrCodeNet.Encoding;
 using Lib.CanonNative;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,9 +1,4 @@
-using Lib.Comm;
-using Lib.Logic;
 using Lib.Model;
-using Lib.Model.Event;
-using Lib.Model.WebApi.Model;
-using Lib.Parser;
 using Lib.Trans;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
@@ -14,7 +9,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using tool.ani;
 
 namespace PhotoApp
 {

@@ -1,8 +1,4 @@
-using PhotoApp.Hard.DataHandle;
-using PhotoApp.V3_X64_Uwp.Models;
 using PhotoApp.V3_X64_Uwp.ModelsServer.ApiModels;
-using PhotoApp.V3_X64_Uwp.Sql;
-using PhotoApp.V3_X64_Uwp.Sql.Data;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -17,14 +13,6 @@ using System.Net.Security;
 using System.Security.Authentication;
 using System.Text.Json;
 using PhotoApp.Tool;
-using PhotoApp.V3_X64_Uwp.Enums;
-using PhotoApp.V3_X64_Uwp.Handler;
-using PhotoApp.V3_X64_Uwp.Interfaces;
-using PhotoApp.V3_X64_Uwp.Models.Utility;
-using PhotoApp.V3_X64_Uwp.Printer;
-using PhotoApp.V3_X64_Uwp.StackFlowPhoneTwo;
-using PhotoApp.V3_X64_Uwp.Utility;
-using PhotoApp.Hard;
 using System.Text.Json.Serialization;
 
 namespace PhotoApp

@@ -86,7 +86,7 @@ namespace PhotoApp
                         }
 
                         Loger.info_detail_group_api("API-" + groupno + "-" + curr_group_uid, "发送：准备向平台发送（请求Ai合成）：" + requestJson);
-                        bool ok = PlatHelper.PostCommonWithRetry(url_gc_task, requestJson, curr_group_uid, out rspJson, "StyleTask", groupno, enableLongPollingAndSplitFile: true);
+                        bool ok = PlatHelper.PostCommonWithRetry(url_gc_task, requestJson, curr_group_uid, out rspJson, "StyleTask", groupno);
                         outJson = rspJson;
 
                         // Measured from before the first attempt, so the time includes earlier

@@ -80,7 +80,7 @@ namespace PhotoApp
                 // maxWaitSeconds is -1 here. The response text comes back through res, and the
                 // status of the call is judged only from that text.
                 PostCommonWithRetry(url_ephoto_qr, inJson, curr_group_uid_upload, out res, "EPhotoV2",
-                    groupno, true, maxWaitSeconds: -1);
+                    groupno, true, ptryTime: -1);
 
                 // The timing, response body and rstJson are recorded before any check, so every
                 // failure path below still reports what the server sent.
@@ -116,7 +116,7 @@ namespace PhotoApp
                     // The operator is only told on the last call of a batch, but the error is
                     // reported to Step_Watch on every call.
                     if (isLast) MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error,
-                        DalmeroLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                        PepeLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
 
                     Step_Watch.Report_Error_InGroup(groupno, diagnosticInfo);
 
@@ -136,7 +136,7 @@ namespace PhotoApp
                     Loger.info_detail_group_api("API-" + groupno + "-" + curr_group_uid_upload,
                         $"get ephoto qr error - business logic: {errorMsg}");
                     if (isLast) MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error,
-                        DalmeroLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                        PepeLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
 
                     Step_Watch.Report_Error_InGroup(FileNameHelper.GetFmtName("{mergename}", "", gInfo), diagnosticInfo);
 
@@ -146,7 +146,7 @@ namespace PhotoApp
                 if (isSuccessFalse)
                 {
                     if (isLast) MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK,
-                        DalmeroLang.trans("提交电子相册成功：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                        PepeLang.trans("提交电子相册成功：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
 
                     return ApiResult<EPhotoQrResult>.CreateSuccess(new EPhotoQrResult());
                 }
@@ -162,7 +162,7 @@ namespace PhotoApp
 
                     Loger.info_detail_group_api("API-" + groupno + "-" + curr_group_uid_upload, "get ephoto qr error - data field missing");
                     if (isLast) MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error,
-                        DalmeroLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                        PepeLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
 
                     Step_Watch.Report_Error_InGroup(FileNameHelper.GetFmtName("{mergename}", "", gInfo), diagnosticInfo);
 
@@ -182,12 +182,12 @@ namespace PhotoApp
                     if (submitSuccess)
                     {
                         MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK,
-                            DalmeroLang.trans("提交电子相册成功：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                            PepeLang.trans("提交电子相册成功：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
                     }
                     else
                     {
                         MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error,
-                            DalmeroLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                            PepeLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
                     }
                 }
 
@@ -239,7 +239,7 @@ namespace PhotoApp
                 // Unlike the branches above, this message is published whether or not isLast is
                 // set.
                 MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error,
-                    DalmeroLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
+                    PepeLang.trans("提交电子相册失败：") + FileNameHelper.GetFmtName("{mergename}", "", gInfo));
 
                 Step_Watch.Report_Error_InGroup(FileNameHelper.GetFmtName("{mergename}", "", gInfo), diagnosticInfo);
 

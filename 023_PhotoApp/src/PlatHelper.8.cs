@@ -106,8 +106,8 @@ namespace PhotoApp
                         // rejected by the JSON check after the loop.
                         bool isOk = TimeoutHelper.Excute(() =>
                         {
-                            // retrySeqid is always -1 here.
-                            apiCallSuccess = PostCommonWithRetry(url_pay_device, sendJson, curr_group_uid, out json, "ClientPay", groupno, retrySeqid: -1);
+                            // ptryTime -1 keeps the default retry count.
+                            apiCallSuccess = PostCommonWithRetry(url_pay_device, sendJson, curr_group_uid, out json, "ClientPay", groupno, ptryTime: -1);
                         }, timeoutSec);
 
                         // The raw reply is passed back even when the call failed, so callers can

@@ -1,4 +1,3 @@
-using Lib.CfgSet;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -76,7 +75,7 @@ namespace PhotoApp
                 {
                     // A refusal is shown in the UI with the translated "platform message" prefix
                     // and also logged with the full reply.
-                    MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, DalmeroLang.trans("平台消息：") + errorMsg });
+                    MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, PepeLang.trans("平台消息：") + errorMsg });
                     Loger.error("get all settings error:" + settings);
                     return false;
                 }
@@ -89,9 +88,9 @@ namespace PhotoApp
                 if (dataObj.ToString() == "")
                 {
                     if (!string.IsNullOrWhiteSpace(errorMsg))
-                        MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, DalmeroLang.trans("平台消息：") + errorMsg });
+                        MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, PepeLang.trans("平台消息：") + errorMsg });
                     else
-                        MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, DalmeroLang.trans("平台返回的数据无效：") + settings });
+                        MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, PepeLang.trans("平台返回的数据无效：") + settings });
                     Loger.error("get all settings error:" + settings);
                     // This is the only path that ends the process. When the reply text contains
                     // the token-error phrase, the loading overlays are closed and a blocking

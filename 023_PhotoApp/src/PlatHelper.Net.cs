@@ -1,11 +1,9 @@
 using CameraControl.Devices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PhotoApp.Entity;
 using PhotoApp.Tool;
 using PhotoApp.V3_X64_Uwp.ModelsServer.ApiModels;
 using PhotoApp.V3_X64_Uwp.ModelsServer.Services;
-using PhotoApp.V3_X64_Uwp.ModelsServer.User;
 using System;
 using System.Configuration;
 using System.IO;

@@ -382,7 +382,7 @@ namespace PhotoApp
                 // The cut and pairing logic applies only to card photo types and only when the
                 // printer SDK commands are not disabled. Note that it tests the global current
                 // photo type, not a type stored on the job.
-                if ((GlobalInfo.curr_photype == pho_type.Card_2inch || GlobalInfo.curr_photype == pho_type.Card_3inch || GlobalInfo.curr_photype == pho_type.Card_300dpi_3inch) && !pinfo.disable_dnp_sdk_cmd)
+                if ((GlobalInfo.curr_photype == pho_type.KP || GlobalInfo.curr_photype == pho_type.KP || GlobalInfo.curr_photype == pho_type.KP) && !pinfo.disable_dnp_sdk_cmd)
                 {
                     Loger.info("print", "是否发送切割指令-是-：" + cut_type);
                     int query_pcount = 0;
@@ -747,8 +747,8 @@ namespace PhotoApp
                     img_file_path = fname,
                     printer_name = pinfo.printer_name,
                     api_token = pinfo.api_token,
-                    paper_size_hor = new SizeItem() { len = arr, len_unit = PUnitType.Cm },
-                    paper_size_ver = new SizeItem() { len = bmp, len_unit = PUnitType.Cm },
+                    paper_size_hor = new SizeItem() { len = arr, len_unit = PUnitType.cm },
+                    paper_size_ver = new SizeItem() { len = bmp, len_unit = PUnitType.cm },
                     print_rst_count = pcount,
                     is_white_do = isClient_,
                     cut_enable = actCut,
@@ -950,7 +950,7 @@ namespace PhotoApp
                             count_new = printAddCount;
                             // An unknown code gets a new line using the Card_2inch type value. It
                             // returns false, and the history views are not notified.
-                            File.AppendAllLines(storePath, new string[] { code + ":" + pho_type.Card_2inch.GetHashCode() + ":" + count_new });
+                            File.AppendAllLines(storePath, new string[] { code + ":" + pho_type.KP.GetHashCode() + ":" + count_new });
                             Loger.info("成功更新打印总数量为：" + code + "=>" + count_new);
                             return false;
                         }

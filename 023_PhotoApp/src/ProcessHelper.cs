@@ -307,7 +307,7 @@ namespace PhotoApp
             Stopwatch stopwatch = new Stopwatch();
 
             // 监视内存占用情况
-            new Action(() =>
+            Task.Run(new Action(() =>
             {
                 while (!process.HasExited)
                 {
@@ -317,7 +317,7 @@ namespace PhotoApp
                     // 等待一段时间
                     System.Threading.Thread.Sleep(1000);
                 }
-            }).BeginInvoke(null, null);
+            }));
 
             // 启动计时器
             stopwatch.Start();

@@ -1,4 +1,3 @@
-using Lib.MultiInput;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -90,11 +89,11 @@ namespace PhotoApp
                             new do_event_info { do_event= eventtype.visible, do_event_delay=50,do_event_param= new param_info() {
                                     target_uicode = "page-sign",
                                     visible_after_event = false,
-                                    animation_type = ShaderEffectType.RippleWater
+                                    animation_type = ShaderEffectType.Transition_WaterEffect_Show
                                 } },
                             new do_event_info
                             {
-                                do_event = eventtype.new_item,
+                                do_event = eventtype.event_ext,
                                 do_event_delay = 200,
                                 do_event_param = new param_info()
                                 {
@@ -133,7 +132,7 @@ namespace PhotoApp
                                             }  ,
                                             new do_event_info
                                             {
-                                                do_event = eventtype.@event, is_asyn = false,
+                                                do_event = eventtype.event_ext, is_asyn = false,
                                                 do_event_param = new param_info{
                                                     target_uicode=draw_ele_uicode,
                                                     val = "animation_btn_click_slow",
@@ -141,7 +140,7 @@ namespace PhotoApp
                                             },
                                             new do_event_info
                                             {
-                                                do_event = eventtype.runwithouteventdealy,do_event_delay=200,
+                                                do_event = eventtype.publish_subscriber,do_event_delay=200,
                                                 do_event_param = new param_info{
                                                     val= "reset-large-sign-draw"
                                                 }
@@ -168,7 +167,7 @@ namespace PhotoApp
                             {
                                 target_uicode = "page-sign",
                                 visible_after_event = false,
-                                animation_type = ShaderEffectType.RippleWater
+                                animation_type = ShaderEffectType.Transition_WaterEffect_Show
                             }
                         });
                         return false;
@@ -235,7 +234,7 @@ namespace PhotoApp
                 // The first visible image layer that is marked "color" and whose file exists is
                 // treated as the signature. Any later matches are ignored.
                 var sign_item = item_list.FirstOrDefault(a => a.visible
-                    && a.layer_type == layertype.image
+                    && a.layer_type == layertype.Img
                     && StaticTool.ValStr(a.ext_1) == "color"
                     && File.Exists(StaticTool.ValStr(a.file_path)));
                 if (sign_item == null) return;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Util.Data.Json;
 
 namespace PhotoApp
 {
@@ -26,7 +25,7 @@ namespace PhotoApp
         {
             // Matches the click chain prepended to the default page's loaded events, so home
             // restarts at the type page.
-            UI_INST.do_events(new do_event_info { do_event = eventtype.do_ref_event, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
+            UI_INST.do_events(new do_event_info { do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
         }
         private static List<uiitem_base> SkipPageDefault(List<uiitem_base> items)
         {
@@ -64,10 +63,10 @@ namespace PhotoApp
             // One snapshot serves all later filters; edits made by one filter are visible to the
             // next.
             var all_events = items.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a)).ToList();
-            var coudo_page_swtichs_events = all_events.Where(a => a.do_event == eventtype.switch_page && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
+            var coudo_page_swtichs_events = all_events.Where(a => a.do_event == eventtype.add_page && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
             foreach (var ip in coudo_page_swtichs_events)
                 ip.do_event_param.target_uicode = ip.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
-            var coudo_timer_switchs_events = all_events.Where(a => a.do_event == eventtype.create_timer && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
+            var coudo_timer_switchs_events = all_events.Where(a => a.do_event == eventtype.pagecountdown_start && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
             foreach (var ip in coudo_timer_switchs_events)
                 ip.do_event_param.target_uicode = ip.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
 
@@ -81,19 +80,19 @@ namespace PhotoApp
                 var cc = items.FirstOrDefault(a=>a.uicode=="page-default");
                 // Throws if page-default or its events_after_subscribe is missing.
                 var eva = cc.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
-                    .Where(a => a.do_event == eventtype.play_video && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
+                    .Where(a => a.do_event == eventtype.media_play && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
                 foreach (var ev in eva)
                 {
                     ev.enable = false;
                 }
                 var cc2 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var eva2 = cc2.events_after_loaded.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
-                    .Where(a => a.do_event == eventtype.scaletrans && a.event_ext_name == "animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
+                    .Where(a => a.do_event == eventtype.event_ext && a.event_ext_name == "animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var ev in eva2)
                 {
                     // A 10 ms current_rotate in place of the scale animation makes the entry
                     // effectively instant.
-                    ev.do_event = eventtype.current_rotate;
+                    ev.do_event = eventtype.event_ext;
                     ev.do_event_param.animation_dur_millsec = 10;
                 }
             }
@@ -102,7 +101,7 @@ namespace PhotoApp
             #region 播放timer
             // Filters on "page-default" but strips the target uicode, so only targets containing
             // both change.
-            var coudo_timer_events = all_events.Where(a => a.do_event == eventtype.play_timer && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains("page-default"))).ToList();
+            var coudo_timer_events = all_events.Where(a => a.do_event == eventtype.pagecountdown_start && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains("page-default"))).ToList();
             foreach (var ip in coudo_timer_events)
                 ip.do_event_param.target_uicode = ip.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
             {// targetepage events ...
@@ -114,12 +113,12 @@ namespace PhotoApp
                     if (events == null) events = new List<do_event_info>();
 
                     // Placed first so the start-draw chain precedes existing loaded events.
-                    events.Insert(0, new do_event_info { do_event = eventtype.do_ref_event, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
+                    events.Insert(0, new do_event_info { do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
                     aftercc.events = events;
                 }
                 var cc2 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var subses = cc2.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_conditon>(a))
-                    .Where(a => a.target_cat== condition_target_cat.event_common && a.subscriber_type == "fastkey:page_photype_home").ToList();
+                    .Where(a => a.target_cat== condition_target_cat.Subscriber && a.subscriber_type == "fastkey:page_photype_home").ToList();
                 foreach (var ev in subses)
                 {
                     ev.subscriber_type += "-disabled";
@@ -131,7 +130,7 @@ namespace PhotoApp
             {
                 var cc = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var cc_release = StaticTool.SearchObjectsWithAttribute<uiitem_base>(cc)
-                    .FirstOrDefault(a => a.layer_type == element_layer_type.counter_download_release);
+                    .FirstOrDefault(a => a.layer_type == layertype.counter_download_release);
                 if (cc_release != null)
                 {
                     cc_release.left = 100000;
@@ -148,7 +147,7 @@ namespace PhotoApp
                 var cc = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var cc_undertarg = StaticTool.SearchObjectsWithAttribute<uiitem_base>(cc);
 
-                var coutnerinnew = cc_undertarg.FirstOrDefault(a => a.layer_type == element_layer_type.counter_download_release);
+                var coutnerinnew = cc_undertarg.FirstOrDefault(a => a.layer_type == layertype.counter_download_release);
                 // Throws when the target page contains no counter_download_release element.
                 var targparent = cc_undertarg.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => b.uicode == coutnerinnew.uicode));
                 var menuuicode = "container_set_items";

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Util.Data.Json;
 
 namespace PhotoApp
 {
@@ -29,7 +28,7 @@ namespace PhotoApp
         {
             // Fires the same referenced click chain that is prepended to the default page's loaded
             // events below, so home behaves like entering the booth again.
-            UI_INST.do_events(new do_event_info { do_event = eventtype.do_ref_event, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
+            UI_INST.do_events(new do_event_info { do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
         }
         private static List<uiitem_base> SkipPageDefault(List<uiitem_base> items)
         {
@@ -67,10 +66,10 @@ namespace PhotoApp
             // Collected once before any edits; the later filters run over this same snapshot, so
             // events changed by one filter can still match the next.
             var all_events = items.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a)).ToList();
-            var coudo_page_swtichs_events = all_events.Where(a => a.do_event == eventtype.switch_page && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
+            var coudo_page_swtichs_events = all_events.Where(a => a.do_event == eventtype.add_page && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
             foreach (var ip in coudo_page_swtichs_events)
                 ip.do_event_param.target_uicode = ip.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
-            var coudo_timer_switchs_events = all_events.Where(a => a.do_event == eventtype.create_timer && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
+            var coudo_timer_switchs_events = all_events.Where(a => a.do_event == eventtype.pagecountdown_start && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode))).ToList();
             foreach (var ip in coudo_timer_switchs_events)
                 ip.do_event_param.target_uicode = ip.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
 
@@ -88,19 +87,19 @@ namespace PhotoApp
                 // either throws here.
                 var cc = items.FirstOrDefault(a=>a.uicode=="page-default");
                 var eva = cc.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
-                    .Where(a => a.do_event == eventtype.play_video && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
+                    .Where(a => a.do_event == eventtype.media_play && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
                 foreach (var ev in eva)
                 {
                     ev.enable = false;
                 }
                 var cc2 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var eva2 = cc2.events_after_loaded.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
-                    .Where(a => a.do_event == eventtype.scaletrans && a.event_ext_name=="animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
+                    .Where(a => a.do_event == eventtype.event_ext && a.event_ext_name=="animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var ev in eva2)
                 {
                     // Converting the local scale animation to a 10 ms current_rotate makes the
                     // page entry effectively instant.
-                    ev.do_event = eventtype.current_rotate;
+                    ev.do_event = eventtype.event_ext;
                     ev.do_event_param.animation_dur_millsec = 10;
                 }
             }
@@ -109,7 +108,7 @@ namespace PhotoApp
             #region 播放timer
             // Selected by "page-default" but the replacement removes the target uicode, so only
             // timers whose target also contains the target uicode change.
-            var coudo_timer_events = all_events.Where(a => a.do_event == eventtype.play_timer && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains("page-default"))).ToList();
+            var coudo_timer_events = all_events.Where(a => a.do_event == eventtype.pagecountdown_start && a.do_event_param != null && (StaticTool.ValStr(a.do_event_param.target_uicode).Contains("page-default"))).ToList();
             foreach (var ip in coudo_timer_events)
                 ip.do_event_param.target_uicode = ip.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
             {// targetepage events ...
@@ -122,12 +121,12 @@ namespace PhotoApp
 
                     // Inserted at index 0 so the start-draw chain runs before any existing loaded
                     // events of the default page.
-                    events.Insert(0, new do_event_info { do_event = eventtype.do_ref_event, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
+                    events.Insert(0, new do_event_info { do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
                     aftercc.events = events;
                 }
                 var cc2 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var subses = cc2.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_conditon>(a))
-                    .Where(a => a.target_cat== condition_target_cat.event_common && ( a.subscriber_type == "fastkey:page_styleslt_home" || a.subscriber_type == "fastkey:page_styleslt_pageup")).ToList();
+                    .Where(a => a.target_cat== condition_target_cat.Subscriber && ( a.subscriber_type == "fastkey:page_styleslt_home" || a.subscriber_type == "fastkey:page_styleslt_pageup")).ToList();
                 foreach (var ev in subses)
                 {
                     // Appending a suffix rather than deleting keeps the condition in place but
@@ -141,7 +140,7 @@ namespace PhotoApp
             {
                 var cc = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var cc_release = StaticTool.SearchObjectsWithAttribute<uiitem_base>(cc)
-                    .FirstOrDefault(a => a.layer_type == element_layer_type.counter_download_release);
+                    .FirstOrDefault(a => a.layer_type == layertype.counter_download_release);
                 if (cc_release != null)
                 {
                     cc_release.left = 100000;
@@ -158,7 +157,7 @@ namespace PhotoApp
                 var cc = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var cc_undertarg = StaticTool.SearchObjectsWithAttribute<uiitem_base>(cc);
 
-                var coutnerinnew = cc_undertarg.FirstOrDefault(a => a.layer_type == element_layer_type.counter_download_release);
+                var coutnerinnew = cc_undertarg.FirstOrDefault(a => a.layer_type == layertype.counter_download_release);
                 // Throws if the target page has no counter_download_release element, since
                 // coutnerinnew would be null.
                 var targparent = cc_undertarg.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => b.uicode == coutnerinnew.uicode));

@@ -1,4 +1,3 @@
-using ImageProcessor.Imaging.Formats;
 using PhotoApp.Tool;
 using System;
 using System.Collections.Generic;
@@ -34,7 +33,7 @@ namespace PhotoApp
         {
             UI_INST.do_events(new do_event_info
             {
-                do_event = eventtype.ELEMENT_ACTION,
+                do_event = eventtype.do_event_ref,
                 do_event_param = new param_info
                 {
                     target_uicode = "img-start-draw",
@@ -77,7 +76,7 @@ namespace PhotoApp
 
             {
 
-                var back_home_do_event = new_do_event_list.Where(a => a.do_event == eventtype.PAGE_BACK && a.do_event_param != null &&
+                var back_home_do_event = new_do_event_list.Where(a => a.do_event == eventtype.add_page && a.do_event_param != null &&
                             StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 // Removes the main photo page's code from back and close targets, so they no
                 // longer close or leave that page, which now serves as the start.
@@ -87,7 +86,7 @@ namespace PhotoApp
 
             {
 
-                var back_home_do_event = new_do_event_list.Where(a => a.do_event == eventtype.PAGE_CLOSE && a.do_event_param != null &&
+                var back_home_do_event = new_do_event_list.Where(a => a.do_event == eventtype.remove_page && a.do_event_param != null &&
                             StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var del in back_home_do_event)
                     del.do_event_param.target_uicode = del.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
@@ -106,7 +105,7 @@ namespace PhotoApp
                 // Throws if no "page-default" item exists, unlike the block above that checks for
                 // null.
                 var del2 = del1.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
-                    .Where(a => a.do_event == eventtype.MAKE_ELEMENT_VISIBLE &&
+                    .Where(a => a.do_event == eventtype.visible &&
                     a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
                 foreach(var a in del2)
                 {
@@ -116,19 +115,19 @@ namespace PhotoApp
             {
                 var del1 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var del2 = del1.events_after_loaded.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
-                    .Where(a => a.do_event == eventtype.ANIMATION_LOCAL && a.event_ext_name == "animation_local" && 
+                    .Where(a => a.do_event == eventtype.event_ext && a.event_ext_name == "animation_local" && 
                         a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var a in del2)
                 {
                     // Changed to a plain UI change with a 10 ms duration, so the main page appears
                     // almost at once instead of sliding in.
-                    a.do_event = eventtype.UICHANGE_BASE;
+                    a.do_event = eventtype.event_ext;
                     a.do_event_param.animation_dur_millsec = 10;
                 }
             }
 
             {
-                var first_reg_eles = new_do_event_list.Where(a => a.do_event == eventtype.MAKE_ELEMENT_INVISIBLE && a.do_event_param != null &&
+                var first_reg_eles = new_do_event_list.Where(a => a.do_event == eventtype.hide && a.do_event_param != null &&
                             StaticTool.ValStr(a.do_event_param.target_uicode).Contains("page-default")).ToList();
                 foreach (var del in first_reg_eles)
                     del.do_event_param.target_uicode = del.do_event_param.target_uicode.Replace(target_page_uicode, string.Empty);
@@ -147,7 +146,7 @@ namespace PhotoApp
                     // before the other load events of the default page on a cold start.
                     aa.Insert(0, new do_event_info
                     {
-                        do_event = eventtype.ELEMENT_ACTION,
+                        do_event = eventtype.do_event_ref,
                         do_event_param = new param_info
                         {
                             target_uicode = "img-start-draw",
@@ -161,7 +160,7 @@ namespace PhotoApp
             {
                 var target = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var aboutkeys = target.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_conditon>(a))
-                            .Where(a => a.target_cat == condition_target_cat.SUBSCRIBER
+                            .Where(a => a.target_cat == condition_target_cat.Subscriber
                              && (a.subscriber_type == "fastkey:page_pho_home" || a.subscriber_type == "fastkey:page_pho_pageup"))
                             .ToList();
                 foreach (var a in aboutkeys)
@@ -178,7 +177,7 @@ namespace PhotoApp
                 var target_all_con = StaticTool.SearchObjectsWithAttribute<uiitem_base>(target);
                 // Takes the first button found in the main page tree and treats it as the back
                 // action; it is moved to left 100000 and its page timeout events are dropped.
-                var back_action_button = target_all_con.FirstOrDefault(a => a.layer_type == layer_type.BUTTON);
+                var back_action_button = target_all_con.FirstOrDefault(a => a.layer_type == layertype.BUTTON);
                 if(back_action_button!=null)
                 {
                     back_action_button.left = 100000;
@@ -192,7 +191,7 @@ namespace PhotoApp
                 //1.获取设置入口元素
                 var target = items.FirstOrDefault(a => a.uicode == target_page_uicode);
                 var target_all_con = StaticTool.SearchObjectsWithAttribute<uiitem_base>(target);
-                var first_layerbtn = target_all_con.FirstOrDefault(a => a.layer_type == layer_type.BUTTON);
+                var first_layerbtn = target_all_con.FirstOrDefault(a => a.layer_type == layertype.BUTTON);
 
                 // Throws if the main page has no button, since the button's uicode is read without
                 // a null check.

@@ -8,7 +8,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using PhotoApp.Models;
-using PhotoDataOps;
 
 namespace PhotoApp
 {
@@ -104,7 +103,7 @@ namespace PhotoApp
                                 var datafile = AppDomain.CurrentDomain.BaseDirectory + "cache-pho\\prt.hist";
                                 if (!File.Exists(datafile))
                                 {
-                                    action_msg?.Invoke(DalmeroLang.trans("未检测到该图片的打印数据！"));
+                                    action_msg?.Invoke(PepeLang.trans("未检测到该图片的打印数据！"));
                                     continue;
                                 }
                                 var lns = File.ReadAllLines(datafile);
@@ -114,7 +113,7 @@ namespace PhotoApp
                                 var row_item = lns.FirstOrDefault(a => a.StartsWith(code + ":"));
                                 if (string.IsNullOrEmpty(row_item))
                                 {
-                                    action_msg?.Invoke(DalmeroLang.trans("未检测到该图片的有效打印数据！"));
+                                    action_msg?.Invoke(PepeLang.trans("未检测到该图片的有效打印数据！"));
                                     continue;
                                 }
                                 // Replace strips every occurrence of "code:", not just the leading
@@ -124,7 +123,7 @@ namespace PhotoApp
                                 var pinfo = PrintPool.get_print_param_info(row_info.aiStyle);
                                 if (pinfo is null)
                                 {
-                                    action_msg?.Invoke(DalmeroLang.trans("未检测到该图片类型的适用打印机：") + ((pho_type)row_info.pho_type).GetEnumDescription());
+                                    action_msg?.Invoke(PepeLang.trans("未检测到该图片类型的适用打印机：") + ((pho_type)row_info.pho_type).GetEnumDescription());
                                     continue;
                                 }
                                 // The quantity comes from the phone as is; the reprint takes every
@@ -167,7 +166,7 @@ namespace PhotoApp
                                 {
                                     new ()
                                     {
-                                        do_event = eventtype.CUSTOM_EVENT,
+                                        do_event = eventtype.event_ext,
                                         event_ext_name = extname
                                     }
                                 }
@@ -214,7 +213,7 @@ namespace PhotoApp
                                             {
                                                 new ()
                                                 {
-                                                    do_event = eventtype.CUSTOM_EVENT,
+                                                    do_event = eventtype.event_ext,
                                                     event_ext_name = extname
                                                 }
                                             }
@@ -235,7 +234,7 @@ namespace PhotoApp
                                     action_goto_page_uwp?.Invoke(homePage);
                                 }else
                                 {
-                                    MessageBoxExt.Show(DalmeroLang.trans("未找到主页页面！"));
+                                    MessageBoxExt.Show(PepeLang.trans("未找到主页页面！"));
                                 }
                                 break;
                             // "Cel" sends the back key of each page, the same broadcast pattern as
@@ -258,7 +257,7 @@ namespace PhotoApp
                                             {
                                                 new ()
                                                 {
-                                                    do_event = eventtype.CUSTOM_EVENT,
+                                                    do_event = eventtype.event_ext,
                                                     event_ext_name = extname
                                                 }
                                             }

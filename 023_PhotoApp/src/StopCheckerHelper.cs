@@ -1,5 +1,4 @@
 using Camera_NET;
-using ImageProcessor.Imaging.Formats;
 using Microsoft.Win32;
 using NAudio.Wave;
 using Newtonsoft.Json;
@@ -13,8 +12,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Markup;
-using tool.ani;
-using tool.mydevices;
 
 namespace PhotoApp
 {
@@ -145,7 +142,7 @@ namespace PhotoApp
                 glinfo.key_val_dict["pay2-done"] = "false";
                 UI_INST.do_events(new do_event_info
                 {
-                    do_event = eventtype.PAGE_TO,
+                    do_event = eventtype.add_page,
                     do_event_param = new param_info
                     {
                         target_uicode = "page-pay",
@@ -373,7 +370,7 @@ namespace PhotoApp
             // The camera counts as not ready if either the live view or the photo status is false.
             if (GlobalInfo.DeviceStatus_Camera_Live == false || GlobalInfo.DeviceStatus_Camera_Pho == false)
             {
-                if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.REMOTE) //远程播放相机，允许离线操作视频
+                if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.Remote) //远程播放相机，允许离线操作视频
                 {
                     // A remote camera may run offline as long as a remote device IP is set;
                     // without one it is treated like any offline camera.
@@ -383,7 +380,7 @@ namespace PhotoApp
                         // returns false at once without waiting for it.
                         StaticTool.begin_do_ui_directly_into_uwpqueue(new Action(() =>
                         {
-                            MessageBoxExt.Show(DalmeroLang.trans("相机未就绪，请先设置可用的相机") + "！");
+                            MessageBoxExt.Show(PepeLang.trans("相机未就绪，请先设置可用的相机") + "！");
                         }), 50);
                         return false;
                     }
@@ -395,7 +392,7 @@ namespace PhotoApp
                 {
                     StaticTool.begin_do_ui_directly_into_uwpqueue(new Action(() =>
                     {
-                        MessageBoxExt.Show(DalmeroLang.trans("相机未就绪，请先设置可用的相机") + "！");
+                        MessageBoxExt.Show(PepeLang.trans("相机未就绪，请先设置可用的相机") + "！");
                     }), 50);
                     return false;
                 }
@@ -418,7 +415,7 @@ namespace PhotoApp
             {
                 new do_event_info
                 {
-                    do_event = eventtype.ANIMATION_USE_THIS,
+                    do_event = eventtype.do_animation,
                     do_event_delay = 800,
                     do_event_param = new param_info
                     {

@@ -13,6 +13,8 @@ using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Markup;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp
 {

@@ -215,14 +215,14 @@ namespace PhotoApp
                 MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[2]
                 {
                          Enums.LogMessageType.UI_OK
-                        , DalmeroLang.trans("成功保存了设计修改")
+                        , PepeLang.trans("成功保存了设计修改")
                 });
                 return true;
             }
             catch (Exception ecce)
             {
                 Loger.error(ecce);
-                MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[2] { Enums.LogMessageType.UI_Error, DalmeroLang.trans("保存设计修改失败") });
+                MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[2] { Enums.LogMessageType.UI_Error, PepeLang.trans("保存设计修改失败") });
                 return false;
             }
         }
@@ -529,7 +529,7 @@ namespace PhotoApp
                         newele.uicode = uicode;
                         newele.id = vals[2].ValStr();
                         newele.file_path = vals[11].ValStr();
-                        newele.layer_type = layertype._c_designer_;
+                        newele.layer_type = layertype.Img;
                         newele.ext_10 = "is_design_addnew";
                         // Added images are editable right away only if design mode was switched on
                         // before this load.
@@ -676,7 +676,7 @@ namespace PhotoApp
                         {
                             // 退出编辑模式
                             Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                            uiitem1.Text = DalmeroLang.trans("退出编辑模式");
+                            uiitem1.Text = PepeLang.trans("退出编辑模式");
                             // Only the first registered element for the uicode is switched in the
                             // UI. The flags change on the shared item.
                             uiitem1.Click += (s2, args2) =>
@@ -697,7 +697,7 @@ namespace PhotoApp
                         {
                             // 进入编辑模式
                             Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                            uiitem1.Text = DalmeroLang.trans("进入编辑模式");
+                            uiitem1.Text = PepeLang.trans("进入编辑模式");
                             uiitem1.Click += (s2, args2) =>
                             {
                                 if (itm == null) return;
@@ -716,7 +716,7 @@ namespace PhotoApp
                         {
                             Windows.Foundation.Point pos = e.GetCurrentPoint(fe).Position;
                             Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                            uiitem1.Text = DalmeroLang.trans("插入图片");
+                            uiitem1.Text = PepeLang.trans("插入图片");
                             uiitem1.Click += (s2, args2) =>
                             {
                                 if (itm == null) return;
@@ -734,7 +734,7 @@ namespace PhotoApp
                         {                            
                             Windows.Foundation.Point pos = e.GetCurrentPoint(fe).Position;
                             Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                            uiitem1.Text = DalmeroLang.trans("删除图片");
+                            uiitem1.Text = PepeLang.trans("删除图片");
                             uiitem1.Click += (s2, args2) =>
                             {
                                 if (itm == null) return;
@@ -749,7 +749,7 @@ namespace PhotoApp
                         {
                             Windows.Foundation.Point pos = e.GetCurrentPoint(fe).Position;
                             Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                            uiitem1.Text = DalmeroLang.trans("替换文字");
+                            uiitem1.Text = PepeLang.trans("替换文字");
                             uiitem1.Click += (s2, args2) =>
                             {
                                 if (itm == null) return;
@@ -765,7 +765,7 @@ namespace PhotoApp
                             Windows.Foundation.Point pos = e.GetCurrentPoint(fe).Position;
                             {
                                 Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                                uiitem1.Text = DalmeroLang.trans("替换图片");
+                                uiitem1.Text = PepeLang.trans("替换图片");
                                 uiitem1.Click += (s2, args2) =>
                                 {
                                     if (itm == null) return;
@@ -780,7 +780,7 @@ namespace PhotoApp
                             pos = e.GetCurrentPoint(fe).Position;
                             {
                                 Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                                uiitem1.Text = DalmeroLang.trans("隐藏");
+                                uiitem1.Text = PepeLang.trans("隐藏");
                                 uiitem1.Click += (s2, args2) =>
                                 {
                                     if (itm == null) return;
@@ -794,7 +794,7 @@ namespace PhotoApp
                             pos = e.GetCurrentPoint(fe).Position;
                             {
                                 Windows.UI.Xaml.Controls.MenuFlyoutSubItem msub = new Windows.UI.Xaml.Controls.MenuFlyoutSubItem();
-                                msub.Text = DalmeroLang.trans("放大");
+                                msub.Text = PepeLang.trans("放大");
                                 foreach (string str in new string[] { "1%", "5%", "10%", "50%" })
                                 {
                                     Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();                                    
@@ -828,7 +828,7 @@ namespace PhotoApp
                             pos = e.GetCurrentPoint(fe).Position;
                             {
                                 Windows.UI.Xaml.Controls.MenuFlyoutSubItem msub = new Windows.UI.Xaml.Controls.MenuFlyoutSubItem();
-                                msub.Text = DalmeroLang.trans("缩小");
+                                msub.Text = PepeLang.trans("缩小");
                                 foreach (string str in new string[] { "1%", "5%", "10%", "50%" })
                                 {
                                     Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
@@ -856,7 +856,7 @@ namespace PhotoApp
                             pos = e.GetCurrentPoint(fe).Position;
                             {
                                 Windows.UI.Xaml.Controls.MenuFlyoutItem uiitem1 = new Windows.UI.Xaml.Controls.MenuFlyoutItem();
-                                uiitem1.Text = DalmeroLang.trans("铺满");
+                                uiitem1.Text = PepeLang.trans("铺满");
                                 uiitem1.Click += (s2, args2) =>
                                 {
                                     if (itm == null) return;

@@ -13,7 +13,7 @@ namespace PhotoApp
         {
             UI_INST.do_events(new do_event_info()
             {
-                do_event = eventtype.shader_animation,
+                do_event = eventtype.do_animation,
                 do_event_param = new param_info()
                 {
                     animation_type = ShaderEffectType.rotationZ3DShdrBag,
@@ -99,7 +99,7 @@ namespace PhotoApp
         {
             UI_INST.do_events(new do_event_info()
             {
-                do_event = eventtype.enter_uiitem,
+                do_event = eventtype.add_page,
                 do_event_param = new param_info()
                 {
                     target_uicode = uicode,

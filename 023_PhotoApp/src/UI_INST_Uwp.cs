@@ -21,6 +21,7 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
 
 namespace PhotoApp
 {
@@ -136,7 +137,7 @@ namespace PhotoApp
                     string type_name = System.StaticTool.ValStr(System.StaticTool.ValStr(s.ext_1).Split(';').FirstOrDefault(a => a.Contains("TypeByName:"))).Replace("TypeByName:", "");
                     fe_content = PhotoApp.Tool2.ElementFactory.CreateElement(type_name, s);
                 }
-                else if ((s.layer_type == layertype.图片 || s.layer_type == layertype.视频 || s.layer_type == layertype.多媒体) && System.StaticTool.ValStr(s.file_path).ToLower().EndsWith(".gif"))
+                else if ((s.layer_type == layertype.Img || s.layer_type == layertype.Media || s.layer_type == layertype.Media) && System.StaticTool.ValStr(s.file_path).ToLower().EndsWith(".gif"))
                 {
                     fe_content = new PhotoApp.UC_Uwp.UC_GifImage(s);
                 }
@@ -145,13 +146,13 @@ namespace PhotoApp
                     // An image, gif, video or media item is retyped from its file extension. A
                     // .gif path becomes gif, and .mp4, .avi, .mov, .wmv or .flv become video. This
                     // changes the stored item itself, not just this view.
-                    if (s.layer_type == layertype.图片 || (int)s.layer_type == (int)layertype.gif || s.layer_type == layertype.视频 || s.layer_type == layertype.多媒体)
+                    if (s.layer_type == layertype.Img || (int)s.layer_type == (int)layertype.Gif || s.layer_type == layertype.Media || s.layer_type == layertype.Media)
                     {
-                        if (System.StaticTool.ValStr(s.file_path).ToLower().EndsWith(".gif")) s.layer_type = layertype.gif;
-                        else if (new string[] { ".mp4", ".avi", ".mov", ".wmv", ".flv" }.Any(a => System.StaticTool.ValStr(s.file_path).ToLower().EndsWith(a))) s.layer_type = layertype.视频;
+                        if (System.StaticTool.ValStr(s.file_path).ToLower().EndsWith(".gif")) s.layer_type = layertype.Gif;
+                        else if (new string[] { ".mp4", ".avi", ".mov", ".wmv", ".flv" }.Any(a => System.StaticTool.ValStr(s.file_path).ToLower().EndsWith(a))) s.layer_type = layertype.Media;
                     }
 
-                    if (s.layer_type == layertype.容器)
+                    if (s.layer_type == layertype.BG_Container)
                     {
                         // The child is built inside a grid sized to the container's aspect ratio,
                         // and the Viewbox scales that grid uniformly. With no child, no element is
@@ -192,19 +193,19 @@ namespace PhotoApp
                         }
 
                     }
-                    else if (s.layer_type == layertype.拍照)
+                    else if (s.layer_type == layertype.RealLive)
                     {
                         fe_content = new UC.UC_TakePho_Uwp(s);
                     }
-                    else if (s.layer_type == layertype.画名)
+                    else if (s.layer_type == layertype.DrawingName)
                     {
                         fe_content = new UC.UC_DrawingName_Uwp(s);
                     }
-                    else if (s.layer_type == layertype.打印份数)
+                    else if (s.layer_type == layertype.PrintCountValue)
                     {
                         fe_content = new UC.UC_PrintCountValue_Uwp(s);
                     }
-                    else if (s.layer_type == layertype.文本)
+                    else if (s.layer_type == layertype.Text)
                     {
                         if (s.ext_3 == "UC_Text_Split")
                         {
@@ -220,19 +221,19 @@ namespace PhotoApp
                         }
                         else fe_content = new UC.UC_Text_Uwp(s);
                     }
-                    else if (s.layer_type == layertype.输入文本)
+                    else if (s.layer_type == layertype.TextInput)
                     {
                         fe_content = new UC.UC_TextInput_Uwp(s);
                     }
-                    else if ((int)s.layer_type == (int)layertype.输入文本作画)
+                    else if ((int)s.layer_type == (int)layertype.TextSelect)
                     {
-                        fe_content = new UC.UC_TextSelect_Uwp2(s);
+                        fe_content = new UC.UC_TextSelect_Uwp(s);
                     }
-                    else if ((int)s.layer_type == (int)layertype.页面倒计时)
+                    else if ((int)s.layer_type == (int)layertype.PageCountDownPath)
                     {
                         fe_content = new UC.UC_PageCountDownPath_Uwp(s);
                     }
-                    else if (s.layer_type == layertype.加载)
+                    else if (s.layer_type == layertype.PageLoading)
                     {
                         // Loaders are recorded in item_loading_dict by item, so other code can
                         // reach the loader control for an item.
@@ -248,7 +249,7 @@ namespace PhotoApp
                             item_loading_dict[s] = (fe_content as UC.UC_Loading6_Uwp);
                         }
                     }
-                    else if ((int)s.layer_type == (int)layertype.添加直接打印)
+                    else if ((int)s.layer_type == (int)layertype.Ext)
                     {
                         string ext_1 = System.StaticTool.ValStr(s.ext_1);
                         if (ext_1 == "ListHist")
@@ -316,7 +317,7 @@ namespace PhotoApp
                         }
 
                     }
-                    else if (s.layer_type == layertype.容器矩形)
+                    else if (s.layer_type == layertype.PureColor)
                     {
                         if (s.ext_1 == "Ellipse")
                         {
@@ -352,13 +353,13 @@ namespace PhotoApp
                             }
                         }
                     }
-                    else if (s.layer_type == layertype.图片 && (string.IsNullOrWhiteSpace(s.file_path) || !s.file_path.ToLower().EndsWith(".mp4")))
+                    else if (s.layer_type == layertype.Img && (string.IsNullOrWhiteSpace(s.file_path) || !s.file_path.ToLower().EndsWith(".mp4")))
                     {
                         Windows.UI.Xaml.Controls.Image img = new Windows.UI.Xaml.Controls.Image()
                         {
                             Width = Math.Max(0, s.width),
                             Height = Math.Max(0, s.height),
-                            Stretch = s.stretch,
+                            Stretch = (Stretch)s.stretch,
                         };
 
                         fe_content = img;
@@ -367,11 +368,11 @@ namespace PhotoApp
 
                         GetBgImg_Uwp(s, img);
                     }
-                    else if ((int)s.layer_type == (int)layertype.gif)
+                    else if ((int)s.layer_type == (int)layertype.Gif)
                     {
                         fe_content = new PhotoApp.UC_Uwp.UC_GifImage(s);
                     }
-                    else if (s.layer_type == layertype.视频 || (s.layer_type == layertype.图片 && !string.IsNullOrWhiteSpace(s.file_path) && s.file_path.ToLower().EndsWith(".mp4")))
+                    else if (s.layer_type == layertype.Media || (s.layer_type == layertype.Img && !string.IsNullOrWhiteSpace(s.file_path) && s.file_path.ToLower().EndsWith(".mp4")))
                     {
                         if (System.StaticTool.ValStr(s.ext_1) == "MediaPlayerElement")
                         {
@@ -419,7 +420,7 @@ namespace PhotoApp
                             fe_content = me;
                         }
                     }
-                    else if (s.layer_type == layertype.打印声音)
+                    else if (s.layer_type == layertype.Audio)
                     {
                         if (!string.IsNullOrWhiteSpace(s.file_path))
                         {
@@ -2127,10 +2128,10 @@ namespace PhotoApp
         }
 
         private static layertype[] type_no_corner_arr = new layertype[] {
-            layertype.输入文本
+            layertype.TextInput
         };
         private static layertype[] type_no_viewbox_arr = new layertype[] {
-            layertype.输入文本
+            layertype.TextInput
         };
 
         /// <summary>
@@ -2239,8 +2240,8 @@ namespace PhotoApp
         /// </summary>
         private static FrameworkElement[] SetFeWhenCreate(FrameworkElement fe, FrameworkElement fe_content, uiitem_base s)
         {
-            fe_content.VerticalAlignment = s.verticalAlignment;
-            fe_content.HorizontalAlignment = s.horizontalAlignment;
+            fe_content.VerticalAlignment = (global::Windows.UI.Xaml.VerticalAlignment)s.verticalAlignment;
+            fe_content.HorizontalAlignment = (global::Windows.UI.Xaml.HorizontalAlignment)s.horizontalAlignment;
             // The content is pinned at 0,0 inside its wrapper, and the wrapper carries the item's
             // position.
             Windows.UI.Xaml.Controls.Canvas.SetLeft(fe_content, 0);
@@ -2590,7 +2591,7 @@ namespace PhotoApp
                 var s = fe.DataContext as uiitem_base;
                 if (s == null) return;
 
-                if (s.layer_type != layertype.文本)
+                if (s.layer_type != layertype.Text)
                 {
                     // Tapping any non-text item ends a pending text-box focus and hides the touch
                     // keyboard after 200 ms.
@@ -2638,7 +2639,7 @@ namespace PhotoApp
                                     // "curr-ai-style-param-name" identifies the style. Without
                                     // one, or without cached JSON for that style id, the menu item
                                     // does nothing.
-                                    var doevinfo = StaticTool.SearchObjectsWithAttribute<do_event_info>(s).FirstOrDefault(a => a.do_event == eventtype.add_draw_image_custom_support && a.do_event_param != null && a.do_event_param.key == "curr-ai-style-param-name");
+                                    var doevinfo = StaticTool.SearchObjectsWithAttribute<do_event_info>(s).FirstOrDefault(a => a.do_event == eventtype.keyvalue_changed && a.do_event_param != null && a.do_event_param.key == "curr-ai-style-param-name");
                                     if (doevinfo != null)
                                     {
                                         string styleid = doevinfo.do_event_param.val;

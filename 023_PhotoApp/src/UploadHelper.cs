@@ -1,4 +1,3 @@
-using Lib.Interface;
 using Lib.Model;
 using Lib.Trans;
 using PhotoApp.Models;
@@ -123,7 +122,7 @@ namespace PhotoApp
                     && uploadGroup?.UploadBaseFiles != null)
                 {
                     //不用逐张补 URL，直接更新 URL 字典即可
-                    foreach (var upload in uploadGroup.UploadBaseFiles.Where(a => a.last_try_status == UploadStatus.UploadSucc && !string.IsNullOrWhiteSpace(a.result_qr)))
+                    foreach (var upload in uploadGroup.UploadBaseFiles.Where(a => a.last_try_status == UploadStatus.Successed && !string.IsNullOrWhiteSpace(a.result_qr)))
                     {
                         lock (info.qiniu_url_lst)
                         {
@@ -444,7 +443,7 @@ namespace PhotoApp
                 // settings apply.
                 if (api_param_strs.Any(a => a.Contains("compress_from_cloud_cfg")))//上传后模式与外部文件保持一致
                 {
-                    var cfg_file = Lib.Trans.LocalCfgGetter.GetCfg_FileName(glbinfo.file_localsett_filename);
+                    var cfg_file = LocalCfgGetter.GetCfg_FileName(glbinfo.file_localsett_filename);
                     var toAiFlag = api_param_strs.Any(a => a.Contains("compress_from_cloud_cfg_result"));
                     if (!toAiFlag)
                     {

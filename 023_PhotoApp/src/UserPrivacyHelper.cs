@@ -1,30 +1,13 @@
 using System.Threading;
-using System.Util.Data.Json;
 using PhotoApp.Tool;
 using System;
 using System.Net.Http;
 using System.Windows.Interop;
-using System.Web.Util;
-using System.TCP;
-using System.UDP;
-using System.Database.Helper;
-using System.Util.Helper;
-using System.Activation;
-using System.fileop;
 using System.Collections.Generic;
-using System.Util.Data.Model;
-using System.Util.Data;
-using System.CameraHelper;
 using System.Windows;
 using System.Windows.Forms;
-using System.groupopt;
 using System.Runtime.InteropServices;
-using CameraControl.Devices.Classes;
 using Microsoft.Web.WebView2.Core;
-using PhotoApp.UI.Page;
-using PhotoApp.SelfURL.Logitic;
-using PhotoApp.Web;
-using PhotoApp.UI.Element;
 
 namespace PhotoApp
 {

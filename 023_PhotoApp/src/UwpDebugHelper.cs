@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using PhotoApp.Pages;
 
 namespace PhotoApp
 {
@@ -19,7 +20,7 @@ namespace PhotoApp
         {
             if (uwpControl == null)
             {
-                MessageBox.Show(DalmeroLang.trans("UWP控件不能为空"), DalmeroLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(PepeLang.trans("UWP控件不能为空"), PepeLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -39,7 +40,7 @@ namespace PhotoApp
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("启动调试工具时出错: {0}", ex.Message), DalmeroLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("启动调试工具时出错: {0}", ex.Message), PepeLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

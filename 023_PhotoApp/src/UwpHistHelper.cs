@@ -825,11 +825,11 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                         {
                             string msg = hst_info.ErrorMsg;
                             if (string.IsNullOrWhiteSpace(msg)) msg = "未知错误";
-                            MessageBoxExt.Show(DalmeroLang.trans("本组合成发生了错误：") + msg, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, false, null, hst_page_show_in_one_page: setlock.HistPageShowInSinglePage);
+                            MessageBoxExt.Show(PepeLang.trans("本组合成发生了错误：") + msg, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, false, null, showInHistScreen: setlock.HistPageShowInSinglePage);
                         }
                         else
                         {
-                            MessageBoxExt.Show(DalmeroLang.trans("正在合成中，请耐心等待！"), "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, false, null, hst_page_show_in_one_page: setlock.HistPageShowInSinglePage);
+                            MessageBoxExt.Show(PepeLang.trans("正在合成中，请耐心等待！"), "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, false, null, showInHistScreen: setlock.HistPageShowInSinglePage);
                         }
 
                     }, 20);
@@ -907,9 +907,9 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                 // Without a window handle, the border list refresh and the background blur are
                 // both skipped.
                 if (windowHandle_Hist == IntPtr.Zero) return;
-                new Action(delegate
+                Task.Run(new Action(delegate
                 {
-                    // These delayed steps run on pool threads through BeginInvoke. UI work inside
+                    // These delayed steps run on pool threads through Task.Run. UI work inside
                     // them is sent back through begin_do_ui.
                     Thread.Sleep(200);
                     //因滑动引起的重绘导致的边框被覆盖显示的问题以下函数解决
@@ -932,14 +932,14 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                             }
                         });
                     }
-                }).BeginInvoke(null, null);
-                new Action(delegate
+                }));
+                Task.Run(new Action(delegate
                 {
                     Thread.Sleep(100);
                     //模糊化
                     if (imgbgblur != null) System.ImgHelper.CaptureScreenAndBlur2(imgbgblur, windowHandle_Hist, (int)10.RoundInt(), (int)270.RoundInt());
                     System.UI_INST.do_events(gv_itm.events_after_sltone);
-                }).BeginInvoke(null, null);
+                }));
             }
             catch (Exception ex)
             {
@@ -1087,12 +1087,12 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                 {
                     string err = hst.ErrorMsg;
                     if (string.IsNullOrWhiteSpace(err)) err = "未查询到相关错误！";
-                    // The message box is shown from a pool thread through BeginInvoke rather than
+                    // The message box is shown from a pool thread through Task.Run rather than
                     // from the menu click handler itself.
-                    new Action(delegate
+                    Task.Run(new Action(delegate
                     {
                         MessageBoxExt.Show(err);
-                    }).BeginInvoke(null, null);
+                    }));
                 }
             }
             catch (Exception ex)
@@ -1132,10 +1132,10 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                     {
                         msg = "未查询到相关进度";
                     }
-                    new Action(delegate
+                    Task.Run(new Action(delegate
                     {
                         MessageBoxExt.Show(msg, "", System.Windows.MessageBoxButton.OK, failed ? System.Windows.MessageBoxImage.Error : System.Windows.MessageBoxImage.Information, false, null, false);
-                    }).BeginInvoke(null, null);
+                    }));
                 }
             }
             catch (Exception ex)
@@ -1165,7 +1165,7 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                     //风格收费类不允许再次重试：尤其是正在生成的（避免漏接 base 或产生新任务）
                     if (ModelsServer.Step_Watch.IsPaidStyleTaskBlockedRetry(hst.GroupNo))
                     {
-                        MessageBoxExt.Show(DalmeroLang.trans("该风格为收费项目，不允许重新尝试。"));
+                        MessageBoxExt.Show(PepeLang.trans("该风格为收费项目，不允许重新尝试。"));
                         return;
                     }
                     //重新跑完

@@ -27,7 +27,7 @@ namespace PhotoApp
 
             // Texts are translated before any screen sizing, so the status messages set later
             // through trans() match the layout strings.
-            DalmeroLang.trans(gridroot, null);
+            PepeLang.trans(gridroot, null);
 
             //设置窗口和屏幕相同大小
             var screen = App.curr_scrren;
@@ -53,7 +53,7 @@ namespace PhotoApp
             {
                 AnimationHelper.apply_animation_for_ui_withoutitem(new param_info
                 {
-                    animation_type = ShaderEffectType.FadeIn,
+                    animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                     visible_after_event = true,
                     animation_dur_millsec = 1000,
                 }, tb_tip); ;
@@ -136,7 +136,7 @@ namespace PhotoApp
                         {
                             AnimationHelper.apply_animation_for_ui_withoutitem(new param_info
                             {
-                                animation_type = ShaderEffectType.FadeIn,
+                                animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                 visible_after_event = true,
                                 animation_dur_millsec = 1000,
                             }, tb_tip, null, () =>
@@ -155,7 +155,7 @@ namespace PhotoApp
                         {
                             AnimationHelper.apply_animation_for_ui_withoutitem(new param_info
                             {
-                                animation_type = ShaderEffectType.FadeIn,
+                                animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                 visible_after_event = true,
                                 animation_dur_millsec = 1000,
                             }, tb_tip, null, () =>
@@ -173,7 +173,7 @@ namespace PhotoApp
         }
 
         //登录状态更新
-        bool login_ok = false;
+        internal bool login_ok = false;
 
         /// <summary>
         /// 检查与平台的二次验证
@@ -368,7 +368,7 @@ namespace PhotoApp
                                     tb_tip.Visibility = Visibility.Visible;
                                     AnimationHelper.apply_animation_for_ui_withoutitem(new param_info
                                     {
-                                        animation_type = ShaderEffectType.FadeOut,
+                                        animation_type = ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                         visible_after_event = false,
                                         animation_dur_millsec = 500
                                     }, grid_check_wait);
@@ -426,7 +426,7 @@ namespace PhotoApp
                 tb_tip.Foreground = Brushes.Red;
                 AnimationHelper.apply_animation_for_ui_withoutitem(new param_info
                 {
-                    animation_type = ShaderEffectType.FadeIn,
+                    animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                     visible_after_event = true,
                     animation_dur_millsec = 1000,
                 }, tb_tip, null, () =>

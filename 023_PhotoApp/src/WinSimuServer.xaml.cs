@@ -1,24 +1,13 @@
-using Lib.Img;
 using Lib.Model;
 using Lib.Trans;
-using Lib.Trans.Request;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PhotoApp.Algs.Matting;
-using PhotoApp.Camera.DgCam;
-using PhotoApp.Camera.smartera;
-using PhotoApp.Cfgs;
-using PhotoApp.CmpCfg;
 using PhotoApp.Enums;
 using PhotoApp.Modules;
 using PhotoApp.Pages;
-using PhotoApp.Polaroid;
-using PhotoApp.Polaroid.UC;
-using PhotoApp.Print;
 using PhotoApp.Tool;
 using PhotoApp.UC;
 using PhotoApp.V3_X64_Uwp;
-using PhotoApp.V3_X64_Uwp.DeviceOperationShare;
 using PhotoApp.V3_X64_Uwp.ModelsServer;
 using Shazzam.Shaders;
 using System;
@@ -187,7 +176,7 @@ namespace PhotoApp
                 { Images = new List<GcResultItem>() { new GcResultItem() { Audit = 1, ImageUrl = imgUrl } }, ImgUrl = imgUrl, LstIdx = lst[1].ValInt(), EleIdx = lst[2].ValInt(), IsSimulate = true };
 
                 var eventInfo = new do_event_info();
-                eventInfo.do_event = eventtype.do_ext;
+                eventInfo.do_event = eventtype.event_ext;
                 eventInfo.event_ext_name = "aigc-server-success";
                 // The order here is result, then success flag, then context. The flag comes from
                 // the button caption, so the success and failure buttons share this handler and
@@ -204,7 +193,7 @@ namespace PhotoApp
 
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
-            MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info() { do_event = eventtype.do_ext, event_ext_name = "update_resource_from_plat" });
+            MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info() { do_event = eventtype.event_ext, event_ext_name = "update_resource_from_plat" });
         }
 
         private void Label_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -225,7 +214,7 @@ namespace PhotoApp
             string picBase64Str;
             string qrStr;
             string name = "T" + Guid.NewGuid().ToString().Replace("-", String.Empty);
-            PlatHelper.DevicePayPush(FileNameHelper.GetFmtName("{mergename}", GlobalInfoInst: GlobalInfo.Instance), GlobalInfo.curr_group_uid, DevicePayType.SltStyle, trans_no_query, name, 1900, "标准套餐1，标准套餐2", out pay_trans_no_ex, out paytransinfo, out picBase64Str, out qrStr);
+            PlatHelper.DevicePayPush(FileNameHelper.GetFmtName("{mergename}", inst: GlobalInfo.Instance), GlobalInfo.curr_group_uid, DevicePayType.SltStyle, trans_no_query, name, 1900, "标准套餐1，标准套餐2", out pay_trans_no_ex, out paytransinfo, out picBase64Str, out qrStr);
 
             MsgManager.PublishMsgToSubscriber_NoWait("pay-sltstyles-success", "");
         }
@@ -601,7 +590,7 @@ namespace PhotoApp
                     try
                     {
                         // 直接从像素数组创建 Mat（BGRA 格式）
-                        using (var mat = new OpenCvSharp.Mat(height, width, OpenCvSharp.MatType.CV_8UC4, pixels))
+                        using (var mat = OpenCvSharp.Mat.FromPixelData(height, width, OpenCvSharp.MatType.CV_8UC4, pixels))
                         {
                             // 处理流程：先缩放后模糊（比先模糊后缩放更快）
                             OpenCvSharp.Mat workingMat = mat;
@@ -683,7 +672,7 @@ namespace PhotoApp
             if (GlobalInfo.mergename_global_dict != null && GlobalInfo.mergename_global_dict.Any())
             {
                 // The failure is applied to the last context in the dictionary.
-                ModelsServer.Step_Watch.Failed__Group_Common(FileNameHelper.GetFmtName("{mergename}", GlobalInfoInst: GlobalInfo.mergename_global_dict.Values.Last()), "模拟错误");
+                ModelsServer.Step_Watch.Failed__Group_Common(FileNameHelper.GetFmtName("{mergename}", inst: GlobalInfo.mergename_global_dict.Values.Last()), "模拟错误");
             }
             else
             {
@@ -843,7 +832,7 @@ namespace PhotoApp
 
         private void Button_Click_38(object sender, RoutedEventArgs e)
         {
-            UI_INST.do_events(new do_event_info() { id = "6086c18d-8f9b-4988-985f-2a6000f26cec", do_event = eventtype.page_change, do_event_param = new param_info() { id = "c498aabd-22d3-4c11-95f7-164eec714a2c", target_uicode = "page-pay" } });
+            UI_INST.do_events(new do_event_info() { id = "6086c18d-8f9b-4988-985f-2a6000f26cec", do_event = eventtype.add_page, do_event_param = new param_info() { id = "c498aabd-22d3-4c11-95f7-164eec714a2c", target_uicode = "page-pay" } });
         }
 
         /// <summary>

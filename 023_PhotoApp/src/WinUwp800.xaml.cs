@@ -12,8 +12,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using Tool.Ani;
-using Tool.prt.uv;
 using Windows.System;
 using Windows.UI;
 using Windows.UI.Composition;
@@ -126,7 +124,7 @@ namespace PhotoApp
                     grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Visible;
                     AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info()
                     {
-                        do_event = eventtype.loaded,
+                        do_event = eventtype.do_animation,
                         do_event_param = new param_info()
                         {
                             animation_type = ShaderEffectType.BlurAnimatedTransition ,
@@ -259,10 +257,10 @@ namespace PhotoApp
                     {
                         AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info()
                         {
-                            do_event = eventtype.loaded,
+                            do_event = eventtype.do_animation,
                             do_event_param = new param_info()
                             {
-                                animation_type = ShaderEffectType.BlindsTransition ,
+                                animation_type = ShaderEffectType.Transition_Blinds_Show ,
                                 animation_dur_millsec = 500,
                                 visible_after_event = false
                             }
@@ -442,7 +440,7 @@ namespace PhotoApp
         {
             double mvx = (double)ps[1];
             double mvy = (double)ps[2];
-            foreach (var kv in UI_INST.item_printani_dict)
+            foreach (var kv in UI_INST_Uwp.item_printani_dict)
             {
                 kv.Value.do_mousemove(mvx, mvy);
             }
@@ -451,7 +449,7 @@ namespace PhotoApp
         {
             double mvx = (double)ps[1];
             double mvy = (double)ps[2];
-            foreach (var kv in UI_INST.item_printani_dict)
+            foreach (var kv in UI_INST_Uwp.item_printani_dict)
             {
                 kv.Value.do_mousedn(mvx, mvy);
 
@@ -461,7 +459,7 @@ namespace PhotoApp
         {
             double mvx = (double)ps[1];
             double mvy = (double)ps[2];
-            foreach (var kv in UI_INST.item_printani_dict)
+            foreach (var kv in UI_INST_Uwp.item_printani_dict)
             {
                 kv.Value.do_mouseup(mvx, mvy);
 

@@ -65,7 +65,7 @@ namespace PhotoApp
         {
             if (timer == null)
             {
-                do_thread_action(this, () =>
+                StaticTool.do_thread_action(this, () =>
                 {
                     // The first wake-up deadline is armed 2 s after Loaded, not at once. By then
                     // the configured interval read below has replaced the initial -1; armed
@@ -295,13 +295,13 @@ namespace PhotoApp
                 // teardown.
                 GlobalInfo.KeyListenGo = true;
 
-                begin_do_ui(this.gridContainer, () =>
+                StaticTool.begin_do_ui(this.gridContainer, () =>
                 {
                     try
                     {
                         AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info()
                         {
-                            do_event = eventtype.clickleftdown,
+                            do_event = eventtype.do_animation,
                             do_event_param = new param_info()
                             {
                                 animation_type = ShaderEffectType.localanimationbase_za_hidetophalfleft,
@@ -318,7 +318,7 @@ namespace PhotoApp
 
                 // Teardown runs 1000 ms later, after the 500 ms hide animation has finished.
                 // Clearing the content or collapsing the grid earlier would cut the animation off.
-                begin_do_ui(this.gridContainer, () =>
+                StaticTool.begin_do_ui(this.gridContainer, () =>
                 {
                     try
                     {
@@ -512,7 +512,7 @@ namespace PhotoApp
             // these handlers have no try/catch.
             double x = (double)ps[1];
             double y = (double)ps[2];
-            foreach (var ani in item_printani_dict.Values)
+            foreach (var ani in UI_INST_Uwp.item_printani_dict.Values)
             {
                 ani.do_mousemove(x, y);
             }
@@ -523,7 +523,7 @@ namespace PhotoApp
             stop_sleep();
             double x = (double)ps[1];
             double y = (double)ps[2];
-            foreach (var ani in item_printani_dict.Values)
+            foreach (var ani in UI_INST_Uwp.item_printani_dict.Values)
             {
                 ani.do_mousedn(x, y);
             }
@@ -534,7 +534,7 @@ namespace PhotoApp
             stop_sleep();
             double x = (double)ps[1];
             double y = (double)ps[2];
-            foreach (var ani in item_printani_dict.Values)
+            foreach (var ani in UI_INST_Uwp.item_printani_dict.Values)
             {
                 ani.do_mouseup(x, y);
             }
@@ -695,10 +695,10 @@ namespace PhotoApp
                         // monitor layout is applied 300 ms later. The delays let each state change
                         // settle before the next one is applied.
                         this.WindowState = WindowState.Normal;
-                        begin_do_ui(this, () =>
+                        StaticTool.begin_do_ui(this, () =>
                         {
                             this.WindowState = WindowState.Maximized;
-                            begin_do_ui(this, () =>
+                            StaticTool.begin_do_ui(this, () =>
                             {
                                 set_winloc(true);
                             }, 300);
@@ -727,7 +727,7 @@ namespace PhotoApp
                 UI_INST.curr_win_uwp_hist.Height = rect_all.Height;
                 UI_INST.curr_win_uwp_hist.SetContentSize(rect_all.Width, rect_all.Height);
                 var cfginfo = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
-                do_ui(this, () =>
+                StaticTool.do_ui(this, () =>
                 {
                     // screenhist_idx indexes AllScreens directly. An index outside the connected
                     // screens throws, which is logged and leaves the window unchanged. A missing

@@ -51,7 +51,6 @@ namespace PhotoApp
     using RadioButton = System.Windows.Controls.RadioButton;
     using TextBox = System.Windows.Controls.TextBox;
     using System.Windows.Media.Media3D;
-    using Lib.log;
     using Image_opencv = System.Drawing.Image;
 
 
@@ -59,17 +58,13 @@ namespace PhotoApp
     using System.Text.Json.Nodes;
 
     using LObject = System.Collections.Generic.List<System.Object>;
-    using LArr = LAttr<System.Object>;
 
     using System.Diagnostics.CodeAnalysis;
-    using UModel.view.VPTmpl;
 
 
 
     using Microsoft.Win32;
-    using Lib.trans;
 
-    using AttrDict = LAttDict<object>;
 
     using Newtonsoft.Json.Serialization;
     using WPath = System.IO.Path;
@@ -78,7 +73,6 @@ namespace PhotoApp
 
     using System.Windows.Markup;
     using System.Windows.Media.TextFormatting;
-    using System.Web.UI;
     using System.Reflection.Emit;
 
     public partial class MainWindow : Window, INotifyPropertyChanged

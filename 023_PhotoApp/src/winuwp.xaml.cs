@@ -100,7 +100,7 @@ namespace PhotoApp {
                 try {
                     grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Visible;
                     AnimationHelper_Uwp.apply_animation_for_ui(
-                        new do_event_info() { do_event = eventtype.invoke_process, do_event_param = new param_info() { animation_type = ShaderEffectType.ui_open_scaleversion_keepposition, animation_dur_millsec = 500, visible_after_event = true } },
+                        new do_event_info() { do_event = eventtype.do_animation, do_event_param = new param_info() { animation_type = ShaderEffectType.ui_open_scaleversion_keepposition, animation_dur_millsec = 500, visible_after_event = true } },
                         grid_pop_common,
                         null
                         );
@@ -265,7 +265,7 @@ namespace PhotoApp {
                 CornerRadius = new Windows.UI.Xaml.CornerRadius(8),
                 BorderThickness = new Windows.UI.Xaml.Thickness(2),
                 Child = new TextBlock {
-                    Text = DalmeroLang.trans("编辑模式"),
+                    Text = PepeLang.trans("编辑模式"),
                     HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Center,
                     VerticalAlignment = Windows.UI.Xaml.VerticalAlignment.Center,
                     FontSize = 20,
@@ -282,7 +282,7 @@ namespace PhotoApp {
                 CornerRadius = new Windows.UI.Xaml.CornerRadius(8),
                 BorderThickness = new Windows.UI.Xaml.Thickness(2),
                 Child = new TextBlock {
-                    Text = DalmeroLang.trans("运行模式"),
+                    Text = PepeLang.trans("运行模式"),
                     HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Center,
                     VerticalAlignment = Windows.UI.Xaml.VerticalAlignment.Center,
                     FontSize = 20,
@@ -299,7 +299,7 @@ namespace PhotoApp {
                 CornerRadius = new Windows.UI.Xaml.CornerRadius(8),
                 BorderThickness = new Windows.UI.Xaml.Thickness(2),
                 Child = tb_design_change_count = new TextBlock {
-                    Text = DalmeroLang.trans("保存并退出（新改 0 个）"),
+                    Text = PepeLang.trans("保存并退出（新改 0 个）"),
                     HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Center,
                     VerticalAlignment = Windows.UI.Xaml.VerticalAlignment.Center,
                     FontSize = 20,
@@ -316,7 +316,7 @@ namespace PhotoApp {
                 CornerRadius = new Windows.UI.Xaml.CornerRadius(8),
                 BorderThickness = new Windows.UI.Xaml.Thickness(2),
                 Child = new TextBlock {
-                    Text = DalmeroLang.trans("退出，不保存"),
+                    Text = PepeLang.trans("退出，不保存"),
                     HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Center,
                     VerticalAlignment = Windows.UI.Xaml.VerticalAlignment.Center,
                     FontSize = 20,
@@ -469,10 +469,10 @@ namespace PhotoApp {
             var saveResult = UISetFast.design_item_savechange();
             if (!saveResult) {
                 // 保存失败，提示用户
-                MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, DalmeroLang.trans("保存设计失败！") });
+                MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, PepeLang.trans("保存设计失败！") });
                 return;
             }
-            if (System.Windows.MessageBox.Show(DalmeroLang.trans("所有操作已保存。是否确认退出客户端？"), DalmeroLang.trans("退出提醒"), System.Windows.MessageBoxButton.YesNo) != System.Windows.MessageBoxResult.Yes) {
+            if (System.Windows.MessageBox.Show(PepeLang.trans("所有操作已保存。是否确认退出客户端？"), PepeLang.trans("退出提醒"), System.Windows.MessageBoxButton.YesNo) != System.Windows.MessageBoxResult.Yes) {
                 return;
             }
             // 退出应用程序
@@ -483,7 +483,7 @@ namespace PhotoApp {
         /// Shuts the application down after a Yes, without calling design_item_savechange.
         /// </summary>
         private void BtnExitWithoutSave_PointerPressed(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e) {
-            if (System.Windows.MessageBox.Show(DalmeroLang.trans("确定要退出而不保存当前更改吗？"), DalmeroLang.trans("退出提醒"), System.Windows.MessageBoxButton.YesNo) != System.Windows.MessageBoxResult.Yes) {
+            if (System.Windows.MessageBox.Show(PepeLang.trans("确定要退出而不保存当前更改吗？"), PepeLang.trans("退出提醒"), System.Windows.MessageBoxButton.YesNo) != System.Windows.MessageBoxResult.Yes) {
                 return;
             }
             // 直接退出，不保存更改
@@ -508,7 +508,7 @@ namespace PhotoApp {
             }
             // The label exists only after add_designmode_ele has run.
             if (tb_design_change_count != null) {
-                tb_design_change_count.Text = DalmeroLang.trans_fmt("保存并退出（新改 {0} 个）", changeCount);
+                tb_design_change_count.Text = PepeLang.trans_fmt("保存并退出（新改 {0} 个）", changeCount);
             }
         }
 
@@ -614,7 +614,7 @@ namespace PhotoApp {
                 gridContainer.begin_do_ui(() => {
                     try {
                         AnimationHelper_Uwp.apply_animation_for_ui(
-                            new do_event_info() { do_event = eventtype.invoke_process, do_event_param = new param_info() { animation_type = ShaderEffectType.ui_close_scaleversion_keepposition, animation_dur_millsec = 500, visible_after_event = false } },
+                            new do_event_info() { do_event = eventtype.do_animation, do_event_param = new param_info() { animation_type = ShaderEffectType.ui_close_scaleversion_keepposition, animation_dur_millsec = 500, visible_after_event = false } },
                         grid_pop_common,
                         null);
                     } catch (Exception ex) {
@@ -801,21 +801,21 @@ namespace PhotoApp {
         void OnMouseMove(object[] ps) {
             double X = (double)ps[1];
             double Y = (double)ps[2];
-            foreach (var kv in UI_INST.item_printani_dict.Values) {// 演示过程图片移动
+            foreach (var kv in UI_INST_Uwp.item_printani_dict.Values) {// 演示过程图片移动
                 kv.do_mousemove(X, Y);
             }
         }
         void OnMouseDn(object[] ps) {
             double X = (double)ps[1];
             double Y = (double)ps[2];
-            foreach (var kv in UI_INST.item_printani_dict.Values) {// 演示过程图片移动
+            foreach (var kv in UI_INST_Uwp.item_printani_dict.Values) {// 演示过程图片移动
                 kv.do_mousedn(X, Y);
             }
         }
         void OnMouseUp(object[] ps) {
             double X = (double)ps[1];
             double Y = (double)ps[2];
-            foreach (var kv in UI_INST.item_printani_dict.Values) {// 演示过程图片移动
+            foreach (var kv in UI_INST_Uwp.item_printani_dict.Values) {// 演示过程图片移动
                 kv.do_mouseup(X, Y);
             }
         }

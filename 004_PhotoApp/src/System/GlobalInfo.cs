@@ -5,12 +5,73 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using PhotoApp;
+using PhotoApp.Enums;
+using PhotoApp.Models;
+using PhotoApp.PhoHistClient;
 using Size = System.Drawing.Size;
 
 namespace System
 {
     public static class GlobalInfo
     {
+        // ---- Members PhotoApp (023) uses that this older copy lacked ----
+
+        /// <summary>Per-merge session state, keyed by merge name (the AI and upload tasks of one group).</summary>
+        public static Dictionary<string, GlobalInfoInst> mergename_global_dict = new Dictionary<string, GlobalInfoInst>();
+
+        /// <summary>
+        /// The session state stored for a merge name; the shared Instance when none is stored, as
+        /// FileNameHelper.GetFmtName does.
+        /// </summary>
+        public static GlobalInfoInst GetGlobalInfoByMergeName(string mergename)
+        {
+            if (!string.IsNullOrWhiteSpace(mergename) && mergename_global_dict.TryGetValue(mergename, out GlobalInfoInst inst) && inst != null)
+                return inst;
+            return Instance;
+        }
+
+        /// <summary>The stored session state whose group uid (the AI task uid) is uid, or null.</summary>
+        public static GlobalInfoInst GetGlobalInfoBy_curr_group_uid(string uid)
+        {
+            if (string.IsNullOrWhiteSpace(uid)) return null;
+            if (Instance != null && Instance.curr_group_uid == uid) return Instance;
+            return mergename_global_dict.Values.FirstOrDefault(a => a != null && a.curr_group_uid == uid);
+        }
+
+        /// <summary>Screen scope (space name) of the page the current shot was taken on.</summary>
+        public static string CurrShotScreenScope = "";
+
+        /// <summary>Shared-memory channels to the face service and to the photo.hist program.</summary>
+        public static Face_ShareMemHelper_Server ShareMemHelperFace_Server = null;
+        public static Hist_ShareMemHelper_Client ShareMemHelperPhoHist_Client = null;
+        public static Hist_ShareMemHelper_Server ShareMemHelperPhoHist_Server = null;
+
+        /// <summary>The user's own design of the solution being edited (design mode).</summary>
+        public static Lib.Model.USoluInfo UserDesignSolu = null;
+        public static bool design_mode_enable = false;
+
+        /// <summary>Pages hosted in their own view: the view by page name, its owner window, and what runs once it is shown.</summary>
+        public static Dictionary<string, System.Windows.Controls.ContentControl> WinViewLocationDict = new Dictionary<string, System.Windows.Controls.ContentControl>();
+        public static Dictionary<string, System.Windows.Window> WinViewOwner = new Dictionary<string, System.Windows.Window>();
+        public static Dictionary<string, EventHandler> WinViewAfterShow = new Dictionary<string, EventHandler>();
+
+        /// <summary>Cameras found by the DSLR/Canon back ends, and the names of the USB cameras.</summary>
+        public static List<CameraControl.Devices.ICameraDevice> curr_camera_lst_dig = new List<CameraControl.Devices.ICameraDevice>();
+        public static List<string> curr_camera_lst_usb = new List<string>();
+
+        /// <summary>Pen thickness chosen for drawing.</summary>
+        public static int curr_drawing_penthick = 5;
+
+        /// <summary>Focus animation on the pages (switched from the hotkey settings).</summary>
+        public static bool enbale_focus_animation = true;
+
+        /// <summary>The multi-photo item being shot (its mul_pho_count sizes the small-photo cut areas).</summary>
+        public static uiitem_base currItem = null;
+
+        /// <summary>Platform account data: VIP days left and product code.</summary>
+        public static int plat_vip_day = 0;
+        public static string product_code = "";
+
         public static Dictionary<pho_type, List<string>> HistSltBorder = new Dictionary<pho_type, List<string>>();
 
         public static Dictionary<string, GlobalInfoInst> aigc_uid_global_dict = new Dictionary<string, GlobalInfoInst>();
@@ -134,7 +195,7 @@ namespace System
                         // threads can both load the file, and the last one to finish wins. The
                         // cache file holds key and value on alternating lines, and a later pair
                         // for the same key overwrites an earlier one.
-                        _cache_rstqr_infile = get_key_value_data(AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\merge\\merge-qr", "", null));
+                        _cache_rstqr_infile = get_key_value_data(AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\merge\\merge-qr", ""));
                     }
                 }
                 return _cache_rstqr_infile;
@@ -150,7 +211,7 @@ namespace System
                 {
                     lock (cache_upldsp_infile_locker)
                     {
-                        _cache_upldsp_infile = get_key_value_data(AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\upld-sp\\upld-sp", "", null));
+                        _cache_upldsp_infile = get_key_value_data(AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\upld-sp\\upld-sp", ""));
                     }
                 }
                 return _cache_upldsp_infile;
@@ -234,7 +295,7 @@ namespace System
         public static void cache_key_value_data_mergeqr(params string[] keyvalues)
         {
             if (keyvalues == null || keyvalues.Length == 0) return;
-            var cachefile = AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\merge\\merge-qr", "", null);
+            var cachefile = AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\merge\\merge-qr", "");
             FileNameHelper.CheckDir(cachefile);
             if (!File.Exists(cachefile))
             {
@@ -257,7 +318,7 @@ namespace System
         public static void cache_key_value_data_upldsp(string key, string value)
         {
             if (string.IsNullOrWhiteSpace(key)) return;
-            var cachefile = AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\upld-sp\\upld-sp", "", null);
+            var cachefile = AppDomain.CurrentDomain.BaseDirectory + FileNameHelper.GetFmtName("{cache-dir-name}\\upld-sp\\upld-sp", "");
             FileNameHelper.CheckDir(cachefile);
             if (!File.Exists(cachefile))
             {
@@ -306,7 +367,7 @@ namespace System
             }
             else if (Instance.pho_group_set_filename.enable_groupname_dt_enable)
             {
-                Instance.pho_group_set_filename.curr_pho_group_no = FileNameHelper.GetFmtName(Instance.pho_group_set_filename.curr_pho_group_dt_fmt.ValStr(), "", null);
+                Instance.pho_group_set_filename.curr_pho_group_no = FileNameHelper.GetFmtName(Instance.pho_group_set_filename.curr_pho_group_dt_fmt.ValStr(), "");
             }
             Loger.info("创建新组：" + Instance.pho_group_set_filename.curr_pho_group_no);
         }

@@ -124,7 +124,7 @@ namespace System
 
 
 
-        public Camera_Type Curr_Camera_Type = Camera_Type.UsbCamera;
+        public Camera_Type Curr_Camera_Type = Camera_Type.USB;
 
         /// <summary>
         /// No initializer, so this starts at the enum's zero value.
@@ -663,7 +663,7 @@ namespace System
         /// Public backing field; writing it directly skips the key_val_dict update done by the
         /// curr_photype setter.
         /// </summary>
-        public pho_type _curr_photype = pho_type.xiaojing;
+        public pho_type _curr_photype = pho_type.AIZP;
 
 
         [JsonIgnore]

@@ -108,12 +108,36 @@ namespace System
             info_common("log", logcat, str, false);
         }
         /// <summary>
+        /// The log of one API task group (the category names the group and the call), one file per
+        /// category as info_detail_group writes.
+        /// </summary>
+        public static void info_detail_group_api(string logcat, object str)
+        {
+            info_common("log", logcat, str, false);
+        }
+        public static void warn(object str)
+        {
+            info("warn", str);
+        }
+        public static void debug(object str)
+        {
+            info("debug", str);
+        }
+        public static void debug(string format, params object[] args)
+        {
+            info("debug", string.Format(format, args));
+        }
+        /// <summary>
+        /// Switched off and on from the simulation panel; while off, nothing is written.
+        /// </summary>
+        public static bool enable = true;
+        /// <summary>
         /// With enable_time_tail on, a category gets one file per day, e.g. "ev-20240105.txt"; off
         /// gives a single "logcat.txt".
         /// </summary>
         private static void info_common(string dirname, string logcat, object str, bool enable_time_tail = true)
         {
-            if (!log_info)
+            if (!log_info || !enable)
             {
                 return;
             }
@@ -177,6 +201,6 @@ namespace System
 
         }
         private static DateTime dtlast = DateTime.MinValue;
-        public static string[] lns_all = new String[0];
+        public static List<string> lns_all = new List<string>();
     }
 }

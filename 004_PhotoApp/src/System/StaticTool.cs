@@ -1399,7 +1399,7 @@ namespace System
 
         public static bool do_update_imgsource_nocache(this uiitem_base ui, out string msg)
         {
-            var _filename = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(UI_INST.GetBgImgPath(ui, null), "", null));
+            var _filename = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(UI_INST.GetBgImgPath(ui, null), ""));
             // Removing the cached bitmap makes the next load read the file again, so changes on
             // disk show up.
             UI_INST.bitmap_img_dict_cache.Remove(_filename);
@@ -1833,12 +1833,12 @@ namespace System
         /// </summary>
         private static List<comppare_type> compare_type_arr = new List<comppare_type>()
         {
-            comppare_type.등,
-            comppare_type.같기지않음,
-            comppare_type.큼,
-            comppare_type.크거나같음,
-            comppare_type.작음,
-            comppare_type.작거나같음
+            comppare_type.Same,
+            comppare_type.SameNot,
+            comppare_type.Larger,
+            comppare_type.LargerSame,
+            comppare_type.Smaller,
+            comppare_type.SmallerSame
         };
 
         /// <summary>

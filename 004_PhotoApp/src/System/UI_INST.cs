@@ -11,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Data;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Windows.Shapes;
 using System.Reflection;
 using PhotoApp;
@@ -22,8 +23,30 @@ using System.Windows.Interop;
 
 namespace System
 {
-    public static class UI_INST
+    public static partial class UI_INST
     {
+        // ---- Members PhotoApp (023) uses that this older copy lacked ----
+
+        /// <summary>Layout items by type group ("animation_grp", "sound_grp", ...).</summary>
+        public static Dictionary<string, List<uiitem_base>> types = new Dictionary<string, List<uiitem_base>>();
+
+        /// <summary>The second-screen (800x480) window, its UWP twin, and the history window of photo.hist.</summary>
+        public static MainWindow800 win_screen2 = null;
+        public static WinUwp800 curr_win_uwp_800 = null;
+        public static WinUwpHist curr_win_uwp_hist = null;
+
+        /// <summary>The WPF control of the page shown in its own view (GlobalInfo.WinViewLocationDict).</summary>
+        public static UserControl wpfUserControl = null;
+
+        /// <summary>Running GIF players by item id.</summary>
+        public static Dictionary<string, GifToXamlAnimation.GifMagicHelper_Cache_Uwp> itemid_gifmagic_dict = new Dictionary<string, GifToXamlAnimation.GifMagicHelper_Cache_Uwp>();
+
+        /// <summary>Print-step items whose free-point path is off after a payment succeeded.</summary>
+        public static List<string> PaySuccess_FreePoint_Disabled = new List<string>();
+
+        /// <summary>Per group code, the ids of the items clicked while their condition was satisfied.</summary>
+        public static Dictionary<string, List<string>> group_code_clicked_itemid_when_conditionsatisfied_dict = new Dictionary<string, List<string>>();
+
 
 
 
@@ -97,8 +120,8 @@ namespace System
 
 
 
-        static layertype[] type_no_corner_arr = new layertype[] { layertype.textinput };
-        static layertype[] type_no_viewbox_arr = new layertype[] { layertype.textinput };
+        static layertype[] type_no_corner_arr = new layertype[] { layertype.TextInput };
+        static layertype[] type_no_viewbox_arr = new layertype[] { layertype.TextInput };
 
 
 
@@ -226,10 +249,10 @@ namespace System
                     StaticTool.Try_Delete(cache_gif_dir);
                     var gifpath = System.IO.Path.Combine(cache_gif_dir, Guid.NewGuid().ToString() + ".png");
                     ImgHelper.get_gif_frame0(s.file_path, gifpath);
-                    s.layer_type = layertype.img;
+                    s.layer_type = layertype.Img;
                     s.file_path = gifpath;
                 }
-                if (s.layer_type == layertype.bg)
+                if (s.layer_type == layertype.BG_Container)
                 {
                     if (!s.re_sum_size)
                     {
@@ -247,11 +270,11 @@ namespace System
                         fe_content = new UC_BG_ViewBox(s);
                     }
                 }
-                else if (s.layer_type == layertype.textcount)
+                else if (s.layer_type == layertype.PrintCountValue)
                 {
                     fe_content = new UC_PrintCountValue(s);
                 }
-                else if (s.layer_type == layertype.text)
+                else if (s.layer_type == layertype.Text)
                 {
                     if (s.ext_3 == nameof(UC_Text_Split))
                     {
@@ -267,27 +290,27 @@ namespace System
                         fe_content = new UC_Text(s);
                     }
                 }
-                else if (s.layer_type == layertype.textinput)//输入框TextInput
+                else if (s.layer_type == layertype.TextInput)//输入框TextInput
                 {
                     fe_content = new UC_TextInput(s);
                 }
-                else if (s.layer_type == layertype.textselect)//选择框TextSelect
+                else if (s.layer_type == layertype.TextSelect)//选择框TextSelect
                 {
                     fe_content = new UC_TextSelect(s);
                 }
-                else if (s.layer_type == layertype.countdowntitle)
+                else if (s.layer_type == layertype.PageCountDown)
                 {
                     fe_content = new UC_PageCountDown(s);
                 }
-                else if (s.layer_type == layertype.countdowntime)
+                else if (s.layer_type == layertype.PageCountDownNum)
                 {
                     fe_content = new UC_PageCountDownNum(s);
                 }
-                else if (s.layer_type == layertype.countdownpath)
+                else if (s.layer_type == layertype.PageCountDownPath)
                 {
                     fe_content = new UC_PageCountDownPath(s);
                 }
-                else if (s.layer_type == layertype.userdefined)
+                else if (s.layer_type == layertype.Ext)
                 {
                     if (s.ext_1 == nameof(UC_BG_List))
                     {
@@ -299,7 +322,7 @@ namespace System
                     }
 
                 }
-                else if (s.layer_type == layertype.wpfpath)
+                else if (s.layer_type == layertype.Path)
                 {
                     System.Windows.Shapes.Path path = new System.Windows.Shapes.Path(); //XAML PathGeometry in Bindable TextBlock
                     if (!StaticTool.isempty(s.text))
@@ -321,7 +344,7 @@ namespace System
                     fe_content = path;
                     fe_content.Height = s.height;
                 }
-                else if (s.layer_type == layertype.border)
+                else if (s.layer_type == layertype.PureColor)
                 {
                     // InnerShadow is replaced by the else branch below, because the next test is
                     // not an else-if; for any non-Ellipse value a Border always wins.
@@ -364,7 +387,7 @@ namespace System
                         }
                     }
                 }
-                else if (s.layer_type == layertype.img)
+                else if (s.layer_type == layertype.Img)
                 {
                     // An img layer whose path ends in .mp4 is left without content here and is
                     // built by the video branch below.
@@ -380,7 +403,7 @@ namespace System
                                 Background = new ImageBrush
                                 {
                                     ImageSource = bgimg,
-                                    Stretch = Stretch.UniformToFill,
+                                    Stretch = System.Windows.Media.Stretch.UniformToFill,
                                 },
                             };
                             img_item_dict[fe_content] = s;
@@ -391,7 +414,7 @@ namespace System
                             {
                                 Width = Math.Max(0, s.width),
                                 Height = Math.Max(0, s.height),
-                                Stretch = s.stretch,
+                                Stretch = (System.Windows.Media.Stretch)s.stretch,
                                 Source = bgimg
                             };
                             img_item_dict[fe_content] = s;
@@ -406,15 +429,15 @@ namespace System
                     {
                         Width = Math.Max(0, s.width),
                         Height = Math.Max(0, s.height),
-                        Stretch = s.stretch,
+                        Stretch = (System.Windows.Media.Stretch)s.stretch,
                     };
                     img_item_dict[fe_content] = s;
                 }
-                else if (s.layer_type == layertype.video || (s.layer_type == layertype.img && !StaticTool.isempty(s.file_path) && s.file_path.ToLower().EndsWith(".mp4")))//视频
+                else if (s.layer_type == layertype.Media || (s.layer_type == layertype.Img && !StaticTool.isempty(s.file_path) && s.file_path.ToLower().EndsWith(".mp4")))//视频
                 {
                     MediaElement media = new MediaElement()
                     {
-                        Stretch = s.stretch,
+                        Stretch = (System.Windows.Media.Stretch)s.stretch,
                         Source = new Uri(s.file_path, UriKind.RelativeOrAbsolute),
                     };
 
@@ -435,7 +458,7 @@ namespace System
                     media.SpeedRatio = s.media_speed_radio;
                     fe_content = media;
                 }
-                else if (s.layer_type == layertype.voice)//音频
+                else if (s.layer_type == layertype.Audio)//音频
                 {
                     // .wav files are preloaded into a SoundPlayer held in audios_uiitem and
                     // produce no visual element, so the method returns null. Only one player is
@@ -563,8 +586,8 @@ namespace System
                 fe_content = new UC_CutArea(fe_content, s, Get_Cut_Rect(s));
             }
 
-            fe_content.VerticalAlignment = s.verticalAlignment;
-            fe_content.HorizontalAlignment = s.horizontalAlignment;
+            fe_content.VerticalAlignment = (System.Windows.VerticalAlignment)s.verticalAlignment;
+            fe_content.HorizontalAlignment = (System.Windows.HorizontalAlignment)s.horizontalAlignment;
             Canvas.SetLeft(fe_content, 0);
             Canvas.SetTop(fe_content, 0);
             // A corner/viewbox wrapper is needed whenever the item can be moved, scaled or
@@ -632,6 +655,7 @@ namespace System
             uielement_uiitem_uicode_fe_set(param_s.uicode, fe);
             uielement_uiitem_id_item[param_s.id] = param_s;
             uielement_uiitem_id_fe[param_s.id] = fe;
+            param_s.ElementUI = fe;
 
 
             {
@@ -743,7 +767,7 @@ namespace System
                 if (rei != null)
                 {
                     left = rei.left + s.relative_info_left.rela_val;
-                    if (s.relative_info_left.rela_type == relative_type.rela_type_ref_right)
+                    if (s.relative_info_left.rela_type == relative_type.right)
                     {
                         left = rei.left + rei.width + s.relative_info_left.rela_val;
                     }
@@ -756,7 +780,7 @@ namespace System
                 if (rei != null)
                 {
                     rigth = rei.left + rei.width + s.relative_info_right.rela_val;
-                    if (s.relative_info_right.rela_type == relative_type.rela_type_ref_left)
+                    if (s.relative_info_right.rela_type == relative_type.left)
                     {
                         rigth = rei.left + s.relative_info_right.rela_val;
                     }
@@ -770,15 +794,15 @@ namespace System
                 if (rei != null)
                 {
                     var val = 0d;
-                    if (s.relative_info_centerH.rela_type == relative_type.rela_type_ref_left)
+                    if (s.relative_info_centerH.rela_type == relative_type.left)
                     {
                         val = rei.left + s.relative_info_centerH.rela_val;
                     }
-                    if (s.relative_info_centerH.rela_type == relative_type.rela_type_ref_right)
+                    if (s.relative_info_centerH.rela_type == relative_type.right)
                     {
                         val = rei.left + rei.width + s.relative_info_centerH.rela_val;
                     }
-                    if (s.relative_info_centerH.rela_type == relative_type.rela_type_ref_center)
+                    if (s.relative_info_centerH.rela_type == relative_type.centerH)
                     {
                         val = rei.left + rei.width / 2 + s.relative_info_centerH.rela_val;
                     }
@@ -792,15 +816,15 @@ namespace System
                 if (rei != null)
                 {
                     var val = 0d;
-                    if (s.relative_info_centerV.rela_type == relative_type.rela_type_ref_top)
+                    if (s.relative_info_centerV.rela_type == relative_type.top)
                     {
                         val = rei.top + s.relative_info_centerV.rela_val;
                     }
-                    if (s.relative_info_centerV.rela_type == relative_type.rela_type_ref_bottom)
+                    if (s.relative_info_centerV.rela_type == relative_type.bottom)
                     {
                         val = rei.top + rei.height + s.relative_info_centerV.rela_val;
                     }
-                    if (s.relative_info_centerV.rela_type == relative_type.rela_type_ref_centerV)
+                    if (s.relative_info_centerV.rela_type == relative_type.centerV)
                     {
                         val = rei.top + rei.height / 2 + s.relative_info_centerV.rela_val;
                     }
@@ -814,7 +838,7 @@ namespace System
                 if (rei != null)
                 {
                     var res = rei.top + s.relative_info_top.rela_val;
-                    if (s.relative_info_top.rela_type == relative_type.rela_type_ref_bottom)
+                    if (s.relative_info_top.rela_type == relative_type.bottom)
                     {
                         res = rei.top + rei.height + s.relative_info_top.rela_val;
                     }
@@ -830,7 +854,7 @@ namespace System
                 if (rei != null)
                 {
                     var res = rei.top + rei.height + s.relative_info_bottom.rela_val;
-                    if (s.relative_info_bottom.rela_type == relative_type.rela_type_ref_top)
+                    if (s.relative_info_bottom.rela_type == relative_type.top)
                     {
                         res = rei.top + s.relative_info_bottom.rela_val;
                     }
@@ -843,7 +867,7 @@ namespace System
                 if (rei != null)
                 {
                     s.width = rei.width + s.relative_info_width.rela_val;
-                    if (s.relative_info_width.rela_type == relative_type.rela_type_ref_height)
+                    if (s.relative_info_width.rela_type == relative_type.height)
                     {
                         s.width = rei.height + s.relative_info_width.rela_val;
                     }
@@ -856,7 +880,7 @@ namespace System
                 if (rei != null)
                 {
                     s.height = rei.height + s.relative_info_height.rela_val;
-                    if (s.relative_info_height.rela_type == relative_type.rela_type_ref_width)
+                    if (s.relative_info_height.rela_type == relative_type.width)
                     {
                         s.height = rei.width + s.relative_info_height.rela_val;
                     }
@@ -922,19 +946,19 @@ namespace System
 
                 System.Drawing.Rectangle cutrt = new System.Drawing.Rectangle();
                 System.Drawing.Rectangle rest = new System.Drawing.Rectangle();
-                if (s.cut_area_type == cut_area_type.custom)
+                if (s.cut_area_type == cut_area_type.fix)
                 {
                     cutrt = new System.Drawing.Rectangle(StaticTool.RoundInt(s.cut_area_rt.X), StaticTool.RoundInt(s.cut_area_rt.Y), StaticTool.RoundInt(s.cut_area_rt.Width), StaticTool.RoundInt(s.cut_area_rt.Height));
                     rest = GetScaledRectangle(currrt, cutrt);
                 }
-                else if (s.cut_area_type == cut_area_type.camera_live)
+                else if (s.cut_area_type == cut_area_type.sys_pho_live)
                 {
                     cutrt = new System.Drawing.Rectangle(StaticTool.RoundInt(GlobalInfo.curr_localcfg.Camera_Live_Cut_Left), StaticTool.RoundInt(GlobalInfo.curr_localcfg.Camera_Live_Cut_Top), StaticTool.RoundInt(GlobalInfo.curr_localcfg.Camera_Live_Cut_Width), StaticTool.RoundInt(GlobalInfo.curr_localcfg.Camera_Live_Cut_Height));
                     rest = GetScaledRectangle(currrt, cutrt);
 
 
                 }
-                else if (s.cut_area_type.ToString().StartsWith(cut_area_type.camera_pho.ToString()))
+                else if (s.cut_area_type.ToString().StartsWith(cut_area_type.sys_pho_one.ToString()))
                 {
                     // Only the photo aspect ratio matters to GetScaledRectangle, so the configured
                     // photo cut size is multiplied by 100000 to act as a ratio source. This
@@ -976,7 +1000,7 @@ namespace System
 
             // Only img layers with fit_to_img_scl set are resized to the aspect of their image
             // file; the image is opened once just to read its size.
-            if (s.layer_type != layertype.img) return;
+            if (s.layer_type != layertype.Img) return;
             if (!s.fit_to_img_scl) return;
 
             var bgpath = s.GetBgImgPath();
@@ -1114,14 +1138,14 @@ namespace System
                 {
                     rest = new Rect(0, 0, s.width, s.height);
                 }
-                else if (s.cut_area_type == cut_area_type.custom)
+                else if (s.cut_area_type == cut_area_type.fix)
                 {
                     rest = new Rect(StaticTool.RoundInt(s.cut_area_rt.X), StaticTool.RoundInt(s.cut_area_rt.Y), StaticTool.RoundInt(s.cut_area_rt.Width), StaticTool.RoundInt(s.cut_area_rt.Height));
                 }
-                else if (s.cut_area_type == cut_area_type.camera_pho
-                    || s.cut_area_type == cut_area_type.camera_pho_before
-                    || s.cut_area_type == cut_area_type.camera_pho_after
-                    || s.cut_area_type == cut_area_type.camera_pho_multi
+                else if (s.cut_area_type == cut_area_type.sys_pho_one
+                    || s.cut_area_type == cut_area_type.sys_pho_one_small
+                    || s.cut_area_type == cut_area_type.sys_pho_one_p
+                    || s.cut_area_type == cut_area_type.sys_pho_one_p_small
                     )
                 {
                     // The photo size is passed through the rotate/flip mapping before use, so a
@@ -1135,7 +1159,7 @@ namespace System
                         var indexy = 0;
                         var tmpcountx = 1;
                         var tmpcounty = 1;
-                        if (s.cut_area_type == cut_area_type.camera_pho_multi)
+                        if (s.cut_area_type == cut_area_type.sys_pho_one_p_small)
                         {
                             // A unit count of 0 or less falls back to the current item's
                             // mul_pho_count. The cut then spans that many photo-sized cells,
@@ -1152,7 +1176,7 @@ namespace System
                         rest.Intersect(new Rect(0, 0, s.width, s.height));
                     }
                 }
-                else if (s.cut_area_type == cut_area_type.camera_live)
+                else if (s.cut_area_type == cut_area_type.sys_pho_live)
                 {
                     var livesize = GlobalInfo.curr_localcfg.Camera_Live_Size_Init.RotateFlipSizeLive();
                     if (livesize.Width > 0)
@@ -1289,30 +1313,30 @@ namespace System
             }
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
             var rest = s_filepath;
-            if (bgtype != bg_img_file_type.filepath)
+            if (bgtype != bg_img_file_type.file_path_normal)
             {
-                if (bgtype == bg_img_file_type.curr_ele_img_dict)
+                if (bgtype == bg_img_file_type.file_key_from_eleimg)
                 {
                     if (GlobalInfo.CurrEleImgDict.ContainsKey(s_bg_img_file_key))
                     {
                         rest = GlobalInfo.CurrEleImgDict[s_bg_img_file_key];
                     }
                 }
-                else if (bgtype == bg_img_file_type.sys_key_val_dict)
+                else if (bgtype == bg_img_file_type.file_from_keyval_dict)
                 {
                     if (GlobalInfo.key_val_dict.ContainsKey(s_bg_img_file_key))
                     {
                         rest = GlobalInfo.key_val_dict[s_bg_img_file_key];
                     }
                 }
-                else if (bgtype == bg_img_file_type.takepho_large_by_pageidx)
+                else if (bgtype == bg_img_file_type.file_from_pho_large)
                 {
                     if (GlobalInfo.CurrPhoGroupDict_Large.ContainsKey(s_takepho_idx))
                     {
                         rest = GlobalInfo.CurrPhoGroupDict_Large[s_takepho_idx];
                     }
                 }
-                else if (bgtype == bg_img_file_type.file_last_merge)
+                else if (bgtype == bg_img_file_type.file_merge_rst)
                 {
                     rest = GlobalInfo.curr_pho_merge_file;
                     if (string.IsNullOrWhiteSpace(rest))
@@ -1320,15 +1344,15 @@ namespace System
                         rest = GlobalInfo.pho_group_set_filename.file_fullname_merge_fmt;
                     }
                 }
-                else if (bgtype == bg_img_file_type.file_last_merge_qr)
+                else if (bgtype == bg_img_file_type.file_qr)
                 {
                     rest = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(@"{cache-dir-name}\merge\{mergename}-QR.PNG", "", ginfo)); //file_fullname_merge_qr
                 }
-                else if (bgtype == bg_img_file_type.file_last_print)
+                else if (bgtype == bg_img_file_type.file_pho_done)
                 {
                     rest = GlobalInfo.Curr_ImgPath_PhoHistOne;
                 }
-                else if (bgtype == bg_img_file_type.file_last_qr)
+                else if (bgtype == bg_img_file_type.file_qr)
                 {
 
 
@@ -1346,7 +1370,7 @@ namespace System
                 {
                     rest = GlobalInfo.capture_pho_last_small;
                 }
-                else if (bgtype == bg_img_file_type.takepho_large_by_pageidx_param)
+                else if (bgtype == bg_img_file_type.file_from_pho_large)
                 {
                     var phoidx = s_takepho_idx;
                     if (GlobalInfo.CurrPhoGroupDict_Large.ContainsKey(phoidx))
@@ -1354,7 +1378,7 @@ namespace System
                         rest = GlobalInfo.CurrPhoGroupDict_Large[phoidx];
                     }
                 }
-                else if (bgtype == bg_img_file_type.takepho_small_by_pageidx_param)
+                else if (bgtype == bg_img_file_type.capture_pho_last_small)
                 {
                     var phoidx = s_takepho_idx;
                     if (GlobalInfo.CurrPhoGroupDict_Small.ContainsKey(phoidx))
@@ -1689,12 +1713,12 @@ namespace System
             (((sender as System.Windows.Forms.PictureBox).Parent as System.Windows.Forms.Form) as System.Windows.Forms.Form).Close();
         }
 
-        private static void Uc_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        internal static void Uc_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
 
             {
-                if (((sender as FrameworkElement).DataContext as uiitem_base).layer_type != layertype.text
+                if (((sender as FrameworkElement).DataContext as uiitem_base).layer_type != layertype.Text
                     )
                 {
                     if (Focus_TextBox_Going)
@@ -1773,7 +1797,7 @@ namespace System
             }
         }
 
-        private static void do_events(List<do_event_info> events, bool isAction = true)
+        internal static void do_events(List<do_event_info> events, bool isAction = true)
         {
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
             if (events == null) return;
@@ -1956,7 +1980,7 @@ namespace System
 
         static List<comppare_type> compare_type_arr = new List<comppare_type>()
         {
-            comppare_type.eq, comppare_type.ne, comppare_type.gt,comppare_type.ge,comppare_type.lt, comppare_type.le
+            comppare_type.Same, comppare_type.SameNot, comppare_type.Larger,comppare_type.LargerSame,comppare_type.Smaller, comppare_type.SmallerSame
         };
         static List<string> compare_type_arr_sign = new List<string>()
         {
@@ -2016,7 +2040,7 @@ namespace System
                 var res = string.Compare(valstr, val_str);
                 switch (uiitem.compare_type)
                 {
-                    case comppare_type.eq:
+                    case comppare_type.Same:
                         rest = res == 0;
                         if (!rest)
                         {
@@ -2025,19 +2049,19 @@ namespace System
                             rest = System.IO.File.Exists(StaticTool.ValStr(valstr)) && System.IO.File.Exists(StaticTool.ValStr(val_str)) && (new System.IO.FileInfo(FileNameHelper.absolutePath(valstr)).FullName) == (new System.IO.FileInfo(FileNameHelper.absolutePath(val_str)).FullName);
                         }
                         break;
-                    case comppare_type.ne:
+                    case comppare_type.SameNot:
                         rest = res != 0;
                         break;
-                    case comppare_type.gt:
+                    case comppare_type.Larger:
                         rest = res > 0;
                         break;
-                    case comppare_type.ge:
+                    case comppare_type.LargerSame:
                         rest = res >= 0;
                         break;
-                    case comppare_type.lt:
+                    case comppare_type.Smaller:
                         rest = res < 0;
                         break;
-                    case comppare_type.le:
+                    case comppare_type.SmallerSame:
                         rest = res <= 0;
                         break;
                 }
@@ -2052,11 +2076,11 @@ namespace System
             if (uiitem == null) return true;
 
             var valfmt = FileNameHelper.GetFmtName(StaticTool.ValStr(uiitem.target_val));
-            if (uiitem.target_cat == condition_target_cat.sys_var)
+            if (uiitem.target_cat == condition_target_cat.SysVar)
             {
                 switch (uiitem.target_sysvar)
                 {
-                    case condition_target_sysvar.curr_pho_idx:
+                    case condition_target_sysvar.CurrPhoIdx:
                         // A target value may list alternatives joined by "||" (any must hold) or
                         // parts joined by "&&" (all must hold). Mixing both in one value is not
                         // supported, because "||" is checked first.
@@ -2084,7 +2108,7 @@ namespace System
                             }
                             return true;
                         }
-                    case condition_target_sysvar.counter_add:
+                    case condition_target_sysvar.CounterAdd:
                         var valnmc = StaticTool.ValStr(uiitem.target_sysvar_param);
                         var dict_v = 0;
                         if (GlobalInfo.counter_add_val_dict.ContainsKey(valnmc))
@@ -2119,7 +2143,7 @@ namespace System
                             }
                             return true;
                         }
-                    case condition_target_sysvar.key_val_dict:
+                    case condition_target_sysvar.KeyValueDict:
                         var valnmd = StaticTool.ValStr(uiitem.target_sysvar_param);
                         var valstrd = "";
                         if (GlobalInfo.key_val_dict.ContainsKey(valnmd))
@@ -2128,11 +2152,11 @@ namespace System
                         }
                         // The file-exists compare types test only the looked-up dictionary value;
                         // the target value is ignored.
-                        if (uiitem.compare_type == comppare_type.afileexists)
+                        if (uiitem.compare_type == comppare_type.FileExists)
                         {
                             return !string.IsNullOrWhiteSpace(valstrd) && System.IO.File.Exists(valstrd);
                         }
-                        else if (uiitem.compare_type == comppare_type.nfileexists)
+                        else if (uiitem.compare_type == comppare_type.FileExistsNot)
                         {
                             return string.IsNullOrWhiteSpace(valstrd) || (!System.IO.File.Exists(valstrd));
                         }
@@ -2164,7 +2188,7 @@ namespace System
                         return false;
                 }
             }
-            else if (uiitem.target_cat == condition_target_cat.uiitem)
+            else if (uiitem.target_cat == condition_target_cat.CustomEle)
             {
                 if (StaticTool.ValStr(uiitem.target_uicode).Contains("||"))
                 {
@@ -2344,7 +2368,7 @@ namespace System
             {
                 try
                 {
-                    var lst = curr_uiitem.ele_childs.Where(a => !a.can_move && !a.can_rotate && !a.can_scale && a.layer_type == layertype.bg).ToList();
+                    var lst = curr_uiitem.ele_childs.Where(a => !a.can_move && !a.can_rotate && !a.can_scale && a.layer_type == layertype.BG_Container).ToList();
                     if (lst.Any())
                     {
                         var xl = lst.Min(a => a.left);

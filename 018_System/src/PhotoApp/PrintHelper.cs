@@ -78,9 +78,10 @@ namespace PhotoApp
 
         /// <summary>
         /// Builds a PrintDocument from pInfo and prints it straight away. Copies are set on the
-        /// printer settings, so the page handler draws one image per page.
+        /// printer settings, so the page handler draws one image per page. Returns true once the
+        /// job has been handed to the printer.
         /// </summary>
-        public static void Print(PrintParamInfo pInfo)
+        public static bool Print(PrintParamInfo pInfo)
         {
             Loger.info("进入打印.");
             var pdoc = new PrintDocument();
@@ -304,6 +305,7 @@ namespace PhotoApp
 
             // With StandardPrintController set above, no progress dialog is shown.
             pdoc.Print();
+            return true;
         }
     }
 

@@ -47,7 +47,7 @@ namespace PhotoApp.Branch
                 rcr1.live_ui_update_go = true; 
                 UI_INST.do_events(new do_event_info
                 {
-                    do_event = eventtype.dispatcher_dispatptr_run,
+                    do_event = eventtype.start_real_liveview,
                     do_event_param = new param_info
                     {
                         target_uicode = "real_1",
@@ -165,7 +165,7 @@ namespace PhotoApp.Branch
 
                         AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                         {
-                            do_event = eventtype.animation_begin,
+                            do_event = eventtype.event_ext,
                             do_event_param = new param_info
                             {
                                 animation_dur_millsec = 10,
@@ -190,7 +190,7 @@ namespace PhotoApp.Branch
             {
                 new do_event_info
                 {
-                    do_event = eventtype.pho_prt_action_close_ani,
+                    do_event = eventtype.do_event_ref,
                     do_event_delay = 10000,
                     do_event_param = new param_info
                     {
@@ -200,7 +200,7 @@ namespace PhotoApp.Branch
                 },
                 new do_event_info
                 {
-                    do_event = eventtype.show,
+                    do_event = eventtype.visible,
                     do_event_delay = 11000,
                     do_event_param = new param_info
                     {
@@ -221,7 +221,7 @@ namespace PhotoApp.Branch
                     // spot.
                     AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                     {
-                        do_event = eventtype.animation_begin,
+                        do_event = eventtype.event_ext,
                         do_event_param = new param_info
                         {
                             animation_dur_millsec = 1201,
@@ -259,7 +259,7 @@ namespace PhotoApp.Branch
                 // from 0.5 to 1.
                 AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                 {
-                    do_event = eventtype.animation_begin,
+                    do_event = eventtype.event_ext,
                     do_event_param = new param_info
                     {
                         animation_dur_millsec = 801,
@@ -272,16 +272,16 @@ namespace PhotoApp.Branch
                 // Live updates come back 300 ms after the animation starts, well before it ends.
                 // The sleep runs on a delegate's async call, so the UI queue is not blocked during
                 // the wait.
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     Thread.Sleep(300);
                     ele_real.live_ui_update_go = true;
-                }).BeginInvoke(null, null);
+                }));
                 // The comic style entry is clicked 1000 ms later, after the 801 ms scale has
                 // finished.
                 UI_INST.do_events(new do_event_info
                 {
-                    do_event = eventtype.elements_click,
+                    do_event = eventtype.do_event_ref,
                     do_event_delay = 1000,
                     do_event_param = new param_info
                     {
@@ -303,7 +303,7 @@ namespace PhotoApp.Branch
 
                 AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                 {
-                    do_event = eventtype.animation_begin,
+                    do_event = eventtype.event_ext,
                     do_event_param = new param_info
                     {
                         animation_dur_millsec = 801,
@@ -332,7 +332,7 @@ namespace PhotoApp.Branch
                     ele_container.Visibility = Windows.UI.Xaml.Visibility.Visible;
                     AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                     {
-                        do_event = eventtype.animation_begin,
+                        do_event = eventtype.event_ext,
                         do_event_param = new param_info
                         {
                             animation_dur_millsec = 1201,
@@ -371,7 +371,7 @@ namespace PhotoApp.Branch
 
                     AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                     {
-                        do_event = eventtype.animation_begin,
+                        do_event = eventtype.event_ext,
                         do_event_param = new param_info
                         {
                             animation_dur_millsec = 1001,
@@ -404,7 +404,7 @@ namespace PhotoApp.Branch
 
                     AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                     {
-                        do_event = eventtype.animation_begin,
+                        do_event = eventtype.event_ext,
                         do_event_param = new param_info
                         {
                             animation_dur_millsec = 1201,
@@ -433,7 +433,7 @@ namespace PhotoApp.Branch
 
                     AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                     {
-                        do_event = eventtype.animation_begin,
+                        do_event = eventtype.event_ext,
                         do_event_param = new param_info
                         {
                             animation_dur_millsec = 1201,

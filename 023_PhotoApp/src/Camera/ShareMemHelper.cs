@@ -88,7 +88,7 @@ namespace PhotoApp.Camera
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans("发送图片失败") + ": " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(PepeLang.trans("发送图片失败") + ": " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -116,7 +116,7 @@ namespace PhotoApp.Camera
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans("初始化共享内存失败") + ": " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(PepeLang.trans("初始化共享内存失败") + ": " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -159,7 +159,7 @@ namespace PhotoApp.Camera
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(DalmeroLang.trans("启动进程时出错") + ": " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(PepeLang.trans("启动进程时出错") + ": " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }

@@ -17,7 +17,7 @@ using System.Windows.Controls;
 
 namespace GifToXamlAnimation
 {
-    public class GifMagicHelper_Cache_Uwp
+    public partial class GifMagicHelper_Cache_Uwp
     {
         private bool enableGif = true;
 

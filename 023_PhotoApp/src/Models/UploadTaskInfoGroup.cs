@@ -81,7 +81,7 @@ namespace PhotoApp.Models
                 // AR success flag is set, so three done photos and a pending AR video give 3 of 4.
                 int t = 0;
                 if (UploadBaseFiles != null)
-                    t += UploadBaseFiles.Count(a => a.last_try_status == UploadStatus.上传成功);
+                    t += UploadBaseFiles.Count(a => a.last_try_status == UploadStatus.Successed);
                 if (recording_type != Enums.RecordingType.None.GetHashCode())
                 {
                     if (report_all_qiniu_urls_and_uploadarrecord_successed)
@@ -98,7 +98,7 @@ namespace PhotoApp.Models
             {
                 int t = 0;
                 if (UploadBaseFiles != null)
-                    t += UploadBaseFiles.Count(a => a.last_try_status == UploadStatus.上传成功);
+                    t += UploadBaseFiles.Count(a => a.last_try_status == UploadStatus.Successed);
                 return t;
             }
         }
@@ -146,7 +146,7 @@ namespace PhotoApp.Models
             get
             {
                 if (UploadBaseFiles != null
-                    && UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+                    && UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
                     return true;
                 else
                     return report_all_qiniu_urls_and_uploadarrecord_doing;
@@ -164,53 +164,53 @@ namespace PhotoApp.Models
                 // after every automatic photo has succeeded.
                 if (UploadBaseFiles == null || UploadBaseFiles.Count == 0)
                     return string.Empty;
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.未开始 && a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Wait && a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("未开始");
+                    return PepeLang.trans("未开始");
                 }
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.上传中 && !a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Uploading && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("拍照图上传中") + "..";
+                    return PepeLang.trans("拍照图上传中") + "..";
                 }
-                else if (UploadBaseFiles.All(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("拍照图上传等待中") + "..";
+                    return PepeLang.trans("拍照图上传等待中") + "..";
                 }
-                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.上传失败 && a.is_upload_manual))
+                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.Failed && a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("拍照图上传失败");
+                    return PepeLang.trans("拍照图上传失败");
                 }
-                else if (UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+                else if (UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("拍照图上传中") + "..";
+                    return PepeLang.trans("拍照图上传中") + "..";
                 }
                 else
                 {
-                    var sb_desc = DalmeroLang.trans("拍照图上传成功") + "->";
+                    var sb_desc = PepeLang.trans("拍照图上传成功") + "->";
                     if (recording_type == Enums.RecordingType.None.GetHashCode())
                     {
-                        sb_desc = sb_desc + DalmeroLang.trans("完成");
+                        sb_desc = sb_desc + PepeLang.trans("完成");
                         return sb_desc;
                     }
                     else
                     {
                         if (report_all_qiniu_urls_and_uploadarrecord_successed)
                         {
-                            sb_desc = sb_desc + DalmeroLang.trans("AR视频上传成功");
-                            sb_desc = sb_desc + "->" + DalmeroLang.trans("完成");
+                            sb_desc = sb_desc + PepeLang.trans("AR视频上传成功");
+                            sb_desc = sb_desc + "->" + PepeLang.trans("完成");
                         }
                         else
                         {
                             if (report_all_qiniu_urls_and_uploadarrecord_doing)
                             {
-                                sb_desc = sb_desc + DalmeroLang.trans("AR视频上传中") + "..";
+                                sb_desc = sb_desc + PepeLang.trans("AR视频上传中") + "..";
                             }
                             else if(!report_all_qiniu_urls_and_uploadarrecord_successed)
                             {
-                                sb_desc = sb_desc + DalmeroLang.trans("AR视频上传失败");
+                                sb_desc = sb_desc + PepeLang.trans("AR视频上传失败");
                             }
                             else
-                                sb_desc = sb_desc + DalmeroLang.trans("AR视频上传失败");
+                                sb_desc = sb_desc + PepeLang.trans("AR视频上传失败");
                         }
                         return sb_desc;
                     }
@@ -229,25 +229,25 @@ namespace PhotoApp.Models
             {
                 if (UploadBaseFiles == null || UploadBaseFiles.Count == 0)
                     return string.Empty;
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.未开始 && a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Wait && a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("AR视频上传未开始");
+                    return PepeLang.trans("AR视频上传未开始");
                 }
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.上传中 && !a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Uploading && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("AR视频上传未开始");
+                    return PepeLang.trans("AR视频上传未开始");
                 }
-                else if (UploadBaseFiles.All(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("AR视频上传未开始");
+                    return PepeLang.trans("AR视频上传未开始");
                 }
-                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.上传失败 && a.is_upload_manual))
+                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.Failed && a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("AR视频上传未开始");
+                    return PepeLang.trans("AR视频上传未开始");
                 }
-                else if (UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+                else if (UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("AR视频上传未开始");
+                    return PepeLang.trans("AR视频上传未开始");
                 }
                 else
                 {
@@ -260,20 +260,20 @@ namespace PhotoApp.Models
                     {
                         if (report_all_qiniu_urls_and_uploadarrecord_successed)
                         {
-                            return DalmeroLang.trans("AR视频上传成功");
+                            return PepeLang.trans("AR视频上传成功");
                         }
                         else
                         {
                             if (report_all_qiniu_urls_and_uploadarrecord_doing)
                             {
-                                return DalmeroLang.trans("AR视频上传中") + "...";
+                                return PepeLang.trans("AR视频上传中") + "...";
                             }
                             else if (!report_all_qiniu_urls_and_uploadarrecord_successed)
                             {
-                                return DalmeroLang.trans("AR视频上传失败");
+                                return PepeLang.trans("AR视频上传失败");
                             }
                             else
-                                return DalmeroLang.trans("AR视频上传失败");
+                                return PepeLang.trans("AR视频上传失败");
                         }
                     }
                 }
@@ -289,31 +289,31 @@ namespace PhotoApp.Models
                 // reads as succeeded.
                 if (UploadBaseFiles == null || UploadBaseFiles.Count == 0)
                     return string.Empty;
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.上传成功))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Successed))
                 {
-                    return DalmeroLang.trans("拍照图上传成功");
+                    return PepeLang.trans("拍照图上传成功");
                 }
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.未开始 && a.is_upload_manual))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Wait && a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("拍照图上传未开始");
+                    return PepeLang.trans("拍照图上传未开始");
                 }
-                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.未开始 && !a.is_upload_manual)
-                    || UploadBaseFiles.All(a => a.last_try_status == UploadStatus.上传成功 || (a.last_try_status == UploadStatus.未开始 && !a.is_upload_manual))
-                    || UploadBaseFiles.All(a => a.last_try_status == UploadStatus.上传成功 || (a.last_try_status != UploadStatus.上传成功 && a.last_try_status != UploadStatus.上传中 && a.try_done_time == 0 && !a.is_upload_manual)))
+                else if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Wait && !a.is_upload_manual)
+                    || UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Successed || (a.last_try_status == UploadStatus.Wait && !a.is_upload_manual))
+                    || UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Successed || (a.last_try_status != UploadStatus.Successed && a.last_try_status != UploadStatus.Uploading && a.try_done_time == 0 && !a.is_upload_manual)))
                 {
-                    return DalmeroLang.trans("拍照图上传等待中");
+                    return PepeLang.trans("拍照图上传等待中");
                 }
-                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.上传中 && !a.is_upload_manual)
-                    || UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.上传失败 && a.try_done_time > 0 && a.try_done_time < a.try_max_time && !a.is_upload_manual))
+                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.Uploading && !a.is_upload_manual)
+                    || UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.Failed && a.try_done_time > 0 && a.try_done_time < a.try_max_time && !a.is_upload_manual))
                 {
-                    return DalmeroLang.trans("拍照图上传中") + "...";
+                    return PepeLang.trans("拍照图上传中") + "...";
                 }
-                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.上传失败 && !(a.try_done_time < a.try_max_time)))
+                else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.Failed && !(a.try_done_time < a.try_max_time)))
                 {
-                    return DalmeroLang.trans("拍照图上传失败");
+                    return PepeLang.trans("拍照图上传失败");
                 }
                 else
-                    return DalmeroLang.trans("拍照图上传失败");
+                    return PepeLang.trans("拍照图上传失败");
             }
         }
 
@@ -326,20 +326,20 @@ namespace PhotoApp.Models
         {
             if (UploadBaseFiles == null || UploadBaseFiles.Count == 0)
                 return;
-            if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.未开始 && a.is_upload_manual))
+            if (UploadBaseFiles.All(a => a.last_try_status == UploadStatus.Wait && a.is_upload_manual))
             {
-                var info_list_ing = UploadBaseFiles.Where(a => a.last_try_status == UploadStatus.未开始 && a.is_upload_manual).ToList();
+                var info_list_ing = UploadBaseFiles.Where(a => a.last_try_status == UploadStatus.Wait && a.is_upload_manual).ToList();
                 foreach (var info in info_list_ing)
                     info.is_upload_manual = false;
                 count_upload_done_update();
             }
-            else if (UploadBaseFiles.All(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+            else if (UploadBaseFiles.All(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
             {
                 return;
             }
-            else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.上传失败 && a.is_upload_manual))
+            else if (UploadBaseFiles.Any(a => a.last_try_status == UploadStatus.Failed && a.is_upload_manual))
             {
-                var info_list_failed = UploadBaseFiles.Where(a => a.last_try_status == UploadStatus.上传失败 && a.is_upload_manual).ToList();
+                var info_list_failed = UploadBaseFiles.Where(a => a.last_try_status == UploadStatus.Failed && a.is_upload_manual).ToList();
                 foreach (var info in info_list_failed)
                 {
                     // Reset to zero so the retry limit starts over for the resumed upload.
@@ -348,7 +348,7 @@ namespace PhotoApp.Models
                 }
                 count_upload_done_update();
             }
-            else if (UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.上传成功 && !a.is_upload_manual))
+            else if (UploadBaseFiles.Any(a => a.last_try_status != UploadStatus.Successed && !a.is_upload_manual))
             {
                 return;
             }
@@ -358,20 +358,20 @@ namespace PhotoApp.Models
                 // below.
                 if (recording_type == Enums.RecordingType.None.GetHashCode())
                     return;
-                var sb_desc = DalmeroLang.trans("拍照图上传成功") + "->";
+                var sb_desc = PepeLang.trans("拍照图上传成功") + "->";
                 if (report_all_qiniu_urls_and_uploadarrecord_successed)
                 {
-                    sb_desc = sb_desc + DalmeroLang.trans("AR视频上传成功");
+                    sb_desc = sb_desc + PepeLang.trans("AR视频上传成功");
                 }
                 else
                 {
                     if (report_all_qiniu_urls_and_uploadarrecord_doing)
                     {
-                        sb_desc = sb_desc + DalmeroLang.trans("AR视频上传中") + "..";
+                        sb_desc = sb_desc + PepeLang.trans("AR视频上传中") + "..";
                     }
                     else if (!report_all_qiniu_urls_and_uploadarrecord_successed)
                     {
-                        sb_desc = sb_desc + DalmeroLang.trans("AR视频上传失败");
+                        sb_desc = sb_desc + PepeLang.trans("AR视频上传失败");
                         // Marks only the final photo as last and re-queues every photo as a failed
                         // automatic upload with zero tries, so the photo pass runs again.
                         foreach (var uti in UploadBaseFiles)
@@ -382,11 +382,11 @@ namespace PhotoApp.Models
                             uti.try_done_time = 0;
                             uti.is_upload_auto = true;
                             uti.is_upload_manual = false;
-                            uti.last_try_status = UploadStatus.上传失败;
+                            uti.last_try_status = UploadStatus.Failed;
                         }
                     }
                     else
-                        sb_desc = sb_desc + DalmeroLang.trans("AR视频上传失败");
+                        sb_desc = sb_desc + PepeLang.trans("AR视频上传失败");
                 }
             }
         }

@@ -1,9 +1,7 @@
 using System;
 using PhotoApp.Models;
-using Upload;
 using System.Text.Json.Serialization;
 using PhotoApp.Enums;
-using Upload.Video;
 
 namespace PhotoApp.Models
 {

@@ -1,6 +1,6 @@
 using PhotoApp.Models;
 using System;
-using Upload.Video;
+using Tool.VMerge;
 
 namespace PhotoApp.Models
 {
@@ -80,5 +80,7 @@ namespace PhotoApp.Models
         /// </summary>
         public int takepho_idx { get; internal set; }
         public string tag { get; internal set; }
+        /// <summary>The layer's kind (image, gif, video, …), as ServerVersionHelper.ext_061 filters layers by it.</summary>
+        public PhotoApp.Enums.LayerType type { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using PhotoApp.Models;
 using System.Collections.Generic;
-using Upload.Video;
 
 namespace PhotoApp.Models
 {

@@ -1,13 +1,6 @@
-using LibGlobalSet;
-using LibGlobalSet.ProgressBar;
-using ModelsServer;
-using Models.Db;
-using Models.Server;
 using PhotoApp.Enums;
 using PhotoApp.Tool;
 using System;
-using tote;
-using Lib.CfgSet;
 namespace PhotoApp.ModelsServer
 {
     /// <summary>
@@ -40,9 +33,9 @@ namespace PhotoApp.ModelsServer
                 {
                     // The page is shown asynchronously; a true result tells the caller this result
                     // is handled here.
-                    MsgManager.PublishMsgAsyn(PubMsgType.UI_Event, new do_event_info
+                    MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info
                     {
-                        do_event = eventtype.show_page,
+                        do_event = eventtype.event_ext,
                         event_ext_name = "aigc-server-success-mul-to-slt",
                         subscriber_data = new object[] { rst, rst_success, ginfo }
                     });

@@ -243,10 +243,10 @@ namespace PhotoApp.ModelsServer
                                         curGroup.IsGroup = false;
                                         if (curGroup.ChooseTypeList != null)
                                         {
-                                            foreach (var item in curGroup.ChooseTypeList)
+                                            foreach (var chooseType in curGroup.ChooseTypeList)
                                             {
-                                                if (item.ImgItems == null) continue;
-                                                foreach (var jitem in item.ImgItems)
+                                                if (chooseType.ImgItems == null) continue;
+                                                foreach (var jitem in chooseType.ImgItems)
                                                 {
                                                     jitem.TitleImgPathUrls = new string[] { };
                                                     jitem.TitleImgPaths = new string[] { };
@@ -355,7 +355,7 @@ namespace PhotoApp.ModelsServer
                 {
                     new do_event_info
                     {
-                        do_event = eventtype.finish_cur_tag,
+                        do_event = eventtype.remove_page,
                         do_event_param = new param_info
                         {
                             target_uicode = "page-slt-cloth",
@@ -368,14 +368,14 @@ namespace PhotoApp.ModelsServer
                 System.StaticTool.begin_do_ui_directly_into_uwpqueue(() =>
                 {
                     var fe_bar = UI_INST_Uwp.uielement_uiitem_uicode_fe["ui-pho-bg-bottom"].First();
-                    AnimationHelper_Uwp.Hide_ToBottom_With_Opacity_Scale(fe_bar, 300, 400, 1, 0.95);
+                    AnimationHelper_Uwp.Hide_ToBottom_With_Opacity_Scale(fe_bar, 300, 400, 1, 0.95f);
                 }, 50);
 
                 Loger.info("准备显示衣服选择器");
                 StaticTool.begin_do_ui_directly_into_uwpqueue(() =>
                 {
                     var fe = UI_INST_Uwp.uielement_uiitem_uicode_fe["page-slt-cloth"].First();
-                    AnimationHelper_Uwp.Show_FromBottom_With_Opacity_Scale(fe, 100, 200, 0.95, 1);
+                    AnimationHelper_Uwp.Show_FromBottom_With_Opacity_Scale(fe, 100, 200, 0.95f, 1);
                     Loger.info("成功显示衣服选择器");
                 }, 300);
 
@@ -422,7 +422,7 @@ namespace PhotoApp.ModelsServer
                         //成功完成
                         UI_INST.do_events(new do_event_info
                         {
-                            do_event = eventtype.dis_color_picker_or_component_by_target,
+                            do_event = eventtype.do_animation,
                             do_event_delay = 200,
                             do_event_param = new param_info
                             {

@@ -55,20 +55,20 @@ namespace PhotoApp.ModelsServer
                 // queued reset compares its captured value with this one and returns without
                 // reloading.
                 _clothV2ResetGeneration++;
-                string clothV2PageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
+                string clothV2PageCode = "page-slt-cloth-v2";
                 System.GlobalInfoInst glbinfo = System.GlobalInfo.Instance;
                 // Park the page item at left 0 before the page event, so the page is added where
                 // it will be shown and not at the off-screen position a previous hide left on it.
                 UpdateClothV2PageItemPosition(0);
 
-                if (global::PhotoApp.ModelsServer.MainWindow.winmain != null)
+                if (global::PhotoApp.MainWindow.winmain != null)
                 {
                     do_event_info showPage = new do_event_info
                     {
-                        do_event = eventtype.ADD_PAGE,
+                        do_event = eventtype.add_page,
                         do_event_param = new param_info { target_uicode = clothV2PageCode }
                     };
-                    global::PhotoApp.ModelsServer.MainWindow.winmain.EVENT_add_page(showPage, glbinfo);
+                    global::PhotoApp.MainWindow.winmain.EVENT_add_page(showPage, glbinfo);
                 }
 
                 ApplyClothV2PageOnScreen(true);
@@ -163,7 +163,7 @@ namespace PhotoApp.ModelsServer
         /// </summary>
         internal static void ApplyClothV2PageOffScreenImmediate()
         {
-            FrameworkElement pageRoot = GetClothV2PageRootFrameworkElement(PhotoApp.View.V_Page_Slt_ClothV2.page_code);
+            FrameworkElement pageRoot = GetClothV2PageRootFrameworkElement("page-slt-cloth-v2");
             if (pageRoot == null) return;
             ApplyClothV2OffsetFast(pageRoot, ClothV2OffScreenX);
         }
@@ -181,7 +181,7 @@ namespace PhotoApp.ModelsServer
         {
             try
             {
-                string pageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
+                string pageCode = "page-slt-cloth-v2";
 
                 StopClothV2MediaOnUiThread();
                 // The page item stays visible = true with left = 10000, so its layout is kept and
@@ -269,7 +269,7 @@ namespace PhotoApp.ModelsServer
         /// </summary>
         private static void UpdateClothV2PageItemPosition(double left)
         {
-            string pageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
+            string pageCode = "page-slt-cloth-v2";
             if (!MainWindow.solu_code_item_dict.ContainsKey(pageCode))
                 return;
 
@@ -281,7 +281,7 @@ namespace PhotoApp.ModelsServer
 
         private static void ApplyClothV2PageOnScreen(bool onScreen)
         {
-            string pageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
+            string pageCode = "page-slt-cloth-v2";
             double offsetX = onScreen ? 0 : ClothV2OffScreenX;
 
             foreach (FrameworkElement fe in CollectClothV2PageFrameworkElements(pageCode))
@@ -457,13 +457,13 @@ namespace PhotoApp.ModelsServer
                 // 显示 loading 容器并恢复 loading 动效
                 MainWindow.winmain.EVENT_visible_uwp(new do_event_info
                 {
-                    do_event = eventtype.SHOW_UWP,
+                    do_event = eventtype.visible,
                     is_asyn = false,
                     do_event_param = new param_info { target_uicode = ClothV2LoadingContainerUiCode }
                 }, glbinfo);
                 MainWindow.winmain.EVENT_event_ext_uwp(new do_event_info
                 {
-                    do_event = eventtype.UC_CTRL_UWP,
+                    do_event = eventtype.event_ext,
                     is_asyn = false,
                     event_ext_name = "resume-loading",
                     do_event_param = new param_info { target_uicode = ClothV2LoadingUiCode }
@@ -488,14 +488,14 @@ namespace PhotoApp.ModelsServer
 
                 MainWindow.winmain.EVENT_event_ext_uwp(new do_event_info
                 {
-                    do_event = eventtype.UC_CTRL_UWP,
+                    do_event = eventtype.event_ext,
                     is_asyn = false,
                     event_ext_name = "pause-loading",
                     do_event_param = new param_info { target_uicode = ClothV2LoadingUiCode }
                 }, glbinfo);
                 MainWindow.winmain.EVENT_hide_uwp(new do_event_info
                 {
-                    do_event = eventtype.HIDE_UWP,
+                    do_event = eventtype.hide,
                     is_asyn = false,
                     do_event_param = new param_info { target_uicode = ClothV2LoadingContainerUiCode }
                 }, glbinfo);
@@ -661,7 +661,7 @@ namespace PhotoApp.ModelsServer
                     TitleImgPath = item.file_path,
                     EnablePromit = item.enable_promit,
                     PromitStr = item.prompt,
-                    IsImg = item.layer_type == layertype.layer_type_uri || (int)item.layer_type == 204,
+                    IsImg = item.layer_type == layertype.Img || (int)item.layer_type == 204,
                     IsSelected = true
                 });
             }
@@ -720,7 +720,7 @@ namespace PhotoApp.ModelsServer
 
                 //声明换装页
                 UI_INST.do_events(new List<do_event_info>(){new do_event_info() {
-                    do_event = eventtype.ADD_PAGE,
+                    do_event = eventtype.add_page,
                     do_event_param = new param_info{
                         target_uicode = "page-slt-cloth",
                     }
@@ -780,7 +780,7 @@ namespace PhotoApp.ModelsServer
                         //隐藏换装页
                         UI_INST.do_events(new do_event_info()
                         {
-                            do_event = eventtype.HIDE_PAGE, do_event_delay = 200, do_event_param = new param_info()
+                            do_event = eventtype.do_animation, do_event_delay = 200, do_event_param = new param_info()
                             {
                                 target_uicode = "page-slt-cloth",
                                 visible_after_event = false,
@@ -1072,7 +1072,7 @@ namespace PhotoApp.ModelsServer
                                         item.enable_promit = !string.IsNullOrWhiteSpace(item.prompt);
 
                                         string mediaType = option["mediaType"]?.ToString()?.ToLower();
-                                        if (mediaType == "video") item.layer_type = layertype.layer_type_video;
+                                        if (mediaType == "video") item.layer_type = layertype.Media;
                                         else
                                         {
                                             // A video mediaType wins. Otherwise a ".gif" ending,
@@ -1080,9 +1080,9 @@ namespace PhotoApp.ModelsServer
                                             // a plain image URI.
                                             if (!string.IsNullOrWhiteSpace(image) &&
                                                 image.ToLower().EndsWith(".gif"))
-                                                item.layer_type = layertype.layer_type_gif;
+                                                item.layer_type = layertype.Gif;
                                             else
-                                                item.layer_type = layertype.layer_type_uri;
+                                                item.layer_type = layertype.Img;
                                         }
                                     }
                                 }
@@ -1108,7 +1108,7 @@ namespace PhotoApp.ModelsServer
                                 var item = new InputGroupItem
                                 {
                                     field_id = field["id"]?.ToString(),
-                                    layer_type = layertype.layer_type_inputtext,
+                                    layer_type = layertype.TextInput,
                                     key = field["label"]?.ToString(),
                                     val_default = field["placeholder"]?.ToString(),
                                     force_input = false,

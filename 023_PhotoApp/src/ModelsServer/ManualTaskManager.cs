@@ -2,7 +2,6 @@ using System.IO.Ports;
 using System.IO.Pipes;
 using System.Windows;
 using System.Windows.Controls;
-using static PhotoApp.UC.UC_ChooseCloth_Uwp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PhotoApp.UC;

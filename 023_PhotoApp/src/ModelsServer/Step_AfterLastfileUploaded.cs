@@ -7,8 +7,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using PhotoApp.Tool;
-using static PhotoApp.ModelsServer.Step_VideoCommit;
-using PhotoApp.Handler;
 using System.Threading.Tasks;
 
 namespace PhotoApp.ModelsServer
@@ -183,7 +181,7 @@ namespace PhotoApp.ModelsServer
                 //刷新下列表
                 UI_INST.do_events(new do_event_info()
                 {
-                    do_event = eventtype.EVENT_DESKTOP_INVOKE,
+                    do_event = eventtype.event_ext,
                     do_event_delay = 500,
                     do_event_param = new param_info()
                     {
@@ -264,7 +262,7 @@ namespace PhotoApp.ModelsServer
                     PlatHelper.save_aigc_task();
                     UI_INST.do_events(new do_event_info()
                     {
-                        do_event = eventtype.EVENT_DESKTOP_INVOKE,
+                        do_event = eventtype.event_ext,
                         do_event_delay = 50,
                         do_event_param = new param_info()
                         {

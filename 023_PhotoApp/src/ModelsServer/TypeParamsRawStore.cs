@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lib.CfgSet;
 using Lib.MultiInput.ClothChoose;
-using LibGlobalSet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PhotoApp.Tool;

@@ -1,4 +1,5 @@
 using System;
+using Tool.VMerge;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -115,7 +116,7 @@ namespace PhotoApp.ModelsServer
             }
             // Only visible GIF preview layers and layer type 204 take part in the video. The
             // filtered list replaces alliems, so every later layer comes from this set.
-            alliems = alliems.Where(a => a.visible && (a.layer_type == layertype.图层_Gif预览 || a.layer_type.GetHashCode() == 204)).ToList();
+            alliems = alliems.Where(a => a.visible && (a.layer_type == layertype.Gif || a.layer_type.GetHashCode() == 204)).ToList();
             var videos = alliems.Where(a => StaticTool.ValStr(a.file_path).ToLower().EndsWith(".gif")).ToList();
 
             // A template with no visible GIF layers counts as a failure, so callers do not expect

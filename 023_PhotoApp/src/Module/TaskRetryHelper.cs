@@ -47,11 +47,11 @@ namespace PhotoApp.Module
                     bool ok = DoTryTaskAgain(groupno, out groupno_new_out, out msg);
                     if (ok)
                     {
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("已重新添加到了新任务：") + groupno_new_out);
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("已重新添加到了新任务：") + groupno_new_out);
                     }
                     else
                     {
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("重新添加到新任务失败：") + msg);
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("重新添加到新任务失败：") + msg);
                     }
                 }
                 catch (Exception ex)
@@ -61,7 +61,7 @@ namespace PhotoApp.Module
             });
         }
 
-        internal static void AddApiCall(string[] objects)
+        internal static void AddApiCall(params string[] objects)
         {
             if (objects == null || objects.Length < 2) return;
             String methodname = StaticTool.ValStr(objects[0]), groupno = StaticTool.ValStr(objects[1]);
@@ -85,7 +85,7 @@ namespace PhotoApp.Module
                 return false;
             }
 
-            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, DalmeroLang.trans("准备重新尝试：") + groupno);
+            MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Warning, PepeLang.trans("准备重新尝试：") + groupno);
             // The new group number comes from the configured group-number format. The new ticket
             // code is the device code plus a millisecond timestamp, e.g.
             // "<device>-20240101120000123". Two retries within the same millisecond on one device
@@ -148,7 +148,7 @@ namespace PhotoApp.Module
                     // replayed earlier in this loop, since that call registers it. If none was,
                     // ginfo is null here and the dereference on the next lines throws out of
                     // DoTryTaskAgain.
-                    var ginfo = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", gb: a) == groupno_new);
+                    var ginfo = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", inst: a) == groupno_new);
                     bool needWaitAi;
                     do_ext_start_ai_gen_in_server(ginfo, out needWaitAi);
                     // The result is awaited only when the server accepted a generation request and
@@ -190,7 +190,7 @@ namespace PhotoApp.Module
                         groupno_new,
                         payTicketCode,
                         "cam/PayStyle",
-                        DalmeroLang.trans("重试：请求收费套餐成功"),
+                        PepeLang.trans("重试：请求收费套餐成功"),
                         true,
                         req_post,
                         resp_post);
@@ -198,7 +198,7 @@ namespace PhotoApp.Module
                 else if (call.methodname == "DevicePayPush_V2")
                 {
                     //cam/ClientPay
-                    var ginfotmp = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", gb: a) == calllst[0].groupno);
+                    var ginfotmp = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", inst: a) == calllst[0].groupno);
                     if (ginfotmp != null)
                     {
                         // The old group's context is deep-copied through JSON. Its format
@@ -238,7 +238,7 @@ namespace PhotoApp.Module
                         groupno_new,
                         curr_paydone_ticketcode,
                         "cam/ClientPay",
-                        DalmeroLang.trans("重试：请求单据成功") + curr_paydone_ticketcode,
+                        PepeLang.trans("重试：请求单据成功") + curr_paydone_ticketcode,
                         true,
                         req_post,
                         resp_post);
@@ -256,7 +256,7 @@ namespace PhotoApp.Module
 
         private static void do_templateedit_next(List<ApiCallInfo> calllst, ApiCallInfo call, String groupno, string groupno_new)
         {
-            var newginfo_tmp = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", gb: a) == groupno_new);
+            var newginfo_tmp = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", inst: a) == groupno_new);
             if (newginfo_tmp == null)
             {
 
@@ -279,7 +279,7 @@ namespace PhotoApp.Module
                 // Print parameter slots: 0 is a formatted path, 1 the maker data, 2 a file holding
                 // slot 1 as JSON, 3 a second formatted path, and 4 the print history item. Slots
                 // 0, 1, 3 and 4 must exist in the old context or the indexer throws.
-                newginfo_tmp.aigccache_print_param_lst[0] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[0]), gb: newginfo_tmp).Replace(groupno, groupno_new);
+                newginfo_tmp.aigccache_print_param_lst[0] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[0]), inst: newginfo_tmp).Replace(groupno, groupno_new);
                 newginfo_tmp.aigccache_print_param_lst[1] = ReplaceJstrToItemNew<PhotoMakerInfo>(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[1]), groupno, groupno_new, newginfo_tmp);
                 var str = JsonConvert.SerializeObject(newginfo_tmp.aigccache_print_param_lst[1]);
 
@@ -289,7 +289,7 @@ namespace PhotoApp.Module
                 FileNameHelper.CheckDir(path);
                 File.WriteAllText(path, str);
                 newginfo_tmp.aigccache_print_param_lst[2] = path;
-                newginfo_tmp.aigccache_print_param_lst[3] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[3]), gb: newginfo_tmp).Replace(groupno, groupno_new);
+                newginfo_tmp.aigccache_print_param_lst[3] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[3]), inst: newginfo_tmp).Replace(groupno, groupno_new);
                 newginfo_tmp.aigccache_print_param_lst[4] = ReplaceJstrToItemNew<PrintQueueItemInfoHist>(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[4]), groupno, groupno_new, newginfo_tmp);
                 do_event_info rasterEvent;
                 string rasterPrepareError;
@@ -337,7 +337,7 @@ namespace PhotoApp.Module
             ginfo.aigccache_ev_upload = ReplaceJstrToItemNew<do_event_info>(ImgHelper.ToJsonStr(oldinfo.aigccache_ev_upload, Formatting.None, 3), groupno, groupno_new, ginfo);
             ginfo.aigccache_ev_3d = ReplaceJstrToItemNew<do_event_info>(ImgHelper.ToJsonStr(oldinfo.aigccache_ev_3d, Formatting.None, 3), groupno, groupno_new, ginfo);
             ginfo.aigccache_print_param_lst = new Dictionary<int, Object>();
-            ginfo.aigccache_print_param_lst[0] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[0]), gb: ginfo).Replace(groupno, groupno_new);
+            ginfo.aigccache_print_param_lst[0] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[0]), inst: ginfo).Replace(groupno, groupno_new);
             ginfo.aigccache_print_param_lst[1] = ReplaceJstrToItemNew<PhotoMakerInfo>(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[1]), groupno, groupno_new, ginfo);
             var str = JsonConvert.SerializeObject(ginfo.aigccache_print_param_lst[1]);
 
@@ -345,7 +345,7 @@ namespace PhotoApp.Module
             FileNameHelper.CheckDir(path);
             File.WriteAllText(path, str);
             ginfo.aigccache_print_param_lst[2] = path;
-            ginfo.aigccache_print_param_lst[3] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[3]), gb: ginfo).Replace(groupno, groupno_new);
+            ginfo.aigccache_print_param_lst[3] = FileNameHelper.GetFmtName(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[3]), inst: ginfo).Replace(groupno, groupno_new);
             ginfo.aigccache_print_param_lst[4] = ReplaceJstrToItemNew<PrintQueueItemInfoHist>(StaticTool.ValStr(oldinfo.aigccache_print_param_lst[4]), groupno, groupno_new, ginfo);
             do_event_info rasterEvent;
             string rasterPrepareError;
@@ -393,8 +393,8 @@ namespace PhotoApp.Module
             {
                 // The start call is recorded for this group before any work is done, so a later
                 // retry of this group replays it even if this attempt fails.
-                AddApiCall(new string[] { "do_ext_start_ai_gen_in_server", FileNameHelper.GetFmtName("{mergename}", gb: glbinfo) });
-                var aiStyle = FileNameHelper.GetFmtName("{key:curr-ai-style-param-name}", gb: glbinfo);
+                AddApiCall(new string[] { "do_ext_start_ai_gen_in_server", FileNameHelper.GetFmtName("{mergename}", inst: glbinfo) });
+                var aiStyle = FileNameHelper.GetFmtName("{key:curr-ai-style-param-name}", inst: glbinfo);
                 String error = "";
                 success = false;
                 try
@@ -418,19 +418,19 @@ namespace PhotoApp.Module
                             // ipath always points to the JPEG, even for video styles. It is used
                             // only to read the image size, so the JPEG must exist even when an MP4
                             // is uploaded.
-                            var ipath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\init\\{mergename}-" + (i + 1) + ".jpg", gb: glbinfo));
+                            var ipath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\init\\{mergename}-" + (i + 1) + ".jpg", inst: glbinfo));
 
-                            var vpath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\init\\{mergename}-" + (i + 1) + ".jpg", gb: glbinfo));
+                            var vpath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\init\\{mergename}-" + (i + 1) + ".jpg", inst: glbinfo));
                             // Style task file type "1" means video. In that case the cut MP4 with
                             // the same index is uploaded in place of the JPEG.
                             var isVideo = DataCache.get_styletaskfiletype_by_styleid(aiStyle) == "1";
                             if (isVideo)
                             {
-                                vpath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\video\\cut\\{mergename}-cut-" + (i + 1) + ".mp4", gb: glbinfo));
+                                vpath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\video\\cut\\{mergename}-cut-" + (i + 1) + ".mp4", inst: glbinfo));
                             }
                             if (!File.Exists(vpath))
                             {
-                                Step_Watch.Failed_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", gb: glbinfo), i, vpath, "文件不存在", fromrety: true);
+                                Step_Watch.Failed_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", inst: glbinfo), i, vpath, "文件不存在", fromrety: true);
                                 return false;
                             }
                             // The object key is "INIT-" plus the file name, e.g.
@@ -445,17 +445,17 @@ namespace PhotoApp.Module
                             {
                                 // A return value of 2 from the watch means the task was cancelled,
                                 // so the retry stops without requesting generation.
-                                if (Step_Watch.Success_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", gb: glbinfo), i, vpath, DalmeroLang.trans("重试：上传成功")) == 2)
+                                if (Step_Watch.Success_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", inst: glbinfo), i, vpath, PepeLang.trans("重试：上传成功")) == 2)
                                 {
-                                    Loger.info(FileNameHelper.GetFmtName("{mergename}", gb: glbinfo) + " 任务被取消了，不再继续执行");
+                                    Loger.info(FileNameHelper.GetFmtName("{mergename}", inst: glbinfo) + " 任务被取消了，不再继续执行");
                                     return false;
                                 }
-                                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("成功上传文件：") + "INIT-" + vpath.Split('\\').Last());
+                                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("成功上传文件：") + "INIT-" + vpath.Split('\\').Last());
                             }
                             else
                             {
-                                Step_Watch.Failed_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", gb: glbinfo), i, vpath, DalmeroLang.trans("重试：上传文件失败"), fromrety: true);
-                                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("上传文件失败：") + "INIT-" + vpath.Split('\\').Last());
+                                Step_Watch.Failed_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", inst: glbinfo), i, vpath, PepeLang.trans("重试：上传文件失败"), fromrety: true);
+                                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("上传文件失败：") + "INIT-" + vpath.Split('\\').Last());
                             }
                             if (!success) { String eee = vpath.Split('\\').Last(); return false; }
                             initfilelist.Add(objkey);
@@ -483,7 +483,7 @@ namespace PhotoApp.Module
                         // Clearing the AIGC task uid also resets related state. The uid is saved
                         // and restored so the retry keeps the task uid assigned earlier.
                         var task_uid = glbinfo.curr_aigc_taskuid; ServerVersionHelper.do_ext_empty_aigc_taskuid(null, glbinfo); glbinfo.curr_aigc_taskuid = task_uid;
-                        var mergename = FileNameHelper.GetFmtName("{mergename}", gb: glbinfo); var curr_group_uid = glbinfo.curr_group_uid;
+                        var mergename = FileNameHelper.GetFmtName("{mergename}", inst: glbinfo); var curr_group_uid = glbinfo.curr_group_uid;
                         List<GcTask> curr_gctasks_to_api = new List<GcTask>() { new GcTask() { aiStyle = StaticTool.ValStr((aiStyle)), imgInitName = mergename, imgUrl = imgurllist.ToArray(), imgWidth = widthlist.ToArray(), imgHeight = heightlist.ToArray() } };
                         if (ChooseClothHelperV2.enable_clothv2())
                             ChooseClothHelperV2.CheckGcTask_Cloth_Ai_1(glbinfo, imgurllist, curr_gctasks_to_api);
@@ -506,7 +506,7 @@ namespace PhotoApp.Module
                                 success = PlatHelper.StyleTask(mergename, curr_group_uid, glbinfo.curr_paydone_ticketcode, glbinfo.curr_aigc_taskuid, curr_gctasks_to_api, out error, out String req_post, out String resp_post);
                                 if (success)
                                 {
-                                    if (Step_Watch.Success_AI_2_StyleTask_Cienttasklist(mergename, DalmeroLang.trans("重试：请求合成成功")) == 2)
+                                    if (Step_Watch.Success_AI_2_StyleTask_Cienttasklist(mergename, PepeLang.trans("重试：请求合成成功")) == 2)
                                     {
                                         Loger.info(mergename + " 任务被取消了，不再继续执行");
                                         return false;
@@ -515,7 +515,7 @@ namespace PhotoApp.Module
                                 }
                                 else
                                 {
-                                    Step_Watch.Failed_AI_2_StyleTask_Cienttasklist(mergename, DalmeroLang.trans("重试：请求合成失败"));
+                                    Step_Watch.Failed_AI_2_StyleTask_Cienttasklist(mergename, PepeLang.trans("重试：请求合成失败"));
                                 }
                             }
                             var tt = (DateTime.Now - st).TotalMilliseconds;
@@ -543,9 +543,9 @@ namespace PhotoApp.Module
                                     ImgUrl = imgurllist.ToArray().FirstOrDefault(),
                                     IsSimulate = true
                                 };
-                                MsgManager.PublishMsgAsyn(PubMsgType.ReceieveMsg, new do_event_info
+                                MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info
                                 {
-                                    do_event = eventtype.aigc_server_success,
+                                    do_event = eventtype.event_ext,
                                     event_ext_name = "aigc-server-success",
                                     subscriber_data = new object[] { result, true, glbinfo }
                                 });
@@ -556,7 +556,7 @@ namespace PhotoApp.Module
                             success = PlatHelper.StyleTask(mergename, curr_group_uid, glbinfo.curr_paydone_ticketcode, glbinfo.curr_aigc_taskuid, curr_gctasks_to_api, out error, out String req_post, out String resp_post);
                             if (success)
                             {
-                                if (Step_Watch.Success_AI_2_StyleTask_MergeImgAI(mergename, DalmeroLang.trans("重试：请求合成成功")) == 2)
+                                if (Step_Watch.Success_AI_2_StyleTask_MergeImgAI(mergename, PepeLang.trans("重试：请求合成成功")) == 2)
                                 {
                                     Loger.info(mergename + " 任务被取消了，不再继续执行");
                                     return false;
@@ -565,7 +565,7 @@ namespace PhotoApp.Module
                             }
                             else
                             {
-                                Step_Watch.Failed_AI_2_StyleTask_MergeImgAI(mergename, DalmeroLang.trans("重试：请求合成失败"));
+                                Step_Watch.Failed_AI_2_StyleTask_MergeImgAI(mergename, PepeLang.trans("重试：请求合成失败"));
                             }
                             var tt = (DateTime.Now - st).TotalMilliseconds;
                             glbinfo.SecondAIIsFirstResult = true;
@@ -575,7 +575,7 @@ namespace PhotoApp.Module
                             success = PlatHelper.StyleTask(mergename, curr_group_uid, glbinfo.curr_paydone_ticketcode, glbinfo.curr_aigc_taskuid, curr_gctasks_to_api, out error, out String req_post, out String resp_post);
                             if (success)
                             {
-                                if (Step_Watch.Success_AI_1_StyleTask(mergename, req_post, resp_post, DalmeroLang.trans("重试：请求合成成功")) == 2)
+                                if (Step_Watch.Success_AI_1_StyleTask(mergename, req_post, resp_post, PepeLang.trans("重试：请求合成成功")) == 2)
                                 {
                                     Loger.info(mergename + " 任务被取消了，不再继续执行");
                                     return false;
@@ -584,14 +584,14 @@ namespace PhotoApp.Module
                             }
                             else
                             {
-                                Step_Watch.Failed_AI_1_StyleTask(mergename, req_post, resp_post, DalmeroLang.trans("重试：请求合成失败"));
+                                Step_Watch.Failed_AI_1_StyleTask(mergename, req_post, resp_post, PepeLang.trans("重试：请求合成失败"));
                             }
 
                             var tt = (DateTime.Now - st).TotalMilliseconds;
                         }
                         // This message is published even when the style request failed. The false
                         // result still reaches the caller through the check below.
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("请求合成成功"));
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("请求合成成功"));
                         var lcfg = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
 
                         List<string> task_files = new List<string>();
@@ -605,7 +605,7 @@ namespace PhotoApp.Module
                             inames += ".mp4";
                             task_files.Add(inames);
                         }
-                        var info = new Mp4UploadTaskInfo { epho_num = "", mergename = FileNameHelper.GetFmtName("{mergename}", gb: glbinfo), pho_count_sum = target_count, task_files = task_files };
+                        var info = new Mp4UploadTaskInfo { epho_num = "", mergename = FileNameHelper.GetFmtName("{mergename}", inst: glbinfo), pho_count_sum = target_count, task_files = task_files };
                         if (glbinfo.Mp4UploadTaskList == null)
                             glbinfo.Mp4UploadTaskList = new List<Mp4UploadTaskInfo>();
                         glbinfo.Mp4UploadTaskList.Add(info);

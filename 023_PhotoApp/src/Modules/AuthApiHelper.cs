@@ -23,7 +23,6 @@ namespace PhotoApp.Modules
     using Size = System.Windows.Size;
     using PhotoApp.Tool;
     using PhotoApp.Enums;
-    using static PhotoApp.Tool.SecHelper;
 
     /// <summary>
     /// Asks the remote service to authorize the current batch, then polls until it is approved,

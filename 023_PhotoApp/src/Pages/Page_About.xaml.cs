@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using PhotoApp.Enums;
 using PhotoApp.Tool;
+using Tool.Upgrade3;
 
 namespace PhotoApp.Pages
 {
@@ -18,7 +19,7 @@ namespace PhotoApp.Pages
         public Page_About()
         {
             InitializeComponent();
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
             load_lan_lst();
             load_slogo();
             MsgManager.SubscribeAdd(PubMsgType.DoEventCommon, OnMsgCommon);
@@ -27,8 +28,8 @@ namespace PhotoApp.Pages
 
         void load_slogo()
         {
-            string text = DalmeroLang.trans("让活动充满无限可能");
-            var char_arr = DalmeroLang.SplitTextByLanguage(text);
+            string text = PepeLang.trans("让活动充满无限可能");
+            var char_arr = PepeLang.SplitTextByLanguage(text);
             StaticTool.begin_do_ui(this, () =>
             {
                 // Clear first: this runs again on every LanguagesChanged message and would
@@ -49,10 +50,10 @@ namespace PhotoApp.Pages
             cb_lan.SelectionChanged -= Cb_lan_SelectionChanged;
             cb_lan.SelectedValuePath = "Key";
             cb_lan.DisplayMemberPath = "Value";
-            cb_lan.ItemsSource = DalmeroLang.lan_code_name_dict.Select(a => new al<string, string>(a.Key, a.Value)).ToList();
+            cb_lan.ItemsSource = PepeLang.lan_code_name_dict.Select(a => new al<string, string>(a.Key, a.Value)).ToList();
             // Items are matched by Key against the active language code. If nothing matches, the
             // box stays without a selection.
-            var cur_obj = cb_lan.Items.Cast<dynamic>().FirstOrDefault(x => x.Key == DalmeroLang.defaultLangCode);
+            var cur_obj = cb_lan.Items.Cast<dynamic>().FirstOrDefault(x => x.Key == PepeLang.defaultLangCode);
             if (cur_obj != null)
             {
                 cb_lan.SelectedItem = cur_obj;
@@ -69,8 +70,8 @@ namespace PhotoApp.Pages
             StaticTool.begin_do_ui(this, () =>
             {
                 string lang = cb_lan.SelectedValue as string;
-                DalmeroLang.ChangeLanguage(lang);
-                DalmeroLang.trans_all_force_again();
+                PepeLang.ChangeLanguage(lang);
+                PepeLang.trans_all_force_again();
                 // Rebuild the list after the switch so the names shown follow the new language.
                 // The handler stays detached while it rebuilds.
                 load_lan_lst();
@@ -126,7 +127,7 @@ namespace PhotoApp.Pages
             string fd_upgrade = AppDomain.CurrentDomain.BaseDirectory + "upgrade.exe";
             if (!File.Exists(fd_upgrade))
             {
-                MessageBoxExt.Show(DalmeroLang.trans("检测组件缺失，无法检查更新！"));
+                MessageBoxExt.Show(PepeLang.trans("检测组件缺失，无法检查更新！"));
                 return;
             }
             //run update
@@ -180,7 +181,7 @@ namespace PhotoApp.Pages
         {
             if (log_upload_going)
             {
-                MessageBoxExt.Show(DalmeroLang.trans("日志已经在上传中，请耐心等待处理。"));
+                MessageBoxExt.Show(PepeLang.trans("日志已经在上传中，请耐心等待处理。"));
                 return;
             }
 
@@ -198,7 +199,7 @@ namespace PhotoApp.Pages
                 bool rb = do_upload_log(upload_time_type_idx, out url, false);
                 if (!rb)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("上报日志失败，请稍后重试！"));
+                    MessageBoxExt.Show(PepeLang.trans("上报日志失败，请稍后重试！"));
                     return;
                 }
                 string logimg_tmp = AppDomain.CurrentDomain.BaseDirectory + "cache\\log.rpt.png";

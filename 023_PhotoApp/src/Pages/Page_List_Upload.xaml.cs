@@ -445,6 +445,25 @@ namespace PhotoApp.Pages
         }
 
         /// <summary>
+        /// Writes the upload settings (GlobalInfo.pho_group_set_upload) to their local file,
+        /// encrypted like LocalCfgGetter.Save, which GetCfg_Upload reads back.
+        /// </summary>
+        bool save()
+        {
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(GlobalInfo.pho_group_set_upload);
+                System.IO.File.WriteAllText(GlobalInfo.file_localsett_upload, strinfo.get_enc_data_str());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
+        }
+
+        /// <summary>
         /// A radio click fires even when the button is already checked. The early return skips a
         /// needless save in that case.
         /// </summary>
@@ -506,7 +525,7 @@ namespace PhotoApp.Pages
                 PlatHelper.save_aigc_task();
                 UI_INST.do_events(new do_event_info
                 {
-                    do_event = eventtype.common_information,
+                    do_event = eventtype.event_ext,
                     do_event_delay = 50,
                     do_event_param = new param_info
                     {
@@ -588,7 +607,7 @@ namespace PhotoApp.Pages
                     PlatHelper.save_aigc_task();
                     UI_INST.do_events(new do_event_info
                     {
-                        do_event = eventtype.common_information,
+                        do_event = eventtype.event_ext,
                         do_event_delay = 50,
                         do_event_param = new param_info
                         {
@@ -698,7 +717,7 @@ namespace PhotoApp.Pages
                 PlatHelper.save_aigc_task();
                 UI_INST.do_events(new do_event_info
                 {
-                    do_event = eventtype.common_information,
+                    do_event = eventtype.event_ext,
                     do_event_delay = 50,
                     do_event_param = new param_info
                     {
@@ -735,7 +754,7 @@ namespace PhotoApp.Pages
                     PlatHelper.save_aigc_task();
                     UI_INST.do_events(new do_event_info
                     {
-                        do_event = eventtype.common_information,
+                        do_event = eventtype.event_ext,
                         do_event_delay = 50,
                         do_event_param = new param_info
                         {
@@ -960,12 +979,12 @@ namespace PhotoApp.Pages
                             msg = "未查询到相关进度";
                         }
                     }
-                    // The delegate's BeginInvoke shows the box on a pool thread, so the menu
+                    // Task.Run shows the box on a pool thread, so the menu
                     // handler returns at once.
-                    new Action(() =>
+                    Task.Run(new Action(() =>
                     {
                         MessageBoxExt.Show(msg, "", MessageBoxButton.OK, failed ? MessageBoxImage.Error : MessageBoxImage.Information);
-                    }).BeginInvoke(null, null);
+                    }));
                 }
                 catch (Exception ex)
                 {

@@ -2,21 +2,14 @@ using CameraControl.Devices;
 using CameraControl.Devices.Classes;
 using DirectShowLib;
 using Gma.QrCodeNet.Encoding.Windows.Render;
-using ImageProcessor.Common.Extensions;
 using Lib.CameraRemote;
-using Lib.Img;
-using Lib.Interface;
 using Lib.Model;
-using Lib.RapidQrCode;
 using Lib.Trans;
-using Lib.VideoMatting;
 using OpenCvSharp.Extensions;
 using OpenCvSharp.XPhoto;
 using PhotoApp.Enums;
 using PhotoApp.Models;
 using PhotoApp.Tool;
-using PhotoApp.Tool.WinModel;
-using PhotoApp.Windows;
 using Point = System.Windows.Point;
 using Size = System.Drawing.Size;
 
@@ -60,9 +53,9 @@ namespace PhotoApp.Pages
             InitializeComponent();
 
             this.trans();
-            tip_auto_bd.Text = DalmeroLang.trans(tip_auto_bd.Text);
-            tip_continue_bd.Text = DalmeroLang.trans(tip_continue_bd.Text);
-            tip_pho_by_device_bd.Text = DalmeroLang.trans(tip_pho_by_device_bd.Text);
+            tip_auto_bd.Text = PepeLang.trans(tip_auto_bd.Text);
+            tip_continue_bd.Text = PepeLang.trans(tip_continue_bd.Text);
+            tip_pho_by_device_bd.Text = PepeLang.trans(tip_pho_by_device_bd.Text);
             LoadPhoByDeviceTipImage();
 
             cb_filter.trans();
@@ -158,7 +151,7 @@ namespace PhotoApp.Pages
                         {
                             var cbi1 = new ComboBoxItem()
                             {
-                                Content = DalmeroLang.trans(seginfo.FileName),
+                                Content = PepeLang.trans(seginfo.FileName),
                                 Tag = new Object[] { en, seginfo.FileName },
                             };
                             cb_filter.Items.Add(cbi1);
@@ -174,7 +167,7 @@ namespace PhotoApp.Pages
                         string description = attributes.Length > 0 ? attributes[0].Description : en.ToString();
                         var cbi1 = new ComboBoxItem()
                         {
-                            Content = DalmeroLang.trans(description),
+                            Content = PepeLang.trans(description),
                             Tag = new Object[] { en, "" },
                         };
                         cb_filter.Items.Add(cbi1);
@@ -207,7 +200,7 @@ namespace PhotoApp.Pages
                     cb_filter.SelectionChanged -= Cb_filter_SelectionChanged;
 
                     if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital
-                        || GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+                        || GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                     {
                         var cams_dig = GlobalInfo.curr_camera_lst_dig;
                         if (cams_dig == null) return;
@@ -299,7 +292,7 @@ namespace PhotoApp.Pages
                     rb_canon.IsChecked = false;
                     rb_remote.IsChecked = false;
                 }
-                else if (GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+                else if (GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                 {
                     rb_dig.IsChecked = false;
                     rb_usb.IsChecked = false;
@@ -315,7 +308,7 @@ namespace PhotoApp.Pages
                 }
 
                 GlobalInfo.Curr_TakeArea_Type = GlobalInfo.curr_localcfg.TakeArea_Type;
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.自动调图直接拍摄)
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto)
                 {
                     rb_taketype_auto.IsChecked = true;
                     rb_taketype_manua.IsChecked = false;
@@ -591,12 +584,12 @@ namespace PhotoApp.Pages
 
 
                 if (rb_taketype_auto.IsChecked.GetValueOrDefault()) {
-                    GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.自动调图直接拍摄;
-                    GlobalInfo.Curr_TakeArea_Type = TakeArea_Type.自动调图直接拍摄;
+                    GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.Auto;
+                    GlobalInfo.Curr_TakeArea_Type = TakeArea_Type.Auto;
                 }
                 else {
-                    GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.手动调图选择框拍摄;
-                    GlobalInfo.Curr_TakeArea_Type = TakeArea_Type.手动调图选择框拍摄;
+                    GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.Manual;
+                    GlobalInfo.Curr_TakeArea_Type = TakeArea_Type.Manual;
                 }
 
 
@@ -687,7 +680,7 @@ namespace PhotoApp.Pages
                     set_camera_resolution();
 
                     if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital
-                         || GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+                         || GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                     {
                         var cname = StaticTool.ValStr(cb_lst_camera_real.SelectedItem);
                         // For digital and Canon cameras, live view is stopped first. The new
@@ -720,7 +713,7 @@ namespace PhotoApp.Pages
                 {
                     set_camera_resolution();
                     if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital
-                             || GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+                             || GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                     {
                         var cname = StaticTool.ValStr((sender as ComboBox).SelectedItem);
                         CheckFocus(cname);
@@ -743,7 +736,7 @@ namespace PhotoApp.Pages
             try
             {
                 if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital
-                            || GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+                            || GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                 {
                     cb_size_live_lst.Items.Clear();
                     var rst_live_arr = GlobalInfo.curr_live_size_1_init;
@@ -1098,7 +1091,7 @@ namespace PhotoApp.Pages
                     rb_canon.IsChecked = false;
                     rb_remote.IsChecked = false;
                 }
-                else if (GlobalInfo.Curr_Camera_Type == Camera_Type.Canon)
+                else if (GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                 {
                     rb_dig.IsChecked = false;
                     rb_usb.IsChecked = false;
@@ -1114,7 +1107,7 @@ namespace PhotoApp.Pages
                 }
 
                 GlobalInfo.Curr_TakeArea_Type = GlobalInfo.curr_localcfg.TakeArea_Type;
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.自动调图直接拍摄)
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto)
                 {
                     rb_taketype_auto.IsChecked = true;
                     rb_taketype_manua.IsChecked = false;
@@ -1212,7 +1205,7 @@ namespace PhotoApp.Pages
                     rb_canon.IsChecked = false;
                     rb_remote.IsChecked = false;
                 }
-                else if (preview_mousedown_camon_type == Camera_Type.Canon)
+                else if (preview_mousedown_camon_type == Camera_Type.CanonNative)
                 {
                     rb_dig.IsChecked = false;
                     rb_usb.IsChecked = false;
@@ -1250,7 +1243,7 @@ namespace PhotoApp.Pages
                     string tip_info = "";
                     // Only a switch from Canon adds the warning to set the camera parameters
                     // again, because those parameters are reset to recommended values.
-                    if (preview_mousedown_camon_type == Camera_Type.Canon)
+                    if (preview_mousedown_camon_type == Camera_Type.CanonNative)
                         tip_info = "\r\n(" + "注意：重启后请重新设置相机参数".trans() + ")";
 
                     if (MessageBoxExt.Show("更换相机类型需要现在重启软件，是否继续？".trans() + tip_info, "重启提醒".trans(), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
@@ -1296,7 +1289,7 @@ namespace PhotoApp.Pages
 
         private async void rb_canon_Click(object sender, RoutedEventArgs e)
         {
-            if (preview_mousedown_camon_type == Camera_Type.Canon) return;
+            if (preview_mousedown_camon_type == Camera_Type.CanonNative) return;
 
             await StaticTool.begin_do_ui(this, () =>
             {
@@ -1307,7 +1300,7 @@ namespace PhotoApp.Pages
                         tip_info = "\r\n(" + "注意：重启后请重新设置相机参数".trans() + ")";
                     if (MessageBoxExt.Show("更换相机类型需要现在重启软件，是否继续？".trans() + tip_info, "重启提醒".trans(), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
-                        GlobalInfo.curr_localcfg.Camera_Type = Camera_Type.Canon;
+                        GlobalInfo.curr_localcfg.Camera_Type = Camera_Type.CanonNative;
                         camera_setting_to_default();
                         ActionWhenCameraTypeChange?.Invoke();
                         MainWindow.winmain.LocalCfg_Save();
@@ -1340,7 +1333,7 @@ namespace PhotoApp.Pages
                 {
                     string tip_info = "";
                     if (preview_mousedown_camon_type == Camera_Type.Digital
-                        || preview_mousedown_camon_type == Camera_Type.Canon)
+                        || preview_mousedown_camon_type == Camera_Type.CanonNative)
                         tip_info = "\r\n(" + "注意：重启后请重新设置相机参数".trans() + ")";
                     if (MessageBoxExt.Show("更换相机类型需要现在重启软件，是否继续？".trans() + tip_info, "重启提醒".trans(), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
@@ -1423,13 +1416,13 @@ namespace PhotoApp.Pages
                 {
                     if (rb_taketype_auto.IsChecked == true)
                     {
-                        GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.自动调图直接拍摄;
+                        GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.Auto;
                         sp_take_pho.Visibility = Visibility.Collapsed;
                         sp_take_live.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
-                        GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.手动调图选择框拍摄;
+                        GlobalInfo.curr_localcfg.TakeArea_Type = TakeArea_Type.Manual;
                         sp_take_pho.Visibility = Visibility.Visible;
                         sp_take_live.Visibility = Visibility.Visible;
                     }
@@ -1727,7 +1720,7 @@ namespace PhotoApp.Pages
             else if (rb_usb.IsChecked.GetValueOrDefault())
                 preview_mousedown_camon_type = Camera_Type.USB;
             else if (rb_canon.IsChecked.GetValueOrDefault())
-                preview_mousedown_camon_type = Camera_Type.Canon;
+                preview_mousedown_camon_type = Camera_Type.CanonNative;
             else if (rb_remote.IsChecked.GetValueOrDefault())
                 preview_mousedown_camon_type = Camera_Type.Remote;
         }

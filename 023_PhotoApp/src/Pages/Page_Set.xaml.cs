@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using tool.ani;
-using tool.ani.fs.shader.editor;
 
 namespace PhotoApp.Pages
 {
@@ -257,8 +255,8 @@ namespace PhotoApp.Pages
                 uv_auto.Visibility = Visibility.Collapsed;
                 // The hidden variant is disabled so only one queue is active at a time. The
                 // refresh is delayed 500 ms, after the page has been shown.
-                uv_auto.enable = false;
-                uv_manual.enable = true;
+                uv_auto.set_enable(false);
+                uv_manual.set_enable(true);
                 StaticTool.do_ui(this, () =>
                 {
                     uv_manual.Refresh_Data_Source();
@@ -268,8 +266,8 @@ namespace PhotoApp.Pages
             {
                 uv_manual.Visibility = Visibility.Collapsed;
                 uv_auto.Visibility = Visibility.Visible;
-                uv_manual.enable = false;
-                uv_auto.enable = true;
+                uv_manual.set_enable(false);
+                uv_auto.set_enable(true);
                 StaticTool.do_ui(this, () =>
                 {
                     uv_auto.Refresh_Data_Source();

@@ -24,13 +24,38 @@ namespace PhotoApp.Pages
 		public Page_Set_ARSign()
 		{
 			InitializeComponent();
-			DalmeroLang.trans(gridroot);
-			DalmeroLang.trans(group_arsign);
-			DalmeroLang.trans(gridarsign);
+			PepeLang.trans(gridroot);
+			PepeLang.trans(group_arsign);
+			PepeLang.trans(gridarsign);
 
-			DalmeroLang.trans(cb_arsign_photo_type);
+			PepeLang.trans(cb_arsign_photo_type);
 
 			this.Loaded += Page_Set_FileName_Loaded;
+		}
+
+		/// <summary>
+		/// Shows the current config in the form, the reverse of save(): screens by saved index,
+		/// audio devices with the saved one selected.
+		/// </summary>
+		private bool load()
+		{
+			var cfg = GlobalInfo.curr_localcfg;
+			this.cb_arsign_photo_type.SelectedIndex = cfg.arsign_photo_type;
+			this.cb_arsign_video_sec.Text = cfg.arsign_video_sec.ToString();
+			this.cb_enable_ar_audio.IsChecked = cfg.enable_ar_audio;
+			this.cb_enable_screen2.IsChecked = cfg.enable_screen2;
+			load_screens(cfg.screen2_idx);
+			this.tb_screen_left.Text = cfg.screen2_loc_left.ToString();
+			this.tb_screen_top.Text = cfg.screen2_loc_top.ToString();
+			this.tb_screen_width.Text = cfg.screen2_loc_width.ToString();
+			this.tb_screen_height.Text = cfg.screen2_loc_height.ToString();
+			this.tb_screen_topmost.IsChecked = cfg.screen2_topmost;
+			LoadAudioDevices();
+			if (this.cb_audio_devices.Items.Contains(cfg.ar_audio_name))
+				this.cb_audio_devices.SelectedItem = cfg.ar_audio_name;
+			set_screen2_set_enable();
+			SetAudoDeviceEnable();
+			return true;
 		}
 
 		public Action ActionClose;
@@ -92,7 +117,7 @@ namespace PhotoApp.Pages
 				var adname_new= StaticTool.ValStr(this.cb_audio_devices.SelectedItem);
 				GlobalInfo.curr_localcfg.ar_audio_name = adname_new;
 
-				var ok= LocalCfg_Save();
+				var ok= MainWindow.winmain.LocalCfg_Save();
 
 				Window win_screen2 = UI_INST.win_screen2;
 				if (GlobalInfo.IsUwp)
@@ -129,8 +154,8 @@ namespace PhotoApp.Pages
 				if (needrestart)
 				{
 					if (MessageBoxExt.Show(
-						DalmeroLang.trans("设置保存成功。\r\n系统检测到 副屏显示 发生了变更，重新软件后生效，是否现在重新启动？")
-						, DalmeroLang.trans("重启提醒"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+						PepeLang.trans("设置保存成功。\r\n系统检测到 副屏显示 发生了变更，重新软件后生效，是否现在重新启动？")
+						, PepeLang.trans("重启提醒"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 					{
 						// If the pre-close step refuses, save() reports failure and no restart is
 						// flagged, even though the settings file was already written.
@@ -148,7 +173,7 @@ namespace PhotoApp.Pages
 				{
 					StaticTool.do_thread_action(this, new Action(() =>
 					{
-						Loger.info(DalmeroLang.trans_fmt("录音设备从 {0} 修改为了 {1},准备重新初始化音频录制组件", adname_old, adname_new));
+						Loger.info(PepeLang.trans_fmt("录音设备从 {0} 修改为了 {1},准备重新初始化音频录制组件", adname_old, adname_new));
 
 						PhotoApp.Tool.CameraManager.video_wave.Init();
 					}));
@@ -174,7 +199,7 @@ namespace PhotoApp.Pages
 			{
 				action_close?.Invoke();
 			}
-			else MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+			else MessageBoxExt.Show(PepeLang.trans("保存失败！"));
 		}
 
 		public Action action_close { get; set; }
@@ -188,12 +213,12 @@ namespace PhotoApp.Pages
 		{
 			if (cb_cam_del_lst.SelectedIndex < 0)
 			{
-				MessageBoxExt.Show(DalmeroLang.trans("没有可清空的相机存储卡！"));
+				MessageBoxExt.Show(PepeLang.trans("没有可清空的相机存储卡！"));
 				return;
 			}
 			// Digicamcontrol cameras are cleared here through the EDSDK. The native mode hands the
 			// whole job to RemoteCapture.
-			if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digicamcontrol)
+			if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital)
 				do_del_data_dg();
 			else
 				do_del_data_native();
@@ -225,7 +250,7 @@ namespace PhotoApp.Pages
 					//没数据了中断操作
 					return true;
 				}
-				string tip_str = DalmeroLang.trans_fmt("{0} 个文件", countall);
+				string tip_str = PepeLang.trans_fmt("{0} 个文件", countall);
 
 				bool continueGo = false;
 				// Invoke is synchronous, so continueGo is already set when it is read below. The
@@ -233,10 +258,10 @@ namespace PhotoApp.Pages
 				this.Dispatcher.Invoke(new Action(() =>
 				{
 					if (MessageBoxExt.Show(
-					DalmeroLang.trans_fmt(
+					PepeLang.trans_fmt(
 					"从相机检测到 {0}，\r\n清空存储卡数据后将不可恢复，请谨慎操作。\r\n是否继续？"
 						, tip_str)
-						, DalmeroLang.trans("清空提醒"), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+						, PepeLang.trans("清空提醒"), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
 					{
 						continueGo = true;
 					}
@@ -278,7 +303,7 @@ namespace PhotoApp.Pages
 					this.Dispatcher.Invoke(new Action(() => {
 						del_bar.Value = 0;
 						del_bar.Visibility = Visibility.Hidden; //隐藏进度条
-						MessageBoxExt.Show(DalmeroLang.trans("未检测到任何文件！"));
+						MessageBoxExt.Show(PepeLang.trans("未检测到任何文件！"));
 					}));
 					return;
 				}
@@ -291,7 +316,7 @@ namespace PhotoApp.Pages
 
 				if (countsum > 0)
 				{
-					sub_msg.Add(DalmeroLang.trans_fmt("成功 删除 文件：{0} 个", countsum));
+					sub_msg.Add(PepeLang.trans_fmt("成功 删除 文件：{0} 个", countsum));
 				}
 				
 				string tip_str = string.Join(", ", sub_msg);
@@ -301,7 +326,7 @@ namespace PhotoApp.Pages
 					MessageBoxExt.Show(
 						string.Join("\r\n", new string[] {
 						tip_str
-						}), DalmeroLang.trans("操作提示"), MessageBoxButton.OK, MessageBoxImage.Information);
+						}), PepeLang.trans("操作提示"), MessageBoxButton.OK, MessageBoxImage.Information);
 				}));
 			}
 			catch (Exception ex)
@@ -343,7 +368,7 @@ namespace PhotoApp.Pages
 
 						StaticTool.begin_do_ui(this, new Action(() =>
 						{
-							MessageBoxExt.Show(DalmeroLang.trans("处理发生了异常：") + ex.Message);
+							MessageBoxExt.Show(PepeLang.trans("处理发生了异常：") + ex.Message);
 						}));
 						return;
 					}
@@ -361,7 +386,7 @@ namespace PhotoApp.Pages
 			if (!(this.camera_card_enable_dict[camd][0] || this.camera_card_enable_dict[camd][0]))
 			{
 				//之前扫描过了默认知道了是否有存储卡
-				MessageBoxExt.Show(DalmeroLang.trans_fmt("相机 {0} 未检测到存储卡！", this.camera_card_name_dict[camd]));
+				MessageBoxExt.Show(PepeLang.trans_fmt("相机 {0} 未检测到存储卡！", this.camera_card_name_dict[camd]));
 				return;
 			}
 
@@ -391,21 +416,21 @@ namespace PhotoApp.Pages
 				{
 					this.Dispatcher.Invoke(new Action(() =>
 					{
-						MessageBoxExt.Show(DalmeroLang.trans("未检测到任何文件！"));
+						MessageBoxExt.Show(PepeLang.trans("未检测到任何文件！"));
 					}));
 					return;
 				}
 
-				string tip_str = DalmeroLang.trans_fmt("{0} 个文件", files.Count);
+				string tip_str = PepeLang.trans_fmt("{0} 个文件", files.Count);
 
 				bool continueGo = false;
 				this.Dispatcher.Invoke(new Action(() =>
 				{
 					if (MessageBoxExt.Show(
-					DalmeroLang.trans_fmt(
+					PepeLang.trans_fmt(
 					"从相机 {0} 检测到 {1}，\r\n清空存储卡数据后将不可恢复，请谨慎操作。\r\n是否继续？"
 						, this.camera_card_name_dict[camd], tip_str)
-						, DalmeroLang.trans("清空提醒"), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+						, PepeLang.trans("清空提醒"), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
 					{
 						continueGo = true;
 					}
@@ -455,11 +480,11 @@ namespace PhotoApp.Pages
 
 				if (del_ok_count_img > 0)
 				{
-					sub_msg.Add(DalmeroLang.trans_fmt("成功 删除 文件：{0} 个", del_ok_count_img));
+					sub_msg.Add(PepeLang.trans_fmt("成功 删除 文件：{0} 个", del_ok_count_img));
 				}
 				if (del_error_count_img > 0)
 				{
-					sub_msg.Add(DalmeroLang.trans_fmt("失败 删除 文件：{0} 个", del_error_count_img));
+					sub_msg.Add(PepeLang.trans_fmt("失败 删除 文件：{0} 个", del_error_count_img));
 				}
 
 				string tip_str2 = string.Join(", ", sub_msg);
@@ -469,7 +494,7 @@ namespace PhotoApp.Pages
 					MessageBoxExt.Show(
 						string.Join("\r\n", new string[] {
 						tip_str2
-						}), DalmeroLang.trans("操作提示"), MessageBoxButton.OK, MessageBoxImage.Information);
+						}), PepeLang.trans("操作提示"), MessageBoxButton.OK, MessageBoxImage.Information);
 				}));
 			}
 			catch (Exception ex)
@@ -478,7 +503,7 @@ namespace PhotoApp.Pages
 
 				StaticTool.begin_do_ui(this, new Action(() =>
 				{
-					MessageBoxExt.Show(DalmeroLang.trans("处理发生了异常：") + ex.Message);
+					MessageBoxExt.Show(PepeLang.trans("处理发生了异常：") + ex.Message);
 				}));
 			}
 		}
@@ -535,7 +560,7 @@ namespace PhotoApp.Pages
 		{
 			msg = string.Empty;
 
-			if(GlobalInfo.Curr_Camera_Type == Camera_Type.Digicamcontrol)
+			if(GlobalInfo.Curr_Camera_Type == Camera_Type.Digital)
 			{
 				return load_camera_candel_dg(out msg);
 			}
@@ -703,9 +728,9 @@ namespace PhotoApp.Pages
 
 			var ok = load_camera_candel(out msg);
 			if (ok)
-				MessageBoxExt.ShowAutoClose(DalmeroLang.trans("刷新成功！"));
+				MessageBoxExt.ShowAutoClose(PepeLang.trans("刷新成功！"));
 			else
-				MessageBoxExt.Show(DalmeroLang.trans("刷新失败！"), DalmeroLang.trans("提醒"), MessageBoxButton.OK, MessageBoxImage.Error);
+				MessageBoxExt.Show(PepeLang.trans("刷新失败！"), PepeLang.trans("提醒"), MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 
 		private void cb_cam_del_lst_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -994,7 +1019,7 @@ namespace PhotoApp.Pages
 
 			if (win_screen2 == null)
 			{
-				MessageBoxExt.Show(DalmeroLang.trans("当前未检测到已打开的小屏窗口！"));
+				MessageBoxExt.Show(PepeLang.trans("当前未检测到已打开的小屏窗口！"));
 				return;
 			}
 
@@ -1079,13 +1104,13 @@ namespace PhotoApp.Pages
 				}
 
 
-				MessageBoxExt.ShowAutoClose(DalmeroLang.trans("刷新成功！"));
+				MessageBoxExt.ShowAutoClose(PepeLang.trans("刷新成功！"));
 			}
 			catch (Exception ex)
 			{
 				Loger.error(ex);
 
-				MessageBoxExt.Show(DalmeroLang.trans("刷新失败！"), DalmeroLang.trans("提醒"), MessageBoxButton.OK, MessageBoxImage.Error);
+				MessageBoxExt.Show(PepeLang.trans("刷新失败！"), PepeLang.trans("提醒"), MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 		}
 

@@ -1,16 +1,4 @@
-using Lib.Comp;
-using Lib.Config;
-using Lib.Base;
-using Lib.UI;
-using Lib.UI.More;
 using Lib.Model;
-using Lib.Device;
-using Lib.Media;
-using Lib.Enums;
-using Lib.Helper;
-using Lib.ModelConfig;
-using Lib.SysProcess;
-using PhotoApp.Class;
 using PhotoApp.PhoHistClient;
 using System;
 using System.Collections.Concurrent;
@@ -23,10 +11,7 @@ using System.Windows.Interop;
 using System.Windows.Shapes;
 using Microsoft.Win32;
 using Path = System.IO.Path;
-using AppConfig = Lib.Config.AppConfig;
-using Lib.Frame;
 using PhotoApp.Enums;
-using Lib.Img;
 using System.Linq;
 
 namespace PhotoApp.Pages
@@ -37,13 +22,13 @@ namespace PhotoApp.Pages
         public Page_Set_Background()
         {
             InitializeComponent();
-            trans(gridroot);
-            trans(group_arsign);
-            trans(gridarsign);
-            trans(cb_playcontent);
-            trans(cborder);
-            trans(cbstyle);
-            cb_3d_showborder.ToolTip = trans(ValStr(cb_3d_showborder.ToolTip));
+            PepeLang.trans(gridroot);
+            PepeLang.trans(group_arsign);
+            PepeLang.trans(gridarsign);
+            PepeLang.trans(cb_playcontent);
+            PepeLang.trans(cborder);
+            PepeLang.trans(cbstyle);
+            cb_3d_showborder.ToolTip = PepeLang.trans(StaticTool.ValStr(cb_3d_showborder.ToolTip));
             this.Loaded += Page_Set_FileName_Loaded;
         }
 
@@ -97,8 +82,35 @@ namespace PhotoApp.Pages
             }
             else
             {
-                MessageBoxExt.Show(trans("保存失败！"));
+                MessageBoxExt.Show(PepeLang.trans("保存失败！"));
             }
+        }
+
+        /// <summary>
+        /// Takes the screen and orientation chosen here (set by hand, not bound) into the lock
+        /// settings and writes them to their local file, encrypted like LocalCfgGetter.Save.
+        /// is_save_btn: true from 保存, false from 应用并重启; both save the same way.
+        /// </summary>
+        bool save(bool is_save_btn)
+        {
+            AppLockInfo dataobj = this.DataContext as AppLockInfo;
+            dataobj.screenhist_ishor = rb_epho_hor.IsChecked == true;
+            if (cb_screen_lst.SelectedIndex >= 0)
+            {
+                dataobj.screenhist_idx = cb_screen_lst.SelectedIndex;
+                dataobj.screenhist_name = StaticTool.ValStr(cb_screen_lst.SelectedItem);
+            }
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(dataobj);
+                File.WriteAllText(GlobalInfo.file_localset_lock, strinfo.get_enc_data_str());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
         }
 
         public Action action_close { get; set; }
@@ -113,7 +125,7 @@ namespace PhotoApp.Pages
             {
                 string initialDir = tb_playdir.Text; 
                 FolderSelectDialog dialog = new FolderSelectDialog();
-                dialog.Title = trans("选择文件夹");
+                dialog.Title = PepeLang.trans("选择文件夹");
                 dialog.Multiselect = false;
                 dialog.InitialDirectory = initialDir;
                 if (!dialog.ShowDialog())
@@ -139,7 +151,7 @@ namespace PhotoApp.Pages
             {
                 string initialDir = tb_standby_normalbg.Text;
                 Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
-                dialog.Title = trans("选择背景图");
+                dialog.Title = PepeLang.trans("选择背景图");
                 dialog.Multiselect = false;
                 dialog.InitialDirectory = initialDir;
                 if (!(bool)dialog.ShowDialog())
@@ -168,7 +180,7 @@ namespace PhotoApp.Pages
         }
         private void set_opacity_playcontent()
         {
-            do_ui(this, () =>
+            StaticTool.do_ui(this, () =>
             {
                 // The handler can be reached while XAML is still loading, before this field is
                 // assigned.
@@ -228,7 +240,7 @@ namespace PhotoApp.Pages
         {
             // The refresh keeps the current choice by its text; if a screen's resolution changed,
             // its text differs and the first screen is selected.
-            string sltName = ValStr(cb_screen_lst.SelectedItem);
+            string sltName = StaticTool.ValStr(cb_screen_lst.SelectedItem);
             load_screens(sltName);
         }
         void load_screens(string sltName)
@@ -273,7 +285,7 @@ namespace PhotoApp.Pages
             // XAML loading.
             if (cb_3d_showborder == null) return;
             if (cbstyle == null) return;
-            begin_do_ui(this, () =>
+            StaticTool.begin_do_ui(this, () =>
             {
                 // Index 0 is the normal style: the standby background applies only there and the
                 // border option only to 3D. Hidden keeps the row's layout space.

@@ -1,5 +1,3 @@
-using Lib.UI;
-using Lib.Config;
 using System;
 using System.Text.Json;
 using System.Diagnostics;
@@ -7,7 +5,6 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Lib.Base;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Interop;
@@ -28,7 +25,7 @@ namespace PhotoApp.Pages
         public Page_Set_ClientControl()
         {
             InitializeComponent();
-            trans(gridroot);
+            PepeLang.trans(gridroot);
         }
         private void Button_Click(object sender, RoutedEventArgs e)
         {
@@ -83,7 +80,7 @@ namespace PhotoApp.Pages
             {
                 string img_path = AppDomain.CurrentDomain.BaseDirectory + @"PicCotorlServer/qrcode.png";
                 var imgsource = UI_INST.ToBitmapImg_Static(img_path, -1, true);
-                await begin_do_ui(imgqr, () =>
+                await StaticTool.begin_do_ui(imgqr, () =>
                 {
                     imgqr.Source = imgsource;
                 }, 0);
@@ -112,7 +109,7 @@ namespace PhotoApp.Pages
                 .FirstOrDefault(a => a.Address.AddressFamily == AddressFamily.InterNetwork
                                   && !IPAddress.IsLoopback(a.Address))?.Address.ToString();
 
-                await begin_do_ui(this, () =>
+                await StaticTool.begin_do_ui(this, () =>
                 {
                     IP.Text = str_ip;
                     porttb.Text = str_port;
@@ -136,12 +133,12 @@ namespace PhotoApp.Pages
             // TryParse fails for empty as well as non-numeric text; both get the same message.
             if (!int.TryParse(porttb.Text, out port))
             {
-                System.Windows.Forms.MessageBox.Show(trans("端口号不能为空"));
+                System.Windows.Forms.MessageBox.Show(PepeLang.trans("端口号不能为空"));
                 return;
             }
             else if (port < 1024 || port > 65535)
             {
-                System.Windows.Forms.MessageBox.Show(trans("端口号必须在1024-65535之间！"));
+                System.Windows.Forms.MessageBox.Show(PepeLang.trans("端口号必须在1024-65535之间！"));
                 return;
             }
             //更新端口号配置
@@ -171,7 +168,7 @@ namespace PhotoApp.Pages
                 }
                 catch (Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show(trans_fmt("更新端口失败: {0}", ex.Message));
+                    System.Windows.Forms.MessageBox.Show(PepeLang.trans_fmt("更新端口失败: {0}", ex.Message));
                 }
 
             }

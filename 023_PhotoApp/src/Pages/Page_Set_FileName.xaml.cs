@@ -104,6 +104,12 @@ namespace PhotoApp.Pages
 
         }
 
+        /// <summary>Writes the bound settings to their local file (LocalCfgGetter.Save); false on failure.</summary>
+        bool save()
+        {
+            return (this.DataContext as PhoGroupInfo).Save(GlobalInfo.file_localsett_filename);
+        }
+
         public Action action_close { get; set; }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)

@@ -7,14 +7,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using WebFunc;
 using PhotoApp.Enums;
-using Lib.Interface;
-using LibCommon.Structs;
 using System.Windows.Media;
 using System.Windows.Forms;
-using Lib.Gs;
-using static LibUsbDetecter.UsbEventWndRegister;
 using Lib.Model;
 using System.CodeDom;
 
@@ -191,6 +186,12 @@ namespace PhotoApp.Pages
                 MessageBoxExt.Show(PepeLang.trans("保存失败！"), "", MessageBoxButton.OK
                         , MessageBoxImage.None, false, null, false, "", "", "");
 
+        }
+
+        /// <summary>Writes the bound settings to their local file (LocalCfgGetter.Save); false on failure.</summary>
+        bool save()
+        {
+            return (this.DataContext as PhoGroupInfo).Save(GlobalInfo.file_localsett_filename);
         }
 
         public Action action_close { get; set; }

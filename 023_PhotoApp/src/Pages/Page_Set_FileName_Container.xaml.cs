@@ -1,4 +1,3 @@
-using Lib.Common.CommonUtils;
 using Lib.Model;
 using PhotoApp.Enums;
 using System;

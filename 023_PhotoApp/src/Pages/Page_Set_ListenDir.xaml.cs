@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Lib.Interface;
 using System.Windows.Forms;
-using Lib.Gs;
 using Lib.Model;
 using PhotoApp.Enums;
 
@@ -65,6 +63,25 @@ namespace PhotoApp.Pages
                 MessageBoxExt.Show(PepeLang.trans("保存失败！"), "", MessageBoxButton.OK
                         , MessageBoxImage.None, false, null, false, "", "", "");
 
+        }
+
+        /// <summary>
+        /// Writes the bound settings to their local file, encrypted like LocalCfgGetter.Save, which
+        /// GetCfg_* reads back; false on failure.
+        /// </summary>
+        bool save()
+        {
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(this.DataContext as WatchDirInfo);
+                System.IO.File.WriteAllText(GlobalInfo.file_localset_watchdir, strinfo.get_enc_data_str());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
         }
 
         public Action action_close { get; set; }

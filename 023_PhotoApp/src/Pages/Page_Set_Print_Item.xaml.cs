@@ -14,7 +14,6 @@ using PhotoApp.Enums;
 using PhotoApp.Models;
 using Demo.BadgePrint.WPF;
 using WPF调色;
-using PhotoApp.功能._09.打印池;
 
 namespace PhotoApp.Pages
 {
@@ -42,17 +41,17 @@ namespace PhotoApp.Pages
             cv_set_normal.Visibility = Visibility.Visible;
             cv_set_api.Visibility = Visibility.Collapsed;
             cv_set_uv.Visibility = Visibility.Collapsed;
-            DalmeroLang.trans(gridroot);
-            DalmeroLang.trans(tb_add_new_photype);
-            DalmeroLang.trans(cb_paper_wd_len_unit);
-            DalmeroLang.trans(cb_paper_ht_len_unit);
-            DalmeroLang.trans(tb_margin_unit_top);
-            DalmeroLang.trans(tb_margin_unit_bottom);
-            DalmeroLang.trans(tb_margin_unit_left);
-            DalmeroLang.trans(tb_margin_unit_right);
-            DalmeroLang.trans(cb_gc_h_hv_linetype);
-            DalmeroLang.trans(cb_gc_v_linetype);
-            DalmeroLang.trans(gridContent);
+            PepeLang.trans(gridroot);
+            PepeLang.trans(tb_add_new_photype);
+            PepeLang.trans(cb_paper_wd_len_unit);
+            PepeLang.trans(cb_paper_ht_len_unit);
+            PepeLang.trans(tb_margin_unit_top);
+            PepeLang.trans(tb_margin_unit_bottom);
+            PepeLang.trans(tb_margin_unit_left);
+            PepeLang.trans(tb_margin_unit_right);
+            PepeLang.trans(cb_gc_h_hv_linetype);
+            PepeLang.trans(cb_gc_v_linetype);
+            PepeLang.trans(gridContent);
             lst_size = new List<PhoSizeType>();
 
             //6/4
@@ -61,7 +60,7 @@ namespace PhotoApp.Pages
                 id = 1,
                 wd = new SizeItem() { len = 4, len_unit = PUnitType.inch },
                 ht = new SizeItem() { len = 6, len_unit = PUnitType.inch },
-                desc = DalmeroLang.trans("4英寸×6英寸"),
+                desc = PepeLang.trans("4英寸×6英寸"),
             });
             //7/5
             lst_size.Add(new PhoSizeType()
@@ -69,7 +68,7 @@ namespace PhotoApp.Pages
                 id = 2,
                 wd = new SizeItem() { len = 5, len_unit = PUnitType.inch },
                 ht = new SizeItem() { len = 7, len_unit = PUnitType.inch },
-                desc = DalmeroLang.trans("5英寸×7英寸"),
+                desc = PepeLang.trans("5英寸×7英寸"),
             });
             //10/8
             lst_size.Add(new PhoSizeType()
@@ -77,7 +76,7 @@ namespace PhotoApp.Pages
                 id = 3,
                 wd = new SizeItem() { len = 8, len_unit = PUnitType.inch },
                 ht = new SizeItem() { len = 10, len_unit = PUnitType.inch },
-                desc = DalmeroLang.trans("8英寸×10英寸"),
+                desc = PepeLang.trans("8英寸×10英寸"),
             });
             //14/11
             lst_size.Add(new PhoSizeType()
@@ -85,7 +84,7 @@ namespace PhotoApp.Pages
                 id = 4,
                 wd = new SizeItem() { len = 11, len_unit = PUnitType.inch },
                 ht = new SizeItem() { len = 14, len_unit = PUnitType.inch },
-                desc = DalmeroLang.trans("11英寸×14英寸"),
+                desc = PepeLang.trans("11英寸×14英寸"),
             });
             //自定义
             lst_size.Add(new PhoSizeType()
@@ -93,7 +92,7 @@ namespace PhotoApp.Pages
                 id = 5,
                 wd = new SizeItem() { len = 4, len_unit = PUnitType.inch },
                 ht = new SizeItem() { len = 6, len_unit = PUnitType.inch },
-                desc = DalmeroLang.trans("自定义"),
+                desc = PepeLang.trans("自定义"),
             });
             this.is_common = is_common;
             Loaded += Page_Set_FileName_Loaded;
@@ -131,7 +130,6 @@ namespace PhotoApp.Pages
             try
             {
                 List<PrintParamInfo> lst = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
-                System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                 bool is_have_other_on = false;
                 List<string> lst_uv_on_names = new List<string>();
                 foreach (PrintParamInfo item in lst)
@@ -144,7 +142,7 @@ namespace PhotoApp.Pages
                     if (!File.Exists(file_settings))
                         continue;
                     string strset = File.ReadAllText(file_settings, Encoding.UTF8);
-                    var item_set = serializer.Deserialize<AppSettings>(strset);
+                    var item_set = Newtonsoft.Json.JsonConvert.DeserializeObject<AppSettings>(strset);
                     if (!item_set.MainWindow.EnableUV)
                         continue;
                     is_have_other_on = true; lst_uv_on_names.Add(item.solu_name);
@@ -153,7 +151,7 @@ namespace PhotoApp.Pages
                     return true;
                 // Enabling UV here turns it off in every other plan that has it, so at most one
                 // plan keeps UV on after a Yes.
-                if (System.MessageBoxExt.Show(DalmeroLang.trans_fmt("如果启用当前uv设置，会自动关闭以下打印方案中的uv设置：\r\n{0}，\r\n是否继续？", string.Join("\r\n", lst_uv_on_names)), "", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                if (System.MessageBoxExt.Show(PepeLang.trans_fmt("如果启用当前uv设置，会自动关闭以下打印方案中的uv设置：\r\n{0}，\r\n是否继续？", string.Join("\r\n", lst_uv_on_names)), "", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     return false;
                 foreach (PrintParamInfo item in lst)
                 {
@@ -293,7 +291,7 @@ namespace PhotoApp.Pages
                     int catdet_count = 0;
                     if (cfginfo.adapt_to_photypes_detail != null && cfginfo.adapt_to_photypes_detail.ContainsKey(item) && cfginfo.adapt_to_photypes_detail[item] != null)
                         catdet_count = cfginfo.adapt_to_photypes_detail[item].Length;
-                    lst_items.Add(new PhoTypeInfo() { Cat2Count = catdet_count.ToString(), PhoType = item, PhoTypeName = DalmeroLang.trans(StaticTool.GetEnumDescription(item)), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
+                    lst_items.Add(new PhoTypeInfo() { Cat2Count = catdet_count.ToString(), PhoType = item, PhoTypeName = PepeLang.trans(StaticTool.GetEnumDescription(item)), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
                 }
             }
             else
@@ -305,7 +303,7 @@ namespace PhotoApp.Pages
                     int catdet_count = 0;
                     if (cfginfo.adapt_to_photypes_detail != null && cfginfo.adapt_to_photypes_detail.ContainsKey(item) && cfginfo.adapt_to_photypes_detail[item] != null)
                         catdet_count = cfginfo.adapt_to_photypes_detail[item].Length;
-                    lst_items.Add(new PhoTypeInfo() { Cat2Count = catdet_count.ToString(), PhoType = item, PhoTypeName = DalmeroLang.trans(StaticTool.GetEnumDescription(item)), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
+                    lst_items.Add(new PhoTypeInfo() { Cat2Count = catdet_count.ToString(), PhoType = item, PhoTypeName = PepeLang.trans(StaticTool.GetEnumDescription(item)), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
                 }
             }
             itemctl.ItemsSource = lst_items;
@@ -352,7 +350,7 @@ namespace PhotoApp.Pages
             cb_size_lst.DisplayMemberPath = "desc";
             cb_size_lst.SelectedItem = lst_size.FirstOrDefault(a => a.id == cfginfo.paper_size_type);
 
-            lst_unit_type = Enum.GetValues(typeof(PUnitType)).Cast<PUnitType>().Select(a => new PhoSizeUnitType() { desc = DalmeroLang.trans(StaticTool.GetEnumDescription(a)), type = a }).ToList();
+            lst_unit_type = Enum.GetValues(typeof(PUnitType)).Cast<PUnitType>().Select(a => new PhoSizeUnitType() { desc = PepeLang.trans(StaticTool.GetEnumDescription(a)), type = a }).ToList();
 
             if (cfginfo.printer_type == 0)
                 rb_printtype_normal.IsChecked = true;
@@ -363,7 +361,7 @@ namespace PhotoApp.Pages
             else if (cfginfo.printer_type == 3)
                 rb_printtype_uv.IsChecked = true;
 
-            tb_solu_name.Text = DalmeroLang.trans(cfginfo.solu_name);
+            tb_solu_name.Text = PepeLang.trans(cfginfo.solu_name);
 
             cb_paper_wd_len_unit.ItemsSource = lst_unit_type;
             cb_paper_ht_len_unit.ItemsSource = lst_unit_type;
@@ -499,7 +497,7 @@ namespace PhotoApp.Pages
                 rb_printtype_dnp.IsChecked = true;
             else if (cfginfo.printer_type == 3)
                 rb_printtype_uv.IsChecked = true;
-            tb_solu_name.Text = DalmeroLang.trans(cfginfo.solu_name);
+            tb_solu_name.Text = PepeLang.trans(cfginfo.solu_name);
 
             tb_api_token.Text = StaticTool.ValStr(cfginfo.api_token);
             tb_default_copy_api.Text = StaticTool.ValStr(cfginfo.print_default_count);
@@ -551,7 +549,7 @@ namespace PhotoApp.Pages
                 rb_printtype_dnp.IsChecked = true;
             else if (cfginfo.printer_type == 3)
                 rb_printtype_uv.IsChecked = true;
-            tb_solu_name.Text = DalmeroLang.trans(cfginfo.solu_name);
+            tb_solu_name.Text = PepeLang.trans(cfginfo.solu_name);
 
             cb_enable_print.IsChecked = cfginfo.print_enable;
             cb_enable_print_animation.IsChecked = cfginfo.print_animation;
@@ -785,7 +783,7 @@ namespace PhotoApp.Pages
             // Only ordinary printers are validated; other types are saved as they are.
             if (item.printer_type == 0 && !DataCheck.IsValid(item, out err_msg))
             {
-                if (MessageBoxExt.Show(DalmeroLang.trans("当前设置无效：") + err_msg + DalmeroLang.trans("\r\n是否继续保存？"), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo, MessageBoxImage.None) != MessageBoxResult.Yes)
+                if (MessageBoxExt.Show(PepeLang.trans("当前设置无效：") + err_msg + PepeLang.trans("\r\n是否继续保存？"), PepeLang.trans("提醒"), MessageBoxButton.YesNo, MessageBoxImage.None) != MessageBoxResult.Yes)
                     return;
             }
             // Save result decides the flow: refresh and close on success, an error box otherwise.
@@ -795,10 +793,10 @@ namespace PhotoApp.Pages
                 action_refresh?.Invoke(item.id);
                 MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_Prt, new object[] { GlobalInfo.pho_group_set_prt });
                 action_close?.Invoke();
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("保存成功！"), 300, false, "");
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("保存成功！"), 300, false, "");
             }
             else
-                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"), "", MessageBoxButton.OK);
+                MessageBoxExt.Show(PepeLang.trans("保存失败！"), "", MessageBoxButton.OK);
         }
 
         #region 关闭
@@ -894,7 +892,7 @@ namespace PhotoApp.Pages
                 // With no exact match the selection falls back to the custom entry, found by its
                 // translated or English text.
                 if (true_sizet == null)
-                    true_sizet = lst_size.FirstOrDefault(a => a.desc.Contains("custom") || a.desc.Contains(DalmeroLang.trans("自定义")));
+                    true_sizet = lst_size.FirstOrDefault(a => a.desc.Contains("custom") || a.desc.Contains(PepeLang.trans("自定义")));
 
                 // The handler is detached so that picking the matching preset does not rewrite the
                 // width and height just typed.
@@ -936,7 +934,7 @@ namespace PhotoApp.Pages
                     // adding a photo type.
                     selectionChangeGo = false;
                     tb_add_new_photype.Items.Clear();
-                    tb_add_new_photype.Items.Add(DalmeroLang.trans("+ 新增"));
+                    tb_add_new_photype.Items.Add(PepeLang.trans("+ 新增"));
                     tb_add_new_photype.SelectedIndex = 0;
                     selectionChangeGo = true;
                 }
@@ -944,10 +942,10 @@ namespace PhotoApp.Pages
                 {
                     selectionChangeGo = false;
                     tb_add_new_photype.Items.Clear();
-                    tb_add_new_photype.Items.Add(DalmeroLang.trans("+ 新增"));
+                    tb_add_new_photype.Items.Add(PepeLang.trans("+ 新增"));
                     foreach (pho_type item in lst_remain)
                     {
-                        tb_add_new_photype.Items.Add(DalmeroLang.trans(StaticTool.GetEnumDescription(item)));
+                        tb_add_new_photype.Items.Add(PepeLang.trans(StaticTool.GetEnumDescription(item)));
                     }
                     tb_add_new_photype.SelectedIndex = 0;
                     selectionChangeGo = true;
@@ -966,7 +964,7 @@ namespace PhotoApp.Pages
                     // The chosen text is mapped back to its enum by comparing translated
                     // descriptions, so two types with the same translation would resolve to the
                     // first.
-                    var lst_phot = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new ab<pho_type, string>(a, DalmeroLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
+                    var lst_phot = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new ab<pho_type, string>(a, PepeLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
                     if (lst_phot.Count == 0 || !lst_phot.Any(a => a.value == sltstr))
                     {
                         return;
@@ -983,12 +981,12 @@ namespace PhotoApp.Pages
         }
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
-            if (MessageBoxExt.Show(DalmeroLang.trans("数据删除后将不可恢复，是否继续？"), DalmeroLang.trans("删除确认"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            if (MessageBoxExt.Show(PepeLang.trans("数据删除后将不可恢复，是否继续？"), PepeLang.trans("删除确认"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                 return;
             bool? is_han = action_del?.Invoke(cfginfo);
             if (!is_han.GetValueOrDefault())
             {
-                MessageBoxExt.Show(DalmeroLang.trans("删除失败！"), "", MessageBoxButton.OK);
+                MessageBoxExt.Show(PepeLang.trans("删除失败！"), "", MessageBoxButton.OK);
             }
             else
             {
@@ -1047,10 +1045,10 @@ namespace PhotoApp.Pages
                 cfginfo.adapt_to_photypes = new List<pho_type>();
             if (cfginfo.adapt_to_photypes.Count == 0)
             {
-                MessageBoxExt.Show(DalmeroLang.trans("请先设置 “适用拍照类型” ！"), "", MessageBoxButton.OK);
+                MessageBoxExt.Show(PepeLang.trans("请先设置 “适用拍照类型” ！"), "", MessageBoxButton.OK);
                 return;
             }
-            tb_solu_name.Text = string.Join("/", cfginfo.adapt_to_photypes.Select(a => DalmeroLang.trans(StaticTool.GetEnumDescription(a))));
+            tb_solu_name.Text = string.Join("/", cfginfo.adapt_to_photypes.Select(a => PepeLang.trans(StaticTool.GetEnumDescription(a))));
         }
 
         private void btnCopySolu_Click(object sender, RoutedEventArgs e)
@@ -1060,7 +1058,7 @@ namespace PhotoApp.Pages
             PrintParamInfo pinfo = StaticTool.DeepCopy(cfginfo);
             var oldid = pinfo.id;
             pinfo.id = Guid.NewGuid().ToString();
-            pinfo.solu_name = pinfo.solu_name + "-" + DalmeroLang.trans("副本");
+            pinfo.solu_name = pinfo.solu_name + "-" + PepeLang.trans("副本");
             bool is_han = action_save(pinfo);
             if (is_han)
             {
@@ -1076,10 +1074,10 @@ namespace PhotoApp.Pages
                 action_refresh?.Invoke(pinfo.id);
                 MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_Prt, new object[] { GlobalInfo.pho_group_set_prt });
                 action_close?.Invoke();
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("复制成功！"), 300, false, "");
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("复制成功！"), 300, false, "");
             }
             else
-                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"), "", MessageBoxButton.OK);
+                MessageBoxExt.Show(PepeLang.trans("保存失败！"), "", MessageBoxButton.OK);
         }
 
         private void cb_enable_cut_Click(object sender, RoutedEventArgs e)
@@ -1090,7 +1088,7 @@ namespace PhotoApp.Pages
                 if (cb.IsChecked.GetValueOrDefault())
                 {
                     // A warning shown only when the option is turned on, 200 ms after the click.
-                    MessageBoxExt.Show(DalmeroLang.trans("该设置仅对DNP-DS620打印机有效；当禁用动态切割后，如果仍然需要切割，则使用打印机的自带驱动切割！"), DalmeroLang.trans("重要提醒"), MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("该设置仅对DNP-DS620打印机有效；当禁用动态切割后，如果仍然需要切割，则使用打印机的自带驱动切割！"), PepeLang.trans("重要提醒"), MessageBoxButton.OK);
                 }
             }, 200);
         }
@@ -1105,20 +1103,20 @@ namespace PhotoApp.Pages
                 string printer = cb_lst_printer.Text;
                 if (string.IsNullOrWhiteSpace(printer))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置有效的打印机！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("请先设置有效的打印机！"), "", MessageBoxButton.OK);
                     return;
                 }
 
                 PrintParamInfo pinfo = get_data_fromui();
                 if (pinfo == null)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("参数设置无效，请检查设置！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("参数设置无效，请检查设置！"), "", MessageBoxButton.OK);
                     return;
                 }
 
                 if (pinfo.print_default_count <= 0)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请设置有效的默认打印数量！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("请设置有效的默认打印数量！"), "", MessageBoxButton.OK);
                     return;
                 }
 
@@ -1145,7 +1143,7 @@ namespace PhotoApp.Pages
                     PrintPool.do_print(null, fname, pcount, template_wd, template_ht, pinfo, cut_type, isClient, false);
                 }, 0);
 
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("成功发送了打印！"), 300, false, "");
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("成功发送了打印！"), 300, false, "");
             }
             catch (Exception exc)
             {
@@ -1214,7 +1212,7 @@ namespace PhotoApp.Pages
         private void Button_Click_4(object sender, RoutedEventArgs e)
         {
             WinForms.OpenFileDialog dlg = new WinForms.OpenFileDialog();
-            dlg.Title = DalmeroLang.trans("打开");
+            dlg.Title = PepeLang.trans("打开");
             if (dlg.ShowDialog() == WinForms.DialogResult.OK)
             {
                 tb_print_fore_img.Text = dlg.FileName;
@@ -1228,26 +1226,26 @@ namespace PhotoApp.Pages
                 string printer = cb_cuter_addr.Text;
                 if (string.IsNullOrWhiteSpace(printer))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置有效的 切割服务地址！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("请先设置有效的 切割服务地址！"), "", MessageBoxButton.OK);
                     return;
                 }
                 string token = tb_api_token.Text;
                 if (string.IsNullOrWhiteSpace(token))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置有效的 API Token！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("请先设置有效的 API Token！"), "", MessageBoxButton.OK);
                     return;
                 }
 
                 PrintParamInfo pinfo = get_data_fromui();
                 if (pinfo == null)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("参数设置无效，请检查设置！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("参数设置无效，请检查设置！"), "", MessageBoxButton.OK);
                     return;
                 }
 
                 if (pinfo.print_default_count <= 0)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请设置有效的默认打印数量！"), "", MessageBoxButton.OK);
+                    MessageBoxExt.Show(PepeLang.trans("请设置有效的默认打印数量！"), "", MessageBoxButton.OK);
                     return;
                 }
 
@@ -1275,7 +1273,7 @@ namespace PhotoApp.Pages
                     PrintPool.do_print(null, fname, pcount, template_wd, template_ht, pinfo, cut_type, isClient, false);
                 }, 0);
 
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("成功发送了打印！"), 300, false, "");
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("成功发送了打印！"), 300, false, "");
             }
             catch (Exception exc)
             {
@@ -1385,8 +1383,8 @@ namespace PhotoApp.Pages
             // Clicking the mode that is already selected does nothing and asks nothing.
             if (is_manual && sender == rb_uv_type_manual || (!is_manual && sender == rb_uv_type_auto))
                 return;
-            if (System.Windows.MessageBox.Show(DalmeroLang.trans_fmt("您即将更换为 {0} 打印模式，更换后需要重新配置UV打印机参数，\r\n是否确认更换？", DalmeroLang.trans(is_manual ? "自动" : "手动")),
-                DalmeroLang.trans("更换提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            if (System.Windows.MessageBox.Show(PepeLang.trans_fmt("您即将更换为 {0} 打印模式，更换后需要重新配置UV打印机参数，\r\n是否确认更换？", PepeLang.trans(is_manual ? "自动" : "手动")),
+                PepeLang.trans("更换提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
             {
                 // Handling the preview event keeps the radio button from changing when the switch
                 // is refused.
@@ -1472,8 +1470,8 @@ namespace PhotoApp.Pages
             // page edits.
             if (curr_printparaminfo.adapt_to_photypes_detail == null || curr_printparaminfo.adapt_to_photypes_detail.Count == 0)
             {
-                if (System.Windows.MessageBox.Show(DalmeroLang.trans("未指定适用的小分类，是否现在指定？"),
-                DalmeroLang.trans("设置提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show(PepeLang.trans("未指定适用的小分类，是否现在指定？"),
+                PepeLang.trans("设置提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                     return;
             }
             var sender_fe = sender as FrameworkElement;

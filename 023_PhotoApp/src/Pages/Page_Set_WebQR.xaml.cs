@@ -18,7 +18,7 @@ namespace PhotoApp.Pages
         {
             InitializeComponent();
 
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
 
             Loaded += Page_Set_FileName_Loaded;
         }

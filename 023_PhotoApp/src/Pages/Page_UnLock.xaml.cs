@@ -21,7 +21,7 @@ namespace PhotoApp.Pages
         {
             InitializeComponent();
 
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
 
             this.Loaded += Page_UnLock_Loaded;
         }
@@ -35,13 +35,13 @@ namespace PhotoApp.Pages
             {
                 cb_lock_btn_startup.Visibility = Visibility.Visible;
 
-                btnlock.Content = DalmeroLang.trans("锁 定");
+                btnlock.Content = PepeLang.trans("锁 定");
             }
             else
             {
                 cb_lock_btn_startup.Visibility = Visibility.Collapsed;
 
-                btnlock.Content = DalmeroLang.trans("解 锁");
+                btnlock.Content = PepeLang.trans("解 锁");
             }
             StaticTool.begin_do_ui(this, () => {
 
@@ -69,7 +69,7 @@ namespace PhotoApp.Pages
                     if (start_btn_is_locked)
                     {
                         UI_INST.do_events(new do_event_info { 
-                        do_event = eventtype.set_view_show,
+                        do_event = eventtype.visible,
                         do_event_param= new param_info { target_uicode= "img-start-draw" }
                         });
                     }
@@ -80,7 +80,7 @@ namespace PhotoApp.Pages
                     {
                         UI_INST.do_events(new do_event_info
                         {
-                            do_event = eventtype.set_view_hide,
+                            do_event = eventtype.hide,
                             do_event_param = new param_info { target_uicode = "img-start-draw" }
                         });
                     }
@@ -101,7 +101,7 @@ namespace PhotoApp.Pages
                 // is_lock_open is unchanged on failure, so true means the user was trying to lock.
                 if (GlobalInfo.is_lock_open)
                     MessageBoxExt.Show(
-                        DalmeroLang.trans("锁定失败！"),
+                        PepeLang.trans("锁定失败！"),
                        ""
                        ,
                         MessageBoxButton.OK,
@@ -109,7 +109,7 @@ namespace PhotoApp.Pages
                         false);
                 else
                     MessageBoxExt.Show(
-                        DalmeroLang.trans("解锁失败！"),
+                        PepeLang.trans("解锁失败！"),
                        ""
                        ,
                         MessageBoxButton.OK,

@@ -16,7 +16,7 @@ namespace PhotoApp.Pages
         {
             InitializeComponent();
 
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
 
             this.Loaded += Page_UnLock_Loaded;
         }
@@ -37,21 +37,21 @@ namespace PhotoApp.Pages
             // unlocked and "解 锁" when locked. The hint is shown only while locked.
             if (GlobalInfo.is_lock_open)
             {
-                btnlock.Content = DalmeroLang.trans("锁 定");
+                btnlock.Content = PepeLang.trans("锁 定");
             }
             else
             {
                 tb_pwdtip_1.Visibility = Visibility.Visible;
-                btnlock.Content = DalmeroLang.trans("解 锁");
+                btnlock.Content = PepeLang.trans("解 锁");
             }
             if (!start_btn_is_locked)
             {
-                btnlock2.Content = DalmeroLang.trans("锁 定");
+                btnlock2.Content = PepeLang.trans("锁 定");
             }
             else
             {
                 tb_pwdtip_2.Visibility = Visibility.Visible;
-                btnlock2.Content = DalmeroLang.trans("解 锁");
+                btnlock2.Content = PepeLang.trans("解 锁");
             }
                        
             // Focus is deferred 200 ms so that it is applied after the page has finished loading.
@@ -71,7 +71,7 @@ namespace PhotoApp.Pages
                 {
                     StaticTool.begin_do_ui(this, () =>
                     {
-                        MessageBoxExt.Show(DalmeroLang.trans("启动按钮的鉴权仅支持密码方式！当前服务端设置错误，请尽快调整！"));
+                        MessageBoxExt.Show(PepeLang.trans("启动按钮的鉴权仅支持密码方式！当前服务端设置错误，请尽快调整！"));
                     }, 800);
                     
                 }
@@ -111,12 +111,12 @@ namespace PhotoApp.Pages
                 MsgManager.PublishMsgToSubscriber_NoWait("unlock-success");
                 if (GlobalInfo.is_lock_open)
                 {
-                    MessageBox.Show(DalmeroLang.trans("解锁成功！"));
+                    MessageBox.Show(PepeLang.trans("解锁成功！"));
                     action_close?.Invoke();
                 }
                 else
                 {
-                    MessageBox.Show(DalmeroLang.trans("锁定成功！"));
+                    MessageBox.Show(PepeLang.trans("锁定成功！"));
                     action_close?.Invoke();
                 }
 
@@ -129,9 +129,9 @@ namespace PhotoApp.Pages
                 // A failure message names the action that was attempted: lock when currently open,
                 // unlock when currently locked.
                 if (GlobalInfo.is_lock_open)
-                    MessageBox.Show(DalmeroLang.trans("锁定失败！"));
+                    MessageBox.Show(PepeLang.trans("锁定失败！"));
                 else
-                    MessageBox.Show(DalmeroLang.trans("解锁失败！"));
+                    MessageBox.Show(PepeLang.trans("解锁失败！"));
                 StaticTool.begin_do_ui(this, () =>
                 {
                     tb_unlock_key.Focus();
@@ -150,22 +150,22 @@ namespace PhotoApp.Pages
                 if(start_btn_is_locked)
                 {
                     UI_INST.do_events(new do_event_info() { 
-                        do_event = eventtype.code_set_visibility,
+                        do_event = eventtype.visible,
                         do_event_param = new param_info() { target_uicode = "img-start-draw" }
                     });
                    
-                    MessageBox.Show(DalmeroLang.trans("解锁成功！"));
+                    MessageBox.Show(PepeLang.trans("解锁成功！"));
                     action_close?.Invoke();
                 }
                 else
                 {
                     UI_INST.do_events(new do_event_info()
                     {
-                        do_event = eventtype.code_set_hide,
+                        do_event = eventtype.hide,
                         do_event_param = new param_info() { target_uicode = "img-start-draw" }
                     });
 
-                    MessageBox.Show(DalmeroLang.trans("锁定成功！"));
+                    MessageBox.Show(PepeLang.trans("锁定成功！"));
                     action_close?.Invoke();
                 }
 
@@ -175,9 +175,9 @@ namespace PhotoApp.Pages
             else
             {
                 if (start_btn_is_locked)
-                    MessageBox.Show(DalmeroLang.trans("解锁失败！"));
+                    MessageBox.Show(PepeLang.trans("解锁失败！"));
                 else
-                    MessageBox.Show(DalmeroLang.trans("锁定失败！"));
+                    MessageBox.Show(PepeLang.trans("锁定失败！"));
                 StaticTool.begin_do_ui(this, () =>
                 {
                     tb_unlock_key2.Focus();

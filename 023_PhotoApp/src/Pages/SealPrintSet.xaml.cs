@@ -1,5 +1,4 @@
 using Lib.Model.PhoSet;
-using Lib.Model.PhotoConfig;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -31,8 +30,8 @@ namespace PhotoApp.Pages
         {
             InitializeComponent();
             //初始化多语言
-            this.Title = DalmeroLang.trans(this.Title);
-            DalmeroLang.trans(this.gridroot, null);
+            this.Title = PepeLang.trans(this.Title);
+            PepeLang.trans(this.gridroot, null);
         }
         public delegate void Handle();
 
@@ -148,7 +147,7 @@ namespace PhotoApp.Pages
                 }
                 else
                 {
-                    MessageBox.Show(DalmeroLang.trans("请先选择一个分割图案！"), DalmeroLang.trans("提示"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(PepeLang.trans("请先选择一个分割图案！"), PepeLang.trans("提示"), MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
         }
@@ -358,11 +357,11 @@ namespace PhotoApp.Pages
                         uc.PrintInfo.ModelY = Convert.ToInt32(modely.Text);
                         uc.PrintInfo.ModelHeight = Convert.ToInt32(modelheight.Text);
                         uc.PrintInfo.ModelWidth = Convert.ToInt32(modelwidth.Text);
-                        System.Windows.Forms.MessageBox.Show(DalmeroLang.trans("更新成功"));
+                        System.Windows.Forms.MessageBox.Show(PepeLang.trans("更新成功"));
                     }
                     catch (Exception)
                     {
-                        System.Windows.Forms.MessageBox.Show(DalmeroLang.trans("更新失败"));
+                        System.Windows.Forms.MessageBox.Show(PepeLang.trans("更新失败"));
                     }
                 
                 };

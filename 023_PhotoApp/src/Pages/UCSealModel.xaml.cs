@@ -15,7 +15,7 @@ namespace PhotoApp.Pages
         public UCSealModel()
         {
             InitializeComponent();
-            DalmeroLang.trans(this.gridroot, null);
+            PepeLang.trans(this.gridroot, null);
         }
 
         public BitmapSource CroppedImage { get; set; }

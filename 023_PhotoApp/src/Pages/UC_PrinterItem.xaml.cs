@@ -1,4 +1,3 @@
-using CameraControl.Devices.Classes;
 using PhotoApp.Models;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,7 +58,7 @@ namespace PhotoApp.Pages
             if (uinfo == null)
                 return;
 
-            if (MessageBox.Show(DalmeroLang.trans_fmt("是否确认取消打印任务 {0}？", uinfo.Code), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            if (MessageBox.Show(PepeLang.trans_fmt("是否确认取消打印任务 {0}？", uinfo.Code), PepeLang.trans("提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                 return;
 
             if (!PrintPool.printer_queue_dict.ContainsKey(uinfo.PrinterName))

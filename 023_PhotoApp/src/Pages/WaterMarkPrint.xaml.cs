@@ -14,9 +14,9 @@ namespace PhotoApp.Pages
         public WaterMarkPrint()
         {
             InitializeComponent();
-            Title = DalmeroLang.trans(Title);
-            DalmeroLang.trans(gridroot, null);
-            DalmeroLang.trans(ovcoat, null);
+            Title = PepeLang.trans(Title);
+            PepeLang.trans(gridroot, null);
+            PepeLang.trans(ovcoat, null);
         }
 
        public int WaterOvcoat { set; get ; }
@@ -42,7 +42,7 @@ namespace PhotoApp.Pages
                 ImgUrl = imgpath.Text;
             else
             {
-                System.Windows.Forms.MessageBox.Show(DalmeroLang.trans("当前文件不存在，请重新选择"));
+                System.Windows.Forms.MessageBox.Show(PepeLang.trans("当前文件不存在，请重新选择"));
                 return;
             }
             // Indexes follow the XAML item order: 0 → 101, 1 → 121, 2 → 122. Any other index, such

@@ -22,9 +22,9 @@ namespace PhotoApp.Pages
                 cb_cuttype.Visibility = Visibility.Visible;
             else
                 cb_cuttype.Visibility = Visibility.Collapsed;
-            Title=DalmeroLang.trans(Title);
-            DalmeroLang.trans(gridroot);
-            DalmeroLang.trans(cb_cuttype);
+            Title=PepeLang.trans(Title);
+            PepeLang.trans(gridroot);
+            PepeLang.trans(cb_cuttype);
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             this.Loaded += WinTestPrint_Loaded;
             StaticTool.begin_do_ui(this, () =>

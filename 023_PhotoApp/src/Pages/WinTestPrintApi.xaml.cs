@@ -10,7 +10,6 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using System.Media;
 using System.Collections.Concurrent;
 using System.Windows.Interop;
-using WpfAppHowLang;
 using System.Security.Policy;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
@@ -18,11 +17,7 @@ using PhotoApp.Models;
 using System.Web;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
-using System.Device.Location;
-using PhotoApp.Pages.mult;
-using PhotoApp.Pages.mul;
 using System.Xml.Serialization;
-using static PhotoApp.analysis.GoalConversionRateWin;
 
 namespace PhotoApp.Pages
 {

@@ -306,9 +306,9 @@ namespace PhotoApp.Pages
                 var itemsui= get_cond_ev_lst_ui(str_name, objs[i][1] as List<condition_event_info>);
                 var sp = new StackPanel() { Orientation = Orientation.Horizontal };
                 sp.Children.Add(new TextBlock() { Text = str_name });
-                var btnexpand = new Button() { Content = DalmeroLang.trans("展开") };
+                var btnexpand = new Button() { Content = PepeLang.trans("展开") };
                 sp.Children.Add(btnexpand);
-                var btnhide = new Button() { Content = DalmeroLang.trans("关闭") };
+                var btnhide = new Button() { Content = PepeLang.trans("关闭") };
                 sp.Children.Add(btnhide);
                 var tvi1 = new TreeViewItem() {IsExpanded=true,  Header = sp };
                 foreach (var ttvi in itemsui)
@@ -334,7 +334,7 @@ namespace PhotoApp.Pages
 
             // Matches from nested after-done chains are included in this count, because the
             // recursive calls add to the same list.
-            tb_matchcount.Text =DalmeroLang.trans( "匹配：") + this.match_ok_tvi_lst.Count.ToString();
+            tb_matchcount.Text =PepeLang.trans( "匹配：") + this.match_ok_tvi_lst.Count.ToString();
             if (this.match_ok_tvi_lst.Count > 0)
                 tb_matchcount.Background = StaticTool.ToBrush("0,255,0");
             else
@@ -360,7 +360,7 @@ namespace PhotoApp.Pages
                     {
                         IsExpanded = true
                     };
-                    tvi2.Header =DalmeroLang.trans("条件");
+                    tvi2.Header =PepeLang.trans("条件");
                     treevi1.Items.Add(tvi2);
                     if (condev.conditions != null)
                     {
@@ -380,7 +380,7 @@ namespace PhotoApp.Pages
                                 // A subscriber match needs the subscriber category and an exact
                                 // string match after ValStr; unlike the event filters below, this
                                 // is not a substring or case-insensitive test.
-                                match = ev.target_cat ==condition_target_cat.target_cat_subscriber
+                                match = ev.target_cat ==condition_target_cat.Subscriber
                                     && StaticTool.ValStr(ev.subscriber_type) == StaticTool.ValStr(this.tb_search_sub_val.Text);
 
                             }
@@ -394,7 +394,7 @@ namespace PhotoApp.Pages
                             treevi3.Header = tb3;
                             tvi2.Items.Add(treevi3);
                             var ctxmenu = new ContextMenu();
-                            var btncopyid = new MenuItem() { Header = DalmeroLang.trans("复制id") };
+                            var btncopyid = new MenuItem() { Header = PepeLang.trans("复制id") };
                             btncopyid.Click += (a, b) =>
                             {
                                 Clipboard.SetText(ev.id);
@@ -422,7 +422,7 @@ namespace PhotoApp.Pages
                     IsExpanded = true
                 };
 
-                tvi_events.Header = DalmeroLang.trans("事件");
+                tvi_events.Header = PepeLang.trans("事件");
                 treevi1.Items.Add(tvi_events);
                 if (condev.events != null)
                 {
@@ -435,7 +435,7 @@ namespace PhotoApp.Pages
                         string content_str = "";
                         // The extension name is shown only for the flush-by-external-database
                         // event type.
-                        if (ev.do_event == eventtype.do_event_gotoui_flush_by_ext_database_to_uiitem)
+                        if (ev.do_event == eventtype.event_ext)
                             content_str += " ," + ev.event_ext_name;
                         if (ev.do_event_param != null)
                         {
@@ -449,18 +449,18 @@ namespace PhotoApp.Pages
                                 content_str += " ,ref_event_name:" + ev.do_event_param.ref_event_name;
                             // The animation type is shown only for animation events, and only when
                             // a parameter object exists.
-                            if (ev.do_event == eventtype.do_event_uc_animation)
+                            if (ev.do_event == eventtype.do_animation)
                                 content_str += " ," + ev.do_event_param.animation_type.ToString();
                         }
                         var tb2 = new TextBlock() { Text = ev.do_event.ToString() + "," + content_str  };
                         var ctxmenu = new ContextMenu();
-                        var btncopyid = new MenuItem() { Header =DalmeroLang.trans("复制id") };
+                        var btncopyid = new MenuItem() { Header =PepeLang.trans("复制id") };
                         btncopyid.Click += (a, b) =>
                         {
                             Clipboard.SetText(ev.id);
                         };
                         ctxmenu.Items.Add(btncopyid);
-                        btncopyid = new MenuItem() { Header = DalmeroLang.trans("复制json") };
+                        btncopyid = new MenuItem() { Header = PepeLang.trans("复制json") };
                         btncopyid.Click += (a, b) =>
                         {
                             Clipboard.SetText(Newtonsoft.Json.JsonConvert.SerializeObject(ev,Newtonsoft.Json.Formatting.Indented));
@@ -492,14 +492,14 @@ namespace PhotoApp.Pages
                         {
                             // The hide and add-page filters are case-insensitive substring tests
                             // on target_uicode, restricted to their event type.
-                            match_lst_oplogic_and.Add(ev.do_event == eventtype.do_event_uc_hide
+                            match_lst_oplogic_and.Add(ev.do_event == eventtype.hide
                                 && ev.do_event_param != null
                                 && StaticTool.ValStr(ev.do_event_param.target_uicode).ToLower().Contains(StaticTool.ValStr(tb_search_hide_val.Text).ToLower()));
                         }
                         if (!string.IsNullOrEmpty(tb_search_addpage_val.Text))
                         {
                             match_lst_oplogic_and.Add(
-                                     ev.do_event == eventtype.do_event_gotoui_adduicontrol_to_uiitem
+                                     ev.do_event == eventtype.add_page
                                      && ev.do_event_param != null
                                      && StaticTool.ValStr(ev.do_event_param.target_uicode).ToLower().Contains(StaticTool.ValStr(tb_search_addpage_val.Text).ToLower()));
                         }
@@ -538,7 +538,7 @@ namespace PhotoApp.Pages
                         {
                             var tviAfterDone = new TreeViewItem()
                             {
-                                Header =DalmeroLang.trans("完成后")
+                                Header =PepeLang.trans("完成后")
                             };
                             var aaa = get_cond_ev_lst_ui(nameof(ev.events_after_done), ev.events_after_done);
                             foreach (var item in aaa)

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using static System.PepeLang;
+using Tool.Upgrade3;
 
 namespace PhotoApp.Pages
 {
@@ -32,14 +33,14 @@ namespace PhotoApp.Pages
 
             currentVersion = VersionApiHelper.GetCurrentVersion();
 
-            trans(gridroot, null);
-            Title = trans("历史版本");
-            col_version.Header = trans("版本");
-            col_info.Header = trans("更新说明");
-            col_action.Header = trans("操作");
+            PepeLang.trans(gridroot, null);
+            Title = PepeLang.trans("历史版本");
+            col_version.Header = PepeLang.trans("版本");
+            col_info.Header = PepeLang.trans("更新说明");
+            col_action.Header = PepeLang.trans("操作");
 
             string current = VersionApiHelper.GetCurrentVersionText();
-            run_current.Text = string.IsNullOrEmpty(current) ? trans("未知") : current;
+            run_current.Text = string.IsNullOrEmpty(current) ? PepeLang.trans("未知") : current;
 
             dg_versions.ItemsSource = rows;
 
@@ -53,7 +54,7 @@ namespace PhotoApp.Pages
 
             btn_refresh.IsEnabled = false;
             tb_list_error.Visibility = Visibility.Collapsed;
-            if (rows.Count == 0) ShowGridState(trans("正在加载版本列表…"));
+            if (rows.Count == 0) ShowGridState(PepeLang.trans("正在加载版本列表…"));
 
             try
             {
@@ -65,20 +66,20 @@ namespace PhotoApp.Pages
                         rows.Clear();
                         foreach (NewVersionInfo info in result.Data)
                             rows.Add(new VersionRow(info, currentVersion));
-                        ShowGridState(rows.Count == 0 ? trans("暂无可下载版本") : null);
+                        ShowGridState(rows.Count == 0 ? PepeLang.trans("暂无可下载版本") : null);
                         break;
                     case VersionApiStatus.NoData:
                         rows.Clear();
-                        ShowGridState(trans("暂无可下载版本"));
+                        ShowGridState(PepeLang.trans("暂无可下载版本"));
                         break;
                     default:
                         Loger.info("upgrade", "获取版本列表失败：" + result.Status + " " + result.Message);
                         tb_list_error.Text = result.Status == VersionApiStatus.FormatError
-                            ? trans("版本列表数据格式异常，请联系管理员")
-                            : trans("版本列表加载失败，请检查网络后重试");
+                            ? PepeLang.trans("版本列表数据格式异常，请联系管理员")
+                            : PepeLang.trans("版本列表加载失败，请检查网络后重试");
                         tb_list_error.Visibility = Visibility.Visible;
                         // 保留上一次已加载的列表
-                        ShowGridState(rows.Count == 0 ? trans("未能获取版本列表") : null);
+                        ShowGridState(rows.Count == 0 ? PepeLang.trans("未能获取版本列表") : null);
                         break;
                 }
 
@@ -117,7 +118,7 @@ namespace PhotoApp.Pages
             {
                 if (ReferenceEquals(row, downloadingRow) || !row.Available) continue;
                 if (local.TryGetValue(row.VersionName ?? string.Empty, out string file))
-                    row.MarkDownloaded(trans("重新下载"), file);
+                    row.MarkDownloaded(PepeLang.trans("重新下载"), file);
             }
         }
 
@@ -157,7 +158,7 @@ namespace PhotoApp.Pages
 
             if (downloadCts != null)
             {
-                MessageBoxExt.Show(trans("已有下载任务正在进行，请先等它完成或取消。"), "", MessageBoxButton.OK, MessageBoxImage.None, false, null, false, "", "", "");
+                MessageBoxExt.Show(PepeLang.trans("已有下载任务正在进行，请先等它完成或取消。"), "", MessageBoxButton.OK, MessageBoxImage.None, false, null, false, "", "", "");
                 return;
             }
 
@@ -179,19 +180,19 @@ namespace PhotoApp.Pages
             if (url.Length == 0)
             {
                 // 整包地址为空
-                row.SetUnavailable(trans("下载资源暂不可用"));
-                tb_dl_state.Text = trans("下载资源暂不可用");
+                row.SetUnavailable(PepeLang.trans("下载资源暂不可用"));
+                tb_dl_state.Text = PepeLang.trans("下载资源暂不可用");
                 btn_dl_cancel.Visibility = Visibility.Collapsed;
                 return;
             }
 
             string zipUrl = url + ".zip";
-            tb_dl_state.Text = trans("正在检查下载资源…");
+            tb_dl_state.Text = PepeLang.trans("正在检查下载资源…");
 
             CancellationTokenSource cts = new CancellationTokenSource();
             downloadCts = cts;
             downloadingRow = row;
-            row.ActionText = trans("下载中…");
+            row.ActionText = PepeLang.trans("下载中…");
             SetRowsEnabled(false);
 
             string tmp = null;
@@ -206,8 +207,8 @@ namespace PhotoApp.Pages
                         if (!probe.IsSuccessStatusCode)
                         {
                             Loger.info("upgrade", "整包探测失败 HTTP " + (int)probe.StatusCode + " " + zipUrl);
-                            row.SetUnavailable(trans("下载资源暂不可用"));
-                            tb_dl_state.Text = trans("下载资源暂不可用");
+                            row.SetUnavailable(PepeLang.trans("下载资源暂不可用"));
+                            tb_dl_state.Text = PepeLang.trans("下载资源暂不可用");
                             return;
                         }
                     }
@@ -251,10 +252,10 @@ namespace PhotoApp.Pages
                             throw new Exception("下载不完整：" + got + "/" + total.Value);
 
                         // 结构校验，不对就不保留
-                        tb_dl_state.Text = trans("正在检查安装包…");
+                        tb_dl_state.Text = PepeLang.trans("正在检查安装包…");
                         int check = await Task.Run(() => CheckPackageZip(tmp));
                         if (check != 0)
-                            throw new Exception(check == 1 ? trans("安装包结构不完整") : trans("安装包无法打开"));
+                            throw new Exception(check == 1 ? PepeLang.trans("安装包结构不完整") : PepeLang.trans("安装包无法打开"));
 
                         string final = PathInDownloadDir(fileName);
                         if (File.Exists(final)) File.Delete(final);
@@ -262,10 +263,10 @@ namespace PhotoApp.Pages
                         tmp = null;
 
                         downloadedFile = final;
-                        row.MarkDownloaded(trans("重新下载"), final);
+                        row.MarkDownloaded(PepeLang.trans("重新下载"), final);
                         pb_dl.IsIndeterminate = false;
                         pb_dl.Value = 100;
-                        tb_dl_state.Text = trans("下载完成") + "：" + final;
+                        tb_dl_state.Text = PepeLang.trans("下载完成") + "：" + final;
                         btn_dl_open.Visibility = Visibility.Visible;
                         Loger.info("upgrade", "整包下载完成：" + final);
                     }
@@ -273,13 +274,13 @@ namespace PhotoApp.Pages
             }
             catch (OperationCanceledException)
             {
-                tb_dl_state.Text = trans("已取消下载");
+                tb_dl_state.Text = PepeLang.trans("已取消下载");
                 row.ResetAction();
             }
             catch (Exception ex)
             {
                 Loger.info("upgrade", ex);
-                tb_dl_state.Text = trans("下载失败，请重试");
+                tb_dl_state.Text = PepeLang.trans("下载失败，请重试");
                 row.ResetAction();
             }
             finally
@@ -385,7 +386,7 @@ namespace PhotoApp.Pages
         {
             CancellationTokenSource cts = downloadCts;
             if (cts == null) return;
-            if (MessageBoxExt.Show(trans("正在下载版本包，关闭窗口会取消下载。确定关闭吗？"), trans("历史版本"), MessageBoxButton.YesNo, MessageBoxImage.Question, false, null, false, "", "", "") != MessageBoxResult.Yes)
+            if (MessageBoxExt.Show(PepeLang.trans("正在下载版本包，关闭窗口会取消下载。确定关闭吗？"), PepeLang.trans("历史版本"), MessageBoxButton.YesNo, MessageBoxImage.Question, false, null, false, "", "", "") != MessageBoxResult.Yes)
             {
                 e.Cancel = true;
                 return;

@@ -17,10 +17,10 @@ namespace PhotoApp.Pages
         public NFCControl()
         {
             InitializeComponent();
-            this.Title = DalmeroLang.trans(Title);
+            this.Title = PepeLang.trans(Title);
 
-            DalmeroLang.trans(gridroot);
-            DalmeroLang.trans(cmb_open);
+            PepeLang.trans(gridroot);
+            PepeLang.trans(cmb_open);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -20,7 +20,7 @@ namespace PhotoApp.Pages
         public Page_List_Upload2()
         {
             InitializeComponent();
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
             this.Loaded += Page_List_Upload2_Loaded;
             MsgManager.AddActionToSubscriber("print-queue-saved", OnPrintQueueSavedEvent);
         }
@@ -29,7 +29,7 @@ namespace PhotoApp.Pages
         {
             // Reloads only when the settings title equals the translated "全部打印任务" text, so both
             // sides must go through the same translation.
-            var sltstr = StaticTool.ValStr(DataCache.CommonData["page-set-slt-title"]) == DalmeroLang.trans("全部打印任务");
+            var sltstr = StaticTool.ValStr(DataCache.CommonData["page-set-slt-title"]) == PepeLang.trans("全部打印任务");
             if (!sltstr)
                 return;
 
@@ -258,7 +258,7 @@ namespace PhotoApp.Pages
             var o = (sender as FrameworkElement).DataContext as PrtUIInfo;
             if (o == null)
                 return;
-            if (MessageBox.Show(DalmeroLang.trans_fmt("是否确认取消打印任务 {0}？", o.Code), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
+            if (MessageBox.Show(PepeLang.trans_fmt("是否确认取消打印任务 {0}？", o.Code), PepeLang.trans("提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
 
             // The printer or the job may already be gone after a reload or save, so a missing
             // entry ends quietly.
@@ -298,7 +298,7 @@ namespace PhotoApp.Pages
 
         private void TextBlock_Loaded(object sender, RoutedEventArgs e)
         {
-            DalmeroLang.trans(sender as FrameworkElement);
+            PepeLang.trans(sender as FrameworkElement);
         }
     }
 

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Forms;
-using static Lib.win32.Kernel;
 using Button = System.Windows.Controls.Button;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 namespace PhotoApp.Pages
@@ -25,8 +24,8 @@ namespace PhotoApp.Pages
         public Page_Set_Camera()
         {
             InitializeComponent();
-            DalmeroLang.trans(gridroot);
-            DalmeroLang.trans(sp_groupbox_container);
+            PepeLang.trans(gridroot);
+            PepeLang.trans(sp_groupbox_container);
 
             ImportantSettings = CameraSetHelper.InitializeSettings();
 
@@ -127,7 +126,7 @@ namespace PhotoApp.Pages
             StaticTool.do_ui(this, () =>
             {
                 InitCameraCfg();
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("相机属性已刷新") + "！");
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("相机属性已刷新") + "！");
             }, 100);
         }
 
@@ -143,7 +142,7 @@ namespace PhotoApp.Pages
 
         private void OnResetImportantSettings(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (MessageBoxExt.Show(DalmeroLang.trans("是否确认恢复全部设置") + "？", DalmeroLang.trans("提醒"), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
+            if (MessageBoxExt.Show(PepeLang.trans("是否确认恢复全部设置") + "？", PepeLang.trans("提醒"), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
 
             foreach (var item in ImportantSettings)
             {
@@ -151,7 +150,7 @@ namespace PhotoApp.Pages
                 // ActionUpdate; the button is enabled only when a camera is valid.
                 item.SelectedValue = item.RecommendedValue;
             }
-            MessageBoxExt.ShowAutoClose(DalmeroLang.trans("恢复全部设置成功") + "！");
+            MessageBoxExt.ShowAutoClose(PepeLang.trans("恢复全部设置成功") + "！");
         }
 
         private void OnResetImportantSettings_Item(object sender, System.Windows.RoutedEventArgs e)
@@ -163,12 +162,12 @@ namespace PhotoApp.Pages
             // connected.
             model.SelectedValue = model.RecommendedValue;
          
-            MessageBoxExt.ShowAutoClose(DalmeroLang.trans("恢复设置成功") + "！");
+            MessageBoxExt.ShowAutoClose(PepeLang.trans("恢复设置成功") + "！");
         }
 
         private void TextBlock_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
-            DalmeroLang.trans(sender as FrameworkElement);
+            PepeLang.trans(sender as FrameworkElement);
         }
 
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e)

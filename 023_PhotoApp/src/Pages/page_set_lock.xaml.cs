@@ -26,20 +26,20 @@ namespace PhotoApp.Pages
         {
             enable_focus_animation = p_enable_focus_animation;
             InitializeComponent();
-            DalmeroLang.trans(gridroot);
-            DalmeroLang.trans(sp_groupbox_container);
-            DalmeroLang.trans(cv);
+            PepeLang.trans(gridroot);
+            PepeLang.trans(sp_groupbox_container);
+            PepeLang.trans(cv);
 
 
-            DalmeroLang.trans(group_page_idx);
-            DalmeroLang.trans(group_page_photype_slt);
-            DalmeroLang.trans(group_page_style_slt);
-            DalmeroLang.trans(group_page_payment);
-            DalmeroLang.trans(group_page_pho);
-            DalmeroLang.trans(group_pho_confirm);
-            DalmeroLang.trans(group_page_aigc);
-            DalmeroLang.trans(group_page_template);
-            DalmeroLang.trans(group_page_print);
+            PepeLang.trans(group_page_idx);
+            PepeLang.trans(group_page_photype_slt);
+            PepeLang.trans(group_page_style_slt);
+            PepeLang.trans(group_page_payment);
+            PepeLang.trans(group_page_pho);
+            PepeLang.trans(group_pho_confirm);
+            PepeLang.trans(group_page_aigc);
+            PepeLang.trans(group_page_template);
+            PepeLang.trans(group_page_print);
 
             
             // This list decides which fields receive captured keys and which fields the clear-all
@@ -163,7 +163,7 @@ namespace PhotoApp.Pages
             string errstr = "";
             if (!DataCheck.IsValid(col, out errstr))
             {
-                if (MessageBoxExt.Show(DalmeroLang.trans("当前设置无效：") + errstr + DalmeroLang.trans("\r\n是否继续保存？"), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo, MessageBoxImage.None, false, null, false,"","","") != MessageBoxResult.Yes)
+                if (MessageBoxExt.Show(PepeLang.trans("当前设置无效：") + errstr + PepeLang.trans("\r\n是否继续保存？"), PepeLang.trans("提醒"), MessageBoxButton.YesNo, MessageBoxImage.None, false, null, false,"","","") != MessageBoxResult.Yes)
                     return;
             }
 
@@ -176,8 +176,27 @@ namespace PhotoApp.Pages
                 this.action_close?.Invoke();
             }
             else
-                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"), "", MessageBoxButton.OK, MessageBoxImage.None, false, null, false,"","","");
+                MessageBoxExt.Show(PepeLang.trans("保存失败！"), "", MessageBoxButton.OK, MessageBoxImage.None, false, null, false,"","","");
         }
+        /// <summary>
+        /// Writes the bound settings to their local file, encrypted like LocalCfgGetter.Save, which
+        /// GetCfg_* reads back; false on failure.
+        /// </summary>
+        bool save()
+        {
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(this.DataContext as AppLockInfo);
+                System.IO.File.WriteAllText(GlobalInfo.file_localset_lock, strinfo.get_enc_data_str());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
+        }
+
         public Action action_close { get; set; }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
@@ -280,7 +299,7 @@ namespace PhotoApp.Pages
         /// </summary>
         private void Button_Click_4(object sender, RoutedEventArgs e)
         {
-            if (MessageBoxExt.Show(DalmeroLang.trans("是否确认清空所有快捷键设置？"), DalmeroLang.trans("操作确认"), MessageBoxButton.YesNo, MessageBoxImage.Question, false,null,false,"","","") != MessageBoxResult.Yes)
+            if (MessageBoxExt.Show(PepeLang.trans("是否确认清空所有快捷键设置？"), PepeLang.trans("操作确认"), MessageBoxButton.YesNo, MessageBoxImage.Question, false,null,false,"","","") != MessageBoxResult.Yes)
                 return;
 
             foreach (TextBox tb in this.textbox_lst)

@@ -1,34 +1,21 @@
 using Demo.BadgePrint.WPF;
 using Lib.CameraRemote;
-using Lib.Img;
 using PhotoApp.Enums;
-using PhotoApp.Functions._01.拍照流程;
-using PhotoApp.Functions._05._1.业务_自助开关照;
-using PhotoApp.Helper;
 using PhotoApp.Models;
 using PhotoApp.Pages;
-using PhotoApp.Physical;
-using PhotoApp.Physical.打印太美;
-using PhotoApp.Physical.打印云美;
 using PhotoApp.Tool;
-using PhotoApp.USBs;
-using PhotoApp.WIntControl;
-using PhotoApp.WIntControl.Win_Models;
-using PhotoApp.功能._09.打印池;
-using PhotoApp.功能._09.打印池.TagPrint;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Web.Script.Serialization;
+
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using WPF调色;
 
 namespace PhotoApp.Pages
 {
@@ -69,7 +56,7 @@ namespace PhotoApp.Pages
             try
             {
                 var str = @"什么是 智能打印池 模式";
-                MessageBoxExt.Show(DalmeroLang.trans(str), DalmeroLang.trans("打印池模式"), MessageBoxButton.OK);
+                MessageBoxExt.Show(PepeLang.trans(str), PepeLang.trans("打印池模式"), MessageBoxButton.OK);
             }
             catch (Exception ex)
             {
@@ -113,19 +100,19 @@ namespace PhotoApp.Pages
                 // The size list has to exist before load_normal binds cb_size_lst to it and before
                 // check_size searches it.
                 init_printer_size();
-                DalmeroLang.trans(this.gridroot);
-                DalmeroLang.trans(this.tb_add_new_photype);
-                DalmeroLang.trans(this.cb_paper_wd_len_unit);
-                DalmeroLang.trans(this.cb_paper_ht_len_unit);
-                DalmeroLang.trans(this.tb_margin_unit_top);
-                DalmeroLang.trans(this.tb_margin_unit_bottom);
-                DalmeroLang.trans(this.tb_margin_unit_left);
-                DalmeroLang.trans(this.tb_margin_unit_right);
-                DalmeroLang.trans(this.cb_gc_h_hv_linetype);
-                DalmeroLang.trans(this.cb_gc_v_linetype);
-                DalmeroLang.trans(this.gridContent);
-                DalmeroLang.trans(this.cb_uv_printer_type);
-                DalmeroLang.trans(this.cb_uv_upload_type);
+                PepeLang.trans(this.gridroot);
+                PepeLang.trans(this.tb_add_new_photype);
+                PepeLang.trans(this.cb_paper_wd_len_unit);
+                PepeLang.trans(this.cb_paper_ht_len_unit);
+                PepeLang.trans(this.tb_margin_unit_top);
+                PepeLang.trans(this.tb_margin_unit_bottom);
+                PepeLang.trans(this.tb_margin_unit_left);
+                PepeLang.trans(this.tb_margin_unit_right);
+                PepeLang.trans(this.cb_gc_h_hv_linetype);
+                PepeLang.trans(this.cb_gc_v_linetype);
+                PepeLang.trans(this.gridContent);
+                PepeLang.trans(this.cb_uv_printer_type);
+                PepeLang.trans(this.cb_uv_upload_type);
                 this.is_common = is_common;
                 // Data is loaded in Loaded rather than here. Loaded can fire again when the
                 // control is re-attached, so load() must tolerate being repeated.
@@ -162,7 +149,7 @@ namespace PhotoApp.Pages
                     var contentitem = new StackPanel() { Orientation = Orientation.Horizontal };
                     rb.Content = contentitem;
                     contentitem.Children.Add(new CheckBox() { IsChecked = item.child_enable, Margin = new Thickness(0, 0, 3, 0), Tag = item });
-                    contentitem.Children.Add(new TextBlock() { Text = DalmeroLang.trans("打印机") + " " + idx.ToString(), Tag = item });
+                    contentitem.Children.Add(new TextBlock() { Text = PepeLang.trans("打印机") + " " + idx.ToString(), Tag = item });
                     // The delete button starts hidden. Rb_PreviewMouseLeftButtonDown shows it only
                     // on the selected printer.
                     var btn = new Button() { Tag = item, Visibility = Visibility.Collapsed };
@@ -189,11 +176,11 @@ namespace PhotoApp.Pages
             try
             {
                 var data = (sender as Button).Tag as PrintParamInfo;
-                if (MessageBoxExt.Show(DalmeroLang.trans("是否确认删除该打印机？"), DalmeroLang.trans("删除确认"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
+                if (MessageBoxExt.Show(PepeLang.trans("是否确认删除该打印机？"), PepeLang.trans("删除确认"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
                 action_saveall?.Invoke(null, false);
                 if (!(action_del?.Invoke(data) == true))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("删除失败！"));
+                    MessageBoxExt.Show(PepeLang.trans("删除失败！"));
                 }
                 else
                 {
@@ -223,11 +210,11 @@ namespace PhotoApp.Pages
                 lst_size = new List<PhoSizeType>();
                 // id is the value stored in paper_size_type. load_normal maps it back by id, so
                 // the ids must stay stable.
-                lst_size.Add(new PhoSizeType() { id = 1, wd = new SizeItem() { len = 4, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 6, len_unit = PUnitType.inch }, desc = DalmeroLang.trans("4英寸×6英寸") });
-                lst_size.Add(new PhoSizeType() { id = 2, wd = new SizeItem() { len = 5, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 7, len_unit = PUnitType.inch }, desc = DalmeroLang.trans("5英寸×7英寸") });
-                lst_size.Add(new PhoSizeType() { id = 3, wd = new SizeItem() { len = 8, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 10, len_unit = PUnitType.inch }, desc = DalmeroLang.trans("8英寸×10英寸") });
-                lst_size.Add(new PhoSizeType() { id = 4, wd = new SizeItem() { len = 11, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 14, len_unit = PUnitType.inch }, desc = DalmeroLang.trans("11英寸×14英寸") });
-                lst_size.Add(new PhoSizeType() { id = 5, wd = new SizeItem() { len = 4, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 6, len_unit = PUnitType.inch }, desc = DalmeroLang.trans("自定义") });
+                lst_size.Add(new PhoSizeType() { id = 1, wd = new SizeItem() { len = 4, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 6, len_unit = PUnitType.inch }, desc = PepeLang.trans("4英寸×6英寸") });
+                lst_size.Add(new PhoSizeType() { id = 2, wd = new SizeItem() { len = 5, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 7, len_unit = PUnitType.inch }, desc = PepeLang.trans("5英寸×7英寸") });
+                lst_size.Add(new PhoSizeType() { id = 3, wd = new SizeItem() { len = 8, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 10, len_unit = PUnitType.inch }, desc = PepeLang.trans("8英寸×10英寸") });
+                lst_size.Add(new PhoSizeType() { id = 4, wd = new SizeItem() { len = 11, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 14, len_unit = PUnitType.inch }, desc = PepeLang.trans("11英寸×14英寸") });
+                lst_size.Add(new PhoSizeType() { id = 5, wd = new SizeItem() { len = 4, len_unit = PUnitType.inch }, ht = new SizeItem() { len = 6, len_unit = PUnitType.inch }, desc = PepeLang.trans("自定义") });
             }
             catch (Exception ex)
             {
@@ -357,7 +344,6 @@ namespace PhotoApp.Pages
             try
             {
                 System.Collections.Generic.List<PrintParamInfo> group_lst = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
-                JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                 bool uv_used = false;
                 var arr_names = new List<string>();
                 foreach (var p in group_lst)
@@ -373,7 +359,7 @@ namespace PhotoApp.Pages
                         continue;
                     }
                     string str2 = System.IO.File.ReadAllText(uv_cfg_path, System.Text.Encoding.UTF8);
-                    var uv_settings = serializer.Deserialize<Demo.BadgePrint.WPF.AppSettings>(str2);
+                    var uv_settings = Newtonsoft.Json.JsonConvert.DeserializeObject<Demo.BadgePrint.WPF.AppSettings>(str2);
                     if (!uv_settings.MainWindow.EnableUV)
                     {
                         continue;
@@ -383,7 +369,7 @@ namespace PhotoApp.Pages
                 }
                 // Nothing is asked when no other scheme has UV on.
                 if (!uv_used) return true;
-                if (MessageBoxExt.Show(DalmeroLang.trans_fmt("如果启用当前uv设置，会自动关闭以下打印方案中的uv设置：\r\n{0}，\r\n是否继续？", string.Join("\r\n", arr_names)), "", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return false;
+                if (MessageBoxExt.Show(PepeLang.trans_fmt("如果启用当前uv设置，会自动关闭以下打印方案中的uv设置：\r\n{0}，\r\n是否继续？", string.Join("\r\n", arr_names)), "", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return false;
                 // The second pass goes through the settings manager instead of the JSON file, so
                 // the change is saved the same way those settings are normally written.
                 foreach (var p in group_lst)
@@ -561,9 +547,9 @@ namespace PhotoApp.Pages
                     cfginfo.adapt_to_photypes = new List<pho_type>();
                     foreach (var item in (pho_type[])Enum.GetValues(typeof(pho_type)))
                     {
-                        if (item == pho_type.全部分类) continue;
+                        if (item == pho_type.None) continue;
                         // 明确不添加 3
-                        if (item == pho_type.身份证护照驾驶证) continue;
+                        if (item == pho_type.BXT) continue;
                         cfginfo.adapt_to_photypes.Add(item);
 
                         // The count in brackets is the number of sub-categories chosen for that
@@ -572,7 +558,7 @@ namespace PhotoApp.Pages
                         if (cfginfo.adapt_to_photypes_detail != null && cfginfo.adapt_to_photypes_detail.ContainsKey(item) && cfginfo.adapt_to_photypes_detail[item] != null)
                             curr_cat3_count = cfginfo.adapt_to_photypes_detail[item].Length;
 
-                        lst_data.Add(new PhoTypeInfo() { Cat2Count = curr_cat3_count.ToString(), PhoType = item, PhoTypeName = DalmeroLang.trans((StaticTool.GetEnumDescription(item))), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
+                        lst_data.Add(new PhoTypeInfo() { Cat2Count = curr_cat3_count.ToString(), PhoType = item, PhoTypeName = PepeLang.trans((StaticTool.GetEnumDescription(item))), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
                     }
                 }
                 else
@@ -582,14 +568,14 @@ namespace PhotoApp.Pages
                     if (cfginfo.adapt_to_photypes == null) cfginfo.adapt_to_photypes = new List<pho_type>();
                     foreach (var item in cfginfo.adapt_to_photypes)
                     {
-                        if (item == pho_type.全部分类) continue;
+                        if (item == pho_type.None) continue;
                         // 明确不添加 3
-                        if (item == pho_type.身份证护照驾驶证) continue;
+                        if (item == pho_type.BXT) continue;
                         var curr_cat3_count = 0;
                         if (cfginfo.adapt_to_photypes_detail != null && cfginfo.adapt_to_photypes_detail.ContainsKey(item) && cfginfo.adapt_to_photypes_detail[item] != null)
                             curr_cat3_count = cfginfo.adapt_to_photypes_detail[item].Length;
 
-                        lst_data.Add(new PhoTypeInfo() { Cat2Count = curr_cat3_count.ToString(), PhoType = item, PhoTypeName = DalmeroLang.trans((StaticTool.GetEnumDescription(item))), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
+                        lst_data.Add(new PhoTypeInfo() { Cat2Count = curr_cat3_count.ToString(), PhoType = item, PhoTypeName = PepeLang.trans((StaticTool.GetEnumDescription(item))), DelVisible = cfginfo.isCommon ? Visibility.Collapsed : Visibility.Visible });
                     }
                 }
                 itemctl.ItemsSource = lst_data;
@@ -665,7 +651,7 @@ namespace PhotoApp.Pages
                 cb_size_lst.SelectedItem = lst_size.FirstOrDefault(a => a.id == cfginfo.paper_size_type);
                 // The unit list is built from PUnitType, so all six unit boxes share the same
                 // items. SelectedItem can then be matched by type.
-                lst_unit_type = ((PUnitType[])Enum.GetValues(typeof(PUnitType))).Select(a => new PhoSizeUnitType() { desc = DalmeroLang.trans(StaticTool.GetEnumDescription(a)), type = a }).ToList();
+                lst_unit_type = ((PUnitType[])Enum.GetValues(typeof(PUnitType))).Select(a => new PhoSizeUnitType() { desc = PepeLang.trans(StaticTool.GetEnumDescription(a)), type = a }).ToList();
                 if (cfginfo.printer_type == 0)
                     rb_printtype_normal.IsChecked = true;
                 else if (cfginfo.printer_type == 1)
@@ -674,7 +660,7 @@ namespace PhotoApp.Pages
                     rb_printtype_dnp.IsChecked = true;
                 else if (cfginfo.printer_type == 3)
                     rb_printtype_uv.IsChecked = true;
-                tb_solu_name.Text = DalmeroLang.trans(cfginfo.solu_name);
+                tb_solu_name.Text = PepeLang.trans(cfginfo.solu_name);
                 cb_paper_wd_len_unit.ItemsSource = lst_unit_type;
                 cb_paper_ht_len_unit.ItemsSource = lst_unit_type;
                 tb_margin_unit_top.ItemsSource = lst_unit_type;
@@ -827,7 +813,7 @@ namespace PhotoApp.Pages
                     rb_printtype_dnp.IsChecked = true;
                 else if (cfginfo.printer_type == 3)
                     rb_printtype_uv.IsChecked = true;
-                tb_solu_name.Text = DalmeroLang.trans(cfginfo.solu_name);
+                tb_solu_name.Text = PepeLang.trans(cfginfo.solu_name);
                 tb_api_token.Text = StaticTool.ValStr(cfginfo.api_token);
                 tb_default_copy_api.Text = StaticTool.ValStr(cfginfo.print_default_count);
                 tb_max_copy_api.Text = StaticTool.ValStr(cfginfo.print_max_count);
@@ -880,7 +866,7 @@ namespace PhotoApp.Pages
                     rb_printtype_dnp.IsChecked = true;
                 else if (cfginfo.printer_type == 3)
                     rb_printtype_uv.IsChecked = true;
-                tb_solu_name.Text = DalmeroLang.trans(cfginfo.solu_name);
+                tb_solu_name.Text = PepeLang.trans(cfginfo.solu_name);
                 cb_enable_print.IsChecked = cfginfo.print_enable;
                 cb_enable_print_animation.IsChecked = cfginfo.print_animation;
                 cb_enable_print_whitebg.IsChecked = cfginfo.print_whitebg;
@@ -1176,9 +1162,9 @@ namespace PhotoApp.Pages
                     action_refresh?.Invoke(r.id);
                     MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_Prt, GlobalInfo.pho_group_set_prt);
                     action_close?.Invoke();
-                    MessageBoxExt.ShowAutoClose(DalmeroLang.trans("保存成功！"));
+                    MessageBoxExt.ShowAutoClose(PepeLang.trans("保存成功！"));
                 }
-                else MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+                else MessageBoxExt.Show(PepeLang.trans("保存失败！"));
             }
             catch (Exception ex)
             {
@@ -1265,7 +1251,7 @@ namespace PhotoApp.Pages
                     var slted = lst_size.FirstOrDefault(a => SizeHelper.val_inch(a.wd) == SizeHelper.val_inch(w_item) && SizeHelper.val_inch(a.ht) == SizeHelper.val_inch(h_item));
                     // When nothing matches, it falls back to the custom entry, found by its
                     // English or translated label.
-                    if (slted == null) slted = lst_size.FirstOrDefault(a => a.desc.Contains("custom") || a.desc.Contains(DalmeroLang.trans("自定义")));
+                    if (slted == null) slted = lst_size.FirstOrDefault(a => a.desc.Contains("custom") || a.desc.Contains(PepeLang.trans("自定义")));
                     // cb_size_lst_SelectionChanged is detached during the change, so re-selecting
                     // does not overwrite what the user typed.
                     this.cb_size_lst.SelectionChanged -= cb_size_lst_SelectionChanged;
@@ -1306,7 +1292,7 @@ namespace PhotoApp.Pages
                     {
                         selectionChangeGo = false;
                         this.tb_add_new_photype.Items.Clear();
-                        this.tb_add_new_photype.Items.Add(DalmeroLang.trans("+ 新增"));
+                        this.tb_add_new_photype.Items.Add(PepeLang.trans("+ 新增"));
                         // Index 0 is the "+ 新增" placeholder. It matches no enum description and so
                         // adds nothing.
                         this.tb_add_new_photype.SelectedIndex = 0;
@@ -1315,13 +1301,13 @@ namespace PhotoApp.Pages
                     }
                     selectionChangeGo = false;
                     this.tb_add_new_photype.Items.Clear();
-                    this.tb_add_new_photype.Items.Add(DalmeroLang.trans("+ 新增"));
+                    this.tb_add_new_photype.Items.Add(PepeLang.trans("+ 新增"));
                     foreach (var item in lst)
                     {
-                        if (item == pho_type.全部分类) continue;
+                        if (item == pho_type.None) continue;
                         // 明确不添加 3
-                        if (item == pho_type.身份证护照驾驶证) continue;
-                        this.tb_add_new_photype.Items.Add(DalmeroLang.trans(StaticTool.GetEnumDescription(item)));
+                        if (item == pho_type.BXT) continue;
+                        this.tb_add_new_photype.Items.Add(PepeLang.trans(StaticTool.GetEnumDescription(item)));
                     }
                     this.tb_add_new_photype.SelectedIndex = 0;
                     selectionChangeGo = true;
@@ -1348,7 +1334,7 @@ namespace PhotoApp.Pages
                     if (tb_add_new_photype.SelectedItem != null)
                     {
                         var sltstr = StaticTool.ValStr(tb_add_new_photype.SelectedItem);
-                        var lst = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new ab<pho_type, String>(a, DalmeroLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
+                        var lst = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new ab<pho_type, String>(a, PepeLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
                         if (lst.Count == 0 || !lst.Any(a => a.value == sltstr))
                         {
                             return;
@@ -1372,10 +1358,10 @@ namespace PhotoApp.Pages
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
             if (!string.IsNullOrWhiteSpace(cfginfo.group_id)) return;
-            if (MessageBoxExt.Show(DalmeroLang.trans("数据删除后将不可恢复，是否继续？"), DalmeroLang.trans("删除确认"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
+            if (MessageBoxExt.Show(PepeLang.trans("数据删除后将不可恢复，是否继续？"), PepeLang.trans("删除确认"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
             if (!(action_del?.Invoke(cfginfo) == true))
             {
-                MessageBoxExt.Show(DalmeroLang.trans("删除失败！"));
+                MessageBoxExt.Show(PepeLang.trans("删除失败！"));
             }
             else
             {
@@ -1427,10 +1413,10 @@ namespace PhotoApp.Pages
                 if (cfginfo.adapt_to_photypes == null) cfginfo.adapt_to_photypes = new List<pho_type>();
                 if (cfginfo.adapt_to_photypes.Count == 0)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置 “适用拍照类型” ！"));
+                    MessageBoxExt.Show(PepeLang.trans("请先设置 “适用拍照类型” ！"));
                     return;
                 }
-                tb_solu_name.Text = string.Join("/", cfginfo.adapt_to_photypes.Select(a => DalmeroLang.trans(StaticTool.GetEnumDescription(a))));
+                tb_solu_name.Text = string.Join("/", cfginfo.adapt_to_photypes.Select(a => PepeLang.trans(StaticTool.GetEnumDescription(a))));
             }
             catch (Exception ex)
             {
@@ -1474,7 +1460,7 @@ namespace PhotoApp.Pages
                     group_printer_list.Add(item);
                 }
                 newid.id = newgroupid;
-                newid.solu_name = newid.solu_name + "-" + DalmeroLang.trans("副本");
+                newid.solu_name = newid.solu_name + "-" + PepeLang.trans("副本");
                 // All stops at the first failed copy. Entries copied before it stay saved, and no
                 // UV files are copied.
                 bool is_okall = group_printer_list.All(a => action_copy.Invoke(a));
@@ -1496,9 +1482,9 @@ namespace PhotoApp.Pages
                     action_refresh?.Invoke(newgroupid);
                     MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_Prt, GlobalInfo.pho_group_set_prt);
                     action_close?.Invoke();
-                    MessageBoxExt.ShowAutoClose(DalmeroLang.trans("复制成功！"));
+                    MessageBoxExt.ShowAutoClose(PepeLang.trans("复制成功！"));
                 }
-                else MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+                else MessageBoxExt.Show(PepeLang.trans("保存失败！"));
             }
             catch (Exception ex)
             {
@@ -1515,7 +1501,7 @@ namespace PhotoApp.Pages
                 var n = sender as System.Windows.Controls.CheckBox;
                 if (n.IsChecked == true)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("该设置仅对DNP-DS620打印机有效；当禁用动态切割后，如果仍然需要切割，则使用打印机的自带驱动切割！"), DalmeroLang.trans("重要提醒"));
+                    MessageBoxExt.Show(PepeLang.trans("该设置仅对DNP-DS620打印机有效；当禁用动态切割后，如果仍然需要切割，则使用打印机的自带驱动切割！"), PepeLang.trans("重要提醒"));
                 }
             }, 200);
         }
@@ -1530,18 +1516,18 @@ namespace PhotoApp.Pages
                 var pname = cb_lst_printer.Text;
                 if (string.IsNullOrWhiteSpace(pname))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置有效的打印机！"));
+                    MessageBoxExt.Show(PepeLang.trans("请先设置有效的打印机！"));
                     return;
                 }
                 var pinfo = get_data_fromui();
                 if (pinfo == null)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("参数设置无效，请检查设置！"));
+                    MessageBoxExt.Show(PepeLang.trans("参数设置无效，请检查设置！"));
                     return;
                 }
                 if (pinfo.print_default_count <= 0)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请设置有效的默认打印数量！"));
+                    MessageBoxExt.Show(PepeLang.trans("请设置有效的默认打印数量！"));
                     return;
                 }
                 var win = new WinTestPrint(true);
@@ -1563,7 +1549,7 @@ namespace PhotoApp.Pages
                 {
                     PrintPool.do_print(null, fname, pcount, template_wd, template_ht, pinfo, cut_type, isClient, true);
                 }, 0);
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("成功发送了打印！"));
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("成功发送了打印！"));
             }
             catch (Exception ex)
             {
@@ -1656,7 +1642,7 @@ namespace PhotoApp.Pages
         private void Button_Click_4(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog f = new System.Windows.Forms.OpenFileDialog();
-            f.Title = DalmeroLang.trans("打开");
+            f.Title = PepeLang.trans("打开");
             if (f.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 tb_print_fore_img.Text = f.FileName;
@@ -1669,24 +1655,24 @@ namespace PhotoApp.Pages
                 var url = cb_cuter_addr.Text;
                 if (string.IsNullOrWhiteSpace(url))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置有效的 切割服务地址！"));
+                    MessageBoxExt.Show(PepeLang.trans("请先设置有效的 切割服务地址！"));
                     return;
                 }
                 var apikey = tb_api_token.Text;
                 if (string.IsNullOrWhiteSpace(apikey))
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请先设置有效的 API Token！"));
+                    MessageBoxExt.Show(PepeLang.trans("请先设置有效的 API Token！"));
                     return;
                 }
                 var pinfo = get_data_fromui();
                 if (pinfo == null)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("参数设置无效，请检查设置！"));
+                    MessageBoxExt.Show(PepeLang.trans("参数设置无效，请检查设置！"));
                     return;
                 }
                 if (pinfo.print_default_count <= 0)
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("请设置有效的默认打印数量！"));
+                    MessageBoxExt.Show(PepeLang.trans("请设置有效的默认打印数量！"));
                     return;
                 }
                 var win = new WinTestPrintApi(true);
@@ -1707,7 +1693,7 @@ namespace PhotoApp.Pages
 
                     PrintPool.do_print(null, fname, pcount, template_wd, template_ht, pinfo, cut_type, isClient, true);
                 }, 0);
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("成功发送了打印！"));
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("成功发送了打印！"));
             }
             catch (Exception ex)
             {
@@ -1840,7 +1826,7 @@ namespace PhotoApp.Pages
 
             // is_manual describes the mode being left, not the one being entered.
             bool is_manual = (_prev_uv_printer_type_index == 0);
-            if (System.Windows.MessageBox.Show(DalmeroLang.trans_fmt("您即将更换为 {0} 打印模式，更换后需要重新配置UV打印机参数，\r\n是否确认更换？", DalmeroLang.trans(is_manual ? "自动" : "手动")), DalmeroLang.trans("更换提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            if (System.Windows.MessageBox.Show(PepeLang.trans_fmt("您即将更换为 {0} 打印模式，更换后需要重新配置UV打印机参数，\r\n是否确认更换？", PepeLang.trans(is_manual ? "自动" : "手动")), PepeLang.trans("更换提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
             {
 
                 _uv_printer_type_changing = true;
@@ -1969,10 +1955,10 @@ namespace PhotoApp.Pages
             {
                 if (curr_printparaminfo.adapt_to_photypes_detail == null || curr_printparaminfo.adapt_to_photypes_detail.Count == 0)
                 {
-                    if (MessageBox.Show(DalmeroLang.trans("未指定适用的小分类，是否现在指定？"), DalmeroLang.trans("设置提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
+                    if (MessageBox.Show(PepeLang.trans("未指定适用的小分类，是否现在指定？"), PepeLang.trans("设置提醒"), MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
                 }
                 var curr_cat1_data = (sender as FrameworkElement).DataContext as PhoTypeInfo;
-                var win = new PhotoApp.功能._09.打印池.Win_SltPrtCatDetail(curr_printparaminfo, curr_cat1_data);
+                var win = new Win_SltPrtCatDetail(curr_printparaminfo, curr_cat1_data);
                 if (win.ShowDialog() == true)
                 {
                     curr_cat1_data.Cat2Count = "0";
@@ -2013,7 +1999,7 @@ namespace PhotoApp.Pages
 
         private void MenuItem_Loaded(object sender, RoutedEventArgs e)
         {
-            (sender as MenuItem).Header = DalmeroLang.trans(StaticTool.ValStr((sender as MenuItem).Header));
+            (sender as MenuItem).Header = PepeLang.trans(StaticTool.ValStr((sender as MenuItem).Header));
         }
     }
 }

@@ -1,13 +1,8 @@
 using Demo.BadgePrint.WPF;
 using Newtonsoft.Json;
 using OpenCvSharp;
-using PhotoApp.Base;
-using PhotoApp.Cfgs;
 using PhotoApp.Enums;
 using PhotoApp.Pages;
-using PhotoApp.Pages.Env;
-using PhotoApp.Win;
-using PhotoController.src.BLL.JPEG;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -155,6 +150,19 @@ namespace PhotoApp.Pages
         }
 
         /// <summary>
+        /// Adds a sub-profile to this group: a copy of the group's profile under the new id, saved
+        /// through the owner, then the group is reloaded with the new one selected.
+        /// </summary>
+        private void AddNewPrintChild(string newid)
+        {
+            var child = StaticTool.DeepCopy<PrintParamInfo>(curr_printparaminfo);
+            child.id = newid;
+            child.group_id = curr_printparaminfo.id;
+            if (this.action_save.Invoke(child))
+                Do_LoadItems(newid);
+        }
+
+        /// <summary>
         /// A single save goes straight to the owner's save callback. tip is not used here.
         /// </summary>
         private bool action_save_local(PrintParamInfo pinfo, bool tip = true)
@@ -190,12 +198,12 @@ namespace PhotoApp.Pages
                     Do_LoadItems(curr_id);
                     MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_Prt, GlobalInfo.pho_group_set_prt);
                     action_close?.Invoke();
-                    if (tip) MessageBoxExt.ShowAutoClose(DalmeroLang.trans("保存成功！"));
+                    if (tip) MessageBoxExt.ShowAutoClose(PepeLang.trans("保存成功！"));
                     return true;
                 }
                 else
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+                    MessageBoxExt.Show(PepeLang.trans("保存失败！"));
                     return false;
                 }
             }

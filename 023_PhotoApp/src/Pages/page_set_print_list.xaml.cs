@@ -26,7 +26,7 @@ namespace PhotoApp.Pages
             InitializeComponent();
              
 
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
 
             this.Loaded += Page_Set_Print_List_Loaded;
         }
@@ -82,6 +82,56 @@ namespace PhotoApp.Pages
         }
 
         /// <summary>
+        /// Adds a new top-level print profile, named after its place in the list, and saves the
+        /// list; null when the save fails.
+        /// </summary>
+        PrintParamInfo do_add_newsolu()
+        {
+            var list = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
+            var itemnew = new PrintParamInfo() { id = Guid.NewGuid().ToString(), solu_name = PepeLang.trans("打印方案") + (list.Count + 1) };
+            list.Add(itemnew);
+            return save_printer_list(list) ? itemnew : null;
+        }
+
+        /// <summary>Deletes the profile, with its sub-profiles when it heads a group, and saves the list.</summary>
+        bool do_del_newsolu(PrintParamInfo pinfo)
+        {
+            var list = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
+            list.RemoveAll(a => a.id == pinfo.id || a.group_id == pinfo.id);
+            return save_printer_list(list);
+        }
+
+        /// <summary>Puts the profile in place of the one with its id (or adds it) and saves the list.</summary>
+        bool do_save_solu(PrintParamInfo pinfo)
+        {
+            var list = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
+            int idx = list.FindIndex(a => a.id == pinfo.id);
+            if (idx >= 0) list[idx] = pinfo; else list.Add(pinfo);
+            return save_printer_list(list);
+        }
+
+        /// <summary>
+        /// Writes the profiles to the printer file, encrypted like LocalCfgGetter.Save (what
+        /// GetCfg_Printer_List reads), and makes them the current settings.
+        /// </summary>
+        bool save_printer_list(List<PrintParamInfo> list)
+        {
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(list);
+                System.IO.File.WriteAllText(GlobalInfo.file_localsett_printer, strinfo.get_enc_data_str());
+                cfginfo = list;
+                GlobalInfo.pho_group_set_prt = list;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Rereads the print profiles from the local file, publishes them to GlobalInfo and
         /// rebuilds the radio list. If the read throws, the error is logged and the previous
         /// cfginfo is kept. The selection prefers sltid, then the first profile. The returned list
@@ -114,7 +164,7 @@ namespace PhotoApp.Pages
 
                             var rbnew = new RadioButton()
                             {
-                                Content = DalmeroLang.trans(item.solu_name),
+                                Content = PepeLang.trans(item.solu_name),
                                 GroupName = "gpphotype",
                                 Tag = item
                             };

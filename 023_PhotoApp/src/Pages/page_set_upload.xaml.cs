@@ -1,6 +1,4 @@
-using Lib.Interface;
 using PhotoApp.Enums;
-using PhotoApp.Logic;
 using System;
 using System.Linq;
 using System.Windows;
@@ -20,7 +18,7 @@ namespace PhotoApp.Pages
 
              
 
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
             this.Loaded += Page_Set_FileName_Loaded;
         }
 
@@ -49,7 +47,7 @@ namespace PhotoApp.Pages
             string err = "";
             if (!DataCheck.IsValid(this.DataContext as CfgUploadInfo, out err))
             {
-                if (MessageBoxExt.Show(DalmeroLang.trans("当前设置无效：") + err + DalmeroLang.trans("\r\n是否继续保存？"), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                if (MessageBoxExt.Show(PepeLang.trans("当前设置无效：") + err + PepeLang.trans("\r\n是否继续保存？"), PepeLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
                 else { return; }
             }
 
@@ -70,7 +68,7 @@ namespace PhotoApp.Pages
                         ) ;
                     else
                     {
-                        if (MessageBoxExt.Show(DalmeroLang.trans_fmt("当前的活动名称“{0}”与【本地文件】设置的文件名称前缀不一致，是否继续保存？", nowobj.sp_dir), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                        if (MessageBoxExt.Show(PepeLang.trans_fmt("当前的活动名称“{0}”与【本地文件】设置的文件名称前缀不一致，是否继续保存？", nowobj.sp_dir), PepeLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
                         else { return; }
                     }
                 }
@@ -88,7 +86,7 @@ namespace PhotoApp.Pages
 
             }
             else
-                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+                MessageBoxExt.Show(PepeLang.trans("保存失败！"));
 
         }
 
@@ -96,6 +94,25 @@ namespace PhotoApp.Pages
         /// This property is what the buttons invoke. The ActionClose field is never called in this
         /// class.
         /// </summary>
+        /// <summary>
+        /// Writes the bound settings to their local file, encrypted like LocalCfgGetter.Save, which
+        /// GetCfg_* reads back; false on failure.
+        /// </summary>
+        bool save()
+        {
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(this.DataContext as CfgUploadInfo);
+                System.IO.File.WriteAllText(GlobalInfo.file_localsett_upload, strinfo.get_enc_data_str());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
+        }
+
         public Action action_close { get; set; }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
@@ -118,7 +135,7 @@ namespace PhotoApp.Pages
 
              
 
-            DalmeroLang.trans(gridroot);
+            PepeLang.trans(gridroot);
             this.Loaded += Page_Set_FileName_Loaded;
         }
 
@@ -142,7 +159,7 @@ namespace PhotoApp.Pages
             string err = "";
             if (!DataCheck.IsValid(this.DataContext as CfgUploadInfo, out err))
             {
-                if (MessageBoxExt.Show(DalmeroLang.trans("当前设置无效：") + err + DalmeroLang.trans("\r\n是否继续保存？"), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                if (MessageBoxExt.Show(PepeLang.trans("当前设置无效：") + err + PepeLang.trans("\r\n是否继续保存？"), PepeLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
                 else { return; }
             }
 
@@ -159,7 +176,7 @@ namespace PhotoApp.Pages
                         ) ;
                     else
                     {
-                        if (MessageBoxExt.Show(DalmeroLang.trans_fmt("当前的活动名称“{0}”与【本地文件】设置的文件名称前缀不一致，是否继续保存？", nowobj.sp_dir), DalmeroLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
+                        if (MessageBoxExt.Show(PepeLang.trans_fmt("当前的活动名称“{0}”与【本地文件】设置的文件名称前缀不一致，是否继续保存？", nowobj.sp_dir), PepeLang.trans("提醒"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) { }
                         else { return; }
                     }
                 }
@@ -174,8 +191,27 @@ namespace PhotoApp.Pages
 
             }
             else
-                MessageBoxExt.Show(DalmeroLang.trans("保存失败！"));
+                MessageBoxExt.Show(PepeLang.trans("保存失败！"));
 
+        }
+
+        /// <summary>
+        /// Writes the bound settings to their local file, encrypted like LocalCfgGetter.Save, which
+        /// GetCfg_* reads back; false on failure.
+        /// </summary>
+        bool save()
+        {
+            try
+            {
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(this.DataContext as CfgUploadInfo);
+                System.IO.File.WriteAllText(GlobalInfo.file_localsett_upload, strinfo.get_enc_data_str());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Loger.error(ex);
+            }
+            return false;
         }
 
         public Action action_close { get; set; }

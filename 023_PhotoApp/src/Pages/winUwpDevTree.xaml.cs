@@ -1,4 +1,3 @@
-using Common;
 using PhotoApp.Models;
 using System;
 using System.Collections.Generic;
@@ -8,6 +7,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 
 namespace PhotoApp.Pages
@@ -572,12 +572,12 @@ namespace PhotoApp.Pages
                 }
                 else
                 {
-                    MessageBox.Show(DalmeroLang.trans("无法获取选中的控件信息"), DalmeroLang.trans("调试失败"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(PepeLang.trans("无法获取选中的控件信息"), PepeLang.trans("调试失败"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("调试控件时出错: {0}", ex.Message), DalmeroLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("调试控件时出错: {0}", ex.Message), PepeLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -595,12 +595,12 @@ namespace PhotoApp.Pages
                 }
                 else
                 {
-                    MessageBox.Show(DalmeroLang.trans("无法获取选中的控件信息"), DalmeroLang.trans("复制失败"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(PepeLang.trans("无法获取选中的控件信息"), PepeLang.trans("复制失败"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("复制控件信息时出错: {0}", ex.Message), DalmeroLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("复制控件信息时出错: {0}", ex.Message), PepeLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -618,12 +618,12 @@ namespace PhotoApp.Pages
                 }
                 else
                 {
-                    MessageBox.Show(DalmeroLang.trans("无法获取选中的控件信息"), DalmeroLang.trans("刷新失败"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(PepeLang.trans("无法获取选中的控件信息"), PepeLang.trans("刷新失败"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("刷新子控件时出错: {0}", ex.Message), DalmeroLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("刷新子控件时出错: {0}", ex.Message), PepeLang.trans("错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -669,7 +669,7 @@ namespace PhotoApp.Pages
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("调试控件时出错: {0}", ex.Message), DalmeroLang.trans("调试错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("调试控件时出错: {0}", ex.Message), PepeLang.trans("调试错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -752,11 +752,11 @@ namespace PhotoApp.Pages
                 // This can throw when another process holds the clipboard. The catch below reports
                 // that case.
                 Clipboard.SetText(info);
-                MessageBox.Show(DalmeroLang.trans("控件信息已复制到剪贴板"), DalmeroLang.trans("复制成功"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(PepeLang.trans("控件信息已复制到剪贴板"), PepeLang.trans("复制成功"), MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("复制控件信息时出错: {0}", ex.Message), DalmeroLang.trans("复制错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("复制控件信息时出错: {0}", ex.Message), PepeLang.trans("复制错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -785,11 +785,11 @@ namespace PhotoApp.Pages
                 treeViewItem.IsExpanded = true;
                 // The number reported is the count of children found, which can exceed the items
                 // added when some produced no node.
-                MessageBox.Show(DalmeroLang.trans_fmt("已刷新 {0} 个子控件", children.Count), DalmeroLang.trans("刷新完成"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(PepeLang.trans_fmt("已刷新 {0} 个子控件", children.Count), PepeLang.trans("刷新完成"), MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(DalmeroLang.trans_fmt("刷新子控件时出错: {0}", ex.Message), DalmeroLang.trans("刷新错误"), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(PepeLang.trans_fmt("刷新子控件时出错: {0}", ex.Message), PepeLang.trans("刷新错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -11,6 +11,8 @@ using PhotoApp.Tool;
 using System.IO;
 using System.Windows.Input;
 using System.Windows.Media;
+using Stretch = System.Windows.Media.Stretch;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace PhotoApp.Pages
 {
@@ -129,7 +131,7 @@ namespace PhotoApp.Pages
                     bd_pk.Child = cont;
 
                     var bd_cont = new Border();
-                    bd_cont.Background = new VisualBrush(uielt) { AlignmentX = AlignmentX.Center, AlignmentY = AlignmentY.Center, Stretch = Stretch.Uniform };
+                    bd_cont.Background = new System.Windows.Media.VisualBrush(uielt) { AlignmentX = AlignmentX.Center, AlignmentY = AlignmentY.Center, Stretch = Stretch.Uniform };
                     bd_cont.Width = orgitem.width;
                     bd_cont.Height = orgitem.height;
                     cont.Child = bd_cont;
@@ -216,11 +218,11 @@ namespace PhotoApp.Pages
 
                 curr_item = s;
 
-                if (s.layer_type == layertype.photobox)
+                if (s.layer_type == layertype.Img)
                 {
                     tb_eletype.Text = "图片".trans(); grid_img.Visibility = Visibility.Visible; grid_text.Visibility = Visibility.Collapsed;
                 }
-                else if (s.layer_type == layertype.label_text)
+                else if (s.layer_type == layertype.Text)
                 {
                     tb_eletype.Text = "文字".trans(); grid_img.Visibility = Visibility.Collapsed; grid_text.Visibility = Visibility.Visible;
                 }

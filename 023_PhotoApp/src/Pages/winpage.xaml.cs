@@ -48,7 +48,7 @@ namespace PhotoApp.Pages
             var pro_mainhandle = pro.MainWindowHandle;
 
             UI_INST.pagecat_process[page_cat_name] = pro_mainhandle;
-            UI_INST.pagecat_window[page_cat_name] = this;
+            UI_INST_Uwp.pagecat_window[page_cat_name] = this;
             // Reparents the child process's main window into this window's handle.
             SetParent(pro_mainhandle, hstArg);
 

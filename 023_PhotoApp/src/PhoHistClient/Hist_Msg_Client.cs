@@ -1,7 +1,5 @@
 using PhotoApp.Models;
 using PhotoApp.Tool;
-using PhotoApp.Uwp;
-using PhotoApp.Uwp.Home;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -113,7 +111,7 @@ namespace PhotoApp.PhoHistClient
                             // 刷新hist-lst page显示最新数据
                             UI_INST.do_events(new do_event_info()
                             {
-                                do_event = eventtype.HIST_LST_RELOAD_INFOS,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info() { target_uicode = "hist-lst" },
                                 event_ext_name = "reload_hist_data"
                             });

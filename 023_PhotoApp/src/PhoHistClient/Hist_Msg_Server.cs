@@ -100,7 +100,7 @@ namespace PhotoApp.PhoHistClient
                         if (pinfo == null)
                         {
                             string stylename = DataCache.get_stylename_by_styleid(printInfo.aiStyle);
-                            MessageBoxExt.Show(DalmeroLang.trans("未检测到该风格类型的适用打印机：")+ stylename, "");
+                            MessageBoxExt.Show(PepeLang.trans("未检测到该风格类型的适用打印机：")+ stylename, "");
                             return;
                         }
                         // 检测打印机类型与地址前缀是否一致（用于修正历史数据中存储的错误类型）
@@ -123,7 +123,7 @@ namespace PhotoApp.PhoHistClient
                         bool isSuccess = PrintPool.print_item_into_queue(printInfo, pinfo, true);
                         if (!isSuccess)
                         {
-                            MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Warning, DalmeroLang.trans("该历史照片已有打印任务正在排队，请等待完成后再补打") });
+                            MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Warning, PepeLang.trans("该历史照片已有打印任务正在排队，请等待完成后再补打") });
                         }
                     });
                 }

@@ -34,7 +34,7 @@ namespace System
             var effect_get = pinfo.animation_type;
             // With no animation, the visibility rule, the follow-up events and the callback all
             // run at once and in this order, and no Effect is touched.
-            if (effect_get == ShaderEffectType.NONE)
+            if (effect_get == ShaderEffectType.None)
             {
                 set_visible_after_animation(uc_new_container, pinfo);
                 UI_INST.do_events(event_after_done);
@@ -320,7 +320,7 @@ namespace System
         {
             var effect_get = pinfo.animation_type;
             // For NONE this returns at once, and callback is not invoked on this path.
-            if (effect_get == ShaderEffectType.NONE) return;
+            if (effect_get == ShaderEffectType.None) return;
 
             // The current Effect is captured before GetAnimation installs its shader. This is what
             // Completed puts back.
@@ -630,7 +630,7 @@ namespace System
             // an element with hash 1234 gives the key "5_1234". Repeating a transition on the same
             // element reuses that instance and its existing settings.
             var key = task_animation.GetHashCode().ToString() + "_" + uc_new.GetHashCode().ToString();
-            if (task_animation == ShaderEffectType.ANI_99_local)
+            if (task_animation == ShaderEffectType.Local)
             {
                 // Local storyboards are returned as shared instances straight from the dictionary.
                 // No Effect is installed, and the same object is returned for every element that
@@ -639,7 +639,7 @@ namespace System
                 var board = key_storyboard_local_dict[param_text];
                 return board;
             }
-            else if (task_animation == ShaderEffectType.DirectionalBlurEffect)//方向模糊
+            else if (task_animation == ShaderEffectType.Blur_DirectionalBlurEffect_Show)//方向模糊
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new DirectionalBlurEffect { Angle = 0, BlurAmount = 0.01 };
@@ -651,7 +651,7 @@ namespace System
                 // takes over. The stray second semicolon is an empty statement.
                 uc_new.BeginAnimation(Shazzam.Shaders.DirectionalBlurEffect.BlurAmountProperty, null); ;
             }
-            else if (task_animation == ShaderEffectType.GrowablePoissonDiskEffect_cicle)//像素化-圆
+            else if (task_animation == ShaderEffectType.Blur_GrowablePoissonDiskEffect_Show_Radius)//像素化-圆
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new GrowablePoissonDiskEffect { DiskRadius = 10, InputSize = new Size(1000, 1000) };
@@ -661,7 +661,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.GrowablePoissonDiskEffect.DiskRadiusProperty, null); ;
             }
-            else if (task_animation == ShaderEffectType.GrowablePoissonDiskEffect_Vertical)//变量放大至图片大小
+            else if (task_animation == ShaderEffectType.Blur_GrowablePoissonDiskEffect_Show_InputSizeX)//变量放大至图片大小
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new GrowablePoissonDiskEffect { DiskRadius = 1, InputSize = new Size(1, 1000) }; //最小值
@@ -671,7 +671,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.GrowablePoissonDiskEffect.InputSizeProperty, null);
             }
-            else if (task_animation == ShaderEffectType.GrowablePoissonDiskEffect_Horizontal)//变量-水平放大至图片大小
+            else if (task_animation == ShaderEffectType.Blur_GrowablePoissonDiskEffect_Show_InputSizeY)//变量-水平放大至图片大小
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new GrowablePoissonDiskEffect { DiskRadius = 1, InputSize = new Size(1000, 1) }; //最小值
@@ -681,7 +681,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.GrowablePoissonDiskEffect.InputSizeProperty, null);
             }
-            else if (task_animation == ShaderEffectType.SharpenEffect_Vertical)//锐化-垂直
+            else if (task_animation == ShaderEffectType.Blur_SharpenEffect_Show_InputSizeX)//锐化-垂直
             {
                 // This branch installs no Effect. Its property paths are rooted at whatever Effect
                 // uc_new already carries.
@@ -691,7 +691,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.SharpenEffect.AmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.SharpenEffect_Horizontal)//锐化-水平
+            else if (task_animation == ShaderEffectType.Blur_SharpenEffect_Show_InputSizeY)//锐化-水平
             {
                 ret = get_storyboard_shader(true,
                        new EffectParamSize { secs = new double[] { 0, durSec }, vals = new Size[] { new Size(1000, 1), new Size(1000, 1000) }, animateProperty = new DependencyProperty[] { Shazzam.Shaders.SharpenEffect.InputSizeProperty } },
@@ -699,7 +699,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.SharpenEffect.AmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.SharpenEffect)//锐化
+            else if (task_animation == ShaderEffectType.Blur_SharpenEffect_Show_InputSizeXY)//锐化
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new SharpenEffect { Amount = 2, InputSize = new Size(1, 1) };
@@ -712,7 +712,7 @@ namespace System
                 uc_new.BeginAnimation(Shazzam.Shaders.SharpenEffect.AmountProperty, null);
                 uc_new.BeginAnimation(Shazzam.Shaders.SharpenEffect.InputSizeProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ZoomBlurEffect_Invalid)//缩放模糊-应用
+            else if (task_animation == ShaderEffectType.Blur_ZoomBlurEffect_Show_BlurAmount)//缩放模糊-应用
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ZoomBlurEffect() { Center = new Point(0.5, 0.5), BlurAmount = 0.2 };
@@ -722,7 +722,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ZoomBlurEffect.BlurAmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ZoomBlurEffect_Active)//缩放模糊-取消
+            else if (task_animation == ShaderEffectType.Blur_ZoomBlurEffect_Hide_BlurAmount)//缩放模糊-取消
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ZoomBlurEffect() { Center = new Point(0.5, 0.5), BlurAmount = 0 };
@@ -733,7 +733,7 @@ namespace System
                 uc_new.BeginAnimation(Shazzam.Shaders.ZoomBlurEffect.BlurAmountProperty, null);
             }
 
-            else if (task_animation == ShaderEffectType.BloomEffect_Active)//光晕-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Show_BloomIntensity)//光晕-取消
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BloomEffect() { };
@@ -743,7 +743,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BloomEffect.BloomIntensityProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Invalid)//光晕-应用
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Hide_BloomIntensity)//光晕-应用
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BloomEffect() { };
@@ -754,7 +754,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BloomEffect.BloomIntensityProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Vertical)//光晕-柔焦-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Blink_BaseIntensity)//光晕-柔焦-取消
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BloomEffect() { };
@@ -766,7 +766,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BloomEffect.BaseIntensityProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Horizontal)//光晕-柔焦-应用
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Show_GrayToNormal)//光晕-柔焦-应用
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BloomEffect() { };
@@ -777,7 +777,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BloomEffect.BloomSaturationProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Invalid2)//光晕-柔焦-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Hide_NormalToGray)//光晕-柔焦-取消
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BloomEffect() { };
@@ -787,7 +787,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BloomEffect.BloomSaturationProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BrightExtractEffect_Active)//强光-（阈值1-0）-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BrightExtract_Show_BlackToNormal)//强光-（阈值1-0）-取消
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BrightExtractEffect() { };
@@ -797,7 +797,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BrightExtractEffect.ThresholdProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BrightExtractEffect_Invalid)//阈值（阈值1-0）应用
+            else if (task_animation == ShaderEffectType.ColorMod_BrightExtract_Hide_NormalToBlack)//阈值（阈值1-0）应用
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BrightExtractEffect() { };
@@ -807,7 +807,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BrightExtractEffect.ThresholdProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaEffect_Invalid)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlpha_Show)//颜色抠图白色
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ColorKeyAlphaEffect { ColorKey = Colors.Black };
@@ -818,7 +818,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ColorKeyAlphaEffect.ToleranceProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaEffect_Active)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlpha_Hide)//颜色抠图白色
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ColorKeyAlphaEffect { ColorKey = Colors.Black };
@@ -828,7 +828,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ColorKeyAlphaEffect.ToleranceProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaBlackEffect_Invalid)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlphaBlack_Show)//颜色抠图白色
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ColorKeyAlphaBlackEffect() { };
@@ -838,7 +838,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ColorKeyAlphaBlackEffect.ToleranceProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaBlackEffect_Active)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlphaBlack_Hide)//颜色抠图白色
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ColorKeyAlphaBlackEffect() { };
@@ -848,7 +848,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ColorKeyAlphaBlackEffect.ToleranceProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ContrastAdjustEffect_Active)//对比-亮度减小-取消
+            else if (task_animation == ShaderEffectType.ColorMod_ContrastAdjust_Show)//对比-亮度减小-取消
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ContrastAdjustEffect() { Contrast = 1 };
@@ -858,7 +858,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ContrastAdjustEffect.BrightnessProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ContrastAdjustEffect_Vertical)//对比-亮度减小
+            else if (task_animation == ShaderEffectType.ColorMod_ContrastAdjust_Hide_ToBlack)//对比-亮度减小
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ContrastAdjustEffect() { Contrast = 1 };
@@ -868,7 +868,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ContrastAdjustEffect.BrightnessProperty, null);
             }
-            else if (task_animation == ShaderEffectType.ContrastAdjustEffect_Horizontal)//对比-亮度增加
+            else if (task_animation == ShaderEffectType.ColorMod_ContrastAdjust_Hide_ToWhite)//对比-亮度增加
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new ContrastAdjustEffect() { Contrast = 1 };
@@ -878,7 +878,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.ContrastAdjustEffect.BrightnessProperty, null);
             }
-            else if (task_animation == ShaderEffectType.LightStreakEffect_Vertical)//光线条纹-垂直
+            else if (task_animation == ShaderEffectType.ColorMod_LightStreak_Blink_BrightThreshold)//光线条纹-垂直
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new LightStreakEffect();
@@ -890,7 +890,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.LightStreakEffect.BrightThresholdProperty, null);
             }
-            else if (task_animation == ShaderEffectType.LightStreakEffect_Horizontal)//光线条纹-水平
+            else if (task_animation == ShaderEffectType.ColorMod_LightStreak_Blink_Scale)//光线条纹-水平
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new LightStreakEffect();
@@ -901,7 +901,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.LightStreakEffect.ScaleProperty, null);
             }
-            else if (task_animation == ShaderEffectType.LightStreakEffect)//光线条纹
+            else if (task_animation == ShaderEffectType.ColorMod_LightStreak_Blink_Attenuation)//光线条纹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new LightStreakEffect();
@@ -912,7 +912,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.LightStreakEffect.AttenuationProperty, null);
             }
-            else if (task_animation == ShaderEffectType.BandsEffect)//复合条纹
+            else if (task_animation == ShaderEffectType.Distortion_BandDensity_Show_BandDensity)//复合条纹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new BandsEffect() { BandIntensity = 0.5, IsRightSideBand = 0 };
@@ -922,7 +922,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.BandsEffect.BandDensityProperty, null);
             }
-            else if (task_animation == ShaderEffectType.GlassTilesEffect_Bias0)//像素化-偏置=1
+            else if (task_animation == ShaderEffectType.Distortion_BandDensity_Show)//像素化-偏置=1
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new GlassTilesEffect() { BevelWidth = 1 };
@@ -932,7 +932,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.GlassTilesEffect.TilesProperty, null);
             }
-            else if (task_animation == ShaderEffectType.GlassTilesEffect_Scale0)//缩放=1
+            else if (task_animation == ShaderEffectType.Distortion_BandDensity_Show_BevelWidth)//缩放=1
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new GlassTilesEffect() { Tiles = 5 };
@@ -942,7 +942,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.GlassTilesEffect.BevelWidthProperty, null);
             }
-            else if (task_animation == ShaderEffectType.MagnifyEffect)//放大
+            else if (task_animation == ShaderEffectType.Distortion_Magnifyy_Show_Circle)//放大
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new MagnifyEffect() { };
@@ -952,7 +952,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.MagnifyEffect.RadiusProperty, null);
             }
-            else if (task_animation == ShaderEffectType.PaperFoldEffect_Horizontal_Right_Positive)//褶皱，水平，右边
+            else if (task_animation == ShaderEffectType.Distortion_PaperFold_Show)//褶皱，水平，右边
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new PaperFoldEffect() { };
@@ -962,7 +962,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.PaperFoldEffect.FoldAmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.PaperFoldEffect_Horizontal_Right_Reverse)//褶皱，水平，右边
+            else if (task_animation == ShaderEffectType.Distortion_PaperFold_Hide)//褶皱，水平，右边
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new PaperFoldEffect() { };
@@ -972,7 +972,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.PaperFoldEffect.FoldAmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.PivotEffect_EaseOut)//EaseOut
+            else if (task_animation == ShaderEffectType.Distortion_Pivot_Show)//EaseOut
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new PivotEffect() { Edge = 0.5 };
@@ -982,7 +982,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.PivotEffect.PivotAmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.PivotEffect_EaseIn)//EaseIn
+            else if (task_animation == ShaderEffectType.Distortion_Pivot_Hide)//EaseIn
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new PivotEffect() { Edge = 0.5 };
@@ -992,7 +992,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.PivotEffect.PivotAmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.RippleEffect_Active)//波浪-增强
+            else if (task_animation == ShaderEffectType.Distortion_Ripple_Show)//波浪-增强
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new RippleEffect() { };
@@ -1002,7 +1002,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.RippleEffect.AmplitudeProperty, null);
             }
-            else if (task_animation == ShaderEffectType.RippleEffect_Invalid)//波浪-减少
+            else if (task_animation == ShaderEffectType.Distortion_Ripple_Hide)//波浪-减少
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new RippleEffect() { };
@@ -1012,7 +1012,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.RippleEffect.AmplitudeProperty, null);
             }
-            else if (task_animation == ShaderEffectType.SwirlEffect)//彩虹
+            else if (task_animation == ShaderEffectType.Distortion_Swirl_Show)//彩虹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new SwirlEffect() { };
@@ -1022,7 +1022,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.SwirlEffect.SpiralStrengthProperty, null);
             }
-            else if (task_animation == ShaderEffectType.OldMovieEffect) //刮痕1?
+            else if (task_animation == ShaderEffectType.Distortion_OldMovie_Show) //刮痕1?
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Shazzam.Shaders.OldMovieEffect { NoiseSampler = new VisualBrush(uc_old) };
@@ -1032,7 +1032,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.OldMovieEffect.ScratchAmountProperty, null);
             }
-            else if (task_animation == ShaderEffectType.MirrorAngleEffect_Vertical_Invert)//镜像-垂直
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Hide_ToUp)//镜像-垂直
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new MirrorAngleEffect() { };
@@ -1042,7 +1042,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.MirrorAngleEffect.RelativeHeightProperty, null);
             }
-            else if (task_animation == ShaderEffectType.MirrorAngleEffect_Vertical)//镜像-上下
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Show_FromUp)//镜像-上下
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new MirrorAngleEffect() { };
@@ -1052,7 +1052,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.MirrorAngleEffect.RelativeHeightProperty, null);
             }
-            else if (task_animation == ShaderEffectType.MultiInput_ShiftEffect_Invert)//平移
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Hide_Fade)//平移
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new MultiInput_ShiftEffect() { Texture1 = new VisualBrush(uc_old) };
@@ -1062,7 +1062,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.MultiInput_ShiftEffect.RatioProperty, null);
             }
-            else if (task_animation == ShaderEffectType.MultiInput_ShiftEffect)//平移
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Show_Fade)//平移
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new MultiInput_ShiftEffect() { Texture1 = new VisualBrush(uc_old) };
@@ -1072,7 +1072,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.MultiInput_ShiftEffect.RatioProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_FadeEffect)//淡出
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Show)//淡出
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_FadeEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1082,7 +1082,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_FadeEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_FadeEffect_Active) //淡出
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Hide) //淡出
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_FadeEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1092,7 +1092,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_FadeEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect)//渐变
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromUp)//渐变
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_LineRevealEffect()
@@ -1112,7 +1112,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect_Active) //渐变
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp) //渐变
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_LineRevealEffect()
@@ -1133,7 +1133,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect2)//环形
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft)//环形
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_LineRevealEffect()
@@ -1153,7 +1153,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect2_Active) //环形
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToLeft) //环形
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_LineRevealEffect()
@@ -1174,7 +1174,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LineRevealEffect.LineOriginProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect2)//最亮
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Show)//最亮
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1184,7 +1184,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_MostBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect2_Active)//最亮
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Hide)//最亮
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1194,7 +1194,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_MostBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RadialBlurEffect)//径向模糊
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Show)//径向模糊
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RadialBlurEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1204,7 +1204,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RadialBlurEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RadialBlurEffect_Active)//径向模糊
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Hide)//径向模糊
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RadialBlurEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1214,7 +1214,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RadialBlurEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RippleEffect)//波纹
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Show)//波纹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RippleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1224,7 +1224,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RippleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RippleEffect_Active) //波纹
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Hide) //波纹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RippleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1234,7 +1234,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RippleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SaturateEffect)//饱和
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Show)//饱和
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SaturateEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1244,7 +1244,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SaturateEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SaturateEffect_Active)//饱和
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Hide)//饱和
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SaturateEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1254,7 +1254,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SaturateEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Left_Right)//滑动
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft)//滑动
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(1, 0) };
@@ -1264,7 +1264,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Left_Right_Active)//滑动左右
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToLeft)//滑动左右
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(1, 0) };
@@ -1274,7 +1274,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Right_Left)//滑动
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight)//滑动
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(-1, 0) };
@@ -1284,7 +1284,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Right_Left_Active)//滑动左右
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight)//滑动左右
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(-1, 0) };
@@ -1295,7 +1295,7 @@ namespace System
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
 
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toTop)//滑动下上
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom)//滑动下上
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, 1) };
@@ -1305,7 +1305,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toBottom_Active)//滑动上下
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom)//滑动上下
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, 1) };
@@ -1315,7 +1315,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toBottom)//滑动
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToUp)//滑动
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, -1) };
@@ -1327,7 +1327,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toTop_Active)//滑动上下
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromUp)//滑动上下
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, -1) };
@@ -1337,7 +1337,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SlideInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect)//像素平滑
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Show)//像素平滑
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new PixelateInEffect() { };
@@ -1347,7 +1347,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.PixelateInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect_Active)//像素平滑
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Hide)//像素平滑
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new PixelateInEffect() { };
@@ -1357,7 +1357,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.PixelateInEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_WaveEffect)//波浪
+            else if (task_animation == ShaderEffectType.Transition_WaveEffect_Show)//波浪
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_WaveEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1367,7 +1367,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_WaveEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_WaveEffect_Active)//波浪
+            else if (task_animation == ShaderEffectType.Transition_WaveEffect_Hide)//波浪
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_WaveEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1377,7 +1377,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_WaveEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_SwirlEffect)//转动闪烁
+            else if (task_animation == ShaderEffectType.Transition_SwirlEffect_Show)//转动闪烁
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_SwirlEffect() { Texture2 = new VisualBrush(uc_old), TwistAmount = 30 };
@@ -1387,7 +1387,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_SwirlEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_BlindsEffect)//百叶窗
+            else if (task_animation == ShaderEffectType.Transition_Blinds_Show)//百叶窗
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_BlindsEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1397,7 +1397,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_BlindsEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_BlindsEffect_Active)//百叶窗
+            else if (task_animation == ShaderEffectType.Transition_Blinds_Hide)//百叶窗
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_BlindsEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1407,7 +1407,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_BlindsEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_BloodEffect)//溶解
+            else if (task_animation == ShaderEffectType.Transition_Blood_Show)//溶解
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_BloodEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1417,7 +1417,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_BloodEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_BloodEffect_Active)//溶解
+            else if (task_animation == ShaderEffectType.Transition_Blood_Hide)//溶解
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_BloodEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1428,7 +1428,7 @@ namespace System
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_BloodEffect.ProgressProperty, null);
             }
 
-            else if (task_animation == ShaderEffectType.Transition_CircleRevealEffect)//环形大-小
+            else if (task_animation == ShaderEffectType.Transition__CircleReveal_Show)//环形大-小
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_CircleRevealEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1438,7 +1438,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_CircleRevealEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_CircleRevealEffect2)//环形小-大
+            else if (task_animation == ShaderEffectType.Transition__CircleReveal_Hide)//环形小-大
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_CircleRevealEffect() { Texture2 = new VisualBrush(uc_old), FuzzyAmount = 0.01 };
@@ -1450,7 +1450,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_CircleRevealEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_CircleStretchEffect)//拨浪鼓
+            else if (task_animation == ShaderEffectType.Transition__CircleStretch_Show)//拨浪鼓
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_CircleStretchEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1460,7 +1460,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_CircleStretchEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_CircleStretchEffect_Active)//拨浪鼓
+            else if (task_animation == ShaderEffectType.Transition__CircleStretch_Hide)//拨浪鼓
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_CircleStretchEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1470,7 +1470,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_CircleStretchEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_CrumbleEffect)//正常碎片
+            else if (task_animation == ShaderEffectType.Transition__Crumble_Show)//正常碎片
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_CrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1480,7 +1480,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_CrumbleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_CrumbleEffect_Active)//反向碎片
+            else if (task_animation == ShaderEffectType.Transition__Crumble_Hide)//反向碎片
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_CrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1490,7 +1490,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_CrumbleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_LeastBrightEffect)//淡入，最暗
+            else if (task_animation == ShaderEffectType.Transition__LeastBright_Show)//淡入，最暗
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_LeastBrightEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1500,7 +1500,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LeastBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_LeastBrightEffect_Active) //淡出，最暗
+            else if (task_animation == ShaderEffectType.Transition__LeastBright_Hide) //淡出，最暗
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_LeastBrightEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1510,7 +1510,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_LeastBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect)//淡入，最亮
+            else if (task_animation == ShaderEffectType.Transition__MostBright_Show)//淡入，最亮
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1520,7 +1520,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_MostBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect_Active)//淡出
+            else if (task_animation == ShaderEffectType.Transition__MostBright_Hide)//淡出
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1530,7 +1530,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_MostBrightEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect2)//像素平滑
+            else if (task_animation == ShaderEffectType.Transition__Pixelate_Show)//像素平滑
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_PixelateEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1540,7 +1540,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_PixelateEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect2_Active)//像素平滑
+            else if (task_animation == ShaderEffectType.Transition__Pixelate_Hide)//像素平滑
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_PixelateEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1551,7 +1551,7 @@ namespace System
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_PixelateEffect.ProgressProperty, null);
             }
 
-            else if (task_animation == ShaderEffectType.Transition_RadialWiggleEffect)//弯曲
+            else if (task_animation == ShaderEffectType.Transition__RadialWiggle_Show)//弯曲
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RadialWiggleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1561,7 +1561,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RadialWiggleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RadialWiggleEffect_Active)//弯曲
+            else if (task_animation == ShaderEffectType.Transition__RadialWiggle_Hide)//弯曲
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RadialWiggleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1571,7 +1571,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RadialWiggleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RotateCrumbleEffect)//碎片
+            else if (task_animation == ShaderEffectType.Transition__RotateCrumble_Show)//碎片
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RotateCrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1581,7 +1581,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RotateCrumbleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_RotateCrumbleEffect_Active)//碎片
+            else if (task_animation == ShaderEffectType.Transition__RotateCrumble_Hide)//碎片
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_RotateCrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1591,7 +1591,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_RotateCrumbleEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_WaterEffect)//水纹
+            else if (task_animation == ShaderEffectType.Transition_WaterEffect_Show)//水纹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_WaterEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1601,7 +1601,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_WaterEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.Transition_WaterEffect_Active)//水纹
+            else if (task_animation == ShaderEffectType.Transition_WaterEffect_Hide)//水纹
             {
                 if (!type_effect_dict.ContainsKey(key))
                     type_effect_dict[key] = new Transition_WaterEffect() { Texture2 = new VisualBrush(uc_old) };
@@ -1611,7 +1611,7 @@ namespace System
                        );
                 uc_new.BeginAnimation(Shazzam.Shaders.Transition_WaterEffect.ProgressProperty, null);
             }
-            else if (task_animation == ShaderEffectType.jiugong_animation)//刮奖，震动
+            else if (task_animation == ShaderEffectType.Local_LocX)//刮奖，震动
             {
                 // Reads the current Canvas.Left of uc_new. It is NaN if none is set on the
                 // element.
@@ -1645,184 +1645,184 @@ namespace System
         public static Effect GetEffect(this UIElement uc_new, ShaderEffectType task_animation, double durSec, UIElement uc_old = null)
         {
             Effect ret = null;
-            if (task_animation == ShaderEffectType.DirectionalBlurEffect)//方向模糊
+            if (task_animation == ShaderEffectType.Blur_DirectionalBlurEffect_Show)//方向模糊
             {
                 ret = new DirectionalBlurEffect { Angle = 0, BlurAmount = 0.01 };
             }
-            else if (task_animation == ShaderEffectType.GrowablePoissonDiskEffect_cicle)//像素化-圆
+            else if (task_animation == ShaderEffectType.Blur_GrowablePoissonDiskEffect_Show_Radius)//像素化-圆
             {
                 ret = new GrowablePoissonDiskEffect { DiskRadius = 10, InputSize = new Size(1000, 1000) };
             }
-            else if (task_animation == ShaderEffectType.GrowablePoissonDiskEffect_Vertical)//变量放大至图片大小
+            else if (task_animation == ShaderEffectType.Blur_GrowablePoissonDiskEffect_Show_InputSizeX)//变量放大至图片大小
             {
                 ret = new GrowablePoissonDiskEffect { DiskRadius = 1, InputSize = new Size(1, 1000) }; //最小值
             }
-            else if (task_animation == ShaderEffectType.GrowablePoissonDiskEffect_Horizontal)//变量-水平放大至图片大小
+            else if (task_animation == ShaderEffectType.Blur_GrowablePoissonDiskEffect_Show_InputSizeY)//变量-水平放大至图片大小
             {
                 ret = new GrowablePoissonDiskEffect { DiskRadius = 1, InputSize = new Size(1000, 1) }; //最小值
             }
-            else if (task_animation == ShaderEffectType.SharpenEffect_Vertical)//锐化-垂直
+            else if (task_animation == ShaderEffectType.Blur_SharpenEffect_Show_InputSizeX)//锐化-垂直
             {
             }
-            else if (task_animation == ShaderEffectType.SharpenEffect_Horizontal)//锐化-水平
+            else if (task_animation == ShaderEffectType.Blur_SharpenEffect_Show_InputSizeY)//锐化-水平
             {
             }
-            else if (task_animation == ShaderEffectType.SharpenEffect)//锐化
+            else if (task_animation == ShaderEffectType.Blur_SharpenEffect_Show_InputSizeXY)//锐化
             {
                 ret = new SharpenEffect { Amount = 2, InputSize = new Size(1, 1) };
             }
-            else if (task_animation == ShaderEffectType.ZoomBlurEffect_Invalid)//缩放模糊-应用
+            else if (task_animation == ShaderEffectType.Blur_ZoomBlurEffect_Show_BlurAmount)//缩放模糊-应用
             {
                 ret = new ZoomBlurEffect() { Center = new Point(0.5, 0.5), BlurAmount = 0.2 };
             }
-            else if (task_animation == ShaderEffectType.ZoomBlurEffect_Active)//缩放模糊-取消
+            else if (task_animation == ShaderEffectType.Blur_ZoomBlurEffect_Hide_BlurAmount)//缩放模糊-取消
             {
                 ret = new ZoomBlurEffect() { Center = new Point(0.5, 0.5), BlurAmount = 0 };
             }
 
-            else if (task_animation == ShaderEffectType.BloomEffect_Active)//光晕-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Show_BloomIntensity)//光晕-取消
             {
                 ret = new BloomEffect() { };
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Invalid)//光晕-应用
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Hide_BloomIntensity)//光晕-应用
             {
                 ret = new BloomEffect() { };
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Vertical)//光晕-柔焦-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Blink_BaseIntensity)//光晕-柔焦-取消
             {
                 ret = new BloomEffect() { };
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Horizontal)//光晕-柔焦-应用
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Show_GrayToNormal)//光晕-柔焦-应用
             {
                 ret = new BloomEffect() { };
             }
-            else if (task_animation == ShaderEffectType.BloomEffect_Invalid2)//光晕-柔焦-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BloomEffect_Hide_NormalToGray)//光晕-柔焦-取消
             {
                 ret = new BloomEffect() { };
             }
-            else if (task_animation == ShaderEffectType.BrightExtractEffect_Active)//强光-（阈值1-0）-取消
+            else if (task_animation == ShaderEffectType.ColorMod_BrightExtract_Show_BlackToNormal)//强光-（阈值1-0）-取消
             {
                 ret = new BrightExtractEffect() { };
             }
-            else if (task_animation == ShaderEffectType.BrightExtractEffect_Invalid)//阈值（阈值1-0）应用
+            else if (task_animation == ShaderEffectType.ColorMod_BrightExtract_Hide_NormalToBlack)//阈值（阈值1-0）应用
             {
                 ret = new BrightExtractEffect() { };
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaEffect_Invalid)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlpha_Show)//颜色抠图白色
             {
                 ret = new ColorKeyAlphaEffect { ColorKey = Colors.Black };
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaEffect_Active)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlpha_Hide)//颜色抠图白色
             {
                 ret = new ColorKeyAlphaEffect { ColorKey = Colors.Black };
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaBlackEffect_Invalid)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlphaBlack_Show)//颜色抠图白色
             {
                 ret = new ColorKeyAlphaBlackEffect() { };
             }
-            else if (task_animation == ShaderEffectType.ColorKeyAlphaBlackEffect_Active)//颜色抠图白色
+            else if (task_animation == ShaderEffectType.ColorMod_ColorKeyAlphaBlack_Hide)//颜色抠图白色
             {
                 ret = new ColorKeyAlphaBlackEffect() { };
             }
-            else if (task_animation == ShaderEffectType.ContrastAdjustEffect_Active)//对比-亮度减小-取消
+            else if (task_animation == ShaderEffectType.ColorMod_ContrastAdjust_Show)//对比-亮度减小-取消
             {
                 ret = new ContrastAdjustEffect() { Contrast = 1 };
             }
-            else if (task_animation == ShaderEffectType.ContrastAdjustEffect_Vertical)//对比-亮度减小
+            else if (task_animation == ShaderEffectType.ColorMod_ContrastAdjust_Hide_ToBlack)//对比-亮度减小
             {
                 ret = new ContrastAdjustEffect() { Contrast = 1 };
             }
-            else if (task_animation == ShaderEffectType.ContrastAdjustEffect_Horizontal)//对比-亮度增加
+            else if (task_animation == ShaderEffectType.ColorMod_ContrastAdjust_Hide_ToWhite)//对比-亮度增加
             {
                 ret = new ContrastAdjustEffect() { Contrast = 1 };
             }
-            else if (task_animation == ShaderEffectType.LightStreakEffect_Vertical)//光线条纹-垂直
+            else if (task_animation == ShaderEffectType.ColorMod_LightStreak_Blink_BrightThreshold)//光线条纹-垂直
             {
                 ret = new LightStreakEffect();
             }
-            else if (task_animation == ShaderEffectType.LightStreakEffect_Horizontal)//光线条纹-水平
+            else if (task_animation == ShaderEffectType.ColorMod_LightStreak_Blink_Scale)//光线条纹-水平
             {
                 ret = new LightStreakEffect();
             }
-            else if (task_animation == ShaderEffectType.LightStreakEffect)//光线条纹
+            else if (task_animation == ShaderEffectType.ColorMod_LightStreak_Blink_Attenuation)//光线条纹
             {
                 ret = new LightStreakEffect();
             }
-            else if (task_animation == ShaderEffectType.BandsEffect)//复合条纹
+            else if (task_animation == ShaderEffectType.Distortion_BandDensity_Show_BandDensity)//复合条纹
             {
                 ret = new BandsEffect() { BandIntensity = 0.5, IsRightSideBand = 0 };
             }
-            else if (task_animation == ShaderEffectType.GlassTilesEffect_Bias0)//像素化-偏置=1
+            else if (task_animation == ShaderEffectType.Distortion_BandDensity_Show)//像素化-偏置=1
             {
                 ret = new GlassTilesEffect() { BevelWidth = 1 };
             }
-            else if (task_animation == ShaderEffectType.GlassTilesEffect_Scale0)//缩放=1
+            else if (task_animation == ShaderEffectType.Distortion_BandDensity_Show_BevelWidth)//缩放=1
             {
                 ret = new GlassTilesEffect() { Tiles = 5 };
             }
-            else if (task_animation == ShaderEffectType.MagnifyEffect)//放大
+            else if (task_animation == ShaderEffectType.Distortion_Magnifyy_Show_Circle)//放大
             {
                 ret = new MagnifyEffect();
             }
-            else if (task_animation == ShaderEffectType.PaperFoldEffect_Horizontal_Right_Positive)//褶皱，水平，右边
+            else if (task_animation == ShaderEffectType.Distortion_PaperFold_Show)//褶皱，水平，右边
             {
                 ret = new PaperFoldEffect();
             }
-            else if (task_animation == ShaderEffectType.PaperFoldEffect_Horizontal_Right_Reverse)//褶皱，水平，右边
+            else if (task_animation == ShaderEffectType.Distortion_PaperFold_Hide)//褶皱，水平，右边
             {
                 ret = new PaperFoldEffect();
             }
-            else if (task_animation == ShaderEffectType.PivotEffect_EaseOut)//EaseOut
+            else if (task_animation == ShaderEffectType.Distortion_Pivot_Show)//EaseOut
             {
                 ret = new PivotEffect() { Edge = 0.5 };
             }
-            else if (task_animation == ShaderEffectType.PivotEffect_EaseIn)//EaseIn
+            else if (task_animation == ShaderEffectType.Distortion_Pivot_Hide)//EaseIn
             {
                 ret = new PivotEffect() { Edge = 0.5 };
             }
-            else if (task_animation == ShaderEffectType.RippleEffect_Active)//波浪-增强
+            else if (task_animation == ShaderEffectType.Distortion_Ripple_Show)//波浪-增强
             {
                 ret = new RippleEffect() { };
             }
-            else if (task_animation == ShaderEffectType.RippleEffect_Invalid)//波浪-减少
+            else if (task_animation == ShaderEffectType.Distortion_Ripple_Hide)//波浪-减少
             {
                 ret = new RippleEffect() { };
             }
-            else if (task_animation == ShaderEffectType.SwirlEffect)//彩虹
+            else if (task_animation == ShaderEffectType.Distortion_Swirl_Show)//彩虹
             {
                 ret = new SwirlEffect() { };
             }
-            else if (task_animation == ShaderEffectType.OldMovieEffect) //刮痕1?
+            else if (task_animation == ShaderEffectType.Distortion_OldMovie_Show) //刮痕1?
             {
                 // A new VisualBrush is made on every call. Unlike GetAnimation, nothing is reused
                 // here.
                 ret = new OldMovieEffect { NoiseSampler = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.MirrorAngleEffect_Vertical_Invert)//镜像-垂直
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Hide_ToUp)//镜像-垂直
             {
                 ret = new MirrorAngleEffect() { };
             }
-            else if (task_animation == ShaderEffectType.MirrorAngleEffect_Vertical)//镜像-上下
+            else if (task_animation == ShaderEffectType.Mengpai_MirrorAngle_Show_FromUp)//镜像-上下
             {
                 ret = new MirrorAngleEffect() { };
             }
-            else if (task_animation == ShaderEffectType.MultiInput_ShiftEffect_Invert)//平移
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Hide_Fade)//平移
             {
                 ret = new MultiInput_ShiftEffect() { Texture1 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.MultiInput_ShiftEffect)//平移
+            else if (task_animation == ShaderEffectType.Mengpai_MultiInputShift_Show_Fade)//平移
             {
                 ret = new MultiInput_ShiftEffect() { Texture1 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_FadeEffect)//淡出
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Show)//淡出
             {
                 ret = new Transition_FadeEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_FadeEffect_Active) //淡出
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Fade_Hide) //淡出
             {
                 ret = new Transition_FadeEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect)//渐变
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromUp)//渐变
             {
                 ret = new Transition_LineRevealEffect()
                 {
@@ -1833,7 +1833,7 @@ namespace System
                     FuzzyAmount = 0.05
                 };
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect_Active) //渐变
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp) //渐变
             {
                 ret = new Transition_LineRevealEffect()
                 {
@@ -1844,7 +1844,7 @@ namespace System
                     FuzzyAmount = 0.05
                 };
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect2)//环形
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft)//环形
             {
                 ret = new Transition_LineRevealEffect()
                 {
@@ -1855,7 +1855,7 @@ namespace System
                     FuzzyAmount = 0.05
                 };
             }
-            else if (task_animation == ShaderEffectType.Transition_LineRevealEffect2_Active) //环形
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToLeft) //环形
             {
                 ret = new Transition_LineRevealEffect()
                 {
@@ -1866,178 +1866,178 @@ namespace System
                     FuzzyAmount = 0.05
                 };
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect2)//最亮
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Show)//最亮
             {
                 ret = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect2_Active)//最亮
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_MostBright_Hide)//最亮
             {
                 ret = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RadialBlurEffect)//径向模糊
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Show)//径向模糊
             {
                 ret = new Transition_RadialBlurEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RadialBlurEffect_Active)//径向模糊
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_RadialBlur_Hide)//径向模糊
             {
                 ret = new Transition_RadialBlurEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RippleEffect)//波纹
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Show)//波纹
             {
                 ret = new Transition_RippleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RippleEffect_Active) //波纹
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Ripple_Hide) //波纹
             {
                 ret = new Transition_RippleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SaturateEffect)//饱和
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Show)//饱和
             {
                 ret = new Transition_SaturateEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SaturateEffect_Active)//饱和
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_Saturate_Hide)//饱和
             {
                 ret = new Transition_SaturateEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Left_Right)//滑动
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft)//滑动
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(1, 0) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Left_Right_Active)//滑动左右
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToLeft)//滑动左右
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(1, 0) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Right_Left)//滑动
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight)//滑动
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(-1, 0) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_Right_Left_Active)//滑动左右
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight)//滑动左右
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(-1, 0) };
             }
 
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toTop)//滑动下上
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom)//滑动下上
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, 1) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toBottom_Active)//滑动上下
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom)//滑动上下
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, 1) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toBottom)//滑动
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToUp)//滑动
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, -1) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SlideInEffect_toTop_Active)//滑动上下
+            else if (task_animation == ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromUp)//滑动上下
             {
                 ret = new Transition_SlideInEffect() { Texture2 = new VisualBrush(uc_old), SlideAmount = new Point(0, -1) };
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect)//像素平滑
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Show)//像素平滑
             {
                 ret = new PixelateInEffect() { };
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect_Active)//像素平滑
+            else if (task_animation == ShaderEffectType.Mengpai_PixelateIn_Hide)//像素平滑
             {
                 ret = new PixelateInEffect() { };
             }
-            else if (task_animation == ShaderEffectType.Transition_WaveEffect)//波浪
+            else if (task_animation == ShaderEffectType.Transition_WaveEffect_Show)//波浪
             {
                 ret = new Transition_WaveEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_WaveEffect_Active)//波浪
+            else if (task_animation == ShaderEffectType.Transition_WaveEffect_Hide)//波浪
             {
                 ret = new Transition_WaveEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_SwirlEffect)//转动闪烁
+            else if (task_animation == ShaderEffectType.Transition_SwirlEffect_Show)//转动闪烁
             {
                 ret = new Transition_SwirlEffect() { Texture2 = new VisualBrush(uc_old), TwistAmount = 30 };
             }
-            else if (task_animation == ShaderEffectType.Transition_BlindsEffect)//百叶窗
+            else if (task_animation == ShaderEffectType.Transition_Blinds_Show)//百叶窗
             {
                 ret = new Transition_BlindsEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_BlindsEffect_Active)//百叶窗
+            else if (task_animation == ShaderEffectType.Transition_Blinds_Hide)//百叶窗
             {
                 ret = new Transition_BlindsEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_BloodEffect)//溶解
+            else if (task_animation == ShaderEffectType.Transition_Blood_Show)//溶解
             {
                 ret = new Transition_BloodEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_BloodEffect_Active)//溶解
+            else if (task_animation == ShaderEffectType.Transition_Blood_Hide)//溶解
             {
                 ret = new Transition_BloodEffect() { Texture2 = new VisualBrush(uc_old) };
             }
 
-            else if (task_animation == ShaderEffectType.Transition_CircleRevealEffect)//环形大-小
+            else if (task_animation == ShaderEffectType.Transition__CircleReveal_Show)//环形大-小
             {
                 ret = new Transition_CircleRevealEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_CircleRevealEffect2)//环形小-大
+            else if (task_animation == ShaderEffectType.Transition__CircleReveal_Hide)//环形小-大
             {
                 ret = new Transition_CircleRevealEffect() { Texture2 = new VisualBrush(uc_old), FuzzyAmount = 0.01 };
             }
-            else if (task_animation == ShaderEffectType.Transition_CircleStretchEffect)//拨浪鼓
+            else if (task_animation == ShaderEffectType.Transition__CircleStretch_Show)//拨浪鼓
             {
                 ret = new Transition_CircleStretchEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_CircleStretchEffect_Active)//拨浪鼓
+            else if (task_animation == ShaderEffectType.Transition__CircleStretch_Hide)//拨浪鼓
             {
                 ret = new Transition_CircleStretchEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_CrumbleEffect)//正常碎片
+            else if (task_animation == ShaderEffectType.Transition__Crumble_Show)//正常碎片
             {
                 ret = new Transition_CrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_CrumbleEffect_Active)//反向碎片
+            else if (task_animation == ShaderEffectType.Transition__Crumble_Hide)//反向碎片
             {
                 ret = new Transition_CrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_LeastBrightEffect)//淡入，最暗
+            else if (task_animation == ShaderEffectType.Transition__LeastBright_Show)//淡入，最暗
             {
                 ret = new Transition_LeastBrightEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_LeastBrightEffect_Active) //淡出，最暗
+            else if (task_animation == ShaderEffectType.Transition__LeastBright_Hide) //淡出，最暗
             {
                 ret = new Transition_LeastBrightEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect)//淡入，最亮
+            else if (task_animation == ShaderEffectType.Transition__MostBright_Show)//淡入，最亮
             {
                 ret = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_MostBrightEffect_Active)//淡出
+            else if (task_animation == ShaderEffectType.Transition__MostBright_Hide)//淡出
             {
                 ret = new Transition_MostBrightEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect2)//像素平滑
+            else if (task_animation == ShaderEffectType.Transition__Pixelate_Show)//像素平滑
             {
                 ret = new Transition_PixelateEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_PixelateEffect2_Active)//像素平滑
+            else if (task_animation == ShaderEffectType.Transition__Pixelate_Hide)//像素平滑
             {
                 ret = new Transition_PixelateEffect() { Texture2 = new VisualBrush(uc_old) };
             }
 
-            else if (task_animation == ShaderEffectType.Transition_RadialWiggleEffect)//弯曲
+            else if (task_animation == ShaderEffectType.Transition__RadialWiggle_Show)//弯曲
             {
                 ret = new Transition_RadialWiggleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RadialWiggleEffect_Active)//弯曲
+            else if (task_animation == ShaderEffectType.Transition__RadialWiggle_Hide)//弯曲
             {
                 ret = new Transition_RadialWiggleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RotateCrumbleEffect)//碎片
+            else if (task_animation == ShaderEffectType.Transition__RotateCrumble_Show)//碎片
             {
                 ret = new Transition_RotateCrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_RotateCrumbleEffect_Active)//碎片
+            else if (task_animation == ShaderEffectType.Transition__RotateCrumble_Hide)//碎片
             {
                 ret = new Transition_RotateCrumbleEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_WaterEffect)//水纹
+            else if (task_animation == ShaderEffectType.Transition_WaterEffect_Show)//水纹
             {
                 ret = new Transition_WaterEffect() { Texture2 = new VisualBrush(uc_old) };
             }
-            else if (task_animation == ShaderEffectType.Transition_WaterEffect_Active)//水纹
+            else if (task_animation == ShaderEffectType.Transition_WaterEffect_Hide)//水纹
             {
                 ret = new Transition_WaterEffect() { Texture2 = new VisualBrush(uc_old) };
             }

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using PhotoApp.ModelsServer;
 using PhotoApp.Tool;
 using PhotoApp.UC;
-using PhotoApp.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.IO;

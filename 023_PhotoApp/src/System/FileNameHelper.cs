@@ -1,4 +1,3 @@
-using ImageProcessor;
 using System;
 using System.IO;
 using System.Drawing;

@@ -16,7 +16,7 @@ namespace System
     /// counts, camera info, AI task queues and results, and cached local settings paths. Members
     /// marked JsonIgnore are left out when the object is serialized with Newtonsoft.Json.
     /// </summary>
-    public class GlobalInfoInst
+    public partial class GlobalInfoInst
     {
 
         /// <summary>
@@ -473,9 +473,9 @@ namespace System
 
 
         //当前拍摄设备类型类型
-        public Camera_Type Curr_Camera_Type = Camera_Type.高拍仪;
+        public Camera_Type Curr_Camera_Type = Camera_Type.USB;
         //相机或键盘进入标识
-        public TakeArea_Type Curr_TakeArea_Type = TakeArea_Type.区域白板;
+        public TakeArea_Type Curr_TakeArea_Type = TakeArea_Type.Auto;
 
 
         public Dictionary<string, int> counter_add_val_dict = new Dictionary<string, int>();
@@ -724,7 +724,7 @@ namespace System
         #endregion
 
 
-        public pho_type _curr_photype = pho_type.照片;
+        public pho_type _curr_photype = pho_type.AIZP;
         /// <summary>
         /// Also mirrors the enum's hash code, which is its numeric value, into key_val_dict under
         /// "curr_photype_global" so string-keyed lookups see the current type.

@@ -3,7 +3,6 @@ using OpenCvSharp.Extensions;
 using PhotoApp.Models;
 using System;
 using System.Collections.Generic;
-using System.Ext;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -16,6 +15,16 @@ namespace System
 {
     public static class ImgHelper
     {
+        /// <summary>Writes the first frame of a GIF file as a PNG (004's UI_INST shows GIF items as that still).</summary>
+        public static void get_gif_frame0(string gif_file, string png_file)
+        {
+            using (var img = System.Drawing.Image.FromFile(FileNameHelper.absolutePath(gif_file)))
+            {
+                img.SelectActiveFrame(System.Drawing.Imaging.FrameDimension.Time, 0);
+                img.Save(png_file, System.Drawing.Imaging.ImageFormat.Png);
+            }
+        }
+
         internal static System.Collections.Generic.Dictionary<string, System.Windows.Media.Imaging.BitmapImage> md5_map_dict = new System.Collections.Generic.Dictionary<string, System.Windows.Media.Imaging.BitmapImage>();
         public static System.Drawing.Image GetQuickThumbnail(string imagePath, int width, int height)
         {
@@ -516,7 +525,7 @@ namespace System
                                                         // floatRoi is reused as the output of (1 - alpha) *
                                                         // background to save an allocation. It is not read
                                                         // again as the plain background after this line.
-                                                        Cv2.Multiply(1.0 - alphaShaped, floatRoi, floatRoi);
+                                                        Cv2.Multiply(new Scalar(1.0) - alphaShaped, floatRoi, floatRoi);
 
                                                         Cv2.Add(mul1, floatRoi, mul1, null, -1);
                                                         // ConvertTo with a matching type and size writes
@@ -953,7 +962,7 @@ namespace System
                 // This is the standard "over" alpha composite, with the source over the border.
                 // With source alpha 0 and mask 1, the output alpha is 1. With source alpha 0.5 and
                 // mask 1, it is 0.5 + 1*0.5 = 1.
-                Cv2.Add(srcAlpha, borderAlpha.Mul(1.0 - srcAlpha), outAlpha);
+                Cv2.Add(srcAlpha, borderAlpha.Mul(new Scalar(1.0) - srcAlpha), outAlpha);
 
                 // 确保outAlpha不会导致除零问题
                 Mat outAlphaClamped = new Mat();
@@ -966,9 +975,9 @@ namespace System
                 // back in the same order, so channel positions are preserved. Dividing by the
                 // output alpha undoes the premultiplication. For example, a half-transparent
                 // source pixel over a full border ends up as 0.5*src + 0.5*border.
-                Mat outR = (srcChannels[0].Mul(srcAlpha) + floatBorderColorMat.Split()[0].Mul(borderAlpha.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped;
-                Mat outG = (srcChannels[1].Mul(srcAlpha) + floatBorderColorMat.Split()[1].Mul(borderAlpha.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped;
-                Mat outB = (srcChannels[2].Mul(srcAlpha) + floatBorderColorMat.Split()[2].Mul(borderAlpha.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped;
+                Mat outR = (srcChannels[0].Mul(srcAlpha) + floatBorderColorMat.Split()[0].Mul(borderAlpha.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped;
+                Mat outG = (srcChannels[1].Mul(srcAlpha) + floatBorderColorMat.Split()[1].Mul(borderAlpha.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped;
+                Mat outB = (srcChannels[2].Mul(srcAlpha) + floatBorderColorMat.Split()[2].Mul(borderAlpha.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped;
 
                 Mat resultFloatMat = new Mat();
                 Cv2.Merge(new[] { outR, outG, outB, outAlpha }, resultFloatMat);
@@ -1091,16 +1100,16 @@ namespace System
 
                 // 确保输出Alpha值在0到1之间
                 Mat outAlpha = new Mat();
-                Cv2.Add(srcAlpha, (Mat)outlineMaskFloat.Mul(1.0 - srcAlpha), outAlpha);
+                Cv2.Add(srcAlpha, (Mat)outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), outAlpha);
 
                 // 确保outAlpha不会导致除零问题
                 Mat outAlphaClamped = new Mat();
                 Cv2.Max(outAlpha, 1e-6, outAlphaClamped);
 
                 // 线性混合公式应用
-                var r = (Mat)((srcChannels[0].Mul(srcAlpha) + borderColorMat.Split()[0].Mul(outlineMaskFloat.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped);
-                var g = (Mat)((srcChannels[1].Mul(srcAlpha) + borderColorMat.Split()[1].Mul(outlineMaskFloat.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped);
-                var b = (Mat)((srcChannels[2].Mul(srcAlpha) + borderColorMat.Split()[2].Mul(outlineMaskFloat.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped);
+                var r = (Mat)((srcChannels[0].Mul(srcAlpha) + borderColorMat.Split()[0].Mul(outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped);
+                var g = (Mat)((srcChannels[1].Mul(srcAlpha) + borderColorMat.Split()[1].Mul(outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped);
+                var b = (Mat)((srcChannels[2].Mul(srcAlpha) + borderColorMat.Split()[2].Mul(outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped);
 
                 Mat floatResultMat = new Mat();
                 Cv2.Merge(new[] { r, g, b, outAlpha }, floatResultMat);
@@ -1331,16 +1340,16 @@ namespace System
 
                 // 确保输出Alpha值在0到1之间
                 Mat outAlpha = new Mat();
-                Cv2.Add(srcAlpha, (Mat)outlineMaskFloat.Mul(1.0 - srcAlpha), outAlpha);
+                Cv2.Add(srcAlpha, (Mat)outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), outAlpha);
 
                 // 确保outAlpha不会导致除零问题
                 Mat outAlphaClamped = new Mat();
                 Cv2.Max(outAlpha, 1e-6, outAlphaClamped); // 避免除以零或非常接近零的值
 
                 // 线性混合公式应用
-                var r = (Mat)((srcChannels[0].Mul(srcAlpha) + borderColorMat.Split()[0].Mul(outlineMaskFloat.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped);
-                var g = (Mat)((srcChannels[1].Mul(srcAlpha) + borderColorMat.Split()[1].Mul(outlineMaskFloat.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped);
-                var b = (Mat)((srcChannels[2].Mul(srcAlpha) + borderColorMat.Split()[2].Mul(outlineMaskFloat.Mul(1.0 - srcAlpha), 1)) / outAlphaClamped);
+                var r = (Mat)((srcChannels[0].Mul(srcAlpha) + borderColorMat.Split()[0].Mul(outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped);
+                var g = (Mat)((srcChannels[1].Mul(srcAlpha) + borderColorMat.Split()[1].Mul(outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped);
+                var b = (Mat)((srcChannels[2].Mul(srcAlpha) + borderColorMat.Split()[2].Mul(outlineMaskFloat.Mul(new Scalar(1.0) - srcAlpha), 1)) / outAlphaClamped);
 
                 Mat floatResultMat = new Mat();
                 Cv2.Merge(new[] { r, g, b, outAlpha }, floatResultMat);
@@ -1762,7 +1771,7 @@ namespace System
                                 outputChannels[i] = new Mat();
                                 // Per channel the result is content*(1-a) + overlay*a. With a =
                                 // 255/255, only the overlay shows; with 0, only the content.
-                                Cv2.Add(floatContent.Split()[i].Mul(1.0 - floatAlphaChannel), floatMaskChannels[i].Mul(floatAlphaChannel), outputChannels[i]);
+                                Cv2.Add(floatContent.Split()[i].Mul(new Scalar(1.0) - floatAlphaChannel), floatMaskChannels[i].Mul(floatAlphaChannel), outputChannels[i]);
                                 // The output is 3-channel with no alpha, because the content was
                                 // read as plain colour.
                                 outputChannels[i].ConvertTo(outputChannels[i], MatType.CV_8UC1, 255.0);

@@ -110,7 +110,7 @@ namespace System
                             single_upload(task);
                         // single_upload has already incremented try_done_time in its finally
                         // block, so this check sees the count that includes the attempt just made.
-                        if (task.last_try_status == UploadStatus.Faild)
+                        if (task.last_try_status == UploadStatus.Failed)
                         {
                             // 每次都是失败的状态时
                             if (task.try_done_time >= task.try_max_time)
@@ -172,7 +172,7 @@ namespace System
                 // maximum so the loop never picks it up again.
                 if (raster_state != "success")
                 {
-                    task.last_try_status = UploadStatus.Faild;
+                    task.last_try_status = UploadStatus.Failed;
                     task.last_try_msg = "后台光栅失败，已阻止上传普通合成图：" + StaticTool.ValStr(StaticTool.Get(merge_inst.key_val_dict, "background-raster-error"));
                     task.is_upload_manual = true;
                     task.try_done_time = task.try_max_time;
@@ -201,10 +201,10 @@ namespace System
 
                     if(task.need_report_to_plat)
                     {
-                        new Action(() =>
+                        Task.Run(new Action(() =>
                             {
                                 ServerVersionHelper.do_ext_report_all_qiniu_urls(task.ephoto_phonumb, task.curr_task_upload_count, null);
-                            }).BeginInvoke(null, null);
+                            }));
                     }
                 }
                 else
@@ -262,19 +262,19 @@ namespace System
                         {
                             // Platform reporting runs on a thread-pool delegate so the upload loop
                             // is not blocked by the network call.
-                            new Action(() =>
+                            Task.Run(new Action(() =>
                             {
                                 Loger.info($"准备执行 do_ext_report_all_qiniu_urls：{task.group_name}");
                                 Loger.info($"电子相册补报判定：mergename={task.group_name}，businessEphonum={task.ephoto_phonumb}，isMerge={task.is_merge_result}，isLast={task.isLast}");
                                 ServerVersionHelper.do_ext_report_all_qiniu_urls(task.ephoto_phonumb, task.curr_task_upload_count, task.isLast);
-                            }).BeginInvoke(null, null);
+                            }));
                         }
                     }
                     else
                     {
                         if (Loger.lns_all.Contains("msg-info-import"))
                             MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, "上传失败：".trans() + upload_name_arr);
-                        task.last_try_status = UploadStatus.Faild;
+                        task.last_try_status = UploadStatus.Failed;
                     }
                 }
                 // The error text is kept only on failure; a success leaves last_try_msg as cleared
@@ -286,7 +286,7 @@ namespace System
             catch (Exception ee)
             {
                 Loger.error(ee);
-                task.last_try_status = UploadStatus.Faild;
+                task.last_try_status = UploadStatus.Failed;
                 task.last_try_msg = ee.Message;
                 return false;
             }
@@ -457,7 +457,7 @@ namespace System
                                 is_upload_auto = a.is_upload_auto,
                                 is_upload_manual = a.is_upload_manual,
                                 last_try_msg = a.last_try_msg,
-                                last_try_status = a.last_try_status == UploadStatus.Uploading ? UploadStatus.Faild : a.last_try_status,
+                                last_try_status = a.last_try_status == UploadStatus.Uploading ? UploadStatus.Failed : a.last_try_status,
                                 last_try_time = a.last_try_time,
                                 need_report_to_plat = a.need_report_to_plat,
                                 path_local = a.path_local,

@@ -79,7 +79,7 @@ namespace System
             {
                 //只转发界面类的提示信息
                 bool is_ui_msg = plist[0] is LogMessageType ltype
-                    && (ltype == LogMessageType.UI_Warning || ltype == LogMessageType.UI_Info || ltype == LogMessageType.UI_Error);
+                    && (ltype == LogMessageType.UI_Warning || ltype == LogMessageType.UI_OK || ltype == LogMessageType.UI_Error);
                 if (!is_ui_msg) return;
             }
             if (!SubscribeMsgActions.ContainsKey(checkOK) || SubscribeMsgActions[checkOK] == null || SubscribeMsgActions[checkOK].Count == 0) return;
@@ -102,7 +102,7 @@ namespace System
                 {
                     if (cdev.conditions == null) continue;
                     if (cdev.conditions.Count == 0) continue;
-                    if (cdev.conditions[0].target_cat != condition_target_cat.subscriber) continue;
+                    if (cdev.conditions[0].target_cat != condition_target_cat.Subscriber) continue;
                     // subscriber_type holds a comma list such as "a,b"; matching is exact per
                     // entry, so spaces around commas stop a match.
                     string[] types = StaticTool.ValStr(cdev.conditions[0].subscriber_type).Split(new char[] { ',' });
@@ -161,7 +161,7 @@ namespace System
                 {
                     if (cdev.conditions == null) continue;
                     if (cdev.conditions.Count == 0) continue;
-                    if (cdev.conditions[0].target_cat != condition_target_cat.subscriber) continue;
+                    if (cdev.conditions[0].target_cat != condition_target_cat.Subscriber) continue;
                     string[] types = StaticTool.ValStr(cdev.conditions[0].subscriber_type).Split(new char[] { ',' });
                     if (!types.Contains(msgtype)) continue;
                     if (cdev.events == null || cdev.events.Count == 0) continue;
@@ -177,9 +177,9 @@ namespace System
             {
                 try
                 {
-                    // Delegate BeginInvoke only works on .NET Framework. Exceptions inside the
+                    // Runs on the thread pool. Exceptions inside the
                     // handler are not caught here; the catch only covers failure to start it.
-                    act.BeginInvoke(null, null);
+                    Task.Run(act);
                 }
                 catch (Exception ex)
                 {
@@ -191,10 +191,10 @@ namespace System
             {
                 try
                 {
-                    new Action(() =>
+                    Task.Run(new Action(() =>
                     {
                         act.Invoke(args == null ? null : args.ToArray());
-                    }).BeginInvoke(null, null);
+                    }));
                 }
                 catch (Exception ex)
                 {
@@ -203,10 +203,10 @@ namespace System
             }
             if (PhotoApp.ResourceGetter.customer_info != null)
             {
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     PhotoApp.ResourceGetter.customer_info.do_subscriber(msgtype);
-                }).BeginInvoke(null, null);
+                }));
             }
         }
 
@@ -243,7 +243,7 @@ namespace System
                     // waiting, it picks up the new time and no second worker starts.
                     plan_to_pub_camera_list_change_time[key] = DateTime.Now.AddMilliseconds(delayMillSec);
                     if (plan_to_pub_camera_list_change_time_taskgoing.ContainsKey(key) && plan_to_pub_camera_list_change_time_taskgoing[key]) return;
-                    new Action(() =>
+                    Task.Run(new Action(() =>
                     {
                         try
                         {
@@ -279,7 +279,7 @@ namespace System
                         {
                             plan_to_pub_camera_list_change_time_taskgoing[key] = false;
                         }
-                    }).BeginInvoke(null, null);
+                    }));
                 }
                 catch (Exception)
                 {

@@ -1,7 +1,5 @@
 using Lib.CanonNative;
-using Lib.Img;
 using Lib.Model;
-using Lib.MultiInput;
 using Lib.Trans;
 using Newtonsoft.Json;
 using System;
@@ -24,8 +22,23 @@ using Windows.UI.Core;
 
 namespace System
 {
-    public static class StaticTool
+    public static partial class StaticTool
     {
+        /// <summary>
+        /// 008's linked Upgrade3 calls StaticTool.CheckDir (its own StaticTool holds it); here it is
+        /// FileNameHelper.CheckDir. Not an extension, so "x.CheckDir()" stays FileNameHelper's.
+        /// </summary>
+        public static bool CheckDir(string str)
+        {
+            return FileNameHelper.CheckDir(str);
+        }
+
+        /// <summary>True for null, empty or blank text (004's UI_INST calls it for texts, colours and paths).</summary>
+        public static bool isempty(this string str)
+        {
+            return string.IsNullOrWhiteSpace(str);
+        }
+
 
 
         public static bool HasData(this DataSet dt)
@@ -225,8 +238,8 @@ namespace System
             return th;
         }
         /// <summary>
-        /// Runs on a thread-pool worker through delegate BeginInvoke, which needs the .NET
-        /// Framework; .NET Core does not support it. Sleep(0) with no delay just yields the thread.
+        /// Runs on a thread-pool worker through Task.Run.
+        /// Sleep(0) with no delay just yields the thread.
         /// </summary>
         public static void do_thread_action(this object obj , Action act, int delayMillSec = 0)
         {
@@ -242,7 +255,7 @@ namespace System
                     Loger.error(ex);
                 }
             });
-            acction.BeginInvoke(null, null);
+            Task.Run(acction);
         }
 
         public static void do_thread_action(Action act, int delayMillSec = 0)
@@ -259,7 +272,7 @@ namespace System
                     Loger.error(ex);
                 }
             });
-            acction.BeginInvoke(null, null);
+            Task.Run(acction);
         }
 
 
@@ -286,7 +299,7 @@ namespace System
                         }
                     });
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -322,7 +335,7 @@ namespace System
                         }
                     });
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -379,7 +392,7 @@ namespace System
                         }
                     }
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -458,15 +471,26 @@ namespace System
         }
 
 
+        private static readonly HashSet<FrameworkElement> once_time_pending = new HashSet<FrameworkElement>();
+
         /// <summary>
         /// The WPF version. Without a delay, the returned task finishes after the action has run.
         /// With a delay, the task returns at once and a pool worker sleeps, then dispatches.
         /// </summary>
-        public static async Task begin_do_ui(this FrameworkElement obj, Action act, int delayMillSec = 0)
+        public static async Task begin_do_ui(this FrameworkElement obj, Action act, int delayMillSec = 0, int once_time_ms = 0)
         {
+            if (once_time_ms > 0)
+            {
+                // Throttled: while one run for this element waits, further calls are dropped; the
+                // waiting run starts after once_time_ms, so it runs at most once per once_time_ms.
+                lock (once_time_pending) { if (!once_time_pending.Add(obj)) return; }
+                Action act_once = act;
+                act = () => { lock (once_time_pending) once_time_pending.Remove(obj); act_once(); };
+                delayMillSec = Math.Max(delayMillSec, once_time_ms);
+            }
             if (delayMillSec > 0)
             {
-                // This async delegate is started with BeginInvoke, so its await is not observed by
+                // This async delegate is started with Task.Run, so its await is not observed by
                 // anyone and the outer task does not wait for it.
                 Action action111 = async delegate ()
                 {
@@ -494,7 +518,7 @@ namespace System
                         }
                     }
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -653,7 +677,7 @@ namespace System
                         Loger.error(ex);
                     }
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -707,7 +731,7 @@ namespace System
                         Loger.error(ex);
                     }
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -764,7 +788,7 @@ namespace System
                    else
                    {
                        string uid = Guid.NewGuid().ToString();
-                       // On the delayed path the delegate is async void, passed to BeginInvoke. It
+                       // On the delayed path the delegate is async void, passed to Task.Run. It
                        // returns at the first await, so nothing waits for the action to finish.
                        await obj.Dispatcher.RunAsync(CoreDispatcherPriority.High, () =>
                        {
@@ -784,7 +808,7 @@ namespace System
                        Loger.error(ex);
                    }
                };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -883,7 +907,7 @@ namespace System
                       Loger.error(ex);
                   }
               };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -951,7 +975,7 @@ namespace System
                         }
                     }
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -975,7 +999,7 @@ namespace System
 
 
         /// <summary>
-        /// Without a delay this queues with BeginInvoke and returns at once. With a delay, the
+        /// Without a delay this queues with Task.Run and returns at once. With a delay, the
         /// worker thread blocks on Invoke after sleeping.
         /// </summary>
         public static void begin_do_ui(this Application obj, Action act, int delayMillSec = 0)
@@ -1008,7 +1032,7 @@ namespace System
                         }
                     }
                 };
-                action111.BeginInvoke(null, null);
+                Task.Run(action111);
             }
             else
             {
@@ -1177,7 +1201,7 @@ namespace System
                 }
                 else
                 {
-                    return new System.Windows.Media.ImageBrush(UI_INST.ToBitmapImg_Static(lst[0], -1, false)) { Stretch = Stretch.UniformToFill };
+                    return new System.Windows.Media.ImageBrush(UI_INST.ToBitmapImg_Static(lst[0], -1, false)) { Stretch = System.Windows.Media.Stretch.UniformToFill };
                 }
             }
             else
@@ -1596,11 +1620,11 @@ namespace System
         /// Performs a plain text replace on the serialised JSON. Text that changes structure, such
         /// as quotes, can make deserialisation throw or change other fields.
         /// </summary>
-        public static Lib.Model.uiitem_base Replace(this Lib.Model.uiitem_base item, string str1, string str2)
+        public static System.uiitem_base Replace(this System.uiitem_base item, string str1, string str2)
         {
             var str = Newtonsoft.Json.JsonConvert.SerializeObject(item);
             str = str.Replace(str1, str2);
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<Lib.Model.uiitem_base>(str);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<System.uiitem_base>(str);
 
 
         }
@@ -1610,7 +1634,7 @@ namespace System
         /// value is ignored. Backslashes in the replacement are doubled so they stay valid JSON
         /// escapes, and a null replacement is treated as empty.
         /// </summary>
-        public static Lib.Model.uiitem_base Replace(this Lib.Model.uiitem_base item, params string[] strs)
+        public static System.uiitem_base Replace(this System.uiitem_base item, params string[] strs)
         {
             var str = Newtonsoft.Json.JsonConvert.SerializeObject(item);
             int idx = 0;
@@ -1619,7 +1643,7 @@ namespace System
                 str = str.Replace(strs[idx], (strs[idx + 1]??"").Replace("\\", @"\\"));
                 idx += 2;
             }
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<Lib.Model.uiitem_base>(str);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<System.uiitem_base>(str);
 
 
         }
@@ -1628,7 +1652,7 @@ namespace System
         /// Gives every searchable uiitem_base in the tree, including the root, a fresh GUID id.
         /// This changes the item in place and returns the same instance.
         /// </summary>
-        public static Lib.Model.uiitem_base Replace_all_ui_id(this Lib.Model.uiitem_base item)
+        public static System.uiitem_base Replace_all_ui_id(this System.uiitem_base item)
         {
             {
                 var ll = item.SearchObjectsWithAttribute<uiitem_base, Lib.Model.SearchableAttribute>();
@@ -1838,9 +1862,9 @@ namespace System
         /// </summary>
         /// <param name="ui"></param>
         /// <returns></returns>
-        public static bool do_update_imgsource_nocache(this Lib.Model.uiitem_base ui,out string msg)
+        public static bool do_update_imgsource_nocache(this System.uiitem_base ui,out string msg)
         {
-            var fff = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(ui.GetBgImgPath(null), "", null));
+            var fff = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(ui.GetBgImgPath(null), ""));
             UI_INST.bitmap_img_dict_cache.Remove(fff);
 
             return do_update_imgsource(ui, out msg);
@@ -1851,7 +1875,7 @@ namespace System
         /// </summary>
         /// <param name="ui"></param>
         /// <returns></returns>
-        public static bool do_update_imgsource_nocache_uwp(this Lib.Model.uiitem_base ui, GlobalInfoInst ginfo = null)
+        public static bool do_update_imgsource_nocache_uwp(this System.uiitem_base ui, GlobalInfoInst ginfo = null)
         {
             if (ginfo == null) ginfo = GlobalInfo.Instance;
             var fff = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(ui.GetBgImgPath(ginfo),"", ginfo));
@@ -1869,7 +1893,7 @@ namespace System
         /// <param name="ui"></param>
         /// <param name="msg"></param>
         /// <returns></returns>
-        public static bool do_update_imgsource(this Lib.Model.uiitem_base ui, out string msg)
+        public static bool do_update_imgsource(this System.uiitem_base ui, out string msg)
         {
             msg = "";
             try
@@ -1933,7 +1957,7 @@ namespace System
         /// <param name="ui"></param>
         /// <param name="ginfo"></param>
         /// <returns></returns>
-        public static bool do_update_imgsource_uwp(this Lib.Model.uiitem_base ui, GlobalInfoInst ginfo = null)
+        public static bool do_update_imgsource_uwp(this System.uiitem_base ui, GlobalInfoInst ginfo = null)
         {
             string msg = "";
             try
@@ -2144,7 +2168,7 @@ namespace System
             }
         }
 
-        public static Lib.Model.uiitem_base Get(this Dictionary<string, Lib.Model.uiitem_base> dict, string key)
+        public static System.uiitem_base Get(this Dictionary<string, System.uiitem_base> dict, string key)
         {
             if (key == null) return null;
             if (dict == null) return null;
@@ -2380,8 +2404,8 @@ namespace System
 
 
         private static List<comppare_type> compare_type_arr = new List<comppare_type>() { 
-            comppare_type.等于, comppare_type.不等于,comppare_type.大于,
-            comppare_type.大于等于,comppare_type.小于,comppare_type.小于等于 };
+            comppare_type.Same, comppare_type.SameNot,comppare_type.Larger,
+            comppare_type.LargerSame,comppare_type.Smaller,comppare_type.SmallerSame };
         private static List<string> compare_type_arr_sign = new List<string>() { "=", "<>", ">",">=","<","<=" };
 
     }

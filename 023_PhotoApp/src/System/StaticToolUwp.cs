@@ -20,7 +20,7 @@ namespace System
         {
             if (uiitem == null)
                 return default(Thickness);
-            double[] sizevs = uiitem.Split(',').Select(a => ValDb(a)).ToArray();
+            double[] sizevs = uiitem.Split(',').Select(a => StaticTool.ValDb(a)).ToArray();
             if (sizevs.Length == 1)
                 return new Thickness(sizevs[0]);
             else
@@ -30,26 +30,26 @@ namespace System
         /// Three bytes are read as R,G,B with full alpha. Four bytes are read as A,R,G,B, with
         /// alpha first. Any other length gives fully transparent black.
         /// </summary>
-        public static Windows.UI.Color ToColor_Uwp(this byte[] uiitem)
+        public static global::Windows.UI.Color ToColor_Uwp(this byte[] uiitem)
         {
             if (uiitem == null || uiitem.Length < 3)
-                return Windows.UI.Color.FromArgb(0, 0, 0, 0);
+                return global::Windows.UI.Color.FromArgb(0, 0, 0, 0);
             else if (uiitem.Length == 3)
-                return Windows.UI.Color.FromArgb(255, uiitem[0], uiitem[1], uiitem[2]);
+                return global::Windows.UI.Color.FromArgb(255, uiitem[0], uiitem[1], uiitem[2]);
             else if (uiitem.Length == 4)
-                return Windows.UI.Color.FromArgb(uiitem[0], uiitem[1], uiitem[2], uiitem[3]);
+                return global::Windows.UI.Color.FromArgb(uiitem[0], uiitem[1], uiitem[2], uiitem[3]);
             else
-                return Windows.UI.Color.FromArgb(0, 0, 0, 0);
+                return global::Windows.UI.Color.FromArgb(0, 0, 0, 0);
         }
         /// <summary>
         /// Expects comma-separated decimal bytes, e.g. "255,0,0" for opaque red or "128,255,0,0"
         /// for half-transparent red. Strings shorter than 3 characters give transparent.
         /// Non-numeric parts or values over 255 make byte.Parse throw.
         /// </summary>
-        public static Windows.UI.Color ToColor_Uwp(this string uiitem)
+        public static global::Windows.UI.Color ToColor_Uwp(this string uiitem)
         {
             if (uiitem == null || uiitem.Length < 3)
-                return Windows.UI.Color.FromArgb(0, 0, 0, 0);
+                return global::Windows.UI.Color.FromArgb(0, 0, 0, 0);
             else
                 return uiitem.Split(',').Select(a => byte.Parse(a)).ToArray().ToColor_Uwp();
         }
@@ -61,7 +61,7 @@ namespace System
         {
             if (uiitem == null || uiitem.Length < 3)
             {
-                return new SolidColorBrush(Windows.UI.Color.FromArgb(0, 0, 0, 0));
+                return new SolidColorBrush(global::Windows.UI.Color.FromArgb(0, 0, 0, 0));
             }
             else
             {
@@ -76,28 +76,28 @@ namespace System
                     }
                     else
                     {
-                        return new SolidColorBrush(Windows.UI.Color.FromArgb(0, 0, 0, 0));
+                        return new SolidColorBrush(global::Windows.UI.Color.FromArgb(0, 0, 0, 0));
                     }
                 }
                 else
                 {
-                    Windows.UI.Color c1 = ms[0].ToColor_Uwp();
-                    Windows.UI.Color c2 = ms[1].ToColor_Uwp();
-                    Windows.Foundation.Point start = new Windows.Foundation.Point(0, 0);
+                    global::Windows.UI.Color c1 = ms[0].ToColor_Uwp();
+                    global::Windows.UI.Color c2 = ms[1].ToColor_Uwp();
+                    global::Windows.Foundation.Point start = new global::Windows.Foundation.Point(0, 0);
                     // Points not given default to (0,0). With both omitted, start and end coincide
                     // and the gradient has no direction.
-                    Windows.Foundation.Point end = new Windows.Foundation.Point(0, 0);
+                    global::Windows.Foundation.Point end = new global::Windows.Foundation.Point(0, 0);
                     if (ms.Length > 2)
                     {
                         var p1 = ms[2].Split(',');
                         // Points are in the brush's default relative space, so 0 to 1 spans the
                         // element being painted.
-                        start = new Windows.Foundation.Point(ValDb(p1[0]), ValDb(p1[1]));
+                        start = new global::Windows.Foundation.Point(StaticTool.ValDb(p1[0]), StaticTool.ValDb(p1[1]));
                     }
                     if (ms.Length > 3)
                     {
                         var p2 = ms[3].Split(',');
-                        end = new Windows.Foundation.Point(ValDb(p2[0]), ValDb(p2[1]));
+                        end = new global::Windows.Foundation.Point(StaticTool.ValDb(p2[0]), StaticTool.ValDb(p2[1]));
                     }
                     LinearGradientBrush lgc = new LinearGradientBrush()
                     {

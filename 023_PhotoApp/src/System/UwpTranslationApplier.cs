@@ -25,7 +25,7 @@ namespace System
                 {
                     string contenttrans = getTextBeforeTrans(ctrl, StaticTool.ValStr(ctrl.Content));
                     setTextchangeGo(false);
-                    ctrl.Content = DalmeroLang.trans(contenttrans);
+                    ctrl.Content = PepeLang.trans(contenttrans);
                     setTextchangeGo(true);
                 }
                 // Returns even when the content is not a string, so a ContentControl never falls
@@ -45,7 +45,7 @@ namespace System
                 var textBox = gridroot as global::Windows.UI.Xaml.Controls.TextBox;
                 string contenttrans = getTextBeforeTrans(textBox, StaticTool.ValStr(textBox.Text));
                 setTextchangeGo(false);
-                textBox.Text = DalmeroLang.trans(contenttrans);
+                textBox.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
                 return;
             }
@@ -76,7 +76,7 @@ namespace System
                     {
                         string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Content));
                         setTextchangeGo(false);
-                        item.Content = DalmeroLang.trans(contenttrans);
+                        item.Content = PepeLang.trans(contenttrans);
                         setTextchangeGo(true);
                     }
                 }
@@ -103,7 +103,7 @@ namespace System
                         {
                             string contenttrans = getTextBeforeTrans(item2, StaticTool.ValStr(item2.Content));
                             setTextchangeGo(false);
-                            item2.Content = DalmeroLang.trans(contenttrans);
+                            item2.Content = PepeLang.trans(contenttrans);
                             setTextchangeGo(true);
                         }
                     }
@@ -133,7 +133,7 @@ namespace System
                 }
                 string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Text));
                 setTextchangeGo(false);
-                item.Text = DalmeroLang.trans(contenttrans);
+                item.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
             }
 
@@ -162,12 +162,12 @@ namespace System
                     {
                         string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Content));
                         setTextchangeGo(false);
-                        item.Content = DalmeroLang.trans(contenttrans);
+                        item.Content = PepeLang.trans(contenttrans);
                         setTextchangeGo(true);
                     }
                     else if (item.Content is global::Windows.UI.Xaml.DependencyObject)
                     {
-                        DalmeroLang.trans(item.Content as global::Windows.UI.Xaml.DependencyObject, (List<global::Windows.UI.Xaml.DependencyObject>)null);
+                        PepeLang.trans(item.Content as global::Windows.UI.Xaml.DependencyObject, (List<global::Windows.UI.Xaml.DependencyObject>)null);
                     }
                 }
             }
@@ -196,7 +196,7 @@ namespace System
                     {
                         string contenttrans = getTextBeforeTrans(run, StaticTool.ValStr(run.Text));
                         setTextchangeGo(false);
-                        run.Text = DalmeroLang.trans(contenttrans);
+                        run.Text = PepeLang.trans(contenttrans);
                         setTextchangeGo(true);
                     }
                 }
@@ -205,7 +205,7 @@ namespace System
             {
                 string contenttrans = getTextBeforeTrans(textBlock, StaticTool.ValStr(textBlock.Text));
                 setTextchangeGo(false);
-                textBlock.Text = DalmeroLang.trans(contenttrans);
+                textBlock.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
             }
         }

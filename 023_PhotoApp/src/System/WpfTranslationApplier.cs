@@ -9,7 +9,7 @@ namespace System
 {
     /// <summary>
     /// Pushes translated text into WPF controls. Each text is first passed to getTextBeforeTrans
-    /// along with its owning object, then run through DalmeroLang.trans.
+    /// along with its owning object, then run through PepeLang.trans.
     /// </summary>
     internal static class WpfTranslationApplier
     {
@@ -36,7 +36,7 @@ namespace System
                     // setTextchangeGo(false) and setTextchangeGo(true) bracket every assignment,
                     // so change handlers can tell a translation write apart from a user edit.
                     setTextchangeGo(false);
-                    ctrl.Header = DalmeroLang.trans(contenttrans);
+                    ctrl.Header = PepeLang.trans(contenttrans);
                     setTextchangeGo(true);
                 }
 
@@ -44,7 +44,7 @@ namespace System
                 // A null, empty or whitespace tooltip is normalised to null instead of being
                 // translated.
                 if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                    ctrl.ToolTip = DalmeroLang.trans(tooltiptrans);
+                    ctrl.ToolTip = PepeLang.trans(tooltiptrans);
                 else
                     ctrl.ToolTip = null;
                 return;
@@ -57,13 +57,13 @@ namespace System
                 {
                     string contenttrans = getTextBeforeTrans(ctrl, StaticTool.ValStr(ctrl.Content));
                     setTextchangeGo(false);
-                    ctrl.Content = DalmeroLang.trans(contenttrans);
+                    ctrl.Content = PepeLang.trans(contenttrans);
                     setTextchangeGo(true);
                 }
 
                 string tooltiptrans = getTextBeforeTrans(ctrl, StaticTool.ValStr(ctrl.ToolTip));
                 if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                    ctrl.ToolTip = DalmeroLang.trans(tooltiptrans);
+                    ctrl.ToolTip = PepeLang.trans(tooltiptrans);
                 else
                     ctrl.ToolTip = null;
                 return;
@@ -76,12 +76,12 @@ namespace System
                 var textBlock = gridroot as TextBlock;
                 string contenttrans = getTextBeforeTrans(textBlock, StaticTool.ValStr(textBlock.Text));
                 setTextchangeGo(false);
-                textBlock.Text = DalmeroLang.trans(contenttrans);
+                textBlock.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(textBlock, StaticTool.ValStr(textBlock.ToolTip));
                 if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                    textBlock.ToolTip = DalmeroLang.trans(tooltiptrans);
+                    textBlock.ToolTip = PepeLang.trans(tooltiptrans);
                 else
                     textBlock.ToolTip = null;
                 return;
@@ -92,12 +92,12 @@ namespace System
                 var run = gridroot as Run;
                 string contenttrans = getTextBeforeTrans(run, StaticTool.ValStr(run.Text));
                 setTextchangeGo(false);
-                run.Text = DalmeroLang.trans(contenttrans);
+                run.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(run, StaticTool.ValStr(run.ToolTip));
                 if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                    run.ToolTip = DalmeroLang.trans(tooltiptrans);
+                    run.ToolTip = PepeLang.trans(tooltiptrans);
                 else
                     run.ToolTip = null;
                 return;
@@ -108,12 +108,12 @@ namespace System
                 var textBox = gridroot as TextBox;
                 string contenttrans = getTextBeforeTrans(textBox, StaticTool.ValStr(textBox.Text));
                 setTextchangeGo(false);
-                textBox.Text = DalmeroLang.trans(contenttrans);
+                textBox.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(textBox, StaticTool.ValStr(textBox.ToolTip));
                 if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                    textBox.ToolTip = DalmeroLang.trans(tooltiptrans);
+                    textBox.ToolTip = PepeLang.trans(tooltiptrans);
                 else
                     textBox.ToolTip = null;
                 return;
@@ -151,12 +151,12 @@ namespace System
                     {
                         string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Content));
                         setTextchangeGo(false);
-                        item.Content = DalmeroLang.trans(contenttrans);
+                        item.Content = PepeLang.trans(contenttrans);
                         setTextchangeGo(true);
 
                         string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
                         if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                            item.ToolTip = DalmeroLang.trans(tooltiptrans);
+                            item.ToolTip = PepeLang.trans(tooltiptrans);
                         else
                             item.ToolTip = null;
                     }
@@ -188,12 +188,12 @@ namespace System
                         {
                             string contenttrans = getTextBeforeTrans(item2, StaticTool.ValStr(item2.Content));
                             setTextchangeGo(false);
-                            item2.Content = DalmeroLang.trans(contenttrans);
+                            item2.Content = PepeLang.trans(contenttrans);
                             setTextchangeGo(true);
 
                             string tooltiptrans = getTextBeforeTrans(item2, StaticTool.ValStr(item2.ToolTip));
                             if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                                item2.ToolTip = DalmeroLang.trans(tooltiptrans);
+                                item2.ToolTip = PepeLang.trans(tooltiptrans);
                             else
                                 item2.ToolTip = null;
                         }
@@ -225,12 +225,12 @@ namespace System
                         {
                             string contenttrans = getTextBeforeTrans(run, StaticTool.ValStr(run.Text));
                             setTextchangeGo(false);
-                            run.Text = DalmeroLang.trans(contenttrans);
+                            run.Text = PepeLang.trans(contenttrans);
                             setTextchangeGo(true);
 
                             string tooltiptrans = getTextBeforeTrans(run, StaticTool.ValStr(run.ToolTip));
                             if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                                run.ToolTip = DalmeroLang.trans(tooltiptrans);
+                                run.ToolTip = PepeLang.trans(tooltiptrans);
                             else
                                 run.ToolTip = null;
                         }
@@ -240,12 +240,12 @@ namespace System
                 {
                     string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Text));
                     setTextchangeGo(false);
-                    item.Text = DalmeroLang.trans(contenttrans);
+                    item.Text = PepeLang.trans(contenttrans);
                     setTextchangeGo(true);
 
                     string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
                     if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                        item.ToolTip = DalmeroLang.trans(tooltiptrans);
+                        item.ToolTip = PepeLang.trans(tooltiptrans);
                     else
                         item.ToolTip = null;
                 }
@@ -261,12 +261,12 @@ namespace System
                 }
                 string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Text));
                 setTextchangeGo(false);
-                item.Text = DalmeroLang.trans(contenttrans);
+                item.Text = PepeLang.trans(contenttrans);
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
                 if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                    item.ToolTip = DalmeroLang.trans(tooltiptrans);
+                    item.ToolTip = PepeLang.trans(tooltiptrans);
                 else
                     item.ToolTip = null;
             }
@@ -285,12 +285,12 @@ namespace System
                 {
                     string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Header));
                     setTextchangeGo(false);
-                    item.Header = DalmeroLang.trans(contenttrans);
+                    item.Header = PepeLang.trans(contenttrans);
                     setTextchangeGo(true);
 
                     string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
                     if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                        item.ToolTip = DalmeroLang.trans(tooltiptrans);
+                        item.ToolTip = PepeLang.trans(tooltiptrans);
                     else
                         item.ToolTip = null;
                 }
@@ -319,12 +319,12 @@ namespace System
                     {
                         string contenttrans = getTextBeforeTrans(item, StaticTool.ValStr(item.Content));
                         setTextchangeGo(false);
-                        item.Content = DalmeroLang.trans(contenttrans);
+                        item.Content = PepeLang.trans(contenttrans);
                         setTextchangeGo(true);
 
                         string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
                         if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                            item.ToolTip = DalmeroLang.trans(tooltiptrans);
+                            item.ToolTip = PepeLang.trans(tooltiptrans);
                         else
                             item.ToolTip = null;
                     }
@@ -332,7 +332,7 @@ namespace System
                     {
                         // Element content gets a fresh translation pass with no exception list, so
                         // exceptItems does not carry into it.
-                        DalmeroLang.trans(item.Content as DependencyObject, (List<DependencyObject>)null);
+                        PepeLang.trans(item.Content as DependencyObject, (List<DependencyObject>)null);
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace PhotoApp.Tool
                         {
                             UI_INST.do_events(new do_event_info()
                             {
-                                do_event = eventtype.ref_do_events,
+                                do_event = eventtype.do_event_ref,
                                 do_event_delay = act.sleep_millsec,
                                 do_event_param = new param_info()
                                 {
@@ -98,13 +98,13 @@ namespace PhotoApp.Tool
                         };
                         // Every action is queued at once, and its delay, not the queue order, sets
                         // when it runs.
-                        act_i.BeginInvoke(null, null);
+                        Task.Run(act_i);
                     }
                     // Stopping takes effect only after the current pass and its pause end.
                     System.Threading.Thread.Sleep(dt_use + 2000);
                 }
             };
-            act_loop.BeginInvoke(null, null);
+            Task.Run(act_loop);
         }
     }
 

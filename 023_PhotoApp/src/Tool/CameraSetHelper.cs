@@ -24,8 +24,8 @@ namespace PhotoApp.Tool
         /// </summary>
         internal static List<CameraSetting> InitializeSettings()
         {
-            if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.dg) return InitializeSettings_Dg();
-            else if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.canon_native) return InitializeSettings_CanonNative();
+            if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.Digital) return InitializeSettings_Dg();
+            else if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.CanonNative) return InitializeSettings_CanonNative();
             else return new List<CameraSetting>();
         }
 
@@ -59,13 +59,13 @@ namespace PhotoApp.Tool
                 // exactly once.
                 foreach (CameraSetting setting in list)
                 {
-                    setting.Name = DalmeroLang.trans(setting.Name);
+                    setting.Name = PepeLang.trans(setting.Name);
 
                     if (setting.Options != null)
                     {
                         foreach (SettingOption option in setting.Options)
                         {
-                            option.Display = DalmeroLang.trans(option.Display);
+                            option.Display = PepeLang.trans(option.Display);
                         }
                     }
                 }
@@ -95,13 +95,13 @@ namespace PhotoApp.Tool
                 };
                 foreach (CameraSetting setting in list)
                 {
-                    setting.Name = DalmeroLang.trans(setting.Name);
+                    setting.Name = PepeLang.trans(setting.Name);
 
                     if (setting.Options != null)
                     {
                         foreach (SettingOption option in setting.Options)
                         {
-                            option.Display = DalmeroLang.trans(option.Display);
+                            option.Display = PepeLang.trans(option.Display);
                         }
                     }
                 }
@@ -119,13 +119,13 @@ namespace PhotoApp.Tool
         /// </summary>
         internal static bool LoadItemSource(ICameraDevice Camera, CameraSetting set)
         {
-            if (GlobalInfo.Curr_Camera_Type == Camera_Type.dg) return _do_LoadItemSource(Camera, set);
-            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.canon_native) return _do_LoadItemSourceNative(Camera, set);
+            if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital) return _do_LoadItemSource(Camera, set);
+            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative) return _do_LoadItemSourceNative(Camera, set);
             else return false;
         }
         /// <summary>
         /// The dg driver path. Settings are matched by their translated Name, so these comparisons
-        /// depend on InitializeSettings having passed every name through DalmeroLang.trans with
+        /// depend on InitializeSettings having passed every name through PepeLang.trans with
         /// the same language. A different language at that point makes no branch match.
         /// </summary>
         internal static bool _do_LoadItemSource(ICameraDevice Camera, CameraSetting set)
@@ -150,7 +150,7 @@ namespace PhotoApp.Tool
 
             try
             {
-                if (set.Name == DalmeroLang.trans("拍照模式"))
+                if (set.Name == PepeLang.trans("拍照模式"))
                 {
                     // Options is replaced with a new list on every load, not cleared in place.
                     // When the camera exposes no such property, the list stays empty and the
@@ -170,7 +170,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("图像画质"))
+                else if (set.Name == PepeLang.trans("图像画质"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.CompressionSetting != null)
@@ -185,7 +185,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("拍照ISO感光度设置") || set.Name == DalmeroLang.trans("ISO感光度"))
+                else if (set.Name == PepeLang.trans("拍照ISO感光度设置") || set.Name == PepeLang.trans("ISO感光度"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.IsoNumber != null)
@@ -200,7 +200,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("快门速度"))
+                else if (set.Name == PepeLang.trans("快门速度"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.ShutterSpeed != null)
@@ -215,7 +215,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("光圈值"))
+                else if (set.Name == PepeLang.trans("光圈值"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.FNumber != null)
@@ -230,7 +230,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("白平衡"))
+                else if (set.Name == PepeLang.trans("白平衡"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.WhiteBalance != null)
@@ -245,7 +245,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("色彩空间"))
+                else if (set.Name == PepeLang.trans("色彩空间"))
                 {
                     set.Options = new List<SettingOption>();
                     for (int i = 0; i < canon.WhiteBalance.Values.Count; i++)
@@ -257,7 +257,7 @@ namespace PhotoApp.Tool
                     set.CanOperate = true;
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("照片风格"))
+                else if (set.Name == PepeLang.trans("照片风格"))
                 {
                     set.Options = new List<SettingOption>();
                     for (int i = 0; i < canon.WhiteBalance.Values.Count; i++)
@@ -269,7 +269,7 @@ namespace PhotoApp.Tool
                     set.CanOperate = true;
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("短片记录画质"))
+                else if (set.Name == PepeLang.trans("短片记录画质"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.WhiteBalance != null)
@@ -284,7 +284,7 @@ namespace PhotoApp.Tool
                     set.CanOperate = true;
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("驱动模式"))
+                else if (set.Name == PepeLang.trans("驱动模式"))
                 {
                     set.Options = new List<SettingOption>();
                     // Advanced properties are looked up by their English driver name. If the
@@ -303,7 +303,7 @@ namespace PhotoApp.Tool
                         return true;
                     }
                 }
-                else if (set.Name == DalmeroLang.trans("闪光灯补偿"))
+                else if (set.Name == PepeLang.trans("闪光灯补偿"))
                 {
                     set.Options = new List<SettingOption>();
                     PropertyValue<long> valueList = canon.AdvancedProperties.Where(a => a.Name == "Flash Compensation").FirstOrDefault();
@@ -319,7 +319,7 @@ namespace PhotoApp.Tool
                         return true;
                     }
                 }
-                else if (set.Name == DalmeroLang.trans("包围曝光"))
+                else if (set.Name == PepeLang.trans("包围曝光"))
                 {
                     set.Options = new List<SettingOption>();
                     PropertyValue<long> valueList = canon.AdvancedProperties.Where(a => a.Name == "Bracketing").FirstOrDefault();
@@ -335,7 +335,7 @@ namespace PhotoApp.Tool
                         return true;
                     }
                 }
-                else if (set.Name == DalmeroLang.trans("自动曝光包围"))
+                else if (set.Name == PepeLang.trans("自动曝光包围"))
                 {
                     set.Options = new List<SettingOption>();
                     PropertyValue<long> valueList = canon.AdvancedProperties.Where(a => a.Name == "AE Bracketing").FirstOrDefault();
@@ -351,7 +351,7 @@ namespace PhotoApp.Tool
                         return true;
                     }
                 }
-                else if (set.Name == DalmeroLang.trans("测光模式"))
+                else if (set.Name == PepeLang.trans("测光模式"))
                 {
                     set.Options = new List<SettingOption>();
 
@@ -365,7 +365,7 @@ namespace PhotoApp.Tool
                     return true;
 
                 }
-                else if (set.Name == DalmeroLang.trans("曝光补偿"))
+                else if (set.Name == PepeLang.trans("曝光补偿"))
                 {
                     set.Options = new List<SettingOption>();
                     if (canon.ExposureCompensation != null)
@@ -380,7 +380,7 @@ namespace PhotoApp.Tool
                     }
                     return true;
                 }
-                else if (set.Name == DalmeroLang.trans("自动对焦操作"))
+                else if (set.Name == PepeLang.trans("自动对焦操作"))
                 {
                     set.Options = new List<SettingOption>();
 
@@ -447,9 +447,9 @@ namespace PhotoApp.Tool
                 Dictionary<uint, string> existsData_SltName = PropertyComboBox.property_nameselect_dict;
                 // Only these six settings are served from the cache. Any other name falls through
                 // and returns false.
-                if (set.Name == DalmeroLang.trans("拍照ISO感光度设置") || set.Name == DalmeroLang.trans("ISO感光度")
-                    || set.Name == DalmeroLang.trans("快门速度") || set.Name == DalmeroLang.trans("白平衡")
-                    || set.Name == DalmeroLang.trans("曝光补偿") || set.Name == DalmeroLang.trans("光圈值"))
+                if (set.Name == PepeLang.trans("拍照ISO感光度设置") || set.Name == PepeLang.trans("ISO感光度")
+                    || set.Name == PepeLang.trans("快门速度") || set.Name == PepeLang.trans("白平衡")
+                    || set.Name == PepeLang.trans("曝光补偿") || set.Name == PepeLang.trans("光圈值"))
                 {
                     set.Options = new List<SettingOption>();
                     // If the cache has no entry for this PropId, Options is left empty, CanOperate
@@ -497,8 +497,8 @@ namespace PhotoApp.Tool
         /// </summary>
         internal static bool UpdateCameraProperty(ICameraDevice Camera, uint setting_key, uint setting_value)
         {
-            if (GlobalInfo.Curr_Camera_Type == Camera_Type.dg)  return _do_UpdateCameraProperty(Camera, setting_key, setting_value);
-            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.canon_native) return _do_UpdateCameraProperty_Native(Camera, setting_key, setting_value);
+            if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital)  return _do_UpdateCameraProperty(Camera, setting_key, setting_value);
+            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative) return _do_UpdateCameraProperty_Native(Camera, setting_key, setting_value);
             else return false;
         }
         internal static bool updateGo = true;
@@ -567,7 +567,7 @@ namespace PhotoApp.Tool
                     // the file is absent, or its value is not positive, no delay is applied.
                     string path = AppDomain.CurrentDomain.BaseDirectory + "参数命令间隔.txt";
                     int sleep_gap = 0;
-                    if (System.IO.File.Exists(path)) sleep_gap = ValInt(System.IO.File.ReadAllText(path));
+                    if (System.IO.File.Exists(path)) sleep_gap = StaticTool.ValInt(System.IO.File.ReadAllText(path));
                     // The sleep happens inside the lock, so a delay of 200 ms with five queued
                     // writes holds the last caller for about one second.
                     if (sleep_gap > 0) System.Threading.Thread.Sleep(sleep_gap);

@@ -188,7 +188,8 @@ namespace PhotoApp.Tool
             // must not also occur in another resource name. With no match, txtName is null.
             var txtName = ass_curr_names.FirstOrDefault(a => a.Contains(key));
 
-            return ImageProcessor.Common.Extensions.AssemblyExtensions.GetResourceAsString(_assembly, txtName);
+            // (ImageProcessor's AssemblyExtensions.GetResourceAsString did this read; the package is not served.)
+            using (var sr = new System.IO.StreamReader(_assembly.GetManifestResourceStream(txtName))) return sr.ReadToEnd();
         }
 
         /// <summary>

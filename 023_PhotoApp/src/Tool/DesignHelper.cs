@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using PhotoApp;
-using PhotoApp.功能._16.UI可视化调整;
 using static System.StaticTool;
 using Windows.Foundation;
 using WinGrid = Windows.UI.Xaml.Controls.Grid;
@@ -17,20 +16,18 @@ using WinUI = Windows.UI.Xaml.UIElement;
 using PhotoApp.Pages;
 using static System.PepeLang;
 using Microsoft.Win32;
-using System.Web.UI;
 using Windows.Globalization.DateTimeFormatting;
 using Windows.Networking.NetworkOperators;
 using WinMedia = Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media;
 using Windows.Media.Core;
 using Windows.Media.Protection.PlayReady;
-using CameraApp.功能._16.UI可视化调整.Base;
 using Image = System.Windows.Controls.Image;
 using Point = Windows.Foundation.Point;
 
 namespace PhotoApp.Tool
 {
-    public class DesignHelper
+    public partial class DesignHelper
     {
         public static uiitem_base SoluItem { get; set; }
         public static Dictionary<string, uiitem_base> AllItemsInitDict { get; set; }
@@ -83,7 +80,7 @@ namespace PhotoApp.Tool
                         top = s.top + StaticTool.RoundInt(offsetPt.Y),
                         width = 200,
                         height = 150,
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         stretch = System.Stretch.UniformToFill,
                         file_path = dstFile,
 
@@ -100,7 +97,7 @@ namespace PhotoApp.Tool
                     // Get_View sees the new child.
                     UISetFast.add_new_to_design(pitem.uicode, newidx, item);
                     MainWindow.ready_cache_for_eles(pitem);
-                    begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                    StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                     {
                         UI_INST_Uwp.Get_View(pitem);
                     }, 0);
@@ -130,7 +127,7 @@ namespace PhotoApp.Tool
                 // the right slot; -1 throws and is logged.
                 pitem.ele_childs.RemoveAt(idxitem);
                 UISetFast.del_new_to_design(s.uicode);
-                begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                 {
                     UI_INST_Uwp.Refresh_View_Uwp(pitem);
                 }, 0);
@@ -147,12 +144,12 @@ namespace PhotoApp.Tool
             try
             {
                 List<uiitem_base> lst_text_items = new List<uiitem_base>();
-                if (s.layer_type == layertype.文本)
+                if (s.layer_type == layertype.Text)
                     lst_text_items.Add(s);
 
                 // Collects s itself when it is text, plus every nested text item; Distinct drops s
                 // if the search returned it again.
-                List<uiitem_base> lst_child = StaticTool.SearchObjectsWithAttribute<uiitem_base>(s).Where(a => a.layer_type == layertype.文本).ToList();
+                List<uiitem_base> lst_child = StaticTool.SearchObjectsWithAttribute<uiitem_base>(s).Where(a => a.layer_type == layertype.Text).ToList();
                 if (lst_child.Any())
                     lst_text_items.AddRange(lst_child);
 
@@ -167,7 +164,7 @@ namespace PhotoApp.Tool
                         {
                             var text_item = win.SltItem;
                             UISetFast.replacetext_to_design(text_item.uicode, text_item.text);
-                            begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                            StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                             {
                                 UI_INST_Uwp.Refresh_View_Uwp(text_item);
                             }, 0);
@@ -204,7 +201,7 @@ namespace PhotoApp.Tool
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            TopMostMessageBox.Show(trans("该元素不可更改--！"), WinDesignItem.instance);
+                            TopMostMessageBox.Show(PepeLang.trans("该元素不可更改--！"), WinDesignItem.instance);
                         });
                         return;
                     }
@@ -220,7 +217,7 @@ namespace PhotoApp.Tool
                 item_src.ele_childs = tmp_childs2;
 
 
-                begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                 {
                     UI_INST_Uwp.Get_View(pitem);
                     Task.Run(() =>
@@ -346,7 +343,7 @@ namespace PhotoApp.Tool
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                TopMostMessageBox.Show(trans("该元素不可更改-！"), WinDesignItem.instance);
+                                TopMostMessageBox.Show(PepeLang.trans("该元素不可更改-！"), WinDesignItem.instance);
                             });
                             return;
                         }
@@ -385,7 +382,7 @@ namespace PhotoApp.Tool
 
 
                     UISetFast.add_change_to_design(text_item);
-                    begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                    StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                     {
                         UI_INST_Uwp.Refresh_View_Uwp(text_item);
                     }, 0);
@@ -406,7 +403,7 @@ namespace PhotoApp.Tool
 
                     //事先客户端已更新完成，无需再更新，只需要再发送到图片处理端
                     UISetFast.add_change_to_design(s);
-                    begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                    StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                     {
                         UI_INST_Uwp.Refresh_View_Uwp(s);
                     }, 0);
@@ -430,7 +427,7 @@ namespace PhotoApp.Tool
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            TopMostMessageBox.Show(trans("该元素不可更改！"), WinDesignItem.instance);
+                            TopMostMessageBox.Show(PepeLang.trans("该元素不可更改！"), WinDesignItem.instance);
                         });
                         return;
                     }
@@ -450,7 +447,7 @@ namespace PhotoApp.Tool
                     item_sourc.ext_b_3 = true;
                 }
 
-                begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
+                StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp.viewboxRoot, () =>
                 {
                     var win_unit = UI_INST_Uwp.Get_View(s);
                     if (win_unit is IText)
@@ -460,9 +457,9 @@ namespace PhotoApp.Tool
                         (win_unit as IText).UpdateText(s.text);
                         // The flag is turned back on 500 ms later on a pool thread, after the
                         // redraw has started.
-                        new Action(() => { Thread.Sleep(500); s.ext_b_3 = true; }).BeginInvoke(null, null);
+                        Task.Run(new Action(() => { Thread.Sleep(500); s.ext_b_3 = true; }));
                     }
-                    do_update_imgsource_nocache_uwp(s);
+                    StaticTool.do_update_imgsource_nocache_uwp(s);
                 }, 0);
             }
             catch (Exception ex)

@@ -1,8 +1,6 @@
 using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
-using COMMON;
-using Lib.Interface;
 using Windows.UI.Popups;
 using PhotoApp.Models;
 using System.Collections.Generic;
@@ -247,7 +245,7 @@ namespace PhotoApp.Tool
                 // the new path.
                 UI_INST.do_events(new do_event_info()
                 {
-                    do_event = eventtype.UI_CHANGE_IMG_NOTIFY_CON,
+                    do_event = eventtype.update_img_source,
                     do_event_param  = new param_info()
                     {
                         target_uicode = opt_last.TargetCode,
@@ -321,7 +319,7 @@ namespace PhotoApp.Tool
             {
                 UI_INST.do_events(new do_event_info()
                 {
-                    do_event = eventtype.UI_CHANGE_IMG_NOTIFY_CON,
+                    do_event = eventtype.update_img_source,
                     do_event_param = new param_info()
                     {
                         target_uicode = opt_last.TargetCode,

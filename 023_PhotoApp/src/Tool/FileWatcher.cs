@@ -1,8 +1,5 @@
-using InfraredTouch;
-using Lib.Plugins;
 using Newtonsoft.Json;
 using PhotoApp.Enums;
-using PhotoApp.ExControl;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -465,7 +465,7 @@ namespace PhotoApp.Tool
             string defualtfonts = "微软雅黑";
             // ValStr runs before the cache lookup, so the cache key is the normalized string and
             // not the raw argument.
-            text_font = ValStr(text_font);
+            text_font = StaticTool.ValStr(text_font);
             try
             {
                 // Checked before the blank test, so blank input also gets a cached default after
@@ -592,7 +592,7 @@ namespace PhotoApp.Tool
             }
             textBlockMeasure.FontSize = fontsize;
             textBlockMeasure.TextWrapping = TextWrapping.NoWrap;
-            return RoundInt(get_text_width_common(textBlockMeasure, textnew));
+            return StaticTool.RoundInt(get_text_width_common(textBlockMeasure, textnew));
         }
 
 

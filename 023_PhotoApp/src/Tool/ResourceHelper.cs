@@ -1,4 +1,3 @@
-using Lib.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -34,7 +33,7 @@ namespace PhotoApp.Tool
                     foreach (var item in tmplst.Distinct())
                     {
                         if (string.IsNullOrWhiteSpace(item.bg_img_file_key)) continue;
-                        if (item.bg_img_file_type != bg_img_file_type.network) continue;
+                        if (item.bg_img_file_type != bg_img_file_type.file_key_from_server) continue;
 
                         string fname = item.file_path.Split('\\').Last();
                         // The cache name is the key plus the original file name. For example, key
@@ -81,7 +80,7 @@ namespace PhotoApp.Tool
                         var pinfo = item.do_event_param;
                         if (pinfo == null || string.IsNullOrWhiteSpace(pinfo.val_img_path_key)) continue;
 
-                        if (pinfo.val_img_source_type != bg_img_file_type.network) continue;
+                        if (pinfo.val_img_source_type != bg_img_file_type.file_key_from_server) continue;
 
                         string fname = pinfo.val_img_path.Split('\\').Last();
                         string dname = pinfo.val_img_path_key + "_" + fname;

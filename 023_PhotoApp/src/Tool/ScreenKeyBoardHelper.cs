@@ -1,4 +1,3 @@
-using LibWmTouch;
 using Newtonsoft.Json;
 
 namespace PhotoApp.Tool

@@ -107,7 +107,7 @@ namespace PhotoApp.Tool
 
                 // Values are compared through their string forms, so types whose ToString does not
                 // reflect their content look unchanged.
-                if (ValStr(requirement_value) == ValStr(requirement_value_default))
+                if (StaticTool.ValStr(requirement_value) == StaticTool.ValStr(requirement_value_default))
                 {
                     continue;
                 }
@@ -117,7 +117,7 @@ namespace PhotoApp.Tool
                 {
                     resultSb.AppendLine(string.Format("{0}{1} = {2}, ", whiteSpace, requirement.Name, requirement_value));
                 }
-                else if (requirement.PropertyType == typeof(bool) || ValStr(requirement_value).ToLower() == "true" || ValStr(requirement_value).ToLower() == "false")
+                else if (requirement.PropertyType == typeof(bool) || StaticTool.ValStr(requirement_value).ToLower() == "true" || StaticTool.ValStr(requirement_value).ToLower() == "false")
                     resultSb.AppendLine(whiteSpace + requirement.Name + " = " + requirement_value.ToString().ToLower() + ", ");
                 else if (requirement.PropertyType.IsEnum)
                     resultSb.AppendLine(string.Format("{0}{1} =  {2}.{3}, ", whiteSpace, requirement.Name, requirement.PropertyType.FullName, requirement_value));

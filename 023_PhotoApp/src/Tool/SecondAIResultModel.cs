@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using CameraControl.Core.Asp.Models;
 using Newtonsoft.Json;
-using Service.BLL;
-using Service.ClientSocket;
 
 namespace PhotoApp.Tool
 {

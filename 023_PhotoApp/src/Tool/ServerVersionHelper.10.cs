@@ -10,10 +10,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using DirectShow;
 using Gma.QrCodeNet.Encoding;
 using Newtonsoft.Json;
-using PhotoApp.API;
 using PhotoApp.Enums;
 using PhotoApp.UC;
 using Lib.Model;
@@ -172,7 +170,7 @@ namespace PhotoApp.Tool
                             {
                                 var item = ele_childs_inner[innerIdx];
                                 // 如果是图片且是动态图
-                                if (item.layer_type == layertype.img && !string.IsNullOrWhiteSpace(item.ext_3))
+                                if (item.layer_type == layertype.Img && !string.IsNullOrWhiteSpace(item.ext_3))
                                 {
                                     // 入队
                                     glbinfo.gc_task_ele_queue_dict.Add(obj_theme.aistyle_id + "_" + outerIdx.ToString() + "_" + innerIdx.ToString());
@@ -239,10 +237,11 @@ namespace PhotoApp.Tool
                 lock (thead_loop_receive_aigc_reuslt_locker)
                 {
                     // The receiver thread is started once per process on the first result and runs
-                    // the subscriber's own handler; later calls only add work to the task list.
+                    // the subscriber's own handler (loop_receive_aigc_result when it gives none); later
+                    // calls only add work to the task list.
                     if (thead_loop_receive_aigc_reuslt == null)
                     {
-                        thead_loop_receive_aigc_reuslt = new Thread(ev_info.subscriber_todo);
+                        thead_loop_receive_aigc_reuslt = new Thread(ev_info.subscriber_todo ?? loop_receive_aigc_result);
                         thead_loop_receive_aigc_reuslt.Start();
                     }
                     // With no result object the thread may still have been started, but nothing is
@@ -592,7 +591,7 @@ namespace PhotoApp.Tool
                 // the start page is refused and an error is shown.
                 if ((!is_single_style) && (CfgHelper.custom_ui_type == 1 || CfgHelper.custom_ui_type == 3))
                 {
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("定制模式，请只保留一个拍照风格！"));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("定制模式，请只保留一个拍照风格！"));
                     return false;
                 }
                 // The category page is disabled when there is exactly one category; this value is
@@ -625,7 +624,7 @@ namespace PhotoApp.Tool
                     new do_event_info()
                     {
                         id="05ea3d0d-8d27-4841-8091-baf8deb4c2df",
-                        do_event = eventtype.event_only,
+                        do_event = eventtype.do_event_ref,
                         do_event_param = new param_info()
                         {
                             ref_event_name = "do_events_1",
@@ -657,7 +656,7 @@ namespace PhotoApp.Tool
                                     {
                                     // The automatic click is delayed by 100 ms so that it runs
                                     // after the category event queued above.
-                                    do_event = eventtype.event_only,
+                                    do_event = eventtype.do_event_ref,
                                     do_event_delay=100,
                                     do_event_param=new param_info
                                     {
@@ -704,12 +703,12 @@ namespace PhotoApp.Tool
                     return true;
                 }
                 CameraManager.Record_Going = true;
-                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("启动 视频录制"));
+                MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("启动 视频录制"));
                 // Audio recording is started only when AR audio is enabled in the local config.
                 if (GlobalInfo.Instance.curr_localcfg.enable_ar_audio)
                 {
                     CameraManager.video_wave.StartRecording();
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("启动 音频录制"));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("启动 音频录制"));
                 }
                 return true;
             }

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using PhotoApp.Enums;
-using PhotoApp.PhoCompose;
 
 namespace PhotoApp.Tool
 {
@@ -208,11 +207,11 @@ namespace PhotoApp.Tool
             // "0" after about 200 ms without holding the calling thread.
             MainWindow.lasttime_fastkey_inpage_do = DateTime.Now;
             GlobalInfo.Instance.key_val_dict["fast-key-inpage-disable"] = "1";
-            new Action(() =>
+            Task.Run(new Action(() =>
             {
                 System.Threading.Thread.Sleep(200);
                 GlobalInfo.Instance.key_val_dict["fast-key-inpage-disable"] = "0";
-            }).BeginInvoke(null, null);
+            }));
             return true;
         }
 

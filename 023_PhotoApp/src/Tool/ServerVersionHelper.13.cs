@@ -1,54 +1,12 @@
-using Camera_NET;
-using Canon.Eos.Framework;
-using DirectShowLib;
-using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Render;
-using ImageProcessor.Common.Configuration;
-using Lib.AR.Models;
-using Lib.AR.Tool;
-using Lib.AR.ZXing;
-using Lib.AR.ZXing2;
-using Lib.Cloud;
-using Lib.Comm;
-using Lib.CustomTemp;
-using Lib.Data;
-using Lib.File;
-using Lib.HIK.ISAPI;
-using Lib.ImageHelper;
-using Lib.IPTag;
-using Lib.ItemHelper;
-using Lib.Itempool;
 using Lib.Model;
-using Lib.MultiInput;
-using Lib.OpenCV;
-using Lib.RuntimeEnv;
-using Lib.Shader;
-using Lib.SqliteComm;
-using Lib.Tag;
-using Lib.Tool;
 using Lib.Trans;
-using Lib.Video;
-using Lib.Voice;
 using Newtonsoft.Json;
 using OpenCvSharp;
-using PhotoApp.BarCode;
 using PhotoApp.Enums;
-using PhotoApp.HostObject;
-using PhotoApp.HotPlug;
 using PhotoApp.Models;
-using PhotoApp.Models.Sys;
 using PhotoApp.ModelsServer;
-using PhotoApp.PayServer;
-using PhotoApp.PayServer.Models;
 using PhotoApp.PhoHistClient;
 using PhotoApp.UC;
-using PhotoApp.Win;
-using PhotoApp.Win.Pay;
-using PhotoApp.Win.Printer;
-using PhotoApp.Win.PrintPool;
-using PhotoApp.Win.Video;
-using PhotoApp.Windows;
-using Shazzam.Shaders;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -89,12 +47,7 @@ using System.ComponentModel.Design.Serialization;
 using Windows.System.Threading;
 using Window = Windows.UI.Xaml.Window;
 using Application = System.Windows.Application;
-using WpfShowHelper;
-using static Lib.CameraRemote.Model.ICameraRemoteApi;
-using Lib.CfgSet;
 using NAudio.Wave;
-using Lib.CameraRemote.Model;
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.UI.Popups;
 
@@ -143,7 +96,7 @@ namespace PhotoApp.Tool
         private static string idtag_template_leftmenu = "slt-one-aistyle";
         private static string idtag_template_rightcontent = "slt-one-aistyle-content";
         internal static string curr_photype_name = "";
-        internal static string[] all_photype_name = new string[] { DalmeroLang.trans("AI照片"), DalmeroLang.trans("贴纸"), DalmeroLang.trans("冰箱贴"), DalmeroLang.trans("翻转画"), DalmeroLang.trans("AI抠像"), DalmeroLang.trans("卡片"), DalmeroLang.trans("AR签") };
+        internal static string[] all_photype_name = new string[] { PepeLang.trans("AI照片"), PepeLang.trans("贴纸"), PepeLang.trans("冰箱贴"), PepeLang.trans("翻转画"), PepeLang.trans("AI抠像"), PepeLang.trans("卡片"), PepeLang.trans("AR签") };
         internal static Dictionary<int, List<JsonElement>> photype_cat_dict = new Dictionary<int, List<JsonElement>>();
         internal static List<JsonElement> photype_cat_slt = new List<JsonElement>();
         internal static Dictionary<string, string> id_param_card_update_text_lst_dict = new Dictionary<string, string>();
@@ -207,7 +160,7 @@ namespace PhotoApp.Tool
 
                 if (!GlobalInfo.Instance.key_val_dict.ContainsKey("slt-hist-code"))
                 {
-                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(DalmeroLang.trans("当前没有可打印的照片！"), "", MessageBoxButton.OK); });
+                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(PepeLang.trans("当前没有可打印的照片！"), "", MessageBoxButton.OK); });
                     return false;
                 }
 
@@ -259,7 +212,7 @@ namespace PhotoApp.Tool
 
                     if (!can_prt)
                     {
-                        StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(DalmeroLang.trans("请等待合成完成后再打印！"), "", MessageBoxButton.OK); });
+                        StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(PepeLang.trans("请等待合成完成后再打印！"), "", MessageBoxButton.OK); });
                         return false; 
                     }
                 }
@@ -270,7 +223,7 @@ namespace PhotoApp.Tool
                 if (!File.Exists(path_prt_hist_txt))
                 {
                     //通知用户当前照片没有打印信息啊
-                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(DalmeroLang.trans("未检测到该图片的打印数据！"), "", MessageBoxButton.OK); });
+                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(PepeLang.trans("未检测到该图片的打印数据！"), "", MessageBoxButton.OK); });
                     return false;
                 }
 
@@ -283,7 +236,7 @@ namespace PhotoApp.Tool
                 if (string.IsNullOrEmpty(line))
                 {
                     //通知用户当前照片没有打印信息啊
-                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(DalmeroLang.trans("未检测到该图片的有效打印数据！"), "", MessageBoxButton.OK); });
+                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(PepeLang.trans("未检测到该图片的有效打印数据！"), "", MessageBoxButton.OK); });
                     return false;
                 }
 
@@ -363,7 +316,7 @@ namespace PhotoApp.Tool
                     GlobalInfo.Instance.key_val_dict["slt-hist-can-print"] = "true";
 
                     //打印请求已提交，请勿重复提交
-                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(DalmeroLang.trans("打印请求已提交，请勿重复点击！"), "", MessageBoxButton.OK); });
+                    StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(PepeLang.trans("打印请求已提交，请勿重复点击！"), "", MessageBoxButton.OK); });
 
                 },0, CoreDispatcherPriority.Normal);
 
@@ -373,7 +326,7 @@ namespace PhotoApp.Tool
             {
                 //通知用户执行出错
                 Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "发生了异常：" + e + "," + e.StackTrace);
-                StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(DalmeroLang.trans("打印照片发生了异常!"), "", MessageBoxButton.OK); });
+                StaticTool.begin_do_ui(Application.Current, () => { MessageBoxExt.Show(PepeLang.trans("打印照片发生了异常!"), "", MessageBoxButton.OK); });
                 return false;
             }
         }

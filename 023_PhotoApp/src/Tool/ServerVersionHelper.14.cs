@@ -12,15 +12,9 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using WmTouchDevice;
-using WmTouchDevice.Control;
-using PhotoApp.Control;
 using PhotoApp.Models;
 using PhotoApp.ModelsServer;
-using PhotoApp.Properties;
 using PhotoApp.UC;
-using static PhotoApp.Tool.CommonAlgorithmGroup;
-using static PhotoApp.Tool.SyncEvent;
 using Path = System.IO.Path;
 
 namespace PhotoApp.Tool
@@ -297,7 +291,7 @@ namespace PhotoApp.Tool
                         UI_INST.PaySuccess_FreePoint_Disabled.Add($"printstep_0_{ev_info.group_code}_in");
                         UI_INST.PaySuccess_FreePoint_Disabled.Add($"printstep_0_{ev_info.group_code}_as_copyin");
 
-                        foreach (KeyValuePair<uiitem_base, UC_PrintAni> kvp in UI_INST.item_printani_dict)
+                        foreach (KeyValuePair<uiitem_base, UC_PrintAni> kvp in UI_INST_Uwp.item_printani_dict)
                         {
                             kvp.Value.SetAniEnable(enable_prt_ani);
                             kvp.Value.SetWhiteBgEnable(enable_prt_whitebg);
@@ -619,7 +613,7 @@ namespace PhotoApp.Tool
         private static bool Is_CardTextMoveLocation_Of(uiitem_base itm, uiitem_base item)
         {
             return itm != null
-                && itm.layer_type == layertype.textlayer
+                && itm.layer_type == layertype.Text
                 && itm.api_lst_str == "card-text-move-location"
                 && itm.ext_arr_1 != null
                 && itm.ext_arr_1.Length != 0

@@ -107,7 +107,7 @@ namespace PhotoApp.Tool
                         // item itself and second-screen items so mirrored layers are not counted
                         // twice.
                         int target_ai_json_count = dp
-                            .Where(a => !ReferenceEquals(a, aiitem) && a.layer_type == layertype.image && !string.IsNullOrWhiteSpace(a.ext_3) && !UI_INST.isScreen2(a))
+                            .Where(a => !ReferenceEquals(a, aiitem) && a.layer_type == layertype.Img && !string.IsNullOrWhiteSpace(a.ext_3) && !UI_INST.isScreen2(a))
                             .Select(a => a.ext_3)
                             .Count();
                         foreach (string sname in GlobalInfo.ScreenNamePreArr)
@@ -172,7 +172,7 @@ namespace PhotoApp.Tool
                         }
                     }));
 
-                    if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.Usb)
+                    if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.USB)
                     {
                         CameraManager.usb_update_size_manual(true);
                     }
@@ -197,7 +197,7 @@ namespace PhotoApp.Tool
                     // warned; the flow goes on.
                     if (!GlobalInfo.Instance.pho_group_set_filename.qr_enable && knr.glbinfo.layoutidx_aitaskexists_dict.Any(a => a.Value))
                     {
-                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("AI合成-请先启用二维码！"));
+                        MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("AI合成-请先启用二维码！"));
                     }
 
                     if (knr.glbinfo.curr_photype.GetHashCode() == 2)
@@ -418,7 +418,7 @@ namespace PhotoApp.Tool
                     string request_str, response_str;
                     // A free package: the amount is 0 and the description is the style name and
                     // the task name.
-                    result = PlatHelper.DevicePayPush_V2(FileNameHelper.GetFmtName("{mergename}", "", GlobalInfo.Instance), GlobalInfo.curr_group_uid, DevicePayType.SltStyle, taskUid, ticketcode, 0d, DalmeroLang.trans("免费套餐：") + ServerVersionHelper.curr_photype_name + "-" + owner.taskName, out request_str, out response_str);
+                    result = PlatHelper.DevicePayPush_V2(FileNameHelper.GetFmtName("{mergename}", "", GlobalInfo.Instance), GlobalInfo.curr_group_uid, DevicePayType.SltStyle, taskUid, ticketcode, 0d, PepeLang.trans("免费套餐：") + ServerVersionHelper.curr_photype_name + "-" + owner.taskName, out request_str, out response_str);
                     success = result.Success;
                     if (success)
                     {
@@ -498,17 +498,17 @@ namespace PhotoApp.Tool
                                 break;
                         }
                     }
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans(errorMsg));
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans(errorMsg));
                     MsgManager.PublishMsgToSubscriber_NoWait("styletask-failed");
                     Loger.info_detail_group_api("API-" + groupuno_before_pay + "-" + groupuid_before_pay, "向平台请求单据失败 DevicePayPush， 自动跳回了主页面");
-                    MessageBoxExt.Show(DalmeroLang.trans(userMsg), DalmeroLang.trans("请求失败"), MessageBoxButton.OK, MessageBoxImage.Hand, false, null, false, "", "", "");
+                    MessageBoxExt.Show(PepeLang.trans(userMsg), PepeLang.trans("请求失败"), MessageBoxButton.OK, MessageBoxImage.Hand, false, null, false, "", "", "");
                 }
                 else
                 {
                     // The ticket is stored only on success for the same group that started the
                     // request.
                     GlobalInfo.Instance.curr_paydone_ticketcode = ticketcode;
-                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, DalmeroLang.trans("向平台请求单据成功：") + ticketcode);
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("向平台请求单据成功：") + ticketcode);
                     Loger.info_detail_group_api("API-" + groupuno_before_pay + "-" + groupuid_before_pay, "向平台请求单据成功，账单码：" + ticketcode);
                 }
             }

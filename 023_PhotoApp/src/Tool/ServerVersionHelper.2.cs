@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Web.UI.WebControls;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
@@ -151,7 +150,7 @@ namespace PhotoApp.Tool
                     {
                         StaticToolPart.SetPropertyValue(StaticTool.Get(uicode_item_insolu_dict, spaceNamePre + "idx-img-" + i.ToString()), p_item_file_path, "");
                     }
-                    StaticToolPart.SetPropertyValue(StaticTool.Get(uicode_item_insolu_dict, spaceNamePre + ("idx-img-" + 1)), p_item_layertype, layertype.img_video);
+                    StaticToolPart.SetPropertyValue(StaticTool.Get(uicode_item_insolu_dict, spaceNamePre + ("idx-img-" + 1)), p_item_layertype, layertype.Media);
 
                     string plat_set_val = (string)StaticTool.GetValueByJsonKey(sett_glob_photype, "idx_video_file");
                     if (!string.IsNullOrWhiteSpace(plat_set_val))
@@ -443,7 +442,7 @@ namespace PhotoApp.Tool
                             var keycurr = sname + "container_cat-" + (curr_photype.GetHashCode()).ToString() + "_1";
                             // Firing the click event on the first container selects the first
                             // style group, as a user click would.
-                            UI_INST.do_events(new do_event_info() { do_event = eventtype.e_smart, do_event_param = new param_info() { target_uicode = keycurr, ref_event_name = "events_after_click" } });
+                            UI_INST.do_events(new do_event_info() { do_event = eventtype.do_event_ref, do_event_param = new param_info() { target_uicode = keycurr, ref_event_name = "events_after_click" } });
                         }
 
 

@@ -264,11 +264,11 @@ namespace PhotoApp.Tool
 			}
 			else if (!imgurl.ToLower().StartsWith("http"))
 			{
-				string absolutePath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(imgurl, "", null));
+				string absolutePath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(imgurl, ""));
 				FileNameHelper.CheckDir(absolutePath);
 				// The copy is skipped when source and target resolve to the same path
 				// (case-insensitive), because copying a file onto itself is an error.
-				if (File.Exists(absolutePath) && absolutePath.ToLower() != FileNameHelper.absolutePath(FileNameHelper.GetFmtName(toLocalPath, "", null)).ToLower())
+				if (File.Exists(absolutePath) && absolutePath.ToLower() != FileNameHelper.absolutePath(FileNameHelper.GetFmtName(toLocalPath, "")).ToLower())
 				{
 					File.Copy(absolutePath, toLocalPath, true);
 					result = true;
@@ -283,7 +283,7 @@ namespace PhotoApp.Tool
 			{
 				try
 				{
-					toLocalPath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(toLocalPath, "", null));
+					toLocalPath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(toLocalPath, ""));
 					FileNameHelper.CheckDir(toLocalPath);
 					// When skipWhenExists is false, any existing file is always replaced by a new
 					// download.
@@ -1119,7 +1119,7 @@ namespace PhotoApp.Tool
                 // returned.
                 UI_INST.do_events((new do_event_info
                 {
-                    do_event = eventtype.group_opacity_change_force,
+                    do_event = eventtype.do_event_ref,
                     do_event_delay = 0,
                     do_event_param = new param_info
                     {

@@ -15,7 +15,6 @@ using Windows.UI.Core;
 using System.Web;
 using Windows.UI.Xaml;
 using System.Drawing;
-using PhotoApp.Ev;
 
 namespace PhotoApp.Tool
 {
@@ -41,7 +40,7 @@ namespace PhotoApp.Tool
                 var _lst_imgs = UI_INST_Uwp.uielement_uiitem_uicode_item.SelectMany(a => a.Value).ToList();
                 // Only img layers are considered. Other layer types that use the same file are
                 // left alone.
-                _lst_imgs = _lst_imgs.Where(a => (a.layer_type == layertype.img
+                _lst_imgs = _lst_imgs.Where(a => (a.layer_type == layertype.Img
                   && (FileNameHelper.absolutePath(FileNameHelper.GetFmtName(UI_INST.GetBgImgPath(a))))
                   == (_param_slt_src))).ToList();
 
@@ -108,8 +107,8 @@ namespace PhotoApp.Tool
                 // the comic style step.
                 UI_INST.do_events(new List<do_event_info>()
                     {
-                        new do_event_info(){ do_event = eventtype.uiswitch,do_event_param = new param_info(){ target_uicode = "page-pho-main",val_text = CfgHelper.custom_ui_type==4?"ai1-page_slt_comic_style":"" } },
-                        new do_event_info(){ do_event = eventtype.adjust_last, event_ext_name = "curr-page-code-change" },
+                        new do_event_info(){ do_event = eventtype.add_page,do_event_param = new param_info(){ target_uicode = "page-pho-main",val_text = CfgHelper.custom_ui_type==4?"ai1-page_slt_comic_style":"" } },
+                        new do_event_info(){ do_event = eventtype.event_ext, event_ext_name = "curr-page-code-change" },
                     });
             }
             else if (CfgHelper.PhoSourceType == 1)
@@ -118,11 +117,11 @@ namespace PhotoApp.Tool
                 // tied to its back and give-up buttons.
                 UI_INST.do_events(new List<do_event_info>()
                     {
-                        new do_event_info(){ do_event = eventtype.uiswitch, do_event_param = new param_info(){ target_uicode = "page-pho-upload", } },
+                        new do_event_info(){ do_event = eventtype.add_page, do_event_param = new param_info(){ target_uicode = "page-pho-upload", } },
             //跳转
-            new do_event_info(){ do_event = eventtype.jumppage, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
+            new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
             //清除缓存
-            new do_event_info(){ do_event = eventtype.cleartmpcache, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
+            new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
                     });
             }
             else if (CfgHelper.PhoSourceType == 2)
@@ -131,12 +130,12 @@ namespace PhotoApp.Tool
                 // cache-clear comes before the jump, the reverse of type 1.
                 UI_INST.do_events(new List<do_event_info>()
                     {
-                        new do_event_info(){ do_event = eventtype.uiswitch, do_event_param = new param_info(){ target_uicode = "page-sltphotype" } },
-                        new do_event_info(){ do_event = eventtype.adjust_last,event_ext_name = "curr-page-code-change" },
+                        new do_event_info(){ do_event = eventtype.add_page, do_event_param = new param_info(){ target_uicode = "page-sltphotype" } },
+                        new do_event_info(){ do_event = eventtype.event_ext,event_ext_name = "curr-page-code-change" },
             //清除缓存
-            new do_event_info(){ do_event = eventtype.cleartmpcache, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
+            new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
                         //跳转
-                        new do_event_info(){ do_event = eventtype.jumppage, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
+                        new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
                     });
             }
 
@@ -415,7 +414,7 @@ namespace PhotoApp.Tool
                                 var item_0 = fe.DataContext as uiitem_base;
                                 // Only gif3d layers that have a registered player are restarted.
                                 // Other layers are ignored.
-                                if (item_0.layer_type == layertype.gif3d && UI_INST.itemid_gifmagic_dict.ContainsKey(item_0.id))
+                                if (item_0.layer_type == layertype.Gif && UI_INST.itemid_gifmagic_dict.ContainsKey(item_0.id))
                                 {
                                     UI_INST.itemid_gifmagic_dict[item_0.id].play_reset();
                                 }
@@ -524,7 +523,7 @@ namespace PhotoApp.Tool
         private static async Task set_takearea_live(uiitem_base curr_slt_aiitem)
         {
             //默认逻辑
-            if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.设置范围)
+            if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Manual)
             {
                 //先设置动态为默认。
                 if (curr_slt_aiitem != null && aicode_dynamicImg_dict.ContainsKey(curr_slt_aiitem.aistyle_id) &&

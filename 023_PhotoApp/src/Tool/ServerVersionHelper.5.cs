@@ -26,7 +26,6 @@ using System.Text.Json;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
 using System.Windows.Media;
-using System.Runtime.Remoting.Messaging;
 using OpenCvSharp;
 using System.IO.Compression;
 using System.Net.Http.Headers;
@@ -46,7 +45,7 @@ namespace PhotoApp.Tool
             {
                 set_takearea_pho_going = true;
                 //如果是截取--对比照片
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.External_Fitmax)
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Manual)
                 {
                     //计算照片截取比例
                     if (curr_slt_aiitem != null && aicode_dynamicImg_dict.ContainsKey(curr_slt_aiitem.aistyle_id) && StaticTool.Get(aicode_dynamicImg_dict, curr_slt_aiitem.aistyle_id).Any())
@@ -58,7 +57,7 @@ namespace PhotoApp.Tool
 
                         // The USB camera size is refreshed before the cut rectangle is computed
                         // from the rotated photo size.
-                        if (GlobalInfo.Curr_Camera_Type == Camera_Type.UsbCamera)
+                        if (GlobalInfo.Curr_Camera_Type == Camera_Type.USB)
                         {
                             //刷新了一下摄像头的宽高--获取比较正确的宽高，然后进行设置截图比例
                             CameraManager.usb_update_size_manual(false);

@@ -33,20 +33,11 @@ using Button = System.Windows.Controls.Button;
 using Size = System.Drawing.Size;
 using SpecialFolder = System.Environment.SpecialFolder;
 using PhotoApp.Models;
-using ImageProcessor.Plugins.WebP.Imaging.Formats;
 using Microsoft.Web.WebView2.Core;
 using Point = System.Windows.Point;
-using PhotoApp.Dialogs;
-using PhotoApp.Models.SessionConfig;
-using static SContext.InfoCfg;
 using Label = System.Windows.Controls.Label;
-using PhotoApp.ViewModels;
-using ParameterInfo = PhotoApp.Models.ParameterInfo;
 using System.Windows.Media.Effects;
-using PhotoApp.V4_Test_Wpf.Logic;
-using DirectShowLib;
 using OpenCvSharp;
-using PhotoApp.HttpApi;
 using PhotoApp.V3_X64_Uwp.ModelsServer.ApiModels;
 using Windows.UI.Xaml.Media.Imaging;
 using Visibility = Windows.UI.Xaml.Visibility;
@@ -140,7 +131,7 @@ namespace PhotoApp.Tool
                         error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", aiStyle);
                         
                         LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error, 
-                            DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("AI合成失败"), logToWebView: true);
+                            PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("AI合成失败"), logToWebView: true);
                         return false;
                     }
                     
@@ -173,7 +164,7 @@ namespace PhotoApp.Tool
                             var ele = eles[j];
                             // Only image layers get a placeholder; text and other layers keep what
                             // they already show.
-                            if (ele.layer_type == layertype.image_layer)
+                            if (ele.layer_type == layertype.Img)
                             {
                                 string pathlocal = "";
                                 // A non-empty ext_3 marks an AI slot. It gets a blurred thumbnail
@@ -258,7 +249,7 @@ namespace PhotoApp.Tool
                                         {
                                             // Passed as a null context argument to the UWP refresh
                                             // helper.
-                                            object o = null;
+                                            GlobalInfoInst o = null;
                                             var ui_ele_uiitem = UI_INST_Uwp.uielement_uiitem.ToList();
                                             var eles_to_updatesource = ui_ele_uiitem.Where(a => a.Value.file_path == pathlocal).Select(a => a.Value).ToList();
                                             // In UWP mode the work is queued on the island grid's
@@ -315,7 +306,7 @@ namespace PhotoApp.Tool
                                     }
                                     else
                                     {
-                                        object o = null;
+                                        GlobalInfoInst o = null;
                                         var ui_ele_uiitem = UI_INST_Uwp.uielement_uiitem.ToList();
                                         var eles_to_updatesource = ui_ele_uiitem.Where(a => a.Value.file_path == pathlocal).Select(a => a.Value).ToList();
                                         // Unlike the AI-slot branch, this call is queued on
@@ -348,7 +339,7 @@ namespace PhotoApp.Tool
                         var ui_ele_uiitem = UI_INST.uielement_uiitem.ToList();
                         // Items are matched by reference with Contains, so only the exact objects
                         // held in aicode_dynamicImg_dict_init are refreshed.
-                        var eles_to_updatesource = ui_ele_uiitem.Where(a => a.Value.layer_type == layertype.image_layer && items_dynamic_imgs.Contains(a.Value)).Select(a => a.Value).ToList();
+                        var eles_to_updatesource = ui_ele_uiitem.Where(a => a.Value.layer_type == layertype.Img && items_dynamic_imgs.Contains(a.Value)).Select(a => a.Value).ToList();
                         StaticTool.do_ui(Application.Current, () =>
                         {
                             try
@@ -367,9 +358,9 @@ namespace PhotoApp.Tool
                     }
                     else
                     {
-                        object o = null;
+                        GlobalInfoInst o = null;
                         var ui_ele_uiitem = UI_INST_Uwp.uielement_uiitem.ToList();
-                        var eles_to_updatesource = ui_ele_uiitem.Where(a => a.Value.layer_type == layertype.image_layer && items_dynamic_imgs.Contains(a.Value)).Select(a => a.Value).ToList();
+                        var eles_to_updatesource = ui_ele_uiitem.Where(a => a.Value.layer_type == layertype.Img && items_dynamic_imgs.Contains(a.Value)).Select(a => a.Value).ToList();
                         StaticTool.begin_do_ui(UI_INST_Uwp.curr_win_uwp,() =>
                         {
                             try
@@ -548,7 +539,7 @@ namespace PhotoApp.Tool
                                 error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", Path.GetFileName(file_path_cloud));
                                 
                                 LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error, 
-                                    DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("上传失败"), logToWebView: true);
+                                    PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("上传失败"), logToWebView: true);
                                 return false;
                             }
 
@@ -578,11 +569,11 @@ namespace PhotoApp.Tool
 
                             if (ok)
                             {
-                                Loger.info_detail_group_api($"API-{curr_group_code_when_comein}-{curr_group_uid_when_comein}", DalmeroLang.trans("成功上传原始图文件：") + file_path_cloud + " 到 " + url);
+                                Loger.info_detail_group_api($"API-{curr_group_code_when_comein}-{curr_group_uid_when_comein}", PepeLang.trans("成功上传原始图文件：") + file_path_cloud + " 到 " + url);
                             }
                             else
                             {
-                                Loger.info_detail_group_api($"API-{curr_group_code_when_comein}-{curr_group_uid_when_comein}", DalmeroLang.trans("上传原始图文件失败：") + "INIT-" + file_path_cloud + " 到 " + url);
+                                Loger.info_detail_group_api($"API-{curr_group_code_when_comein}-{curr_group_uid_when_comein}", PepeLang.trans("上传原始图文件失败：") + "INIT-" + file_path_cloud + " 到 " + url);
                             }
                             // 上传后再次检查当前任务是否依旧有效（是否放弃任务）
                             if (curr_group_uid_when_comein != glbinfo.curr_group_uid)
@@ -605,14 +596,14 @@ namespace PhotoApp.Tool
                                 }
 
                                 MsgManager.PublishMsg(Enums.PubMsgType.Message, Enums.LogMessageType.UI_OK,
-                                    DalmeroLang.trans("成功上传文件：") + "INIT-" + file_path_cloud.Split('\\').Last());
+                                    PepeLang.trans("成功上传文件：") + "INIT-" + file_path_cloud.Split('\\').Last());
                             }
                             else
                             {
                                 PhotoApp.ModelsServer.Step_Watch.Failed_UploadInitFile(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), i, file_path_cloud, "上传文件失败", auto_retry: true);
 
                                 MsgManager.PublishMsg(Enums.PubMsgType.Message, Enums.LogMessageType.UI_Error,
-                                    DalmeroLang.trans("上传文件失败：") + "INIT-" + file_path_cloud.Split('\\').Last());
+                                    PepeLang.trans("上传文件失败：") + "INIT-" + file_path_cloud.Split('\\').Last());
                             }
 
                             // 上传失败时提前返回，不再提交AI任务
@@ -632,7 +623,7 @@ namespace PhotoApp.Tool
                                 error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", bmpName);
                                 
                                 LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error, 
-                                    DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("上传失败"), logToWebView: true);
+                                    PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("上传失败"), logToWebView: true);
                                 return false;
                             }
 
@@ -681,7 +672,7 @@ namespace PhotoApp.Tool
                             error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", countMismatchReason);
 
                             LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error,
-                                DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("上传失败"), logToWebView: true);
+                                PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("上传失败"), logToWebView: true);
                             return false;
                         }
 
@@ -784,9 +775,9 @@ namespace PhotoApp.Tool
                                     ImgUrl = imgUrlList.ToArray().FirstOrDefault(),
                                     IsSimulate = true
                                 };
-                                MsgManager.PublishMsgAsyn(Enums.PubMsgType.Msg_Notify_Subscriber, new do_event_info
+                                MsgManager.PublishMsgAsyn(Enums.PubMsgType.DoEventCommon, new do_event_info
                                 {
-                                    do_event = eventtype.notify_ai_success,
+                                    do_event = eventtype.event_ext,
                                     event_ext_name = "aigc-server-success",
                                     subscriber_data = new object[] { tmpresult,true, glbinfo}
                                 });
@@ -848,7 +839,7 @@ namespace PhotoApp.Tool
                         }
                         // 将所有图片参数上传到后台 - end
 
-                        MsgManager.PublishMsg(Enums.PubMsgType.Message, Enums.LogMessageType.UI_OK, DalmeroLang.trans("请求合成成功"));
+                        MsgManager.PublishMsg(Enums.PubMsgType.Message, Enums.LogMessageType.UI_OK, PepeLang.trans("请求合成成功"));
 
                         //通知后台合成任务
                         var tmpcfgm = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
@@ -928,7 +919,7 @@ namespace PhotoApp.Tool
                     error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", apiMsg);
 
                     LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error, 
-                        DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("合成失败"), logToWebView: true);
+                        PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("合成失败"), logToWebView: true);
                     return false;
                 }
                 else if (!needAiGc)
@@ -952,7 +943,7 @@ namespace PhotoApp.Tool
                     error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", "任务编号为空");
 
                     LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error,
-                        DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("合成失败"), logToWebView: true);
+                        PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("合成失败"), logToWebView: true);
                     return false;
                 }
                 else
@@ -1003,7 +994,7 @@ namespace PhotoApp.Tool
                 error.UserFriendlyMessage = error.ErrorType.GetUserFriendlyMessage("", ex.Message);
 
                 LogErrorWithDetails(detailLog, curr_group_code_when_comein, curr_group_uid_when_comein, error, 
-                    DalmeroLang.trans(error.UserFriendlyMessage), DalmeroLang.trans("系统异常"), logToWebView: true);
+                    PepeLang.trans(error.UserFriendlyMessage), PepeLang.trans("系统异常"), logToWebView: true);
                 
                 return false;
             }

@@ -34,9 +34,9 @@ namespace PhotoApp.Tool
 
                 if (event_type == "slt-one-photype")
                 {
-                    // A null photo type and an async limit of 0 are passed when loading the
-                    // template.
-                    load_template_by_photype(null, asyn_limit_millsecond: 0);
+                    // No progress callback; template images already on disk are not downloaded
+                    // again.
+                    load_template_by_photype(null, 0, 0, 0, true);
                 }
                 // Any other extension name does nothing and still returns true.
                 return true;
@@ -113,8 +113,8 @@ namespace PhotoApp.Tool
                             // The success result is handed on as the "aigc-server-success"
                             // extension event, with the result, the success flag and the global
                             // info as subscriber data, instead of being applied here.
-                            MsgManager.PublishMsgAsyn(PubMsgType.Common, new do_event_info()
-                            { do_event = eventtype.扩展, event_ext_name = "aigc-server-success", subscriber_data = new object[] { gcres, bosuccess, ginfo } });
+                            MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info()
+                            { do_event = eventtype.event_ext, event_ext_name = "aigc-server-success", subscriber_data = new object[] { gcres, bosuccess, ginfo } });
                             ginfo.IsClienttask = true;
                             // The flag is also kept per merge name in DataCache, next to the
                             // instance flag set just above.
@@ -351,9 +351,9 @@ namespace PhotoApp.Tool
                    new condition_event_info()
                    {
                        events =new List<do_event_info>(){
-                           new do_event_info(){do_event= eventtype.扩展,is_asyn=false,event_name="重置ai合成任务标记队列",event_ext_name="reset-ai-gc-task-queue" },
-                           new do_event_info(){do_event= eventtype.扩展,event_ext_name="start-ai-gen-in-server" },
-                         new do_event_info() {do_event =eventtype.点击内容,
+                           new do_event_info(){do_event= eventtype.event_ext,is_asyn=false,event_name="重置ai合成任务标记队列",event_ext_name="reset-ai-gc-task-queue" },
+                           new do_event_info(){do_event= eventtype.event_ext,event_ext_name="start-ai-gen-in-server" },
+                         new do_event_info() {do_event =eventtype.do_event_ref,
                          do_event_param = new param_info() { target_uicode = "img_real_1_next_tmplt",ref_event_name="events_after_click"} }
                        }
                    }
@@ -366,7 +366,7 @@ namespace PhotoApp.Tool
                    new condition_event_info()
                    {
                        events =new List<do_event_info>(){
-                         new do_event_info() {do_event =eventtype.改变页面,
+                         new do_event_info() {do_event =eventtype.add_page,
                          do_event_param = new param_info() { target_uicode = "page_slt_printtmplat"} }
                        }
                    }
@@ -378,7 +378,7 @@ namespace PhotoApp.Tool
                        new condition_event_info()
                        {
                            events =new List<do_event_info>(){
-                             new do_event_info() {do_event =eventtype.改变页面,do_event_delay=100,
+                             new do_event_info() {do_event =eventtype.add_page,do_event_delay=100,
                              do_event_param = new param_info() { target_uicode = GlobalInfo.Screen2Name+"-page_slt_printtmplat"} }
                            }
                        }

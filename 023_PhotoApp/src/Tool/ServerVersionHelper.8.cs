@@ -1,16 +1,7 @@
-using Lib.Arithmetic;
-using Lib.Comm;
-using Lib.Comm.MutipleSelect;
-using Lib.Img;
 using Lib.Model;
 using Lib.Trans;
-using Lib.UI;
-using Lib.Util;
 using Newtonsoft.Json;
-using PhotoApp.Renderer;
 using PhotoApp.UC;
-using PhotoApp.UC.MutipleSelect;
-using PhotoApp.Win;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,7 +20,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
 using System.Timers;
-using System.Web.UI;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
@@ -47,33 +37,19 @@ using Path = System.IO.Path;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using Button = System.Windows.Controls.Button;
 using UserControl = System.Windows.Controls.UserControl;
-using Lib.Net;
 using System.ComponentModel.Design.Serialization;
 using static OpenCvSharp.FileStorage;
 using System.Drawing.Imaging;
 using static System.Runtime.InteropServices.Marshal;
 using System.Windows.Threading;
 using System.Windows.Input;
-using static PhotoApp.Renderer.CanvasControl;
-using PhotoApp.Win.UserCenter;
-using static Lib.Base.StaticFunc;
-using ImageProcessor.Imaging;
 using OpenCvSharp;
 using OpenCvSharp.Flann;
-using OpenCvSharp.Extensions;
 using static System.Windows.Forms.DataFormats;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
-using PhotoApp.Win.MainBusiness;
-using PhotoApp.Win.SubFunc;
-using static PhotoApp.Win.SubFunc.SubPhoFuncHelper;
-using static PhotoApp.Tool.DialogResultHelper;
-using static PhotoApp.Tool.UIInteractionDataMapper;
 using System.Web;
-using static PhotoApp.Win.CanvasTextHelper;
-using PhotoApp.Win.MainBusiness.MultipleCategoryDesigns;
 using static System.Net.WebRequestMethods;
 using Windows.ApplicationModel.VoiceCommands;
-using Lib.UI.UnifiedStyle;
 
 namespace PhotoApp.Tool
 {
@@ -222,7 +198,7 @@ namespace PhotoApp.Tool
                             {
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_comm,
+                                    do_event=eventtype.keyvalue_changed,
                                     event_name="重置选中操作类型",
                                     is_asyn=false,
                                     do_event_param=new param_info()
@@ -234,7 +210,7 @@ namespace PhotoApp.Tool
                                 },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_instant_modify_ui,
+                                    do_event=eventtype.do_event_ref,
                                     do_event_param=new param_info()
                                     {
                                         ref_event_name="do_events_1",
@@ -243,7 +219,7 @@ namespace PhotoApp.Tool
                                },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_execute_ext_func,
+                                    do_event=eventtype.event_ext,
                                       event_ext_name = "scroll_to_item_inlist",//调用函数名称
                                       do_event_param = new param_info()
                                       {
@@ -253,7 +229,7 @@ namespace PhotoApp.Tool
                                 },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_execute_ext_func,
+                                    do_event=eventtype.event_ext,
                                      event_ext_name="s2_scroll_to_item_inlist",//调用函数名称
                                      do_event_param=new param_info()
                                      {
@@ -277,7 +253,7 @@ namespace PhotoApp.Tool
                              {
                                   new do_event_info()
                                   {//强行触发某款式的选中
-                                       do_event=eventtype.eve_instant_modify_ui,
+                                       do_event=eventtype.do_event_ref,
                                        do_event_param=new param_info()
                                        {
                                            ref_event_name="events_after_click",
@@ -286,7 +262,7 @@ namespace PhotoApp.Tool
                                   },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_comm,
+                                    do_event=eventtype.keyvalue_changed,
                                     event_name="重置选中操作类型",
                                     is_asyn=false,
                                     do_event_param=new param_info()
@@ -298,7 +274,7 @@ namespace PhotoApp.Tool
                                 },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_instant_modify_ui,
+                                    do_event=eventtype.do_event_ref,
                                          do_event_delay=300,
                                     do_event_param=new param_info()
                                     {
@@ -308,7 +284,7 @@ namespace PhotoApp.Tool
                                },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_execute_ext_func,
+                                    do_event=eventtype.event_ext,
                                       event_ext_name = "scroll_to_item_inlist",//调用函数名称
                                       do_event_param = new param_info()
                                       {
@@ -318,7 +294,7 @@ namespace PhotoApp.Tool
                                 },
                                 new do_event_info()
                                 {
-                                    do_event=eventtype.eve_execute_ext_func,
+                                    do_event=eventtype.event_ext,
                                      event_ext_name="s2_scroll_to_item_inlist",//调用函数名称
                                      do_event_param=new param_info()
                                      {
@@ -591,7 +567,7 @@ namespace PhotoApp.Tool
                         {
                             new do_event_info()
                             {
-                                do_event=eventtype.eve_instant_modify_ui,
+                                do_event=eventtype.do_event_ref,
                                 do_event_param=new param_info()
                                 {
                                     ref_event_name="do_events_2",

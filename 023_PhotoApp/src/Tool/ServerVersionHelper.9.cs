@@ -1,19 +1,7 @@
-using Lib.Model.FaceAge;
-using Lib.Service.FaceAgeForPhotoApp;
-using Lib.Service.FaceAgeService;
 using Lib.Model;
-using Lib.Rest;
 using Lib.Trans;
 using PhotoApp;
-using PhotoApp.Logic;
-using PhotoApp.Properties;
 using PhotoApp.UC;
-using PhotoApp.UC.AdminCenterPage;
-using PhotoApp.UC.CfgSet;
-using PhotoApp.UC.ExtUCS;
-using PhotoApp.UC.ExtUCS.Camera;
-using PhotoApp.UC.MultiInput;
-using PhotoApp.Win;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -361,7 +349,7 @@ namespace PhotoApp.Tool
                 UI_INST.do_events(new List<condition_event_info>
                 {
                         new condition_event_info { events =new List<do_event_info>
-                        { new do_event_info{ do_event = eventtype.do_event_trigger, do_event_param = new param_info { target_uicode = "page_slt_printtmplat", ref_event_name = "do_events_2" }, event_name = "全部重新开始生成" }
+                        { new do_event_info{ do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "page_slt_printtmplat", ref_event_name = "do_events_2" }, event_name = "全部重新开始生成" }
                         } }
                 });
 
@@ -419,7 +407,7 @@ namespace PhotoApp.Tool
                     // not left on screen.
                     await UI_INST_Uwp.SetPropertyValue_With_ImgSource_Cache(MainWindow.solu_code_item_dict[sname + "bd-pho-tmplate"], p_item_file_path, "", 0);
                     // The white and limit backgrounds show only for the ID photo type.
-                    var show = glbinfo.curr_photype == pho_type.证件照;
+                    var show = glbinfo.curr_photype == pho_type.BXT;
                     await UI_INST_Uwp.SetPropertyValue_With_Visible(MainWindow.solu_code_item_dict.Get(sname + "bg-white-tmplt-content"), p_item_visible, show, 0);
                     await UI_INST_Uwp.SetPropertyValue_With_Visible(MainWindow.solu_code_item_dict.Get(sname + "bg-limit-tmplt-content"), p_item_visible, show, 0);
                 }
@@ -494,7 +482,7 @@ namespace PhotoApp.Tool
                 foreach (var sname in GlobalInfo.ScreenNamePreArr)
                 {
                     // The white merge background shows only for the ID photo type.
-                    var show = glbinfo.curr_photype == pho_type.证件照;
+                    var show = glbinfo.curr_photype == pho_type.BXT;
                     await UI_INST_Uwp.SetPropertyValue_With_Visible(MainWindow.solu_code_item_dict.Get(sname + "bg-white-merge-result"), p_item_visible, show, 0);
 
                     // The QR print template is refreshed through the renderer that matches the
@@ -552,7 +540,7 @@ namespace PhotoApp.Tool
                     tplItem = lst[sltEffectIdx];
 
                     // Only the first form-text layer found in the template receives the selection.
-                    var textinputItem = StaticTool.SearchObjectsWithAttribute<System.uiitem_base>(tplItem).Where(a => a != null).Select(a => a as System.uiitem_base).FirstOrDefault(a => a.layer_type == layertype.formtext);
+                    var textinputItem = StaticTool.SearchObjectsWithAttribute<System.uiitem_base>(tplItem).Where(a => a != null).Select(a => a as System.uiitem_base).FirstOrDefault(a => a.layer_type == layertype.TextInput);
                     if (textinputItem != null)
                     {
                         if (!GlobalInfo.IsUwp)

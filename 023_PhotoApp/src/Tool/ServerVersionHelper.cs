@@ -1,16 +1,7 @@
-using LayoutTransform;
-using PhotoApp.Csi;
-using PhotoApp.Model;
 using PhotoApp.Models;
-using PhotoApp.Models.mp.response;
-using PhotoApp.Porps;
-using PhotoApp.ServerManager;
-using PhotoApp.TransLib;
-using PhotoApp.TransLib.Helper;
 using PhotoApp.Tool;
-using PhotoApp.ViewModels;
-using PhotoApp.Views;
 using System;
+using Tool.VMerge;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -21,29 +12,18 @@ using OpenCvSharp;
 using Newtonsoft.Json;
 using System.Web;
 using Windows.Media.Audio;
-using PhotoApp.Models.model;
 using PhotoApp.Data;
 using PhotoApp.Module;
-using PhotoApp.Module.Enum;
-using PhotoApp.Controls;
-using PhotoApp.Csi.Basic.Objects;
 using System.Windows.Controls;
 using PhotoApp;
-using static System.DataFromServer;
 using System.Reflection;
 using System.Windows.Interop;
-using PhotoApp.Logger;
-using static PhotoApp.DataFromServer;
 using CameraControl.Devices;
-using static PhotoApp.LocalCfgReadHelper;
 using System.Runtime.CompilerServices;
-using CameraControl.Devices.Canon;
-using PhotoApp.CfgSet;
 using Lib.Model;
 using System.Net.NetworkInformation;
 using Microsoft.Win32.SafeHandles;
 using System.Security.Cryptography.X509Certificates;
-using PhotoApp.WechatTool;
 using Windows.UI.Input.Inking;
 using Windows.UI.Input;
 
@@ -172,7 +152,7 @@ namespace PhotoApp.Tool
                 // server sends an array and when it sends the array as a JSON string.
                 lstCat_type_style_json = JsonDocument.Parse(lstCat_type_style_string).RootElement;
             }
-            catch (JsonException ex)
+            catch (System.Text.Json.JsonException ex)
             {
                 Loger.error("ParseAuthorizedPhotypeCatDict 解析 lst_cat 失败：" + ex);
                 return lstCat_type_style_dict;
@@ -215,7 +195,7 @@ namespace PhotoApp.Tool
                     // skipped without stopping the loop.
                     itemJson = JsonDocument.Parse(itemStr).RootElement;
                 }
-                catch (JsonException ex)
+                catch (System.Text.Json.JsonException ex)
                 {
                     Loger.error($"ParseAuthorizedPhotypeCatDict 解析数组元素（索引 {i}）失败：" + ex);
                     continue;

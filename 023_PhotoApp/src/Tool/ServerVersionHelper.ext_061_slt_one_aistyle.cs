@@ -1,6 +1,6 @@
 using PhotoApp.Models;
-using PhotoApp.ModelsFrontCode;
 using System;
+using Tool.VMerge;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,47 +10,20 @@ using System.Windows;
 using PhotoApp.Enums;
 using Newtonsoft.Json;
 using System.IO.Compression;
-using PhotoApp.Models.SettingConfig;
 using System.Collections.Concurrent;
 using System.Drawing.Imaging;
-using Lib.Camera;
-using PhotoApp.Pages.Small_Dirctory;
-using PhotoApp.Pages.Templates.Custom;
 using System.Windows.Controls;
-using Windows.Media.AppExtensions;
 using System.Diagnostics;
-using PhotoApp.ModelsMessage_Para;
-using PhotoApp.Customcontrols.Promotion;
-using PhotoApp.Pages.Aigc;
-using PhotoApp.Aigc;
 using PhotoApp.ModelsServer;
-using PhotoApp.Properties;
-using PhotoApp.ModelsAigc;
 using Path = System.IO.Path;
 using System.Security.RightsManagement;
 using Windows.UI.Core;
-using PhotoApp.ModelsGpu;
-using Lib.Tool;
 using System.Net.Http.Headers;
-using PhotoApp.Models_No_Pipe.DAL_LOG;
-using Lib.LoginSet;
-using PhotoApp.Pages.Menu;
-using PhotoApp.Models_No_Pipe;
-using PhotoApp.Helpers;
-using PhotoApp.Properties.ModelView;
-using static PhotoApp.ModelsAigc.AigcHelper;
-using static PhotoApp.Aigc.BackgroundTaskManager;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using Windows.System.Threading;
-using PhotoApp.Pages.Windows;
 using DirectShowLib;
-using static PhotoApp.ModelsRestful.SaomaInterfaceHelper;
-using PhotoApp.Pages.Administrator;
-using Model.Disk;
 using System.Windows.Documents;
-using LayoutParsingResultV2 = PhotoApp.Properties.ModelView.LayoutParsingResultV2;
-using static PhotoApp.ModelsServer.ElsazaServer;
 using PhotoApp.V3_X64_Uwp.ModelsServer.ApiModels;
 
 namespace PhotoApp.Tool
@@ -399,7 +372,7 @@ namespace PhotoApp.Tool
                 // inherits the previous style's mode.
                 GlobalInfo.Instance.curr_recording_type = RecordingType.None;
 
-                if (glbinfo.curr_photype == pho_type.AR8)
+                if (glbinfo.curr_photype == pho_type.ARSign)
                 {
                     //AR视频
                     var arsubmit = DataCache.get_style_property(aiStyle, "arsubmit") == "1";
@@ -516,7 +489,7 @@ namespace PhotoApp.Tool
                 if (lst_layout != null && lst_layout.Any() && !layout_videolayers_dict_guide.ContainsKey(aiStyle))
                 {
                     var videolayers = lst_layout.SelectMany(a => StaticTool.SearchObjectsWithAttribute<uiitem_base>(a)).ToList();
-                    var lst_vd_idx = videolayers.Where(a => a.layer_type == layertype.VIDEO && StaticTool.ValStr(a.file_path).StartsWith("{cache-dir-name}")).ToList();
+                    var lst_vd_idx = videolayers.Where(a => a.layer_type == layertype.Media && StaticTool.ValStr(a.file_path).StartsWith("{cache-dir-name}")).ToList();
                     //找到每个端口的 video 对应的视频比例图
 
 
@@ -890,7 +863,7 @@ namespace PhotoApp.Tool
                 // once. Either call's failure is only logged.
                 CameraManager.Add_Action_After_Do("live", () =>
                 {
-                    if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.Usb)
+                    if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.USB)
                     {
                         try
                         {
@@ -903,7 +876,7 @@ namespace PhotoApp.Tool
                     }
                 });
 
-                if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.Usb)
+                if (GlobalInfo.Instance.Curr_Camera_Type == Camera_Type.USB)
                 {
                     try
                     {
@@ -944,7 +917,7 @@ namespace PhotoApp.Tool
 
                 var taskName = GlobalInfo.get_plat_style_taskname(new string[] { aiStyle });
                 var msg = "";
-                PayApiV2.PayInfo payinfo = null;
+                PayInfo payinfo = null;
 
                 // 检查是否需要付费
                   curr_pay_by_ui = GlobalInfo.plat_price_cg_prt > 0;
@@ -1019,11 +992,11 @@ namespace PhotoApp.Tool
                 }
                 else
                 {
-                    StaticTool.do_thread_from_pool(arg =>
+                    StaticTool.do_thread_from_pool(() =>
                     {
                         // When fetching pay info fails, the product code and VIP days are saved as
                         // initial values and the pay task id is left unchanged.
-                        var r = GetPayInfo2(arg as MainWindow);
+                        var r = GetPayInfo2(MainWindow.winmain);
                         if (!r.Item1)
                         {
                             GlobalInfo.Instance.key_val_dict["product_code_init"] = GlobalInfo.product_code;

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 
 using PhotoApp.Enums;
 using PhotoApp.V3_X64_Uwp.ModelsServer.ApiModels;
-using static Lib.CfgSet.Extends_DO.Extends;
-using static PhotoApp.Utils.StaticTool;
 using Environment = System.Environment;
 using File = System.IO.File;
 using Path = System.IO.Path;
@@ -14,6 +12,7 @@ using Application = System.Windows.Application;
 using SysDebug = System.Diagnostics.Debug;
 using Convert = System.Convert;
 using System.Text;
+using PhotoApp.ModelsServer;
 
 
 namespace PhotoApp.Tool
@@ -27,7 +26,7 @@ namespace PhotoApp.Tool
         /// <summary>
         /// 响应API返回的AI效果合成结果
         /// </summary>
-        static async Task<bool> when_aigc_result_come(MsgModels.do_event_info ev_info)
+        static async Task<bool> when_aigc_result_come(System.do_event_info ev_info)
         {
             // Every step appends to this log. Each exit path writes it once to the group log and
             // also attaches it to the diagnostics, so one entry shows the full trail for that
@@ -65,11 +64,11 @@ namespace PhotoApp.Tool
                 }
                 
                 GcResult rst = subscriber_data[0] as GcResult;
-                string curr_aigc_uid = ValStr((subscriber_data[2] as GlobalInfoInst).curr_aigc_taskuid);
+                string curr_aigc_uid = StaticTool.ValStr((subscriber_data[2] as GlobalInfoInst).curr_aigc_taskuid);
                 // This value is overwritten a few lines below by the uid from the GlobalInfo that
                 // is resolved through the merge name. The resolved instance is the one used from
                 // here on.
-                curr_group_uid = ValStr((subscriber_data[2] as GlobalInfoInst).curr_group_uid);
+                curr_group_uid = StaticTool.ValStr((subscriber_data[2] as GlobalInfoInst).curr_group_uid);
                 string mname = FileNameHelper.GetFmtName("{mergename}", "", subscriber_data[2] as GlobalInfoInst);
                 // State lives in a per-merge GlobalInfo found by merge name, not in the shared
                 // instance. Results for an older merge therefore update their own group.
@@ -85,7 +84,7 @@ namespace PhotoApp.Tool
                 
                 // Only a value that reads "true", in any case, counts as success. Null, "1" or any
                 // other text takes the failure path.
-                bool is_rst_success = subscriber_data.Length > 1 && ValStr(subscriber_data[1]).ToLower() == "true";
+                bool is_rst_success = subscriber_data.Length > 1 && StaticTool.ValStr(subscriber_data[1]).ToLower() == "true";
                 detailedLog.AppendLine($"[步骤2] 平台返回结果状态: {(is_rst_success ? "成功" : "失败")}");
 
                 // The extension is taken from the URL, and anything else falls back to .jpg. For
@@ -174,8 +173,8 @@ namespace PhotoApp.Tool
                 }
 
                 // 方法一：根据AI风格和平台传来的模板索引，得到对应的风格和模板基本信息，直接得到下载图片的绝对路径
-                uiitem_base aiitem = GlobalInfo.curr_print_style_lst[ValStr(ev_info.space_name)].FirstOrDefault(a => a.aistyle_id == aiStyle);
-                var lst_layout = GlobalInfo.curr_print_tmplt_lst[ValStr(ev_info.space_name)].Where(a => a.layout_id == aiitem?.layout_id).ToList();
+                uiitem_base aiitem = GlobalInfo.curr_print_style_lst[StaticTool.ValStr(ev_info.space_name)].FirstOrDefault(a => a.aistyle_id == aiStyle);
+                var lst_layout = GlobalInfo.curr_print_tmplt_lst[StaticTool.ValStr(ev_info.space_name)].Where(a => a.layout_id == aiitem?.layout_id).ToList();
 
                 detailedLog.AppendLine($"[步骤3] 查找AI风格配置: aiStyle={aiStyle}, 结果=" + (aiitem != null ? "找到" : "未找到"));
                 detailedLog.AppendLine($"[步骤4] 查找对应模板: 共找到{lst_layout.Count}个模板");
@@ -183,14 +182,14 @@ namespace PhotoApp.Tool
                 if (aiitem == null)
                 {
                     detailedLog.AppendLine("[错误] 未找到AI风格配置");
-                    detailedLog.AppendLine("[错误] 查找的aiStyle: " + aiStyle + ", 空间名称: " + ValStr(ev_info.space_name));
-                    detailedLog.AppendLine("[错误] 可用的AI风格列表: " + string.Join(",", GlobalInfo.curr_print_style_lst[ValStr(ev_info.space_name)].Select(x => x.aistyle_id)));
+                    detailedLog.AppendLine("[错误] 查找的aiStyle: " + aiStyle + ", 空间名称: " + StaticTool.ValStr(ev_info.space_name));
+                    detailedLog.AppendLine("[错误] 可用的AI风格列表: " + string.Join(",", GlobalInfo.curr_print_style_lst[StaticTool.ValStr(ev_info.space_name)].Select(x => x.aistyle_id)));
                     detailedLog.AppendLine("[错误] 丢弃图片URL: " + rst.ImgUrl);
                     
                     var diagnostics = new ApiErrorDiagnostics
                     {
                         ErrorType = ApiErrorType.AiStyleNotFound,
-                        ErrorMessage = "未找到AI风格配置（aiStyle=" + aiStyle + "），可用风格：" + string.Join(",", GlobalInfo.curr_print_style_lst[ValStr(ev_info.space_name)].Select(x => x.aistyle_id)),
+                        ErrorMessage = "未找到AI风格配置（aiStyle=" + aiStyle + "），可用风格：" + string.Join(",", GlobalInfo.curr_print_style_lst[StaticTool.ValStr(ev_info.space_name)].Select(x => x.aistyle_id)),
                         Severity = ApiErrorType.AiStyleNotFound.GetSeverity()
                     };
                     diagnostics.UserFriendlyMessage = "未找到AI风格配置（" + aiStyle + "），请重新选择风格或联系管理员";
@@ -294,7 +293,7 @@ namespace PhotoApp.Tool
                 
                 // The old working file is removed first, so the File.Exists checks below reflect
                 // only this delivery.
-                if (File.Exists(pathlocl)) Try_Delete(pathlocl);
+                if (File.Exists(pathlocl)) StaticTool.Try_Delete(pathlocl);
 
                 // The same URL is downloaded only once per merge. A cached file is copied into
                 // this slot, and httplocal is filled only if it is absent. The cache entry is
@@ -379,7 +378,7 @@ namespace PhotoApp.Tool
                             // The frame is written to a .png path first and then moved onto the
                             // .jpg key name. If either step fails, the result is rejected.
                             var frameok = CameraManager.GetFrameFromMp4ByFfmpeg(path_from, bg_img_file_key_fact_png);
-                            if (frameok) frameok = Try_Move_To(bg_img_file_key_fact_png, bg_img_file_key_fact);
+                            if (frameok) frameok = StaticTool.Try_Move_To(bg_img_file_key_fact_png, bg_img_file_key_fact);
                             if (!frameok)
                             {
                                 detailedLog.AppendLine("本地文件：" + path_from);
@@ -403,7 +402,7 @@ namespace PhotoApp.Tool
                         
                         // The URL is cached only after validation and border handling succeed.
                         // Later deliveries of the same URL then reuse a checked, bordered file.
-                        if (ValStr(path_from).ToLower().StartsWith("http")) glbinfo.thead_loop_receive_aigc_reuslt_keys_url_localfile[path_from] = pathlocl;
+                        if (StaticTool.ValStr(path_from).ToLower().StartsWith("http")) glbinfo.thead_loop_receive_aigc_reuslt_keys_url_localfile[path_from] = pathlocl;
                     }
                     else
                     {
@@ -459,7 +458,7 @@ namespace PhotoApp.Tool
                         string layerLocalPath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\ai\\" + layerFileName, "", mname));
                         string layerHttpLocal = FileNameHelper.absolutePath(FileNameHelper.GetFmtName("{cache-dir-name}\\httplocal\\" + layerFileName, "", mname));
 
-                        if (File.Exists(layerLocalPath)) Try_Delete(layerLocalPath);
+                        if (File.Exists(layerLocalPath)) StaticTool.Try_Delete(layerLocalPath);
                         string cachedLayer;
                         if (glbinfo.thead_loop_receive_aigc_reuslt_keys_url_localfile.TryGetValue(layer.Url, out cachedLayer) && File.Exists(cachedLayer))
                         {
@@ -563,7 +562,7 @@ namespace PhotoApp.Tool
                     }
 
                     // 选中第一个有内容模板
-                    bool slt_none = (glbinfo.key_val_dict["slt-effect-no"] == "0" || glbinfo.key_val_dict["slt-effect-no"] == "") || ValInt(glbinfo.key_val_dict["slt-effect-no"]) < 0;
+                    bool slt_none = (glbinfo.key_val_dict["slt-effect-no"] == "0" || glbinfo.key_val_dict["slt-effect-no"] == "") || StaticTool.ValInt(glbinfo.key_val_dict["slt-effect-no"]) < 0;
                     if (slt_none)
                     {
                         int slt_num = layout_idx + 1;
@@ -574,9 +573,9 @@ namespace PhotoApp.Tool
                             // visibility is toggled to match the selection.
                             for (int i = 1; i <= 4; i++)
                             {
-                                await UI_INST_Uwp.SetPropertyValue_With_Visible(Get(MainWindow.solu_code_item_dict, sname + "template-item-1-" + i + "-hover"), p_item_visible, slt_num == i);
-                                await UI_INST_Uwp.SetPropertyValue_With_Visible(Get(MainWindow.solu_code_item_dict, sname + "template-item-1-" + i + "-hover-arr"), p_item_visible, slt_num == i);
-                                await UI_INST_Uwp.SetPropertyValue_With_Visible(Get(MainWindow.solu_code_item_dict, sname + "content-tmplt-32-ai-1-" + i), p_item_visible, slt_num == i);
+                                await UI_INST_Uwp.SetPropertyValue_With_Visible(StaticTool.Get(MainWindow.solu_code_item_dict, sname + "template-item-1-" + i + "-hover"), p_item_visible, slt_num == i);
+                                await UI_INST_Uwp.SetPropertyValue_With_Visible(StaticTool.Get(MainWindow.solu_code_item_dict, sname + "template-item-1-" + i + "-hover-arr"), p_item_visible, slt_num == i);
+                                await UI_INST_Uwp.SetPropertyValue_With_Visible(StaticTool.Get(MainWindow.solu_code_item_dict, sname + "content-tmplt-32-ai-1-" + i), p_item_visible, slt_num == i);
                             }
                         }
                     }

@@ -1,9 +1,4 @@
-using CommonShare.Help;
-using CommonShare.Interface;
-using CommonShare.Model;
-using CommonShare.Model.user_analysis;
 using PhotoApp.Models;
-using PhotoApp.View.uwp;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,3 @@
-using Hardcodet.Wpf.GenericTreeView;
-using Lib.Misc;
 using Newtonsoft.Json;
 using OpenCvSharp;
 using System;

@@ -286,7 +286,7 @@ namespace PhotoApp.Tool
                                                                    GlobalInfo.GetGlobalInfoBy_curr_group_uid(taskUid);
                                                                 if (ginfo == null)
                                                                 {
-                                                                    Loger.error(DalmeroLang.trans("AI结果图匹配失败（用户可能未等到所有合成完成就继续了下一步）：") + taskUid + ",可能是用户丢弃的数据，或者二次ai不需要展示的数据：" + rstinfo.arguments[0].data);
+                                                                    Loger.error(PepeLang.trans("AI结果图匹配失败（用户可能未等到所有合成完成就继续了下一步）：") + taskUid + ",可能是用户丢弃的数据，或者二次ai不需要展示的数据：" + rstinfo.arguments[0].data);
                                                                     continue;
                                                                 }
                                                                 // Only successful http(s) image URLs are considered
@@ -410,9 +410,9 @@ namespace PhotoApp.Tool
                                                                     dynamic failMessage = rstinfo.arguments[0].msg;
                                                                     // The platform's msg is used when present, otherwise
                                                                     // a default translated text.
-                                                                    if (string.IsNullOrWhiteSpace(failMessage)) failMessage = DalmeroLang.trans("平台通知：AI任务处理失败！");
+                                                                    if (string.IsNullOrWhiteSpace(failMessage)) failMessage = PepeLang.trans("平台通知：AI任务处理失败！");
                                                                     Step_Watch.Failed_WaitAI_1_Result(typeof(Step_Watch), mergeName, "Socket StyleTask", msg, failMessage);
-                                                                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("平台通知：AI任务处理失败！"));
+                                                                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("平台通知：AI任务处理失败！"));
                                                                     // The aigc error event is sent only when the failed
                                                                     // task is the current aigc task.
                                                                     if (taskUid == GlobalInfo.Instance.curr_aigc_taskuid) MsgManager.PublishMsgToSubscriber_NoWait("aigc-result-error");
@@ -427,7 +427,7 @@ namespace PhotoApp.Tool
                                                                         {
                                                                             // The event is published without waiting, so the
                                                                             // receive loop gets back to the socket quickly.
-                                                                            MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.servevent, event_ext_name = "aigc-server-success", subscriber_data = new object[] { rst, rst_success, ginfo } });//不等待，尽快返回，否则还未通知，socket就会断连接
+                                                                            MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.event_ext, event_ext_name = "aigc-server-success", subscriber_data = new object[] { rst, rst_success, ginfo } });//不等待，尽快返回，否则还未通知，socket就会断连接
                                                                         }
                                                                     }
                                                                 }
@@ -472,7 +472,7 @@ namespace PhotoApp.Tool
                                                         Loger.info("socket", "收到服务器数据（上报日志）): " + msg);
                                                         if (Pages.Page_About.log_upload_going == true)
                                                         {
-                                                            MessageBoxExt.Show(DalmeroLang.trans_fmt("日志已经在上传中，因此不对收到的 日志上报 指令 进行执行：{0}", type));
+                                                            MessageBoxExt.Show(PepeLang.trans_fmt("日志已经在上传中，因此不对收到的 日志上报 指令 进行执行：{0}", type));
                                                             continue;
                                                         }
                                                         // msgType 1001 to 1004 map to upload time index 0 to
@@ -483,13 +483,13 @@ namespace PhotoApp.Tool
                                                         // refused above.
                                                         Pages.Page_About.log_upload_going = true;
                                                         // The upload runs on a pool thread through
-                                                        // BeginInvoke, so the receive loop is not blocked.
+                                                        // Task.Run, so the receive loop is not blocked.
                                                         // Nothing waits for it or looks at its result.
-                                                        new Action(() =>
+                                                        Task.Run(new Action(() =>
                                                         {
                                                             string uploadMsg = "";
                                                             Pages.Page_About.do_upload_log(upload_time_type_idx, out uploadMsg, true);
-                                                        }).BeginInvoke(null, null);
+                                                        }));
                                                     }
                                                     else if (type == 2001)
                                                     {
@@ -515,7 +515,7 @@ namespace PhotoApp.Tool
                                                         switch (cmdType)
                                                         {
                                                             case 2:
-                                                                MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.servevent, event_ext_name = "update_resource_from_plat" });
+                                                                MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.event_ext, event_ext_name = "update_resource_from_plat" });
                                                                 break;
                                                             case 1:
                                                                 // Command 1 restarts Windows immediately and command

@@ -1,5 +1,3 @@
-using Lib.Cmn;
-using Lib.Device.Cam;
 using System;
 using System.Net.WebSockets;
 using System.Threading;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Composition;
 using System.Data;
 using System.Drawing.Printing;
 using System.IO;
@@ -9,7 +8,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Security.Policy;
-using System.Speech.Synthesis;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -20,31 +18,19 @@ using System.Windows.Forms;
 using System.Windows.Interop;
 using CameraControl.Devices;
 using DirectShowLib;
-using ImageProcessor;
-using Lib.Device.Camera;
-using Lib.Format;
-using Lib.FTP;
-using Lib.Http;
 using Lib.Model;
-using Lib.Serializer;
 using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using NTLib.NtWinApi;
-using NTLib.NtWinApi.Def;
-using Ookii.Dialogs.Wpf;
 using OpenCvSharp;
 using QRCoder;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using TouchMagic;
 using PhotoApp.Enums;
 using Window = System.Windows.Window;
 using MessageBox = System.Windows.MessageBox;
 using CheckBox = System.Windows.Controls.CheckBox;
 using ContextMenu = System.Windows.Controls.ContextMenu;
-using Lib.Convert;
-using NTLib.NtWinApi.NFn;
 
 namespace PhotoApp.Tool
 {
@@ -108,7 +94,7 @@ namespace PhotoApp.Tool
                                             Loger.error($"授权检测已连续失败{_auth_watcher_fail_count}次（约{(DateTime.Now - _auth_watcher_first_fail_time).TotalSeconds:0}秒），判定为稳定失效。");
                                             MsgManager.PublishMsgAsyn(PubMsgType.DoEventCommon, new do_event_info
                                             {
-                                                do_event = eventtype.shutdown_system_successfully,
+                                                do_event = eventtype.event_ext,
                                                 event_ext_name = "auth_unvalid"
                                             });//授权无效！
                                             break;
@@ -136,17 +122,17 @@ namespace PhotoApp.Tool
                                             {
                                                 msg = "";
                                                 if (days <= 0)
-                                                    msg += DalmeroLang.trans_fmt("过期 {0} 天！", Math.Abs(days));
+                                                    msg += PepeLang.trans_fmt("过期 {0} 天！", Math.Abs(days));
                                                 if (count <= 0)
                                                 {
-                                                    msg += DalmeroLang.trans("剩余登录次数 0 次 ！");
+                                                    msg += PepeLang.trans("剩余登录次数 0 次 ！");
                                                 }
                                                 if (durSec <= 0)
                                                 {
-                                                    msg += DalmeroLang.trans("剩余登录时长 0分钟 ！");
+                                                    msg += PepeLang.trans("剩余登录时长 0分钟 ！");
                                                 }
                                                 MessageBoxExt.Show(
-                                                    DalmeroLang.trans_fmt("授权已过期！{0}\r\n程序即将退出！", msg), "授权过期", MessageBoxButton.OK,
+                                                    PepeLang.trans_fmt("授权已过期！{0}\r\n程序即将退出！", msg), "授权过期", MessageBoxButton.OK,
                                                     MessageBoxImage.Hand, false, null, false, "", "", "");
                                             }
                                             catch (Exception ex)
@@ -333,7 +319,7 @@ namespace PhotoApp.Tool
                                 else
                                 {
                                     // 超过6秒，超时处理
-                                    print_ex_text = DalmeroLang.trans("查询打印机状态超时（超过6秒）");
+                                    print_ex_text = PepeLang.trans("查询打印机状态超时（超过6秒）");
                                     Loger.error($"ReportDeviceStatus: 打印机查询超时 - {pname}");
                                     print_sta_tudata = false;
                                     try
@@ -397,11 +383,11 @@ namespace PhotoApp.Tool
                                     GlobalInfo._620_DeviceStatus_Print_Warning_Time = DateTime.Now;
                                     MsgManager.PublishMsg(PubMsgType.DoEventCommon, new do_event_info
                                     {
-                                        do_event = eventtype.shutdown_system_successfully,
+                                        do_event = eventtype.event_ext,
                                         event_ext_name = "tip_dialog_warning",
                                         do_event_param = new param_info
                                         {
-                                            val_text = DalmeroLang.trans_fmt("打印机（{0}）状态异常，请及时检查！", pname)
+                                            val_text = PepeLang.trans_fmt("打印机（{0}）状态异常，请及时检查！", pname)
                                         }
                                     });
 
@@ -412,11 +398,11 @@ namespace PhotoApp.Tool
                                     GlobalInfo._620_DeviceStatus_Print_Warning_Time = DateTime.Now;
                                     MsgManager.PublishMsg(PubMsgType.DoEventCommon, new do_event_info
                                     {
-                                        do_event = eventtype.shutdown_system_successfully,
+                                        do_event = eventtype.event_ext,
                                         event_ext_name = "tip_dialog_warning",
                                         do_event_param = new param_info
                                         {
-                                            val_text = DalmeroLang.trans_fmt("打印机（{0}）纸张即将耗尽（剩余 {1} 张），\r\n请暂停新增打印任务。\r\n待当前任务打印完成后，再更换耗材",pname,GlobalInfo._620_DeviceStatus_Print_Count)
+                                            val_text = PepeLang.trans_fmt("打印机（{0}）纸张即将耗尽（剩余 {1} 张），\r\n请暂停新增打印任务。\r\n待当前任务打印完成后，再更换耗材",pname,GlobalInfo._620_DeviceStatus_Print_Count)
                                         }
                                     });
                                     // After a low-paper warning the loop moves to the next printer
@@ -453,8 +439,8 @@ namespace PhotoApp.Tool
                 {
                     Loger.error($"ReportDeviceStatus: 获取打印机列表异常 - {ex}");
                 }
-                GlobalInfo.DeviceStatus_Camera_Live = GlobalInfo.curr_localcfg != null && !string.IsNullOrWhiteSpace(GlobalInfo.curr_localcfg.Camera_Live) &&  (GlobalInfo.Curr_Camera_Type == Camera_Type.builtinusb || GlobalInfo.curr_camera_lst_dig == null || !GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Live)) && (GlobalInfo.Curr_Camera_Type == Camera_Type.builtinusb && GlobalInfo.curr_camera_lst_usb != null && GlobalInfo.curr_camera_lst_usb.Any(a => a == GlobalInfo.curr_localcfg.Camera_Live));
-                GlobalInfo.DeviceStatus_Camera_Pho = GlobalInfo.curr_localcfg != null && !string.IsNullOrWhiteSpace(GlobalInfo.curr_localcfg.Camera_Pho) && (GlobalInfo.Curr_Camera_Type == Camera_Type.builtinusb || GlobalInfo.curr_camera_lst_dig == null || !GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Pho)) && (GlobalInfo.Curr_Camera_Type == Camera_Type.builtinusb && GlobalInfo.curr_camera_lst_usb != null && GlobalInfo.curr_camera_lst_usb.Any(a => a == GlobalInfo.curr_localcfg.Camera_Pho));
+                GlobalInfo.DeviceStatus_Camera_Live = GlobalInfo.curr_localcfg != null && !string.IsNullOrWhiteSpace(GlobalInfo.curr_localcfg.Camera_Live) &&  (GlobalInfo.Curr_Camera_Type == Camera_Type.USB || GlobalInfo.curr_camera_lst_dig == null || !GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Live)) && (GlobalInfo.Curr_Camera_Type == Camera_Type.USB && GlobalInfo.curr_camera_lst_usb != null && GlobalInfo.curr_camera_lst_usb.Any(a => a == GlobalInfo.curr_localcfg.Camera_Live));
+                GlobalInfo.DeviceStatus_Camera_Pho = GlobalInfo.curr_localcfg != null && !string.IsNullOrWhiteSpace(GlobalInfo.curr_localcfg.Camera_Pho) && (GlobalInfo.Curr_Camera_Type == Camera_Type.USB || GlobalInfo.curr_camera_lst_dig == null || !GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Pho)) && (GlobalInfo.Curr_Camera_Type == Camera_Type.USB && GlobalInfo.curr_camera_lst_usb != null && GlobalInfo.curr_camera_lst_usb.Any(a => a == GlobalInfo.curr_localcfg.Camera_Pho));
                 
                 // Each flag is coded 1 for OK and 2 for not OK. Message type 8 and the DevStatus
                 // envelope are what the receiver expects.

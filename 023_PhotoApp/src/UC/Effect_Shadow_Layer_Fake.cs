@@ -3,6 +3,9 @@ using Windows.Foundation;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UC
 {

@@ -14,6 +14,8 @@ using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Navigation;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UC
 {

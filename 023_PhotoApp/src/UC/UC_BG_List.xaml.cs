@@ -1,7 +1,4 @@
-using Lib.Img;
-using Lib.Interface;
 using Lib.Trans;
-using PhotoApp.Class;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -482,7 +479,7 @@ namespace PhotoApp.UC
                     if (result != null)
                     {
                         FrameworkElement el = result.VisualHit as FrameworkElement;
-                        UI_INST.do_Uc_MouseLeftButtonDown(el, e);
+                        UI_INST.Uc_MouseLeftButtonDown(el, e);
                     }
                 }
             }

@@ -86,7 +86,7 @@ namespace PhotoApp.UC
                 // The last image-type descendant that has a non-blank file_path supplies the
                 // preview, and the fixed path above is used otherwise.
                 var fit = StaticTool.SearchObjectsWithAttribute<uiitem_base>(item).LastOrDefault
-                            (a => a.layer_type == layertype.图 && !string.IsNullOrWhiteSpace(a.file_path));
+                            (a => a.layer_type == layertype.Img && !string.IsNullOrWhiteSpace(a.file_path));
 
                 string img = @"D:\LORROVEX\萌拍机\src\自助客户端\随便-WPF\Resources\6038a66f9c12c4a0b0f624fcebdce18a.png";
                 if (fit != null)
@@ -153,7 +153,7 @@ namespace PhotoApp.UC
                     {
                         var hitElement = hitTestResult.VisualHit as FrameworkElement;
                         // hitElement is null when the visual hit is not a FrameworkElement.
-                        UI_INST.do_Uc_MouseLeftButtonDown(hitElement, e);
+                        UI_INST.Uc_MouseLeftButtonDown(hitElement, e);
                     }
                 }
             }

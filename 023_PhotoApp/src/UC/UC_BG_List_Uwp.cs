@@ -10,6 +10,7 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Hosting;
 using HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment;
 using UIElement = Windows.UI.Xaml.UIElement;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UC
 {

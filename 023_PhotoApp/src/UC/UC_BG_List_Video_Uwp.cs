@@ -1,4 +1,3 @@
-using Lib.Struc;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -2,24 +2,15 @@ using System;
 using PhotoApp;
 using System.Collections.Generic;
 using System.Linq;
-using System.UI_INST_Uwp;
-using System.StaticToolUwp;
-using tool.UI_Styles;
-using tool.VideoRemuxer;
+using static System.StaticToolUwp;
 using Windows.Foundation;
 using Windows.System;
 using Windows.UI;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;using xui = Windows.UI.Xaml;using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
-using static DI_BindHelper.DIHelper;
-using static tool.AutoToolUwp.AutoTools;
-using static tool.IOHelper.XConsole;
 using static System.StaticTool;
-using static System.UI_Html_INST;
 using static System.FileNameHelper;
-using static System.RegHelper;
-using static System.Path_Html_INST;
 
 namespace PhotoApp.UC
 {

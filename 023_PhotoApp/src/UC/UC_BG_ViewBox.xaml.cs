@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.uiitem_extend;
 
 namespace PhotoApp.UC
 {
@@ -55,7 +54,7 @@ namespace PhotoApp.UC
                     var chand = curr_uiitem.ele_childs.Where(a => (!a.can_move && !a.can_rotate && !a.can_scale)).ToList();
                     if (chand.Any())
                     {
-                        var chandbg = chand.Where(a => a.layer_type == layertype.bg).ToList();
+                        var chandbg = chand.Where(a => a.layer_type == layertype.BG_Container).ToList();
                         if (chandbg.Any())
                         {
                             var fleft = chandbg.Min(a => a.left);

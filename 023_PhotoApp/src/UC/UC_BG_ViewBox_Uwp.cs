@@ -109,7 +109,7 @@ namespace PhotoApp.UC
                         List<uiitem_base> items2 = this.curr_uiitem.ele_childs.Where(a => a.can_move == false && a.can_rotate == false && a.can_scale == false).ToList();
                         if (items2.Any())
                         {
-                            List<uiitem_base> items = items2.Where(a => a.layer_type == layertype.pic).ToList();
+                            List<uiitem_base> items = items2.Where(a => a.layer_type == layertype.Img).ToList();
                             if (items.Any())
                             {
                                 var it_left = items.Min(a => a.left);

@@ -2,7 +2,6 @@ using PhotoApp.Enums;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.uiitem_extend;
 
 namespace PhotoApp.UC
 {

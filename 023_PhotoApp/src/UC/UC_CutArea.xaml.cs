@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.uiitem_extend;
 
 namespace PhotoApp.UC
 {
@@ -14,7 +13,7 @@ namespace PhotoApp.UC
             curr_uiitem = s;
             this.InitializeComponent();
 
-            this.wb.Stretch = s.stretch;
+            this.wb.Stretch = (System.Windows.Media.Stretch)s.stretch;
             this.Width = curr_uiitem.width;
             this.Height = curr_uiitem.height;
             SetCut(content,s, cut_area);

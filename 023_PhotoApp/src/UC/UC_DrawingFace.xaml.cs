@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.uiitem_extend;
+using Stretch = System.Windows.Media.Stretch;
 
 namespace PhotoApp.UC
 {
@@ -106,7 +106,7 @@ namespace PhotoApp.UC
             if (objs == null || objs.Length < 1) return;
             do_event_info evtinfo = objs[0] as do_event_info;
             if (evtinfo == null) return;
-            if (evtinfo.do_event == eventtype.saveall)
+            if (evtinfo.do_event == eventtype.save_face)
             {
                 // The save notice is published after the file path has been set, so listeners read
                 // the new file.

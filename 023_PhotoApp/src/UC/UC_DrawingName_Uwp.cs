@@ -1,4 +1,3 @@
-using Lib.UI.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,12 +21,8 @@ using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Shapes;
 using Windows.UI.Composition;
 using Windows.UI.Xaml.Hosting;
-using PhotoApp.Tools;
-using DraviRen2.Model;
 using PhotoApp.UC;
 using System.Runtime.InteropServices;
-using PhotoApp.UCItms;
-using PhotoApp.Src;
 
 namespace PhotoApp.UC
 {
@@ -711,7 +706,7 @@ namespace PhotoApp.UC
                 pixelsNew = null;
 
                 // Follow-up events run only after the file has been written.
-                UI_INST_Uwp.do_events(curr_uiitem.events_after_penup);
+                UI_INST.do_events(curr_uiitem.events_after_penup);
                 InkCanvas_1 = null;
                 renderBitmap = null;
                 pixels = null;

@@ -472,7 +472,7 @@ namespace PhotoApp.UC
                                     _ = Task.Run(async () =>
                                     {
                                         await Task.Delay(200);
-                                        begin_do_ui(() =>
+                                        StaticTool.begin_do_ui(() =>
                                         {
                                             if (this.sb_main_visual != null)
                                                 this.sb_main_visual.StopAnimation("RotationAngleInDegrees");

@@ -164,7 +164,7 @@ namespace PhotoApp.UC
                             // fills the computed rectangle.
                             var pp = new uiitem_base
                             {
-                                layer_type = layertype.panel,
+                                layer_type = layertype.BG_Container,
                                 //measure width and height
 
                                 width = rt.Width,
@@ -200,7 +200,7 @@ namespace PhotoApp.UC
             };
 
 
-            begin_do_ui(this, cr_refresh_ix, 50);
+            StaticTool.begin_do_ui(this, cr_refresh_ix, 50);
 
         }
 
@@ -230,7 +230,7 @@ namespace PhotoApp.UC
         {
             uiitem_base item = (sender as FrameworkElement).DataContext as uiitem_base;
 
-            begin_do_ui(this, () =>
+            StaticTool.begin_do_ui(this, () =>
             {
 
                 //消除上一个

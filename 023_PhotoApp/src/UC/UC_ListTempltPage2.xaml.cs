@@ -16,7 +16,7 @@ namespace PhotoApp.UC
 
         private uiitem_base item_template_histpage = new uiitem_base()
         {
-            layer_type = layertype.panel,
+            layer_type = layertype.BG_Container,
             width = 425,
             height = 690,
             file_path = "@1",
@@ -25,7 +25,7 @@ namespace PhotoApp.UC
                 new uiitem_base(){
                     id="id-@0",
                     uicode="hst-item-bg@0",
-                    layer_type=layertype.rect,
+                    layer_type=layertype.PureColor,
                     bg_color="60,255,255,255",
                     corner=20,
                     left=0,
@@ -36,7 +36,7 @@ namespace PhotoApp.UC
                 },
                 new uiitem_base(){
                     id="id-@0",
-                    layer_type=layertype.picture,
+                    layer_type=layertype.Img,
                     file_path="@1",
                     corner = 15,
                     left=50,
@@ -49,7 +49,7 @@ namespace PhotoApp.UC
                  new uiitem_base(){
                      id="id-@0",
 
-                    layer_type=layertype.picture,
+                    layer_type=layertype.Img,
                     file_path="@2",
                     corner = 15,
                     left=155,
@@ -67,7 +67,7 @@ namespace PhotoApp.UC
                         new do_event_info(){
                             id="eid-@0",
                             do_event_delay = 0,
-                            do_event = eventtype.shader_effect_common,
+                            do_event = eventtype.do_animation,
                             do_event_param =new param_info(){
                                 target_uicode="hst-item-bg@0",
                             animation_type=ShaderEffectType.dlt_selected,
@@ -77,7 +77,7 @@ namespace PhotoApp.UC
                         //通知父级选中本图
                         new do_event_info(){
                             id="eid-@0",
-                            do_event = eventtype.child_ele_selected,
+                            do_event = eventtype.select_lst_item,
                             do_event_param =new param_info(){
                                val_img_path="@1"
                             }
@@ -92,7 +92,7 @@ namespace PhotoApp.UC
                     events=new List<do_event_info>(){
                         new do_event_info(){
                             id="eid-@0",
-                            do_event = eventtype.shader_effect_common,
+                            do_event = eventtype.do_animation,
                             do_event_param =new param_info(){
                                 target_uicode="hst-item-bg@0",
                             animation_type=ShaderEffectType.dlt_selected_off,
@@ -187,7 +187,7 @@ namespace PhotoApp.UC
                 page_idx = -1;
 
 
-                begin_do_ui(this, () =>
+                StaticTool.begin_do_ui(this, () =>
                 {
                     goto_page();
                 }, 0);
@@ -241,7 +241,7 @@ namespace PhotoApp.UC
             foreach (FrameworkElement item in gridroot.Children)
                 eles.Add(item);
 
-            begin_do_ui(this, () =>
+            StaticTool.begin_do_ui(this, () =>
             {
                 foreach (var fn in eles)
                 {
@@ -265,7 +265,7 @@ namespace PhotoApp.UC
                         var inner_item = items[i];
                         var pp = new uiitem_base
                         {
-                            layer_type = layertype.panel,
+                            layer_type = layertype.BG_Container,
                             width = wd,
                             height = inner_item.height,
                             stretch = Stretch.UniformToFill,
@@ -298,7 +298,7 @@ namespace PhotoApp.UC
 
 
             // Empty selection notice, so listeners drop the image chosen on the previous page.
-            MsgManager.PublishMsg(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.child_ele_selected, do_event_param=new param_info { } });
+            MsgManager.PublishMsg(PubMsgType.DoEventCommon, new do_event_info { do_event = eventtype.select_lst_item, do_event_param=new param_info { } });
 
             SelectNone();
 

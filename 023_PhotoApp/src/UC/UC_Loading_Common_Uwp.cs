@@ -1,6 +1,5 @@
 using System;
 using Windows.UI.Xaml.Controls;
-using PhotoApp.Internal;
 using Windows.Foundation;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml;
@@ -11,6 +10,9 @@ using Windows.UI.Composition;
 using Windows.UI.Core;
 using System.Threading.Tasks;
 using System.Threading;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UC
 {

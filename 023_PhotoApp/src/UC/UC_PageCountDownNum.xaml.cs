@@ -1,11 +1,10 @@
 using NAudio.Wave.SampleProviders;
 using PhotoApp;
-using Lib.Interface;
 using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using uiitem_base = Lib.Model.uiitem_base;
+using uiitem_base = System.uiitem_base;
 
 namespace PhotoApp.UC
 {

@@ -1,4 +1,3 @@
-using Lib.Interface;
 using Lib.Model;
 using Lib.Trans;
 using PhotoApp;
@@ -11,8 +10,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using static PhotoApp.StaticTool;
-using uiitem_base = Lib.Model.uiitem_base;
+using uiitem_base = System.uiitem_base;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace PhotoApp.UC
 {

@@ -8,8 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static PhotoApp.StaticTool;
-using uiitem_base = Lib.Model.uiitem_base;
+using uiitem_base = System.uiitem_base;
 
 namespace PhotoApp.UC
 {
@@ -97,7 +96,7 @@ namespace PhotoApp.UC
         private void Sv_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             // Work is batched to run at most once per 50 ms while scrolling.
-            begin_do_ui(this, () =>
+            StaticTool.begin_do_ui(this, () =>
             {
                 this.img_load_going = true;
 
@@ -123,7 +122,7 @@ namespace PhotoApp.UC
                             {
                                 Width = rect.Width,
                                 Height = rect.Height,
-                                Stretch = Stretch.Fill,
+                                Stretch = System.Windows.Media.Stretch.Fill,
                                 Source = UI_INST.ToBitmapImg_Static(p.absolutePath(), rect.Width * GlobalInfo.img_decode_scl),
                                 Tag = p
                             };

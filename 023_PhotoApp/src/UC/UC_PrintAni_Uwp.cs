@@ -1,7 +1,4 @@
 using Newtonsoft.Json;
-using PhotoApp.Class;
-using PhotoApp.Class.HistoryAlbum;
-using PrinterDevice;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,6 +20,7 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Media.Media3D;
 using Windows.UI.Xaml.Shapes;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
 
 namespace PhotoApp.UC
 {

@@ -1,10 +1,9 @@
-using Lib.Interface;
 using Lib.Model;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using uiitem_base = Lib.Model.uiitem_base;
+using uiitem_base = System.uiitem_base;
 
 namespace PhotoApp.UC
 {

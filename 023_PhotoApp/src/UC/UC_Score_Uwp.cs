@@ -120,8 +120,8 @@ namespace PhotoApp.UC
                             new condition_event_info()
                             {  name = "分数 < 9",
                                events=[
-                                   new do_event_info(){do_event= eventtype.flip_x, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe, target_uicode="img-medal-silver",  animation_dur_millsec=1,}},
-                                   new do_event_info(){do_event= eventtype.flip_x, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe2, target_uicode="img-medal-gold",  animation_dur_millsec=1,}},
+                                   new do_event_info(){do_event= eventtype.do_animation, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe, target_uicode="img-medal-silver",  animation_dur_millsec=1,}},
+                                   new do_event_info(){do_event= eventtype.do_animation, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe2, target_uicode="img-medal-gold",  animation_dur_millsec=1,}},
                                    ],
                              },
                         ]);
@@ -272,7 +272,7 @@ namespace PhotoApp.UC
                     {
                        events=[
                         //设置滚动范围
-                         new do_event_info(){do_event= eventtype.animation_offset_xy_fromto, do_event_param=new param_info(){target_uicode=uicode_score_show, val= "animation_offset_xy_fromto;yfrom:"+from+";yto:"+to+";",animation_dur_millsec=1300, },  event_ext_name="animation_local"},
+                         new do_event_info(){do_event= eventtype.event_ext, do_event_param=new param_info(){target_uicode=uicode_score_show, val= "animation_offset_xy_fromto;yfrom:"+from+";yto:"+to+";",animation_dur_millsec=1300, },  event_ext_name="animation_local"},
                         ],
                     },
                 ]);
@@ -373,7 +373,7 @@ namespace PhotoApp.UC
                     name = "分数 < 9",
                     events=[
                         new do_event_info() { do_event = eventtype.hide, is_asyn = false, do_event_param = new param_info() { target_uicode = "img-btn-default,img-btn-default", } }
-                          ,new do_event_info() { do_event = eventtype.show, is_asyn = false, do_event_param = new param_info() { target_uicode = "img-blink,img-btn-active,img-btn-active", } } 
+                          ,new do_event_info() { do_event = eventtype.visible, is_asyn = false, do_event_param = new param_info() { target_uicode = "img-blink,img-btn-active,img-btn-active", } } 
                     ]
                 },
             ]);
@@ -391,8 +391,8 @@ namespace PhotoApp.UC
                     {
                         name = "分数 < 9",
                         events=[
-                        new do_event_info(){do_event= eventtype.flip_x, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe2, target_uicode="img-medal-silver",  animation_dur_millsec=3000,}},
-                        new do_event_info(){do_event_delay=100,do_event= eventtype.flip_x, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe, target_uicode="img-medal-gold",  animation_dur_millsec=3000,}},
+                        new do_event_info(){do_event= eventtype.do_animation, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe2, target_uicode="img-medal-silver",  animation_dur_millsec=3000,}},
+                        new do_event_info(){do_event_delay=100,do_event= eventtype.do_animation, do_event_param=new param_info(){  animation_type= ShaderEffectType.RadialWipe, target_uicode="img-medal-gold",  animation_dur_millsec=3000,}},
                         ] },
                 ]);
             }

@@ -277,7 +277,7 @@ namespace PhotoApp.UC
                                 new do_event_info()
                                 {
                                     do_event_delay=0,
-                                    do_event=eventtype.MENU_EXT,
+                                    do_event=eventtype.event_ext,
                                     event_ext_name=evt_ext_name
                                 }
                             }
@@ -979,7 +979,7 @@ namespace PhotoApp.UC
                         {
                             new do_event_info()
                             {
-                                do_event=eventtype.MENU_EXT,
+                                do_event=eventtype.event_ext,
                                 event_ext_name=evt_ext_name
                             }
                         }

@@ -16,7 +16,7 @@ namespace PhotoApp.UC
     /// right, and a hidden back centre. The *_curr fields record which visual fills which slot at
     /// the moment, and _currentIndex is the list index of the picture in the front slot.
     /// </summary>
-    public class UC_StyleList_Uwp : Grid
+    public partial class UC_StyleList_Uwp : Grid
     {
         private Compositor _compositor;
         private ContainerVisual _root;
@@ -148,7 +148,7 @@ namespace PhotoApp.UC
                             {
                                 new System.do_event_info()
                                 {
-                                    do_event = System.eventtype.canon_btn_capture,
+                                    do_event = System.eventtype.event_ext,
                                     event_ext_name = s
                                 }
                             }

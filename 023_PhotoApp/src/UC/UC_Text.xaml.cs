@@ -6,8 +6,8 @@ using System.Windows.Media;
 using System.Net.Sockets;
 using System.IO;
 using Microsoft.Win32;
-using PhotoApp.UI.OPWin;
 using PhotoApp.UI;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace PhotoApp.UC
 {
@@ -90,9 +90,9 @@ namespace PhotoApp.UC
             }
             tb.Foreground = string.IsNullOrEmpty(uiitem.text_color) ? Brushes.Black : uiitem.text_color.ToBrush();
             if (!string.IsNullOrWhiteSpace(uiitem.text_font)) tb.FontFamily = new FontFamily(uiitem.text_font);
-            tb.Text = PhotoApp.UI.DalmeroLang.trans(FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt));
-            if (uiitem.horizontalAlignment == HorizontalAlignment.Left) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-            else if (uiitem.horizontalAlignment == HorizontalAlignment.Right) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt));
+            if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Left) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+            else if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Right) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
             else  vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
             tb.IsReadOnly = !uiitem.enable_click;
@@ -110,7 +110,7 @@ namespace PhotoApp.UC
             {
                 try
                 {
-                    tb.Text = PhotoApp.UI.DalmeroLang.trans(FileNameHelper.GetFmtName(text));
+                    tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(text));
                 }
                 catch (Exception ex)
                 {

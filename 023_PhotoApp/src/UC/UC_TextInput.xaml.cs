@@ -4,9 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using PhotoApp.UI.OPWin;
 using PhotoApp.UI;
 using PhotoApp.Tool;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace PhotoApp.UC
 {
@@ -95,13 +95,13 @@ namespace PhotoApp.UC
             {
                 tb.Width = tb.FontSize;
             }
-            if (uiitem.horizontalAlignment == HorizontalAlignment.Left) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Left;
-            else if (uiitem.horizontalAlignment == HorizontalAlignment.Right) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Right;
+            if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Left) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Left;
+            else if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Right) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Right;
             else tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
             tb.Foreground = string.IsNullOrEmpty(uiitem.text_color) ? Brushes.Black : uiitem.text_color.ToBrush();
             tb.Background = string.IsNullOrEmpty(uiitem.bg_color) ? Brushes.Transparent : uiitem.bg_color.ToBrush();
             if (!string.IsNullOrWhiteSpace(uiitem.text_font)) tb.FontFamily = new FontFamily(uiitem.text_font);
-            tb.Text = PhotoApp.UI.DalmeroLang.trans(uiitem.text);
+            tb.Text = PepeLang.trans(uiitem.text);
             tb.CaretBrush = tb.Foreground;
             // Removing before adding keeps exactly one handler even though this method runs again
             // on every item update.
@@ -179,7 +179,7 @@ namespace PhotoApp.UC
             {
                 try
                 {
-                    tb.Text = PhotoApp.UI.DalmeroLang.trans(FileNameHelper.GetFmtName(text.ValStr()));
+                    tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(text.ValStr()));
                     // A read-only box with the offset tag is always left empty, whatever text
                     // arrives.
                     if (curr_uiitem.api_lst_str == "card-text-move-location" && !curr_uiitem.enable_click)

@@ -141,7 +141,7 @@ namespace PhotoApp.UC
                 }
 
 
-                this.tb.Text = DalmeroLang.trans(this.curr_uiitem.text);
+                this.tb.Text = PepeLang.trans(this.curr_uiitem.text);
                 // A non-clickable field becomes read-only and is collapsed, so it is never shown.
                 this.tb.IsReadOnly = !this.curr_uiitem.enable_click;
                 if (this.tb.IsReadOnly)
@@ -238,7 +238,7 @@ namespace PhotoApp.UC
                 {
                     try
                     {
-                        tb.Text = DalmeroLang.trans(StaticTool.ValStr(text).GetFmtName(""));
+                        tb.Text = PepeLang.trans(StaticTool.ValStr(text).GetFmtName(""));
                         // Moved-location cards that are not clickable always show empty text,
                         // whatever is passed.
                         if (this.curr_uiitem.api_lst_str == "card-text-move-location" && this.curr_uiitem.enable_click == false)

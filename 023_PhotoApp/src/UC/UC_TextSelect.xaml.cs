@@ -5,11 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using PhotoApp.UI.OPWin;
 using PhotoApp.UI;
 using PhotoApp.Tool;
 using System.Text.RegularExpressions;
 using System.IO;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace PhotoApp.UC
 {
@@ -52,8 +52,8 @@ namespace PhotoApp.UC
             {
                 tb.Width = tb.FontSize;
             }
-            if (_uiitem.horizontalAlignment == HorizontalAlignment.Left) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Left;
-            else if (_uiitem.horizontalAlignment == HorizontalAlignment.Right) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Right;
+            if ((HorizontalAlignment)_uiitem.horizontalAlignment == HorizontalAlignment.Left) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Left;
+            else if ((HorizontalAlignment)_uiitem.horizontalAlignment == HorizontalAlignment.Right) tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Right;
             else tb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
             tb.Foreground = Brushes.Black;
             if (!string.IsNullOrWhiteSpace(_uiitem.text_font)) tb.FontFamily = new FontFamily(_uiitem.text_font);

@@ -7,8 +7,8 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Net.Sockets;
 using Microsoft.Win32;
-using PhotoApp.UI.OPWin;
 using PhotoApp.UI;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace PhotoApp.UC
 {
@@ -52,8 +52,8 @@ namespace PhotoApp.UC
             text_split = StaticTool.ValStr(curr_uiitem.ext_2).Replace("text-split:", "").ValInt();
             var text = FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt);
             UpdateText(text);
-            if (uiitem.horizontalAlignment == HorizontalAlignment.Left) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-            else if (uiitem.horizontalAlignment == HorizontalAlignment.Right) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Left) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+            else if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Right) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
             else vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
             Brush strokeColor = Brushes.Transparent;
             int strokeThick = 0;
@@ -92,7 +92,7 @@ namespace PhotoApp.UC
                 }
                 else if (tbLine != null)
                 {
-                    tbLine.Text = PhotoApp.UI.DalmeroLang.trans(text);
+                    tbLine.Text = PepeLang.trans(text);
                     tbLine.Stroke = strokeColor;
                     tbLine.StrokeThickness = strokeThick;
                     tbLine.Fill = uiitem.text_color.ToBrush();
@@ -148,14 +148,14 @@ namespace PhotoApp.UC
                                 tb = new TextBlock();
                             }
                             spContainer.Children.Add(tb);
-                            tb.Text = PhotoApp.UI.DalmeroLang.trans(item.ToString());
+                            tb.Text = PepeLang.trans(item.ToString());
                             tb.Margin = new Thickness(split, 0, 0, 0);
                             tb.Foreground = text_font_textcolor;
                             tb.FontFamily = text_font_family;
                         }
                     }
                     // The outlined block, if present, is kept in step with the row text.
-                    if (tbLine != null) tbLine.Text = PhotoApp.UI.DalmeroLang.trans(text);
+                    if (tbLine != null) tbLine.Text = PepeLang.trans(text);
 
                 }
                 catch (Exception ex)

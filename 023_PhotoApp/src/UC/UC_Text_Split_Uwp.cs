@@ -2,9 +2,6 @@ using System;
 using PhotoApp;
 using System.Collections.Generic;
 using System.Linq;
-using System.UI_INST_Uwp;using System.StaticToolUwp;
-using tool.UI_Styles;
-using tool.VideoRemuxer;
 using Windows.Foundation;
 using Windows.System;
 using Windows.UI;
@@ -12,18 +9,10 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;using xui = Windows.UI.Xaml;using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
-using static DI_BindHelper.DIHelper;
-using static tool.AutoToolUwp.AutoTools;
-using static tool.IOHelper.XConsole;
 using static System.StaticTool;
-using static System.UI_Html_INST;
 using static System.FileNameHelper;
-using static System.RegHelper;
-using static System.Path_Html_INST;
-using static System.UI_INST_Uwp.UI_INST_Uwp;
 using Windows.UI.ViewManagement;
 using Windows.Graphics.Imaging;
-using static System.Uwp_apis;
 
 namespace PhotoApp.UC
 {
@@ -94,8 +83,8 @@ namespace PhotoApp.UC
                     curr_uiitem = a;//记录当前对象
                 }
 
-                SetLeft(this, a.left);
-                SetTop(this, a.top);
+                Canvas.SetLeft(this, a.left);
+                Canvas.SetTop(this, a.top);
 
 
 
@@ -124,7 +113,7 @@ namespace PhotoApp.UC
 
                 // ext_2 holds a value like "text-split:4", which gives a 4 pixel left margin
                 // before each character.
-                text_split = StaticTool.ValInt(ValStr(curr_uiitem.ext_2).Replace("text-split:", ""));
+                text_split = StaticTool.ValInt(StaticTool.ValStr(curr_uiitem.ext_2).Replace("text-split:", ""));
 
                 var text = System.PepeLang.trans(FileNameHelper.GetFmtName(a.text, a.text_fmt));
 
@@ -150,7 +139,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                text = ValStr(text).GetFmtName("");
+                text = StaticTool.ValStr(text).GetFmtName("");
 
                 // Unchanged text is skipped, so colour, font or spacing changes only show once the
                 // text itself changes.

@@ -125,7 +125,7 @@ namespace PhotoApp.UC
                 }
 
                 // The text is formatted first and then passed through translation.
-                tb.Text = DalmeroLang.trans(FileNameHelper.GetFmtName(item.text, item.text_fmt)); ;
+                tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(item.text, item.text_fmt)); ;
                 if (item.horizontalAlignment == System.HorizontalAlignment.Left) vb.HorizontalAlignment = HorizontalAlignment.Left;
                 else if (item.horizontalAlignment == System.HorizontalAlignment.Right) vb.HorizontalAlignment = HorizontalAlignment.Right;
                 else vb.HorizontalAlignment = HorizontalAlignment.Center;
@@ -160,7 +160,7 @@ namespace PhotoApp.UC
 
             tb.begin_do_ui(() =>
             {
-                tb.Text = DalmeroLang.trans(FileNameHelper.GetFmtName(text));
+                tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(text));
 
             });
         }

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Og;
 
 namespace PhotoApp.UC
 {
@@ -282,7 +281,7 @@ namespace PhotoApp.UC
             }
 
             {
-                this.bdvv.Stretch = curr_uiitem.stretch;
+                this.bdvv.Stretch = (System.Windows.Media.Stretch)curr_uiitem.stretch;
 
                 var ext1 = System.StaticTool.ValStr(curr_uiitem.ext_1);
                 // The exact ext_1 text "OpacityMaskDisabled" turns the corner clip off completely.

@@ -1,6 +1,5 @@
 using PhotoApp.Enums;
 using PhotoApp.Tool;
-using PhotoApp.UIExt;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +21,7 @@ using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Shapes;
 using Path = Windows.UI.Xaml.Shapes.Path;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UC
 {
@@ -53,7 +53,7 @@ namespace PhotoApp.UC
                 uiinfo = ItemExtHelper.Ext_Before_EleCreate_UC_Viewbox_Corner_Visual_Uwp(uiinfo);
 
                 this.curr_uiitem = uiinfo;
-                this.is_transtextbox = uiinfo.layer_type == System.layertype.TransTextBox && uiinfo.ext_1 == "TransTextBox";
+                this.is_transtextbox = uiinfo.layer_type == System.layertype.Ext && uiinfo.ext_1 == "TransTextBox";
                 ucv = this;
 
                 if (curr_uiitem.can_move || (curr_uiitem.ext_10 == "is_design_addnew" && System.GlobalInfo.design_mode_enable))
@@ -469,8 +469,8 @@ namespace PhotoApp.UC
 
             // The touch keyboard is shown right away, outside the deferred block, for both trans
             // and canvas text boxes.
-            if (this.curr_uiitem != null && (( this.curr_uiitem.layer_type == System.layertype.TransTextBox && this.curr_uiitem.ext_1 == "TransTextBox") 
-                || this.curr_uiitem.layer_type == System.layertype.CanvasTextBox))
+            if (this.curr_uiitem != null && (( this.curr_uiitem.layer_type == System.layertype.Ext && this.curr_uiitem.ext_1 == "TransTextBox") 
+                || this.curr_uiitem.layer_type == System.layertype.TextInput))
                 PhotoApp.Tool.TouchKeyBoardHelper.Show();
         }
 
@@ -803,7 +803,7 @@ namespace PhotoApp.UC
                         this.wb_rotate.Visibility = Visibility.Collapsed;
                 }
 
-                this.bdvv.Stretch = this.curr_uiitem.stretch;
+                this.bdvv.Stretch = (global::Windows.UI.Xaml.Media.Stretch)this.curr_uiitem.stretch;
 
                 // 预览模式：当未请求 OpacityMaskDisabled 时，对容器应用统一圆角（由 ItemConvert 将角半径提升到 corner）
                 var previewMaskDisabled = System.StaticTool.ValStr(this.curr_uiitem.ext_1) == "OpacityMaskDisabled";

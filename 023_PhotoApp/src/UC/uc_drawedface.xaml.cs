@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.uiitem_extend;
 using Size = System.Drawing.Size;
 
 namespace PhotoApp.UC

@@ -1,7 +1,6 @@
 using PhotoApp.Enums;
 using System.Windows;
 using System.Windows.Controls;
-using System.uiitem_extend;
 
 namespace PhotoApp.UC
 {

@@ -53,10 +53,10 @@ namespace PhotoApp.UC
         {
             InitializeComponent();
 
-            DalmeroLang.trans(gridroot);
-            DalmeroLang.trans(cb_pho_rotate);
-            DalmeroLang.trans(cb_pho_flip);
-            DalmeroLang.trans(cb_filter); 
+            PepeLang.trans(gridroot);
+            PepeLang.trans(cb_pho_rotate);
+            PepeLang.trans(cb_pho_flip);
+            PepeLang.trans(cb_filter); 
             
             set();
 
@@ -84,7 +84,7 @@ namespace PhotoApp.UC
                         if (lst == null || lst.Count == 0) continue;
                         foreach (var fs in lst)
                         {
-                            var cb = new ComboBoxItem { Content = DalmeroLang.trans(fs.FileName), Tag = new object[] { ftype, fs.FileName } };
+                            var cb = new ComboBoxItem { Content = PepeLang.trans(fs.FileName), Tag = new object[] { ftype, fs.FileName } };
                             cb_filter.Items.Add(cb);
                         }
                     }
@@ -93,7 +93,7 @@ namespace PhotoApp.UC
                         var field = ftype.GetType().GetField(ftype.ToString());
                         var attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
                         string description = attributes.Length > 0 ? attributes[0].Description : ftype.ToString();
-                        var cb = new ComboBoxItem { Content = DalmeroLang.trans(description), Tag = new object[] { ftype, "" } };
+                        var cb = new ComboBoxItem { Content = PepeLang.trans(description), Tag = new object[] { ftype, "" } };
                         cb_filter.Items.Add(cb);
                     }
                 }
@@ -112,7 +112,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.CanonSDK || GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.DigCamera)
+                if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.CanonNative || GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.Digital)
                 {
                     ImportantSettingsControl.Visibility = Visibility.Visible;
                 }
@@ -319,7 +319,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type != TakeArea_Type.Default)
+                if (GlobalInfo.Curr_TakeArea_Type != TakeArea_Type.Auto)
                 {
                     sp_set_manual.Visibility = Visibility.Visible;
                 }
@@ -333,7 +333,7 @@ namespace PhotoApp.UC
                 // A zero width means no photo size is known yet. Returning here keeps the
                 // divisions below from producing NaN or infinity.
                 if (GlobalInfo.curr_pho_size_2_after_rotateflip.Width == 0) return;
-                tb_img_size_all.Text = DalmeroLang.trans("总尺寸：") + GlobalInfo.curr_pho_size_2_after_rotateflip.Width.ToString() + "," + GlobalInfo.curr_pho_size_2_after_rotateflip.Height.ToString();
+                tb_img_size_all.Text = PepeLang.trans("总尺寸：") + GlobalInfo.curr_pho_size_2_after_rotateflip.Width.ToString() + "," + GlobalInfo.curr_pho_size_2_after_rotateflip.Height.ToString();
 
                 var screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
                 var screenBounds = UI_INST.CvtByDpi(screen.Bounds);
@@ -374,7 +374,7 @@ namespace PhotoApp.UC
 
                 // An empty or zero-sized intersection, or the Default area type, falls back to the
                 // whole photo.
-                if (sub_rect == Rect.Empty || sub_rect.Width == 0 || sub_rect.Height == 0 || GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default)
+                if (sub_rect == Rect.Empty || sub_rect.Width == 0 || sub_rect.Height == 0 || GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto)
                 {
                     sub_rect = img_rect;
 
@@ -417,10 +417,10 @@ namespace PhotoApp.UC
                 cb_filter.SelectionChanged += this.Cb_filter_SelectionChanged;
 
                 var rt2 = get_curr_clip_rect();
-                tb_img_size_cut.Text = DalmeroLang.trans("截取区域：") + rt2.X.ToString() + "," + rt2.Y.ToString() + "," + rt2.Width.ToString() + "," + rt2.Height.ToString();
+                tb_img_size_cut.Text = PepeLang.trans("截取区域：") + rt2.X.ToString() + "," + rt2.Y.ToString() + "," + rt2.Width.ToString() + "," + rt2.Height.ToString();
 
 
-                var uiitem = new uiitem_base { id = Guid.NewGuid().ToString(), layer_type = layertype.photo_or_frame, bg_img_file_type = bg_img_file_type.transparent_bg_opaque_photo, takepho_idx = 0, width = wd, height = ht };
+                var uiitem = new uiitem_base { id = Guid.NewGuid().ToString(), layer_type = layertype.Img, bg_img_file_type = bg_img_file_type.transparent_bg_opaque_photo, takepho_idx = 0, width = wd, height = ht };
                 UI_INST.GetBgImgDynamic(uiitem, img);
 
                 reset_clip_rect_des();
@@ -521,7 +521,7 @@ namespace PhotoApp.UC
             try
             {
                 // In Default mode the whole photo is used and the area cannot be edited.
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 is_mouse_down = true;
                 pt_down = e.GetPosition(this.gridroot);
 
@@ -733,7 +733,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 // The ratio is taken at press time from integer lengths. Keep-ratio drags hold
                 // this value for the whole gesture.
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
@@ -749,7 +749,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.UpRight;
             }
@@ -763,7 +763,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.DownRight;
             }
@@ -777,7 +777,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.DownLeft;
             }
@@ -791,7 +791,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.Left;
             }
@@ -805,7 +805,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.Up;
             }
@@ -819,7 +819,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.Right;
             }
@@ -833,7 +833,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.Down;
             }
@@ -864,7 +864,7 @@ namespace PhotoApp.UC
         {
             try
             {
-                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+                if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
                 scl_old = StaticTool.ValInt(this.gridct.ColumnDefinitions[1].Width) / (double)StaticTool.ValInt(this.gridct.RowDefinitions[1].Height);
                 pt_down_loctype = LocType.AreaAll;
             }
@@ -965,7 +965,7 @@ namespace PhotoApp.UC
                     set_curr_scale();
                 }
                 var rt = get_curr_clip_rect();
-                tb_img_size_cut.Text = DalmeroLang.trans("截取区域：") + rt.X.ToString() + "," + rt.Y.ToString() + "," + rt.Width.ToString() + "," + rt.Height.ToString();
+                tb_img_size_cut.Text = PepeLang.trans("截取区域：") + rt.X.ToString() + "," + rt.Y.ToString() + "," + rt.Width.ToString() + "," + rt.Height.ToString();
 
             }, 200);
         }
@@ -992,7 +992,7 @@ namespace PhotoApp.UC
                     this.gridct.RowDefinitions[1].Height = new GridLength(StaticTool.RoundInt(cv.Height * h2), GridUnitType.Pixel);
                     reset_clip_rect_des();
                 }
-                else if (str == DalmeroLang.trans("屏比"))
+                else if (str == PepeLang.trans("屏比"))
                 {
                     System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
                     do_take_targetsize(screen.Bounds.Width * 100, screen.Bounds.Height * 100);
@@ -1083,7 +1083,7 @@ namespace PhotoApp.UC
 
         private void ComboBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Default) return;
+            if (GlobalInfo.Curr_TakeArea_Type == TakeArea_Type.Auto) return;
 
             StaticTool.begin_do_ui(this, OnScaleChanged_X, 300);
         }
@@ -1147,7 +1147,7 @@ namespace PhotoApp.UC
             {
                 if (GlobalInfo.curr_phoing_tmplt_size == new Size())
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("未检测到照片模板尺寸！"));
+                    MessageBoxExt.Show(PepeLang.trans("未检测到照片模板尺寸！"));
                     return;
                 }
                 var arr = new int[] { GlobalInfo.curr_phoing_tmplt_size.Width, GlobalInfo.curr_phoing_tmplt_size.Height };
@@ -1161,7 +1161,7 @@ namespace PhotoApp.UC
 
                 StaticTool.begin_do_ui(this, () =>
                 {
-                    MessageBoxExt.Show(DalmeroLang.trans("调整成功！\r\n当前模板的照片 设计尺寸 为：") + GlobalInfo.curr_phoing_tmplt_size.Width.ToString() + "×" + GlobalInfo.curr_phoing_tmplt_size.Height.ToString());
+                    MessageBoxExt.Show(PepeLang.trans("调整成功！\r\n当前模板的照片 设计尺寸 为：") + GlobalInfo.curr_phoing_tmplt_size.Width.ToString() + "×" + GlobalInfo.curr_phoing_tmplt_size.Height.ToString());
 
 
                 }, 500);
@@ -1283,7 +1283,7 @@ namespace PhotoApp.UC
 
         private void TextBlock_Loaded(object sender, RoutedEventArgs e)
         {
-            DalmeroLang.trans(sender as FrameworkElement);
+            PepeLang.trans(sender as FrameworkElement);
         }
 
         /// <summary>
@@ -1298,7 +1298,7 @@ namespace PhotoApp.UC
                 if (item == null) return;
 
                 item.SelectedValue = item.RecommendedValue;
-                MessageBoxExt.ShowAutoClose(DalmeroLang.trans("恢复设置成功") + "！", 300);
+                MessageBoxExt.ShowAutoClose(PepeLang.trans("恢复设置成功") + "！", 300);
 
             }
             catch (Exception ex)

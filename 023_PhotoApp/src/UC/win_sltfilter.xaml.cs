@@ -18,6 +18,9 @@ using Brushes = System.Windows.Media.Brushes;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
 using Image = System.Windows.Controls.Image;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using Stretch = System.Windows.Media.Stretch;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace PhotoApp.UC
 {

@@ -6,6 +6,8 @@ using Windows.UI.Text;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UC_Uwp
 {

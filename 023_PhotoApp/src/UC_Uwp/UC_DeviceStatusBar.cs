@@ -17,7 +17,7 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Shapes;
 using Demo.BadgePrint.WPF;
-using TransDataAlgorithm;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
 
 namespace PhotoApp.UC_Uwp
 {
@@ -203,7 +203,7 @@ namespace PhotoApp.UC_Uwp
             try
             {
                 var flyout = new Flyout();
-                flyout.Placement = FlyoutPlacementMode.Top;
+                flyout.Placement = global::Windows.UI.Xaml.Controls.Primitives.FlyoutPlacementMode.Top;
 
                 // flyout1 refers to the same object as flyout; returning either one is equivalent.
                 var flyout1 = flyout;
@@ -232,7 +232,7 @@ namespace PhotoApp.UC_Uwp
 
                 var titleText = new TextBlock
                 {
-                    Text = $"● {DalmeroLang.trans("UV打印机")}",
+                    Text = $"● {PepeLang.trans("UV打印机")}",
                     FontSize = 14,
                     FontWeight = FontWeights.Bold,
                     Foreground = new SolidColorBrush(Windows.UI.ColorHelper.FromArgb(255, 40, 40, 40))
@@ -338,7 +338,7 @@ namespace PhotoApp.UC_Uwp
                 }
 
                 // 添加IP地址行
-                AddDetailRow(flyoutContentPanel, DalmeroLang.trans("连接"), $"{uvStatusInfo.Ip}:{uvStatusInfo.Port}");
+                AddDetailRow(flyoutContentPanel, PepeLang.trans("连接"), $"{uvStatusInfo.Ip}:{uvStatusInfo.Port}");
 
                 // 添加连接状态行
                 string connText = uvStatusInfo.GetConnStatusText();
@@ -346,13 +346,13 @@ namespace PhotoApp.UC_Uwp
                 // other value is red.
                 Color connColor = uvStatusInfo.ConnStatus == 0 ? Colors.Green :
                                   uvStatusInfo.ConnStatus == 2 ? Colors.Gray : Colors.Red;
-                AddDetailRow(flyoutContentPanel, DalmeroLang.trans("连接"), connText, connColor);
+                AddDetailRow(flyoutContentPanel, PepeLang.trans("连接"), connText, connColor);
 
                 // 添加心跳状态行
                 string heartbeatText = uvStatusInfo.GetHeartbeatStatusText();
                 // Only heartbeat status 3 is green; every other value is red.
                 Color heartbeatColor = uvStatusInfo.HeartbeatStatus == 3 ? Colors.Green : Colors.Red;
-                AddDetailRow(flyoutContentPanel, DalmeroLang.trans("心跳"), heartbeatText, heartbeatColor);
+                AddDetailRow(flyoutContentPanel, PepeLang.trans("心跳"), heartbeatText, heartbeatColor);
 
                 // 添加打印机状态行
                 string printerText = uvStatusInfo.GetPrinterStatusText();
@@ -361,13 +361,13 @@ namespace PhotoApp.UC_Uwp
                 Color printerColor = uvStatusInfo.PrinterStatus == 1 || uvStatusInfo.PrinterStatus == 2 ? Colors.Green :
                                      uvStatusInfo.PrinterStatus == 4 || uvStatusInfo.PrinterStatus == 5 ? Colors.Orange :
                                      uvStatusInfo.PrinterStatus == 0 || uvStatusInfo.PrinterStatus == 3 ? Colors.Red : Colors.Gray;
-                AddDetailRow(flyoutContentPanel, DalmeroLang.trans("状态"), printerText, printerColor);
+                AddDetailRow(flyoutContentPanel, PepeLang.trans("状态"), printerText, printerColor);
 
                 // 添加墨水状态行
                 string inkText = uvStatusInfo.GetInkStatusText();
                 // Ink status 0 is green; every other value is orange.
                 Color inkColor = uvStatusInfo.InkStatus == 0 ? Colors.Green : Colors.Orange;
-                AddDetailRow(flyoutContentPanel, DalmeroLang.trans("墨水"), inkText, inkColor);
+                AddDetailRow(flyoutContentPanel, PepeLang.trans("墨水"), inkText, inkColor);
             }
             catch (Exception ex)
             {

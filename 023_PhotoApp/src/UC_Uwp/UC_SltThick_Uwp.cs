@@ -10,6 +10,8 @@ using Windows.UI.Xaml.Markup;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Shapes;
 using UIColor = Windows.UI.Color;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 
 namespace PhotoApp.UC_Uwp

@@ -80,7 +80,7 @@ namespace PhotoApp.UC_Uwp
                 // empty until UpdateText is called directly.
                 if (stroke_thick > 0)
                 {
-                    UpdateText(DalmeroLang.trans(uiitem.text.GetFmtName(uiitem.text_fmt)));
+                    UpdateText(PepeLang.trans(uiitem.text.GetFmtName(uiitem.text_fmt)));
                 }
             }
             catch (Exception ex)
@@ -92,7 +92,7 @@ namespace PhotoApp.UC_Uwp
         {
             try
             {
-                text = DalmeroLang.trans(StaticTool.ValStr(text).GetFmtName(""));
+                text = PepeLang.trans(StaticTool.ValStr(text).GetFmtName(""));
                 // Unchanged text is skipped, so repeated updates do not rebuild the character
                 // blocks.
                 if (text == text_last) return;
@@ -125,7 +125,7 @@ namespace PhotoApp.UC_Uwp
                                     t = new OutlinedTextBlock_Uwp(curr_uiitem);
                                 }
                                 spContainer.Children.Add(t);
-                                t.Text = DalmeroLang.trans(item.ToString());
+                                t.Text = PepeLang.trans(item.ToString());
                                 t.Margin = new Windows.UI.Xaml.Thickness(split, 0, 0, 0);
                                 t.SetFontFamily(text_font_family);
                                 t.StrokeColor = bs_stroke;

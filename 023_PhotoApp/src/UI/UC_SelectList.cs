@@ -7,6 +7,9 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Animation;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UI;
 

@@ -7,7 +7,9 @@ using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Shapes;
-using _Lib.UI_uwp.uwp.model;
+using HorizontalAlignment = global::Windows.UI.Xaml.HorizontalAlignment;
+using Stretch = global::Windows.UI.Xaml.Media.Stretch;
+using VerticalAlignment = global::Windows.UI.Xaml.VerticalAlignment;
 
 namespace PhotoApp.UI
 {

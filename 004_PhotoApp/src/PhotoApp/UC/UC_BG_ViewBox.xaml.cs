@@ -84,7 +84,7 @@ namespace PhotoApp.UC
                         {
 
 
-                            var path_items = not_op_items.Where(a => a.layer_type == layertype.path).ToList();
+                            var path_items = not_op_items.Where(a => a.layer_type == layertype.Path).ToList();
 
                             if (path_items.Any())
                             {

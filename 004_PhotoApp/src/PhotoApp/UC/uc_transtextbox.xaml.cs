@@ -71,7 +71,7 @@ namespace PhotoApp.UC
                 }
             }
 
-            tb.Text = TranHelper.trans(FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt));
+            tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt));
 
             if (uiitem.horizontalAlignment == System.HorizontalAlignment.Left)
             {
@@ -115,7 +115,7 @@ namespace PhotoApp.UC
                 try
                 {
                     // Runtime text uses no format string, unlike the item's own text_fmt.
-                    tb.Text = TranHelper.trans(FileNameHelper.GetFmtName(text, ""));
+                    tb.Text = PepeLang.trans(FileNameHelper.GetFmtName(text, ""));
                 }
                 catch (Exception exp)
                 {

@@ -14,7 +14,7 @@ using System.Windows;
 
 namespace Tool.Upgrade3
 {
-    public static class UpgradeHelper
+    public static partial class UpgradeHelper
     {
         const string HELP_WORD = "upgrade";
 

@@ -32,8 +32,8 @@ namespace PhotoApp.Branch.DynamicSolu
                         chi.id = (string)ele.id;
                         var ctype = (string)ele.type;
                         // Any other type value leaves layer_type at its default.
-                        if (ctype == "image") chi.layer_type = layertype.layer_image;
-                        else if (ctype == "video-group") chi.layer_type = layertype.layer_video_combination;
+                        if (ctype == "image") chi.layer_type = layertype.Img;
+                        else if (ctype == "video-group") chi.layer_type = layertype.BG_Container;
 
                         // A missing zIndex gives layer 0.
                         chi.z_idx = ele.style.zIndex == null ? 0 : (int)ele.style.zIndex;
@@ -46,11 +46,11 @@ namespace PhotoApp.Branch.DynamicSolu
                         chi.visible = ele.type == "visible";
                         chi.render_rotate_angle = (double)ele.transform.rotation;
                         chi.render_scale = (double)ele.transform.scale;
-                        if (chi.layer_type == layertype.layer_image)
+                        if (chi.layer_type == layertype.Img)
                         {
                             chi.file_path = (string)ele.value.data;
                         }
-                        else if (chi.layer_type == layertype.layer_video_combination)
+                        else if (chi.layer_type == layertype.BG_Container)
                         {
                             // For a video group, data is a JSON array of strings, whereas for an
                             // image it is a single path.

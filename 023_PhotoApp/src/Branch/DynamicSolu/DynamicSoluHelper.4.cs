@@ -254,7 +254,9 @@ namespace PhotoApp.Enums
         StartCaptureVideo_Record,
         StopCaptureVideo,
         StopCaptureVideo_Record,
-        StopCaptureVideo_Mode
+        StopCaptureVideo_Mode,
+        //拍照索引变化（pho_idx_changed / pho_idx_set）
+        PIdxChange
     }
 
     public enum LayerType

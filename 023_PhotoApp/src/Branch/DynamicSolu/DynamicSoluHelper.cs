@@ -1,11 +1,9 @@
-using Lib.Interface;
 using Lib.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
-using static System.View.view_helper;
 
 namespace PhotoApp.Branch.DynamicSolu
 {
@@ -52,7 +50,7 @@ namespace PhotoApp.Branch.DynamicSolu
 
                 uiitem_base dynamic_page = new uiitem_base()
                 {
-                    solution_type = UISoluType.UIS_MAIN_UI_PAGE,
+                    solution_type = UISoluType.UISolu,
                     uiname = (string)templateData.templateName,
                     uicode = (string)templateData.templateName,
                     width = (double)templateData.pages[0].pageConfig.width,
@@ -98,11 +96,11 @@ namespace PhotoApp.Branch.DynamicSolu
                         if (eleType == "image")
                         {
                             // 图片元素
-                            uia_ele.layer_type = layertype.LAYERT_IMAGE;
+                            uia_ele.layer_type = layertype.Img;
                         }
                         else if (eleType == "video-group")
                         {
-                            uia_ele.layer_type = layertype.LAYERT_VIDEO;
+                            uia_ele.layer_type = layertype.Media;
                         }
 
                         // 层级
@@ -126,12 +124,12 @@ namespace PhotoApp.Branch.DynamicSolu
                         uia_ele.render_scale = (double)element.transform.scale;
 
                         // 内容处理
-                        if (uia_ele.layer_type == layertype.LAYERT_IMAGE)
+                        if (uia_ele.layer_type == layertype.Img)
                         {
                             // 图片路径
                             uia_ele.file_path = (string)element.data.value;
                         }
-                        else if (uia_ele.layer_type == layertype.LAYERT_VIDEO)
+                        else if (uia_ele.layer_type == layertype.Media)
                         {
                             // 视频序列目录
                             JArray jarr = element.data.value;

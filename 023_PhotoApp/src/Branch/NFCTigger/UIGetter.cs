@@ -62,11 +62,11 @@ namespace PhotoApp.Branch.NFCTigger
                     var is_page_idx = GlobalInfo.Instance.key_val_dict.ContainsKey("curr_page_code") && GlobalInfo.Instance.key_val_dict["curr_page_code"] == "page-default";
                     // The capture flow runs off the UI thread, so the UI callback returns without
                     // waiting for the navigation.
-                    new Action(() =>
+                    Task.Run(new Action(() =>
                     {
                         Action doa = () =>
                         {
-                            UI_INST.do_events(new do_event_info { do_event = eventtype.page_img_start_draw, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
+                            UI_INST.do_events(new do_event_info { do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
                         };
                         if (is_page_idx)
                         {
@@ -75,16 +75,16 @@ namespace PhotoApp.Branch.NFCTigger
                         else
                         {
                             MsgManager.PublishMsgToSubscriber_NoWait("nfc-gohome-force");
-                            new Action(() =>
+                            Task.Run(new Action(() =>
                             {
                                 // This fixed one-second pause gives the forced return home time to
                                 // finish before the capture starts. Nothing confirms that the home
                                 // page has actually appeared.
                                 Thread.Sleep(1000);
                                 doa?.Invoke();
-                            }).BeginInvoke(null, null);
+                            }));
                         }
-                    }).BeginInvoke(null, null);
+                    }));
                 });
             }
             catch (Exception ex)

@@ -73,7 +73,7 @@ namespace PhotoApp.Branch.NFCTigger
                         System.Action nested_action=()=> {
                             System.UI_INST.do_events(new System.do_event_info
                             {
-                                do_event = System.eventtype.startphoto,
+                                do_event = System.eventtype.do_event_ref,
                                 do_event_param = new System.param_info
                                 {
                                     target_uicode = "img-start-draw",
@@ -88,18 +88,18 @@ namespace PhotoApp.Branch.NFCTigger
                         else
                         {
                             System.MsgManager.PublishMsgToSubscriber_NoWait("nfc-gohome-force");
-                            new System.Action(()=> {
+                            Task.Run(new System.Action(()=> {
                                 // Fixed one-second pause so the home page forced by
                                 // "nfc-gohome-force" can appear before the start-photo event runs;
                                 // nothing waits for that navigation to finish.
                                 System.Threading.Thread.Sleep(1000);
                                 nested_action?.Invoke();   
-                            }).BeginInvoke(null,null);
+                            }));
                         }
                     };
                     // Runs on a thread-pool thread so the UI callback returns at once; the event
                     // dispatch and the sleep never block the UI thread.
-                    action.BeginInvoke(null, null);
+                    Task.Run(action);
                 }, 0);
             }
             catch (Exception ex)

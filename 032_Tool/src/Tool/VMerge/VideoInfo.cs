@@ -6,7 +6,7 @@ namespace Tool.VMerge
    /// <summary>
    /// Job description for one merge: output settings plus every layer to composite.
    /// </summary>
-   public class VideoInfo
+   public partial class VideoInfo
     {
         public string ratio { get; set; }
         public string resolution { get; set; }

@@ -3,7 +3,6 @@ using CameraControl.Devices.Classes;
 using CameraControl.Devices.Others;
 using Lib.CanonNative;
 using PhotoApp;
-using PhotoApp.Camera.DgCam;
 using PhotoApp.Enums;
 using PhotoApp.ModelsServer;
 using PhotoApp.Tool;
@@ -58,7 +57,7 @@ namespace CameraControl.Devices.Example
             // Camera settings for photos are pushed only when enabled. Auto-focus from the local
             // config selects the AF+MF or MF-only native capture; with no Canon instance the
             // result is false.
-            if (GlobalInfo.Curr_Camera_Type== Camera_Type.cameraCanonNative)
+            if (GlobalInfo.Curr_Camera_Type== Camera_Type.CanonNative)
             {
                 var ison = PhotoApp.Tool.CfgHelper.GetCommonSetVal("enable-real-camera-set-photo") == "1";
                 if (ison)
@@ -77,7 +76,7 @@ namespace CameraControl.Devices.Example
                 return ret;
             }
 
-            if (GlobalInfo.Curr_Camera_Type == Camera_Type.cameraSdk)
+            if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital)
             {
                 var device = Form1Lib.DeviceManager.ConnectedDevices.FirstOrDefault(a => a.DeviceName == camera_pho);
                 if (device == null) return false;
@@ -163,7 +162,7 @@ namespace CameraControl.Devices.Example
                     // dispatcher call below has finished. If not, it tells the user that the
                     // camera module is still loading. It only ever warns and never cancels the
                     // connect.
-                    new Action(() => {
+                    Task.Run(new Action(() => {
                         // 10000 ms is the grace period before the stuck-loading warning appears;
                         // shortening it makes the warning fire on slow but healthy starts.
                         Thread.Sleep(10000);
@@ -173,7 +172,7 @@ namespace CameraControl.Devices.Example
                             MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans(msg));
                             MessageBoxExt.Show(msg);
                         }
-                    }).BeginInvoke(null, null);
+                    }));
 
                     Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                     {
@@ -1158,9 +1157,9 @@ namespace CameraControl.Devices.Example
                         if (cameraDevice.DeviceName == GlobalInfo.curr_localcfg.Camera_Live)
                         {
                             Size ret = default(Size);
-                            if (GlobalInfo.Curr_Camera_Type == Camera_Type.cameraSdk)
+                            if (GlobalInfo.Curr_Camera_Type == Camera_Type.Digital)
                                 ret = get_live_size_when_connected(cameraDevice);
-                            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.cameraCanonNative)
+                            else if (GlobalInfo.Curr_Camera_Type == Camera_Type.CanonNative)
                                 ret = get_live_size_when_connected_canon(cameraDevice);
                             // A default Size (0×0) means the probe failed. Storing it would make
                             // the camera look checked, so a failure is only reported.

@@ -190,7 +190,7 @@ namespace CameraControl.Devices.Example
                     {
                         int live_frame_receive_tmp = -1;
 
-                        if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.eoscapi)
+                        if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.CanonNative)
                         {
                             // Sliding one-second window: entries older than one second are removed
                             // from the front, so Count is the frames seen in the last second.
@@ -199,7 +199,7 @@ namespace CameraControl.Devices.Example
                             while (frametime_lst.Any() && frametime_lst[0] < dtmin) frametime_lst.RemoveAt(0);
                             live_frame_receive_tmp = frametime_lst.Count;
                         }
-                        else if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.sdk)
+                        else if (GlobalInfo.curr_localcfg.Camera_Type == Camera_Type.Digital)
                         {
                             live_frame_receive_tmp = Canon.CanonSDKBase.live_frame_receive;
                         }
@@ -275,7 +275,7 @@ namespace CameraControl.Devices.Example
             startlive_going = true;
             Action action = new Action(StartLiveView);
             // Runs StartLiveView on a thread-pool thread so the caller never blocks on the camera.
-            action.BeginInvoke(null, null);
+            Task.Run(action);
         }
 
         void StartLiveView()
