@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 
 namespace PhotoApp.PhoHistClient
 {
@@ -21,7 +22,8 @@ namespace PhotoApp.PhoHistClient
         /// <summary>Starts photo.hist.exe (next to PhotoApp) when it does not run.</summary>
         public void CheckProcessorValid(bool force_start_procee)
         {
-            CheckProcessor("photo.hist", AppDomain.CurrentDomain.BaseDirectory + "photo.hist.exe", force_start_procee);
+            // photo.hist runs in host mode: it follows this process and exits with it (022 AppHist.OnStartup).
+            CheckProcessor("photo.hist", AppDomain.CurrentDomain.BaseDirectory + "photo.hist.exe", force_start_procee, "pepehost " + Process.GetCurrentProcess().Id);
         }
     }
 }

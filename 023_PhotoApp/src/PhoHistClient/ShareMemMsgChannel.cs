@@ -101,7 +101,7 @@ namespace PhotoApp.PhoHistClient
         /// Starts the helper program when no process of that name runs; with force_start a running
         /// one is ended first and started again.
         /// </summary>
-        protected static void CheckProcessor(string pname, string exe_path, bool force_start)
+        protected static void CheckProcessor(string pname, string exe_path, bool force_start, string args = "")
         {
             var processes = Process.GetProcessesByName(pname);
             if (force_start)
@@ -126,7 +126,7 @@ namespace PhotoApp.PhoHistClient
                 Loger.error("缺少组件: " + exe_path);
                 return;
             }
-            Process.Start(exe_path);
+            Process.Start(exe_path, args);
         }
     }
 }
