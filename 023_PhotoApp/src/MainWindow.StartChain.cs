@@ -22,26 +22,29 @@ namespace PhotoApp
         /// </summary>
         private async Task LocalCfg_Load()
         {
-            await Task.Run(() =>
+            await Task.Run(LocalCfg_Read);
+        }
+
+        /// <summary>Reads the local settings files into GlobalInfo (photo.hist's AppHist reads them the same way).</summary>
+        public static void LocalCfg_Read()
+        {
+            try
             {
-                try
-                {
-                    string str = GlobalInfo.file_localsett_cam;
-                    if (File.Exists(str))
-                        GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>(EncHelper.get_dec_str_safe(File.ReadAllText(str)));
-                    else
-                        GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>("{\"Camera_Pho\":\"Canon EOS R100\",\"Camera_Live\":\"Canon EOS R100\",\"Camera_Pho_AutoFocus\":false,\"LiveFrameCount\":15,\"Camera_Live_Cut_Left\":0,\"Camera_Live_Cut_Top\":0,\"Camera_Live_Cut_Width\":960,\"Camera_Live_Cut_Height\":640,\"Camera_Live_Rotate\":0,\"Camera_Pho_Rotate\":0,\"curr_live_rotate_angle_str\":\"None\",\"curr_live_flip_str\":\"None\",\"curr_pho_rotate_angle_str\":\"None\",\"curr_pho_flip_str\":\"None\",\"Camera_Pho_Cut_Left\":0,\"Camera_Pho_Cut_Top\":0,\"Camera_Pho_Size\":\"2400, 1600\",\"Camera_Pho_Size_Init\":\"2400, 1600\",\"Camera_Live_Size\":\"960, 640\",\"Camera_Live_Size_Init\":\"960, 640\",\"Camera_Pho_Cut_Width\":2400,\"Camera_Pho_Cut_Height\":1600,\"Camera_Type\":0,\"TakeArea_Type\":0,\"pho_auto_start\":false,\"pho_continue\":false,\"pho_audio\":true}");
-                    GlobalInfo.pho_group_set_filename = LocalCfgGetter.GetCfg_FileName(GlobalInfo.file_localsett_filename);
-                    GlobalInfo.pho_group_set_prt = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
-                    GlobalInfo.pho_group_set_lock = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
-                    GlobalInfo.pho_group_set_upload = LocalCfgGetter.GetCfg_Upload(GlobalInfo.file_localsett_upload);
-                    GlobalInfo.pho_group_set_watchdir = LocalCfgGetter.GetCfg_WatchDir(GlobalInfo.file_localset_watchdir);
-                }
-                catch (Exception e)
-                {
-                    Loger.error(e);
-                }
-            });
+                string str = GlobalInfo.file_localsett_cam;
+                if (File.Exists(str))
+                    GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>(EncHelper.get_dec_str_safe(File.ReadAllText(str)));
+                else
+                    GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>("{\"Camera_Pho\":\"Canon EOS R100\",\"Camera_Live\":\"Canon EOS R100\",\"Camera_Pho_AutoFocus\":false,\"LiveFrameCount\":15,\"Camera_Live_Cut_Left\":0,\"Camera_Live_Cut_Top\":0,\"Camera_Live_Cut_Width\":960,\"Camera_Live_Cut_Height\":640,\"Camera_Live_Rotate\":0,\"Camera_Pho_Rotate\":0,\"curr_live_rotate_angle_str\":\"None\",\"curr_live_flip_str\":\"None\",\"curr_pho_rotate_angle_str\":\"None\",\"curr_pho_flip_str\":\"None\",\"Camera_Pho_Cut_Left\":0,\"Camera_Pho_Cut_Top\":0,\"Camera_Pho_Size\":\"2400, 1600\",\"Camera_Pho_Size_Init\":\"2400, 1600\",\"Camera_Live_Size\":\"960, 640\",\"Camera_Live_Size_Init\":\"960, 640\",\"Camera_Pho_Cut_Width\":2400,\"Camera_Pho_Cut_Height\":1600,\"Camera_Type\":0,\"TakeArea_Type\":0,\"pho_auto_start\":false,\"pho_continue\":false,\"pho_audio\":true}");
+                GlobalInfo.pho_group_set_filename = LocalCfgGetter.GetCfg_FileName(GlobalInfo.file_localsett_filename);
+                GlobalInfo.pho_group_set_prt = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
+                GlobalInfo.pho_group_set_lock = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
+                GlobalInfo.pho_group_set_upload = LocalCfgGetter.GetCfg_Upload(GlobalInfo.file_localsett_upload);
+                GlobalInfo.pho_group_set_watchdir = LocalCfgGetter.GetCfg_WatchDir(GlobalInfo.file_localset_watchdir);
+            }
+            catch (Exception e)
+            {
+                Loger.error(e);
+            }
         }
 
         /// <summary>
