@@ -144,7 +144,7 @@ namespace Tests.BadgeService
         }
 
         [Fact]
-        public void Admin_WindowStartsHttpApi_ListStatsClear()
+        public void Admin_WindowStartsHttpApi_ReportKeepsLocAndUsb_ListStatsClear()
         {
             int port = FreePort();
             // The shell writes its pid and becomes the program (exec); ending that pid lets xvfb-run stop Xvfb.
@@ -155,11 +155,14 @@ namespace Tests.BadgeService
             {
                 WaitUntil(() => { try { return Http(port, "GET", "/api/ping").Body.Contains("pong"); } catch { return false; } }, 60);
                 string guid = Guid.NewGuid().ToString("N");
-                var rep = JObject.Parse(Http(port, "POST", "/api/report", JsonConvert.SerializeObject(new { guid, status = 2 })).Body);
-                Assert.Equal(0, (int)rep["code"]);
+                // a repeat report over HTTP keeps the crop box and usb it carries
+                string report = JsonConvert.SerializeObject(new { guid, status = 2, mergeresult_loc_x = 5, mergeresult_loc_y = 6, mergeresult_loc_w = 70, mergeresult_loc_h = 80, mergeresult_usb = "usb9" });
+                Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/report", report).Body)["code"]);
+                Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/report", report).Body)["code"]);
 
                 var list = JObject.Parse(Http(port, "GET", "/api/list?status=2&limit=50").Body);
-                Assert.Contains(list["data"], r => (string)r["Guid"] == guid);
+                var row = list["data"].Single(r => (string)r["Guid"] == guid);
+                Assert.Equal("5,6,70,80,usb9", $"{row["MergeResultLocX"]},{row["MergeResultLocY"]},{row["MergeResultLocW"]},{row["MergeResultLocH"]},{row["MergeResultUsb"]}");
                 var stats = JObject.Parse(Http(port, "GET", "/api/stats").Body)["data"];
                 Assert.True((int)stats["completed"] >= 1 && (int)stats["total"] >= (int)stats["completed"]);
 
