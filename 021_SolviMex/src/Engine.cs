@@ -60,6 +60,7 @@ namespace SolviMex
             {
                 string local = Path.Combine(root, "manifest.json");
                 if (File.Exists(local)) Manifest = ParseManifest(File.ReadAllText(local, Encoding.UTF8), local);
+                else if (o.Verify) throw new FileNotFoundException("包内没有环境清单：" + local);
                 else { Manifest = new Manifest { created = "", packages = new List<Package>(), drivers = new List<DriverPackage>() }; Log("包内没有环境清单：" + local); }
             }
         }
@@ -126,7 +127,7 @@ namespace SolviMex
         public static Manifest ParseManifest(string json, string source)
         {
             Manifest m = new JavaScriptSerializer().Deserialize<Manifest>(json);
-            if (m == null || m.packages == null || m.packages.Count != 7) throw new InvalidDataException("环境清单应有 7 个安装包：" + source);
+            if (m == null || m.packages == null || m.packages.Count == 0) throw new InvalidDataException("环境清单没有安装包：" + source);
             foreach (Package p in m.packages)
                 if (string.IsNullOrWhiteSpace(p.id) || string.IsNullOrWhiteSpace(p.file) || string.IsNullOrWhiteSpace(p.sha256)) throw new InvalidDataException("环境清单条目不完整：" + source + " " + p.id);
             if (m.drivers == null) m.drivers = new List<DriverPackage>();

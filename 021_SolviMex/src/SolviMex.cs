@@ -188,8 +188,8 @@ namespace SolviMex
             Check(rejected, "unknown arguments fail closed");
             var o2 = Options.Parse(new[] { "--plat=https://pepe3.mibetra.com/api/", "--regnum=9D65B7" });
             Check(o2.Plat == "https://pepe3.mibetra.com/api" && o2.Regnum == "9D65B7", "platform address trailing slash trimmed and regnum kept");
-            // The manifest holds exactly seven packages; "wrong package count rejected" relies on
-            // that count.
+            // The manifest is taken with the packages it lists; "wrong package count rejected" is an
+            // empty list.
             string m = "{\"created\":\"x\",\"packages\":[" + string.Join(",", Enumerable.Range(0, 7).Select(i => "{\"id\":\"p" + i + "\",\"file\":\"p" + i + ".exe\",\"sha256\":\"AA\",\"version\":\"1\",\"name\":\"n\"}")) + "]}";
             Check(Engine.ParseManifest(m, "e").drivers.Count == 0, "manifest without drivers section still loads");
             rejected = false; try { Engine.ParseManifest(m.Replace("\"file\":\"p3.exe\",", ""), "e"); } catch { rejected = true; }

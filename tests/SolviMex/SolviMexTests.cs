@@ -55,12 +55,12 @@ namespace Tests.SolviMex
         }
 
         [Fact]
-        public void Verify_checks_local_packages_against_the_platform_manifest()
+        public void Verify_checks_local_packages_against_the_platform_manifest_of_five()
         {
             string site = Path.Combine(tmp, "site"), tool = Path.Combine(tmp, "dalmero", "tool", "environment");
             Directory.CreateDirectory(Path.Combine(site, "package")); Directory.CreateDirectory(Path.Combine(tool, "package"));
             File.Copy(Exe, Path.Combine(tool, "SolviMex.exe"));
-            var entries = Enumerable.Range(0, 7).Select(i =>
+            var entries = Enumerable.Range(0, 5).Select(i =>
             {
                 string file = "p" + i + ".exe", path = Path.Combine(site, "package", file);
                 File.WriteAllText(path, "installer " + i);
@@ -79,6 +79,16 @@ namespace Tests.SolviMex
                 Assert.Contains("本地缺少或不匹配：p3.exe", File.ReadAllText(StartupErrors));
                 Assert.True(server.Requests >= 4);
             }
+        }
+
+        [Fact]
+        public void Verify_fails_without_a_manifest()
+        {
+            string tool = Path.Combine(tmp, "dalmero", "tool", "environment");
+            Directory.CreateDirectory(tool);
+            File.Copy(Exe, Path.Combine(tool, "SolviMex.exe"));
+            Assert.Equal(1, Run(Path.Combine(tool, "SolviMex.exe"), "--verify --plat=https://127.0.0.1:1/api --regnum=9BDD89"));
+            Assert.Contains("包内没有环境清单", File.ReadAllText(StartupErrors));
         }
             // The window: the grid as the engine detects it, "重新检测" and "导出报告" (the save dialog is
         // answered with a path in the test folder). "一键安装" is not pressed here: it would run
