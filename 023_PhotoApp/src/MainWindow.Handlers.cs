@@ -365,8 +365,8 @@ namespace PhotoApp
         }
 
         /// <summary>
-        /// API处理：把当前拍照索引的照片（apiname 为 "is-merge-result" 时为合成结果）和参数 val_api_param
-        /// POST 到 apipath，返回的 JSON 存入 key_val_dict[apiname]；成功后才执行后续事件。
+        /// API处理：运行本地程序 apipath（输入图片为 lst_files_for_api，参数为 val_api_param；3D.exe 光栅工具串行执行），
+        /// 返回的结果文件存入 key_val_dict[apiname]。
         /// </summary>
         private bool pho_process_by_api(do_event_info ev_info, GlobalInfoInst glbinfo, MethodBase mb)
         {
@@ -377,28 +377,13 @@ namespace PhotoApp
                 if (glbinfo == null) glbinfo = GlobalInfo.Instance;
 
                 var p = ev_info.do_event_param;
-                var url = FileNameHelper.GetFmtName(p.apipath, "", glbinfo);
-                if (string.IsNullOrWhiteSpace(url))
+                if (!process_by_api_serialized(p, FileNameHelper.GetFmtName(p.val_api_param, "", glbinfo), glbinfo, out string rstfile, out string msg))
                 {
-                    Loger.ev("※※※" + ev_info.id + "事件中，API地址为空，跳过。");
+                    Loger.ev("※※※" + ev_info.id + "事件中，API处理失败：" + p.apipath + "," + msg);
                     return false;
                 }
-                string file = p.apiname == "is-merge-result" ? glbinfo.curr_pho_merge_file : (glbinfo.CurrPhoGroupDict_Large.TryGetValue(glbinfo.curr_pho_idx, out string f_pho) ? f_pho : "");
-                var body = JsonConvert.SerializeObject(new { apiname = p.apiname, param = FileNameHelper.GetFmtName(p.val_api_param, "", glbinfo), file = FileNameHelper.absolutePath(file) });
-                ev_info.events_after_done_processed = true;
-                StaticTool.do_thread_from_pool(() =>
-                {
-                    if (PlatHelper.PostCommonWithRetry(url, body, glbinfo.curr_group_uid, out string result, "pho_process_by_api", glbinfo.pho_group_set_filename.curr_pho_group_no, true, -1))
-                    {
-                        glbinfo.key_val_dict[StaticTool.ValStr(p.apiname)] = result;
-                        Loger.ev(ev_info.id + "事件中，API处理成功：" + url);
-                        UI_INST.do_events(ev_info.events_after_done, ev_info.is_asyn);
-                    }
-                    else
-                    {
-                        Loger.ev("※※※" + ev_info.id + "事件中，API处理失败：" + url + "," + result);
-                    }
-                });
+                glbinfo.key_val_dict[StaticTool.ValStr(p.apiname)] = rstfile;
+                Loger.ev(ev_info.id + "事件中，API处理成功：" + rstfile);
                 return true;
             }
             catch (Exception ex)

@@ -267,6 +267,12 @@ namespace PhotoApp
                 string data_qnconfig_bucket = get_field_fromdata(dataObj, "config", "qnbucket");
                 string data_qnconfig_uploadDir = get_field_fromdata(dataObj, "config", "qnuploadDir");
                 string data_qnconfig_accessDomain = get_field_fromdata(dataObj, "config", "qnaccessDomain");
+                // The uploads (e-album, log, AI files) use these; the links are the access domain plus the key.
+                GlobalInfo.qiniu_a_key = data_qnconfig_accessKey;
+                GlobalInfo.qiniu_s_key = data_qnconfig_secretKey;
+                GlobalInfo.qiniu_bucket = data_qnconfig_bucket;
+                GlobalInfo.qiniu_uploaddir = data_qnconfig_uploadDir;
+                GlobalInfo.qiniu_url = Tool.ServerVersionHelper.NormalizeQiniuAccessDomain(data_qnconfig_accessDomain);
                 string data_qnconfig_cdnglobaldomain2 = data_qnconfig_cdnglobaldomain;
                 bool data_qnconfig_cdnglobalandroid2 = data_qnconfig_cdnglobalandroid;
                 string data_arconfig_arVideoType = get_field_fromdata(dataObj, "arconfig", "arVideoType");

@@ -61,10 +61,13 @@ namespace System
         /// <summary>
         /// 上传一个文件到七牛：对象名为 uploaddir/upload_name，成功时 result_url 为访问域名 url 下的地址。
         /// 失败时重试 retry 次，每次间隔 wait 秒，每次请求超时 timeout 秒。
+        /// write_down：先写下一份压缩图（宽 compress_wd、高 compress_ht，两者都大于 0 时缩放；JPG 质量 compress_pct）再上传它；
+        /// set_preview：按扩展名标明图片/视频类型，链接在浏览器中可直接预览。
         /// </summary>
         public static bool do_qiniu_upload(string a_key, string s_key, string bucket, string uploaddir, string url,
             string path_local, string upload_name, bool is_gif, bool write_down, int retry, int wait, long timeout,
-            out string result_url, out string msg, bool is_merge_result = false, bool set_preview = false)
+            out string result_url, out string msg, bool is_merge_result = false, bool set_preview = false,
+            int compress_wd = 0, int compress_ht = 0, int compress_pct = 100)
         {
             result_url = "";
             msg = "";
@@ -75,6 +78,19 @@ namespace System
                 Loger.error(msg);
                 return false;
             }
+            string small = null;
+            if (write_down && !is_gif)
+            {
+                small = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
+                if (compress_wd > 0 && compress_ht > 0)
+                    ImgHelper.ResizeAndComppressJPG(local, small, compress_wd, compress_ht, compress_pct);
+                else
+                    ImgHelper.ComppressJPG(local, small, compress_wd, compress_ht, compress_pct);
+                local = small;
+            }
+            string ext = Path.GetExtension(upload_name).ToLower();
+            string mime = is_gif ? "image/gif" : !set_preview ? "application/octet-stream"
+                : ext == ".png" ? "image/png" : ext == ".mp4" ? "video/mp4" : ext == ".jpg" || ext == ".jpeg" ? "image/jpeg" : "application/octet-stream";
             string key = (string.IsNullOrWhiteSpace(uploaddir) ? "" : uploaddir.Trim().Trim('/') + "/") + upload_name;
             string host = get_qiniu_upload_host();
             for (int i = 0; i <= Math.Max(0, retry); i++)
@@ -94,7 +110,7 @@ namespace System
                         form.Add(new StringContent(token), "token");
                         form.Add(new StringContent(key), "key");
                         var file = new ByteArrayContent(File.ReadAllBytes(local));
-                        file.Headers.ContentType = new Net.Http.Headers.MediaTypeHeaderValue(is_gif ? "image/gif" : "application/octet-stream");
+                        file.Headers.ContentType = new Net.Http.Headers.MediaTypeHeaderValue(mime);
                         form.Add(file, "file", Path.GetFileName(upload_name));
                         var resp = client.PostAsync("https://" + host + "/", form).Result;
                         string body = resp.Content.ReadAsStringAsync().Result;
@@ -108,6 +124,7 @@ namespace System
                         result_url = (url ?? "").Trim().TrimEnd('/') + "/" + rkey;
                         msg = "上传成功";
                         Loger.info("成功上传到七牛：" + local + " => " + result_url + (is_merge_result ? "（合成结果）" : ""));
+                        if (small != null) StaticTool.Try_Delete(small);
                         return true;
                     }
                 }
@@ -117,6 +134,7 @@ namespace System
                     Loger.error(ex);
                 }
             }
+            if (small != null) StaticTool.Try_Delete(small);
             return false;
         }
     }

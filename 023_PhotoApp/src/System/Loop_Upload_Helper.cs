@@ -221,9 +221,9 @@ namespace System
                                                                                         GlobalInfo.qiniu_bucket, GlobalInfo.qiniu_uploaddir, GlobalInfo.qiniu_url,
                                                                                         task.path_local, upload_name_arr,
                                                                                         task.curr_photype == 2,
-                                                                                        task.enable_compress, task.enable_compress_wd,
-                                                                                        task.enable_compress_ht, task.enable_compress_pct,
-                                                                                     out result_qr, out result_msg, task.is_merge_result, false);
+                                                                                        task.enable_compress, 1, 1, 100L,
+                                                                                     out result_qr, out result_msg, task.is_merge_result, false,
+                                                                                        task.enable_compress_wd, task.enable_compress_ht, task.enable_compress_pct);
                     // The task's step state is updated first; a cancelled task is treated as
                     // failed even if the upload itself succeeded.
                     var state = Step_Watch.UpdateUploadTask(task, result_state, result_qr, result_msg);

@@ -190,7 +190,7 @@ namespace PhotoApp.Tool
             return (!Uri.TryCreate(domain, UriKind.Absolute, out result)) ? (domain ?? string.Empty).Trim().Trim('/') : result.Authority;
         }
 
-        private static string NormalizeQiniuAccessDomain(string domain)
+        internal static string NormalizeQiniuAccessDomain(string domain)
         {
             domain = (domain ?? string.Empty).Trim().TrimEnd('/');
             if (string.IsNullOrWhiteSpace(domain))
