@@ -270,7 +270,7 @@ namespace PhotoApp
                 //同一进程对象模式,用于兼容 已经集成进 photo3.5.3+ 之后的 使用模式
 
 
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     // Host mode polls every 500 ms on a pool thread, asking for a UI update until
                     // do_process_msg sees "response-push-hist-ui-bg". There is no timeout.
@@ -300,10 +300,10 @@ namespace PhotoApp
                     }
 
 
-                }).BeginInvoke(null, null);
+                }));
 
                 //同一进程对象模式
-                new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     //预处理 因为split模式 启动分屏程序的会慢点，可以在这自行设置延迟参数
 
@@ -324,7 +324,7 @@ namespace PhotoApp
 
                     helper.standby_screen_refresh();
                     helper.EnterMode_Init();
-                }).BeginInvoke(null, null);
+                }));
 
 
 

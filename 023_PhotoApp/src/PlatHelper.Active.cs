@@ -15,8 +15,8 @@ namespace PhotoApp
         /// <summary>
         /// 设备授权验证（WinActive 启动时 is_login=true；WebSocketHelper 每 10 秒 is_watcher=true）。
         /// 返回 true：平台确认设备已授权（离线时：本地授权文件 cache-cfg\au 仍有效）；
-        /// false：平台确认未授权（device_un_regist=true 平台没有该设备，等待激活；false 已注册但授权 token 无效）；
-        /// null：无法从平台得到结论（netError=true 时网络不通，local_shouquan_unmatch 说明本地授权是否无效）。
+        /// false：平台确认未授权（device_un_regist=true 平台没有该设备或以 HTTP 错误拒绝，等待激活；false 已注册但授权 token 无效）；
+        /// null：无法从平台得到结论（netError=true 时平台没有任何答复，local_shouquan_unmatch 说明本地授权是否无效）。
         /// 平台每次确认授权后，重写离线授权文件 cache-cfg\au（起始日期、登录次数、使用秒数、设备码）。
         /// </summary>
         internal static bool? IsDeviceActive(string deviceCode, string deviceId, bool is_login, out string msg, out bool netError, out bool? device_un_regist, out bool? local_shouquan_unmatch, bool is_watcher)
@@ -31,9 +31,16 @@ namespace PhotoApp
                 // receives the device info with its authorised solutions.
                 string url = is_watcher ? url_device_tokencheck : url_deviceV2;
                 string body = JsonConvert.SerializeObject(new { deviceCode = deviceCode, deviceId = deviceId, version = GlobalInfo.deviceVer });
-                if (!SecHelper.PostCommon(url, body, "", out string resp) || string.IsNullOrWhiteSpace(resp))
+                if (!SecHelper.PostCommon(url, body, "", out string resp, out bool answered) || string.IsNullOrWhiteSpace(resp))
                 {
-                    // Offline: the cached licence decides.
+                    if (answered)
+                    {
+                        // The platform answered (an HTTP error or an empty reply): its verdict, a refusal.
+                        msg = "平台未确认授权：" + url;
+                        device_un_regist = true;
+                        return false;
+                    }
+                    // No answer at all (offline): the cached licence decides.
                     netError = true;
                     msg = "无法连接到平台：" + url;
                     var au = get_au_info();

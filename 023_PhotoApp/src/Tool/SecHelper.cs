@@ -17,27 +17,35 @@ namespace PhotoApp.Tool
         /// <summary>GETs url; true on a 2xx reply, with the reply body in result.</summary>
         public static bool GetCommon(string url, string groupUid, out string result)
         {
-            return send(new HttpRequestMessage(HttpMethod.Get, url), groupUid, out result);
+            return send(new HttpRequestMessage(HttpMethod.Get, url), groupUid, out result, out bool _);
         }
 
         /// <summary>POSTs the JSON body to url; true on a 2xx reply, with the reply body in result.</summary>
         public static bool PostCommon(string url, string jsonBody, string groupUid, out string result)
         {
+            return PostCommon(url, jsonBody, groupUid, out result, out bool _);
+        }
+
+        /// <summary>As PostCommon; answered is false only when no reply came at all (no network, timeout).</summary>
+        public static bool PostCommon(string url, string jsonBody, string groupUid, out string result, out bool answered)
+        {
             var req = new HttpRequestMessage(HttpMethod.Post, url)
             {
                 Content = new StringContent(jsonBody ?? "", Encoding.UTF8, "application/json")
             };
-            return send(req, groupUid, out result);
+            return send(req, groupUid, out result, out answered);
         }
 
-        static bool send(HttpRequestMessage req, string groupUid, out string result)
+        static bool send(HttpRequestMessage req, string groupUid, out string result, out bool answered)
         {
             result = "";
+            answered = false;
             try
             {
                 using (req)
                 using (var resp = client.SendAsync(req).GetAwaiter().GetResult())
                 {
+                    answered = true;
                     result = resp.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                     return resp.IsSuccessStatusCode;
                 }
