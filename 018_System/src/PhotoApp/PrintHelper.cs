@@ -78,10 +78,9 @@ namespace PhotoApp
 
         /// <summary>
         /// Builds a PrintDocument from pInfo and prints it straight away. Copies are set on the
-        /// printer settings, so the page handler draws one image per page. Returns true once the
-        /// job has been handed to the printer.
+        /// printer settings, so the page handler draws one image per page.
         /// </summary>
-        public static bool Print(PrintParamInfo pInfo)
+        public static void Print(PrintParamInfo pInfo)
         {
             Loger.info("进入打印.");
             var pdoc = new PrintDocument();
@@ -305,7 +304,6 @@ namespace PhotoApp
 
             // With StandardPrintController set above, no progress dialog is shown.
             pdoc.Print();
-            return true;
         }
     }
 

@@ -14,7 +14,7 @@ namespace System
         /// Holds the last line written, including its timestamp. Callers copy it into their reply
         /// message, and it is left unchanged if the write fails.
         /// </summary>
-        public static string laststr = "";
+        public static string log_last_all = "";
         public static void info(object str)
         {
             // The lock serialises writers within this process only.
@@ -35,7 +35,7 @@ namespace System
                         using (StreamWriter sw = File.CreateText(z))
                         {
                             sw.WriteLine(str);
-                            laststr = str.ToString();
+                            log_last_all = str.ToString();
                         }
                     }
                     else
@@ -43,7 +43,7 @@ namespace System
                         using (StreamWriter sw = File.AppendText(z))
                         {
                             sw.WriteLine(str);
-                            laststr = str.ToString();
+                            log_last_all = str.ToString();
                         }
                     }
                 }

@@ -101,13 +101,13 @@ namespace 切割
         /// <param name="printerName"></param>
         /// <param name="msg"></param>
         /// <returns></returns>
-        static bool do_cut(string printerName, int cut_type, out string msg)
+        internal static bool do_cut(string printerName, int cut_type, out string msg)
         {
             msg = "";
             if (string.IsNullOrWhiteSpace(printerName))
             {
                 Loger.info("打印机名称无效，无法执行切割:" + printerName);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
             try
@@ -128,7 +128,7 @@ namespace 切割
                 if (printerName != inited_printer_str)
                 {
                     Loger.info("开始进行切割初始化:" + printerName);
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     try
                     {
                         printController = new PrintCotroller_ds();
@@ -149,7 +149,7 @@ namespace 切割
                     {
                         Loger.info("切割机SDK初始化失败（失败）：" + printerName);
                     }
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                 }
                 else
                 {
@@ -204,12 +204,12 @@ namespace 切割
                     if (!slStaOK)
                     {
                         Loger.info("发送切割命令前，等待打印机状态空闲时超时未就绪，不再等待，将不再继续发送切割指令，请检查硬件");
-                        msg = Loger.laststr;
+                        msg = Loger.log_last_all;
                         return false;
                     }
                     #endregion
                     Loger.info("预发送切割指令:" + WaterOvcoat.ToString());
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     var inst = DateTime.Now;
                     int f = 0;
                     try
@@ -227,7 +227,7 @@ namespace 切割
                     if (f == 1) Loger.info("预发送切割指令成功,用时" + sub + "ms：" + WaterOvcoat.ToString());
                     else if (f == 0) Loger.info("预发送切割指令失败：" + WaterOvcoat.ToString());//发送切刀命令
                     else Loger.info("预发送切割指令失败（未知：" + inited.ToString() + "）：" + WaterOvcoat.ToString());
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     return f == 1;
                 }
                 return false;
@@ -235,7 +235,7 @@ namespace 切割
             catch (Exception ex)
             {
                 Loger.info("准确切割时发生了异常：" + ex);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
         }
@@ -245,13 +245,13 @@ namespace 切割
         /// <param name="printerName"></param>
         /// <param name="msg"></param>
         /// <returns></returns>
-        static bool Do_WaterPrint(string printerName, string ImgURL, int WaterOvcoat, out string msg)
+        internal static bool Do_WaterPrint(string printerName, string ImgURL, int WaterOvcoat, out string msg)
         {
             msg = "";
             if (string.IsNullOrWhiteSpace(printerName))
             {
                 Loger.info("打印机名称无效，无法执行切割:" + printerName);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
             // The path must exist locally. Bitmap loading below throws for files that are not
@@ -259,7 +259,7 @@ namespace 切割
             if (string.IsNullOrWhiteSpace(ImgURL) || !File.Exists(ImgURL))
             {
                 Loger.info("水印图片路径无效"+ImgURL);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
             try
@@ -270,7 +270,7 @@ namespace 切割
                 int inited = D_ProDs.InitSDK(printerName);
                 if (inited != 1){
                     Loger.info("打印机SDK初始化失败：" + printerName);
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     return false;
                 }
                 // The overcoat finish must be set before Print so it applies to this job.
@@ -278,7 +278,7 @@ namespace 切割
                 if (inits != 1)
                 {
                     Loger.info("打印机SDK开启水印打印失败：" + WaterOvcoat.ToString());
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     return false;
                 }
                 PrintDocument PicturePrintDocument= new PrintDocument();
@@ -299,7 +299,7 @@ namespace 切割
             catch (Exception ex)
             {
                 Loger.info("发送水印图片到打印机时错误" + ex);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
         }
@@ -348,7 +348,7 @@ namespace 切割
         /// <param name="out_device_status"></param>
         /// <param name="msg"></param>
         /// <returns></returns>
-        static bool do_query_620(string printerName, out int out_paper_count, out string out_device_status, out string msg,out bool? is68,out int printmodel)
+        internal static bool do_query_620(string printerName, out int out_paper_count, out string out_device_status, out string msg,out bool? is68,out int printmodel)
         {
             is68 = null;
             out_paper_count = 0;
@@ -358,7 +358,7 @@ namespace 切割
             if (string.IsNullOrWhiteSpace(printerName))
             {
                 Loger.info("打印机名称无效，无法执行查询:" + printerName);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
             // Fixed at false, so the detailed query logs are never written. msg then holds
@@ -374,7 +374,7 @@ namespace 切割
                     if (printerName != inited_printer_str)
                     {
                         if (print_log) Loger.info("开始进行查询初始化:" + printerName);
-                        msg = Loger.laststr;
+                        msg = Loger.log_last_all;
                         try
                         {
                             printController = new PrintCotroller_ds();
@@ -392,7 +392,7 @@ namespace 切割
                             inited_printer_str = printerName;//记录已经完成初始化的打印机名
                             if (print_log) Loger.info("查询机SDK初始化成功：" + printerName);
                         }
-                        msg = Loger.laststr;
+                        msg = Loger.log_last_all;
                     }
                     else
                     {
@@ -406,7 +406,7 @@ namespace 切割
                 {
                     #region 纸张数量
                     if (print_log) Loger.info("准备查询纸张数量");
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     string MediaStr = "";
                     try
                     {
@@ -463,7 +463,7 @@ namespace 切割
                     }
                     if (is_simulate) out_device_status = "空闲";
                     if (print_log) Loger.info("查询到打印机状态为：" + out_device_status);
-                    msg = Loger.laststr;
+                    msg = Loger.log_last_all;
                     #endregion
 
                     return true;
@@ -473,7 +473,7 @@ namespace 切割
             catch (Exception ex)
             {
                 if (print_log) Loger.info("状态查询时发生了异常：" + ex);
-                msg = Loger.laststr;
+                msg = Loger.log_last_all;
                 return false;
             }
         }
