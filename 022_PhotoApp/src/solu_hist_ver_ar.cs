@@ -1306,7 +1306,7 @@ namespace PhotoApp
                                                                 // so the popup shows the new code before it slides
                                                                 // in.
                                                                 id="5bcfc5d9-89c7-4970-8dde-2fed10389098",
-                                                                do_event=eventtype.update_img_source,
+                                                                do_event=eventtype.img_path_changed,
                                                                 is_asyn=false,
                                                                 do_event_param=new param_info
                                                                 {
@@ -1404,7 +1404,7 @@ namespace PhotoApp
                                                             new do_event_info
                                                             {
                                                                 id="3f90576d-5518-4ffd-83e6-1d1108ae04cb",
-                                                                do_event=eventtype.reset_operate,
+                                                                do_event=eventtype.visible,
                                                                 do_event_param=new param_info
                                                                 {
                                                                     id ="015d7b9f-933a-4ecc-b33d-a14c6173a69d",

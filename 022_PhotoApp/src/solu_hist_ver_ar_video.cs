@@ -128,7 +128,7 @@ namespace PhotoApp
                                                         // image, so the value is fetched rather than read
                                                         // from solu_assets.
                                                         id = "5bcfc5d9-89c7-4970-8dde-2fed10389098",
-                                                         do_event = System.eventtype.update_img_source,
+                                                         do_event = System.eventtype.img_path_changed,
                                                          is_asyn=false,
                                                         do_event_param=   new System.param_info()
                                                         {
@@ -247,7 +247,7 @@ namespace PhotoApp
                                                     new System.do_event_info()
                                                     {
                                                         id = "3f90576d-5518-4ffd-83e6-1d1108ae04cb",
-                                                         do_event = System.eventtype.reset_operate,
+                                                         do_event = System.eventtype.visible,
                                                          do_event_param = new System.param_info()
                                                          {
                                                             id = "015d7b9f-933a-4ecc-b33d-a14c6173a69d",

@@ -304,6 +304,21 @@ namespace PhotoApp
                 if (glbinfo == null) glbinfo = GlobalInfo.Instance;
 
                 var p = ev_info.do_event_param;
+                // "col-col-set": val_uicode, val and val_text are parallel comma lists; element i
+                // gets property val[i] = val_text[i], and its view is refreshed.
+                if (p.val_api_param == "col-col-set")
+                {
+                    var codes = FileNameHelper.GetFmtName(p.val_uicode, "", glbinfo).Split(',');
+                    var keys = StaticTool.ValStr(p.val).Split(',');
+                    var vals = FileNameHelper.GetFmtName(p.val_text, "", glbinfo).Split(',');
+                    for (int i = 0; i < codes.Length && i < keys.Length && i < vals.Length; i++)
+                    {
+                        var pi = typeof(uiitem_base).GetProperty(keys[i]);
+                        if (pi == null || !items.ContainsKey(codes[i])) continue;
+                        foreach (var item in items[codes[i]]) _ = item.SetPropertyValue_With_UiUpdate(pi, vals[i]);
+                    }
+                    return true;
+                }
                 var pinfo = typeof(uiitem_base).GetProperty(p.key);
                 if (pinfo == null)
                 {
@@ -329,7 +344,7 @@ namespace PhotoApp
 
         #region 拍照与API
         /// <summary>
-        /// 拍照环境初始化：清空本组已拍的照片，拍照索引回到起点。
+        /// 拍照环境初始化：清空本组已拍的照片，拍照索引回到起点，重新读取相机列表。
         /// </summary>
         internal bool EVENT_pho_mul_init(do_event_info ev_info, GlobalInfoInst glbinfo = null)
         {
@@ -343,6 +358,13 @@ namespace PhotoApp
                 glbinfo.CurrPhoGroupDict_Small.Clear();
                 glbinfo.CurrPhoGroupDict_Beauty_Large.Clear();
                 glbinfo.curr_pho_idx = -1;
+                // The camera list: USB cameras are enumerated again (the DSLR list is kept by the
+                // camera back end as devices connect).
+                if (GlobalInfo.Curr_Camera_Type == Camera_Type.USB)
+                {
+                    VideoCaptureHelper.cmbCameraDevices = WebcamWithOpenCV.CameraDevicesEnumerator.GetAllConnectedCameras();
+                    GlobalInfo.curr_camera_lst_usb = VideoCaptureHelper.cmbCameraDevices.Select(a => a.Name).ToList();
+                }
                 MsgManager.PublishMsgAsyn(PubMsgType.PhoDoneCountChanged, 0);
                 Loger.ev(ev_info.id + "事件中，完成了拍照环境初始化。");
                 return true;

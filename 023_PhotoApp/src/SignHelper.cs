@@ -93,7 +93,7 @@ namespace PhotoApp
                                 } },
                             new do_event_info
                             {
-                                do_event = eventtype.event_ext,
+                                do_event = eventtype.add_ele_to_ui,
                                 do_event_delay = 200,
                                 do_event_param = new param_info()
                                 {

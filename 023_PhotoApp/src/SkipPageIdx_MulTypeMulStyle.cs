@@ -90,9 +90,7 @@ namespace PhotoApp
                     .Where(a => a.do_event == eventtype.event_ext && a.event_ext_name == "animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var ev in eva2)
                 {
-                    // A 10 ms current_rotate in place of the scale animation makes the entry
-                    // effectively instant.
-                    ev.do_event = eventtype.event_ext;
+                    // The scale animation shortened to 10 ms makes the entry effectively instant.
                     ev.do_event_param.animation_dur_millsec = 10;
                 }
             }

@@ -97,9 +97,8 @@ namespace PhotoApp
                     .Where(a => a.do_event == eventtype.event_ext && a.event_ext_name=="animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var ev in eva2)
                 {
-                    // Converting the local scale animation to a 10 ms current_rotate makes the
-                    // page entry effectively instant.
-                    ev.do_event = eventtype.event_ext;
+                    // The local scale animation shortened to 10 ms makes the page entry
+                    // effectively instant.
                     ev.do_event_param.animation_dur_millsec = 10;
                 }
             }

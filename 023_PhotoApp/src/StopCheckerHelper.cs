@@ -407,7 +407,7 @@ namespace PhotoApp
         {
             var left = 0;
             // Pay type 1 moves the animation target to left 100000, far past any screen width;
-            // other styles animate to 0.
+            // other styles are set back to 0.
             if (DataCache.get_style_paytype(aistyle.aistyle_id) == 1) //付费风格
                 left = 100000;
 
@@ -415,7 +415,7 @@ namespace PhotoApp
             {
                 new do_event_info
                 {
-                    do_event = eventtype.do_animation,
+                    do_event = eventtype.set_item_property,
                     do_event_delay = 800,
                     do_event_param = new param_info
                     {

@@ -30,5 +30,6 @@ namespace System
         Size3P = 10,
         idx_p1_1_8_a4_bigpic = 11,
         merge = 12,
+        证件照 = 13,
 	}
 }

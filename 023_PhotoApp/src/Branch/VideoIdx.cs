@@ -286,6 +286,7 @@ namespace PhotoApp.Branch
                     do_event_param = new param_info
                     {
                         target_uicode = "ai1-page_slt_comic_style",
+                        ref_event_name = "events_after_click",
                     }
                 });
             });

@@ -113,29 +113,29 @@ namespace PhotoApp.Tool
             }
             else if (CfgHelper.PhoSourceType == 1)
             {
-                // Source type 1 opens the upload page, then runs the jump and cache-clear events
-                // tied to its back and give-up buttons.
+                // Source type 1 opens the upload page alone: its back button (nothing to go back
+                // to) is hidden and the give-up button (take photos instead) shown.
                 UI_INST.do_events(new List<do_event_info>()
                     {
                         new do_event_info(){ do_event = eventtype.add_page, do_event_param = new param_info(){ target_uicode = "page-pho-upload", } },
-            //跳转
-            new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
-            //清除缓存
-            new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
+            //隐藏返回
+            new do_event_info(){ do_event = eventtype.hide, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
+            //显示去拍照
+            new do_event_info(){ do_event = eventtype.visible, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
                     });
             }
             else if (CfgHelper.PhoSourceType == 2)
             {
-                // Source type 2 opens the photo-type choice page. Note the order here: the
-                // cache-clear comes before the jump, the reverse of type 1.
+                // Source type 2 opens the photo-type choice page: on the upload page opened from
+                // it the back button (back to the choice) is shown and the give-up button hidden.
                 UI_INST.do_events(new List<do_event_info>()
                     {
                         new do_event_info(){ do_event = eventtype.add_page, do_event_param = new param_info(){ target_uicode = "page-sltphotype" } },
                         new do_event_info(){ do_event = eventtype.event_ext,event_ext_name = "curr-page-code-change" },
-            //清除缓存
-            new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
-                        //跳转
-                        new do_event_info(){ do_event = eventtype.do_event_ref, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
+            //显示返回
+            new do_event_info(){ do_event = eventtype.visible, do_event_param = new param_info(){ target_uicode = "btn-upload-back" } },
+                        //隐藏去拍照
+                        new do_event_info(){ do_event = eventtype.hide, do_event_param = new param_info(){ target_uicode = "btn-upload-giveup" } }
                     });
             }
 

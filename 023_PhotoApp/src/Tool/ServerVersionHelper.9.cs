@@ -407,7 +407,7 @@ namespace PhotoApp.Tool
                     // not left on screen.
                     await UI_INST_Uwp.SetPropertyValue_With_ImgSource_Cache(MainWindow.solu_code_item_dict[sname + "bd-pho-tmplate"], p_item_file_path, "", 0);
                     // The white and limit backgrounds show only for the ID photo type.
-                    var show = glbinfo.curr_photype == pho_type.BXT;
+                    var show = glbinfo.curr_photype == pho_type.证件照;
                     await UI_INST_Uwp.SetPropertyValue_With_Visible(MainWindow.solu_code_item_dict.Get(sname + "bg-white-tmplt-content"), p_item_visible, show, 0);
                     await UI_INST_Uwp.SetPropertyValue_With_Visible(MainWindow.solu_code_item_dict.Get(sname + "bg-limit-tmplt-content"), p_item_visible, show, 0);
                 }
@@ -482,7 +482,7 @@ namespace PhotoApp.Tool
                 foreach (var sname in GlobalInfo.ScreenNamePreArr)
                 {
                     // The white merge background shows only for the ID photo type.
-                    var show = glbinfo.curr_photype == pho_type.BXT;
+                    var show = glbinfo.curr_photype == pho_type.证件照;
                     await UI_INST_Uwp.SetPropertyValue_With_Visible(MainWindow.solu_code_item_dict.Get(sname + "bg-white-merge-result"), p_item_visible, show, 0);
 
                     // The QR print template is refreshed through the renderer that matches the
