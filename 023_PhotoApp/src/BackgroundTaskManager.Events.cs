@@ -29,13 +29,16 @@ namespace PhotoApp
         }
 
         /// <summary>
-        /// 仍在等待页（AI 生成中）：第一段AI任务转入后台，打印页先预览第一组。
+        /// 仍在等待页（AI 生成中）：本组的AI任务转入后台（二次AI的组交给第二段，其它交给第一段），打印页先预览第一组。
         /// </summary>
         internal static void EVENT_preview_ai_group_one()
         {
             try
             {
-                BackgroundTaskManager_Ai_1.AddTaskToQueue_Aigc();
+                if (BackgroundTaskManager_Ai_2.IsSecondAi(GlobalInfo.Instance))
+                    BackgroundTaskManager_Ai_2.AddTaskToQueue_Aigc();
+                else
+                    BackgroundTaskManager_Ai_1.AddTaskToQueue_Aigc();
             }
             catch (Exception ex)
             {

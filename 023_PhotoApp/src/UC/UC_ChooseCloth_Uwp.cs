@@ -10,12 +10,13 @@ using global::Windows.UI.Xaml.Media.Imaging;
 namespace PhotoApp.UC
 {
     /// <summary>
-    /// The outfit picker of "code-slt-cloth" (ChooseClothHelper): groups (tabs) of choice rows, each row a
+    /// The outfit picker of "code-slt-cloth" (ChooseClothHelper), made by ElementFactory from
+    /// "TypeByName:UC_ChooseCloth_Uwp": groups (tabs) of choice rows, each row a
     /// list of images the visitor taps. A row marked SltAtLeastOne needs one pick; CanSltMulti allows more.
     /// Confirm stores the picks in DataCache.ClothDataSlt under the current group uid and sets
     /// "&lt;group uid&gt;finish-clothchoose" to "true", which ends the wait in do_ext_stop_to_slt_cloth.
     /// </summary>
-    public class UC_ChooseCloth_Uwp : UserControl
+    public class UC_ChooseCloth_Uwp : PhotoApp.Interface.BaseEle
     {
         public class ImgItem
         {
@@ -55,7 +56,7 @@ namespace PhotoApp.UC
         private readonly StackPanel sp_types = new StackPanel();
         private readonly ScrollViewer sv_types = new ScrollViewer();
 
-        public UC_ChooseCloth_Uwp()
+        public UC_ChooseCloth_Uwp(uiitem_base item) : base(item)
         {
             var grid = new Grid();
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -69,7 +70,7 @@ namespace PhotoApp.UC
             grid.Children.Add(sp_groups);
             grid.Children.Add(sv_types);
             grid.Children.Add(btn_ok);
-            Content = grid;
+            Children.Add(grid);
         }
 
         public void InitUI(List<ChooseTypeGroup> lstGroup)
