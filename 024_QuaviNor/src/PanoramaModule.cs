@@ -30,8 +30,15 @@ namespace PanoramaPrintSample
 
 		public static int Pano_DivImage(ref Bitmap[] bmpDst, ref Bitmap bmpSrc, ref ClassPanoramaCommon.StructDivideParam param)
 		{
+			// The DLL reads 4 bytes a pixel; a 24-bit source (Mono's Clone keeps 24 bits) is drawn onto a 32bpp copy.
+			Bitmap src32 = bmpSrc;
+			if (Image.GetPixelFormatSize(bmpSrc.PixelFormat) != 32)
+			{
+				src32 = new Bitmap(bmpSrc.Width, bmpSrc.Height, PixelFormat.Format32bppRgb);
+				using (Graphics g = Graphics.FromImage(src32)) g.DrawImage(bmpSrc, 0, 0, bmpSrc.Width, bmpSrc.Height);
+			}
 			BitmapAccess srcAccess = new BitmapAccess();
-			byte[] src = srcAccess.LoadRawData(ref bmpSrc, ImageLockMode.ReadOnly);
+			byte[] src = srcAccess.LoadRawData(ref src32, ImageLockMode.ReadOnly);
 			BitmapAccess[] dstAccess = new BitmapAccess[3];
 			byte[][] dst = new byte[3][];
 			for (int i = 0; i < bmpDst.Length && i < 3; i++)
@@ -46,7 +53,8 @@ namespace PanoramaPrintSample
 			{
 				dstAccess[i].StoreRawData(ref bmpDst[i]);
 			}
-			srcAccess.StoreRawData(ref bmpSrc);
+			srcAccess.StoreRawData(ref src32);
+			if (src32 != bmpSrc) src32.Dispose();
 			return res;
 		}
 

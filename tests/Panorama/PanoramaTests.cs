@@ -42,9 +42,9 @@ namespace Tests.Panorama
             foreach (string f in new[] { "none.txt", "none.txt.rst.txt", "pano.json" }) File.Delete(Dir + f);
         }
 
-        string Image(int w, int h)
+        string Image(int w, int h, string ext = "png")
         {
-            string path = Path.Combine(tmp, "pano.png");
+            string path = Path.Combine(tmp, "pano." + ext);
             using (var bmp = new Bitmap(w, h))
             {
                 using (var g = Graphics.FromImage(bmp))
@@ -52,7 +52,7 @@ namespace Tests.Panorama
                     g.Clear(Color.SkyBlue);
                     g.FillEllipse(Brushes.Red, 0, 0, w, h);
                 }
-                bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+                bmp.Save(path, ext == "jpg" ? System.Drawing.Imaging.ImageFormat.Jpeg : System.Drawing.Imaging.ImageFormat.Png);
             }
             return path;
         }
@@ -130,6 +130,31 @@ namespace Tests.Panorama
             Assert.Equal(new[] { "true" }, Answers(output));
             Assert.False(File.Exists(Dir + "pano.json"));
             Assert.Equal(2, NewPdfs(before, 2).Length);
+        }
+
+        // A 24-bit JPEG prints in its own colours: the strips' pixels (rendered at 20 dpi) are the
+        // image's sky blue and red or the paper's white, not the noise of 3-byte pixels read as 4.
+        [Fact]
+        public void Tool_prints_a_24_bit_jpeg_in_its_colours()
+        {
+            File.WriteAllText(Dir + "pano.json", "{\"printer_name\":\"PDF\",\"img_file_path\":\"" + Image(400, 150, "jpg") + "\"}");
+            DateTime before = DateTime.UtcNow.AddSeconds(-1);
+            Assert.Equal(new[] { "true" }, Answers(Run("Tool.PanoramaPrint.exe", B64("pano.json") + " " + B64("1"))));
+            string[] pdfs = NewPdfs(before, 2);
+            Assert.Equal(2, pdfs.Length);
+            Color[] colours = { Color.SkyBlue, Color.Red, Color.White };
+            foreach (string pdf in pdfs)
+            {
+                string png = Path.Combine(tmp, Path.GetFileNameWithoutExtension(pdf));
+                Process.Start(new ProcessStartInfo("pdftoppm", "-singlefile -r 20 -png \"" + pdf + "\" \"" + png + "\"") { UseShellExecute = false }).WaitForExit();
+                using (var bmp = new Bitmap(png + ".png"))
+                {
+                    var px = Enumerable.Range(0, bmp.Width * bmp.Height).Select(i => bmp.GetPixel(i % bmp.Width, i / bmp.Width)).ToList();
+                    bool Near(Color a, Color b) => Math.Abs(a.R - b.R) + Math.Abs(a.G - b.G) + Math.Abs(a.B - b.B) < 60;
+                    Assert.InRange(px.Count(c => colours.Any(k => Near(c, k))), px.Count * 9 / 10, px.Count);
+                    Assert.Contains(px, c => Near(c, Color.SkyBlue));
+                }
+            }
         }
 
         [Fact]
