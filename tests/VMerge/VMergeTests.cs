@@ -40,13 +40,13 @@ namespace Tests.VMerge
             using (Process p = Process.Start(psi)) { string o = p.StandardOutput.ReadToEnd(); p.WaitForExit(); Assert.Equal(0, p.ExitCode); return o; }
         }
 
-        string Job(string output)
+        string Job(string output, double sec = 1.5, bool fit = true)
         {
             string[] urls = { "vid.mp4", "img.png", "anim.gif" };
             double[][] boxes = { new double[] { 0, 0, 320, 240 }, new double[] { 10, 10, 64, 48 }, new double[] { 200, 100, 48, 48 } };
             var layers = new JArray(urls.Select((u, i) => new JObject { ["url"] = Path.Combine(media, u), ["url_init"] = Path.Combine(media, u), ["zIndex"] = (i + 1).ToString(),
-                ["x"] = boxes[i][0], ["y"] = boxes[i][1], ["w"] = boxes[i][2], ["h"] = boxes[i][3], ["start"] = 0, ["end"] = 1.5 }));
-            var job = new JObject { ["video_filepath"] = Path.Combine(root, output), ["video_sec"] = 1.5, ["video_width"] = 320, ["video_height"] = 240, ["video_framerate"] = 10,
+                ["x"] = boxes[i][0], ["y"] = boxes[i][1], ["w"] = boxes[i][2], ["h"] = boxes[i][3], ["start"] = 0, ["end"] = sec, ["video_resize_to_fit_selfscale"] = fit }));
+            var job = new JObject { ["video_filepath"] = Path.Combine(root, output), ["video_sec"] = sec, ["video_width"] = 320, ["video_height"] = 240, ["video_framerate"] = 10,
                 ["gif_resolution"] = 100, ["gif_framerate"] = 5, ["gif_colorcount"] = 32, ["allLayers"] = layers };
             string file = Path.Combine(app, "cache", Guid.NewGuid() + ".data");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -55,11 +55,12 @@ namespace Tests.VMerge
         }
 
         // The two Base64 lines vmerge prints, decoded.
-        string[] Run(string jobFile)
+        string[] Run(string jobFile, string lang = null)
         {
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(app, "vmerge.exe") + "\" " + Convert.ToBase64String(Encoding.UTF8.GetBytes(jobFile)))
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = root };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (lang != null) psi.EnvironmentVariables["LANG"] = lang;
             using (Process p = Process.Start(psi))
             {
                 p.ErrorDataReceived += delegate { }; p.BeginErrorReadLine();
@@ -81,8 +82,8 @@ namespace Tests.VMerge
             Assert.Equal(new[] { "true", "ok" }, Run(job));
             Assert.False(File.Exists(job));
             string probe = Probe(Path.Combine(root, "out.mp4"));
-            // the 160 px source shown 320 px wide: the canvas follows the source (video_scale 0.5)
-            Assert.StartsWith("h264,160,120", probe);
+            // the 160 px source shown 320 px wide: made at the source's scale (video_scale 0.5), then scaled back
+            Assert.StartsWith("h264,320,240", probe);
             Assert.Contains("aac", probe);
             Assert.InRange(Duration(probe), 1.3, 1.8);
         }
@@ -100,11 +101,23 @@ namespace Tests.VMerge
         public void Old_pipeline_renders_frames_into_the_mp4_when_enableold_exists()
         {
             File.WriteAllText(Path.Combine(app, "enableold.txt"), "");
-            Assert.Equal(new[] { "true", "ok" }, Run(Job("old.mp4")));
+            Assert.Equal(new[] { "true", "ok" }, Run(Job("old.mp4", 2)));
             string probe = Probe(Path.Combine(root, "old.mp4"));
             Assert.StartsWith("h264,320,240", probe);
             Assert.Contains("aac", probe);
-            Assert.InRange(Duration(probe), 1.3, 1.8);
+            // 20 frames at 10 fps, not 21
+            Assert.Equal("2.000000", Tool("ffprobe", "-v error -select_streams v -show_entries stream=duration -of csv=p=0 \"" + Path.Combine(root, "old.mp4") + "\"").Trim());
+        }
+
+        [Fact]
+        public void Old_pipeline_without_the_source_size_keeps_the_job_size()
+        {
+            // layers not fitted to their source: no w_videoinit, so nothing to scale back. A scale
+            // by 1/0 would go to ffmpeg as the culture writes Infinity: es-MX's "Infinito" (like
+            // other cultures' spellings) is no number to ffmpeg, which then fails.
+            File.WriteAllText(Path.Combine(app, "enableold.txt"), "");
+            Assert.Equal(new[] { "true", "ok" }, Run(Job("nofit.mp4", fit: false), "es_MX.UTF-8"));
+            Assert.StartsWith("h264,320,240", Probe(Path.Combine(root, "nofit.mp4")));
         }
 
         [Fact]

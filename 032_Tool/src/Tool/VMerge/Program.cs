@@ -634,9 +634,9 @@ namespace Tool.VMerge
                 int index_execf = 0;
                 List<int> lst_timecolor = new List<int>();
                 index_execf = 0;
-                // One entry per frame through the end inclusive. For example 5 s at 33 ms gives
-                // frames 0..151, so the last frame lies at 4983 ms.
-                while (globaltime <= videoDurationMs)
+                // One entry per frame before the end. For example 5 s at 33 ms gives frames
+                // 0..151, so the last frame lies at 4983 ms; 2 s at 100 ms gives 20 frames.
+                while (globaltime < videoDurationMs)
                 {
 
                     lst_timecolor.Add(index_execf);
@@ -745,7 +745,7 @@ namespace Tool.VMerge
                     FileInfo fileInfo = new FileInfo(outputPath);
                     System.Loger.info($"视频文件生成成功，大小: {fileInfo.Length} 字节");
                     //根据前面算出的比例，是否需要把视频放大/缩小到原始的尺寸输出
-                    if (base_ratio!=1)
+                    if (base_ratio < 1 && base_ratio > 0)
                     {
                         string tmpoutputPath =outputPath + ".tmp.mp4";
                         System.Loger.info("准备恢复文件比例："+base_ratio.ToString());

@@ -528,6 +528,11 @@ namespace Tool.VMerge
                     if (video_scale != 1.0)
                     {
                         Loger.info(string.Format("准备恢复文件比例：{0}", video_scale));
+                        string tmpOutputFile = outputFile + ".tmp.mp4";
+                        ScaleVideo(outputFile, tmpOutputFile, 1 / video_scale);
+                        File.Delete(outputFile);
+                        File.Move(tmpOutputFile, outputFile);
+                        Loger.info("结束恢复文件比例到文件：" + outputFile);
                     }
                     
                     return true;
