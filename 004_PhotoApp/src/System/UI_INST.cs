@@ -1806,8 +1806,8 @@ namespace System
             foreach (do_event_info ev in events)
             {
                 if (ev.enable == false) continue;
-                // Events with a delay of 0 or less are not run in this method; they only act as
-                // flush points for the pending delayed timers.
+                // Events with a delay of 0 or less run at once, through MainWindow.OnDoEventCommon;
+                // a synchronous one is first a flush point for the pending delayed timers.
                 if (ev.do_event_delay <= 0)
                 {
                     if (!ev.is_asyn)
@@ -1829,6 +1829,7 @@ namespace System
                             }
                             dict_time_ev.Clear();
                         }
+                    MsgManager.PublishMsg(PhotoApp.Enums.PubMsgType.DoEventCommon, ev);
                     continue;
                 }
 
@@ -1868,9 +1869,8 @@ namespace System
                 // 0 or less, for example when the scale is 0 or negative.
                 Timer t = new Timer(delay);
                 t.AutoReset = false;
-                // A one-shot timer: when it fires it disposes itself and drops its id entry. The
-                // handler does nothing else, so the event's action is expected to be looked up
-                // through GetTimer and doevent_timer_time.
+                // A one-shot timer: when it fires it disposes itself, drops its id entry and runs
+                // the event through MainWindow.OnDoEventCommon.
                 t.Elapsed += (a, b) =>
                 {
                     (a as Timer).Stop();
@@ -1882,6 +1882,7 @@ namespace System
                         doevent_timer.Remove(ev.id);
                         doevent_timer_time.Remove(ev.id);
                     }
+                    MsgManager.PublishMsg(PhotoApp.Enums.PubMsgType.DoEventCommon, ev);
                 };
 
 
