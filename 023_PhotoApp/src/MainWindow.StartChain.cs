@@ -115,11 +115,34 @@ namespace PhotoApp
         }
 
         /// <summary>
-        /// Every element of the tree by uicode, its parent, and the visible/hide-ref rules.
+        /// Every object of the tree by id with what lies under it (elements, events, event groups, conditions,
+        /// params), every element by id and by uicode with its parent, child elements and events, the events by
+        /// event id and by the id of any object holding them, and the visible/hide-ref rules. The tables hold the
+        /// solution's own objects, the ones the screens are built from (a reset restores the values its control
+        /// saved first into the item; enable/disable and subscriber events act on the events in use).
         /// </summary>
         internal static void ready_cache_for_eles(uiitem_base root)
         {
             if (root == null) return;
+            foreach (object obj in root.SearchObjectsWithAttribute(ref solu_itemid_childsall_dict))
+            {
+                string id = obj.GetPropertyValue<string>("id");
+                if (string.IsNullOrWhiteSpace(id) || !solu_itemid_childsall_dict.ContainsKey(id)) continue;
+                List<object> objs = solu_itemid_childsall_dict[id];
+                solu_id_objectall_dict[id] = objs[0];
+                solu_allid_events_dict[id] = objs.OfType<do_event_info>().ToList();
+                if (objs[0] is uiitem_base it)
+                {
+                    solu_id_item_dict[id] = it;
+                    solu_itemid_childs_dict[id] = objs.Skip(1).OfType<uiitem_base>().ToList();
+                    solu_itemid_events_dict[id] = objs.OfType<do_event_info>().ToList();
+                }
+                if (obj is do_event_info ev)
+                {
+                    if (!solu_evid_events_dict.ContainsKey(id)) solu_evid_events_dict[id] = new List<do_event_info>();
+                    if (!solu_evid_events_dict[id].Contains(ev)) solu_evid_events_dict[id].Add(ev);
+                }
+            }
             foreach (uiitem_base item in StaticTool.SearchObjectsWithAttribute<uiitem_base>(root))
             {
                 if (item == null) continue;
@@ -139,6 +162,13 @@ namespace PhotoApp
         internal static void reset_and_ready_cache_for_eles(uiitem_base root)
         {
             solu_code_item_dict.Clear();
+            solu_id_objectall_dict.Clear();
+            solu_id_item_dict.Clear();
+            solu_itemid_childs_dict.Clear();
+            solu_itemid_childsall_dict.Clear();
+            solu_itemid_events_dict.Clear();
+            solu_evid_events_dict.Clear();
+            solu_allid_events_dict.Clear();
             solu_item_cut_by_template.Clear();
             solu_item_cut_by_pho.Clear();
             UI_INST.item_parent_dict.Clear();
