@@ -48,6 +48,14 @@ namespace PhotoApp
                 load_done = true;
                 MainWindow_LoadedAsync_SmartControl(sender, e);
 
+                // The helpers' subscribers and stop checkers, registered once (the built-in pages register
+                // their own helpers in GetPage()).
+                PayHelper.InitEvent();
+                Module.TaskRetryHelper.InitEvent();
+                WebView2Helper.InitEvent();
+                ServerVersionHelper.InitEvent();
+                StopCheckerHelper.InitEvent();
+
                 if (enable_pre_loading)
                     start_exe_loading();
                 start_exe_msg();
