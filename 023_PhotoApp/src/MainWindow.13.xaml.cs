@@ -272,7 +272,7 @@ namespace PhotoApp
 
                             if (uc != null)
                             {
-                                if (uc.go_page)
+                                if (uc.is_page)
                                 {
 
                                     ContentControl win_view = null;
@@ -423,11 +423,14 @@ namespace PhotoApp
 
                             if (uc != null)
                             {
-                                if (uc.go_page)
+                                if (uc.is_page)
                                 {
                                     this.AddControlUwp(uwpContainer, uc);
 
                                     uc_start = UI_INST_Uwp.uielement_uiitem_uicode_fe[uc.uicode].FirstOrDefault();
+                                    // A page's after-load events run when it is shown (UC_BG_Uwp skips them for pages).
+                                    if (uc.events_after_loaded != null && uc.events_after_loaded.Any())
+                                        UI_INST.do_events(uc.events_after_loaded);
                                 }
                             }
                         }

@@ -483,7 +483,7 @@ namespace PhotoApp
 
         #region 页面与媒体
         /// <summary>
-        /// 把页面的 Uwp 元素放进容器并显示。
+        /// 把页面的 Uwp 元素放进容器（最上层）并显示。
         /// </summary>
         internal void AddControlUwp(Windows.UI.Xaml.Controls.Panel container, uiitem_base uc)
         {
@@ -493,7 +493,7 @@ namespace PhotoApp
             if (fe == null) return;
             StaticTool.begin_do_ui(container, () =>
             {
-                if (!container.Children.Contains(fe))
+                if (container.Children.LastOrDefault() != fe)
                 {
                     (fe.Parent as Windows.UI.Xaml.Controls.Panel)?.Children.Remove(fe);
                     container.Children.Add(fe);

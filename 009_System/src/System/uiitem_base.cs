@@ -1031,7 +1031,6 @@ namespace System
         public string pho_work_dir { get; set; }
         public bool is_download { get; set; }
         public List<string> grp_uicodes { get; set; }
-        public bool go_page { get; set; }
         public int cut_area_unit_multi_count_x { get; set; }
         public int cut_area_unit_multi_count_y { get; set; }
         public int mul_pho_count { get; set; }
