@@ -79,6 +79,7 @@ namespace PhotoApp
                     return;
                 }
                 GlobalInfo.DefaultSolution = solu;
+                await Task.Run(ResourceGetter.load_solution_resources);
 
                 List<uiitem_base> items = StaticTool.SearchObjectsWithAttribute<uiitem_base>(solu.solu);
                 UISetFast.init();
@@ -95,6 +96,7 @@ namespace PhotoApp
                     winuwp.init(solu.solu.width, solu.solu.height);
                     winuwp.Show();
                     winuwp.gridContainer.Children.Add(UI_INST_Uwp.Get_View(solu.solu));
+                    show_uwp_fullscreen_under_overlay();
                     new Branch.VideoIdx().init();
 
                     if (GlobalInfo.UserDesignSolu != null)

@@ -18,7 +18,10 @@ namespace PhotoApp
         /// <summary>The customer plug-in, or null when it is switched off.</summary>
         internal static ICustomer customer_info;
 
-        /// <summary>At start-up: the customer plug-in and the default solution's server images.</summary>
+        /// <summary>
+        /// At start-up: the customer plug-in. The default solution's server images are loaded by the start chain
+        /// (InitAndGotoDefaultSolu) once GlobalInfo.DefaultSolution is set.
+        /// </summary>
         internal static void LoadResource()
         {
             try
@@ -31,7 +34,6 @@ namespace PhotoApp
                 customer_info = null;
                 Loger.error(ex);
             }
-            load_solution_resources();
         }
 
         /// <summary>
@@ -62,7 +64,8 @@ namespace PhotoApp
             }
         }
 
-        static bool load_solution_resources()
+        /// <summary>The server images the default solution's elements and events name, downloaded into the asset cache.</summary>
+        internal static bool load_solution_resources()
         {
             var solu = GlobalInfo.DefaultSolution?.solu;
             if (solu == null) return true;
