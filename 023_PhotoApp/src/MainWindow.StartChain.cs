@@ -35,6 +35,8 @@ namespace PhotoApp
                     GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>(EncHelper.get_dec_str_safe(File.ReadAllText(str)));
                 else
                     GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>("{\"Camera_Pho\":\"Canon EOS R100\",\"Camera_Live\":\"Canon EOS R100\",\"Camera_Pho_AutoFocus\":false,\"LiveFrameCount\":15,\"Camera_Live_Cut_Left\":0,\"Camera_Live_Cut_Top\":0,\"Camera_Live_Cut_Width\":960,\"Camera_Live_Cut_Height\":640,\"Camera_Live_Rotate\":0,\"Camera_Pho_Rotate\":0,\"curr_live_rotate_angle_str\":\"None\",\"curr_live_flip_str\":\"None\",\"curr_pho_rotate_angle_str\":\"None\",\"curr_pho_flip_str\":\"None\",\"Camera_Pho_Cut_Left\":0,\"Camera_Pho_Cut_Top\":0,\"Camera_Pho_Size\":\"2400, 1600\",\"Camera_Pho_Size_Init\":\"2400, 1600\",\"Camera_Live_Size\":\"960, 640\",\"Camera_Live_Size_Init\":\"960, 640\",\"Camera_Pho_Cut_Width\":2400,\"Camera_Pho_Cut_Height\":1600,\"Camera_Type\":0,\"TakeArea_Type\":0,\"pho_auto_start\":false,\"pho_continue\":false,\"pho_audio\":true}");
+                // The camera type in use is the saved one (as the camera menu sets it), so CameraManager starts it.
+                GlobalInfo.Curr_Camera_Type = GlobalInfo.curr_localcfg.Camera_Type;
                 GlobalInfo.pho_group_set_filename = LocalCfgGetter.GetCfg_FileName(GlobalInfo.file_localsett_filename);
                 GlobalInfo.pho_group_set_prt = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
                 GlobalInfo.pho_group_set_lock = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);

@@ -210,6 +210,8 @@ namespace PhotoApp.Tool
                 }
 
                 MainWindow.log_ui_action_camera?.Invoke("完成拍照：" + savepath);
+                GlobalInfo.capture_pho_last = savepath;
+                GlobalInfo.capture_pho_last_small = savepath_thumb;
                 PhoTriggerByDevice.reset_trigger_state();
                 action_pho_done?.Invoke(savepath);
                 action_pho_done_small?.Invoke(savepath_thumb);
