@@ -188,8 +188,7 @@ namespace PhotoApp
                     // The display mode picks one of two lookup tables for the same event types.
                     // Shared handlers appear in both tables; the others have a _uwp variant.
                     // img_to_thumb, slt_printtemplate_changed, ele_adjust_changed,
-                    // start/stop_dir_watching, slt_solu_changed and slt_ai_changed are listed only
-                    // in this first table.
+                    // slt_solu_changed and slt_ai_changed are listed only in this first table.
                     if (!GlobalInfo.IsUwp)
                     {
                         // 根据不同的事件类型进行相应的处理
@@ -534,6 +533,10 @@ namespace PhotoApp
                             method = EVENT_stop_real_liveview;
                         else if (event_type == System.eventtype.start_real_liveview)
                             method = EVENT_start_real_liveview;
+                        else if (event_type == System.eventtype.start_dir_watching)
+                            method = EVENT_start_dir_watching;
+                        else if (event_type == System.eventtype.stop_dir_watching)
+                            method = EVENT_stop_dir_watching;
                         else if (event_type == System.eventtype.pause_real_liveview)
                             method = EVENT_pause_real_liveview;
                         else if (event_type == System.eventtype.resume_real_liveview)
