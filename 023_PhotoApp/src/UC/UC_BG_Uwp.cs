@@ -57,8 +57,8 @@ namespace PhotoApp.UC
                 UpdateToItemVal(curr_uiitem);
                 LoadItems();
 
-                // Page items are skipped here, so their after-load events only fire if run
-                // elsewhere; an empty list runs nothing.
+                // Page items are skipped here: goto_page_uwp runs their after-load events when the
+                // page is shown. An empty list runs nothing.
                 if (curr_uiitem.events_after_loaded != null && curr_uiitem.events_after_loaded.Any()
                     && !curr_uiitem.is_page
                     )
