@@ -35,6 +35,8 @@ namespace PhotoApp
                     GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>(EncHelper.get_dec_str_safe(File.ReadAllText(str)));
                 else
                     GlobalInfo.curr_localcfg = JsonConvert.DeserializeObject<LocalCfgInfo>("{\"Camera_Pho\":\"Canon EOS R100\",\"Camera_Live\":\"Canon EOS R100\",\"Camera_Pho_AutoFocus\":false,\"LiveFrameCount\":15,\"Camera_Live_Cut_Left\":0,\"Camera_Live_Cut_Top\":0,\"Camera_Live_Cut_Width\":960,\"Camera_Live_Cut_Height\":640,\"Camera_Live_Rotate\":0,\"Camera_Pho_Rotate\":0,\"curr_live_rotate_angle_str\":\"None\",\"curr_live_flip_str\":\"None\",\"curr_pho_rotate_angle_str\":\"None\",\"curr_pho_flip_str\":\"None\",\"Camera_Pho_Cut_Left\":0,\"Camera_Pho_Cut_Top\":0,\"Camera_Pho_Size\":\"2400, 1600\",\"Camera_Pho_Size_Init\":\"2400, 1600\",\"Camera_Live_Size\":\"960, 640\",\"Camera_Live_Size_Init\":\"960, 640\",\"Camera_Pho_Cut_Width\":2400,\"Camera_Pho_Cut_Height\":1600,\"Camera_Type\":0,\"TakeArea_Type\":0,\"pho_auto_start\":false,\"pho_continue\":false,\"pho_audio\":true}");
+                // The camera type in use is the saved one (as the camera menu sets it), so CameraManager starts it.
+                GlobalInfo.Curr_Camera_Type = GlobalInfo.curr_localcfg.Camera_Type;
                 GlobalInfo.pho_group_set_filename = LocalCfgGetter.GetCfg_FileName(GlobalInfo.file_localsett_filename);
                 GlobalInfo.pho_group_set_prt = LocalCfgGetter.GetCfg_Printer_List(GlobalInfo.file_localsett_printer);
                 GlobalInfo.pho_group_set_lock = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
@@ -79,6 +81,7 @@ namespace PhotoApp
                     return;
                 }
                 GlobalInfo.DefaultSolution = solu;
+                await Task.Run(ResourceGetter.load_solution_resources);
 
                 List<uiitem_base> items = StaticTool.SearchObjectsWithAttribute<uiitem_base>(solu.solu);
                 UISetFast.init();
@@ -95,6 +98,7 @@ namespace PhotoApp
                     winuwp.init(solu.solu.width, solu.solu.height);
                     winuwp.Show();
                     winuwp.gridContainer.Children.Add(UI_INST_Uwp.Get_View(solu.solu));
+                    show_uwp_fullscreen_under_overlay();
                     new Branch.VideoIdx().init();
 
                     if (GlobalInfo.UserDesignSolu != null)
@@ -115,11 +119,34 @@ namespace PhotoApp
         }
 
         /// <summary>
-        /// Every element of the tree by uicode, its parent, and the visible/hide-ref rules.
+        /// Every object of the tree by id with what lies under it (elements, events, event groups, conditions,
+        /// params), every element by id and by uicode with its parent, child elements and events, the events by
+        /// event id and by the id of any object holding them, and the visible/hide-ref rules. The tables hold the
+        /// solution's own objects, the ones the screens are built from (a reset restores the values its control
+        /// saved first into the item; enable/disable and subscriber events act on the events in use).
         /// </summary>
         internal static void ready_cache_for_eles(uiitem_base root)
         {
             if (root == null) return;
+            foreach (object obj in root.SearchObjectsWithAttribute(ref solu_itemid_childsall_dict))
+            {
+                string id = obj.GetPropertyValue<string>("id");
+                if (string.IsNullOrWhiteSpace(id) || !solu_itemid_childsall_dict.ContainsKey(id)) continue;
+                List<object> objs = solu_itemid_childsall_dict[id];
+                solu_id_objectall_dict[id] = objs[0];
+                solu_allid_events_dict[id] = objs.OfType<do_event_info>().ToList();
+                if (objs[0] is uiitem_base it)
+                {
+                    solu_id_item_dict[id] = it;
+                    solu_itemid_childs_dict[id] = objs.Skip(1).OfType<uiitem_base>().ToList();
+                    solu_itemid_events_dict[id] = objs.OfType<do_event_info>().ToList();
+                }
+                if (obj is do_event_info ev)
+                {
+                    if (!solu_evid_events_dict.ContainsKey(id)) solu_evid_events_dict[id] = new List<do_event_info>();
+                    if (!solu_evid_events_dict[id].Contains(ev)) solu_evid_events_dict[id].Add(ev);
+                }
+            }
             foreach (uiitem_base item in StaticTool.SearchObjectsWithAttribute<uiitem_base>(root))
             {
                 if (item == null) continue;
@@ -139,9 +166,20 @@ namespace PhotoApp
         internal static void reset_and_ready_cache_for_eles(uiitem_base root)
         {
             solu_code_item_dict.Clear();
+            solu_id_objectall_dict.Clear();
+            solu_id_item_dict.Clear();
+            solu_itemid_childs_dict.Clear();
+            solu_itemid_childsall_dict.Clear();
+            solu_itemid_events_dict.Clear();
+            solu_evid_events_dict.Clear();
+            solu_allid_events_dict.Clear();
             solu_item_cut_by_template.Clear();
             solu_item_cut_by_pho.Clear();
             UI_INST.item_parent_dict.Clear();
+            // The solution's pages (is_page: goto_page adds them, their after-load events run when shown) are its
+            // top-level items; a solution that marks none (the built-in one) has those marked.
+            if (root != null && root.ele_childs != null && !StaticTool.SearchObjectsWithAttribute<uiitem_base>(root).Any(a => a.is_page))
+                root.ele_childs.ForEach(a => { if (a != null) a.is_page = true; });
             ready_cache_for_eles(root);
         }
 
