@@ -273,6 +273,7 @@ namespace PhotoApp
                 GlobalInfo.qiniu_bucket = data_qnconfig_bucket;
                 GlobalInfo.qiniu_uploaddir = data_qnconfig_uploadDir;
                 GlobalInfo.qiniu_url = Tool.ServerVersionHelper.NormalizeQiniuAccessDomain(data_qnconfig_accessDomain);
+                Tool.ServerVersionHelper.ConfigureQiniuDomains(data_qnconfig_accessDomain, data_qnconfig_cdnglobaldomain, data_qnconfig_cdnglobalandroid);
                 string data_qnconfig_cdnglobaldomain2 = data_qnconfig_cdnglobaldomain;
                 bool data_qnconfig_cdnglobalandroid2 = data_qnconfig_cdnglobalandroid;
                 string data_arconfig_arVideoType = get_field_fromdata(dataObj, "arconfig", "arVideoType");

@@ -40,6 +40,9 @@ namespace PhotoApp
                 ev_raster = StaticTool.DeepCopy(ev_api3d);
                 var p = ev_raster.do_event_param;
                 if (p == null) return true;
+                // The session's composite waits for the raster before it is uploaded (Loop_Upload_Helper.single_upload).
+                ginfo.key_val_dict["background-raster-required"] = "true";
+                ginfo.key_val_dict["background-raster-state"] = "pending";
                 p.apipath = FileNameHelper.GetFmtName(p.apipath, "", ginfo);
                 p.val_api_param = FileNameHelper.GetFmtName(p.val_api_param, "", ginfo);
                 foreach (var f in p.lst_files_for_api ?? new SourceFileInfo[0])
@@ -81,16 +84,20 @@ namespace PhotoApp
             {
                 ev.ginfo = ginfo;
                 if (MainWindow.winmain.EVENT_pho_process_by_api(ev, ginfo))
+                {
+                    ginfo.key_val_dict["background-raster-state"] = "success";
                     return true;
+                }
                 error = "光栅处理失败：" + ev.id;
-                return false;
             }
             catch (Exception ex)
             {
                 error = "光栅处理异常：" + ex.Message;
                 Loger.error(ex);
-                return false;
             }
+            ginfo.key_val_dict["background-raster-state"] = "failed";
+            ginfo.key_val_dict["background-raster-error"] = error;
+            return false;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace PhotoApp.Tool
         /// Both domains are normalized before the compare, so the same value given with a trailing
         /// slash or no scheme does not rewrite the config file.
         /// </summary>
-        private static void ConfigureQiniuDomains(string accessDomain, string globalUploadDomain, bool globalUploadEnabled)
+        internal static void ConfigureQiniuDomains(string accessDomain, string globalUploadDomain, bool globalUploadEnabled)
         {
             accessDomain = NormalizeQiniuAccessDomain(accessDomain);
             globalUploadDomain = NormalizeQiniuAccessDomain(globalUploadDomain);
