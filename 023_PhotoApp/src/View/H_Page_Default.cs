@@ -1,4 +1,3 @@
-using Model;
 using System.Collections.Generic;
 
 namespace PhotoApp.View
@@ -156,7 +155,7 @@ namespace PhotoApp.View
                                 ,enable_btnstyle = true
                                 ,bg_color = "1,0,0,0"
                                 , effect_name = "DropShadowEffect;255,255,255,255;20;60;5;0.8"
-                                ,events_after_click = new List<Model.condition_event_info>()
+                                ,events_after_click = new List<condition_event_info>()
                                 {
                                     new condition_event_info()
                                     {
@@ -165,7 +164,7 @@ namespace PhotoApp.View
                                         // handler replays it through gc_fire_ref_event, so any
                                         // step added here also runs on the keyboard shortcut.
                                         id = "005b18fe-82c1-43ef-962f-c2015de60bcf"
-                                        ,events = new List<Model.do_event_info>()
+                                        ,events = new List<do_event_info>()
                                         {
                                             new do_event_info()
                                             {
@@ -226,11 +225,11 @@ namespace PhotoApp.View
                                                 ,events_after_done=new List<condition_event_info>()
                                                 {
                                                      new condition_event_info(){ id = "61f7a1b4-721c-4387-aec5-adc76bdb60f3",name = "条件性执行：启用副屏 "
-                                                          , conditions = new List<Model.do_event_conditon>()
+                                                          , conditions = new List<do_event_conditon>()
                                                           {
                                                               new do_event_conditon(){ id = "12a877dd-fc8b-47d2-ad5d-1a93b45ac187" , target_sysvar = condition_target_sysvar.sysvar , target_val = "true"  ,target_sysvar_param = "enable-screen2" },
                                                           }
-                                                          , events = new List<Model.do_event_info>()
+                                                          , events = new List<do_event_info>()
                                                           {
                                                               new do_event_info()
                                                               { 
@@ -256,11 +255,11 @@ namespace PhotoApp.View
                                                 ,events_after_done=new List<condition_event_info>()
                                                 {
                                                      new condition_event_info(){ id = "02ce196e-5bf5-454e-8f43-461bc34c8a3f",name = "条件性执行：启用副屏 "
-                                                          , conditions = new List<Model.do_event_conditon>()
+                                                          , conditions = new List<do_event_conditon>()
                                                           {
                                                               new do_event_conditon(){ id = "e2a80da8-1a9c-4bc5-8dbd-189cde57e693" , target_sysvar = condition_target_sysvar.sysvar , target_val = "true"  ,target_sysvar_param = "enable-screen2" },
                                                           }
-                                                          , events = new List<Model.do_event_info>()
+                                                          , events = new List<do_event_info>()
                                                           {
                                                               new do_event_info()
                                                               { 
@@ -758,14 +757,14 @@ namespace PhotoApp.View
                         // every admin button, which are told apart only by the action-after-unlock
                         // sysvar that each button sets before the password page opens.
                         id = "3390112b-e7f4-40e1-b8b3-ea096f769dda"
-                        ,conditions = new List<Model.do_event_conditon>()
+                        ,conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "aeee2861-d77e-4010-a755-e51460fa7232",target_cat =  condition_target_cat.subscribe , subscriber_type = "unlock-success" }
+                            new do_event_conditon(){ id = "aeee2861-d77e-4010-a755-e51460fa7232",target_cat =  condition_target_cat.subscribe , subscriber_type = "unlock-success" }
                         }
                         ,
-                        events = new List<Model.do_event_info>()
+                        events = new List<do_event_info>()
                         {
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 // This is an empty step whose only role is a 1000 ms wait before
                                 // the branches below are evaluated. Per its event_name, the wait
@@ -783,14 +782,14 @@ namespace PhotoApp.View
                                         // other branches, this one leaves lock-state at "open", so
                                         // the admin panel stays shown and unlocked.
                                         id = "e29e7f6c-d1b4-41ff-aa45-9d932e857402",name = "仅仅解锁"
-                                        , conditions = new List<Model.do_event_conditon>()
+                                        , conditions = new List<do_event_conditon>()
                                         {
-                                            new Model.do_event_conditon(){ id = "c3977088-55cc-46bf-8fcc-9b88a1561f95", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
-                                            new Model.do_event_conditon(){ id = "03028a9c-7cbc-4b73-9d5e-f23a2254f3e9", target_sysvar = condition_target_sysvar.sysvar ,target_sysvar_param = "action-after-unlock" }
+                                            new do_event_conditon(){ id = "c3977088-55cc-46bf-8fcc-9b88a1561f95", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
+                                            new do_event_conditon(){ id = "03028a9c-7cbc-4b73-9d5e-f23a2254f3e9", target_sysvar = condition_target_sysvar.sysvar ,target_sysvar_param = "action-after-unlock" }
                                         }
-                                        , events = new List<Model.do_event_info>()
+                                        , events = new List<do_event_info>()
                                         {
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             {
                                                 // This step is disabled (enable = false), so the
                                                 // "已解锁" animation does not play. Setting enable to
@@ -800,20 +799,20 @@ namespace PhotoApp.View
                                                 , enable = false
                                                 ,do_event_param = new param_info(){ id = "2a51ede6-b33d-4e4d-bdc8-574741496ff6",val= "已解锁" }
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             { 
                                                 id = "273d007d-efaf-4ce6-8cce-4a972b9668ff"
                                                 ,do_event = eventtype.visible_set
                                                 , is_asyn = false
                                                 ,do_event_param = new param_info(){id = "8519c8fa-4631-423f-9132-d74ef2b63045",target_uicode="img-unlock"}
-                                            },new Model.do_event_info()
+                                            },new do_event_info()
                                             { 
                                                 id = "33463648-777c-4e18-9922-57526333b17e"
                                                 ,do_event = eventtype.visible_disb
                                                 , is_asyn = false
                                                 ,do_event_param = new param_info(){id = "6337e6d3-46f3-4a75-b1f6-96e42d57d485",target_uicode="img-lock"}
                                             }
-                                            ,new Model.do_event_info(){ 
+                                            ,new do_event_info(){ 
                                                 id = "dda27c80-c92c-4c92-8c81-27094ca1f58b"
                                                 ,do_event = eventtype.gc_easyanimation
                                                 ,do_event_delay = 500,event_name= "开锁状态下，整个面板显示"
@@ -824,14 +823,14 @@ namespace PhotoApp.View
                                     ,new condition_event_info()
                                     {
                                         id = "56c49c3e-5326-4932-b5fa-0318d911fd7c",name = "解锁后查看其他设置"
-                                        , conditions = new List<Model.do_event_conditon>()
+                                        , conditions = new List<do_event_conditon>()
                                         {
-                                            new Model.do_event_conditon(){ id = "1fbfceaa-b580-4f5b-bd5b-898b1223222e", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
-                                            new Model.do_event_conditon(){ id = "075013fd-d615-4756-b312-08a84c5f1751", target_sysvar = condition_target_sysvar.sysvar, target_val = "show_cfg_multi" ,target_sysvar_param = "action-after-unlock" }
+                                            new do_event_conditon(){ id = "1fbfceaa-b580-4f5b-bd5b-898b1223222e", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
+                                            new do_event_conditon(){ id = "075013fd-d615-4756-b312-08a84c5f1751", target_sysvar = condition_target_sysvar.sysvar, target_val = "show_cfg_multi" ,target_sysvar_param = "action-after-unlock" }
                                         }
-                                        , events = new List<Model.do_event_info>()
+                                        , events = new List<do_event_info>()
                                         {
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             {
                                                 // This is a one-shot unlock for the settings drawer.
                                                 // lock-state is put back to "opennot" before the
@@ -844,14 +843,14 @@ namespace PhotoApp.View
                                                 , enable = false
                                                 ,do_event_param = new param_info(){ id = "3904d59d-0ea1-4dda-942f-9db97349435a",val= "已解锁" }
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             {
                                                 id = "e7713976-f973-4e66-be86-85b773798dd7"
                                                 ,do_event = eventtype.sysvar_set
                                                 ,do_event_param = new param_info(){id = "eb0d4d16-8fc8-4ce0-89f2-bdd31035cc96",val = "opennot",key = "lock-state"}
                                                 ,event_name = "恢复锁状态，因为是临时解锁"
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             { 
                                                 id = "dd0d2f78-1390-4118-aa30-ec66aff6aa6c"
                                                 ,do_event = eventtype.om_openDrawer
@@ -861,14 +860,14 @@ namespace PhotoApp.View
                                     ,new condition_event_info()
                                     {
                                         id = "f26f1a37-3514-4f9d-bda0-c8872b689363",name = "解锁后查看相机设置"
-                                        , conditions = new List<Model.do_event_conditon>()
+                                        , conditions = new List<do_event_conditon>()
                                         {
-                                            new Model.do_event_conditon(){ id = "7f78c5f7-de11-40f0-8614-bce8f0f4814c", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
-                                            new Model.do_event_conditon(){ id = "a5fa03a8-4641-4e47-be66-b1272852e5e5", target_sysvar = condition_target_sysvar.sysvar, target_val = "show_cfg_camera" ,target_sysvar_param = "action-after-unlock" }
+                                            new do_event_conditon(){ id = "7f78c5f7-de11-40f0-8614-bce8f0f4814c", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
+                                            new do_event_conditon(){ id = "a5fa03a8-4641-4e47-be66-b1272852e5e5", target_sysvar = condition_target_sysvar.sysvar, target_val = "show_cfg_camera" ,target_sysvar_param = "action-after-unlock" }
                                         }
-                                        , events = new List<Model.do_event_info>()
+                                        , events = new List<do_event_info>()
                                         {
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             {
                                                 // This is a one-shot unlock for camera settings. It
                                                 // resets lock-state to "opennot" and then runs
@@ -880,14 +879,14 @@ namespace PhotoApp.View
                                                 , enable = false
                                                 ,do_event_param = new param_info(){ id = "7d63bcf5-2699-4329-b350-cd9bfb8db372",val= "已解锁" }
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             {
                                                 id = "58ec8314-c649-4e46-adec-0a91e2e028f1"
                                                 ,do_event = eventtype.sysvar_set
                                                 ,do_event_param = new param_info(){id = "c15dcbeb-6f25-4ff8-a4a9-860f370eb1cc",val = "opennot",key = "lock-state"}
                                                 ,event_name = "恢复锁状态，因为是临时解锁"
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             { 
                                                 id = "53eec40a-cf7a-4f9e-8298-5f592404bc53"
                                                 ,do_event = eventtype.om_unlock
@@ -897,14 +896,14 @@ namespace PhotoApp.View
                                     ,new condition_event_info()
                                     {
                                         id = "e93cb74f-0eea-40a2-84bd-88989b3076b9",name = "解锁后切换全屏"
-                                        , conditions = new List<Model.do_event_conditon>()
+                                        , conditions = new List<do_event_conditon>()
                                         {
-                                            new Model.do_event_conditon(){ id = "0e7a13c1-e406-4122-89f5-319a19b4668a", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
-                                            new Model.do_event_conditon(){ id = "9a224663-026e-4219-8e29-bf36a62dfc1d", target_sysvar = condition_target_sysvar.sysvar, target_val = "win_size_toggle" ,target_sysvar_param = "action-after-unlock" }
+                                            new do_event_conditon(){ id = "0e7a13c1-e406-4122-89f5-319a19b4668a", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state" },
+                                            new do_event_conditon(){ id = "9a224663-026e-4219-8e29-bf36a62dfc1d", target_sysvar = condition_target_sysvar.sysvar, target_val = "win_size_toggle" ,target_sysvar_param = "action-after-unlock" }
                                         }
-                                        , events = new List<Model.do_event_info>()
+                                        , events = new List<do_event_info>()
                                         {
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             {
                                                 // This is a one-shot unlock for the window-size
                                                 // toggle. It relocks first and then toggles.
@@ -913,7 +912,7 @@ namespace PhotoApp.View
                                                 ,do_event_param = new param_info(){id = "36ccf8f6-82c8-4288-b9d2-477669261ab2",val = "opennot",key = "lock-state"}
                                                 ,event_name = "恢复锁状态，因为是临时解锁"
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             { 
                                                 id = "ec2a4919-9bfd-415f-aa0a-b662bdd92a3d"
                                                 ,do_event = eventtype.win_sizeToggle
@@ -923,14 +922,14 @@ namespace PhotoApp.View
                                     ,new condition_event_info()
                                     {
                                         id = "8e74cdea-1c93-4ba7-bf39-8e7088e67c84",name = "解锁后更新资源包"
-                                        , conditions = new List<Model.do_event_conditon>()
+                                        , conditions = new List<do_event_conditon>()
                                         {
-                                            new Model.do_event_conditon(){ id = "f8e74d57-050f-4932-9426-fc62689c27e0", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state"  },
-                                            new Model.do_event_conditon(){ id = "6a28e175-606a-412f-884b-602c98872fb9", target_sysvar = condition_target_sysvar.sysvar, target_val = "show_cfg_updatadata" ,target_sysvar_param = "action-after-unlock" }
+                                            new do_event_conditon(){ id = "f8e74d57-050f-4932-9426-fc62689c27e0", target_sysvar = condition_target_sysvar.sysvar, target_val = "open" ,target_sysvar_param = "lock-state"  },
+                                            new do_event_conditon(){ id = "6a28e175-606a-412f-884b-602c98872fb9", target_sysvar = condition_target_sysvar.sysvar, target_val = "show_cfg_updatadata" ,target_sysvar_param = "action-after-unlock" }
                                         }
-                                        , events = new List<Model.do_event_info>()
+                                        , events = new List<do_event_info>()
                                         {
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             {
                                                 // This is a one-shot unlock for the resource update.
                                                 // It relocks and then publishes
@@ -942,14 +941,14 @@ namespace PhotoApp.View
                                                 ,enable = false
                                                 ,do_event_param = new param_info(){ id = "b6465104-c6c6-42fa-aa7a-b149cac53444",val= "已解锁" }
                                             },
-                                             new Model.do_event_info()
+                                             new do_event_info()
                                             {
                                                 id = "bc8df071-9838-4cde-85a2-313f7f69da3a"
                                                 ,do_event = eventtype.sysvar_set
                                                 ,do_event_param = new param_info(){id = "20438c3f-ada7-45d0-9d54-f2d271990839",val = "opennot",key = "lock-state"}
                                                 ,event_name = "恢复锁状态，因为是临时解锁"
                                             },
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             { 
                                                 id = "8045024c-6e5b-4f90-8c24-0e455790bcc1"
                                                 ,do_event = eventtype.gc_subscription,event_ext_name = "update_resource_from_plat"
@@ -959,13 +958,13 @@ namespace PhotoApp.View
                                     ,new condition_event_info()
                                     {
                                         id = "07d98011-8a91-4a6f-b8c5-3a1989be6230",name = "当成功锁定后"
-                                        , conditions = new List<Model.do_event_conditon>()
+                                        , conditions = new List<do_event_conditon>()
                                         {
-                                            new Model.do_event_conditon(){ id = "dac99996-9c77-411b-8945-eb6651e680c4", target_sysvar = condition_target_sysvar.sysvar, target_val = "opennot" ,target_sysvar_param = "lock-state" }
+                                            new do_event_conditon(){ id = "dac99996-9c77-411b-8945-eb6651e680c4", target_sysvar = condition_target_sysvar.sysvar, target_val = "opennot" ,target_sysvar_param = "lock-state" }
                                         }
-                                        , events = new List<Model.do_event_info>()
+                                        , events = new List<do_event_info>()
                                         {
-                                            new Model.do_event_info()
+                                            new do_event_info()
                                             {
                                                 // This branch runs whenever lock-state is "opennot"
                                                 // after the 1 s wait. That includes right after a
@@ -977,21 +976,21 @@ namespace PhotoApp.View
                                                 , enable = false
                                                 ,do_event_param = new param_info(){ id = "ce00f39c-e98b-4ec3-a860-f227e837cd4f",val= "已锁定" }
                                             }                                                                             // 从开变已锁，需要立即触发另外一个动画
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             { 
                                                 id = "b67b7611-86a1-409e-a42d-e5aba679a037"
                                                 ,do_event = eventtype.visible_disb
                                                 , is_asyn = false
                                                 ,do_event_param = new param_info(){id = "2ab6d83a-1e3c-428a-baab-2c6ee806cf53",target_uicode="img-unlock"}
                                             }
-                                            ,new Model.do_event_info()
+                                            ,new do_event_info()
                                             { 
                                                 id = "a1ac9184-2822-4b5c-8f09-b9b1ed8ed488"
                                                 ,do_event = eventtype.visible_set
                                                 , is_asyn = false
                                                 ,do_event_param = new param_info(){id = "53f36aff-af83-4570-b823-e8e461ae35a9",target_uicode="img-lock"}
                                             }
-                                            ,new Model.do_event_info(){ 
+                                            ,new do_event_info(){ 
                                                 id = "a1c6a340-7b19-45cb-87b1-66efd1079a02"
                                                 ,do_event = eventtype.gc_easyanimation
                                                 ,do_event_delay = 500,event_name="锁定状态下，整个面板隐藏"
@@ -1010,21 +1009,21 @@ namespace PhotoApp.View
                     {
                         id = "9afa86a4-ba14-49af-b7be-a0b6d3333b1b"
                         ,name = "快捷键：开始创作"
-                        ,conditions = new List<Model.do_event_conditon>()
+                        ,conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "267606fd-558e-48d4-8ef7-65bfbb6313cf",target_cat =  condition_target_cat.subscribe , subscriber_type = "fastkey:page_idx_start" },
-                            new Model.do_event_conditon(){ id = "e2e625e4-cf48-44ae-b42d-f7b3d051417d", name = "快捷键模式临时是否可用",target_sysvar = condition_target_sysvar.sysvar ,compare_type =  comppare_type.Equal , target_val = "1" ,target_sysvar_param = "fast-key-inpage-disable" },
-                            new Model.do_event_conditon(){ id = "6441e031-3cd3-4352-a771-63367a48f35d", name = "指定页面可见",target_sysvar = condition_target_sysvar.sysvar , target_val = "page-default" ,target_sysvar_param = "curr_page_code" },
-                            new Model.do_event_conditon(){ id = "49062a4e-1598-4c7e-a41b-d8bb22160804",target_cat = condition_target_cat.control ,target_uicode = "page-default" , target_val = "true"  },
+                            new do_event_conditon(){ id = "267606fd-558e-48d4-8ef7-65bfbb6313cf",target_cat =  condition_target_cat.subscribe , subscriber_type = "fastkey:page_idx_start" },
+                            new do_event_conditon(){ id = "e2e625e4-cf48-44ae-b42d-f7b3d051417d", name = "快捷键模式临时是否可用",target_sysvar = condition_target_sysvar.sysvar ,compare_type =  comppare_type.Equal , target_val = "1" ,target_sysvar_param = "fast-key-inpage-disable" },
+                            new do_event_conditon(){ id = "6441e031-3cd3-4352-a771-63367a48f35d", name = "指定页面可见",target_sysvar = condition_target_sysvar.sysvar , target_val = "page-default" ,target_sysvar_param = "curr_page_code" },
+                            new do_event_conditon(){ id = "49062a4e-1598-4c7e-a41b-d8bb22160804",target_cat = condition_target_cat.control ,target_uicode = "page-default" , target_val = "true"  },
                         }
-                        ,events = new List<Model.do_event_info>()
+                        ,events = new List<do_event_info>()
                         {
-                             new Model.do_event_info()
+                             new do_event_info()
                             {
                                 // 正在进行快捷键操作，后续
                                 id = "3f1ed28a-97d8-44f4-8fe1-25f62b80cbad" ,do_event = eventtype.gc_subscription,event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",event_ext_name = "fastkey-doing"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "7420a459-c0bf-46bb-ad71-37b9e38a7654" ,do_event = eventtype.gc_fire_ref_event , do_event_param = new param_info(){ id = "efc2a813-83ac-4dee-a3cc-11dd74e7acd3" ,target_uicode = "img-start-draw" ,ref_event_name="events_after_click" }
                             }
@@ -1034,16 +1033,16 @@ namespace PhotoApp.View
                     new condition_event_info()
                     {
                         id = "dbbcbb0e-0d84-4ef9-bc39-77e7a989202e",name = "显示轮循1"
-                        , conditions = new List<Model.do_event_conditon>()
+                        , conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "ecfadd6a-fe03-4391-849b-496f71133298",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-1" }
+                            new do_event_conditon(){ id = "ecfadd6a-fe03-4391-849b-496f71133298",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-1" }
                         }
-                        , events = new List<Model.do_event_info>()
+                        , events = new List<do_event_info>()
                         {
                             // show-idx-img-1
                             //执行5秒
                             //订阅收 show-idx-img-2
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // This is one step of a five-image ring. show-idx-img-1 animates
                                 // image 1, and then, after 5000 ms, publishes show-idx-img-2. Each
@@ -1081,7 +1080,7 @@ namespace PhotoApp.View
                                         }
                                 }
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // 轮循间隔，5秒
                                 id = "id-idx-loop-intv-subs-1" , do_event = eventtype.gc_subscription_val , do_event_delay = 5000
@@ -1092,13 +1091,13 @@ namespace PhotoApp.View
                     new condition_event_info()
                     {
                         id = "e20a04f6-7594-4e11-84d2-86b958731c5b",name = "显示轮循2"
-                        , conditions = new List<Model.do_event_conditon>()
+                        , conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "b92a2ff2-1fc0-4774-89a7-a6beff2fce2b",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-2" }
+                            new do_event_conditon(){ id = "b92a2ff2-1fc0-4774-89a7-a6beff2fce2b",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-2" }
                         }
-                        ,events = new List<Model.do_event_info>()
+                        ,events = new List<do_event_info>()
                         {
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // This is step 2 of the ring. It is first reached from the load
                                 // handler and afterwards from step 1.
@@ -1123,7 +1122,7 @@ namespace PhotoApp.View
                                         }
                                 }
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // 轮循间隔，5秒
                                 id = "id-idx-loop-intv-subs-2" , do_event = eventtype.gc_subscription_val , do_event_delay = 5000
@@ -1134,13 +1133,13 @@ namespace PhotoApp.View
                     new condition_event_info()
                     {
                         id = "70809b5b-eb47-4c3e-91ae-2e49300a5a45",name = "显示轮循3"
-                        , conditions = new List<Model.do_event_conditon>()
+                        , conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "b596ce3f-5f44-4b4f-8511-ec9aa99ec233",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-3" }
+                            new do_event_conditon(){ id = "b596ce3f-5f44-4b4f-8511-ec9aa99ec233",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-3" }
                         }
-                        ,events = new List<Model.do_event_info>()
+                        ,events = new List<do_event_info>()
                         {
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // This is step 3 of the ring, reached from step 2.
                                 id = "id-ev-idx-ani-3"
@@ -1166,7 +1165,7 @@ namespace PhotoApp.View
                                         }
                                 }
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // 轮循间隔，5秒
                                 id = "id-idx-loop-intv-subs-3" , do_event = eventtype.gc_subscription_val , do_event_delay = 5000
@@ -1177,13 +1176,13 @@ namespace PhotoApp.View
                     new condition_event_info()
                     {
                         id = "e4292eda-2d35-41b5-ad04-a0f2dfad0533",name = "显示轮循4"
-                        , conditions = new List<Model.do_event_conditon>()
+                        , conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "60ef26cb-14a8-405e-9bbd-e4cb15fb2463",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-4" }
+                            new do_event_conditon(){ id = "60ef26cb-14a8-405e-9bbd-e4cb15fb2463",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-4" }
                         }
-                        ,events = new List<Model.do_event_info>()
+                        ,events = new List<do_event_info>()
                         {
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // This is step 4 of the ring, reached from step 3.
                                 id = "id-ev-idx-ani-4"
@@ -1206,7 +1205,7 @@ namespace PhotoApp.View
                                         }
                                 }
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // 轮循间隔，5秒
                                 id = "id-idx-loop-intv-subs-4" , do_event = eventtype.gc_subscription_val , do_event_delay = 5000
@@ -1217,13 +1216,13 @@ namespace PhotoApp.View
                     new condition_event_info()
                     {
                          id = "04332b1d-b2c5-465a-be3a-1ad214c765d2",name = "显示轮循5"
-                        , conditions = new List<Model.do_event_conditon>()
+                        , conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "6f0a37e4-8580-4a57-a791-db45e3dcb467",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-5" }
+                            new do_event_conditon(){ id = "6f0a37e4-8580-4a57-a791-db45e3dcb467",target_cat =  condition_target_cat.subscribe , subscriber_type = "show-idx-img-5" }
                         }
-                        ,events = new List<Model.do_event_info>()
+                        ,events = new List<do_event_info>()
                         {
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // This is step 5 of the ring, reached from step 4.
                                 id = "id-ev-idx-ani-5"
@@ -1248,7 +1247,7 @@ namespace PhotoApp.View
                                         }
                                 }
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 // 轮循间隔，5秒
                                 id = "id-idx-loop-intv-subs-5" , do_event = eventtype.gc_subscription_val , do_event_delay = 5000
@@ -1259,13 +1258,13 @@ namespace PhotoApp.View
                     new condition_event_info()
                     {
                         id = "87eb29d6-5be9-4d9e-9314-974b8194fa03",name = "当回到首页"
-                        , conditions = new List<Model.do_event_conditon>()
+                        , conditions = new List<do_event_conditon>()
                         {
-                            new Model.do_event_conditon(){ id = "5a5de078-f71c-4be9-890f-7cf6177d02cf",target_cat =  condition_target_cat.subscribe , subscriber_type = "home" }
+                            new do_event_conditon(){ id = "5a5de078-f71c-4be9-890f-7cf6177d02cf",target_cat =  condition_target_cat.subscribe , subscriber_type = "home" }
                         }
-                        , events = new List<Model.do_event_info>()
+                        , events = new List<do_event_info>()
                         {
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 // Returning home runs a batch of resets with staggered delays: the
                                 // immediate ones at 0 ms, loading paused and loops restored at
@@ -1278,32 +1277,32 @@ namespace PhotoApp.View
                                 // navigating, so listeners see that the page changed.
                                 id = "0ec132c6-d56b-4d4c-b1e0-0178f1994303",do_event = eventtype.gc_subscription ,event_ext_name = "curr-page-code-change"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 do_event = eventtype.sysvar_set,
                                 do_event_param = new param_info(){val = "cancel",key = "pay2-done" }
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "8a1fa681-7b03-473d-ae0a-f930c7fda23a"
                                 ,do_event = eventtype.gc_subscription
                                  ,event_name = "重置组id",event_ext_name="reset_curr_groupid"
-                            }, new Model.do_event_info()
+                            }, new do_event_info()
                             {
                                 id = "a8939463-a926-47a5-b307-c1a0e2919ad3"
                                 ,do_event = eventtype.gc_subscription
                                 ,do_event_param = new param_info(){ id = "7ffd6d5c-25bf-4917-b987-b071249f97e3",val = "1000"}
                                 ,event_name = "更新socket数据获取频率",event_ext_name="update-socket-interval"
-                            }, new Model.do_event_info()
+                            }, new do_event_info()
                             {
                                  id = "1e13853c-f91e-4854-bec7-be13e09c5d97", do_event = eventtype.gc_subscription 
                                 ,do_event_delay = 500,event_name="暂停所有loading,避免浪费资源",event_ext_name="pause-loading"
-                            },new Model.do_event_info()
+                            },new do_event_info()
                             {
                                  id = "id-enable-loop-event",do_event_delay = 500,do_event = eventtype.gc_horizontalAlignment_set
                                 ,do_event_param = new param_info(){id="ef6c1449-6f6b-44f0-864d-91ca2dc4496b",target_uicode = "id-ev-idx-ani-1,id-ev-idx-ani-2,id-ev-idx-ani-3,id-ev-idx-ani-4,id-ev-idx-ani-5"}
                                 ,event_name = "恢复循环动画，稍微延迟，避免影响其他页面的过渡动画"
-                            },new Model.do_event_info()
+                            },new do_event_info()
                             {
                                  id = "bb2a7a4a-5483-4f52-b993-380393224713"
                                 ,do_event_delay = 2100,do_event = eventtype.gc_zIndex_reset
@@ -1311,14 +1310,14 @@ namespace PhotoApp.View
                                 ,event_name = "恢复循环动画，稍微延迟，避免影响其他页面的过渡动画"
                             }
                             
-                            , new Model.do_event_info()
+                            , new do_event_info()
                             { 
                                 id = "227411ae-2702-478f-bfd6-01c9ba702473",do_event = eventtype.gc_windowclose
                                 ,do_event_delay = 800
                                 ,do_event_param = new param_info(){id = "cd60a59f-4795-4ad6-a7c8-e44935cf28eb" ,target_uicode = "real_1"}
                                 ,event_name= "关闭相机"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             { 
                                 id = "fe36b55a-7b84-4ae6-975e-5b02247ad271"
                                 ,do_event = eventtype.sysvar_set
@@ -1326,53 +1325,53 @@ namespace PhotoApp.View
                                 ,do_event_param = new param_info(){id = "e1bc6768-07ce-4ca9-a674-569b5aeaa7e6" ,key = "slt-effect-no"}
                                 ,event_name="设置选中效果为空，不能在点击合成之后，否则使选中模板丢失而图片黑色"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "6ccd20dc-4ce3-4460-887b-69cb0e730465"
                                 ,do_event = eventtype.gc_spText_content
                                 ,do_event_delay = 1000
                                 ,do_event_param = new param_info(){id = "id-p-set-default-catname-title" ,target_uicode = "txt_cat_slt_title"}
-                            },new Model.do_event_info()
+                            },new do_event_info()
                             {
                                 id = "7a656ab2-ef58-4778-978e-4d676d9d77bc"
                                 ,do_event = eventtype.gc_zIndex_setmax
                                 ,do_event_delay = 1000
                                 ,do_event_param = new param_info(){id = "7fe41239-9398-4bd4-aa20-2eb76f8eb8da" ,target_uicode = "idx-img-1"}
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "ebb73e1c-5e14-464d-8cf8-59c7b55213b4",do_event = eventtype.gc_subscription 
                                 ,do_event_delay = 1000,event_ext_name="gc-loading-mask-show"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "96139fe4-8372-45b9-a38b-de85edb04aad",do_event = eventtype.gc_subscription 
                                 ,do_event_delay = 800,event_name="所有列表滚动到顶部",event_ext_name="scroll_lst_to_top"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "3c9d9ec2-c6c2-4b7f-a6e8-43f36856c998"
                                 ,do_event = eventtype.stop_loop_swicthpage,event_name="停止gif播放",do_event_delay = 500
                                 ,do_event_param = new param_info(){id = "3ab96d3f-d3f7-4462-a5d0-11d56c48746a" ,target_uicode = "img-demo-1-1-1-photype,img-demo-1-1-2-photype,img-demo-1-1-3-photype,img-demo-1-1-4-photype,img-demo-1-1-5-photype,img-demo-1-1-6-photype,img-demo-1-1-7-photype"}
-                            },new Model.do_event_info()
+                            },new do_event_info()
                             {
                                 id = "5e46c67c-4212-4048-85a0-5906be5b1d15",do_event = eventtype.gc_subscription
                                 ,do_event_delay = 700,event_name = "播放重置打印动画",event_ext_name = "stop-animation-print"
                                 ,do_event_param = new param_info(){id = "551c8423-2a6d-49f8-ac9d-5c4b1f9eb537",target_uicode = "print-curr_slt_printtmplt"}
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "1b2ada32-4e70-4cf8-b8d0-638565b942de",do_event = eventtype.gc_subscription,do_event_delay = 1000
                                 ,event_name="恢复预览与图片的 显示缩放比例，取消视频录制的特殊处理"
                                 ,event_ext_name="video_render_scale_change_to_cancel"
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "cfeb22bf-5b3d-43fd-bab1-633bded5f307"
                                 ,do_event = eventtype.sysvar_set 
                                 ,do_event_param = new param_info(){id = "e448e828-da4f-4258-94be-cdd42ed0cc08",key = "curr_photype"}
                             },
-                            new Model.do_event_info()
+                            new do_event_info()
                             {
                                 id = "1e96f0c0-20c1-423f-87d0-586b3169f0d0", do_event = eventtype.visible_disb, is_asyn = false
                                 ,do_event_param = new param_info(){id = "54f0fe47-e0e9-45fd-bb26-d43d204352c6",target_uicode = "page_loading"}
@@ -1405,7 +1404,7 @@ namespace PhotoApp.View
                                  id = "96b799b6-5961-4f6b-80b4-e6df928638a5",do_event = eventtype.gc_easyanimation,do_event_delay = 100
                                 ,do_event_param = new param_info(){id = "c5efa6c4-c52f-4e90-a5e1-4b6b02b4ef51",target_uicode = "page-default",animation_type = LogicControler3.ShaderEffectType.DropDownTwice ,animation_dur_millsec = 567}
                                 ,enable = false
-                            },new Model.do_event_info()
+                            },new do_event_info()
                              {
                                  id = "id-idx-loop-intv-subs-6" , do_event = eventtype.gc_subscription_val , do_event_delay = 5000
                                 , do_event_param = new param_info(){ id = "579956f6-e93f-4a37-a82d-6ec696965048" ,val="show-idx-img-2" }

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Lib.Model;
 using Lib.Trans;
-using tool.ani;
 
 namespace PhotoApp.View
 {

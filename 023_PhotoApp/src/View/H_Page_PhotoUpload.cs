@@ -1,10 +1,7 @@
 using Lib.Model;
-using PhotoApp.Class.Model;
-using PhotoApp.Class.Wd;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using static Lib.Model.uiitem_base;
 
 namespace PhotoApp.View
 {

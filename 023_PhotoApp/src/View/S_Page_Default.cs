@@ -1,4 +1,3 @@
-using PhotoApp.Lib.solution_static.static_module;
 using System.Collections.Generic;
 using System.Windows;
 

@@ -12,21 +12,9 @@ using NAudio.Wave;
 using NAudio.Utils;
 using Lib.Trans;
 using System.Windows.Controls;
-using tool.ani;
 using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
-using sdk.comu.model;
-using sdk.comu.type;
 using System.Windows.Ink;
-using PhotoApp.El;
-using static PhotoApp.cfg.BaseCfg;
-using sdk.cam;
-using System.dev.cam.model;
-using System.uiitem;
-using core.uidata.codegen;
-using System.ai.control;
-using core.bll.dispatcher.gen_fast_data_ext;
-using System.dev.model;
 using PhotoApp.Tool;
 
 namespace PhotoApp.View

@@ -1,6 +1,3 @@
-using Lib.Type.Setting;
-using PhotoApp.View.S;
-using PhotoApp.ViewModel.S;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,9 +1,8 @@
 namespace PhotoApp.View
 {
     using System.Collections.Generic;
-    using System.Runtime.Remoting.Messaging;
-    using System.Linq;
     using Enums;
+    using System.Linq;
     using global::System;
     /// <summary>
     /// Drives the phone-upload page: shows a QR code, downloads the customer's photos and feeds

@@ -2,19 +2,8 @@ using System.Data.SQLite;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
-using LibCfgSet;
-using LibImg;
-using LibInterface;
-using LibModel;
-using LibMultiInput;
-using LibTrans;
 using OpenCvSharp.Extensions;
-using ToolDevice;
-using static PhotoApp.View.ImageSKBuffer;
-using static PhotoApp.View.MyCanvasText;
-using static ToolPrt.PrtUv;
 using Point = System.Windows.Point;
-using ReconNumEnum = LibModel.ReconNumEnum;
 
 namespace PhotoApp.View;
 

@@ -1,10 +1,9 @@
 namespace PhotoApp.View
 {
     using System.Collections.Generic;
-    using System.Runtime.Remoting.Messaging;
     using System.Windows;
-    using Enums;
     using global::System;
+    using Enums;
     /// <summary>
     /// Builds the data tree for the second outfit-picking page; the framework renders it and runs
     /// its event lists, this class only describes layout and wiring.

@@ -1,13 +1,9 @@
 using PhotoApp;
-using PhotoApp.Lib;
-using PhotoApp.Model;
-using PhotoApp.Model.routertrans;
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Media;
 using System.Windows.Controls.Primitives;
-using PhotoApp.View.element;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 namespace PhotoApp.View

@@ -1,5 +1,4 @@
 using PhotoApp.Modules;
-using Shazzam.Render;
 using Shazzam;
 using System.Collections.Generic;
 using System.Windows.Controls;

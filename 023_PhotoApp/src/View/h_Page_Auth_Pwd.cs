@@ -1,7 +1,6 @@
 namespace PhotoApp.View
 {
     using System.Collections.Generic;
-    using System.Runtime.Remoting.Messaging;
     using System.Windows;
     using PhotoApp.Enums;
     using PhotoApp.Modules;

@@ -1,10 +1,9 @@
 namespace PhotoApp.View
 {
     using System.Collections.Generic;
-    using System.Runtime.Remoting.Messaging;
     using System.Windows;
-    using Enums;
     using global::System;
+    using Enums;
     /// <summary>
     /// Builds the first outfit-picking page, which starts hidden and is shown by events elsewhere.
     /// </summary>
