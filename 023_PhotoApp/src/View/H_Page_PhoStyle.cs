@@ -4,6 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Lib.Model;
 using Lib.Trans;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -32,7 +35,7 @@ namespace PhotoApp.View
 						// as the other colors in this file.
 						id="03e22d17-89f8-429a-95ce-a2a0330eec8c",
 						uicode="pure-mask-aistyle",
-						layer_type=layertype.Mask,
+						layer_type=layertype.PureColor,
 						stretch= Stretch.Fill,
 						fit_to_screen_scl=true,
 						bg_color="255,226,226,226",
@@ -40,7 +43,7 @@ namespace PhotoApp.View
 					new uiitem_base {
 						id="a12184c3-f93b-48d4-a19c-6e479a40c281",
 						uicode="ai1-ai_bg",
-						layer_type=layertype.Image,
+						layer_type=layertype.Img,
 						stretch= Stretch.UniformToFill,
 						fit_to_screen_scl=true,
 					},
@@ -80,7 +83,7 @@ namespace PhotoApp.View
 								id="99b81a8c-3017-4f92-8ae9-155fcff807d8",
 								uicode="f17955ed-895d-46a6-a554-5752d00a53fa",
 								uiname="功能背景",
-								layer_type=layertype.Image,
+								layer_type=layertype.Img,
 								stretch= Stretch.UniformToFill,
 								width=1920,
 								height=1080,
@@ -90,7 +93,7 @@ namespace PhotoApp.View
 								id="b32bd9f4-8806-438c-be8f-4c681cf7f558",
 								uicode="img-lg-style",
 								uiname="logo",
-								layer_type=layertype.Image,
+								layer_type=layertype.Img,
 								width=306,
 								height=63,
 								left=30,
@@ -102,7 +105,7 @@ namespace PhotoApp.View
 								id="e9a8a0e2-6590-4913-96a9-ac77402b65af",
 								uicode="img-title-slt-style",
 								uiname="顶部title图片",
-								layer_type=layertype.Image,
+								layer_type=layertype.Img,
 								width=356,
 								height=128,
 								left=780,
@@ -167,7 +170,7 @@ namespace PhotoApp.View
 																events = new List<do_event_info> { 
 																	new do_event_info {
 																		id="8c891486-b357-4bbd-9f0f-f962b6581527",
-																		do_event=eventtype.EventCommon,
+																		do_event=eventtype.event_ext,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="9fcb510c-af74-4990-bbcb-a7f65f977197",
@@ -177,7 +180,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="5a78ad85-9e55-4d5c-a93c-707d3cd225d4",
-																		do_event=eventtype.PlayViewGroupHide,
+																		do_event=eventtype.hide,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="c3ec8eaa-81ee-481c-8e6a-8f7ae86d5eb9",
@@ -186,7 +189,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="f422a479-36ea-45c1-a9f8-752d14ff0a89",
-																		do_event=eventtype.ViewShow,
+																		do_event=eventtype.visible,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="35dee59a-cfde-471d-9f75-9e20fd52e95a",
@@ -195,10 +198,10 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="46e3e83f-409d-450f-b523-e0715c43ea67",
-																		do_event=eventtype.PlayViewAnimation,
+																		do_event=eventtype.do_animation,
 																		do_event_param=new param_info {
 																			id="6424e193-2de6-4bde-9e6a-b2dc0e0692a3",
-																			animation_type=ShaderEffectType.Anim_viewGroup_ani_c2_opacity_tb_05_OG,
+																			animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 																			animation_dur_millsec=600,
 																			visible_after_event=true,
 																			target_uicode="[animation-currSlt-when-click]",
@@ -206,7 +209,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="eca7ec88-9458-4f2e-a587-b699aaad3db2",
-																		do_event=eventtype.SetEnvirmentValues,
+																		do_event=eventtype.keyvalue_changed,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="d39fdaf0-c6f4-4ff2-920e-32cb74a68d04",
@@ -217,7 +220,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="c2d7ee78-cd26-4629-adfd-3265a091a03f",
-																		do_event=eventtype.SetEnvirmentValues,
+																		do_event=eventtype.keyvalue_changed,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="3e70bae0-f4ee-4eff-a2ff-a37b918309bf",
@@ -227,28 +230,28 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="d8c92d4b-6d59-4a23-b98a-398d123ba8aa",
-																		do_event=eventtype.PlayViewAnimation,
+																		do_event=eventtype.do_animation,
 																		do_event_param=new param_info {
 																			id="483353f3-7f92-4c22-b323-081f1ceb0c29",
-																			animation_type=ShaderEffectType.Anim_viewGroup_ani_c2_opacity_tb_05_OG,
+																			animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 																			visible_after_event=true,
 																			target_uicode="container_cat-[photype]_[left-menu-num]_slt",
 																		},
 																	},
 																	new do_event_info {
 																		id="9e97bcd0-2b0f-4adf-8990-86819f12d433",
-																		do_event=eventtype.PlayViewAnimation,
+																		do_event=eventtype.do_animation,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="cf2a3677-89a1-4795-be63-94ec0344ef52",
-																			animation_type=ShaderEffectType.Anim_viewGroup_ani_c2_opacity_tb_05_OG,
+																			animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 																			visible_after_event=true,
 																			target_uicode="content_group-[photype]_[left-menu-num]",
 																		},
 																	},
 																	new do_event_info {
 																		id="81080a78-0792-45a4-b955-d7f18841320d",
-																		do_event=eventtype.UpdateTextContent,
+																		do_event=eventtype.text_changed,
 																		do_event_param=new param_info {
 																			id="b279fd8c-1ac4-4ae6-b9c5-cbf34ec590a7",
 																			target_uicode="txt_cat_slt_title",
@@ -270,7 +273,7 @@ namespace PhotoApp.View
 																				conditions = new List<do_event_conditon> { 
 																					new do_event_conditon {
 																						id="c08734fc-7a99-4d93-bfcd-a4365f977414",
-																						target_sysvar=condition_target_sysvar.PageEnv,
+																						target_sysvar=condition_target_sysvar.KeyValueDict,
 																						target_val="true",
 																						target_sysvar_param="enable-screen2",
 																					},
@@ -278,7 +281,7 @@ namespace PhotoApp.View
 																				events = new List<do_event_info> { 
 																					new do_event_info {
 																						id="9d4fd125-ba29-48a9-a532-ab9ff914617b",
-																						do_event=eventtype.DelegateRefEvents,
+																						do_event=eventtype.do_event_ref,
 																						do_event_param=new param_info {
 																							id="531f1baa-eebe-447d-a8b9-49c8d3202f73",
 																							target_uicode="s2-container_cat-[photype]_[left-menu-num]",
@@ -297,7 +300,7 @@ namespace PhotoApp.View
 																id="a5e3d716-8581-483b-b5f5-e34dbfc61cf1",
 																uicode="img-bg-default-catitem-[photype]-[left-menu-num]",
 																uiname="背景",
-																layer_type=layertype.Image,
+																layer_type=layertype.Img,
 																stretch= Stretch.Fill,
 																clip_to_bounds=false,
 																width=193,
@@ -326,7 +329,7 @@ namespace PhotoApp.View
 																id="ab36eb56-f158-4d21-b7a7-6555ba4099b5",
 																uicode="118534d7-2b75-44a9-834f-be6455de92a7",
 																uiname="背景",
-																layer_type=layertype.Mask,
+																layer_type=layertype.PureColor,
 																stretch= Stretch.Fill,
 																clip_to_bounds=false,
 																width=193,
@@ -349,7 +352,7 @@ namespace PhotoApp.View
 																events = new List<do_event_info> { 
 																	new do_event_info {
 																		id="3516949a-8c10-4954-a552-2dee1582f3a0",
-																		do_event=eventtype.EventCommon,
+																		do_event=eventtype.event_ext,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="5602631c-74d0-4a7e-b395-dc9e0a9099b5",
@@ -359,7 +362,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="077099de-f70a-45fd-9c0f-d752abf246c7",
-																		do_event=eventtype.PlayViewGroupHide,
+																		do_event=eventtype.hide,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="52635da2-bd8f-4d12-a519-7424bc7d2ffa",
@@ -368,7 +371,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="3bb84d3b-c8dc-4ece-868d-ec7e2da254d7",
-																		do_event=eventtype.ViewShow,
+																		do_event=eventtype.visible,
 																		is_asyn=false,
 																		do_event_param=new param_info {
 																			id="b0d89fb7-5856-437b-ad31-e86a52d2c692",
@@ -377,10 +380,10 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="1ecf2411-dc45-4f6a-a4f0-233c4f1cca37",
-																		do_event=eventtype.PlayViewAnimation,
+																		do_event=eventtype.do_animation,
 																		do_event_param=new param_info {
 																			id="366c01b2-1098-4af5-b664-c818c35ad89c",
-																			animation_type=ShaderEffectType.Anim_viewGroup_ani_c2_opacity_tb_05_OG,
+																			animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 																			animation_dur_millsec=600,
 																			visible_after_event=true,
 																			target_uicode="[animation-currSlt-when-click]",
@@ -388,7 +391,7 @@ namespace PhotoApp.View
 																	},
 																	new do_event_info {
 																		id="680fd33c-68ff-4f48-b916-f0000334c80a",
-																		do_event=eventtype.UpdateTextContent,
+																		do_event=eventtype.text_changed,
 																		do_event_delay=200,
 																		do_event_param=new param_info {
 																			id="68feef70-b784-47ba-ba72-126959df7e1f",
@@ -418,7 +421,7 @@ namespace PhotoApp.View
 																id="a6d23a3d-51ec-4de1-b625-7e2fcdccc675",
 																uicode="img-bg-catitem-[photype]-[left-menu-num]",
 																uiname="背景",
-																layer_type=layertype.Image,
+																layer_type=layertype.Img,
 																stretch= Stretch.Fill,
 																clip_to_bounds=false,
 																left=-10,
@@ -450,7 +453,7 @@ namespace PhotoApp.View
 																uicode="8fdad4be-0adf-4421-8afb-b9a7d75ef6df",
 																uiname="背景",
 																visible=false,
-																layer_type=layertype.Mask,
+																layer_type=layertype.PureColor,
 																stretch= Stretch.Fill,
 																clip_to_bounds=false,
 																width=193,
@@ -495,7 +498,7 @@ namespace PhotoApp.View
 												id="cd524a55-64dc-48b2-8c4d-787b7d3488b5",
 												uicode="content_group-[photype]_[groupno]",
 												uiname="组-[photype]-[groupno]",
-												layer_type=layertype.Layout_ViewGroupList,
+												layer_type=layertype.BG_Container,
 												clip_to_bounds=false,
 												width=1545,
 												height=910,
@@ -521,7 +524,7 @@ namespace PhotoApp.View
 																uicode="container-slt-[photype]-[groupno]-[itemno]-bg",
 																uiname="旋转背景",
 																visible=false,
-																layer_type=layertype.Image,
+																layer_type=layertype.Img,
 																width=420,
 																height=650,
 																left=-15,
@@ -532,7 +535,7 @@ namespace PhotoApp.View
 																id="b785ca85-3797-4357-a255-3c0fc0e40b80",
 																uicode="img-demo-[photype]-[groupno]-[itemno]",
 																uiname="示例图",
-																layer_type=layertype.Image,
+																layer_type=layertype.Img,
 																width=350,
 																height=580,
 																left=20,
@@ -551,7 +554,7 @@ namespace PhotoApp.View
 																				// double tap inside 500 ms does not select twice or
 																				// start two jumps.
 																				id="0dcba49a-4499-4e35-b5d1-bf7b19c240dc",
-																				do_event=eventtype.DisableNextInvoke,
+																				do_event=eventtype.disable_do_event,
 																				is_asyn=false,
 																				do_event_param=new param_info {
 																					id="f34d9430-b60a-42cc-98ca-fb8801b9fba9",
@@ -561,7 +564,7 @@ namespace PhotoApp.View
 																			},
 																			new do_event_info {
 																				id="2ef1d4f7-ce0f-496e-b661-33cc7205ba0d",
-																				do_event=eventtype.EnableNextInvoke,
+																				do_event=eventtype.enable_doevent,
 																				do_event_delay=500,
 																				do_event_param=new param_info {
 																					id="31398295-5cb3-47af-953b-bc4f4e66d22b",
@@ -570,7 +573,7 @@ namespace PhotoApp.View
 																			},
 																			new do_event_info {
 																				id="5ea096f6-7f98-4660-bda1-71cc6ac68beb",
-																				do_event=eventtype.SetEnvirmentValues,
+																				do_event=eventtype.keyvalue_changed,
 																				is_asyn=false,
 																				do_event_param=new param_info {
 																					id="c397a5f3-d8c1-48a7-a952-0cf0c8c1249c",
@@ -580,7 +583,7 @@ namespace PhotoApp.View
 																				event_name="重置选中操作类型",
 																			},
 																			new do_event_info {
-																				do_event=eventtype.SetEnvirmentValues,
+																				do_event=eventtype.keyvalue_changed,
 																				is_asyn=false,
 																				do_event_param=new param_info {
 																					val="[demo-img-file-path]",
@@ -590,7 +593,7 @@ namespace PhotoApp.View
 																			},
 																			new do_event_info {
 																				id="1b368d8e-5d58-4969-bcb7-ff30875d2ebd",
-																				do_event=eventtype.DelegateRefEvents,
+																				do_event=eventtype.do_event_ref,
 																				is_asyn=false,
 																				do_event_param=new param_info {
 																					id="0900f053-186c-4960-aaf1-f5e2beba7eb3",
@@ -609,7 +612,7 @@ namespace PhotoApp.View
 																						conditions = new List<do_event_conditon> { 
 																							new do_event_conditon {
 																								id="2e2e78a4-3d94-4ee8-8059-1a4e626a470f",
-																								target_sysvar=condition_target_sysvar.PageEnv,
+																								target_sysvar=condition_target_sysvar.KeyValueDict,
 																								target_val="true",
 																								target_sysvar_param="enable-screen2",
 																							},
@@ -617,7 +620,7 @@ namespace PhotoApp.View
 																						events = new List<do_event_info> { 
 																							new do_event_info {
 																								id="d14e8124-9ce7-4d61-afa2-36462ee450ad",
-																								do_event=eventtype.ReplaceImageSource,
+																								do_event=eventtype.img_path_changed,
 																								do_event_param=new param_info {
 																									id="0825603e-9fc4-44c0-92d8-89483139575a",
 																									target_uicode="s2-slt-style-img",
@@ -643,7 +646,7 @@ namespace PhotoApp.View
 																		events = new List<do_event_info> { 
 																			new do_event_info {
 																				id="e0718ebe-b8e0-478e-8858-36a7fd5fb418",
-																				do_event=eventtype.PlayViewGroupHide,
+																				do_event=eventtype.hide,
 																				is_asyn=false,
 																				do_event_param=new param_info {
 																					id="c83f709a-65d8-439b-8a36-981096822e19",
@@ -653,17 +656,17 @@ namespace PhotoApp.View
 																			},
 																			new do_event_info {
 																				id="885f8e5f-2be4-43d7-be3a-4674fd402c9a",
-																				do_event=eventtype.PlayViewAnimation,
+																				do_event=eventtype.do_animation,
 																				do_event_param=new param_info {
 																					id="94e7c175-f3d0-4b9f-949c-e7518e3cc300",
-																					animation_type=ShaderEffectType.Anim_viewGroup_ani_c2_opacity_tb_05_OG,
+																					animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 																					visible_after_event=true,
 																					target_uicode="container-slt-[photype]-[groupno]-[itemno]-bg",
 																				},
 																			},
 																			new do_event_info {
 																				id="2e996290-8520-4f11-bdb1-46885bde3cbd",
-																				do_event=eventtype.SetEnvirmentValues,
+																				do_event=eventtype.keyvalue_changed,
 																				do_event_param=new param_info {
 																					id="p-ai-style-slt-[photype]-[groupno]-[itemno]",
 																					name="它的值在软件加载时从服务器读取后按照约定进行设置",
@@ -688,8 +691,8 @@ namespace PhotoApp.View
 																						conditions = new List<do_event_conditon> { 
 																							new do_event_conditon {
 																								id="d6035304-b6cf-440f-99e4-2e4e25275a0f",
-																								target_sysvar=condition_target_sysvar.PageEnv,
-																								compare_type=comppare_type.NotEqual,
+																								target_sysvar=condition_target_sysvar.KeyValueDict,
+																								compare_type=comppare_type.SameNot,
 																								target_val="fastkey",
 																								target_sysvar_param="aistyle-slt-type",
 																							},
@@ -702,7 +705,7 @@ namespace PhotoApp.View
 																								// waits 1000 ms so it does not move the list while
 																								// the page is still leaving.
 																								id="ecf1b066-d765-4596-8400-a534f97f2e03",
-																								do_event=eventtype.DelegateRefEvents,
+																								do_event=eventtype.do_event_ref,
 																								do_event_delay=100,
 																								do_event_param=new param_info {
 																									id="f0c2f22b-1968-4a06-a5b1-64618aa73157",
@@ -713,7 +716,7 @@ namespace PhotoApp.View
 																							},
 																							new do_event_info {
 																								id="00845b90-fa93-4acc-b85f-4a8c8fd87639",
-																								do_event=eventtype.EventCommon,
+																								do_event=eventtype.event_ext,
 																								do_event_delay=1000,
 																								event_name="所有列表滚动到顶部",
 																								event_ext_name="scroll_lst_to_top",
@@ -730,7 +733,7 @@ namespace PhotoApp.View
 																								// view. Confirming it is left to the separate
 																								// confirm shortcut.
 																								id="13e6e06a-3dc3-47b4-b421-b60a29b62ee5",
-																								target_sysvar=condition_target_sysvar.PageEnv,
+																								target_sysvar=condition_target_sysvar.KeyValueDict,
 																								target_val="fastkey",
 																								target_sysvar_param="aistyle-slt-type",
 																							},
@@ -738,7 +741,7 @@ namespace PhotoApp.View
 																						events = new List<do_event_info> { 
 																							new do_event_info {
 																								id="81b1caae-8853-453e-8d8d-7bef959295f0",
-																								do_event=eventtype.EventCommon,
+																								do_event=eventtype.event_ext,
 																								event_name="滚动到目标",
 																								event_ext_name="scroll_target_to_view",
 																							},
@@ -762,7 +765,7 @@ namespace PhotoApp.View
 								id="ed5a3206-daeb-4543-868f-404a3a6eeddf",
 								uicode="ai1-page_to_print-aistyle-close",
 								uiname="关闭",
-								layer_type=layertype.Mask,
+								layer_type=layertype.PureColor,
 								width=55,
 								height=55,
 								left=649,
@@ -779,19 +782,19 @@ namespace PhotoApp.View
 												// it. The page is deactivated only when the
 												// animation is done.
 												id="14427d38-26a2-43eb-9dad-b9abb3f7cae6",
-												do_event=eventtype.EnablePageScroll,
+												do_event=eventtype.list_refresh,
 											},
 											new do_event_info {
 												id="e1dbf715-9716-424c-80c7-e616daa2c103",
-												do_event=eventtype.EventCommon,
+												do_event=eventtype.event_ext,
 												event_ext_name="curr-page-code-change",
 											},
 											new do_event_info {
 												id="b746ab78-1fc5-478f-bb61-c5f7e6c39054",
-												do_event=eventtype.PlayViewAnimation,
+												do_event=eventtype.do_animation,
 												do_event_param=new param_info {
 													id="33202eea-bcf0-495d-967f-779188e328a3",
-													animation_type=ShaderEffectType.Anim_viewGroup_anim_2222_48_oo,
+													animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 													visible_after_event=false,
 													target_uicode="ai1-page_slt_comic_style",
 													animation_viewold_code="page-default",
@@ -802,7 +805,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="b14b1c5c-ce60-49e2-8058-05f86bf4d568",
-																do_event=eventtype.InActiveView,
+																do_event=eventtype.hide,
 																do_event_param=new param_info {
 																	id="85544ec1-8c15-4ba8-b008-3843d7d0fb3a",
 																	target_uicode="ai1-page_slt_comic_style",
@@ -821,7 +824,7 @@ namespace PhotoApp.View
 								uicode="ai1-wait_pho_make",
 								uiname="开始生成",
 								visible=false,
-								layer_type=layertype.Image,
+								layer_type=layertype.Img,
 								width=266,
 								height=70,
 								left=-60,
@@ -843,11 +846,11 @@ namespace PhotoApp.View
 										events = new List<do_event_info> { 
 											new do_event_info {
 												id="793e566e-985a-4faa-8b71-bdbd351259c5",
-												do_event=eventtype.EnablePageScroll,
+												do_event=eventtype.list_refresh,
 											},
 											new do_event_info {
 												id="3ab92f18-272e-4e24-b979-d41417f20b7f",
-												do_event=eventtype.CreateNewGroupNo,
+												do_event=eventtype.new_groupno,
 												is_asyn=false,
 												do_event_param=new param_info {
 													id="3775d7d2-1eba-402e-98dd-624ed5b16e26",
@@ -857,7 +860,7 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="4438928d-d07d-40ab-9623-195762b551d2",
-												do_event=eventtype.EventCommon,
+												do_event=eventtype.event_ext,
 												is_asyn=false,
 												do_event_param=new param_info {
 													id="8324bb57-4c8d-49f0-b4fe-4d91cbee7b6c",
@@ -877,7 +880,7 @@ namespace PhotoApp.View
 																// branch does nothing, and the reset steps below
 																// still run.
 																id="53f45f5e-18a9-4d3f-a0f6-53f7ca6ebd2c",
-																target_sysvar=condition_target_sysvar.PageEnv,
+																target_sysvar=condition_target_sysvar.KeyValueDict,
 																target_val="true",
 																target_sysvar_param="curr_pay_by_ui",
 															},
@@ -891,7 +894,7 @@ namespace PhotoApp.View
 																// to "page-pay" and the page-code change are
 																// skipped.
 																id="ev-confirm-before-pay",
-																do_event=eventtype.EventCommon,
+																do_event=eventtype.event_ext,
 																is_asyn=false,
 																do_event_param=new param_info {
 																	val="do-not-continue-if-not-success",
@@ -902,7 +905,7 @@ namespace PhotoApp.View
 															},
 															new do_event_info {
 																id="d0d079e8-d09c-4dfb-802b-65ae24f3e87c",
-																do_event=eventtype.JumpPage,
+																do_event=eventtype.add_page,
 																do_event_param=new param_info {
 																	id="1beaa2bb-e973-4421-ae8a-a1639842229a",
 																	target_uicode="page-pay",
@@ -910,7 +913,7 @@ namespace PhotoApp.View
 															},
 															new do_event_info {
 																id="be2e840f-b550-410e-b4c3-e6d74e5eb901",
-																do_event=eventtype.EventCommon,
+																do_event=eventtype.event_ext,
 																event_ext_name="curr-page-code-change",
 															},
 														},
@@ -927,12 +930,12 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="f4f35233-71b3-4a4b-a82b-8c962e9085f4",
-																do_event=eventtype.ResetCommonWork,
+																do_event=eventtype.reset_operate,
 																event_name="重置操作状态，为模板页面，提前做准备",
 															},
 															new do_event_info {
 																id="7ba173ef-ffcc-4f96-9dcc-3fec0feea09f",
-																do_event=eventtype.ResetCurrtPhotoTaken,
+																do_event=eventtype.reset_operate,
 																do_event_delay=100,
 																do_event_param=new param_info {
 																	id="8470273f-087a-4e01-94ae-0f093cb90538",
@@ -942,7 +945,7 @@ namespace PhotoApp.View
 															},
 															new do_event_info {
 																id="85f8e977-7077-404b-a82d-5d7feba5343d",
-																do_event=eventtype.ResetPrintSettingToTmplt,
+																do_event=eventtype.reset_operate,
 																do_event_delay=200,
 																do_event_param=new param_info {
 																	id="1eeb6223-9dc3-4d1f-8234-d440a33962b9",
@@ -962,7 +965,7 @@ namespace PhotoApp.View
 								id="f107ec82-8d93-4c4a-918d-43d42d8e6cdb",
 								uicode="page-counter-sltstyle",
 								uiname="倒计时",
-								layer_type=layertype.TextCountDownArrow,
+								layer_type=layertype.PageCountDownPath,
 								stretch= Stretch.UniformToFill,
 								width=76,
 								height=16,
@@ -983,7 +986,7 @@ namespace PhotoApp.View
 										events = new List<do_event_info> { 
 											new do_event_info {
 												id="2b7d0399-e195-4e44-8170-5942afde35cf",
-												do_event=eventtype.DelegateRefEvents,
+												do_event=eventtype.do_event_ref,
 												do_event_param=new param_info {
 													id="c6327a86-3bf1-4ad8-ba46-502446cfe2d3",
 													target_uicode="ai1-page_to_print-aistyle-close,s2-ai1-page_to_print-aistyle-close",
@@ -998,7 +1001,7 @@ namespace PhotoApp.View
 								id="a9a6e42d-d0d0-48ce-97fb-d7f441e1bbb4",
 								uicode="code-back-sltstyle",
 								uiname="返回上一个页面",
-								layer_type=layertype.Image,
+								layer_type=layertype.Img,
 								width=76,
 								height=76,
 								left=1236,
@@ -1016,12 +1019,12 @@ namespace PhotoApp.View
 										events = new List<do_event_info> { 
 											new do_event_info {
 												id="2e05f89e-ec1a-4f97-9119-fd13c9d970a3",
-												do_event=eventtype.EventCommon,
+												do_event=eventtype.event_ext,
 												event_ext_name="curr-page-code-change",
 											},
 											new do_event_info {
 												id="80f84b83-6e04-43c6-8b80-80b4b211f41c",
-												do_event=eventtype.DelegateRefEvents,
+												do_event=eventtype.do_event_ref,
 												do_event_delay=200,
 												do_event_param=new param_info {
 													id="08130539-5576-4600-9812-6bde50654052",
@@ -1032,11 +1035,11 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="deaf74a9-de2f-4fc5-b59c-a0d2d9c33153",
-												do_event=eventtype.EnablePageScroll,
+												do_event=eventtype.list_refresh,
 											},
 											new do_event_info {
 												id="a16aa9f6-c5ba-4edd-999a-136c73353044",
-												do_event=eventtype.ResetAllTimmers,
+												do_event=eventtype.pagecountdown_start,
 												do_event_param=new param_info {
 													id="469200f7-58e6-48fa-83f9-ed4e4654d2ed",
 													target_uicode="page-counter-photype",
@@ -1044,7 +1047,7 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="e624ebb7-61b0-4820-b911-6bba2db3f67e",
-												do_event=eventtype.EnableEvents,
+												do_event=eventtype.disable_do_event,
 												is_asyn=false,
 												do_event_param=new param_info {
 													id="f4e84134-bb25-4844-851c-6cea4ce2be63",
@@ -1069,7 +1072,7 @@ namespace PhotoApp.View
 														conditions = new List<do_event_conditon> { 
 															new do_event_conditon {
 																id="6da4a66e-133f-4742-a1be-1b05553c02a8",
-																target_sysvar=condition_target_sysvar.PageEnv,
+																target_sysvar=condition_target_sysvar.KeyValueDict,
 																target_val="true",
 																target_sysvar_param="cat-page-disable",
 															},
@@ -1077,7 +1080,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="b563955a-7247-4caa-a146-807cb7fc8d7e",
-																do_event=eventtype.DynamicPlayView,
+																do_event=eventtype.publish_subscriber,
 																do_event_param=new param_info {
 																	id="79a297e7-08ee-4f49-9914-feeda7d28e77",
 																	val="home",
@@ -1085,7 +1088,7 @@ namespace PhotoApp.View
 															},
 															new do_event_info {
 																id="a6bc07b1-9b39-4a32-9968-ca3bfbaf300c",
-																do_event=eventtype.ViewShow,
+																do_event=eventtype.visible,
 																is_asyn=false,
 																do_event_param=new param_info {
 																	id="8dbd529b-6923-4067-83ed-6d04fa82dc45",
@@ -1100,7 +1103,7 @@ namespace PhotoApp.View
 														conditions = new List<do_event_conditon> { 
 															new do_event_conditon {
 																id="c4417624-298e-4544-ba6c-9bbe42575feb",
-																target_sysvar=condition_target_sysvar.PageEnv,
+																target_sysvar=condition_target_sysvar.KeyValueDict,
 																target_val="false",
 																target_sysvar_param="cat-page-disable",
 															},
@@ -1108,7 +1111,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="6e6099b1-11e7-4c4e-aa47-f61e67f97cb0",
-																do_event=eventtype.ViewShow,
+																do_event=eventtype.visible,
 																is_asyn=false,
 																do_event_param=new param_info {
 																	id="c10ae2f3-5bc7-474c-bb18-3655a3928a4d",
@@ -1118,7 +1121,7 @@ namespace PhotoApp.View
 															},
 															new do_event_info {
 																id="d3042f9f-bfb2-4729-b1d1-60908cefc78a",
-																do_event=eventtype.MediaElementPlay,
+																do_event=eventtype.media_play,
 																do_event_param=new param_info {
 																	id="c3a891bd-b9e9-4641-a857-e6280eef283e",
 																	target_uicode="img-demo-1-1-1-photype,img-demo-1-1-2-photype,img-demo-1-1-3-photype,img-demo-1-1-4-photype,img-demo-1-1-5-photype,img-demo-1-1-6-photype,img-demo-1-1-7-photype",
@@ -1131,11 +1134,11 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="83f14238-6ef1-40e3-b8a9-d0bc143bddc7",
-												do_event=eventtype.PlayViewAnimation,
+												do_event=eventtype.do_animation,
 												do_event_delay=200,
 												do_event_param=new param_info {
 													id="92c71509-9260-4bb0-89a3-a5366ff6a62d",
-													animation_type=ShaderEffectType.Anim_viewGroup_anim_2222_48_oo,
+													animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 													animation_dur_millsec=801,
 													visible_after_event=false,
 													target_uicode="ai1-page_slt_comic_style",
@@ -1146,7 +1149,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="30d2d156-1174-4908-ae54-4e5b03e37afd",
-																do_event=eventtype.InActiveView,
+																do_event=eventtype.hide,
 																do_event_param=new param_info {
 																	id="da022644-1aa7-491d-be0e-7bfd03cd9494",
 																	target_uicode="ai1-page_slt_comic_style",
@@ -1158,7 +1161,7 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="80ecc449-a244-497f-9d89-ebfd5986b563",
-												do_event=eventtype.EventCommon,
+												do_event=eventtype.event_ext,
 												do_event_delay=1000,
 												event_name="所有列表滚动到顶部",
 												event_ext_name="scroll_lst_to_top",
@@ -1176,7 +1179,7 @@ namespace PhotoApp.View
 														conditions = new List<do_event_conditon> { 
 															new do_event_conditon {
 																id="01d88784-5744-417e-b76c-27821213a080",
-																target_sysvar=condition_target_sysvar.PageEnv,
+																target_sysvar=condition_target_sysvar.KeyValueDict,
 																target_val="true",
 																target_sysvar_param="enable-screen2",
 															},
@@ -1184,7 +1187,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="534dc53c-17f8-45e1-b474-cc8527b25395",
-																do_event=eventtype.DelegateRefEvents,
+																do_event=eventtype.do_event_ref,
 																do_event_param=new param_info {
 																	id="61ef6608-8a6e-49cd-bb78-f354484d98d3",
 																	target_uicode="s2-code-back-sltstyle",
@@ -1203,7 +1206,7 @@ namespace PhotoApp.View
 								id="ec97bd91-cb3b-458b-8064-86331bf7f05c",
 								uicode="code-gohome-sltstyle",
 								uiname="返回主页",
-								layer_type=layertype.Image,
+								layer_type=layertype.Img,
 								width=76,
 								height=76,
 								left=604,
@@ -1220,7 +1223,7 @@ namespace PhotoApp.View
 										events = new List<do_event_info> { 
 											new do_event_info {
 												id="edebd825-a991-4612-8e77-09bc78304792",
-												do_event=eventtype.DynamicPlayView,
+												do_event=eventtype.publish_subscriber,
 												do_event_param=new param_info {
 													id="97817d21-096f-46af-89da-794adcc98b7a",
 													val="home",
@@ -1228,11 +1231,11 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="3c400884-d5af-4209-b404-de0e506d5fd4",
-												do_event=eventtype.EnablePageScroll,
+												do_event=eventtype.list_refresh,
 											},
 											new do_event_info {
 												id="382a979d-bfd4-4151-aa8f-81ceabfc39d4",
-												do_event=eventtype.ViewShow,
+												do_event=eventtype.visible,
 												is_asyn=false,
 												do_event_param=new param_info {
 													id="15b48288-2dcc-49aa-b351-6c58a1e2da36",
@@ -1241,11 +1244,11 @@ namespace PhotoApp.View
 											},
 											new do_event_info {
 												id="1ca40d7b-eaff-4b0a-94ac-841d0d3f0ada",
-												do_event=eventtype.PlayViewAnimation,
+												do_event=eventtype.do_animation,
 												do_event_delay=200,
 												do_event_param=new param_info {
 													id="ef7a4422-ca0b-4f97-97a6-1ac07f1152b5",
-													animation_type=ShaderEffectType.Anim_viewGroup_anim_2222_48_oo,
+													animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 													animation_dur_millsec=801,
 													visible_after_event=false,
 													target_uicode="ai1-page_slt_comic_style",
@@ -1256,7 +1259,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="9bda9555-340b-47d8-950b-9d2dacf06304",
-																do_event=eventtype.InActiveView,
+																do_event=eventtype.hide,
 																do_event_param=new param_info {
 																	id="7d8605c8-d40f-401c-b31a-8b9a176838d1",
 																	target_uicode="ai1-page_slt_comic_style",
@@ -1277,7 +1280,7 @@ namespace PhotoApp.View
 														conditions = new List<do_event_conditon> { 
 															new do_event_conditon {
 																id="87789549-5506-4ac3-be0e-7fd69b4690a3",
-																target_sysvar=condition_target_sysvar.PageEnv,
+																target_sysvar=condition_target_sysvar.KeyValueDict,
 																target_val="true",
 																target_sysvar_param="enable-screen2",
 															},
@@ -1285,7 +1288,7 @@ namespace PhotoApp.View
 														events = new List<do_event_info> { 
 															new do_event_info {
 																id="4b00f90c-b946-4460-98d2-ee63d091d2b4",
-																do_event=eventtype.DelegateRefEvents,
+																do_event=eventtype.do_event_ref,
 																do_event_param=new param_info {
 																	id="7d702eab-081e-4bc0-a6f8-e90d3d0c6bb0",
 																	target_uicode="s2-code-gohome-sltstyle",
@@ -1314,27 +1317,27 @@ namespace PhotoApp.View
 						conditions = new List<do_event_conditon> { 
 							new do_event_conditon {
 								id="071ee929-0d21-46d3-9831-9b5f1d84c3dc",
-								target_cat=condition_target_cat.Fastkey,
+								target_cat=condition_target_cat.Subscriber,
 								subscriber_type="fastkey:page_styleslt_home",
 							},
 							new do_event_conditon {
 								id="2bae139b-c17e-481f-95c0-2c85d26b520b",
 								name="快捷键模式临时是否可用",
-								target_sysvar=condition_target_sysvar.PageEnv,
-								compare_type=comppare_type.NotEqual,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
+								compare_type=comppare_type.SameNot,
 								target_val="1",
 								target_sysvar_param="fast-key-inpage-disable",
 							},
 							new do_event_conditon {
 								id="157b6106-bda8-4397-912c-dd97be9c88fb",
 								name="指定页面可见",
-								target_sysvar=condition_target_sysvar.PageEnv,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
 								target_val="ai1-page_slt_comic_style",
 								target_sysvar_param="curr_page_code",
 							},
 							new do_event_conditon {
 								id="a3acb2e2-7e66-4a52-a752-22a5a4730ce4",
-								target_cat=condition_target_cat.View,
+								target_cat=condition_target_cat.CustomEle,
 								target_uicode="ai1-page_slt_comic_style",
 								target_val="true",
 							},
@@ -1345,13 +1348,13 @@ namespace PhotoApp.View
 								// key presses can be recognised while the delegated handler is
 								// still running.
 								id="6a08cb59-d55f-4223-b913-2cbe2999ed43",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
 								event_ext_name="fastkey-doing",
 							},
 							new do_event_info {
 								id="db669774-2c45-4b30-8bd6-cd20b4295b00",
-								do_event=eventtype.DelegateRefEvents,
+								do_event=eventtype.do_event_ref,
 								do_event_param=new param_info {
 									id="5646e619-2a04-4421-bdd4-2d3901824601",
 									target_uicode="code-gohome-sltstyle",
@@ -1366,27 +1369,27 @@ namespace PhotoApp.View
 						conditions = new List<do_event_conditon> { 
 							new do_event_conditon {
 								id="c5c9bb1a-70f6-4194-a17c-f550ad3a5ae7",
-								target_cat=condition_target_cat.Fastkey,
+								target_cat=condition_target_cat.Subscriber,
 								subscriber_type="fastkey:page_styleslt_pageup",
 							},
 							new do_event_conditon {
 								id="9f1ca38a-b0da-4cfe-8e59-b5d4eafdfe2d",
 								name="快捷键模式临时是否可用",
-								target_sysvar=condition_target_sysvar.PageEnv,
-								compare_type=comppare_type.NotEqual,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
+								compare_type=comppare_type.SameNot,
 								target_val="1",
 								target_sysvar_param="fast-key-inpage-disable",
 							},
 							new do_event_conditon {
 								id="869a3653-6397-4fe2-a35b-a4c08c5fcfcd",
 								name="指定页面可见",
-								target_sysvar=condition_target_sysvar.PageEnv,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
 								target_val="ai1-page_slt_comic_style",
 								target_sysvar_param="curr_page_code",
 							},
 							new do_event_conditon {
 								id="9f8715a5-d4a3-4910-904d-a28f1556c56f",
-								target_cat=condition_target_cat.View,
+								target_cat=condition_target_cat.CustomEle,
 								target_uicode="ai1-page_slt_comic_style",
 								target_val="true",
 							},
@@ -1396,13 +1399,13 @@ namespace PhotoApp.View
 								// The back shortcut replays the back button's handler, so both
 								// paths keep the same order of steps.
 								id="b965741d-9f98-410d-9cbe-a27f0283b7a6",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
 								event_ext_name="fastkey-doing",
 							},
 							new do_event_info {
 								id="7432bfc2-2973-4680-b944-88cf38a842e4",
-								do_event=eventtype.DelegateRefEvents,
+								do_event=eventtype.do_event_ref,
 								do_event_param=new param_info {
 									id="b1360db6-00fa-4ec7-982e-8d9bac118b81",
 									target_uicode="code-back-sltstyle",
@@ -1417,27 +1420,27 @@ namespace PhotoApp.View
 						conditions = new List<do_event_conditon> { 
 							new do_event_conditon {
 								id="9e2d90d4-49d8-4a46-a0c7-1b75417de96c",
-								target_cat=condition_target_cat.Fastkey,
+								target_cat=condition_target_cat.Subscriber,
 								subscriber_type="fastkey:page_styleslt_changestyle",
 							},
 							new do_event_conditon {
 								id="854a808c-81e8-4045-807c-c4b59c8b2e5e",
 								name="快捷键模式临时是否可用",
-								target_sysvar=condition_target_sysvar.PageEnv,
-								compare_type=comppare_type.NotEqual,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
+								compare_type=comppare_type.SameNot,
 								target_val="1",
 								target_sysvar_param="fast-key-inpage-disable",
 							},
 							new do_event_conditon {
 								id="bbf5f66f-4cf6-4acf-8a45-1d3838e58249",
 								name="指定页面可见",
-								target_sysvar=condition_target_sysvar.PageEnv,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
 								target_val="ai1-page_slt_comic_style",
 								target_sysvar_param="curr_page_code",
 							},
 							new do_event_conditon {
 								id="8b737ea6-0bff-456f-9677-f30756224eb3",
-								target_cat=condition_target_cat.View,
+								target_cat=condition_target_cat.CustomEle,
 								target_uicode="ai1-page_slt_comic_style",
 								target_val="true",
 							},
@@ -1448,13 +1451,13 @@ namespace PhotoApp.View
 								// selection events that follow take the scroll-only branch instead
 								// of jumping straight to generation.
 								id="ba32c211-6c9d-4c9b-b901-85f34550874d",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
 								event_ext_name="fastkey-doing",
 							},
 							new do_event_info {
 								id="0b9b4fa4-7563-4f75-82ac-b7bf4bbf847d",
-								do_event=eventtype.SetEnvirmentValues,
+								do_event=eventtype.keyvalue_changed,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="4ace1bc1-91dd-4d9f-a64d-52d5d3a1fa9a",
@@ -1465,7 +1468,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="ee5164fa-08d5-46ef-aef6-f1f3d2e17dfb",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								event_ext_name="style-fastkey-slt-next",
 							},
 						},
@@ -1481,47 +1484,47 @@ namespace PhotoApp.View
 								// cleared state that the tab change, page load and reset set. That
 								// keeps confirm from moving to payment with no style chosen.
 								id="ff19e34e-44af-4a16-9a38-5fbf6f8281b5",
-								target_cat=condition_target_cat.Fastkey,
+								target_cat=condition_target_cat.Subscriber,
 								subscriber_type="fastkey:page_styleslt_confirm",
 							},
 							new do_event_conditon {
 								id="172beee2-3478-496d-911c-a89d29ed8a1d",
 								name="快捷键模式临时是否可用",
-								target_sysvar=condition_target_sysvar.PageEnv,
-								compare_type=comppare_type.NotEqual,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
+								compare_type=comppare_type.SameNot,
 								target_val="1",
 								target_sysvar_param="fast-key-inpage-disable",
 							},
 							new do_event_conditon {
 								id="d39749be-0304-4b9c-bf0d-a1121829242a",
 								name="指定页面可见",
-								target_sysvar=condition_target_sysvar.PageEnv,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
 								target_val="ai1-page_slt_comic_style",
 								target_sysvar_param="curr_page_code",
 							},
 							new do_event_conditon {
 								id="c8c5a69f-fe57-40b4-8494-143061409b2b",
-								target_cat=condition_target_cat.View,
+								target_cat=condition_target_cat.CustomEle,
 								target_uicode="ai1-page_slt_comic_style",
 								target_val="true",
 							},
 							new do_event_conditon {
 								id="29f3bfa8-135e-4b5a-b3b7-e4c6501178d9",
-								target_sysvar=condition_target_sysvar.PageEnv,
-								compare_type=comppare_type.NotEqual,
+								target_sysvar=condition_target_sysvar.KeyValueDict,
+								compare_type=comppare_type.SameNot,
 								target_sysvar_param="curr-ai-style-param-name",
 							},
 						},
 						events = new List<do_event_info> { 
 							new do_event_info {
 								id="ae0e1dab-4115-43e3-89e8-b5f19167564e",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
 								event_ext_name="fastkey-doing",
 							},
 							new do_event_info {
 								id="e689b583-d138-4852-9193-09985cfe3abb",
-								do_event=eventtype.DelegateRefEvents,
+								do_event=eventtype.do_event_ref,
 								do_event_delay=100,
 								do_event_param=new param_info {
 									id="8b64424c-9136-4320-bf81-c7f1edcebfce",
@@ -1532,7 +1535,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="9f4daa9d-4924-42d9-be6a-5e7e482b3ec8",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								do_event_delay=1000,
 								event_name="所有列表滚动到顶部",
 								event_ext_name="scroll_lst_to_top",
@@ -1553,7 +1556,7 @@ namespace PhotoApp.View
 								// The socket polling interval is set to 1000 ms while this page is
 								// loaded.
 								id="2e8e0ddf-08f0-41c0-9069-8a6d886e94c4",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								do_event_param=new param_info {
 									id="be4bb9a2-10e7-4e51-8161-be8775a884bc",
 									val="1000",
@@ -1563,7 +1566,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="04e3be33-924d-4f7e-ac20-7d926448a8c4",
-								do_event=eventtype.SetEnvirmentValues,
+								do_event=eventtype.keyvalue_changed,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="a0c68c2e-3496-4f3f-bd52-b0b76817cd58",
@@ -1573,7 +1576,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="55e3337f-aadc-40e0-8363-513e28d32490",
-								do_event=eventtype.ResetAllTimmers,
+								do_event=eventtype.pagecountdown_start,
 								do_event_param=new param_info {
 									id="c2d932d0-5fbd-40e3-95ae-a6cbaf2ac1d2",
 									target_uicode="page-counter-sltstyle",
@@ -1581,7 +1584,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="14351a78-1568-4aaf-a7cc-e51cec9ddde0",
-								do_event=eventtype.DelegateRefEvents,
+								do_event=eventtype.do_event_ref,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="e09f4b9a-d6dc-4672-be2f-67413274f7f3",
@@ -1591,7 +1594,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="d14ae70c-ff02-4de4-a9f5-1128f9b60a25",
-								do_event=eventtype.ExecEventsList,
+								do_event=eventtype.keyvalue_changed,
 								do_event_param=new param_info {
 									id="aa0ea999-d798-4edc-b464-d4760ffc43af",
 									do_events = new do_event_info[] { 
@@ -1600,7 +1603,7 @@ namespace PhotoApp.View
 											// overlays, so a previous visit does not leave them
 											// showing.
 											id="3890e56c-9c86-4730-ae28-ec90745d21ca",
-											do_event=eventtype.ResetEnvirmentValues,
+											do_event=eventtype.keyvalue_changed,
 											is_asyn=false,
 											do_event_param=new param_info {
 												id="8ad34ef7-78ae-4eda-9d21-3fb2b1db24f0",
@@ -1610,7 +1613,7 @@ namespace PhotoApp.View
 										},
 										new do_event_info {
 											id="9d74d17b-3ea9-4241-9799-d7021e8a94c4",
-											do_event=eventtype.PlayViewGroupHide,
+											do_event=eventtype.hide,
 											do_event_param=new param_info {
 												id="a8c6c702-9a6e-4449-983e-6d0c47463c22",
 												target_uicode="ai1-ai-item-1-hover,ai1-ai-item-3-hover",
@@ -1621,7 +1624,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="7c7e83b9-bd09-4790-b80f-59590fb1bba6",
-								do_event=eventtype.EnableEvents,
+								do_event=eventtype.enable_doevent,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="2c5e6dff-dcb2-44f4-868d-cfb715496925",
@@ -1633,7 +1636,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="id-ev-removepage-after-stylesltshown",
-								do_event=eventtype.InActiveView,
+								do_event=eventtype.hide,
 								do_event_delay=1000,
 								do_event_param=new param_info {
 									id="67b1a629-75c1-4ad5-bc17-d59de79c135c",
@@ -1643,10 +1646,10 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="190b1d8a-2b59-4b4f-9fb2-1a5d011fc0ba",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								do_event_param=new param_info {
 									id="6558469b-fd78-40a9-a5cf-25a78f5770a0",
-									animation_type=ShaderEffectType.Anim_viewGroup_ani_c2_opacity_tb_05_OG,
+									animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
 									animation_dur_millsec=801,
 									visible_after_event=true,
 									target_uicode="ai1-page_slt_comic_style",
@@ -1669,7 +1672,7 @@ namespace PhotoApp.View
 						events = new List<do_event_info> { 
 							new do_event_info {
 								id="b5de7c59-8397-4938-8dc4-0e9d40434931",
-								do_event=eventtype.DelegateRefEvents,
+								do_event=eventtype.do_event_ref,
 								do_event_param=new param_info {
 									id="id-param-sltstyle-slt-first",
 									target_uicode="动态放置首个可用的分类，受到权限影响而不同",
@@ -1678,7 +1681,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="383ffc31-494b-435a-81f1-8db4b9c61527",
-								do_event=eventtype.SetEnvirmentValues,
+								do_event=eventtype.keyvalue_changed,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="529ce9b9-30e4-4893-8595-1a91c49344f7",
@@ -1688,7 +1691,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="e349a19a-c7ce-4ed5-9a27-8a40a26bd38b",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								do_event_param=new param_info {
 									id="2ce3c16c-2f82-43c4-8816-40318a4ffa74",
 									target_uicode="content_group_1,content_group_2,content_group_3,content_group_4,content_group_5",
@@ -1698,7 +1701,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="56baf28b-8eae-4c95-ba6d-fb5bc281a203",
-								do_event=eventtype.PlayViewGroupHide,
+								do_event=eventtype.hide,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="id-p-hide-lst-after-stylepageremoved",
@@ -1708,7 +1711,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="4b5e75ee-0697-47c1-a4e1-5ebb69ce5320",
-								do_event=eventtype.PlayViewGroupHide,
+								do_event=eventtype.hide,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="9dc20bdb-9062-474f-8d64-db836271668b",
@@ -1718,7 +1721,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="fb8765c8-37a4-4f9e-912f-f115c503189f",
-								do_event=eventtype.SetEnvirmentValues,
+								do_event=eventtype.keyvalue_changed,
 								is_asyn=false,
 								do_event_param=new param_info {
 									id="9d94f25e-90a1-4e6d-bd02-8d14a0a22288",
@@ -1728,7 +1731,7 @@ namespace PhotoApp.View
 							},
 							new do_event_info {
 								id="31af23dc-972f-4694-af70-7e10e223e393",
-								do_event=eventtype.EventCommon,
+								do_event=eventtype.event_ext,
 								enable=false,
 								event_name="默认选中首个风格，不要默认选中，因为一是选中的样式很丑， 二是会破坏 鼠标滚动功能 使鼠标滚动和快捷键切换 混在一起 ",
 								event_ext_name="style-fastkey-slt-next",

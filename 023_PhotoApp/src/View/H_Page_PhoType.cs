@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View {
     /// <summary>
@@ -35,7 +38,7 @@ namespace PhotoApp.View {
                            // so that it draws beneath the background image and the content.
                            id ="84621faf-6089-4cc8-bab5-af814c7e19af",
                            uicode="pure-mask-photype",//遮罩底
-                           layer_type = System.layertype.容器,
+                           layer_type = System.layertype.BG_Container,
                            stretch = Stretch.Fill,
                            fit_to_screen_scl=true,
                             bg_color = "255,226,226,226",
@@ -45,7 +48,7 @@ namespace PhotoApp.View {
                        new System.uiitem_base(){
                            id ="88209743-fd0d-4c93-ad85-cf269eda808d",
                            uicode="photype_bg",
-                           layer_type = System.layertype.图片,
+                           layer_type = System.layertype.Img,
                            stretch = Stretch.UniformToFill,
                            fit_to_screen_scl=true,
                        },
@@ -69,7 +72,7 @@ namespace PhotoApp.View {
                                     // layered on top.
                                     id ="dac78060-8be0-4250-9a91-094bd942a69a",
                                     uicode="92373432-ace4-455f-8def-296966aa9110",
-                                    uiname="功能背景", layer_type = System.layertype.图片, width=1920, height=1080,
+                                    uiname="功能背景", layer_type = System.layertype.Img, width=1920, height=1080,
                                     stretch = Stretch.UniformToFill,
                                     file_path ="solu_assets\\screen-hor\\none.png",
                                 },
@@ -79,26 +82,26 @@ namespace PhotoApp.View {
                                 new System.uiitem_base(){
                                     id ="082f1223-7100-4e59-9472-b2e78dd821c6",
                                     uicode="img-lg-photype",
-                                    uiname="logo", layer_type = System.layertype.图片,
+                                    uiname="logo", layer_type = System.layertype.Img,
                                     width=306, height=63,
                                     left = 30, top = 30,
-                                    bitmap_caling_mode = bitmap_caling_mode.中心采样,
+                                    bitmap_caling_mode = bitmap_caling_mode.Fant,
                                     file_path ="solu_assets\\screen-hor\\dalmero-hor.png",
                                 },
                                   new System.uiitem_base(){
                                     id ="238e6e45-2742-469a-89ee-61faaec9fab6",
                                     uicode="img-title-photype",
-                                    uiname="顶部title图片", layer_type = System.layertype.图片,
+                                    uiname="顶部title图片", layer_type = System.layertype.Img,
                                     width=356, height=128,
                                     left = 780, top = 40,
-                                    bitmap_caling_mode = bitmap_caling_mode.中心采样,
+                                    bitmap_caling_mode = bitmap_caling_mode.Fant,
                                     file_path ="solu_assets\\screen-hor\\title-pho-type.png",
                                 },
 
                                   new System.uiitem_base(){
                                     id ="c3ca7ff0-438b-4359-96ce-a96baf7bb91a",
                                     uicode="photype_group_1",
-                                    uiname="组-女生", layer_type = System.layertype.内容组,
+                                    uiname="组-女生", layer_type = System.layertype.BG_Container,
                                     clip_to_bounds = false,
                                     ext_1="UC_BG_List",
                                     ext_2="single-row-offset-v:-0;item-count-per-row:3;row-height-pct:0.48;item-ver-align:top;item-margin:100,0;disable-scroll;",
@@ -144,7 +147,7 @@ namespace PhotoApp.View {
                                                             // the rest of the list executes. Without it, a fast
                                                             // double tap could open the next page twice.
                                                             id="14aec54c-7015-4022-ad39-270bce9f242f",
-                                                            do_event=eventtype.禁止点击多次,is_asyn=false,
+                                                            do_event=eventtype.enable_click_false,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "a4104e52-3aca-4bf1-8819-a829f3256a7c",
                                                                 target_uicode="container-photype-slt-[photype]-[groupno]-[itemno]"
@@ -153,7 +156,7 @@ namespace PhotoApp.View {
                                                         },
                                                          new do_event_info(){
                                                             id="a02b0b16-87e4-4c5d-bfc3-19f2ab516bda",
-                                                            do_event=eventtype.允许点击,do_event_delay=500,
+                                                            do_event=eventtype.enable_click_true,do_event_delay=500,
                                                             do_event_param= new param_info(){
                                                                 id= "f4241ddc-600f-4418-ae5e-db7e22b7db5d",
                                                                 target_uicode="container-photype-slt-[photype]-[groupno]-[itemno]"
@@ -161,7 +164,7 @@ namespace PhotoApp.View {
                                                         },
                                                         new do_event_info(){
                                                             id="95ca0e4e-57f3-48bb-a3de-6f17575f7fc4",
-                                                            do_event=eventtype.对象事件,is_asyn=false,
+                                                            do_event=eventtype.do_event_ref,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "1b285a94-ed69-42b8-8902-fd51ab1dd5aa",
                                                                 target_uicode="container-photype-slt-[photype]-[groupno]-[itemno]",
@@ -170,7 +173,7 @@ namespace PhotoApp.View {
                                                         },
                                                         new do_event_info(){
                                                             id="4607b931-8974-49ec-b0b2-7e8f7f85a4da",
-                                                            do_event=eventtype.对象事件,is_asyn=false,
+                                                            do_event=eventtype.do_event_ref,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "3d4664bf-f4a7-422b-882f-c7b19fc39e93",
                                                                 target_uicode="container-photype-slt-[photype]-[groupno]-[itemno]",
@@ -191,17 +194,17 @@ namespace PhotoApp.View {
                                                       // overhang visible.
                                                       id ="7da352f7-7b90-47b2-9ec6-1100c8b7058b",
                                                       uicode="bg-container-photype-slt-[photype]-[groupno]-[itemno]",
-                                                      visible=false, layer_type=System.layertype.图片,stretch=Stretch.Fill,
+                                                      visible=false, layer_type=System.layertype.Img,stretch=Stretch.Fill,
                                                       fit_to_parent_scl=true, fit_to_parent_scl_top=-30,
                                                       file_path="solu_assets\\common\\bg-hv.png",
                                                   },
                                                  new uiitem_base(){
                                                       id ="8467033f-0068-4f14-9f8b-24faaa73f953",
                                                       uicode="img-demo-[photype]-[groupno]-[itemno]-photype",
-                                                      uiname="动态图", layer_type=System.layertype.图片_gif_图片路径参数化,
+                                                      uiname="动态图", layer_type=System.layertype.Gif,
                                                       width=430, height=250,
                                                       fit_to_parent_scl=true,fit_to_parent_scl_left=80,fit_to_parent_scl_right=110,fit_to_parent_scl_bottom=155,
-                                                      bitmap_caling_mode = bitmap_caling_mode.中心采样,
+                                                      bitmap_caling_mode = bitmap_caling_mode.Fant,
                                                       file_path="[demo-img-file-path]",
                                                       count_down_reverse = true,
                                                       count_down_inner_margin="30,26,25,15",
@@ -209,9 +212,9 @@ namespace PhotoApp.View {
                                                 new uiitem_base(){
                                                     id ="0e52be51-7e7f-46dc-ac58-15aa536504fb",
                                                     uicode="img-demo-[photype]-[groupno]-[itemno]-photype-title",
-                                                    uiname="底座标题", layer_type=System.layertype.图片, width=430, height=230,top=220,
+                                                    uiname="底座标题", layer_type=System.layertype.Img, width=430, height=230,top=220,
                                                     fit_to_parent_scl=true,fit_to_parent_scl_left=10,fit_to_parent_scl_top=220,fit_to_parent_scl_right=10,
-                                                    bitmap_caling_mode = bitmap_caling_mode.中心采样,
+                                                    bitmap_caling_mode = bitmap_caling_mode.Fant,
                                                     file_path="[demo-img-file-path-title]",
                                                       count_down_reverse = true,
                                                       count_down_inner_margin="30,26,25,15",
@@ -219,7 +222,7 @@ namespace PhotoApp.View {
                                                 new uiitem_base(){
                                                       id ="b8ba8a53-b281-4882-bb29-e1af5d379b82",
                                                       uicode="8863f6d0-ecef-46cf-9204-626d4a89cbb7",
-                                                      uiname="触摸事件层", layer_type=System.layertype.容器,
+                                                      uiname="触摸事件层", layer_type=System.layertype.BG_Container,
                                                       width=430, height=230,
                                                       fit_to_parent_scl=true,
                                                       bg_color = "0,0,0,0",
@@ -246,7 +249,7 @@ namespace PhotoApp.View {
                                                             // animation, so if tiles are added beyond seven,
                                                             // their codes must be appended here.
                                                             id="3b00a593-9d8c-4244-898c-e739b07ced8e",
-                                                            do_event=eventtype.图片动画停止播放_gif,is_asyn=false,
+                                                            do_event=eventtype.gif_stop,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "11a549ae-c584-4320-9c27-98182bf40b47",
                                                                 target_uicode="img-demo-1-1-1-photype,img-demo-1-1-2-photype,img-demo-1-1-3-photype,img-demo-1-1-4-photype,img-demo-1-1-5-photype,img-demo-1-1-6-photype,img-demo-1-1-7-photype"
@@ -254,13 +257,13 @@ namespace PhotoApp.View {
                                                         },
                                                         new do_event_info(){
                                                             id="57ac70b3-722c-455d-b4e6-b2fa797c8682",
-                                                            do_event=eventtype.自定义事件,is_asyn=false,
+                                                            do_event=eventtype.event_ext,is_asyn=false,
                                                             event_name="一定要在上面keyvalue_changed事件的后面",
                                                             event_ext_name="slt-one-photype"
                                                         },
                                                          new do_event_info(){
                                                             id="id-after-slt-one-photype-goto-page-[itemno]-1",
-                                                            do_event=eventtype.打开页面,is_asyn=false,
+                                                            do_event=eventtype.add_page,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "b977e6d6-cb2c-498c-b6ea-8f792813e460",
                                                                 target_uicode="ai1-page_slt_comic_style",
@@ -278,7 +281,7 @@ namespace PhotoApp.View {
                                                                                       // The comparison is against the string "true", so
                                                                                       // any other spelling or value counts as disabled.
                                                                                       id="831c86b5-5cdb-4a40-809f-e2ff2034b536",
-                                                                                      target_sysvar=condition_target_sysvar.系统变量_枚举,
+                                                                                      target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                                       target_sysvar_param="enable-screen2",
                                                                                       target_val="true",
                                                                                  },
@@ -290,7 +293,7 @@ namespace PhotoApp.View {
                                                                                        // not opened in the same instant.
                                                                                        id="59a52cca-5d6a-44c4-8b1a-86dc4b6900fe",
                                                                                        do_event_delay=100,
-                                                                                        do_event=eventtype.打开页面,
+                                                                                        do_event=eventtype.add_page,
                                                                                         do_event_param= new param_info(){
                                                                                               id= "f746a224-85c5-4b5a-9970-0837594d54fa",
                                                                                               target_uicode="s2-ai1-page_slt_comic_style",
@@ -303,7 +306,7 @@ namespace PhotoApp.View {
                                                         },
                                                         new do_event_info(){
                                                             id="5df538f1-fd01-4bbe-a66e-e442bb0a1fa0",
-                                                            do_event=eventtype.自定义事件,
+                                                            do_event=eventtype.event_ext,
                                                             event_ext_name= "curr-page-code-change"
                                                         }
                                                     }
@@ -325,7 +328,7 @@ namespace PhotoApp.View {
                                                             // tile. This key is what the confirm shortcut checks
                                                             // and what do_events_1 of the page clears on load.
                                                             id="2e7a6b2b-1525-4d5d-a7a0-e9ea57fa08cc",
-                                                            do_event=eventtype.总控制面板_系统键值对设置,is_asyn=false,
+                                                            do_event=eventtype.keyvalue_changed,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "674a8ba0-7201-45de-a84a-36b4c0ddd87f",
                                                                 name="选中当前拍照类型",
@@ -335,7 +338,7 @@ namespace PhotoApp.View {
                                                         },
                                                         new do_event_info(){
                                                             id="4d9b0382-0ddb-4579-91d7-ee0577564b41",
-                                                            do_event=eventtype.休眠动画开关设置_指定节点,is_asyn=false,
+                                                            do_event=eventtype.stop_animation,is_asyn=false,
                                                             do_event_param= new param_info(){
                                                                 id= "1f5c708e-251e-48fb-98ef-153c56908b8f",
                                                                 target_uicode="bg-container-photype-slt-1-1-1,bg-container-photype-slt-1-1-2,bg-container-photype-slt-1-1-3,bg-container-photype-slt-1-1-4,bg-container-photype-slt-1-1-5,bg-container-photype-slt-1-1-6,bg-container-photype-slt-1-1-7,"
@@ -343,10 +346,10 @@ namespace PhotoApp.View {
                                                         },
                                                         new do_event_info(){
                                                             id="a9aa5bfe-7b6b-4e3e-b81e-e1c6c9e466a4",
-                                                            do_event=eventtype.页面动画,
+                                                            do_event=eventtype.do_animation,
                                                             do_event_param= new param_info(){
                                                                 id= "af70e357-b5c2-4158-8565-19ac9fdbb2f9",
-                                                                animation_type=ShaderEffectType.Fade, visible_after_event=true,
+                                                                animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show, visible_after_event=true,
                                                                 target_uicode="bg-container-photype-slt-[photype]-[groupno]-[itemno]"
                                                             }
                                                         },
@@ -366,7 +369,7 @@ namespace PhotoApp.View {
                                new System.uiitem_base(){
                                     id ="04e1615f-668a-47c0-9d53-0b2246ae0545",
                                     uicode="ai1-page_to_print-aistyle-close-photype",
-                                    uiname="关闭", layer_type = System.layertype.容器, width=55, height=55,
+                                    uiname="关闭", layer_type = System.layertype.BG_Container, width=55, height=55,
                                     left = 649, top = 9,
                                     bg_color = "1,255,0,0",
                                     events_after_click=new List<condition_event_info>(){
@@ -386,21 +389,21 @@ namespace PhotoApp.View {
                                                     // countdown from expiring straight after the visitor
                                                     // closes the page.
                                                     id="b1ea0b42-fcc2-4f89-abe0-83dc05ee8ec7",
-                                                    do_event=eventtype.拍摄页_计时器重启,
+                                                    do_event=eventtype.pagecountdown_start,
                                                 },
 
                                                new do_event_info(){
                                                   id="b3db3a38-6871-4f94-b358-e940a417c1f4",
-                                                  do_event=eventtype.自定义事件,
+                                                  do_event=eventtype.event_ext,
                                                  event_ext_name= "curr-page-code-change"
                                                 },
 
                                                 new do_event_info(){
                                                     id="f97af958-5e71-48fc-a37b-e06018eae82e",
-                                                    do_event=eventtype.页面动画,
+                                                    do_event=eventtype.do_animation,
                                                     do_event_param=new param_info(){
                                                         id="7b0074c1-7a68-4abd-a73a-6f5fb9b6c32e",
-                                                        animation_type=ShaderEffectType.BlendWithPos, visible_after_event=false,target_uicode="ai1-page_slt_comic_style",
+                                                        animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show, visible_after_event=false,target_uicode="ai1-page_slt_comic_style",
                                                         animation_viewold_code="page-default",
                                                     },
 
@@ -416,7 +419,7 @@ namespace PhotoApp.View {
                                                                     // Same target as the animation, the style page, not
                                                                     // this page.
                                                                     id="f22dad89-b84a-4ed8-aeee-c1963b408bab",
-                                                                    do_event=eventtype.隐藏页面,
+                                                                    do_event=eventtype.hide,
                                                                      do_event_param= new param_info(){
                                                                          id = "77de1e77-e222-4a3a-9de4-063ba5fcdb57",
                                                                         target_uicode = "ai1-page_slt_comic_style",
@@ -435,7 +438,7 @@ namespace PhotoApp.View {
                                new uiitem_base{
                                    id = "677553db-0fa5-420a-84c4-be279af94d62",
                                    uicode = "page-counter-photype",
-                                   uiname="倒计时", layer_type = System.layertype.拍摄页_计时器_秒级倒计时,
+                                   uiname="倒计时", layer_type = System.layertype.PageCountDownNum,
                                    stretch=Stretch.UniformToFill,width=76, height=16,
                                    left = 1758,
                                    top = 96,
@@ -459,7 +462,7 @@ namespace PhotoApp.View {
                                                     // "code-gohome-photype". That uicode must keep
                                                     // matching the home button below.
                                                     id="9ca7fa24-dafb-4c03-88fb-3d0f625a3600",
-                                                    do_event=eventtype.对象事件,
+                                                    do_event=eventtype.do_event_ref,
                                                      do_event_param= new param_info(){
                                                         id="35a67654-9781-47a5-a7b5-6fee4d27a7c1",
                                                         target_uicode="code-gohome-photype",
@@ -474,7 +477,7 @@ namespace PhotoApp.View {
                                new System.uiitem_base(){
                                     id ="bd587c0f-3eff-4693-a532-81caf4a53f0e",
                                     uicode="code-gohome-photype",
-                                    uiname="返回主页", layer_type = System.layertype.图片, width=76, height=76,
+                                    uiname="返回主页", layer_type = System.layertype.Img, width=76, height=76,
                                     left = 604,
                                     enable_btnstyle=true,
                                     top=70,
@@ -494,30 +497,30 @@ namespace PhotoApp.View {
                                                     // Placed first so the page cannot be acted on while
                                                     // the home sequence is still running.
                                                     id="02546621-867b-46ab-9674-09b0df5b622b",
-                                                    do_event=eventtype.拆页设置页面临时不可用, do_event_param=new param_info(){
+                                                    do_event=eventtype.publish_subscriber, do_event_param=new param_info(){
                                                         id="ac6afe98-16a6-481a-a5dc-d26777be534c",
                                                         val="home" 
                                                     }
                                                 },new do_event_info(){
                                                     id="752b851c-fa6c-42e1-bfbb-9a85968241a7",
-                                                    do_event=eventtype.自定义事件,
+                                                    do_event=eventtype.event_ext,
                                                     event_ext_name= "curr-page-code-change"
                                                 }, 
                                                 new do_event_info(){
                                                     id="e5947a4b-15c9-4f54-8a29-acc1c5e0de97",
-                                                    do_event=eventtype.拍摄页_计时器重启
+                                                    do_event=eventtype.pagecountdown_start
                                                 },
                                                  new do_event_info(){
                                                     id="525f8728-e514-43d2-a379-aa52085d5fd2",
-                                                    do_event=eventtype.关闭页面,is_asyn=false,do_event_param=new param_info(){
+                                                    do_event=eventtype.remove_page,is_asyn=false,do_event_param=new param_info(){
                                                         id="b8149150-9e07-4383-a5fd-ca85a79f2c30",target_uicode="page-default",
                                                     },
                                                 },
                                                   new do_event_info(){
                                                     id="12e011ec-6944-4582-a2bd-6b9be895f8b1",
-                                                    do_event=eventtype.页面动画,do_event_delay=200, 
+                                                    do_event=eventtype.do_animation,do_event_delay=200, 
                                                      do_event_param=new param_info(){
-                                                        id="b6117220-747c-4cf0-945e-1c6fcf74ec76", animation_type=ShaderEffectType.BlendWithPos, animation_dur_millsec=vc_ani_time,visible_after_event=false, target_uicode="ai1-page_slt_pho_type",
+                                                        id="b6117220-747c-4cf0-945e-1c6fcf74ec76", animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show, animation_dur_millsec=vc_ani_time,visible_after_event=false, target_uicode="ai1-page_slt_pho_type",
                                                     },
                                                       events_after_done=new List<condition_event_info>(){
                                                         new condition_event_info(){
@@ -530,7 +533,7 @@ namespace PhotoApp.View {
                                                                     // Targets this page itself. The next time it is
                                                                     // shown, the load handler resets its state.
                                                                     id="42de9142-2519-410a-8707-f8c5adffe8ae",
-                                                                    do_event=eventtype.隐藏页面,
+                                                                    do_event=eventtype.hide,
                                                                      do_event_param= new param_info(){
                                                                          id = "718647aa-2948-4a5d-a750-fab62904fc8a",
                                                                         target_uicode = "ai1-page_slt_pho_type",
@@ -556,7 +559,7 @@ namespace PhotoApp.View {
                                                                             // Mirroring happens only when "enable-screen2" is
                                                                             // exactly "true".
                                                                             id="43560804-7209-47dc-8d5b-05da681bc363",
-                                                                            target_sysvar=condition_target_sysvar.系统变量_枚举,
+                                                                            target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                             target_sysvar_param="enable-screen2",
                                                                             target_val="true",
                                                                     },
@@ -567,7 +570,7 @@ namespace PhotoApp.View {
                                                                         // through its own click list, so both screens go
                                                                         // home by the same route.
                                                                         id="a1211e82-639b-47ef-b889-c6682d4e05c3",
-                                                                        do_event=eventtype.对象事件,
+                                                                        do_event=eventtype.do_event_ref,
                                                                         do_event_param= new param_info(){
                                                                                 id= "dcd41e9f-f89b-49f2-8624-edaab18926e9",
                                                                                 target_uicode="s2-code-gohome-photype",
@@ -604,18 +607,18 @@ namespace PhotoApp.View {
                     conditions=new List<do_event_conditon>(){
 
                         new do_event_conditon(){  id="d28783f8-0eee-49b3-886e-4f6d1274bfb1",
-                            target_cat= condition_target_cat.安全性执行检测_基于指定订阅类型行为执行, subscriber_type="fastkey:page_photype_home",
+                            target_cat= condition_target_cat.Subscriber, subscriber_type="fastkey:page_photype_home",
                         },
 
                         new do_event_conditon(){  id="58589e50-a113-4e67-9ab9-9bfc6bd9d038",name="快捷键模式临时是否可用",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="fast-key-inpage-disable", compare_type=comppare_type.不等于,target_val="1",
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="fast-key-inpage-disable", compare_type=comppare_type.SameNot,target_val="1",
                         },
                          new do_event_conditon(){  id="326e7807-87fc-482f-92f6-0871c2e44f0c",name="指定页面可见",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="curr_page_code",  target_val="ai1-page_slt_pho_type",
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="curr_page_code",  target_val="ai1-page_slt_pho_type",
                         },
 
                          new do_event_conditon(){ id="0e443957-3b17-4c6f-981e-dc6e6ac759cb",
-                           target_cat= condition_target_cat.UI元素_判定, target_uicode="ai1-page_slt_pho_type",  target_val="true",
+                           target_cat= condition_target_cat.CustomEle, target_uicode="ai1-page_slt_pho_type",  target_val="true",
                         },
                     },
                     events=new List<do_event_info>(){
@@ -624,14 +627,14 @@ namespace PhotoApp.View {
                             // Its event name says it guards against a shortcut being repeated
                             // while one is already running.
                             id="363942b6-2a88-4d9b-8bdd-77b5a59f95d5",
-                            do_event=eventtype.自定义事件,
+                            do_event=eventtype.event_ext,
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                             event_ext_name= "fastkey-doing"
                         },
 
                         new do_event_info(){
                             id="4cf82996-aab9-4606-8501-a2348ecd1f78",
-                            do_event=eventtype.对象事件,
+                            do_event=eventtype.do_event_ref,
                             do_event_param=new param_info(){
                                  id= "5b022246-3b54-4b28-8287-f41afecdaea1",
                                   target_uicode="code-gohome-photype",
@@ -646,29 +649,29 @@ namespace PhotoApp.View {
                     conditions=new List<do_event_conditon>(){
 
                         new do_event_conditon(){  id="4e713701-9d25-4711-a2ef-8a2e537cddbc",
-                            target_cat= condition_target_cat.安全性执行检测_基于指定订阅类型行为执行, subscriber_type="fastkey:page_photype_catchange",
+                            target_cat= condition_target_cat.Subscriber, subscriber_type="fastkey:page_photype_catchange",
                         },
 
                         new do_event_conditon(){  id="3a018a56-a99b-4265-895b-aa196d4263eb",name="快捷键模式临时是否可用",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="fast-key-inpage-disable", compare_type=comppare_type.不等于,target_val="1",
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="fast-key-inpage-disable", compare_type=comppare_type.SameNot,target_val="1",
                         },
                          new do_event_conditon(){  id="f3c76572-a7d9-4512-ada6-a832ec0028d4",name="指定页面可见",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="curr_page_code",  target_val="ai1-page_slt_pho_type",
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="curr_page_code",  target_val="ai1-page_slt_pho_type",
                         },
 
                          new do_event_conditon(){ id="d2caa31c-8278-4661-8d65-a99e253bbd6f",
-                           target_cat= condition_target_cat.UI元素_判定, target_uicode="ai1-page_slt_pho_type",  target_val="true", 
+                           target_cat= condition_target_cat.CustomEle, target_uicode="ai1-page_slt_pho_type",  target_val="true", 
                         },
                     },
 
                     events=new List<do_event_info>(){
                         new do_event_info(){ id="6afec4be-0427-4ca7-af7b-3c96a1eb7ead",
-                           do_event=eventtype.自定义事件, event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",event_ext_name="fastkey-doing"  
+                           do_event=eventtype.event_ext, event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",event_ext_name="fastkey-doing"  
                         },
 
                         new do_event_info(){
                             id="c279af19-f721-4984-9b0b-a0817965fdee",
-                            do_event=eventtype.自定义事件,
+                            do_event=eventtype.event_ext,
                             event_ext_name= "photype-fastkey-slt-next"
                         },
                     }
@@ -678,33 +681,33 @@ namespace PhotoApp.View {
                     conditions=new List<do_event_conditon>(){
 
                         new do_event_conditon(){  id="bbbf9d62-fa16-416d-b20c-504ced768e71",
-                            target_cat= condition_target_cat.安全性执行检测_基于指定订阅类型行为执行, subscriber_type="fastkey:page_photype_confirm",
+                            target_cat= condition_target_cat.Subscriber, subscriber_type="fastkey:page_photype_confirm",
                         },
 
                         new do_event_conditon(){  id="dcb46c4f-a501-4a12-8fa8-0693a947a894",name="快捷键模式临时是否可用",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="fast-key-inpage-disable", compare_type=comppare_type.不等于,target_val="1",
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="fast-key-inpage-disable", compare_type=comppare_type.SameNot,target_val="1",
                         },
                          new do_event_conditon(){  id="03325edf-d6d9-4918-841b-8d6e4f3ba5b2",name="指定页面可见",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="curr_page_code",  target_val="ai1-page_slt_pho_type",
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="curr_page_code",  target_val="ai1-page_slt_pho_type",
                         },
 
                          new do_event_conditon(){ id="79d5c80b-1cf8-44d9-8c2d-35dbcd9382bb",
-                           target_cat= condition_target_cat.UI元素_判定, target_uicode="ai1-page_slt_pho_type",  target_val="true",
+                           target_cat= condition_target_cat.CustomEle, target_uicode="ai1-page_slt_pho_type",  target_val="true",
                         },
 
                         new do_event_conditon(){ id="6373a81d-510d-4664-bd97-3e09c263f956",
-                           target_sysvar=condition_target_sysvar.系统变量_枚举, target_sysvar_param="curr_photype",  compare_type= comppare_type.不等于
+                           target_sysvar=condition_target_sysvar.KeyValueDict, target_sysvar_param="curr_photype",  compare_type= comppare_type.SameNot
                         },
                     },
 
                     events=new List<do_event_info>(){
                         new do_event_info(){ id="23f87c5a-7b47-47f7-b5d2-5d1434e09181",
-                           do_event=eventtype.自定义事件, event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",event_ext_name="fastkey-doing"
+                           do_event=eventtype.event_ext, event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",event_ext_name="fastkey-doing"
 
                         },
 
                         new do_event_info(){  id="f0d53253-4f3f-4b54-aefc-c75d2c0976bd",
-                            do_event=eventtype.对象事件,do_event_delay=100,
+                            do_event=eventtype.do_event_ref,do_event_delay=100,
                             event_name="直接选中点击的类型",
                             do_event_param=new param_info(){
                                 id= "fd154a56-f5ae-4bcd-9fb3-a42516c0d1df",
@@ -730,7 +733,7 @@ namespace PhotoApp.View {
                         new do_event_info(){
                              // The interval value is passed as the string "1000".
                              id="c95cf4ef-c512-4d83-b1ce-a4148b60737c",
-                             do_event=eventtype.自定义事件,
+                             do_event=eventtype.event_ext,
                              do_event_param=new param_info(){
                                 id="38e9bbb0-5cc4-45de-a8b4-a0f2bba3801a",
                                 val="1000"
@@ -740,20 +743,20 @@ namespace PhotoApp.View {
                         },
                         new do_event_info(){
                              id="3da3c45d-8aea-4364-b433-b0e959b9c69f",
-                             do_event=eventtype.拍摄页_计时器重置_事件,
+                             do_event=eventtype.pagecountdown_start,
                              do_event_param=new param_info(){
                                 id="8659b948-fe57-453e-9695-5df655e37914",
                                 target_uicode="page-counter-photype"
                             }
                         },
-                        new do_event_info(){ id="197c8a2b-9669-4926-aa8f-cf4f6ebe1bef", do_event=eventtype.休眠动画开关设置_指定节点, do_event_param=new param_info(){
+                        new do_event_info(){ id="197c8a2b-9669-4926-aa8f-cf4f6ebe1bef", do_event=eventtype.stop_animation, do_event_param=new param_info(){
                                id="e7c35529-9411-4d2b-bd87-2b84159247e8",
                                target_uicode="ai1-ai-item-1-hover,ai1-ai-item-3-hover"
                            }
                         },
                        new do_event_info(){
                             id="9dbebfe3-57aa-40e0-a2e4-ca826da9ab02",
-                            do_event=eventtype.自定义事件,do_event_param=new param_info(){
+                            do_event=eventtype.event_ext,do_event_param=new param_info(){
                                id="a729505c-b8d2-49f7-be92-252dfb6de9de",
                                target_uicode="ai1-page_slt_pho_type", visible_after_event=true,
                                animation_dur_millsec=vc_ani_time,
@@ -764,7 +767,7 @@ namespace PhotoApp.View {
 
                        new do_event_info(){
                             id="1afd6e34-00b1-4de1-984c-dc1c70a00df6",
-                            do_event=eventtype.对象事件,do_event_delay=200,
+                            do_event=eventtype.do_event_ref,do_event_delay=200,
                              do_event_param= new param_info(){
                                  id = "981c45d2-b4d7-448d-ade5-21f44ecfe5aa",
                                 target_uicode = "ai1-page_slt_pho_type",
@@ -792,7 +795,7 @@ namespace PhotoApp.View {
                              // containers. Any new tile needs its frame code added here, or its
                              // highlight will survive a reset.
                              id="6c9a27b6-7038-4331-8a2c-fdde033a5ec8",
-                             do_event=eventtype.休眠动画开关设置_指定节点,is_asyn=false,
+                             do_event=eventtype.stop_animation,is_asyn=false,
                              do_event_param=new param_info(){
                                  id="e8a1c8d7-c302-467c-ac77-5eb162ec4950",
                                  target_uicode="bg-container-photype-slt-1-1-1,bg-container-photype-slt-1-1-2,bg-container-photype-slt-1-1-3,bg-container-photype-slt-1-1-4,bg-container-photype-slt-1-1-5,bg-container-photype-slt-1-1-6,bg-container-photype-slt-1-1-7,content_group_2,content_group_3,content_group_4,content_group_5,content_group_6,container_cat_2_slt,container_cat_3_slt,container_cat_4_slt,container_cat_5_slt,container_cat_6_slt,container-slt-1-1,container-slt-1-2,container-slt-1-3,container-slt-1-4,container-slt-1-5,container-slt-1-6,container-slt-1-7,container-slt-1-8,container-slt-1-9,container-slt-1-10,container-slt-2-1,container-slt-2-2,container-slt-2-3,container-slt-2-4,container-slt-2-5,container-slt-2-6,container-slt-2-7,container-slt-2-8,container-slt-2-9,container-slt-2-10,container-slt-3-1,container-slt-3-2,container-slt-3-3,container-slt-3-4,container-slt-3-5,container-slt-3-6,container-slt-3-7,container-slt-3-8,container-slt-3-9,container-slt-3-10,container-slt-4-1,container-slt-4-2,container-slt-4-3,container-slt-4-4,container-slt-4-5,container-slt-4-6,container-slt-4-7,container-slt-4-8,container-slt-4-9,container-slt-4-10,container-slt-5-1,container-slt-5-2,container-slt-5-3,container-slt-5-4,container-slt-5-5,container-slt-5-6,container-slt-5-7,container-slt-5-8,container-slt-5-9,container-slt-5-10"
@@ -800,7 +803,7 @@ namespace PhotoApp.View {
                          },
                          new do_event_info(){
                              id="70ea303d-1eef-466e-b40b-bf3c0fb77065",
-                             do_event=eventtype.总控制面板_系统键值对设置,
+                             do_event=eventtype.keyvalue_changed,
                              do_event_param=new param_info(){
                                      id="b05813fd-bf87-46dd-89bc-04ead1e615a1",
                                       key="curr-ai-style-param-name",
@@ -810,7 +813,7 @@ namespace PhotoApp.View {
 
                          new do_event_info(){
                              id="e4e245c8-f441-416b-b928-c2db9bdcb867",
-                             do_event=eventtype.总控制面板_系统键值对设置,
+                             do_event=eventtype.keyvalue_changed,
                              do_event_param=new param_info(){
                                      id="16b0031d-3e44-4404-9bb6-4faa8d9646c4",
                                       key="curr_photype",
@@ -834,7 +837,7 @@ namespace PhotoApp.View {
                               new do_event_info(){
                              // The target must match the group's uicode "photype_group_1" exactly.
                              id="a80a341b-a25c-44e6-8653-8b2f28d66736",
-                             do_event=eventtype.自定义事件,
+                             do_event=eventtype.event_ext,
                                do_event_param=new param_info(){
                                      id="395df309-3fc1-4c24-99f2-48a82c35a0d5",
                                       target_uicode="photype_group_1",

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -32,7 +35,7 @@ namespace PhotoApp.View
                                 // before.
                                 id = "ee24d161-fea4-4649-b770-136a3a906e81",
                                 uicode = "pure-mask-print",
-                                layer_type = layertype.imageBanner,
+                                layer_type = layertype.Img,
                                 stretch = Stretch.Fill,
                                 fit_to_screen_scl = true,
                                     bg_color = "255,227,227,227"
@@ -41,10 +44,10 @@ namespace PhotoApp.View
                                 {
                                     id = "ae53ee3d-4978-48e8-a6b4-f590ec3890c2",
                                     uicode = "pho_mul_bg_toprint",
-                                    layer_type = layertype.bitmap,
+                                    layer_type = layertype.Img,
                                     stretch = Stretch.UniformToFill,
                                     fit_to_screen_scl = true,
-                                    bitmap_caling_mode = bitmap_caling_mode.tryResizeThenCrop,
+                                    bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                     file_path = "solu_assets\\screen-ver\\none.png"
                                 },
                                 new uiitem_base
@@ -63,29 +66,29 @@ namespace PhotoApp.View
                                         // canvas. All left/top values of its siblings are measured
                                         // in this canvas, not in screen pixels.
                                         id = "adb752de-b052-4681-aba1-f5995c574703",
-                                        uicode = "pho_mul_bg_toprint_inner", layer_type = layertype.bitmap,
+                                        uicode = "pho_mul_bg_toprint_inner", layer_type = layertype.Img,
                                         stretch = Stretch.Fill,
                                         width = 1920, height= 1080, left= 1, top = 1,//修正上面 normal 状态下的错位
                                         file_path = "solu_assets\\screen-hor\\none.png", },
                                         new uiitem_base
                                         {
                                             id = "a6810887-0788-4e7b-a5b3-645c11ee2b56", uicode = "img-title-prt", uiname = "顶部title图片",
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 356, height = 128, left = 780, top = 40,
-                                            bitmap_caling_mode = bitmap_caling_mode.normal,
+                                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                             file_path = "solu_assets\\screen-hor\\title-print.png"
                                         },
                                         new uiitem_base
                                         {
                                             id = "1926702f-5266-4f1f-9e44-9f19a8a60dc9", uicode = "img-lg-prt", uiname = "logo",
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 306, height = 63, left = 30, top = 30,
-                                            bitmap_caling_mode = bitmap_caling_mode.normal,
+                                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                             file_path = "solu_assets\\screen-hor\\pepe-hor.png"
                                         },
                                         new uiitem_base {
                                             id = "0ff04852-7974-45a9-b89d-73371a9c3af6", uicode = "page-counter-prt",
-                                            layer_type = layertype.countdowntimer, stretch = Stretch.UniformToFill,
+                                            layer_type = layertype.PageCountDown, stretch = Stretch.UniformToFill,
                                             width = 76, height = 16, left = 1758, top = 96,
                                             count_down_during_millsec = 60000,
                                             text_color = "255,255,255,255",
@@ -109,7 +112,7 @@ namespace PhotoApp.View
                                                         // comma-separated uicode in target_uicode is
                                                         // triggered.
                                                         id = "07ba9c35-135e-44fd-b8dd-21d888efc0ac",
-                                                        do_event = eventtype.page_jump_to_sign,
+                                                        do_event = eventtype.do_event_ref,
                                                         do_event_param = new param_info {
                                                             id = "2c0b433c-f5aa-4536-9a58-df8da6305e59", target_uicode = "page_to_print-real_1_close,s2-page_to_print-real_1_close",
                                                             ref_event_name = "events_after_click" }
@@ -121,7 +124,7 @@ namespace PhotoApp.View
                                         // background
                                         new uiitem_base {
                                          id = "d6c0891f-1b9c-4d02-a84d-42e167c765cc", uicode = "pho_mul_bg_toprint_inner-copy-copy", uiname = "内容区mask背景",
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             stretch = Stretch.Fill,
                                             width = 1370, height = 836, left = 278, top = 201,
                                             file_path = "solu_assets\\screen-hor\\print-inner-bg.png"
@@ -131,7 +134,7 @@ namespace PhotoApp.View
                                             id = "60dc9575-93e8-4f3a-8c43-43ff545c1817", uicode = "curr_qr_printtmplt_bg", uiname = "二维码背景",
                                             stretch = Stretch.Fill,
                                             width = 319, height = 341, left = 1110, top = 284,
-                                            bitmap_caling_mode = bitmap_caling_mode.normal,
+                                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                             ele_childs = new List<uiitem_base>
                                             {
                                                 new uiitem_base {
@@ -145,25 +148,25 @@ namespace PhotoApp.View
                                                     // until the QR is made visible. If you move one,
                                                     // move the other.
                                                     id = "8ec298a9-02f6-47db-b4a2-e7dc27d408c5",
-                                                    uicode = "img_curr_qr_printtmplt_bg", layer_type = layertype.bitmap,
+                                                    uicode = "img_curr_qr_printtmplt_bg", layer_type = layertype.Img,
                                                     width = 319, height = 341,
-                                                    bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     file_path = "solu_assets\\screen-ver-trans\\qr-bg.png",
                                                     bg_color = "255,182,182,182",
                                                 },
                                                 new uiitem_base {
                                                 id = "d6b3aaf9-8185-4ed7-abcf-86b5e902feb8",
                                                 uicode = "curr_qr_printtmplt", uiname = "二维码",
-                                                layer_type = layertype.bitmap,
+                                                layer_type = layertype.Img,
                                                 visible = false,
                                                 width = 168, height = 168, left = 75, top = 142,
-                                                bitmap_caling_mode = bitmap_caling_mode.margBackResize_ImgFile,
-                                                bg_img_file_type = bg_img_file_type.qr_code
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
+                                                bg_img_file_type = bg_img_file_type.file_qr
                                             },
                                             new uiitem_base {
                                                 id="04da64cd-6d93-4b1e-a286-ee9226826da7",
                                                 uicode = "loading-when-qr", uiname = "打印中",
-                                                layer_type = layertype.loadding,
+                                                layer_type = layertype.PageLoading,
                                                 stretch = Stretch.Fill,
                                                 width = 148, height = 148, left = 85, top = 152,
                                                 file_path = "solu_assets\\screen-ver\\qr-bg.png"
@@ -172,7 +175,7 @@ namespace PhotoApp.View
                                         },
                                         new uiitem_base {
                                             id = "400f63d7-6fc4-485f-9939-c8dbadf783bc", uicode = "container-print-all", uiname = "打印操作总容器",
-                                            width = 361, height = 313, left = 1090, top = 631, bitmap_caling_mode = bitmap_caling_mode.normal,
+                                            width = 361, height = 313, left = 1090, top = 631, bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                             file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png", text_color = "255,255,255,255", text = "打印份数", text_font = "HarmonyOS Sans SC", ext_2 = "text-split:2", ext_3 = "UC_Text_Split",
                                             ele_childs = new List<uiitem_base> {
                                                 new uiitem_base{
@@ -187,29 +190,29 @@ namespace PhotoApp.View
                                                     {
                                                         new uiitem_base{
                                                             id = "29297f42-8d3e-4a7c-8650-aec7d34efe58",
-                                                            uicode = "3c33f968-d623-48fe-9420-e0e6fa21a47e", uiname = "TEST", layer_type = layertype.imageBanner, visible = false,
-                                                            width = 470, height = 313, bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                            uicode = "3c33f968-d623-48fe-9420-e0e6fa21a47e", uiname = "TEST", layer_type = layertype.Img, visible = false,
+                                                            width = 470, height = 313, bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                             file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png", text_color = "255,255,255,255", text = "打印份数", text_font = "HarmonyOS Sans SC"
                                                                     ,ext_2 = "text-split:2", ext_3 = "UC_Text_Split"
                                                         },
                                                         new uiitem_base{
                                                             id = "7b80c11c-467c-44d3-97f2-bc0756515b44",
                                                             uicode = "text-printcount-1", uiname = "文字：打印分数",
-                                                            layer_type =  layertype.text,
-                                                            width = 172, height = 50, left = 92,  bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                            layer_type =  layertype.Text,
+                                                            width = 172, height = 50, left = 92,  bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                             file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png", text_color = "255,255,255,255", text = "打印份数", text_font = "HarmonyOS Sans SC"
                                                                     ,ext_2 = "text-split:2", ext_3 = "UC_Text_Split"
                                                         },
                                                         new uiitem_base {
                                                             id = "cef3a652-0310-40d8-9689-2c057fa0094c", uicode = "bdde05d4-1e10-47c9-8b0f-314ba6c2c04a", uiname = "加减操作的横条背景",
-                                                            layer_type =  layertype.bitmap, stretch = Stretch.Fill,
-                                                            width = 357, height = 82, top = 75,bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                            layer_type =  layertype.Img, stretch = Stretch.Fill,
+                                                            width = 357, height = 82, top = 75,bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                             file_path = "solu_assets\\screen-ver-trans\\jia-jian-bg.png", text_color = "255,255,255,255", text = "打印份数", text_font = "HarmonyOS Sans SC"
                                                             ,ext_2 = "text-split:2", ext_3 = "UC_Text_Split"
                                                         },
                                                         new uiitem_base {
                                                             id = "a2048f51-4fe1-47aa-a8cf-cb7ea4e6c8dd", uicode = "curr_count_value",
-                                                            layer_type =  layertype.sliderval,
+                                                            layer_type =  layertype.PrintCountValue,
                                                             stretch = Stretch.Fill,
                                                             width = 121, height = 54,  left = 117, top = 88, text_size = 26, max_print_count = 1, text_color = "255,255,255,255"
                                                         },
@@ -229,7 +232,7 @@ namespace PhotoApp.View
                                                                  // and any lower limit are decided by the handler,
                                                                  // not here.
                                                                  id = "13ae2fa2-d17b-4434-aa24-1c77e0a33ff9",
-                                                                 do_event = eventtype.subtractCount_Change_Current_Val
+                                                                 do_event = eventtype.commoncount_lower
                                                              }}
                                                             }},
                                                             ele_childs = new List<uiitem_base>
@@ -240,14 +243,14 @@ namespace PhotoApp.View
                                                                     // per-corner values match the overall corner
                                                                     // setting.
                                                                     id = "31b5650e-1f8e-4535-8ba6-d5b9e34b35c7",
-                                                                    uicode = "code-img-jian", layer_type = layertype.bitmap,
+                                                                    uicode = "code-img-jian", layer_type = layertype.Img,
                                                                     width = 54, height = 54,
                                                                     corner = 16,
                                                                     corner_topLeft = 16,
                                                                     corner_topRight = 16,
                                                                     corner_bottomRight = 16,
                                                                     corner_bottomLeft = 16,
-                                                                    bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                                    bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                                     text_size = 26, max_print_count = 1,
                                                                 },
                                                             },
@@ -266,7 +269,7 @@ namespace PhotoApp.View
                                                                  // upper bound comes from the handler and
                                                                  // max_print_count, not from this event.
                                                                  id = "e26601bd-c5ba-484e-b030-9f410f135f64",
-                                                                 do_event = eventtype.addCount_Change_Current_Val
+                                                                 do_event = eventtype.commoncount_upper
                                                              }}
                                                             }},
                                                             ele_childs = new List<uiitem_base>
@@ -275,14 +278,14 @@ namespace PhotoApp.View
                                                                     // This uses the same 54x54, radius-16 shape as the
                                                                     // minus icon, so both buttons render identically.
                                                                     id = "4614c716-87a1-4b01-8d66-a7eb6743f2db",
-                                                                    uicode = "code-img-jia", layer_type = layertype.bitmap,
+                                                                    uicode = "code-img-jia", layer_type = layertype.Img,
                                                                     width = 54, height = 54,
                                                                     corner = 16,
                                                                     corner_topLeft = 16,
                                                                     corner_topRight = 16,
                                                                     corner_bottomRight = 16,
                                                                     corner_bottomLeft = 16,
-                                                                    bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                                    bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                                     text_size = 26, max_print_count = 1,
                                                                 },
                                                             },
@@ -294,7 +297,7 @@ namespace PhotoApp.View
                                                     id = "051a7615-274a-4e58-90ef-9a9d7a441975",
                                                     uicode = "loading-when-prt", uiname = "打印中",
                                                     visible = false,
-                                                    layer_type = layertype.loadding,
+                                                    layer_type = layertype.PageLoading,
                                                     stretch = Stretch.Fill,
                                                     width = 102, height = 102, left = 127, top = 168,
                                                     file_path = "solu_assets\\screen-ver\\qr-bg.png"
@@ -304,7 +307,7 @@ namespace PhotoApp.View
                                                     uicode = "curr_doprint", uiname = "按钮：打印",
                                                     clip_to_bounds = false,
                                                     width = 260, height = 71, left = 48, top = 205,
-                                                    bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     enable_btnstyle = true,
                                                     events_after_click = new List<condition_event_info> {
                                                         new condition_event_info
@@ -328,7 +331,7 @@ namespace PhotoApp.View
                                                                             // events_after_done runs. The auto-close jump there
                                                                             // is disabled, so only the print-finish report to
                                                                             // backStorage fires by default.
-                                                                            id = "cb263091-48f8-4a3a-8bff-930303edc20a", do_event = eventtype.print_current_image, do_event_delay = 500,
+                                                                            id = "cb263091-48f8-4a3a-8bff-930303edc20a", do_event = eventtype.do_event_ref, do_event_delay = 500,
                                                                             events_after_done = new List<condition_event_info>
                                                                             {
                                                                                 new condition_event_info{
@@ -340,13 +343,13 @@ namespace PhotoApp.View
                                                                                         // Its enable flag is false, so this jump to the
                                                                                         // close button stays inert. The fixed string id lets
                                                                                         // other code refer to it.
-                                                                                        id = "id-ev-autoclose-afterprint-2", do_event = eventtype.page_jump_to_sign, enable = false,
+                                                                                        id = "id-ev-autoclose-afterprint-2", do_event = eventtype.do_event_ref, enable = false,
                                                                                         do_event_param = new param_info {
                                                                                             id = "bb1df9ca-c94f-48bd-8bb0-322c07a770b9", target_uicode = "page_to_print-real_1_close",
                                                                                             ref_event_name = "events_after_click" }
                                                                                         },
                                                                                         new do_event_info {
-                                                                                        id = "b929e698-5128-45ab-bdc8-276e3ba5fef1", do_event = eventtype.backStorage,  event_name = "上报打印完成",
+                                                                                        id = "b929e698-5128-45ab-bdc8-276e3ba5fef1", do_event = eventtype.event_ext,  event_name = "上报打印完成",
                                                                                         event_ext_name = "print-finish"
                                                                                         }
                                                                                     }
@@ -354,72 +357,72 @@ namespace PhotoApp.View
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "id-ev-prt-1", do_event = eventtype.cUIAni, do_event_delay = 100,
+                                                                        id = "id-ev-prt-1", do_event = eventtype.do_animation, do_event_delay = 100,
                                                                             do_event_param = new param_info {
-                                                                                id = "28f4c6d6-c949-44b5-af8c-3e985b9a17f7",animation_type = misc.ShaderEffectType.ImgPrtTip_AfterPrintShowProcBar,
+                                                                                id = "28f4c6d6-c949-44b5-af8c-3e985b9a17f7",animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                                                                 visible_after_event = false,
                                                                                 target_uicode = "curr_doprint"
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "a5688fb1-d6a4-48e9-b342-b0cab3308f59", do_event = eventtype.cUIAni, do_event_delay = 100,
+                                                                        id = "a5688fb1-d6a4-48e9-b342-b0cab3308f59", do_event = eventtype.do_animation, do_event_delay = 100,
                                                                             do_event_param = new param_info {
-                                                                                id = "4f8445cd-9656-4857-ad9a-126ed7c69c46",animation_type = misc.ShaderEffectType.Opacity_fade_one_out,
+                                                                                id = "4f8445cd-9656-4857-ad9a-126ed7c69c46",animation_type = ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                                                                 visible_after_event = false,
                                                                                 target_uicode = "opt-container"
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "527c1b85-4178-43b0-8fdd-88bb82a70656", do_event = eventtype.cUIAni, do_event_delay = 200,
+                                                                        id = "527c1b85-4178-43b0-8fdd-88bb82a70656", do_event = eventtype.do_animation, do_event_delay = 200,
                                                                             do_event_param = new param_info {
-                                                                                id = "bb1b65d5-053a-402e-acad-2fd843ed304f",animation_type = misc.ShaderEffectType.Opacity_fade_one_in,
+                                                                                id = "bb1b65d5-053a-402e-acad-2fd843ed304f",animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                                                 target_uicode = "loading-when-prt"
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "id-ev-prt-2", do_event = eventtype.cUIAni, do_event_delay = 100,
+                                                                        id = "id-ev-prt-2", do_event = eventtype.do_animation, do_event_delay = 100,
                                                                             do_event_param = new param_info {
-                                                                                id = "76e395a2-a3d3-471b-98ac-54372664c044",animation_type = misc.ShaderEffectType.ImgPrtTip_AfterPrintShowProcBar,
+                                                                                id = "76e395a2-a3d3-471b-98ac-54372664c044",animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                                                                 visible_after_event = false,
                                                                                 target_uicode = "img-tip-before-print"
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "id-ev-prt-3", do_event = eventtype.cUIAni, do_event_delay = 400,
+                                                                        id = "id-ev-prt-3", do_event = eventtype.do_animation, do_event_delay = 400,
                                                                             do_event_param = new param_info {
-                                                                                id = "3cb66ebb-c517-4763-b1f0-70bd0487f73f", animation_type = misc.ShaderEffectType.ImgPrtTip_AfterPrintRotateBegin,
+                                                                                id = "3cb66ebb-c517-4763-b1f0-70bd0487f73f", animation_type = ShaderEffectType.Distortion_Pivot_Show,
                                                                                 visible_after_event = true,
                                                                                 target_uicode = "img-tip-after-print"
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "id-ev-prt-4", do_event = eventtype.cUIAni, do_event_delay = 500,
+                                                                        id = "id-ev-prt-4", do_event = eventtype.do_animation, do_event_delay = 500,
                                                                              do_event_param = new param_info {
-                                                                                id = "a36ebc8d-9789-4037-84e0-e288765e6b6d", animation_type = misc.ShaderEffectType.ImgPrtTip_AfterPrintText,
+                                                                                id = "a36ebc8d-9789-4037-84e0-e288765e6b6d", animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                                                 visible_after_event = true,
                                                                                 target_uicode = "img-tip-after-print-text"
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "id-ev-prt-5", do_event = eventtype.screen_when_after_print, do_event_delay = 10000,
+                                                                        id = "id-ev-prt-5", do_event = eventtype.do_animation, do_event_delay = 10000,
                                                                             do_event_param = new param_info {
                                                                                 id = "655f8bf0-1f93-4fc4-81cb-d3814d56abd9",
                                                                                 do_events = new do_event_info[]{
-                                                                                    new do_event_info { do_event = eventtype.page_uicode_unvisible,
+                                                                                    new do_event_info { do_event = eventtype.hide,
                                                                                         do_event_param = new param_info { target_uicode = "img-tip-after-print-text" }
                                                                                     },
                                                                                     new do_event_info { id = "a66c357c-6009-448a-ab74-49c83c3cf444",
-                                                                                        do_event = eventtype.cUIAni,
-                                                                                        do_event_param = new param_info { id = "c21dbf41-e100-44f8-91e1-a79c9e24d7a5", animation_type = misc.ShaderEffectType.Opacity_fade_in,
+                                                                                        do_event = eventtype.do_animation,
+                                                                                        do_event_param = new param_info { id = "c21dbf41-e100-44f8-91e1-a79c9e24d7a5", animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                                                             visible_after_event = true,
                                                                                             target_uicode = "img-tip-after-print-text2"
                                                                                         }
                                                                                     },
                                                                                     new do_event_info {
                                                                                         id = "67c5e9f1-572c-4946-8525-92665fd24f6f",
-                                                                                        do_event = eventtype.cUIAni, do_event_delay = 100,
+                                                                                        do_event = eventtype.do_animation, do_event_delay = 100,
                                                                                         do_event_param = new param_info {
-                                                                                            id = "5fa5de8f-4cc9-44d4-bb81-e1409289865f",animation_type = misc.ShaderEffectType.Opacity_fade_one_out,
+                                                                                            id = "5fa5de8f-4cc9-44d4-bb81-e1409289865f",animation_type = ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                                                                             visible_after_event = false,
                                                                                             target_uicode = "loading-when-prt"
                                                                                         }
@@ -441,7 +444,7 @@ namespace PhotoApp.View
                                                                                                 // The comparison is against the string "true", so
                                                                                                 // the sysvar must carry exactly that text.
                                                                                                 id = "7bac9527-3931-46c3-a88c-620efb644145",
-                                                                                                target_sysvar = condition_target_sysvar.other, target_val = "true", target_sysvar_param = "enable-screen2"
+                                                                                                target_sysvar = condition_target_sysvar.KeyValueDict, target_val = "true", target_sysvar_param = "enable-screen2"
                                                                                             }},
                                                                                             events = new List<do_event_info> {
                                                                                                 new do_event_info {
@@ -449,7 +452,7 @@ namespace PhotoApp.View
                                                                                                     // the second screen plays its own print sequence in
                                                                                                     // step with this one.
                                                                                                     id = "1eb371b5-c709-4db1-bcaf-f5d16768e875",
-                                                                                                    do_event = eventtype.page_jump_to_sign,
+                                                                                                    do_event = eventtype.do_event_ref,
                                                                                                     do_event_param = new param_info {
                                                                                                         id = "8ff76f1b-5028-4272-8985-d14d7d5bc8f0",
                                                                                                         target_uicode = "s2-curr_doprint",
@@ -471,9 +474,9 @@ namespace PhotoApp.View
                                                             // renderer as is.
                                                             id = "8c53eea5-c277-474f-9d48-9799f9ca7afb",
                                                             uicode = "img_curr_doprint",
-                                                            layer_type = layertype.bitmap,
+                                                            layer_type = layertype.Img,
                                                             width = 260, height = 71,
-                                                            bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                             text_size = 26, max_print_count = 1,
                                                             file_path = "solu_assets\\screen-ver\\img-prt.png",
                                                             effect_name = "DropShadowEffect;255,255,255,255;20;60;5;0.8"
@@ -494,7 +497,7 @@ namespace PhotoApp.View
                                                             // so only one of them should be visible at a time.
                                                             id = "34c3f12d-7184-4d48-8972-0b930a9ce472",
                                                             uicode = "img-tip-after-print-bg",
-                                                            layer_type = layertype.bitmap,
+                                                            layer_type = layertype.Img,
                                                             stretch = Stretch.Fill,
                                                             width = 57, height = 57,
                                                             file_path = "solu_assets\\screen-ver\\prt.png"
@@ -502,9 +505,9 @@ namespace PhotoApp.View
                                                         new uiitem_base{
                                                             id = "ad17f168-79d2-47cf-b38a-0da2e9e1c421",
                                                             uicode = "img-tip-after-print-text",
-                                                            layer_type = layertype.text,
+                                                            layer_type = layertype.Text,
                                                             width = 295, height = 31, left = 63, top = 21,
-                                                            bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                             enable_click = false,
                                                             text_color = "200,255,255,255",
                                                             text = "正在打印，请稍后......",
@@ -512,9 +515,9 @@ namespace PhotoApp.View
                                                         },
                                                         new uiitem_base {
                                                             uicode = "img-tip-after-print-text2",
-                                                            layer_type = layertype.text,
+                                                            layer_type = layertype.Text,
                                                             width = 295, height = 31, left = 63, top = 21,
-                                                            bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                            bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                             enable_click = false,
                                                             text_color = "200,255,255,255",
                                                             text = "打印已完成，请返回主页",
@@ -527,7 +530,7 @@ namespace PhotoApp.View
                                         new uiitem_base{
                                             id = "bb89b654-2acf-42a3-80bb-a9050cd67d5a",
                                             uicode = "loading-when-aigcdoing", uiname = "ai 合成中", visible = false,
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 361, height = 313, left = 1090, top = 631,
                                         },
                                         new uiitem_base
@@ -535,7 +538,7 @@ namespace PhotoApp.View
                                             id = "9860552f-620b-4b60-b8be-d5330d751997",
                                             uicode = "bg-phoprt-v", uiname = "旋转背景-v",
                                             visible = false,
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 670, height = 798, left = 310, top = 220,
                                             file_path = "solu_assets\\common\\bg-v-r.png",
                                         },
@@ -544,7 +547,7 @@ namespace PhotoApp.View
                                             id = "c8a82148-6c2c-4ba4-8cf4-7bd07238710e",
                                             uicode = "bg-phoprt-hv", uiname = "旋转背景-hv",
                                             visible = false,
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 670, height = 798, left = 310, top = 220,
                                             file_path = "solu_assets\\common\\bg-hv-r.png",
                                         },
@@ -553,7 +556,7 @@ namespace PhotoApp.View
                                             id = "ed5bc605-3c5a-4b32-86a4-52e4888d88a3",
                                             uicode = "bg-phoprt-h", uiname = "旋转背景-h",
                                             visible = false,
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 670, height = 798, left = 310, top = 220,
                                             file_path = "solu_assets\\common\\bg-h-r.png",
                                         },
@@ -561,7 +564,7 @@ namespace PhotoApp.View
                                         {
                                             id = "6e43c199-baae-4f68-b828-d3a7de8611d5",
                                             uicode = "d3-prt-common", uiname = "3D阴影背景-通用",
-                                            layer_type = layertype.addonbackitem,
+                                            layer_type = layertype.Ext,
                                             width = 510, height = 638, left = 390, top = 300,
                                             ext_1 = "DropShadowEffectUwp;"
                                         },
@@ -583,7 +586,7 @@ namespace PhotoApp.View
                                                     id = "7a79f80f-9ee2-4f49-b234-5cbfcb77ac56",
                                                     uicode = "bg-white-merge-result-bg",uiname = "原图背景",
                                                     visible = false,
-                                                    layer_type = layertype.imageBanner,
+                                                    layer_type = layertype.Img,
                                                     width = 550, height = 678, left = -20, top = -20,
                                                     corner = 14,
                                                     corner_topLeft = 14,
@@ -599,8 +602,8 @@ namespace PhotoApp.View
                                                 {
                                                     id = "e658bce2-5949-4946-9d4f-3dc0bc7e14d3",
                                                     uicode = "bg-white-merge-result",uiname = "白色背景",
-                                                    layer_type = layertype.imageBanner,
-                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    layer_type = layertype.Img,
+                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     bg_color = "255,255,255,255",
                                                     effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                                     ext_1 = "OpacityMaskDisabled"
@@ -609,8 +612,8 @@ namespace PhotoApp.View
                                                 {
                                                     id = "b4e51b79-d62f-42a5-803f-b1ab8537f93c",
                                                     uicode = "print-curr_slt_printtmplt",uiname = "结果图预览",
-                                                    layer_type = layertype.addonbackitem,
-                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    layer_type = layertype.Ext,
+                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     file_path = "{cache-dir-name}\\merge\\{mergename}.{key:merge-fmt-tail}",
                                                     effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                                     ext_1 = "UC_PrintAni",
@@ -635,8 +638,8 @@ namespace PhotoApp.View
                                                     // 50 that dims the blurred previews underneath.
                                                     id = "1dc078c4-011c-44fe-82be-5311f9e04b59",
                                                     uicode = "bg-white-merge-result-back",uiname = "白色背景",
-                                                    layer_type = layertype.imageBanner,
-                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    layer_type = layertype.Img,
+                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     bg_color = "255,255,255,255",
                                                     effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                                     ext_1 = "OpacityMaskDisabled"
@@ -645,8 +648,8 @@ namespace PhotoApp.View
                                                 {
                                                     id = "ed86aa9e-dc95-43f8-b002-c69c14db778f",
                                                     uicode = "print-curr_slt_printtmplt-init",uiname = "原图预览",
-                                                    layer_type = layertype.bitmap,
-                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    layer_type = layertype.Img,
+                                                    width = 510, height = 638,bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     file_path = "{cache-dir-name}\\thumb-blur\\init_20_{mergename}-1.jpg",
                                                     effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                                 },
@@ -654,15 +657,15 @@ namespace PhotoApp.View
                                                 {
                                                     id = "d15610f7-5e1f-4b69-9b00-7e84f75a4c11",
                                                     uicode = "print-curr_slt_printtmplt-init2", uiname = "原图预览-需要拉伸 UniformToFill，因为ai图可能与原图有少许的尺寸差异，避免盖不住原图的情况出现",
-                                                    layer_type = layertype.bitmap,
+                                                    layer_type = layertype.Img,
                                                     width = 510, height = 638,
-                                                    bitmap_caling_mode = bitmap_caling_mode.normal,
+                                                    bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                     file_path = "{cache-dir-name}\\thumb-blur\\result_25_{mergename}.jpg",
                                                 },
                                                 new uiitem_base{
                                                     id = "c885aa9f-210f-4b00-93b5-2f42ebf5893a",
                                                     uicode = "06fcd6d6-5831-4924-b24d-9950a3d3d8ce",
-                                                    layer_type = layertype.imageBanner,
+                                                    layer_type = layertype.Img,
                                                     width = 510, height = 638,
                                                     bg_color = "50,0,0,0",
                                                 }
@@ -673,7 +676,7 @@ namespace PhotoApp.View
                                             id = "440fc0ef-23a9-4066-b0ca-bed6e378ee47",
                                             uicode = "loading-when-prt-init", uiname = "打印中",
                                             visible = false,
-                                            layer_type = layertype.loadding,
+                                            layer_type = layertype.PageLoading,
                                             stretch = Stretch.Fill,
                                             width = 275, height = 275, left = 507, top = 478,
                                             ext_1 = "always-loading"
@@ -682,7 +685,7 @@ namespace PhotoApp.View
                                         {
                                             id="3cd61b57-4cba-4dd5-b4d6-ddfe0922cb17",
                                             uicode = "page_to_print-real_1_close", uiname = "关闭按钮",
-                                            layer_type = layertype.bitmap,
+                                            layer_type = layertype.Img,
                                             width = 76, height = 76, left = 604, top = 70,
                                             enable_btnstyle = true,
                                             file_path = "solu_assets\\screen-hor\\home.png",
@@ -700,26 +703,26 @@ namespace PhotoApp.View
                                                     new do_event_info {
                                                     // The copystring event is given the fixed value
                                                     // "home".
-                                                    id = "331a10a0-2c98-44a3-8cec-4c8045bd6d7a", do_event = eventtype.copystring,
+                                                    id = "331a10a0-2c98-44a3-8cec-4c8045bd6d7a", do_event = eventtype.publish_subscriber,
                                                         do_event_param = new param_info { id = "39be089c-fb7e-49b5-a739-d7dafd8c1448", val = "home" } },
                                                     new do_event_info {
                                                     id = "94e46e87-bc23-4d7f-9232-f19dbbf731c5",
-                                                        do_event = eventtype.clear_history_page,},
+                                                        do_event = eventtype.reset_operate,},
                                                     new do_event_info {
                                                     id = "e683f81b-d809-4b44-81a9-72308646f311",
-                                                        do_event = eventtype.page_uicode_visible, is_asyn = false,
+                                                        do_event = eventtype.visible, is_asyn = false,
                                                         do_event_param = new param_info { id = "bae45597-002f-4b47-8f35-8b0d67acdc6e", target_uicode = "page-default" }},
                                                     new do_event_info {
                                                     id = "2ced36fa-b034-47f7-89cb-ecd199f83b4b",
-                                                        do_event = eventtype.page_uicode_unvisible, is_asyn = false,
+                                                        do_event = eventtype.hide, is_asyn = false,
                                                         do_event_param = new param_info { id = "8d621960-7cb1-42f4-96a4-18b6f5be6413",
                                                             target_uicode = "page_slt_printtmplat,page_slt_printtmplat-edit,page-pho-main,page-pay,ai1-page_slt_comic_style,ai1-page_slt_pho_type"
                                                             }
                                                             },
                                                         new do_event_info {
-                                                            id = "8e62e16a-0bb1-45ef-b4fc-7597901df787", do_event = eventtype.cUIAni, do_event_delay = 200,
+                                                            id = "8e62e16a-0bb1-45ef-b4fc-7597901df787", do_event = eventtype.do_animation, do_event_delay = 200,
                                                                 do_event_param = new param_info {
-                                                                id = "3443010e-7bdc-40dc-ae9c-0119c63b8d3f",animation_type = misc.ShaderEffectType.Opacity_fade_one_out,
+                                                                id = "3443010e-7bdc-40dc-ae9c-0119c63b8d3f",animation_type = ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                                                 animation_dur_millsec = 801,
                                                                 visible_after_event = false,
                                                                 target_uicode = "page_to_print"
@@ -736,7 +739,7 @@ namespace PhotoApp.View
                                                                         new do_event_info
                                                                         {
                                                                             // The page_switch targets this page's own uicode.
-                                                                            id = "6018be28-1cf4-4d2e-8ae4-44b6d762464f", do_event = eventtype.page_switch,
+                                                                            id = "6018be28-1cf4-4d2e-8ae4-44b6d762464f", do_event = eventtype.add_page,
                                                                             do_event_param = new param_info
                                                                             {
                                                                                 id = "f52d252a-b2cb-4693-8a92-748f52784977", target_uicode = "page_to_print",
@@ -746,7 +749,7 @@ namespace PhotoApp.View
                                                                 }
                                                             }
                                                         },
-                                                    new do_event_info { id = "a986757d-f690-4dea-9766-0c420941e323", do_event = eventtype.memoryMgr },
+                                                    new do_event_info { id = "a986757d-f690-4dea-9766-0c420941e323", do_event = eventtype.list_refresh },
                                                                     new do_event_info {
                                                                         id = "5fa2acb4-1b51-471c-920b-430409608758",
                                                                         do_event_delay = 100,
@@ -762,14 +765,14 @@ namespace PhotoApp.View
                                                                                 conditions = new List<do_event_conditon> { new do_event_conditon {
                                                                                     // The value is compared as the string "true".
                                                                                     id = "0d8a2d9d-a688-4986-8847-d7fe87f5b35f",
-                                                                                    target_sysvar = condition_target_sysvar.other, target_val = "true", target_sysvar_param = "enable-screen2"
+                                                                                    target_sysvar = condition_target_sysvar.KeyValueDict, target_val = "true", target_sysvar_param = "enable-screen2"
                                                                                 }},
                                                                                 events = new List<do_event_info> {
                                                                                     new do_event_info {
                                                                                         // This runs the s2 close button's click events, so
                                                                                         // both screens return home together.
                                                                                         id = "0fbc93fe-d9e3-4eb1-8ff9-cfde19bdfdee",
-                                                                                        do_event = eventtype.page_jump_to_sign,
+                                                                                        do_event = eventtype.do_event_ref,
                                                                                         do_event_param = new param_info {
                                                                                             id = "df3bbe4f-b268-47d4-99ba-783f2964258a",
                                                                                             target_uicode = "s2-page_to_print-real_1_close",
@@ -799,25 +802,25 @@ namespace PhotoApp.View
                                 // This condition matches the subscriber message name, which must
                                 // equal the key binding exactly.
                                 id = "5aff8605-f6e4-4790-beda-78e47ff909c4",
-                                target_cat = condition_target_cat.subscriber,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "fastkey:page_prt_home"
                             },
                             new do_event_conditon {
                                 id = "5dc81cf9-51bb-4710-8611-8c87e3369813", name = "快捷键模式临时是否可用",
-                                target_sysvar = condition_target_sysvar.other,
-                                compare_type = comppare_type.neq,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
+                                compare_type = comppare_type.SameNot,
                                 target_val = "1",
                                 target_sysvar_param = "fast-key-inpage-disable"
                             },
                             new do_event_conditon {
                                 id = "c848a73f-e9b9-4eb1-b2d2-4b44d1ad7bec", name = "指定页面可见",
-                                target_sysvar = condition_target_sysvar.other,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "page_to_print",
                                 target_sysvar_param = "curr_page_code"
                             },
                             new do_event_conditon {
                                 id = "d5393168-c115-47b9-a442-9abfa38d3038",
-                                target_cat = condition_target_cat.uicode,
+                                target_cat = condition_target_cat.CustomEle,
                                 target_uicode = "page_to_print",
                                 target_val = "true"
                             }
@@ -827,10 +830,10 @@ namespace PhotoApp.View
                             // fastkey-doing is recorded before the jump so the marker exists while
                             // the close sequence runs.
                             id = "571bd1f8-c9a7-4ed2-a488-82fc8eeac399",
-                            do_event = eventtype.backStorage, event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
+                            do_event = eventtype.event_ext, event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                             event_ext_name = "fastkey-doing"},
                             new do_event_info {
-                                id = "98ef4628-2150-4fe8-85fa-5f41c3ebaf16", do_event = eventtype.page_jump_to_sign,
+                                id = "98ef4628-2150-4fe8-85fa-5f41c3ebaf16", do_event = eventtype.do_event_ref,
                                 do_event_param = new param_info { id = "06a59f85-990d-419b-8c8f-bf682eae85f1", target_uicode = "page_to_print-real_1_close", ref_event_name = "events_after_click" }
                             },
                         }
@@ -844,31 +847,31 @@ namespace PhotoApp.View
                                 // cannot start a second print while one is in progress on this
                                 // visit.
                                 id = "02284e46-013e-41b7-b637-8507bcaacc30",
-                                target_cat = condition_target_cat.subscriber,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "fastkey:page_prt_prt"
                             },
                             new do_event_conditon {
                                 id = "5f7c7a72-2854-47ba-96e4-576f4becc6be", name = "快捷键模式临时是否可用",
-                                target_sysvar = condition_target_sysvar.other,
-                                compare_type = comppare_type.neq,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
+                                compare_type = comppare_type.SameNot,
                                 target_val = "1",
                                 target_sysvar_param = "fast-key-inpage-disable"
                             },
                             new do_event_conditon {
                                 id = "9a0e7d4b-0988-4488-8c75-dc02e40952c8", name = "指定页面可见",
-                                target_sysvar = condition_target_sysvar.other,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "page_to_print",
                                 target_sysvar_param = "curr_page_code"
                             },
                             new do_event_conditon {
                                 id = "725c5add-b32e-40a8-b11c-4dbb3e970d62",
-                                target_cat = condition_target_cat.uicode,
+                                target_cat = condition_target_cat.CustomEle,
                                 target_uicode = "page_to_print",
                                 target_val = "true"
                             },
                             new do_event_conditon {
                                 id = "7834bce5-b726-4fab-9c2e-93c383a7ed13",
-                                target_cat = condition_target_cat.uicode,
+                                target_cat = condition_target_cat.CustomEle,
                                 target_uicode = "curr_doprint",
                                 target_val = "true"
                             },
@@ -878,10 +881,10 @@ namespace PhotoApp.View
                             // This marks fastkey-doing first, then replays the print button's own
                             // click events.
                             id = "c76cfd6f-d29f-4ac0-904d-1ee0bda770da",
-                            do_event = eventtype.backStorage, event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
+                            do_event = eventtype.event_ext, event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                             event_ext_name = "fastkey-doing"},
                             new do_event_info {
-                                id = "70369e19-9e04-4d8f-b5f5-5e46b33bf2f8", do_event = eventtype.page_jump_to_sign,
+                                id = "70369e19-9e04-4d8f-b5f5-5e46b33bf2f8", do_event = eventtype.do_event_ref,
                                 do_event_param = new param_info { id = "48cd2746-d42c-4d26-81b5-337fc507bd6c", target_uicode = "curr_doprint", ref_event_name = "events_after_click" }
                             },
                         }
@@ -889,36 +892,36 @@ namespace PhotoApp.View
                     new condition_event_info {
                         id="f23ab716-c3b3-4c45-8b17-de80caa6d7b8", name = "拍照图片的后背景，比例类型：竖",
                         conditions = new List<do_event_conditon> {
-                            new do_event_conditon { id="0f80efe6-5a43-40fe-ae0e-685cf1405e5e", target_cat = condition_target_cat.subscriber, subscriber_type = "bg-template-size-type-v"}
+                            new do_event_conditon { id="0f80efe6-5a43-40fe-ae0e-685cf1405e5e", target_cat = condition_target_cat.Subscriber, subscriber_type = "bg-template-size-type-v"}
                         },
                         events = new List<do_event_info> {
-                            new do_event_info { id="75562985-bb91-4cbe-b76d-fa5a89a33f56", do_event = eventtype.page_uicode_visible, do_event_delay = 1000,
+                            new do_event_info { id="75562985-bb91-4cbe-b76d-fa5a89a33f56", do_event = eventtype.visible, do_event_delay = 1000,
                                 do_event_param = new param_info { id = "05c7a5cd-facf-4954-9694-ed0cef15eeae", target_uicode = "bg-phoprt-v" } },
-                            new do_event_info { id="bd70a9c1-0a1a-4669-9101-025b068dba7b", do_event = eventtype.page_uicode_unvisible, do_event_delay = 1000,
+                            new do_event_info { id="bd70a9c1-0a1a-4669-9101-025b068dba7b", do_event = eventtype.hide, do_event_delay = 1000,
                                 do_event_param = new param_info { id = "dc6306a7-3fc4-4f29-89fa-050b5e48ac55", target_uicode = "bg-phoprt-h,bg-phoprt-hv," } },
                         }
                     },
                     new condition_event_info {
                         id="73471a11-f512-4672-90d4-4972ef235800", name = "拍照图片的后背景，比例类型：横",
                         conditions = new List<do_event_conditon> {
-                            new do_event_conditon { id="c6887f17-3a8b-46ce-908e-edb7cf6e1521", target_cat = condition_target_cat.subscriber, subscriber_type = "bg-template-size-type-h"}
+                            new do_event_conditon { id="c6887f17-3a8b-46ce-908e-edb7cf6e1521", target_cat = condition_target_cat.Subscriber, subscriber_type = "bg-template-size-type-h"}
                         },
                         events = new List<do_event_info> {
-                            new do_event_info { id="86ec3164-dcad-4a5f-aa11-3f79f163b456", do_event = eventtype.page_uicode_visible, do_event_delay = 1000,
+                            new do_event_info { id="86ec3164-dcad-4a5f-aa11-3f79f163b456", do_event = eventtype.visible, do_event_delay = 1000,
                                 do_event_param = new param_info { id = "3d3163b7-5d8d-414b-bd39-6044ac8c78f7", target_uicode = "bg-phoprt-h" } },
-                            new do_event_info { id="95109a0b-71b6-44c8-a434-eaf4e9a2820f", do_event = eventtype.page_uicode_unvisible, do_event_delay = 1000,
+                            new do_event_info { id="95109a0b-71b6-44c8-a434-eaf4e9a2820f", do_event = eventtype.hide, do_event_delay = 1000,
                                 do_event_param = new param_info { id = "3ab4b751-5f36-404b-bf2e-fc450a914052", target_uicode = "bg-phoprt-hv,bg-phoprt-v," } },
                         }
                     },
                     new condition_event_info {
                         id="ce4fc27e-a3f7-408b-9e10-6ed122f6ba04", name = "拍照图片的后背景，比例类型：横竖",
                         conditions = new List<do_event_conditon> {
-                            new do_event_conditon { id="12d1038e-dd44-4321-bfa6-ef67b24c8791", target_cat = condition_target_cat.subscriber, subscriber_type = "bg-template-size-type-hv"}
+                            new do_event_conditon { id="12d1038e-dd44-4321-bfa6-ef67b24c8791", target_cat = condition_target_cat.Subscriber, subscriber_type = "bg-template-size-type-hv"}
                         },
                         events = new List<do_event_info> {
-                            new do_event_info { id="3e107c1f-4876-46f8-b6d8-6629fa0e4327", do_event = eventtype.page_uicode_visible, do_event_delay = 1000,
+                            new do_event_info { id="3e107c1f-4876-46f8-b6d8-6629fa0e4327", do_event = eventtype.visible, do_event_delay = 1000,
                                 do_event_param = new param_info { id = "933a0f30-a3f8-48f3-a428-f0c396c283c4", target_uicode = "bg-phoprt-hv" } },
-                            new do_event_info { id="f0f81c9b-2015-4ac9-a5fb-b098fe5d60f3", do_event = eventtype.page_uicode_unvisible, do_event_delay = 1000,
+                            new do_event_info { id="f0f81c9b-2015-4ac9-a5fb-b098fe5d60f3", do_event = eventtype.hide, do_event_delay = 1000,
                                 do_event_param = new param_info { id = "ce3ad5e4-98b4-4838-8b67-d9d9f598e832", target_uicode = "bg-phoprt-h,bg-phoprt-v," } },
                         }
                     }
@@ -936,30 +939,30 @@ namespace PhotoApp.View
                                     // This pauses every running animation except
                                     // container_set_items.
                                     id = "e48132f8-f27b-4809-8217-839b90ba2513", event_name = "暂停所有动画",
-                                    do_event = eventtype.pause_all_animation, is_asyn = false,
+                                    do_event = eventtype.pause_animation, is_asyn = false,
                                     do_event_param = new param_info { id = "4fedb8df-371c-4680-a007-8ca33e1f5c9a", val_text = "except:container_set_items" }
                                 },
                                 new do_event_info {
-                                    id = "b325482a-51b4-438f-b73e-b4bcd87ec093", do_event = eventtype.backStorage,
+                                    id = "b325482a-51b4-438f-b73e-b4bcd87ec093", do_event = eventtype.event_ext,
                                     event_name = "更新socket数据获取频率", event_ext_name = "update-socket-interval",
                                     do_event_param = new param_info { id = "f1a26c2f-bbcc-46bc-b54f-1918272b9706", val = "1000" }
                                 },
                                 new do_event_info {
-                                    id = "5194da11-fc1a-4c8a-bd19-547f89fcedd3", do_event = eventtype.backStorage, is_asyn = false,
+                                    id = "5194da11-fc1a-4c8a-bd19-547f89fcedd3", do_event = eventtype.event_ext, is_asyn = false,
                                     event_ext_name = "pause-loading"
                                 },
                                 new do_event_info {
-                                    id = "721e7233-84e7-4856-a56f-b287fd1c7c03", do_event = eventtype.backStorage, is_asyn = false,
+                                    id = "721e7233-84e7-4856-a56f-b287fd1c7c03", do_event = eventtype.event_ext, is_asyn = false,
                                     event_ext_name = "resume-loading",
                                     do_event_param = new param_info { id = "aa672f60-7cff-4e94-8be1-c05d9c852bef", target_uicode = "loading-when-qr,loading-when-prt" }
                                 },
                                 new do_event_info {
-                                    id = "956b8f4c-d67e-4458-b4fd-2c3a0586985d", do_event = eventtype.backStorage, is_asyn = false,
+                                    id = "956b8f4c-d67e-4458-b4fd-2c3a0586985d", do_event = eventtype.event_ext, is_asyn = false,
                                     event_ext_name = "stop_all_animation_and_backstate",
                                     do_event_param = new param_info { id = "550930f1-c0c2-4781-8162-5d97489adeb6", target_uicode = "img-tip-before-print,curr_doprint,opt-container" }
                                 },
                                 new do_event_info {
-                                    id = "f059c82d-b80e-4c26-b189-b2c4f9be87c9", do_event = eventtype.backStorage, is_asyn = false,
+                                    id = "f059c82d-b80e-4c26-b189-b2c4f9be87c9", do_event = eventtype.event_ext, is_asyn = false,
                                     event_ext_name = "ver:block:page-print:loaded",
                                     events_after_done = new List<condition_event_info> {
                                         new condition_event_info {
@@ -974,29 +977,29 @@ namespace PhotoApp.View
                                                 new do_event_info {
                                                     // This resets the count to "1", matching the text
                                                     // "1" set on the minus and plus buttons.
-                                                    id = "631cc80f-5b4a-4606-9474-88772941ec18", do_event = eventtype.setCount_Change_Current_Val,
+                                                    id = "631cc80f-5b4a-4606-9474-88772941ec18", do_event = eventtype.commoncount_value,
                                                     do_event_param = new param_info { id = "id-param-printcount-value-default", val = "1" }
                                                 },
                                                 new do_event_info {
-                                                    id = "id-ev-show-print-ui", do_event = eventtype.page_uicode_visible,
+                                                    id = "id-ev-show-print-ui", do_event = eventtype.visible,
                                                     do_event_param = new param_info { id = "d0a4e632-db2f-40fb-9717-60d6ddd4f150", target_uicode = "img-tip-before-print,curr_doprint,opt-container" }
                                                 },
                                                 new do_event_info {
-                                                    id = "5546a894-e3e9-4d4b-b73b-8f36d6613548", do_event = eventtype.page_uicode_unvisible,
+                                                    id = "5546a894-e3e9-4d4b-b73b-8f36d6613548", do_event = eventtype.hide,
                                                     do_event_param = new param_info { id = "2b43fd07-46d3-4702-8b91-ec6be433e340", target_uicode = "img-tip-after-print,img-tip-after-print-text,img-tip-after-print-text2,loading-when-prt" }
                                                 },
                                                 new do_event_info {
-                                                    id = "1718e34e-3352-441b-b94a-cac4ce0e1514", do_event = eventtype.unlockscrren,
+                                                    id = "1718e34e-3352-441b-b94a-cac4ce0e1514", do_event = eventtype.enable_click_true,
                                                     do_event_param = new param_info { id = "84fa7ffb-cd74-4f88-84c6-2ff4af310516",
                                                         target_uicode = "id-ev-prt-1,id-ev-prt-2,id-ev-prt-3,id-ev-prt-4,id-ev-prt-5,id-ev-prt-5,id-ev-prt-7"
                                                     }
                                                 },
                                                 new do_event_info {
-                                                    id = "d7702f34-9faf-4542-ab98-e545119deb5c", do_event = eventtype.restart_countdowntimer,
+                                                    id = "d7702f34-9faf-4542-ab98-e545119deb5c", do_event = eventtype.pagecountdown_start,
                                                     do_event_param = new param_info { id = "70c4d6d1-389a-4574-86e5-cddd34f08fee", target_uicode = "page-counter-prt" }
                                                 },
                                                 new do_event_info {
-                                                    id = "id-ev-autoprint", do_event = eventtype.page_jump_to_sign, do_event_delay = 1000, enable = false,
+                                                    id = "id-ev-autoprint", do_event = eventtype.do_event_ref, do_event_delay = 1000, enable = false,
                                                     do_event_param = new param_info { id = "d96ab511-a31d-48ae-95c3-428d4fc40f05", target_uicode = "curr_doprint", ref_event_name = "events_after_click" },
                                                     events_after_done = new List<condition_event_info> {
                                                         new condition_event_info {
@@ -1008,7 +1011,7 @@ namespace PhotoApp.View
                                                                 new do_event_info {
                                                                     // Like id-ev-autoprint, this is enable = false. Both
                                                                     // stay off unless enabled through their ids.
-                                                                    id = "id-ev-autoclose-afterprint", do_event = eventtype.page_jump_to_sign, enable = false,
+                                                                    id = "id-ev-autoclose-afterprint", do_event = eventtype.do_event_ref, enable = false,
                                                                     do_event_param = new param_info { id = "84a10095-f200-4361-a6da-8b79cb1ff4e0", target_uicode = "page_to_print-real_1_close", ref_event_name = "events_after_click" }
                                                                 }
                                                             }
@@ -1016,10 +1019,10 @@ namespace PhotoApp.View
                                                     }
                                                 },
                                                 new do_event_info {
-                                                    id = "4a957604-9701-4e5f-962c-7bc098f1eb04", do_event = eventtype.backStorage,
+                                                    id = "4a957604-9701-4e5f-962c-7bc098f1eb04", do_event = eventtype.event_ext,
                                                     event_ext_name = "animation_local",
                                                     do_event_param = new param_info {
-                                                        id = "9d64d1b5-3c7b-4790-b1c4-3d9376ffb2db", animation_type = misc.ShaderEffectType.Opacity_fade_one_in,
+                                                        id = "9d64d1b5-3c7b-4790-b1c4-3d9376ffb2db", animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                         animation_dur_millsec = 801,
                                                         visible_after_event = true,
                                                         target_uicode = "page_to_print",
@@ -1037,11 +1040,11 @@ namespace PhotoApp.View
                                                                 new do_event_info {
                                                                     // Both page_switch events run from the same point
                                                                     // with the delays shown.
-                                                                    id = "39337a45-8fa5-4739-bb2e-0b92fc3f9df7", do_event = eventtype.page_switch, do_event_delay = 1000,
+                                                                    id = "39337a45-8fa5-4739-bb2e-0b92fc3f9df7", do_event = eventtype.add_page, do_event_delay = 1000,
                                                                     do_event_param = new param_info { id = "f3b25f7a-c11d-4c25-8f2c-214c792c5fea", target_uicode = "page_slt_printtmplat-edit,page-pho-main-video-confirm" }
                                                                 },
                                                                 new do_event_info {
-                                                                    id = "d932046b-863a-4bff-ad05-c5eff3624322", do_event = eventtype.page_switch, do_event_delay = 500,
+                                                                    id = "d932046b-863a-4bff-ad05-c5eff3624322", do_event = eventtype.add_page, do_event_delay = 500,
                                                                     do_event_param = new param_info { id = "d8ea3e69-898b-4432-9ef9-018ef042fc04", target_uicode = "page_loading" }
                                                                 }
                                                             }
@@ -1063,24 +1066,24 @@ namespace PhotoApp.View
                                     // and the print controls. It then sets whether
                                     // id-ev-show-print-ui may re-show them on later loads.
                                     id = "84d77503-1f72-40b8-bbfd-ce80f10740a9",
-                                    target_sysvar = condition_target_sysvar.other, target_val = "enableprintqr-all", target_sysvar_param = "enableprintqr"
+                                    target_sysvar = condition_target_sysvar.KeyValueDict, target_val = "enableprintqr-all", target_sysvar_param = "enableprintqr"
                                 }},
                                 events = new List<do_event_info> {
                                     new do_event_info {
                                         // Mode "all" shows the QR and the print controls together.
                                         id = "728a96be-1f83-4416-b7a8-4029a211e9df", event_ext_name = "同时显示 二维码   和   打印",
-                                        do_event = eventtype.page_uicode_visible,
+                                        do_event = eventtype.event_ext,
                                         do_event_param = new param_info { id = "b0a9db02-9d62-465d-99db-d5b8a526f855",
                                             target_uicode = "curr_qr_printtmplt_bg,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
                                         }
                                     },
                                     new do_event_info {
-                                        id = "3e9494ee-cecf-49df-9f9a-68d5135ff73c", event_name = "使二维码在左侧", do_event = eventtype.run_clousure_api,
+                                        id = "3e9494ee-cecf-49df-9f9a-68d5135ff73c", event_name = "使二维码在左侧", do_event = eventtype.set_item_property,
                                         do_event_param = new param_info {id = "83a2fcc6-db1c-42bc-a296-cf58f64d9573",
                                         apiname = "updateui", val_text = "284,630", val_uicode = "curr_qr_printtmplt_bg,container-print-all", val="top,top", val_api_param = "col-col-set" }
                                     },
                                     new do_event_info {
-                                        id = "e1b25602-3587-4018-b6ea-c89fa3e64717", event_name = "允许隐藏的动作被恢复", do_event = eventtype.run_clousure_api,
+                                        id = "e1b25602-3587-4018-b6ea-c89fa3e64717", event_name = "允许隐藏的动作被恢复", do_event = eventtype.enable_doevent,
                                         do_event_param = new param_info { id = "54128878-6a8b-4a79-97df-f81101e6d61b",
                                             val_text = "true", val_uicode = "id-ev-show-print-ui", val="enable"
                                         }
@@ -1093,7 +1096,7 @@ namespace PhotoApp.View
                                 conditions = new List<do_event_conditon> { new do_event_conditon {
                                     // Mode "qr" shows the QR only.
                                     id = "ef435e5c-f645-4404-a19f-7b4002d4aaed" ,
-                                    target_sysvar = condition_target_sysvar.other, target_val = "enableprintqr-qr", target_sysvar_param = "enableprintqr"
+                                    target_sysvar = condition_target_sysvar.KeyValueDict, target_val = "enableprintqr-qr", target_sysvar_param = "enableprintqr"
                                 }},
                                 events = new List<do_event_info> {
                                     new do_event_info {
@@ -1102,24 +1105,24 @@ namespace PhotoApp.View
                                         // is then disabled so later loads do not show the print
                                         // controls again.
                                         id = "0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0", event_ext_name = "显示 二维码",
-                                        do_event = eventtype.page_uicode_visible,
+                                        do_event = eventtype.event_ext,
                                         do_event_param = new param_info { id = "f9f0d9f6-a0c3-4582-b026-b65fde874ac9",
                                             target_uicode = "curr_qr_printtmplt_bg"
                                         }
                                     },
                                     new do_event_info {
-                                        id = "0d2c1570-220c-434d-beea-e0218054fc9a", do_event = eventtype.page_uicode_unvisible,
+                                        id = "0d2c1570-220c-434d-beea-e0218054fc9a", do_event = eventtype.hide,
                                         do_event_param = new param_info {id = "5ba30dbe-848b-40ca-bb27-80b112f63c9d",
                                             target_uicode = "img-tip-after-print,loading-when-prt,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
                                         }
                                     },
                                     new do_event_info {
-                                        id = "ff001ef7-1d04-4158-9c01-52a50860e567", event_name = "使二维码居中", do_event = eventtype.run_clousure_api,
+                                        id = "ff001ef7-1d04-4158-9c01-52a50860e567", event_name = "使二维码居中", do_event = eventtype.set_item_property,
                                         do_event_param = new param_info { id = "43f8d936-60b6-4ebb-b6b8-8adbfc4551c2",
                                         apiname = "updateui", val_text = "440", val_uicode = "curr_qr_printtmplt_bg", val="top"}
                                     },
                                     new do_event_info {
-                                        id = "fb861474-64c8-47de-8eee-2bc6ff9aa5e3", event_name = "允许隐藏的动作被恢复", do_event = eventtype.run_clousure_api,
+                                        id = "fb861474-64c8-47de-8eee-2bc6ff9aa5e3", event_name = "允许隐藏的动作被恢复", do_event = eventtype.disable_do_event,
                                         do_event_param = new param_info { id = "147963c4-428b-4e79-aadb-4a00bda809b2",
                                             val_text = "false", val_uicode = "id-ev-show-print-ui", val="enable"
                                         }
@@ -1132,7 +1135,7 @@ namespace PhotoApp.View
                                 conditions = new List<do_event_conditon> { new do_event_conditon {
                                     // Mode "print" shows the print controls only.
                                     id = "7b36e235-45da-4e8f-a79f-7d0d610509cb" ,
-                                    target_sysvar = condition_target_sysvar.other, target_val = "enableprintqr-print", target_sysvar_param = "enableprintqr"
+                                    target_sysvar = condition_target_sysvar.KeyValueDict, target_val = "enableprintqr-print", target_sysvar_param = "enableprintqr"
                                 }},
                                 events = new List<do_event_info> {
                                     new do_event_info {
@@ -1140,25 +1143,25 @@ namespace PhotoApp.View
                                         // moves container-print-all to top 460, then re-enables
                                         // id-ev-show-print-ui.
                                         id = "0cae4e13-299b-4646-9068-7294fe4c9611", event_ext_name = "显示 打印",
-                                        do_event = eventtype.page_uicode_unvisible,
+                                        do_event = eventtype.event_ext,
                                         do_event_param = new param_info { id = "9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",
                                             target_uicode = "curr_qr_printtmplt_bg"
                                         }
                                     },
                                     new do_event_info {
                                         id = "24183638-61ef-43ee-91ee-fc0c36d11667",
-                                        do_event = eventtype.page_uicode_visible,
+                                        do_event = eventtype.visible,
                                         do_event_param = new param_info {id = "4d461fc5-8f07-493f-875a-d93c57e5306b",
                                             target_uicode = "curr_doprint,opt-container,text-printcount-1,text-printcount-2"
                                         }
                                     },
                                     new do_event_info {
-                                        id = "e689fde1-0679-4bae-8251-e62759f824bb", event_name = "使打印居中", do_event = eventtype.run_clousure_api,
+                                        id = "e689fde1-0679-4bae-8251-e62759f824bb", event_name = "使打印居中", do_event = eventtype.set_item_property,
                                         do_event_param = new param_info { id = "ee91e116-83e0-4572-867d-67281104d662",
                                         apiname = "updateui", val_text = "460", val_uicode = "container-print-all", val="top", val_api_param = "col-col-set"}
                                     },
                                     new do_event_info {
-                                        id = "44203d86-bffc-475b-b562-0fe744801b21", event_name = "允许隐藏的动作被恢复", do_event = eventtype.run_clousure_api,
+                                        id = "44203d86-bffc-475b-b562-0fe744801b21", event_name = "允许隐藏的动作被恢复", do_event = eventtype.enable_doevent,
                                         do_event_param = new param_info { id = "cead715b-72c8-4159-8464-4a8168e7b53e",
                                             val_text = "true", val_uicode = "id-ev-show-print-ui", val="enable"
                                         }
@@ -1171,19 +1174,19 @@ namespace PhotoApp.View
                                 conditions = new List<do_event_conditon> { new do_event_conditon {
                                     // Mode "none" hides both the QR and the print controls.
                                     id = "547ec41e-d77e-483d-84a7-2181662bdb10" ,
-                                    target_sysvar = condition_target_sysvar.other, target_val = "enableprintqr-none", target_sysvar_param = "enableprintqr"
+                                    target_sysvar = condition_target_sysvar.KeyValueDict, target_val = "enableprintqr-none", target_sysvar_param = "enableprintqr"
                                 }},
                                 events = new List<do_event_info> {
                                     new do_event_info {
                                         // This hides all of them and then disables
                                         // id-ev-show-print-ui so they stay hidden.
-                                        id = "1eeb6bf0-1673-46fb-a647-765a7393b67f", event_ext_name = "隐藏 二维码  和  打印", do_event = eventtype.page_uicode_unvisible,
+                                        id = "1eeb6bf0-1673-46fb-a647-765a7393b67f", event_ext_name = "隐藏 二维码  和  打印", do_event = eventtype.event_ext,
                                         do_event_param = new param_info { id = "f136ef23-7bf1-4188-b890-03de82ce4e31",
                                             target_uicode = "curr_qr_printtmplt_bg,img-tip-after-print,loading-when-prt,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
                                         }
                                     },
                                     new do_event_info {
-                                        id = "3508457c-12ea-4cf4-b2b3-3bd1da362ff3", event_name = "允许隐藏的动作被恢复", do_event = eventtype.run_clousure_api,
+                                        id = "3508457c-12ea-4cf4-b2b3-3bd1da362ff3", event_name = "允许隐藏的动作被恢复", do_event = eventtype.disable_do_event,
                                         do_event_param = new param_info { id = "6bac9657-4aba-4c3f-8c80-c8c6890fbedf",
                                             val_text = "false", val_uicode = "id-ev-show-print-ui", val="enable"
                                         }
@@ -1203,19 +1206,19 @@ namespace PhotoApp.View
                                         // This lock list matches the unlock list in the loaded
                                         // reset, so the print events stay locked while the page is
                                         // off screen.
-                                        id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86", do_event = eventtype.lockscrren,
+                                        id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86", do_event = eventtype.enable_click_false,
                                         do_event_param = new param_info { id = "19ffb766-3dd9-44ed-83d9-66cc3db08cd1",
                                                     target_uicode = "id-ev-prt-1,id-ev-prt-2,id-ev-prt-3,id-ev-prt-4,id-ev-prt-5,id-ev-prt-5,id-ev-prt-7"
                                                 }
                                     },
                                     new do_event_info {
-                                        id = "90aecea1-2753-4eac-98f1-27f818844cdb", do_event = eventtype.page_uicode_visible,
+                                        id = "90aecea1-2753-4eac-98f1-27f818844cdb", do_event = eventtype.visible,
                                         do_event_param = new param_info { id = "d03ecb8e-f948-4961-ab4c-8e76bf9abf88",
                                                     target_uicode = "loading-when-qr"
                                                 }
                                     },
                                     new do_event_info {
-                                        id = "479b8ac0-f005-4336-aba3-50fe4c7c5bcb", do_event = eventtype.page_uicode_unvisible,
+                                        id = "479b8ac0-f005-4336-aba3-50fe4c7c5bcb", do_event = eventtype.hide,
                                         do_event_param = new param_info { id = "ae4879f4-92f0-4e12-b513-77cd6328e729",
                                                     target_uicode = "curr_qr_printtmplt"
                                                 }

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -34,8 +37,8 @@ namespace PhotoApp.View
                     // never shows as blank.
                     id = "s2-22f87c8e-3185-4ff8-b04b-6fee2b7b7344",
                     uicode = "s2-id-page-idx-bg",
-                    layer_type=layertype.framework,
-                    stretch=System.Windows.Media.Stretch.UniformToFill,
+                    layer_type=layertype.BG_Container,
+                    stretch=Stretch.UniformToFill,
                     width = 800,
                     height = 480,
                     fit_to_parent_scl = true,
@@ -46,8 +49,8 @@ namespace PhotoApp.View
                     {
                     id = "s2-246b0d2e-18a6-4464-a646-b7411cbf95cc",
                     uicode= "s2-img_path_idx_bg",
-                    layer_type=layertype.image,
-                    stretch=System.Windows.Media.Stretch.UniformToFill,
+                    layer_type=layertype.Img,
+                    stretch=Stretch.UniformToFill,
                     width = 800,
                     height = 480,
                     fit_to_parent_scl = true,
@@ -94,13 +97,13 @@ namespace PhotoApp.View
                             id = "s2-c6b2e864-edf5-486b-bf28-06a7242d0479",
                             uicode = "s2-idx-img-1",
                             uiname = "idx-img-1",
-                            layer_type = layertype.image,
-                            stretch = System.Windows.Media.Stretch.UniformToFill,
+                            layer_type = layertype.Img,
+                            stretch = Stretch.UniformToFill,
                             width = 802,
                             height = 482,
                             left=-1,
                             top=-1,
-                            bitmap_caling_mode=bitmap_caling_mode.low,
+                            bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                             bg_color = "255,255,255,255",
                             solution_type_selfcat="-",
                         },
@@ -111,13 +114,13 @@ namespace PhotoApp.View
                         uicode = "s2-idx-img-2",
                         uiname = "idx-img-2",
                         visible = false,
-                        layer_type = layertype.image,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = Stretch.UniformToFill,
                         width = 802,
                         height = 482,
                         left=-1,
                         top=-1,
-                        bitmap_caling_mode=bitmap_caling_mode.low,
+                        bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                         bg_color = "255,255,255,255",
                         },
                           new uiitem_base()
@@ -127,13 +130,13 @@ namespace PhotoApp.View
                         uicode = "s2-idx-img-3",
                         uiname = "idx-img-3",
                         visible=false,
-                        layer_type = layertype.image,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = Stretch.UniformToFill,
                         width = 802,
                         height = 482,
                         left=-1,
                         top=-1,
-                        bitmap_caling_mode=bitmap_caling_mode.low,
+                        bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                         bg_color = "255,255,255,255",
                         },
                           new uiitem_base()
@@ -143,8 +146,8 @@ namespace PhotoApp.View
                         uicode = "s2-idx-img-4",
                         uiname = "idx-img-4",
                         visible=false,
-                        layer_type = layertype.image,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = Stretch.UniformToFill,
                         width = 802,
                         height = 482,
                         left=-1,
@@ -158,13 +161,13 @@ namespace PhotoApp.View
                         uicode = "s2-idx-img-5",
                         uiname = "idx-img-5",
                         visible = false,
-                        layer_type = layertype.image,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = Stretch.UniformToFill,
                         width = 802,
                         height = 482,
                         left=-1,
                         top=-1,
-                        bitmap_caling_mode=bitmap_caling_mode.low,
+                        bitmap_caling_mode=bitmap_caling_mode.LowQuality,
                         bg_color = "255,255,255,255",
                         },
                         new uiitem_base()
@@ -172,13 +175,13 @@ namespace PhotoApp.View
                             id = "s2-84ee0940-0699-4295-b82f-2c29376f386c",
                             uicode = "s2-img-start-draw",
                             uiname = "开始创作",
-                            layer_type=layertype.image,
+                            layer_type=layertype.Img,
                             clip_to_bounds = false,                  
                             width = 242,
                             height = 66,
                             left=279,
                             top=307,
-                            bitmap_caling_mode = bitmap_caling_mode.low,
+                            bitmap_caling_mode = bitmap_caling_mode.LowQuality,
                             enable_btnstyle=true,
                             file_path = "solu_assets\\screen-ver\\btn-start-draw.png",
                             bg_color = "1,0,0,0",
@@ -199,7 +202,7 @@ namespace PhotoApp.View
                                             // the home handler enables again; if a step of the
                                             // cycle is added, it must be added to both lists.
                                             id = "s2-47ddd6e2-99d8-4e55-9dfa-5b93684ad3ad",
-                                            do_event = eventtype.control__执行循环动画事件,
+                                            do_event = eventtype.do_animation,
                                             is_asyn  = false,
                                             do_event_param = new param_info()
                                             {
@@ -213,7 +216,7 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id = "s2-828150c3-6bcd-41d2-ad76-72b7791b4c6d",
-                                            do_event = eventtype.container__动画隐藏,
+                                            do_event = eventtype.stop_animation,
                                             do_event_param = new param_info()
                                             {
                                                 val_text="except:idx-img-1,idx-img-2,idx-img-3,idx-img-4,idx-img-5,container_set_items",
@@ -226,7 +229,7 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id = "s2-3015ed9f-8c08-4fca-8612-acaa4061197c",
-                                            do_event = eventtype.ui__显示,
+                                            do_event = eventtype.visible,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-1",
@@ -238,7 +241,7 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id = "s2-f410c1a1-bd1f-4c49-b33d-59afcc323acf",
-                                            do_event = eventtype.ui__启动GIF播放,
+                                            do_event = eventtype.gif_play,
                                             do_event_delay=200,
                                             do_event_param = new param_info()
                                             {
@@ -252,7 +255,7 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id = "s2-d77694f3-8be1-4891-a2bd-2f67ee09dbd0",
-                                            do_event = eventtype.通知__通知订阅者,
+                                            do_event = eventtype.event_ext,
                                             is_asyn=false,
                                             do_event_param = new param_info()
                                             {
@@ -267,7 +270,7 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id = "s2-id_ev_gotopage_sltstyle",
-                                            do_event = eventtype.ui__显示,
+                                            do_event = eventtype.visible,
                                             enable=false,
                                             do_event_param = new param_info()
                                             {
@@ -287,7 +290,7 @@ namespace PhotoApp.View
                         {
                         id = "3cce87a1-0d0d-4ffb-ab55-eb0bdc129a73",
                         uicode = "2d9d49ac-b17d-472d-8beb-543a4ac2f104",
-                        layer_type = layertype.framework,
+                        layer_type = layertype.BG_Container,
                         width = 242,
                         height = 66,
                         left = 279,
@@ -308,7 +311,7 @@ namespace PhotoApp.View
                           // so a change to the button's sequence also applies to clicks that
                           // arrive through here.
                           id = "c7e43633-b8f4-4995-80bb-7e54e6e5c77b",
-                          do_event = eventtype.link_to_event_handle,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info()
                           {
                              id = "adc0d8bb-bad1-4152-b787-8e4e8033e21a",
@@ -345,7 +348,7 @@ namespace PhotoApp.View
                             // equal the val that the step before sends.
                             id = "s2-dbbd1fcb-9fd1-41ee-aab8-2f8d7c630e0e",
                             subscriber_type = "show-idx-img-1",
-                            target_cat = condition_target_cat.唤起通知,
+                            target_cat = condition_target_cat.Subscriber,
                         },
                     },
                     events = new List<do_event_info>()
@@ -368,7 +371,7 @@ namespace PhotoApp.View
                                             // The hide runs before the transition of picture 1, so
                                             // the transition starts from a bare stack.
                                             id = "s2-92660a1d-3728-4659-bcde-b1d71805e1d8",
-                                            do_event = eventtype.ui__隐藏,
+                                            do_event = eventtype.hide,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-2,s2-idx-img-3,s2-idx-img-4,s2-idx-img-5",
@@ -380,13 +383,13 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id = "s2-59b2c2a9-b588-4219-a9cb-2ff40a0ef927",
-                                            do_event = eventtype.ui__播放动画,
+                                            do_event = eventtype.do_animation,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-1",
                                                 id = "s2-48c413fa-8bec-42a6-b223-4f2134fde375",
                                                 animation_dur_millsec=602,
-                                                animation_type = ShaderEffectType.SimpleBlindsVertical,
+                                                animation_type = ShaderEffectType.Transition_Blinds_Show,
                                                 space_name = "s2",
                                             },
                                             space_name = "s2",
@@ -399,7 +402,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-id-idx-loop-intv-subs-1",
                             space_name = "s2",
-                            do_event = eventtype.通知__通知订阅者延迟,
+                            do_event = eventtype.publish_subscriber,
                             do_event_delay=5000,
                             do_event_param = new param_info()
                             {
@@ -423,7 +426,7 @@ namespace PhotoApp.View
                             // page-load event sends its first notice.
                             id = "s2-d5b369e9-0e52-4289-97ec-07c6dea76ff4",
                             subscriber_type = "show-idx-img-2",
-                            target_cat = condition_target_cat.唤起通知,
+                            target_cat = condition_target_cat.Subscriber,
                         },
                     },
                     events = new List<do_event_info>()
@@ -449,13 +452,13 @@ namespace PhotoApp.View
                                             // transitions except the one in step 3 use this
                                             // length.
                                             id = "s2-86fe2528-b6ad-45f7-8c8c-13d50f5a3ffb",
-                                            do_event = eventtype.ui__播放动画,
+                                            do_event = eventtype.do_animation,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-2",
                                                 id = "s2-e8a4358b-4496-4554-9e6d-073efd4d521d",
                                                 animation_dur_millsec=602,
-                                                animation_type = ShaderEffectType.PageTurnRight,
+                                                animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                                 space_name = "s2",
                                             },
                                             space_name = "s2",
@@ -468,7 +471,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-id-idx-loop-intv-subs-2",
                             space_name = "s2",
-                            do_event = eventtype.通知__通知订阅者延迟,
+                            do_event = eventtype.publish_subscriber,
                             do_event_delay=5000,
                             do_event_param = new param_info()
                             {
@@ -491,7 +494,7 @@ namespace PhotoApp.View
                             // Step 3; its 2000 ms transition is the longest in the cycle.
                             id = "s2-e33149ae-9b0d-4db0-9665-db6f3cffaaac",
                             subscriber_type = "show-idx-img-3",
-                            target_cat = condition_target_cat.唤起通知,
+                            target_cat = condition_target_cat.Subscriber,
                         },
                     },
                     events = new List<do_event_info>()
@@ -515,13 +518,13 @@ namespace PhotoApp.View
                                             // 5000 ms after it is sent, so picture 3 has the least
                                             // time at rest in the cycle.
                                             id = "s2-a52cd90e-74c8-4ee7-9f8a-6cc85861b3be",
-                                            do_event = eventtype.ui__播放动画,
+                                            do_event = eventtype.do_animation,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-3",
                                                 id = "s2-4f20550d-5113-4379-a65a-8fedbf26544c",
                                                 animation_dur_millsec=2000,
-                                                animation_type = ShaderEffectType.Spiral266, 
+                                                animation_type = ShaderEffectType.Transition_SwirlEffect_Show, 
                                                 space_name = "s2",
                                             },
                                             space_name = "s2",
@@ -534,7 +537,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-id-idx-loop-intv-subs-3",
                             space_name = "s2",
-                            do_event = eventtype.通知__通知订阅者延迟,
+                            do_event = eventtype.publish_subscriber,
                             do_event_delay=5000,
                             do_event_param = new param_info()
                             {
@@ -557,7 +560,7 @@ namespace PhotoApp.View
                             // Step 4 follows step 3.
                             id = "s2-5d0c15a6-1b5d-4d2f-a98e-60997b0d4e52",
                             subscriber_type = "show-idx-img-4",
-                            target_cat = condition_target_cat.唤起通知,
+                            target_cat = condition_target_cat.Subscriber,
                         },
                     },
                     events = new List<do_event_info>()
@@ -579,13 +582,13 @@ namespace PhotoApp.View
                                         {
                                             // PageFlip transition for picture 4, 602 ms long.
                                             id = "s2-3b0cedeb-1b35-4aae-a71c-19a538e41339",
-                                            do_event = eventtype.ui__播放动画,
+                                            do_event = eventtype.do_animation,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-4",
                                                 id = "s2-e209147b-b87e-4e38-bdd5-e4d6acbc63d7",
                                                 animation_dur_millsec=602,
-                                                animation_type = ShaderEffectType.PageFlip,
+                                                animation_type = ShaderEffectType.Distortion_PaperFold_Show,
                                                 space_name = "s2",
                                             },
                                             space_name = "s2",
@@ -598,7 +601,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-id-idx-loop-intv-subs-4",
                             space_name = "s2",
-                            do_event = eventtype.通知__通知订阅者延迟,
+                            do_event = eventtype.publish_subscriber,
                             do_event_delay=5000,
                             do_event_param = new param_info()
                             {
@@ -621,7 +624,7 @@ namespace PhotoApp.View
                             // Step 5, the last step before the cycle returns to picture 1.
                             id = "s2-780d51d0-9e2b-40ad-b116-86756d83907f",
                             subscriber_type = "show-idx-img-5",
-                            target_cat = condition_target_cat.唤起通知,
+                            target_cat = condition_target_cat.Subscriber,
                         },
                     },
                     events = new List<do_event_info>()
@@ -644,13 +647,13 @@ namespace PhotoApp.View
                                             // 602 ms transition for picture 5; the notice that
                                             // follows sends the cycle back to step 1.
                                             id = "s2-a39e20f9-4b7e-4626-adf1-e425a0a037c8",
-                                            do_event = eventtype.ui__播放动画,
+                                            do_event = eventtype.do_animation,
                                             do_event_param = new param_info()
                                             {
                                                 target_uicode = "s2-idx-img-5",
                                                 id = "s2-fd2fc2d5-15d6-434e-be78-5566756e7e8c",
                                                 animation_dur_millsec=602,
-                                                animation_type = ShaderEffectType.PageTurnRightFadeOut,
+                                                animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight,
                                                 space_name = "s2",
                                             },
                                             space_name = "s2",
@@ -663,7 +666,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-id-idx-loop-intv-subs-5",
                             space_name = "s2",
-                            do_event = eventtype.通知__通知订阅者延迟,
+                            do_event = eventtype.publish_subscriber,
                             do_event_delay=5000,
                             do_event_param = new param_info()
                             {
@@ -688,7 +691,7 @@ namespace PhotoApp.View
                              // page.
                              id = "s2-bf8d7a54-c0ca-46c9-a848-348b6fee1c3d",
                              subscriber_type = "home",
-                             target_cat = condition_target_cat.唤起通知,
+                             target_cat = condition_target_cat.Subscriber,
                          },
                      },
                      events = new List<do_event_info>()
@@ -700,7 +703,7 @@ namespace PhotoApp.View
                              // the later delays (600, 700, 1000 and 2100 ms) spread the restore
                              // over about two seconds.
                              id = "s2-id-enable-loop-event",
-                             do_event = eventtype.control__启用循环动画事件,
+                             do_event = eventtype.do_animation,
                              do_event_delay = 500,
                              do_event_param = new param_info()
                              {
@@ -714,7 +717,7 @@ namespace PhotoApp.View
                          new do_event_info()
                          {
                              id = "s2-bb2a7a4a-5483-4f52-b993-380393224713",
-                             do_event = eventtype.container__动画显示,
+                             do_event = eventtype.visible,
                              do_event_delay = 2100,
                              do_event_param = new param_info()
                              {
@@ -728,7 +731,7 @@ namespace PhotoApp.View
                          new do_event_info()
                          {
                              id = "s2-a20df682-b3e2-4436-afec-8a687639b0ca",
-                             do_event = eventtype.ui__设置文本内容,
+                             do_event = eventtype.text_changed,
                              do_event_delay = 1000,
                              do_event_param = new param_info()
                              {
@@ -741,7 +744,7 @@ namespace PhotoApp.View
                          new do_event_info()
                          {
                              id = "s2-603d6ddd-fd1c-423c-9fd8-73aea5524067",
-                             do_event = eventtype.ui__额外属性_三方菜品归类配置显示列表,
+                             do_event = eventtype.visible,
                              do_event_delay = 1000,
                              do_event_param = new param_info()
                              {
@@ -754,7 +757,7 @@ namespace PhotoApp.View
                          new do_event_info()
                          {
                              id = "s2-3c9d9ec2-c6c2-4b7f-a6e8-43f36856c998",
-                             do_event = eventtype.ui__停止GIF播放,
+                             do_event = eventtype.gif_stop,
                              do_event_delay = 500,
                              do_event_param = new param_info()
                              {
@@ -768,7 +771,7 @@ namespace PhotoApp.View
                          new do_event_info()
                          {
                              id = "s2-5e46c67c-4212-4048-85a0-5906be5b1d15",
-                             do_event = eventtype.通知__通知订阅者,
+                             do_event = eventtype.event_ext,
                              do_event_delay = 700,
                              do_event_param = new param_info()
                              {
@@ -783,7 +786,7 @@ namespace PhotoApp.View
                          new do_event_info()
                          {
                              id = "s2-1e96f0c0-20c1-423f-87d0-586b3169f0d0",
-                             do_event = eventtype.ui__隐藏,
+                             do_event = eventtype.hide,
                              do_event_delay = 600,
                              is_asyn = false,
                              do_event_param = new param_info()
@@ -813,7 +816,7 @@ namespace PhotoApp.View
                         {
                             // Disabled, so the page appears at once without the fade-in.
                             id = "s2-5af4dd02-1d86-4131-9ab6-3a1ef999e3bb",
-                            do_event = eventtype.ui__播放动画,
+                            do_event = eventtype.do_animation,
                             do_event_delay = 100,
                             enable = false,
                             do_event_param = new param_info()
@@ -821,7 +824,7 @@ namespace PhotoApp.View
                                 target_uicode = "s2-page-default",
                                 id = "s2-a7568735-98ad-40ae-a633-67cb137600fb",
                                 animation_dur_millsec = 602,
-                                animation_type = ShaderEffectType.FadeIn,
+                                animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                 space_name = "s2",
                             },
                             space_name = "s2",
@@ -830,7 +833,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-id-idx-loop-intv-subs-6",
                             space_name = "s2",
-                            do_event = eventtype.通知__通知订阅者延迟,
+                            do_event = eventtype.publish_subscriber,
                             do_event_delay = 5000,
                             do_event_param = new param_info()
                             {

@@ -16,6 +16,9 @@ using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
 using System.Windows.Ink;
 using PhotoApp.Tool;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -47,7 +50,7 @@ namespace PhotoApp.View
 // never shows through the loading screen.
 id = "s2-2ba26bc6-4fcd-4cd1-b1d7-d0efc73e1065",
 uicode = "s2-pure-mask-loading",
-layer_type =layertype.color_layer,
+layer_type =layertype.PureColor,
 stretch = Stretch.Fill,
 width = 800d,
 height = 480d,
@@ -57,7 +60,7 @@ new uiitem_base
 {
 id = "s2-774fa453-ef35-4ea3-b714-ab5e827e1233",
 uicode = "s2-pho_loading_bg",
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 stretch = Stretch.UniformToFill,
 width = 800d,
 height = 480d,
@@ -90,7 +93,7 @@ ele_childs = new List<uiitem_base>
 // touching the outer one.
 id = "s2-4f6b04f9-516d-40a0-a1d8-e952711d44ae",
 uicode = "s2-pho_mul_bg_tmplt_inner",
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 stretch = Stretch.Fill,
 width = 800d,
 height = 480d,
@@ -101,12 +104,12 @@ id = "s2-c1519b71-2642-4720-bd6e-8f560a857321",
 uicode = "s2-img-title-waiting",
 uiname = "顶部title图片",
 visible = false,
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 width = 244d,
 height = 88d,
 left = 492d,
 top = 31d,
-bitmap_caling_mode = bitmap_caling_mode.Fill,
+bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 file_path = "solu_assets\\screen-ver\\title-print.png",space_name="s2"},
 new uiitem_base
 {
@@ -114,7 +117,7 @@ id = "s2-f8620465-067d-44da-83e4-08f18c0a056a",
 uicode = "s2-code-gohome-loading",
 uiname = "返回主页",
 visible = false,
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 width = 75d,
 height = 75d,
 left = 531d,
@@ -146,7 +149,7 @@ events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-3035b558-7adf-4238-8a0c-06c5dd419a29",
-do_event = eventtype.hide_page,
+do_event = eventtype.hide,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -156,7 +159,7 @@ target_uicode = "s2-page-default"}},
 new do_event_info
 {
 id = "s2-7a7a35f0-bae9-4087-b44b-40c8fb1d08f5",
-do_event = eventtype.show_page,
+do_event = eventtype.add_page,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -166,12 +169,12 @@ target_uicode = "s2-page_loading,s2-page_slt_printtmplat,s2-page-pho-main"}},
 new do_event_info
 {
 id = "s2-dfedb50b-9748-4282-b521-fba2e2a0bc5f",
-do_event = eventtype.animation,
-do_event_delay = 200d,
+do_event = eventtype.do_animation,
+do_event_delay = 200,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-f90b176a-7ce3-4e29-bf05-2ae51e0571c7",
-animation_type = ShaderEffectType.animation_slide_fade_fade_out_to_bottom,
+animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom,
 animation_dur_millsec = 801,
 visible_after_event = false,
 space_name = "s2",
@@ -186,7 +189,7 @@ events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-308ee0ad-493e-43a9-a566-15ddb5609ed7",
-do_event = eventtype.sub_page,
+do_event = eventtype.add_page,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-8f0278a4-fba0-4909-891c-dc45316c10be",
@@ -197,7 +200,7 @@ new uiitem_base
 {
 id = "s2-ab2bac11-7e6e-4de2-bf12-2f6ca9fe5114",
 uicode = "s2-vd-loading",
-layer_type =layertype.media_element,
+layer_type =layertype.Media,
 width = 240d,
 height = 240d,
 left = 271d,
@@ -223,7 +226,7 @@ events = new List<do_event_info>
 // The video element is set to not autoplay, so this call is the only thing in this definition that
 // starts it.
 id = "s2-bca430f8-34a8-4ba6-9577-318c6afa9ac2",
-do_event = eventtype.do_by_fu_name,
+do_event = eventtype.event_ext,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -235,11 +238,11 @@ event_ext_name="resume-loading"
 new do_event_info
 {
 id = "s2-b7a83772-4fb1-43a5-afa4-0de82bfc6cee",
-do_event = eventtype.do_by_fu_name,
+do_event = eventtype.event_ext,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-bcf71e77-5bf4-47fe-a79d-e35cea109db8",
-animation_type = ShaderEffectType.animation_slide_fade_show_from_bottom,
+animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
 animation_dur_millsec = 801,
 visible_after_event = true,
 space_name = "s2",

@@ -16,6 +16,9 @@ using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
 using System.Windows.Ink;
 using PhotoApp.Tool;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -48,7 +51,7 @@ namespace PhotoApp.View
 // the card.
 id = "s2-431a22d6-dbc4-432e-b3cc-e9a0ff24dac0",
 uicode = "s2-id-page-idx-bg-copy",
-layer_type =layertype.color_layer,
+layer_type =layertype.PureColor,
 stretch = Stretch.UniformToFill,
 width = 800d,
 height = 480d,
@@ -97,7 +100,7 @@ ele_childs = new List<uiitem_base>
 // image layers above it.
 id = "s2-067a68d9-4b82-4628-b4e4-185efe234569",
 uicode = "s2-img_pay_qr_bg",
-layer_type =layertype.color_layer,
+layer_type =layertype.PureColor,
 width = 622d,
 height = 942d,
 corner = 30d,
@@ -105,25 +108,25 @@ corner_topLeft = 30d,
 corner_topRight = 30d,
 corner_bottomRight = 30d,
 corner_bottomLeft = 30d,
-bitmap_caling_mode = bitmap_caling_mode.Fill,
+bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 bg_color = "255,255,255,255",space_name="s2"},
 new uiitem_base
 {
 id = "s2-253d0c32-a342-4279-8051-b2d6038c1b15",
 uicode = "s2-img_pay_qr_bg_up",
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 width = 515d,
 height = 665d,
 left = 53d,
 top = 64d,
-bitmap_caling_mode = bitmap_caling_mode.Fill,
+bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 file_path = "solu_assets\\screen-ver\\img_pay_qr_bg_up.png",
 bg_color = "255,255,255,255",space_name="s2"},
 new uiitem_base
 {
 id = "s2-0c9e04e0-3d47-4689-be60-fb3bab0c3781",
 uicode = "s2-pay-loading",
-layer_type =layertype.media_element,
+layer_type =layertype.Media,
 width = 208d,
 height = 208d,
 left = 207d,
@@ -134,13 +137,13 @@ new uiitem_base
 id = "s2-8ed651d9-731f-4930-a203-648b731538f3",
 uicode = "s2-img-qr-pay",
 uiname = "付款码",
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 stretch = Stretch.Fill,
 width = 308d,
 height = 308d,
 left = 157d,
 top = 272d,
-bitmap_caling_mode = bitmap_caling_mode.Original,
+bitmap_caling_mode = bitmap_caling_mode.Unspecified,
 file_path = "cache\\\\pay-qr\\\\{mergename}.png",
 bg_color = "255,255,255,255",space_name="s2"},
 new uiitem_base
@@ -148,12 +151,12 @@ new uiitem_base
 id = "s2-d3c453bd-1fb7-4969-9e82-4853a53e1af8",
 uicode = "s2-text-pay-money",
 uiname = "付款金额",
-layer_type =layertype.text_layer,
+layer_type =layertype.Text,
 width = 336d,
 height = 42d,
 left = 143d,
 top = 654d,
-bitmap_caling_mode = bitmap_caling_mode.Fill,
+bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 enable_click = false,
 file_path = "solu_assets\\screen-ver\\bg-idx-2.jpg",
 text_color = "255,138,138,138",
@@ -186,12 +189,12 @@ events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-6aa44de3-4788-4cbc-8e7b-84ef708166ef",
-do_event = eventtype.animation,
-do_event_delay = 200d,
+do_event = eventtype.do_animation,
+do_event_delay = 200,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-e3900b1e-9a71-414e-bd4b-045610f54e8e",
-animation_type = ShaderEffectType.animation_slide_fade_fade_out_to_bottom,
+animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom,
 animation_dur_millsec = 801,
 visible_after_event = false,
 space_name = "s2",
@@ -201,7 +204,7 @@ ele_childs = new List<uiitem_base>
 {
 id = "s2-6656729f-7dfd-47c9-b291-25c545df2919",
 uicode = "s2-img_pay_qr_bg_dn",
-layer_type =layertype.img_layer,
+layer_type =layertype.Img,
 stretch = Stretch.Fill,
 width = 514d,
 height = 108d,
@@ -221,13 +224,13 @@ id = "s2-ad7156df-eeaf-41e2-8f8a-cc0ec516b08e",conditions = new List<do_event_co
 {new do_event_conditon
 {
 id = "s2-0acdcd6d-3f70-4080-a611-e58d2cfcfa45",
-target_cat = condition_target_cat.SubsribeType,
+target_cat = condition_target_cat.Subscriber,
 subscriber_type="pay-sltstyles-success"}},
 events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-bdfaad1d-366f-431a-822a-4d2d9168e44a",
-do_event = eventtype.back_default,
+do_event = eventtype.add_page,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-1c61f4a6-ffb0-4a8f-9a21-8886496762d0",
@@ -243,7 +246,7 @@ events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-aabb241f-b10a-4974-94c5-fbc551aa0e50",
-do_event = eventtype.do_by_fu_name,
+do_event = eventtype.event_ext,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -254,7 +257,7 @@ event_ext_name="resume-loading"},
 new do_event_info
 {
 id = "s2-2a85e322-f37f-45a3-8f20-b2e51fbe42c6",
-do_event = eventtype.do_by_name,
+do_event = eventtype.do_event_ref,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-ab8dca8b-e2b8-4b47-a4de-18420d3a28c6",
@@ -264,7 +267,7 @@ event_name="更新付款金额"},
 new do_event_info
 {
 id = "s2-1d7f04fa-81b6-4388-9b4e-cdd4c38befcb",
-do_event = eventtype.hide_page,
+do_event = eventtype.hide,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -274,7 +277,7 @@ target_uicode = "s2-pay-loading"}},
 new do_event_info
 {
 id = "s2-c82c6726-ec76-4aa9-a746-3f5c4d3ed10c",
-do_event = eventtype.show_page,
+do_event = eventtype.add_page,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -284,12 +287,12 @@ target_uicode = "s2-img-qr-pay"}},
 new do_event_info
 {
 id = "s2-268b83f6-25fd-4e07-be5e-9e57790172b7",
-do_event = eventtype.animation,
-do_event_delay = 100d,
+do_event = eventtype.do_animation,
+do_event_delay = 100,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-25b4a51f-f3dc-4260-83bd-980784da81f7",
-animation_type = ShaderEffectType.animation_slide_fade_show_from_bottom,
+animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
 animation_dur_millsec = 567,
 visible_after_event = true,
 space_name = "s2",
@@ -307,7 +310,7 @@ events = new List<do_event_info>
 // transparent background and a black foreground, in the order set out in the name text. The style
 // key in val is resolved when the event runs.
 id = "s2-4a81c6bd-4a0b-4d9c-b74a-0a62adcc65ac",
-do_event = eventtype.do_by_fu_name,
+do_event = eventtype.event_ext,
 space_name = "s2",
 do_event_param = new param_info
 {
@@ -326,7 +329,7 @@ events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-2113c275-7cea-4259-ab76-c5eab94e3e2a",
-do_event = eventtype.do_by_name,
+do_event = eventtype.do_event_ref,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-ecc02e8c-5682-40f8-af61-d6268536445f",
@@ -336,7 +339,7 @@ event_name="更新付款金额"},
 new do_event_info
 {
 id = "s2-03e8d165-2eeb-45bd-9ed1-5684ab22cd27",
-do_event = eventtype.hide_element,
+do_event = eventtype.hide,
 is_asyn = false,
 space_name = "s2",
 do_event_param = new param_info
@@ -346,18 +349,18 @@ target_uicode = "s2-img-qr-pay"}},
 new do_event_info
 {
 id = "s2-ba96fec7-b512-4110-b51e-b3c8601d8b37",
-do_event = eventtype.animation,
+do_event = eventtype.do_animation,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-52864789-7985-48d1-a2a4-93aecbfcddca",
-animation_type = ShaderEffectType.animation_slide_fade_show_from_bottom,
+animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
 visible_after_event = true,
 space_name = "s2",
 target_uicode = "s2-img-qr-pay"}},
 new do_event_info
 {
 id = "s2-0740df99-69b3-49a9-aeba-2e23e4d62aaf",
-do_event = eventtype.show_page,
+do_event = eventtype.add_page,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-9399b8ff-08b4-420c-863b-ae30873ccc6f",
@@ -366,8 +369,8 @@ target_uicode = "s2-pay-loading"}},
 new do_event_info
 {
 id = "s2-0a77ecc7-a2f4-4cfc-9b52-2f4d710da7e4",
-do_event = eventtype.do_by_fu_name,
-do_event_delay = 1000d,
+do_event = eventtype.event_ext,
+do_event_delay = 1000,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-83b24128-86b6-497a-b7b5-092a5306dae4",

@@ -1,5 +1,8 @@
 using System.Collections.Generic; 
 using System.Media;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 { 
@@ -19,13 +22,13 @@ namespace PhotoApp.View
 					{ 
 						// A full-size plain fill drawn first, so every later layer paints over it.
 						id="s2-230c6fe2-f075-4db6-a349-11d1e2931fad", uicode="s2-pure-mask-2-edit", 
-						layer_type=System.layertype.img, stretch=System.Stretch.Fill, width=800, 
+						layer_type=System.layertype.Img, stretch=System.Stretch.Fill, width=800, 
 						height=480, fit_to_parent_scl=true, bg_color="255,227,227,227", space_name="s2"
 					}, 
 					new System.uiitem_base()
 					{ 
 						id="s2-e33b643f-bf6c-47f8-bc83-640b6329e849", uicode="s2-pho_border_sign-edit", 
-						layer_type=System.layertype.bitmap, stretch=System.Stretch.UniformToFill, 
+						layer_type=System.layertype.Img, stretch=System.Stretch.UniformToFill, 
 						width=800, height=480, fit_to_parent_scl=true, file_path="solu_assets\\screen-ver\\none.png", space_name="s2"
 					}, 
 					new System.uiitem_base()
@@ -47,14 +50,14 @@ namespace PhotoApp.View
 										// The offset of 2 right and 1 up shifts this inner
 										// backdrop slightly against the panel.
 										id="s2-9a56f2b4-8e54-449a-b1de-965add43fed1", uicode="s2-page_slt_printtmplat_ai_bginner-edit", 
-										layer_type=System.layertype.bitmap, width=800, height=480, left=2, 
+										layer_type=System.layertype.Img, width=800, height=480, left=2, 
 										top=-1, file_path="solu_assets\\screen-ver\\none.png", space_name="s2"
 									}, 
 									new System.uiitem_base()
 									{ 
 										id="s2-c495b7ab-dde1-4d78-9abd-32486964f20f", uicode="s2-img-title-preview-edit", 
-										uiname="顶部title图片", layer_type=System.layertype.bitmap, width=244, 
-										height=88, left=492, top=31, bitmap_caling_mode=System.bitmap_caling_mode.uniform, 
+										uiname="顶部title图片", layer_type=System.layertype.Img, width=244, 
+										height=88, left=492, top=31, bitmap_caling_mode=System.bitmap_caling_mode.HighQuality, 
 										file_path="solu_assets\\screen-ver\\title-preview.png", space_name="s2"
 									}, 
 									new System.uiitem_base()
@@ -71,13 +74,13 @@ namespace PhotoApp.View
 												// here so the shadow is not clipped by the rounded
 												// corners.
 												id="s2-8c22a73f-e732-4857-86aa-d358925053c5", uicode="s2-bg-white-tmplt-content", 
-												layer_type=System.layertype.img, width=418, height=418, bg_color="255,255,255,255", 
+												layer_type=System.layertype.Img, width=418, height=418, bg_color="255,255,255,255", 
 												space_name="s2", effect_name="DropShadowEffect;255,0,0,0;10;315;8;0.3", ext_1="OpacityMaskDisabled"
 											}, 
 											new System.uiitem_base()
 											{ 
 												id="s2-17aef24e-203c-44fc-b616-d7d1e1e158d4", uicode="s2-bg-limit-tmplt-content", 
-												layer_type=System.layertype.bitmap, stretch=Stretch.Fill, width=418, 
+												layer_type=System.layertype.Img, stretch=Stretch.Fill, width=418, 
 												height=418, file_path="solu_assets\\common\\bg-limit.png", 
 												bg_color="255,255,255,255", space_name="s2", ext_1="OpacityMaskDisabled"
 											}, 
@@ -128,7 +131,7 @@ namespace PhotoApp.View
 																// they stack exactly over one another.
 																id="s2-3480770a-f519-4b80-bc94-a42e5b963874", uicode="s2-bd-pho-tmplate", 
 																uiname="不要设置相对的左上位置，因为该元素需要保持为0放入到动态容器中", isHitTestVisible=false, 
-																layer_type=System.layertype.bitmap, stretch=System.Stretch.Fill, width=418, 
+																layer_type=System.layertype.Img, stretch=System.Stretch.Fill, width=418, 
 																height=418, space_name="s2"
 															}, 
 															new System.uiitem_base()
@@ -140,14 +143,14 @@ namespace PhotoApp.View
 															{ 
 																id="s2-d52635f4-6811-49cb-b258-74304f782a3b", uicode="s2-curr_draw", 
 																uiname="绘制板：不要设置相对的左上位置，因为该元素需要保持为0放入到动态容器中", visible=false, 
-																layer_type=System.layertype.draw, width=418, height=418, space_name="s2"
+																layer_type=System.layertype.DrawingName, width=418, height=418, space_name="s2"
 															}, 
 															new System.uiitem_base()
 															{ 
 																id="s2-ba1ac4eb-84a8-4056-a93b-c60e29a48992", uicode="s2-curr_draw_done", 
 																uiname="绘制结果：不要设置相对的左上位置，因为该元素需要保持为0放入到动态容器中", visible=false, 
-																layer_type=System.layertype.bitmap, width=418, height=418, 
-																bg_img_file_type=System.bg_img_file_type.draw_result, space_name="s2", ext_1="color"
+																layer_type=System.layertype.Img, width=418, height=418, 
+																bg_img_file_type=System.bg_img_file_type.file_path_last_signname, space_name="s2", ext_1="color"
 															}
 														}, space_name="s2"
 													}
@@ -158,14 +161,14 @@ namespace PhotoApp.View
 									new System.uiitem_base()
 									{ 
 										id="9885b5fc-fede-4911-a124-eb869296e531", uicode="356a0f54-17e5-4480-840a-7aa62e1aec1d", 
-										uiname="文字说明-当前模板", layer_type=System.layertype.bitmap, width=418, 
-										height=52, left=428, top=225, bitmap_caling_mode=System.bitmap_caling_mode.uniform, 
+										uiname="文字说明-当前模板", layer_type=System.layertype.Img, width=418, 
+										height=52, left=428, top=225, bitmap_caling_mode=System.bitmap_caling_mode.HighQuality, 
 										file_path="solu_assets\\common\\title-dqmb.png", space_name="s2"
 									}, 
 									new System.uiitem_base()
 									{ 
 										id="s2-3fe00407-bf1d-458b-8fcd-6d10aa3ad46a", uicode="s2-code-gohome-tmpltedit-2", 
-										uiname="返回主页", layer_type=System.layertype.bitmap, width=75, 
+										uiname="返回主页", layer_type=System.layertype.Img, width=75, 
 										height=75, left=531, top=126, enable_btnstyle=true, file_path="solu_assets\\screen-ver\\home.png", 
 										bg_color="1,0,0,0", space_name="s2", events_after_click = new List<System.condition_event_info>()
 										{
@@ -180,7 +183,7 @@ namespace PhotoApp.View
 														// resets to the default page first, then the two
 														// named modules are hidden, then the page closes
 														// itself after 200 ms.
-														id="s2-982f5a1d-755b-447f-9ad9-1c5390aa9cbe", do_event=eventtype.Act_门户回到起点, 
+														id="s2-982f5a1d-755b-447f-9ad9-1c5390aa9cbe", do_event=eventtype.hide, 
 														is_asyn=false, do_event_param=new System.param_info()
 														{ 
 															id="s2-f354da84-decc-4450-a05c-baf594f1378c", space_name="s2", 
@@ -189,7 +192,7 @@ namespace PhotoApp.View
 													}, 
 													new System.do_event_info()
 													{ 
-														id="s2-8b5f0430-8dca-4f05-85da-7a7da32e2da9", do_event=eventtype.Act_单纯的隐藏这些模块, 
+														id="s2-8b5f0430-8dca-4f05-85da-7a7da32e2da9", do_event=eventtype.hide, 
 														is_asyn=false, do_event_param=new System.param_info()
 														{ 
 															id="s2-546f333c-82e4-41c2-a5a6-0f29adb15c97", space_name="s2", 
@@ -198,10 +201,10 @@ namespace PhotoApp.View
 													}, 
 													new System.do_event_info()
 													{ 
-														id="s2-7a3848f2-ef8b-4ebf-bb52-1e326479b339", do_event=eventtype.Act_页面直接方法, 
+														id="s2-7a3848f2-ef8b-4ebf-bb52-1e326479b339", do_event=eventtype.do_animation, 
 														do_event_delay=200, do_event_param=new System.param_info()
 														{ 
-															id="s2-f7038e2b-8cec-48af-8512-68e871d089e9", animation_type=ShaderEffectType.animation_popup_scale_fade_to_big, 
+															id="s2-f7038e2b-8cec-48af-8512-68e871d089e9", animation_type=ShaderEffectType.ZoomIn, 
 															animation_dur_millsec=801, visible_after_event=false, 
 															space_name="s2", target_uicode="s2-page_slt_printtmplat-edit"
 														}, space_name="s2", events_after_done = new List<System.condition_event_info>()
@@ -217,7 +220,7 @@ namespace PhotoApp.View
 																	new System.do_event_info()
 																	{ 
 																		id="s2-396d44eb-cd42-4764-9fb2-383da1dc112d", 
-																		do_event=eventtype.Act_门户开始经过, space_name="s2", 
+																		do_event=eventtype.visible, space_name="s2", 
 																		do_event_param=new System.param_info()
 																		{ 
 																			id="s2-34d2ec82-3099-4db1-9b86-8a68b4f0f0e7", space_name="s2", 
@@ -235,7 +238,7 @@ namespace PhotoApp.View
 									new System.uiitem_base()
 									{ 
 										id="s2-3fe00407-bf1d-458b-8fcd-6d10aa3ad46a-mask", uicode="ae0877d8-d557-40ed-86ff-4185d856f46d", 
-										layer_type=System.layertype.img, width=75, height=75, left=531, top=126, 
+										layer_type=System.layertype.Img, width=75, height=75, left=531, top=126, 
 										bg_color="0,0,0,0", ext_1="click_enable_after_click_delay:500;visible-ref:s2-code-gohome-tmpltedit-2;hide-ref:s2-code-gohome-tmpltedit-2;", events_after_click = new List<System.condition_event_info>()
 										{
 											new System.condition_event_info()
@@ -254,7 +257,7 @@ namespace PhotoApp.View
 														// events_after_click list of the element named in
 														// target_uicode, so the button's click chain is
 														// defined once and reused rather than copied.
-														id="26b2431d-7f1a-4d5b-8ef0-e93a65f8011c", do_event=eventtype.Act_自动触发事件, 
+														id="26b2431d-7f1a-4d5b-8ef0-e93a65f8011c", do_event=eventtype.do_event_ref, 
 														do_event_param=new System.param_info()
 														{ 
 															id="931fc4cc-57e8-4606-bc41-0084c859a49a", target_uicode="code-gohome-tmpltedit-2", 
@@ -268,7 +271,7 @@ namespace PhotoApp.View
 									new System.uiitem_base()
 									{ 
 										id="s2-71fb9db7-91dd-4083-af7c-4d887783ad31", uicode="s2-page_slt_printtmplat-real_1_close-edit", 
-										uiname="关闭按钮", visible=false, layer_type=System.layertype.img, 
+										uiname="关闭按钮", visible=false, layer_type=System.layertype.Img, 
 										width=55, height=55, left=443, top=79, bg_color="1,255,0,0", space_name="s2",
 										events_after_click = new List<System.condition_event_info>()
 										{
@@ -282,10 +285,10 @@ namespace PhotoApp.View
 														// animation as the home path but sets no duration or
 														// delay, so the animation's own default timing
 														// applies.
-														id="s2-3a216f31-6870-4a98-983a-6f96a1e632ab", do_event=eventtype.Act_页面直接方法, 
+														id="s2-3a216f31-6870-4a98-983a-6f96a1e632ab", do_event=eventtype.do_animation, 
 														do_event_param=new System.param_info()
 														{ 
-															id="s2-4254c660-744d-4974-9e99-4e1bbafb93ed", animation_type=ShaderEffectType.animation_popup_scale_fade_to_big, 
+															id="s2-4254c660-744d-4974-9e99-4e1bbafb93ed", animation_type=ShaderEffectType.ZoomIn, 
 															visible_after_event=false, space_name="s2", target_uicode="s2-page_slt_printtmplat-edit"
 														}, space_name="s2", events_after_done = new List<System.condition_event_info>()
 														{
@@ -301,7 +304,7 @@ namespace PhotoApp.View
 																	new System.do_event_info()
 																	{ 
 																		id="s2-b2416430-6c0d-45e7-b680-1fa659e60499", 
-																		do_event=eventtype.Act_门户开始经过, space_name="s2", 
+																		do_event=eventtype.visible, space_name="s2", 
 																		do_event_param=new System.param_info()
 																		{ 
 																			id="s2-b5855473-162f-4f5a-be95-9ad57c3726a3", space_name="s2", 
@@ -311,7 +314,7 @@ namespace PhotoApp.View
 																	new System.do_event_info()
 																	{ 
 																		id="s2-b8029279-b284-433d-b536-66295cea565c", 
-																		do_event=eventtype.Act_直接显示或者隐藏这些控件, space_name="s2", 
+																		do_event=eventtype.visible, space_name="s2", 
 																		do_event_param=new System.param_info()
 																		{ 
 																			id="s2-c5e5978b-9544-405e-be57-0cf0d05b876e", space_name="s2", 
@@ -330,7 +333,7 @@ namespace PhotoApp.View
 									{ 
 										id="s2-a2a34909-b153-49d7-9843-4cfa8b9df561", uicode="s2-real_1_next_tmplt-edit", 
 										uiname="按钮：下一步", clip_to_bounds=false, width=250, height=71, 
-										left=498, top=380, bitmap_caling_mode=System.bitmap_caling_mode.uniform, 
+										left=498, top=380, bitmap_caling_mode=System.bitmap_caling_mode.HighQuality, 
 										bg_color="1,0,0,0", space_name="s2", ele_childs = new List<System.uiitem_base>()
 										{
 											new System.uiitem_base()
@@ -340,8 +343,8 @@ namespace PhotoApp.View
 												// clip_to_bounds=false on the wrapper keeps the
 												// shadow from being cut off.
 												id="s2-f8c15b42-cbc9-446b-91ab-b1f9ea67b4f3", uicode="s2-img_real_1_next_tmplt-edit", 
-												uiname="按钮：下一步", layer_type=System.layertype.bitmap, 
-												width=250, height=71, bitmap_caling_mode=System.bitmap_caling_mode.uniform, 
+												uiname="按钮：下一步", layer_type=System.layertype.Img, 
+												width=250, height=71, bitmap_caling_mode=System.bitmap_caling_mode.HighQuality, 
 												enable_btnstyle=true, file_path="solu_assets\\screen-ver\\stp-next.png", 
 												space_name="s2", effect_name="DropShadowEffect;255,255,255,255;20;60;5;0.8", 
 												events_after_click = new List<System.condition_event_info>()
@@ -356,7 +359,7 @@ namespace PhotoApp.View
 																// ms after the click lets the button's press style
 																// show before the overlay covers it.
 																id="s2-2e0321a6-34f5-408d-9da9-904103d99247", 
-																do_event=eventtype.Act_打开一个优先级模块, do_event_delay=200, 
+																do_event=eventtype.visible, do_event_delay=200, 
 																do_event_param=new System.param_info()
 																{ 
 																	id="s2-830a2583-abd7-439b-9c90-bb17316a4fe8", 
@@ -378,7 +381,7 @@ namespace PhotoApp.View
 																		{
 																			new System.do_event_info()
 																			{ 
-																				id="s2-fe285bc0-6e7f-4952-988f-f9eb5813f18f", do_event=eventtype.Act_单纯的隐藏这些模块, 
+																				id="s2-fe285bc0-6e7f-4952-988f-f9eb5813f18f", do_event=eventtype.hide, 
 																				is_asyn=false, do_event_param=new System.param_info()
 																				{ 
 																					id="s2-d6dfb4ac-898d-4bb3-b26f-676ebbc4c433", 
@@ -396,7 +399,7 @@ namespace PhotoApp.View
 											new System.uiitem_base()
 											{ 
 												id="s2-f8c15b42-cbc9-446b-91ab-b1f9ea67b4f3-mask", uicode="de0e4394-af66-4ad7-b342-f76e30944eb7", 
-												layer_type=System.layertype.img, width=200, height=87, bg_color="0,0,0,0", 
+												layer_type=System.layertype.Img, width=200, height=87, bg_color="0,0,0,0", 
 												ext_1="click_enable_after_click_delay:500;visible-ref:s2-img_real_1_next_tmplt-edit;hide-ref:s2-img_real_1_next_tmplt-edit;", 
 												events_after_click = new List<System.condition_event_info>()
 												{
@@ -415,7 +418,7 @@ namespace PhotoApp.View
 																// events_after_click list that the next hotkey
 																// triggers, so the loading page and the delayed hide
 																// happen the same way for a tap and for a key.
-																id="2e0d5477-8bb4-422e-9baf-43e582328d8a", do_event=eventtype.Act_自动触发事件, 
+																id="2e0d5477-8bb4-422e-9baf-43e582328d8a", do_event=eventtype.do_event_ref, 
 																do_event_param=new System.param_info()
 																{ 
 																	id="1c774dd6-dd2a-4d25-8712-a66373bd5d11", target_uicode="img_real_1_next_tmplt-edit", 
@@ -447,7 +450,7 @@ namespace PhotoApp.View
 							{ 
 								// is_asyn=false makes listeners of this named event finish before
 								// the page starts its show animation.
-								id="s2-54e35f3b-6f72-409d-aad7-bd571fa8a30c", do_event=eventtype.Act_触发一个指定事件, 
+								id="s2-54e35f3b-6f72-409d-aad7-bd571fa8a30c", do_event=eventtype.event_ext, 
 								is_asyn=false, event_ext_name="ver:block:page-template-edit:loaded", space_name="s2", 
 								events_after_done = new List<System.condition_event_info>()
 								{
@@ -462,7 +465,7 @@ namespace PhotoApp.View
 												// animation_type. visible_after_event=true leaves
 												// the page shown once the slide ends.
 												id="s2-86b02653-6bc8-4581-8d3b-33ea3a12cb5d", 
-												do_event=eventtype.Act_触发一个指定事件, space_name="s2", 
+												do_event=eventtype.event_ext, space_name="s2", 
 												do_event_param=new System.param_info()
 												{ 
 													id="s2-dc53945b-00a1-4052-b1db-c123ace198c0", animation_dur_millsec=801, 
@@ -481,7 +484,7 @@ namespace PhotoApp.View
 																// ms slide, about 2.3 s after load, gives the page
 																// time to settle before the walk-through moves on.
 																id="s2-07199fbb-ed28-45cf-98ef-099240d1435b", 
-																do_event=eventtype.Act_门户开始经过, do_event_delay=1500, 
+																do_event=eventtype.visible, do_event_delay=1500, 
 																space_name="s2", do_event_param=new System.param_info()
 																{ 
 																	id="s2-5db22f78-2a71-4738-974f-bc7650172703", space_name="s2", 
@@ -514,23 +517,23 @@ namespace PhotoApp.View
 							{ 
 								// subscriber_type ties this entry to the named hotkey action, and
 								// the remaining conditions only filter it.
-								id="s2-691a178d-02e9-4bf7-b1d4-46ea41fbc3d6", target_cat=condition_target_cat.action, 
+								id="s2-691a178d-02e9-4bf7-b1d4-46ea41fbc3d6", target_cat=condition_target_cat.CustomEle, 
 								subscriber_type="fastkey:page_template_home"
 							}, 
 							new System.do_event_conditon()
 							{ 
 								id="s2-ff0dac1b-7cf0-445b-b58c-68ed50be8a78", name="快捷键模式临时是否可用", 
-								target_sysvar=condition_target_sysvar.sys_var, compare_type=System.comppare_type.equ, 
+								target_sysvar=condition_target_sysvar.KeyValueDict, compare_type=System.comppare_type.Same, 
 								target_val="1", target_sysvar_param="fast-key-inpage-disable"
 							}, 
 							new System.do_event_conditon()
 							{ 
-								id="s2-4daafce3-839c-4377-b0a7-9c1366877ce8", name="指定页面可见", target_sysvar=condition_target_sysvar.sys_var, 
+								id="s2-4daafce3-839c-4377-b0a7-9c1366877ce8", name="指定页面可见", target_sysvar=condition_target_sysvar.KeyValueDict, 
 								target_val="page_slt_printtmplat-edit", target_sysvar_param="curr_page_code"
 							}, 
 							new System.do_event_conditon()
 							{ 
-								id="s2-a295cbba-0e80-44da-be81-5b09a03b0dd9", target_cat=condition_target_cat.UI, 
+								id="s2-a295cbba-0e80-44da-be81-5b09a03b0dd9", target_cat=condition_target_cat.CustomEle, 
 								target_uicode="s2-page_slt_printtmplat-edit", target_val="true"
 							}
 						}, events = new List<System.do_event_info>()
@@ -540,13 +543,13 @@ namespace PhotoApp.View
 								// The fastkey-doing event is raised before the forwarded click so
 								// that repeat presses can be recognised while the action is still
 								// running.
-								id="s2-4e040766-442d-49e0-ac17-596a633acf8b", do_event=eventtype.Act_触发一个指定事件, 
+								id="s2-4e040766-442d-49e0-ac17-596a633acf8b", do_event=eventtype.event_ext, 
 								space_name="s2", event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键", 
 								event_ext_name="fastkey-doing"
 							}, 
 							new System.do_event_info()
 							{ 
-								id="s2-117682ad-998e-490d-b6d0-91f1e7b62247", do_event=eventtype.Act_自动触发事件, 
+								id="s2-117682ad-998e-490d-b6d0-91f1e7b62247", do_event=eventtype.do_event_ref, 
 								space_name="s2", do_event_param=new System.param_info()
 								{ 
 									id="s2-069c1cd3-7f17-4d94-9772-baf36e2e0b17", space_name="s2", 
@@ -565,23 +568,23 @@ namespace PhotoApp.View
 								// These are the same four gates as the home hotkey, with the next
 								// action subscribed instead, so both keys are blocked together
 								// whenever the page or the sys var rules them out.
-								id="s2-87d72369-81d6-41e8-befe-f31264d48a0e", target_cat=condition_target_cat.action, 
+								id="s2-87d72369-81d6-41e8-befe-f31264d48a0e", target_cat=condition_target_cat.CustomEle, 
 								subscriber_type="fastkey:page_template_next"
 							}, 
 							new System.do_event_conditon()
 							{ 
 								id="s2-909f9af4-9cf9-434a-bbfe-f04f65a3fcb3", name="快捷键模式临时是否可用", 
-								target_sysvar=condition_target_sysvar.sys_var, compare_type=System.comppare_type.equ, 
+								target_sysvar=condition_target_sysvar.KeyValueDict, compare_type=System.comppare_type.Same, 
 								target_val="1", target_sysvar_param="fast-key-inpage-disable"
 							}, 
 							new System.do_event_conditon()
 							{ 
-								id="s2-fca38c69-79b6-4e06-acfd-36e5c7c75812", name="指定页面可见", target_sysvar=condition_target_sysvar.sys_var, 
+								id="s2-fca38c69-79b6-4e06-acfd-36e5c7c75812", name="指定页面可见", target_sysvar=condition_target_sysvar.KeyValueDict, 
 								target_val="page_slt_printtmplat-edit", target_sysvar_param="curr_page_code"
 							}, 
 							new System.do_event_conditon()
 							{ 
-								id="s2-105632d2-53ed-4b31-94d7-ea7d97983a77", target_cat=condition_target_cat.UI, 
+								id="s2-105632d2-53ed-4b31-94d7-ea7d97983a77", target_cat=condition_target_cat.CustomEle, 
 								target_uicode="s2-page_slt_printtmplat-edit", target_val="true"
 							}
 						}, events = new List<System.do_event_info>()
@@ -591,13 +594,13 @@ namespace PhotoApp.View
 								// The next hotkey goes straight to the image's click list and
 								// bypasses the mask, so the mask's 500 ms re-click delay does not
 								// apply to key presses.
-								id="s2-3007a357-d196-4786-bf04-bdf46dc198d6", do_event=eventtype.Act_触发一个指定事件, 
+								id="s2-3007a357-d196-4786-bf04-bdf46dc198d6", do_event=eventtype.event_ext, 
 								space_name="s2", event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键", 
 								event_ext_name="fastkey-doing"
 							}, 
 							new System.do_event_info()
 							{ 
-								id="s2-681b7d95-f3cd-415f-8354-b7ba073691bc", do_event=eventtype.Act_自动触发事件, 
+								id="s2-681b7d95-f3cd-415f-8354-b7ba073691bc", do_event=eventtype.do_event_ref, 
 								space_name="s2", do_event_param=new System.param_info()
 								{ 
 									id="s2-ce268141-bcce-4027-a5c1-c605838bc5d5", space_name="s2", 
@@ -622,7 +625,7 @@ namespace PhotoApp.View
 								// content layers, and the 3 by 7 grid of border items (rows 1 to
 								// 3, items 1 to 7). Any new item of those kinds must be added here
 								// to be hidden on close.
-								id="s2-e2245c37-375d-4dc1-a1b1-66d9793666a3", do_event=eventtype.Act_单纯的隐藏这些模块, 
+								id="s2-e2245c37-375d-4dc1-a1b1-66d9793666a3", do_event=eventtype.hide, 
 								space_name="s2", do_event_param=new System.param_info()
 								{ 
 									id="s2-46964514-a005-4d5f-8188-fcbfeb53ad9f", space_name="s2", 
@@ -631,7 +634,7 @@ namespace PhotoApp.View
 							}, 
 							new System.do_event_info()
 							{ 
-								id="s2-324ab79e-645e-460d-86fa-26354ba253ed", do_event=eventtype.Act_门户回到起点, 
+								id="s2-324ab79e-645e-460d-86fa-26354ba253ed", do_event=eventtype.hide, 
 								space_name="s2", do_event_param=new System.param_info()
 								{ 
 									id="s2-e81da4c2-c447-43e2-8fee-31f6dfccc046", space_name="s2", 
@@ -640,7 +643,7 @@ namespace PhotoApp.View
 							}, 
 							new System.do_event_info()
 							{ 
-								id="s2-3780d6d8-c71c-41e3-8cad-21b250ebfc84", do_event=eventtype.Act_文字滚动, 
+								id="s2-3780d6d8-c71c-41e3-8cad-21b250ebfc84", do_event=eventtype.do_animation, 
 								do_event_delay=500, space_name="s2", do_event_param=new System.param_info()
 								{ 
 									id="s2-277f4307-bf3f-438d-8e4c-77cb3fc2a5bd", space_name="s2", 
@@ -649,13 +652,13 @@ namespace PhotoApp.View
 							}, 
 							new System.do_event_info()
 							{ 
-								id="s2-42781447-9fc1-4de1-abda-27193379c76e", do_event=eventtype.Act_触发一个指定事件, 
+								id="s2-42781447-9fc1-4de1-abda-27193379c76e", do_event=eventtype.event_ext, 
 								do_event_delay=500, space_name="s2", event_name="所有列表滚动到顶部", 
 								event_ext_name="scroll_lst_to_top"
 							}, 
 							new System.do_event_info()
 							{ 
-								id="s2-775d62f0-b592-45b3-9494-c1d4bccdb55e", do_event=eventtype.Act_自动触发事件, 
+								id="s2-775d62f0-b592-45b3-9494-c1d4bccdb55e", do_event=eventtype.do_event_ref, 
 								do_event_delay=500, space_name="s2", do_event_param=new System.param_info()
 								{ 
 									id="s2-b3c1b072-087d-4d25-a52d-60a94f520777", space_name="s2", 

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -30,8 +33,8 @@ namespace PhotoApp.View
                         new uiitem_base()
                         {   id = "s2-c8ab8cc0-b3aa-4cea-8649-531607818922",
                             uicode = "s2-pure-mask-aistyle",
-                            layer_type = layertype.pure_background,
-                            stretch = System.Windows.Media.Stretch.Fill,
+                            layer_type = layertype.PureColor,
+                            stretch = Stretch.Fill,
                             width = 800 ,
                             height = 480,
                             fit_to_parent_scl = true,
@@ -41,8 +44,8 @@ namespace PhotoApp.View
                         new uiitem_base()
                         {   id = "s2-bd478b85-2d4a-4701-abfd-26c45d79f0d6",
                             uicode = "s2-ai1-ai_bg",
-                            layer_type = layertype.image,
-                            stretch = System.Windows.Media.Stretch.UniformToFill  ,
+                            layer_type = layertype.Img,
+                            stretch = Stretch.UniformToFill  ,
                             width = 800 ,
                             height = 480,
                             fit_to_parent_scl = true,
@@ -54,8 +57,8 @@ namespace PhotoApp.View
                         {
                                 id= "ec2bf941-1f2c-4906-864e-70fac03b1cea",
                                 uicode="2255d560-5285-4ad3-9064-a2882f72aee9",
-                                horizontalAlignment= System.Windows.HorizontalAlignment.Center,
-                                verticalAlignment= System.Windows.VerticalAlignment.Center,
+                                horizontalAlignment= HorizontalAlignment.Center,
+                                verticalAlignment= VerticalAlignment.Center,
                                 width= 800,
                                 height= 480,
                                 fit_to_parent_scl=true,
@@ -69,8 +72,8 @@ namespace PhotoApp.View
                                         // screen size.
                                         id="s2-5b537446-beae-4751-831e-1b013f5cb9d0",
                                         uicode="s2-7f33a9ac-6ab3-47c9-a720-3b9f5fb94d2f",
-                                        horizontalAlignment=System.Windows.HorizontalAlignment.Center,
-                                        verticalAlignment=System.Windows.VerticalAlignment.Center,
+                                        horizontalAlignment=HorizontalAlignment.Center,
+                                        verticalAlignment=VerticalAlignment.Center,
                                         width=800,
                                         height=480,
                                         ele_childs = new List<uiitem_base>(){
@@ -83,8 +86,8 @@ namespace PhotoApp.View
                                                 id="s2-a8fbadfe-6382-417f-9186-22f4b907226a",
                                                 uicode="s2-247714ce-2e19-4e22-8d11-dbd2ae046778",
                                                 uiname="功能背景",
-                                                layer_type= layertype.image,
-                                                stretch= System.Windows.Media.Stretch.UniformToFill,
+                                                layer_type= layertype.Img,
+                                                stretch= Stretch.UniformToFill,
                                                 width= 800,
                                                 height= 480,
                                                 file_path= "solu_assets\\screen-ver\\none.png" ,
@@ -96,12 +99,12 @@ namespace PhotoApp.View
                                                 id="s2-07e96792-2446-4f4b-838f-a98ef44c8dd1",
                                                 uicode="s2-img-title-slt-style",
                                                 uiname="顶部title图片",
-                                                layer_type= layertype.image,
+                                                layer_type= layertype.Img,
                                                 width= 244,
                                                 height= 88,
                                                 left=41,
                                                 top=52,
-                                                bitmap_caling_mode= bitmap_caling_mode.contain,
+                                                bitmap_caling_mode= bitmap_caling_mode.HighQuality,
                                                 file_path= "solu_assets\\screen-ver\\title-style.png" ,
                                                 space_name="s2"
                                             },
@@ -188,12 +191,12 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                 id="s2-d8c92d4b-6d59-4a23-b98a-398d123ba8aa",
-                                                                                do_event= eventtype.show,
+                                                                                do_event= eventtype.do_animation,
                                                                                 space_name="s2",
                                                                                 do_event_param= new param_info()
                                                                                 { id="s2-483353f3-7f92-4c22-b323-081f1ceb0c29",
                                                                                   target_uicode="s2-container_cat-[photype]_[left-menu-num]_slt",
-                                                                                  animation_type= ShaderEffectType.animation_slide_fade_show_from_bottom,
+                                                                                  animation_type= ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                                                   space_name="s2",
                                                                                   visible_after_event=true
                                                                                 }
@@ -201,7 +204,7 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                 id="s2-9e97bcd0-2b0f-4adf-8990-86819f12d433",
-                                                                                do_event= eventtype.event_ext_bypath,
+                                                                                do_event= eventtype.event_ext,
                                                                                 is_asyn=false,
                                                                                 space_name="s2",
                                                                                 do_event_param= new param_info()
@@ -215,7 +218,7 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                 id="890760bc-dc7f-4c55-aa8f-1bb8b6aaef19",
-                                                                                do_event= eventtype.set_vars,
+                                                                                do_event= eventtype.keyvalue_changed,
                                                                                 is_asyn=false,
                                                                                 do_event_param= new param_info()
                                                                                 {
@@ -227,7 +230,7 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                 id="s2-81080a78-0792-45a4-b955-d7f18841320d",
-                                                                                do_event= eventtype.set_text,
+                                                                                do_event= eventtype.text_changed,
                                                                                 space_name="s2",
                                                                                 do_event_param= new param_info()
                                                                                 {
@@ -256,7 +259,7 @@ namespace PhotoApp.View
                                                                                 // separated by a comma: the row's selected state and
                                                                                 // its matching content group.
                                                                                 id="s2-c3155f85-5210-4c27-bb11-d3ccd05dd0ee",
-                                                                                do_event= eventtype.show,
+                                                                                do_event= eventtype.visible,
                                                                                 space_name="s2",
                                                                                 do_event_param= new param_info()
                                                                                 { id="s2-9650f6c4-cbf8-42a6-b0a2-ded9d3b5e5c7",
@@ -268,7 +271,7 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                 id="s2-680fd33c-68ff-4f48-b916-f0000334c80a",
-                                                                                do_event= eventtype.set_text,
+                                                                                do_event= eventtype.text_changed,
                                                                                 space_name="s2",
                                                                                 do_event_param= new param_info()
                                                                                 {
@@ -290,8 +293,8 @@ namespace PhotoApp.View
                                                                     id="e560f1cb-87da-42e4-af29-e65861063b17",
                                                                     uicode="27f41944-96c1-4d93-8566-1fa6dac2b2bf",
                                                                     uiname="背景",
-                                                                    layer_type= layertype.image,
-                                                                    stretch= System.Windows.Media.Stretch.Fill,
+                                                                    layer_type= layertype.Img,
+                                                                    stretch= Stretch.Fill,
                                                                     clip_to_bounds=false,
                                                                     corner_topRight=28,
                                                                     corner_bottomRight=28,
@@ -309,9 +312,9 @@ namespace PhotoApp.View
                                                                     id="s2-c1b32dca-cb2d-41a4-b762-1f8ce7d25ae6",
                                                                     uicode="s2-txt_cat-[photype]_[left-menu-num]",
                                                                     uiname="分类名称",
-                                                                    horizontalAlignment= System.Windows.HorizontalAlignment.Left,
+                                                                    horizontalAlignment= HorizontalAlignment.Left,
                                                                     text="[left-menu-name]",
-                                                                    layer_type= layertype.text,
+                                                                    layer_type= layertype.Text,
                                                                     text_color="[text-color-unslt]",
                                                                     ext_2="text-split:1",
                                                                     ext_3="UC_Text_Split",
@@ -326,8 +329,8 @@ namespace PhotoApp.View
                                                                     id="s2-ab36eb56-f158-4d21-b7a7-6555ba4099b5",
                                                                     uicode="s2-118534d7-2b75-44a9-834f-be6455de92a7",
                                                                     uiname="背景",
-                                                                    layer_type= layertype.pure_background,
-                                                                    stretch= System.Windows.Media.Stretch.Fill,
+                                                                    layer_type= layertype.PureColor,
+                                                                    stretch= Stretch.Fill,
                                                                     clip_to_bounds=false,
                                                                     corner_topRight=28,
                                                                     corner_bottomRight=28,
@@ -344,7 +347,7 @@ namespace PhotoApp.View
                                                                 height= 55,
                                                                 id="s2-189cfab2-ab8a-453c-9ad4-189c57074519-mask",
                                                                 uicode="e64ec219-31ee-4d00-a74f-e590f1545913",
-                                                                layer_type= layertype.pure_background,
+                                                                layer_type= layertype.PureColor,
                                                                 bg_color="0,0,0,0",
                                                                 events_after_click= new List<condition_event_info>(){
                                                                     new condition_event_info()
@@ -365,7 +368,7 @@ namespace PhotoApp.View
                                                                                 // steps the row runs are defined only once, in the
                                                                                 // row itself.
                                                                                 id="becde8c5-d1e8-4aff-ac36-58cae27280f3",
-                                                                                do_event= eventtype.set_events ,
+                                                                                do_event= eventtype.do_event_ref ,
                                                                                 do_event_param= new param_info()
                                                                                 {
                                                                                     id="5348f130-7c86-4a6b-9eee-2e690f6d8dc4",
@@ -394,8 +397,8 @@ namespace PhotoApp.View
                                                                     id="s2-a6d23a3d-51ec-4de1-b625-7e2fcdccc675",
                                                                     uicode="689bb2da-afba-48d4-9189-d036996a118f",
                                                                     uiname="背景",
-                                                                    layer_type= layertype.image,
-                                                                    stretch= System.Windows.Media.Stretch.Fill,
+                                                                    layer_type= layertype.Img,
+                                                                    stretch= Stretch.Fill,
                                                                     clip_to_bounds=false,
                                                                     corner_topRight=28,
                                                                     corner_bottomRight=28,
@@ -410,9 +413,9 @@ namespace PhotoApp.View
                                                                     id="s2-5aa242f1-d77c-4819-9a16-0384f127ac0c",
                                                                     uicode="s2-txt_cat-[photype]_[left-menu-num]_slt",
                                                                     uiname="分类名称",
-                                                                    horizontalAlignment= System.Windows.HorizontalAlignment.Left,
+                                                                    horizontalAlignment= HorizontalAlignment.Left,
                                                                     text="[left-menu-name]",
-                                                                    layer_type= layertype.text,
+                                                                    layer_type= layertype.Text,
                                                                     text_color="[text-color-slt]",
                                                                     ext_2="text-split:1",
                                                                     ext_3="UC_Text_Split",
@@ -424,12 +427,12 @@ namespace PhotoApp.View
                                                                 width= 220,
                                                                 height= 55,
                                                                 id="s2-a5ce9119-d3db-4c4f-9ecb-da0062be84ec",
-                                                                bitmap_caling_mode= bitmap_caling_mode.contain,
+                                                                bitmap_caling_mode= bitmap_caling_mode.HighQuality,
                                                                 uicode="s2-8fdad4be-0adf-4421-8afb-b9a7d75ef6df",
                                                                 uiname="背景",
                                                                 visible=false,
-                                                                layer_type= layertype.pure_background,
-                                                                stretch= System.Windows.Media.Stretch.Fill,
+                                                                layer_type= layertype.PureColor,
+                                                                stretch= Stretch.Fill,
                                                                 clip_to_bounds=false,
                                                                 corner_topRight=40,
                                                                 corner_bottomRight=40,
@@ -489,7 +492,7 @@ namespace PhotoApp.View
                                                                 uicode="s2-content_group-[photype]_[groupno]",
                                                                 uiname="组-[photype]-[groupno]",
                                                                 visible=false,
-                                                                layer_type= layertype.pure,
+                                                                layer_type= layertype.PureColor,
                                                                 clip_to_bounds=false,
                                                                 ext_1="UC_BG_List",
                                                                 ext_2="item-margin:0;single-row-offset-v:-50;item-count-per-row:1;use-viewbox;viewbox-height:420;item-ver-align:top;item-margin:0,0;single-one-center;disable-mask;content-margin-bottom:0;item-margin:0;",
@@ -518,7 +521,7 @@ namespace PhotoApp.View
                                                                                 uicode="s2-container-slt-[photype]-[groupno]-[itemno]-bg",
                                                                                 uiname="旋转背景",
                                                                                 visible=false,
-                                                                                 layer_type= layertype.image,
+                                                                                 layer_type= layertype.Img,
                                                                                 file_path="solu_assets\\screen-ver\\img-bg-item-2.png" ,
                                                                                 space_name="s2"
 
@@ -533,8 +536,8 @@ namespace PhotoApp.View
                                                                                 id="s2-b785ca85-3797-4357-a255-3c0fc0e40b80",
                                                                                 uicode="s2-img-demo-[photype]-[groupno]-[itemno]",
                                                                                 uiname="示例图",
-                                                                                layer_type= layertype.image,
-                                                                                bitmap_caling_mode= bitmap_caling_mode.contain,
+                                                                                layer_type= layertype.Img,
+                                                                                bitmap_caling_mode= bitmap_caling_mode.HighQuality,
                                                                                 file_path="[demo-img-file-path]",
                                                                                 count_down_reverse=true,//从上倒下，倒着消失，出现；
                                                                                 count_down_inner_margin="30,26,25,15",
@@ -549,7 +552,7 @@ namespace PhotoApp.View
                                                                                                 new do_event_info()
                                                                                                 {
                                                                                                     id="s2-1b368d8e-5d58-4969-bcb7-ff30875d2ebd",
-                                                                                                    do_event= eventtype.set_events ,
+                                                                                                    do_event= eventtype.do_event_ref ,
                                                                                                     is_asyn=false,
                                                                                                     space_name="s2",
                                                                                                     do_event_param= new param_info()
@@ -591,14 +594,14 @@ namespace PhotoApp.View
                                                                                             new do_event_info()
                                                                                             {
                                                                                                 id="s2-885f8e5f-2be4-43d7-be3a-4674fd402c9a",
-                                                                                                do_event= eventtype.show,
+                                                                                                do_event= eventtype.do_animation,
                                                                                                 space_name="s2" ,
                                                                                                 do_event_param= new param_info()
                                                                                                 {
                                                                                                     id="s2-94e7c175-f3d0-4b9f-949c-e7518e3cc300",
                                                                                                     space_name="s2",
                                                                                                     target_uicode="s2-container-slt-[photype]-[groupno]-[itemno]-bg",
-                                                                                                    animation_type= ShaderEffectType.animation_slide_fade_show_from_bottom,
+                                                                                                    animation_type= ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                                                                     visible_after_event=true,
                                                                                                 }
                                                                                             },
@@ -621,8 +624,8 @@ namespace PhotoApp.View
                                                                                                                 id="s2-d6035304-b6cf-440f-99e4-2e4e25275a0f",
                                                                                                                 target_val="fastkey",
                                                                                                                 target_sysvar_param="aistyle-slt-type",
-                                                                                                                compare_type= comppare_type.equals,
-                                                                                                                target_sysvar= condition_target_sysvar.sys_var
+                                                                                                                compare_type= comppare_type.Same,
+                                                                                                                target_sysvar= condition_target_sysvar.KeyValueDict
                                                                                                             }
                                                                                                         },
                                                                                                         events= new List<do_event_info>(){
@@ -633,7 +636,7 @@ namespace PhotoApp.View
                                                                                                                 // It also stops actions from following each other
                                                                                                                 // too quickly.
                                                                                                                 id="s2-ecf1b066-d765-4596-8400-a534f97f2e03",
-                                                                                                                do_event= eventtype.set_events,
+                                                                                                                do_event= eventtype.do_event_ref,
                                                                                                                 do_event_delay=100,//防止过快，连贯操作，需要有一些延时，提供水波纹动画效果的呈现
                                                                                                                 space_name="s2" ,
                                                                                                                 event_name="直接选中点击的风格01",
@@ -663,14 +666,14 @@ namespace PhotoApp.View
                                                                                                                 id="s2-13e6e06a-3dc3-47b4-b421-b60a29b62ee5",
                                                                                                                 target_val="fastkey",
                                                                                                                 target_sysvar_param="aistyle-slt-type",
-                                                                                                                target_sysvar= condition_target_sysvar.sys_var
+                                                                                                                target_sysvar= condition_target_sysvar.KeyValueDict
                                                                                                             }
                                                                                                         },
                                                                                                         events= new List<do_event_info>(){
                                                                                                            new do_event_info()
                                                                                                             {
                                                                                                                 id="s2-81b1caae-8853-453e-8d8d-7bef959295f0",
-                                                                                                                do_event= eventtype.event_ext_bypath,
+                                                                                                                do_event= eventtype.event_ext,
                                                                                                                 event_name="滚动到目标",
                                                                                                                 space_name="s2",
                                                                                                                 event_ext_name="scroll_target_to_view",
@@ -709,9 +712,9 @@ namespace PhotoApp.View
                                                 uicode="50a18c64-65e6-4c34-bdc2-6076f4962929",
                                                 uiname="底部文字",
                                                 visible=false,
-                                                layer_type= layertype.image,
+                                                layer_type= layertype.Img,
                                                 top=617,
-                                                bitmap_caling_mode= bitmap_caling_mode.contain,
+                                                bitmap_caling_mode= bitmap_caling_mode.HighQuality,
                                                 file_path="solu_assets\\common\\tip-curr-style.png" ,
                                                 space_name="s2"
 
@@ -726,7 +729,7 @@ namespace PhotoApp.View
                                                 uicode="s2-ai1-page_to_print-aistyle-close",
                                                 uiname="关闭",
                                                 visible=false,
-                                                layer_type= layertype.pure_background,
+                                                layer_type= layertype.PureColor,
                                                 bg_color="1,255,0,0" ,
                                                 events_after_click= new List<condition_event_info>(){
                                                     new condition_event_info()
@@ -741,12 +744,12 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-b746ab78-1fc5-478f-bb61-c5f7e6c39054",
-                                                                 do_event= eventtype.hide_page,
+                                                                 do_event= eventtype.do_animation,
                                                                  space_name="s2",
                                                                 do_event_param= new param_info(){
                                                                 id="s2-c14244b9-6026-4a6a-bcb2-10dd8c775a65",
                                                                 target_uicode="s2-ai1-page_slt_comic_style",
-                                                                animation_type= ShaderEffectType.animation_slide_fade_hide_t_bl,
+                                                                animation_type= ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom,
                                                                 visible_after_event=false,
                                                                 space_name="s2"
                                                                 },
@@ -786,8 +789,8 @@ namespace PhotoApp.View
                                                 id="s2-859fca67-b241-4f88-8383-4dc5d760a8a5",
                                                 uicode="s2-ai1-wait_pho_make",
                                                 uiname="开始生成",
-                                                layer_type= layertype.image,
-                                                bitmap_caling_mode= bitmap_caling_mode.contain,
+                                                layer_type= layertype.Img,
+                                                bitmap_caling_mode= bitmap_caling_mode.HighQuality,
                                                 file_path="solu_assets\\screen-ver\\stp-next.png" ,
                                                 bg_color="1,0,0,0" ,
                                                 enable_btnstyle=true,
@@ -818,7 +821,7 @@ namespace PhotoApp.View
                                                                                 id="s2-0647fee3-c7d3-4bb0-8d25-e40d04885217",
                                                                                 target_val="true",
                                                                                 target_sysvar_param="s2-curr_pay_by_ui",
-                                                                                target_sysvar= condition_target_sysvar.sys_var
+                                                                                target_sysvar= condition_target_sysvar.KeyValueDict
                                                                             }
                                                                         },
                                                                         events= new List<do_event_info>(){
@@ -849,7 +852,7 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                     id="s2-25478a71-686f-40ef-a3da-b1ced7e5b399",
-                                                                                    do_event= eventtype.set_ai_para,
+                                                                                    do_event= eventtype.do_event_ref,
                                                                                     do_event_param= new param_info(){id="s2-fbb92d6b-a623-402a-955f-9c9b66a5f0e8", target_uicode="s2-curr_draw" ,space_name="s2"},
                                                                                     do_event_delay=100,
                                                                                     space_name="s2" ,
@@ -857,7 +860,7 @@ namespace PhotoApp.View
                                                                             },new do_event_info()
                                                                             {
                                                                                     id="s2-a1043e2a-3d81-4905-8ef6-7654f966ff6c",
-                                                                                    do_event= eventtype.reset_dynamic_eles,
+                                                                                    do_event= eventtype.reset_operate,
                                                                                     do_event_param= new param_info(){id="s2-dcb36c29-a59b-4b8c-ad64-46e4d66bc7de", target_uicode="s2-curr_slt_printtmplt_dynamic_eles" ,space_name="s2"},
                                                                                     do_event_delay=200,
                                                                                     space_name="s2" ,
@@ -880,7 +883,7 @@ namespace PhotoApp.View
                                                 left=425,
                                                 top=374,
                                                 uicode="e3379616-4b44-4310-a772-f511638d0416",
-                                                layer_type= layertype.pure_background,
+                                                layer_type= layertype.PureColor,
                                                 bg_color="0,0,0,0",
                                                 events_after_click= new List<condition_event_info>(){
                                                     new condition_event_info()
@@ -896,7 +899,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="d9c970c0-fdac-4a6f-a8a4-9b56ff95637c",
-                                                                do_event= eventtype.set_events ,
+                                                                do_event= eventtype.do_event_ref ,
                                                                 do_event_param= new param_info()
                                                                 {
                                                                     id="96f9a5c5-176b-43d1-b0ce-c69d779ce2ef",
@@ -920,7 +923,7 @@ namespace PhotoApp.View
                                                 uicode="s2-code-back-sltstyle",
                                                 uiname="返回上一个页面",
                                                 visible=false,
-                                                layer_type= layertype.image,
+                                                layer_type= layertype.Img,
                                                 file_path="solu_assets\\screen-ver\\back.png" ,
                                                 enable_btnstyle=true,
                                                 events_after_click= new List<condition_event_info>(){
@@ -942,7 +945,7 @@ namespace PhotoApp.View
                                                                 // ran after the user went back, it would remove the
                                                                 // page the user is returning to.
                                                                 id="s2-80f84b83-6e04-43c6-8b80-80b4b211f41c",
-                                                                do_event= eventtype.set_events,
+                                                                do_event= eventtype.do_event_ref,
                                                                 do_event_delay=200,
                                                                 space_name="s2" ,
                                                                 event_name="初始化拍照类型",
@@ -957,7 +960,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-e624ebb7-61b0-4820-b911-6bba2db3f67e",
-                                                                do_event= eventtype.set_event_prop,
+                                                                do_event= eventtype.disable_do_event,
                                                                 is_asyn=false,
                                                                 space_name="s2" ,
                                                                 event_name="禁用上一个页面的动画后事件， 防止被动画后事隐藏上一个页面",
@@ -990,14 +993,14 @@ namespace PhotoApp.View
                                                                                 id="s2-a0b57963-a4e3-4cdf-aeb9-2f5731e2e553",
                                                                                 target_val="true",
                                                                                 target_sysvar_param="cat-page-disable",
-                                                                                target_sysvar= condition_target_sysvar.sys_var
+                                                                                target_sysvar= condition_target_sysvar.KeyValueDict
                                                                             }
                                                                         },
                                                                             events= new List<do_event_info>(){
                                                                             new do_event_info()
                                                                             {
                                                                                 id="s2-b6023b77-b56e-4f22-b343-8dcb999af1e0",
-                                                                                do_event= eventtype.show,
+                                                                                do_event= eventtype.visible,
                                                                                 is_asyn=false,
                                                                                 space_name="s2",
                                                                                 do_event_param= new param_info(){id="s2-d72d022e-e726-4f2c-a347-42015ee8d78a", target_uicode="s2-page-default" ,space_name="s2"}
@@ -1014,14 +1017,14 @@ namespace PhotoApp.View
                                                                                 id="s2-7139a927-3864-4f82-8787-e2e17f54d82a",
                                                                                 target_val="false",
                                                                                 target_sysvar_param="cat-page-disable",
-                                                                                target_sysvar= condition_target_sysvar.sys_var
+                                                                                target_sysvar= condition_target_sysvar.KeyValueDict
                                                                             }
                                                                         },
                                                                             events= new List<do_event_info>(){
                                                                             new do_event_info()
                                                                             {
                                                                                 id="s2-fa1bccb2-a3ba-4db1-8785-ddae8bd5b422",
-                                                                                do_event= eventtype.show,
+                                                                                do_event= eventtype.visible,
                                                                                 is_asyn=false,
                                                                                 space_name="s2",
                                                                                 event_name="显示上一个页面",
@@ -1033,13 +1036,13 @@ namespace PhotoApp.View
                                                             },
                                                             new do_event_info()
                                                             {
-                                                                do_event= eventtype.hide_page,
+                                                                do_event= eventtype.do_animation,
                                                                 id="s2-83f14238-6ef1-40e3-b8a9-d0bc143bddc7",
                                                                  space_name="s2",
                                                                 do_event_param= new param_info(){
                                                                 id="s2-92c71509-9260-4bb0-89a3-a5366ff6a62d",
                                                                 target_uicode="s2-ai1-page_slt_comic_style",
-                                                                animation_type= ShaderEffectType.animation_slide_fade_hide_t_bl,
+                                                                animation_type= ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom,
                                                                 visible_after_event=false,
                                                                 animation_dur_millsec=801,
                                                                 space_name="s2"
@@ -1085,7 +1088,7 @@ namespace PhotoApp.View
                                                 uicode="s2-code-gohome-sltstyle",
                                                 uiname="返回主页",
                                                 visible=false,
-                                                layer_type= layertype.image,
+                                                layer_type= layertype.Img,
                                                 file_path="solu_assets\\screen-ver\\home.png" ,
                                                 enable_btnstyle=true,
                                                 events_after_click= new List<condition_event_info>(){
@@ -1101,19 +1104,19 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-382a979d-bfd4-4151-aa8f-81ceabfc39d4",
-                                                                do_event= eventtype.show,
+                                                                do_event= eventtype.visible,
                                                                 is_asyn=false,
                                                                 space_name="s2",
                                                                 do_event_param= new param_info(){id="s2-15b48288-2dcc-49aa-b351-6c58a1e2da36", target_uicode="s2-page-default" ,space_name="s2"}
                                                             },new do_event_info()
                                                             {
-                                                                do_event= eventtype.hide_page,
+                                                                do_event= eventtype.do_animation,
                                                                 id="s2-1ca40d7b-eaff-4b0a-94ac-841d0d3f0ada",
                                                                  space_name="s2",
                                                                 do_event_param= new param_info(){
                                                                 id="s2-ef7a4422-ca0b-4f97-97a6-1ac07f1152b5",
                                                                 target_uicode="s2-ai1-page_slt_comic_style",
-                                                                animation_type= ShaderEffectType.animation_slide_fade_hide_t_bl,
+                                                                animation_type= ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToBottom,
                                                                 visible_after_event=false,
                                                                 animation_dur_millsec=801,
                                                                 space_name="s2"
@@ -1154,7 +1157,7 @@ namespace PhotoApp.View
                                                  uicode="adbaabe1-f535-4d38-b224-c96023b76fb3",
                                                  uiname="文字说明",
                                                  visible=false,
-                                                 layer_type= layertype.image,
+                                                 layer_type= layertype.Img,
                                                  left=318,
                                                  top=30,
                                                  file_path="solu_assets\\common\\title-qxzfg.png" ,
@@ -1189,7 +1192,7 @@ namespace PhotoApp.View
                                                 // this step later would show the old selection
                                                 // during the entrance animation.
                                                 id="s2-14351a78-1568-4aaf-a7cc-e51cec9ddde0",
-                                                do_event= eventtype.set_events,
+                                                do_event= eventtype.do_event_ref,
                                                 is_asyn=false,
                                                 space_name="s2" ,
                                                 do_event_param=new param_info(){
@@ -1202,7 +1205,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id="s2-d14ae70c-ff02-4de4-a9f5-1128f9b60a25",
-                                                do_event= eventtype.load_svg,
+                                                do_event= eventtype.update_img_source,
                                                 space_name="s2" ,
                                                 do_event_param=new param_info(){
                                                 id="s2-aa0ea999-d798-4edc-b464-d4760ffc43af",
@@ -1227,7 +1230,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id="s2-7c7e83b9-bd09-4790-b80f-59590fb1bba6",
-                                                do_event= eventtype.set_event_prop,
+                                                do_event= eventtype.enable_doevent,
                                                 is_asyn=false,
                                                 space_name="s2" ,
                                                 event_name="恢复动画后事件，使其可用；防止已经被其他设置为不可用",
@@ -1256,14 +1259,14 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id="s2-190b1d8a-2b59-4b4f-9fb2-1a5d011fc0ba",
-                                                do_event= eventtype.event_ext_bypath,
+                                                do_event= eventtype.event_ext,
                                                 space_name="s2" ,
                                                 do_event_param=new param_info(){
                                                 id="s2-6558469b-fd78-40a9-a5cf-25a78f5770a0",
                                                 space_name="s2",
                                                 target_uicode="s2-ai1-page_slt_comic_style",
                                                  val="animation_slide_fade_show_from_bottom",
-                                                 animation_type= ShaderEffectType.animation_slide_fade_show_from_bottom,
+                                                 animation_type= ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                  animation_dur_millsec=801,
                                                  visible_after_event=true,
                                                  animation_viewold_code="s2-page-pho-main"
@@ -1293,7 +1296,7 @@ namespace PhotoApp.View
                                                 // Moving this step after the replay would let the
                                                 // replay run with the flag still false.
                                                 id="06823aea-011b-48e0-b22b-f6642951961c",
-                                                do_event= eventtype.set_vars,
+                                                do_event= eventtype.keyvalue_changed,
                                                 is_asyn=false,
                                                 do_event_param= new param_info()
                                                 {
@@ -1305,7 +1308,7 @@ namespace PhotoApp.View
                                            new do_event_info()
                                             {
                                                 id="s2-b5de7c59-8397-4938-8dc4-0e9d40434931",
-                                                do_event= eventtype.set_events,
+                                                do_event= eventtype.do_event_ref,
                                                 space_name="s2" ,
                                                 do_event_param= new param_info()
                                                 {
@@ -1330,7 +1333,7 @@ namespace PhotoApp.View
                                                 // names run from _1 to _5, so any groups beyond five
                                                 // are not reset here.
                                                 id="s2-e349a19a-c7ce-4ed5-9a27-8a40a26bd38b",
-                                                do_event= eventtype.event_ext_bypath,
+                                                do_event= eventtype.event_ext,
                                                 space_name="s2" ,
                                                 event_name="所有风格列表滚动到顶部",
                                                 do_event_param=new param_info(){

@@ -4,6 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -39,7 +42,7 @@ namespace PhotoApp.View
                         // first so later siblings sit on top of it.
                         id="s2-ee24d161-fea4-4649-b770-136a3a906e81",
                         uicode="s2-pure-mask-print",
-                        layer_type=layertype.背景类别图层,
+                        layer_type=layertype.PureColor,
                         stretch=Stretch.UniformToFill,
                         width=800,
                         height=480,
@@ -50,20 +53,20 @@ namespace PhotoApp.View
                     new uiitem_base(){
                         id="s2-ae53ee3d-4978-48e8-a6b4-f590ec3890c2",
                         uicode="s2-pho_mul_bg_toprint",
-                        layer_type=layertype.图片类别图层,
+                        layer_type=layertype.Img,
                         stretch=Stretch.Fill,
                         width=800,
                         height=480,
                         fit_to_parent_scl=true,
-                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像填满轮廓范围_会裁剪图像以实现居中,
+                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                         file_path = "solu_assets\\screen-ver\\none.png",
                         space_name="s2"
                     },
                     new uiitem_base(){
                         id="43deba1b-e715-474e-931a-f235d2e6f357",
                         uicode="95c5b71e-a206-4058-a9d9-3ee591d1e7c7",
-                        horizontalAlignment=System.Windows.HorizontalAlignment.Center,
-                        verticalAlignment=System.Windows.VerticalAlignment.Center,
+                        horizontalAlignment=HorizontalAlignment.Center,
+                        verticalAlignment=VerticalAlignment.Center,
                         width=800,
                         height=480,
                         fit_to_parent_scl=true,
@@ -74,8 +77,8 @@ namespace PhotoApp.View
                                 // BG_Container_ViewBox ext value does the scaling.
                                 id="s2-7feff339-eae1-4530-a95c-84acec754555",
                                 uicode="s2-afb41576-8650-4e65-bd71-a822841b2dce",
-                                horizontalAlignment=System.Windows.HorizontalAlignment.Center,
-                                verticalAlignment=System.Windows.VerticalAlignment.Center,
+                                horizontalAlignment=HorizontalAlignment.Center,
+                                verticalAlignment=VerticalAlignment.Center,
                                 width=800,
                                 height=480,
                                 ele_childs=new List<uiitem_base>(){
@@ -85,7 +88,7 @@ namespace PhotoApp.View
                                         // canvas by that pixel on the right and bottom.
                                         id="s2-adb752de-b052-4681-aba1-f5995c574703",
                                         uicode="s2-pho_mul_bg_toprint_inner",
-                                        layer_type=layertype.图片类别图层,
+                                        layer_type=layertype.Img,
                                         stretch=Stretch.UniformToFill,
                                         width=800,
                                         height=480,
@@ -98,19 +101,19 @@ namespace PhotoApp.View
                                         id="s2-a6810887-0788-4e7b-a5b3-645c11ee2b56",
                                         uicode="s2-img-title-prt",
                                         uiname="顶部title图片",
-                                        layer_type=layertype.图片类别图层,
+                                        layer_type=layertype.Img,
                                         width=244,
                                         height=88,
                                         left=492,
                                         top=31,
-                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                         file_path = "solu_assets\\screen-hor\\title-print.png",
                                         space_name="s2"
                                     },
                                     new uiitem_base(){
                                         id="s2-0ff04852-7974-45a9-b89d-73371a9c3af6",
                                         uicode="s2-page-counter-prt",
-                                        layer_type=layertype.计时器,
+                                        layer_type=layertype.PageCountDown,
                                         stretch=Stretch.Fill,
                                         width=76,
                                         height=16,
@@ -134,7 +137,7 @@ namespace PhotoApp.View
                                                         // real close button; if that uicode changes, the
                                                         // timeout silently stops returning home.
                                                         id="s2-07ba9c35-135e-44fd-b8dd-21d888efc0ac",
-                                                        do_event=eventtype.模拟触发事件,
+                                                        do_event=eventtype.do_event_ref,
                                                         space_name="s2",
                                                         do_event_param=new param_info() { id="s2-2c0b433c-f5aa-4536-9a58-df8da6305e59", space_name="s2", target_uicode= "s2-page_to_print-real_1_close", ref_event_name="events_after_click" }
                                                     }
@@ -153,7 +156,7 @@ namespace PhotoApp.View
                                         height=240+15,
                                         left=483,
                                         top=203,
-                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                         file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
                                         ele_childs=new List<uiitem_base>(){
                                             new uiitem_base(){
@@ -177,11 +180,11 @@ namespace PhotoApp.View
                                                         uicode="s2-e2b11061-38a4-4825-8f45-cb04c77d1005",
                                                         uiname="TEST",
                                                         visible=false,
-                                                        layer_type=layertype.背景类别图层,
+                                                        layer_type=layertype.PureColor,
                                                         width=355,
                                                         height=237,
                                                         top=2,
-                                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                         file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
                                                         text_color="255,255,255,255",
                                                         text = "打印份数",
@@ -194,11 +197,11 @@ namespace PhotoApp.View
                                                         id="s2-10186e56-6fb2-45e6-a5c1-7974cae81dd6",
                                                         uicode="s2-51ba1b9c-2ee7-4b77-bfd1-3c0225e5ee00",
                                                         uiname="文字：打印分数",
-                                                        layer_type=layertype.图片类别图层,
+                                                        layer_type=layertype.Img,
                                                         width=329,
                                                         height=52,
                                                         left=-30,
-                                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                         file_path = "solu_assets\\common\\title-qdyzp.png",
                                                         text_color="255,255,255,255",
                                                         text = "打印份数",
@@ -211,12 +214,12 @@ namespace PhotoApp.View
                                                         id="s2-33078ada-40c3-4a9e-87e6-58f2273a062b",
                                                         uicode="s2-e34df435-4283-4987-853a-8e768b283f04",
                                                         uiname="加减操作的横条背景",
-                                                        layer_type=layertype.图片类别图层,
+                                                        layer_type=layertype.Img,
                                                         stretch=Stretch.UniformToFill,
                                                         width=269,
                                                         height=61,
                                                         top=57,
-                                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                         file_path = "solu_assets\\screen-ver-trans\\jia-jian-bg.png",
                                                         text_color="255,255,255,255",
                                                         text = "打印份数",
@@ -228,7 +231,7 @@ namespace PhotoApp.View
                                                     {
                                                         id="s2-6b1f3ce5-06e6-41f9-ac41-a83624eedbf7",
                                                         uicode="s2-curr_count_value",
-                                                        layer_type=layertype.动态文本类别图层,
+                                                        layer_type=layertype.Text,
                                                         stretch=Stretch.UniformToFill,
                                                         width=91,
                                                         height=35,
@@ -265,7 +268,7 @@ namespace PhotoApp.View
                                                                         // No target uicode is given; the target is found by
                                                                         // position relative to this button.
                                                                         id="s2-93b38154-cfa9-4e63-aebf-e0e0c7686c5a",
-                                                                        do_event=eventtype.左数字构件自减,
+                                                                        do_event=eventtype.commoncount_lower,
                                                                     }
                                                                 }
                                                             }
@@ -277,13 +280,13 @@ namespace PhotoApp.View
                                                                 // button with all four corners rounded at 16.
                                                                 id="s2-ad45a33f-82cb-4ee3-b29b-9f5d7766e08b",
                                                                 uicode="s2-code-img-jian",
-                                                                layer_type=layertype.图片类别图层,
+                                                                layer_type=layertype.Img,
                                                                 width=41,
                                                                 height=41,
                                                                 corner=16,
                                                                 corner_topLeft=16,corner_topRight=16,
                                                                 corner_bottomRight=16,corner_bottomLeft=16,
-                                                                bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                                 text_size = 26,
                                                                 max_print_count=1
                                                             },
@@ -315,7 +318,7 @@ namespace PhotoApp.View
                                                                         // Like the decrement, the target is found by
                                                                         // position, not by uicode.
                                                                         id="s2-a14018ce-d26a-4cc1-a88b-db1fcd83808e",
-                                                                        do_event=eventtype.右数字构件自增,
+                                                                        do_event=eventtype.commoncount_upper,
                                                                     }
                                                                 }
                                                             }
@@ -327,13 +330,13 @@ namespace PhotoApp.View
                                                                 // the minus face.
                                                                 id="s2-c54cc878-c9c7-4edc-9a61-bc26191b3c44",
                                                                 uicode="s2-code-img-jia",
-                                                                layer_type=layertype.图片类别图层,
+                                                                layer_type=layertype.Img,
                                                                 width=41,
                                                                 height=41,
                                                                 corner=16,
                                                                 corner_topLeft=16,corner_topRight=16,
                                                                 corner_bottomRight=16,corner_bottomLeft=16,
-                                                                bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                                 text_size = 26,
                                                                 max_print_count=1
                                                             },
@@ -348,7 +351,7 @@ namespace PhotoApp.View
                                                 uicode="s2-loading-when-prt",
                                                 uiname="打印中",
                                                 visible=false,
-                                                layer_type=layertype.进度加载动画,
+                                                layer_type=layertype.PageLoading,
                                                 stretch=Stretch.UniformToFill,
                                                 width=120,
                                                 height=120,
@@ -365,7 +368,7 @@ namespace PhotoApp.View
                                                 height=54,
                                                 left=35,
                                                 top=155,
-                                                bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                 enable_btnstyle=true,
                                                 events_after_click=new List<condition_event_info>(){
                                                     new condition_event_info()
@@ -383,11 +386,11 @@ namespace PhotoApp.View
                                                                 // loaded handler re-arms these steps and the removed
                                                                 // handler cancels them, so they must stay unchanged.
                                                                 id="s2-id-ev-prt-1",
-                                                                do_event=eventtype.叠加动画,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=100,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-28f4c6d6-c949-44b5-af8c-3e985b9a17f7",
-                                                                    animation_type=ShaderEffectType.FadeOut,
+                                                                    animation_type=ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                                                     visible_after_event=false,
                                                                     target_uicode="s2-curr_doprint"
                                                                 }
@@ -395,11 +398,11 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-a5688fb1-d6a4-48e9-b342-b0cab3308f59",
-                                                                do_event=eventtype.叠加动画,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=100,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-4f8445cd-9656-4857-ad9a-126ed7c69c46",
-                                                                    animation_type=ShaderEffectType.SlideFadeHide_To_Right,
+                                                                    animation_type=ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight,
                                                                     visible_after_event=false,
                                                                     target_uicode="s2-opt-container"
                                                                 }
@@ -407,22 +410,22 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {//loading进度条
                                                                 id="s2-527c1b85-4178-43b0-8fdd-88bb82a70656",
-                                                                do_event=eventtype.叠加动画,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=200,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-bb1b65d5-053a-402e-acad-2fd843ed304f",
-                                                                    animation_type=ShaderEffectType.PlayEachFrame,
+                                                                    animation_type=ShaderEffectType.Distortion_OldMovie_Show,
                                                                     target_uicode="s2-loading-when-prt"
                                                                 }
                                                             },
                                                             new do_event_info()
                                                             {
                                                                 id="s2-id-ev-prt-2",
-                                                                do_event=eventtype.叠加动画,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=100,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-76e395a2-a3d3-471b-98ac-54372664c044",
-                                                                    animation_type=ShaderEffectType.FadeOut,
+                                                                    animation_type=ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                                                     visible_after_event=false,
                                                                     target_uicode="s2-img-tip-before-print",
                                                                 },
@@ -430,11 +433,11 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-id-ev-prt-3",
-                                                                do_event=eventtype.叠加动画,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=400,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-3cb66ebb-c517-4763-b1f0-70bd0487f73f",
-                                                                    animation_type=ShaderEffectType.SlideFadeShow_From_Bottom,
+                                                                    animation_type=ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                                     visible_after_event=true,
                                                                     target_uicode="s2-img-tip-after-print"
                                                                 },
@@ -442,11 +445,11 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-id-ev-prt-4",
-                                                                do_event=eventtype.叠加动画,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=500,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-a36ebc8d-9789-4037-84e0-e288765e6b6d",
-                                                                    animation_type=ShaderEffectType.SlideFadeShow_From_Left,
+                                                                    animation_type=ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft,
                                                                     visible_after_event=true,
                                                                     target_uicode="s2-img-tip-after-print-text"
                                                                 },
@@ -454,7 +457,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-id-ev-prt-5",
-                                                                do_event=eventtype.设置任务执行间隔,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_delay=2000,
                                                                 do_event_param=new param_info(){
                                                                     id="s2-655f8bf0-1f93-4fc4-81cb-d3814d56abd9",
@@ -464,7 +467,7 @@ namespace PhotoApp.View
                                                                             // first, then runs the stay animation so the new
                                                                             // text is what shows.
                                                                             id="s2-0e9d272a-5afc-43d8-9ea0-7d0f3d576e08",
-                                                                            do_event=eventtype.设置图片类型图像成员显示文字,
+                                                                            do_event=eventtype.text_changed,
                                                                             do_event_param=new param_info(){
                                                                                 id="s2-7d6e40a9-a5b9-4d8f-a1ab-9ce35aa8cf55",
                                                                                 target_uicode="s2-img-tip-after-print-text",
@@ -474,10 +477,10 @@ namespace PhotoApp.View
                                                                         new do_event_info()
                                                                         {
                                                                             id="s2-a66c357c-6009-448a-ab74-49c83c3cf444",
-                                                                            do_event=eventtype.叠加动画,
+                                                                            do_event=eventtype.do_animation,
                                                                             do_event_param=new param_info(){
                                                                                 id="s2-c21dbf41-e100-44f8-91e1-a79c9e24d7a5",
-                                                                                animation_type=ShaderEffectType.RunAndStay,
+                                                                                animation_type=ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                                                 visible_after_event=true,
                                                                                 target_uicode="s2-img-tip-after-print-text"
                                                                             }
@@ -485,11 +488,11 @@ namespace PhotoApp.View
                                                                         new do_event_info()
                                                                         {
                                                                             id="s2-67c5e9f1-572c-4946-8525-92665fd24f6f",
-                                                                            do_event=eventtype.叠加动画,
+                                                                            do_event=eventtype.do_animation,
                                                                             do_event_delay=100,
                                                                             do_event_param=new param_info(){
                                                                                 id="s2-5fa5de8f-4cc9-44d4-bb81-e1409289865f",
-                                                                                animation_type=ShaderEffectType.SlideFadeHide_To_Right,
+                                                                                animation_type=ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight,
                                                                                 visible_after_event=false,
                                                                                 target_uicode="s2-loading-when-prt"
                                                                             },
@@ -497,7 +500,7 @@ namespace PhotoApp.View
                                                                         new do_event_info()
                                                                         {
                                                                             id="3bda5000-3b6c-4437-9607-dfbe9c518bbe",
-                                                                            do_event=eventtype.隐藏多个页面,
+                                                                            do_event=eventtype.hide,
                                                                             do_event_delay=500,
                                                                             is_asyn=false,
                                                                             do_event_param=new param_info(){
@@ -508,10 +511,10 @@ namespace PhotoApp.View
                                                                         new do_event_info()
                                                                         {
                                                                             id="188809c3-6e5b-4969-b2e4-2d2de748451c",
-                                                                            do_event=eventtype.叠加动画,
+                                                                            do_event=eventtype.do_animation,
                                                                             do_event_param=new param_info(){
                                                                                 id="f300cc5b-8646-458d-938d-ccbc2d3cbbd8",
-                                                                                animation_type=ShaderEffectType.PlayEachFrame,
+                                                                                animation_type=ShaderEffectType.Distortion_OldMovie_Show,
                                                                                 visible_after_event=true,
                                                                                 target_uicode="s2-curr_qr_printtmplt,img-qr-des",
                                                                             },
@@ -530,10 +533,10 @@ namespace PhotoApp.View
                                                         // format used elsewhere in this file.
                                                         id="s2-7dcddb55-4691-42b5-8543-b805070b6504",
                                                         uicode="s2-img_curr_doprint",
-                                                        layer_type=layertype.图片类别图层,
+                                                        layer_type=layertype.Img,
                                                         width=197,
                                                         height=54,
-                                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                         text_size = 26,
                                                         max_print_count=1,
                                                         file_path = "solu_assets\\screen-ver\\img-prt.png",
@@ -545,7 +548,7 @@ namespace PhotoApp.View
                                             {
                                                 id="s2-927b8b2d-81f8-4e7c-9e0f-001a0e712b70-mask",
                                                 uicode="df373824-2416-4678-b8e6-c143ae88e47d",
-                                                layer_type=layertype.背景类别图层,
+                                                layer_type=layertype.PureColor,
                                                 width=197,
                                                 height=54,
                                                 left=35,
@@ -566,7 +569,7 @@ namespace PhotoApp.View
                                                                 // Forwards a tap to the print button's click events
                                                                 // rather than repeating them here.
                                                                 id="d90fd592-b349-4acb-9a16-7af4204df6ce",
-                                                                do_event=eventtype.模拟触发事件,
+                                                                do_event=eventtype.do_event_ref,
                                                                 do_event_param=new param_info(){id="a81441e5-1ac9-4883-acb4-dc4332d6ce57",
                                                                     target_uicode="curr_doprint",
                                                                     ref_event_name = "events_after_click",
@@ -595,7 +598,7 @@ namespace PhotoApp.View
                                                         // icon.
                                                         id="s2-0deaf6c8-abc2-40b2-8687-a6944501740a",
                                                         uicode="s2-img-tip-after-print-bg",
-                                                        layer_type=layertype.图片类别图层,
+                                                        layer_type=layertype.Img,
                                                         stretch=Stretch.UniformToFill,
                                                         width=43,
                                                         height=43,
@@ -605,13 +608,13 @@ namespace PhotoApp.View
                                                     {
                                                         id="s2-5360fc76-e359-47c1-ab8a-bb9aea12aa4d",
                                                         uicode="s2-img-tip-after-print-text",
-                                                        layer_type=layertype.图文混排文本类别图层,
-                                                        horizontalAlignment=System.Windows.HorizontalAlignment.Left,//括号内文字横向对齐：左对齐
+                                                        layer_type=layertype.Text,
+                                                        horizontalAlignment=HorizontalAlignment.Left,//括号内文字横向对齐：左对齐
                                                         width=203+20,
                                                         height=25,
                                                         left=43+5,
                                                         top=8+5,
-                                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                         enable_click=false,
                                                         text_color="200,255,255,255",
                                                         text="正在打印，请稍后......",
@@ -643,10 +646,10 @@ namespace PhotoApp.View
                                                 id="s2-e658bce2-5949-4946-9d4f-3dc0bc7e14d3",
                                                 uicode="s2-bg-white-merge-result",
                                                 uiname="白色背景",
-                                                layer_type=layertype.背景类别图层,
+                                                layer_type=layertype.PureColor,
                                                 width=418,
                                                 height=418,
-                                                bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                 bg_color="255,255,255,255",
                                                 space_name="s2",
                                                 effect_name="DropShadowEffect;255,0,0,0;10;315;8;0.3",
@@ -656,10 +659,10 @@ namespace PhotoApp.View
                                                 id="s2-b4e51b79-d62f-42a5-803f-b1ab8537f93c",
                                                 uicode="s2-print-curr_slt_printtmplt",
                                                 uiname="结果图预览",
-                                                layer_type=layertype.目录中最后的图像,
+                                                layer_type=layertype.Img,
                                                 width=418,
                                                 height=418,
-                                                bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                 file_path = "{cache-dir-name}\\merge\\{mergename}.{key:merge-fmt-tail}",
                                                 space_name="s2",
                                                 effect_name="DropShadowEffect;255,0,0,0;10;315;8;0.3",
@@ -676,13 +679,13 @@ namespace PhotoApp.View
                                         uicode="s2-curr_qr_printtmplt",
                                         uiname="二维码",
                                         visible=false,
-                                        layer_type=layertype.图片类别图层,
+                                        layer_type=layertype.Img,
                                         width=418,
                                         height=418,
                                         left=30+1,
                                         top=30+1,
-                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像处理留空_UniformToFillwithoutSourceFillExtent,
-                                        bg_img_file_type=bg_img_file_type.覆盖_最大范围申请二维码
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
+                                        bg_img_file_type=bg_img_file_type.file_qr
                                     },
                                     new uiitem_base()
                                     {
@@ -704,11 +707,11 @@ namespace PhotoApp.View
                                                 id="0fd69742-49cf-4139-81c6-6c7d7b566ba1",
                                                 uicode="f093d01d-4ea5-4c12-b48c-a0d88fd0b9d9",
                                                 uiname="文字：打印分数",
-                                                layer_type=layertype.图片类别图层,
+                                                layer_type=layertype.Img,
                                                 width=329,
                                                 height=52,
                                                 left=-30,
-                                                bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                                bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                                 file_path = "solu_assets\\common\\title-qsm.png",
                                             },
                                             new uiitem_base()
@@ -716,7 +719,7 @@ namespace PhotoApp.View
                                                 id="8ddd3f72-7bd8-4950-94f2-b8fbe712db0c",
                                                 uicode="b92a3e42-3fd8-4adc-8631-3449d8046126",
                                                 uiname="扫码提示图标",
-                                                layer_type=layertype.图片类别图层,
+                                                layer_type=layertype.Img,
                                                 width=112,
                                                 height=94,
                                                 left=78,
@@ -730,11 +733,11 @@ namespace PhotoApp.View
                                         id="s2-55608d41-fa6d-4fc3-90c7-8209bbed3556",
                                         uicode="s2-8ac15a71-5c9f-40b7-95a3-4fe396ff9ae3",
                                         uiname="底部文字",
-                                        layer_type=layertype.图片类别图层,
+                                        layer_type=layertype.Img,
                                         width=800,
                                         height=58,
                                         top=617,
-                                        bitmap_caling_mode=bitmap_caling_mode.拉伸图像_不裁剪图像_图像可能会失真,
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                         file_path = "solu_assets\\common\\tip-printing.png",
                                         space_name="s2",
                                     },
@@ -743,7 +746,7 @@ namespace PhotoApp.View
                                         id="s2-3cd61b57-4cba-4dd5-b4d6-ddfe0922cb17",
                                         uicode="s2-page_to_print-real_1_close",
                                         uiname="关闭按钮",
-                                        layer_type=layertype.图片类别图层,
+                                        layer_type=layertype.Img,
                                         width=75,
                                         height=75,
                                         left=480+51,
@@ -763,14 +766,14 @@ namespace PhotoApp.View
                                                         // Shows the default page first so something is
                                                         // visible beneath this page while it slides away.
                                                         id="s2-e683f81b-d809-4b44-81a9-72308646f311",
-                                                        do_event=eventtype.显示多个页面,
+                                                        do_event=eventtype.visible,
                                                         is_asyn=false,
                                                         space_name="s2",
                                                         do_event_param=new param_info() { id="s2-bae45597-002f-4b47-8f35-8b0d67acdc6e", space_name="s2", target_uicode="s2-page-default" }
                                                     },
                                                     new do_event_info(){
                                                         id="s2-2ced36fa-b034-47f7-89cb-ecd199f83b4b",
-                                                        do_event=eventtype.隐藏多个页面,
+                                                        do_event=eventtype.hide,
                                                         is_asyn=false,
                                                         space_name="s2",
                                                         do_event_param=new param_info() {
@@ -780,12 +783,12 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                         id="s2-8e62e16a-0bb1-45ef-b4fc-7597901df787",
-                                                        do_event=eventtype.叠加动画,
+                                                        do_event=eventtype.do_animation,
                                                         do_event_delay=200,
                                                         space_name="s2",
                                                         do_event_param=new param_info() {
                                                             id="s2-3443010e-7bdc-40dc-ae9c-0119c63b8d3f",
-                                                            animation_type=ShaderEffectType.SlideFadeHide_To_Right,
+                                                            animation_type=ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight,
                                                             animation_dur_millsec=800+1,
                                                             visible_after_event=false,
                                                             space_name="s2",
@@ -804,7 +807,7 @@ namespace PhotoApp.View
                                                                         // state rather than one left hidden by the
                                                                         // animation.
                                                                         id="s2-6018be28-1cf4-4d2e-8ae4-44b6d762464f",
-                                                                        do_event=eventtype.显示页面,
+                                                                        do_event=eventtype.add_page,
                                                                         space_name="s2",
                                                                         do_event_param=new param_info() {
                                                                             id="s2-f52d252a-b2cb-4693-8a92-748f52784977",
@@ -825,7 +828,7 @@ namespace PhotoApp.View
                                     {
                                         id="s2-3cd61b57-4cba-4dd5-b4d6-ddfe0922cb17-mask",
                                         uicode="add3aa9e-c55b-45e2-8061-1678b75a4317",
-                                        layer_type=layertype.背景类别图层,
+                                        layer_type=layertype.PureColor,
                                         width=75,
                                         height=75,
                                         left=531,
@@ -844,7 +847,7 @@ namespace PhotoApp.View
                                                         // Forwards taps to the close button's click events
                                                         // so the go-home logic exists in one place.
                                                         id="e5bb9b24-1501-4bb6-ba9d-c23643e2a339",
-                                                        do_event=eventtype.模拟触发事件,
+                                                        do_event=eventtype.do_event_ref,
                                                         do_event_param=new param_info(){id="82aca7ea-89f9-44e1-bb34-78d9a63ff144",
                                                             target_uicode="page_to_print-real_1_close",
                                                             ref_event_name = "events_after_click",
@@ -876,27 +879,27 @@ namespace PhotoApp.View
                                 // Subscription condition: matches the published shortcut message
                                 // for going home from this page.
                                 id="s2-5aff8605-f6e4-4790-beda-78e47ff909c4",
-                                target_cat=condition_target_cat.SUB,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="fastkey:page_prt_home"
                             },
                             new do_event_conditon(){
                                 id="s2-5dc81cf9-51bb-4710-8611-8c87e3369813",
                                 name="快捷键模式临时是否可用",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
-                                compare_type=comppare_type.NotEqual,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
+                                compare_type=comppare_type.SameNot,
                                 target_val="1",
                                 target_sysvar_param="fast-key-inpage-disable"
                             },
                             new do_event_conditon(){
                                 id="s2-c848a73f-e9b9-4eb1-b2d2-4b44d1ad7bec",
                                 name="指定页面可见",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_val="page_to_print",
                                 target_sysvar_param="curr_page_code"
                             },
                             new do_event_conditon(){
                                 id="s2-d5393168-c115-47b9-a442-9abfa38d3038",
-                                target_cat=condition_target_cat.UI,
+                                target_cat=condition_target_cat.CustomEle,
                                 target_uicode="s2-page_to_print",
                                 target_val="true"
                             }
@@ -906,14 +909,14 @@ namespace PhotoApp.View
                                 // Marks a shortcut as running through the shared page, which uses
                                 // the mark to block repeated shortcut presses while one is active.
                                 id="s2-571bd1f8-c9a7-4ed2-a488-82fc8eeac399",
-                                do_event=eventtype.交由共通页面执行,
+                                do_event=eventtype.event_ext,
                                 space_name="s2",
                                 event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                                 event_ext_name="fastkey-doing"
                             },
                             new do_event_info(){
                                 id="s2-98ef4628-2150-4fe8-85fa-5f41c3ebaf16",
-                                do_event=eventtype.模拟触发事件,
+                                do_event=eventtype.do_event_ref,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-06a59f85-990d-419b-8c8f-bf682eae85f1", space_name="s2", target_uicode="s2-page_to_print-real_1_close", ref_event_name="events_after_click" }
                             }
@@ -929,33 +932,33 @@ namespace PhotoApp.View
                                 // that the print button is visible, so after printing has started
                                 // and the button faded out, the key does nothing.
                                 id="s2-02284e46-013e-41b7-b637-8507bcaacc30",
-                                target_cat=condition_target_cat.SUB,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="fastkey:page_prt_prt"
                             },
                             new do_event_conditon(){
                                 id="s2-5f7c7a72-2854-47ba-96e4-576f4becc6be",
                                 name="快捷键模式临时是否可用",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
-                                compare_type=comppare_type.NotEqual,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
+                                compare_type=comppare_type.SameNot,
                                 target_val="1",
                                 target_sysvar_param="fast-key-inpage-disable"
                             },
                             new do_event_conditon(){
                                 id="s2-9a0e7d4b-0988-4488-8c75-dc02e40952c8",
                                 name="指定页面可见",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_val="page_to_print",
                                 target_sysvar_param="curr_page_code"
                             },
                             new do_event_conditon(){
                                 id="s2-725c5add-b32e-40a8-b11c-4dbb3e970d62",
-                                target_cat=condition_target_cat.UI,
+                                target_cat=condition_target_cat.CustomEle,
                                 target_uicode="s2-page_to_print",
                                 target_val="true"
                             },
                             new do_event_conditon(){
                                 id="s2-b18d40df-ec77-46c7-b7fa-ff1deccf7538",
-                                target_cat=condition_target_cat.UI,
+                                target_cat=condition_target_cat.CustomEle,
                                 target_uicode="s2-curr_doprint",
                                 target_val="true"
                             }
@@ -965,14 +968,14 @@ namespace PhotoApp.View
                                 // Same running mark as the home shortcut, so both shortcuts share
                                 // the repeat guard.
                                 id="s2-c76cfd6f-d29f-4ac0-904d-1ee0bda770da",
-                                do_event=eventtype.交由共通页面执行,
+                                do_event=eventtype.event_ext,
                                 space_name="s2",
                                 event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                                 event_ext_name="fastkey-doing"
                             },
                             new do_event_info(){
                                 id="s2-70369e19-9e04-4d8f-b5f5-5e46b33bf2f8",
-                                do_event=eventtype.模拟触发事件,
+                                do_event=eventtype.do_event_ref,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-48cd2746-d42c-4d26-81b5-337fc507bd6c", space_name="s2", target_uicode="s2-curr_doprint", ref_event_name="events_after_click" }
                             }
@@ -988,7 +991,7 @@ namespace PhotoApp.View
                                 // shows one background and hides the other two, so exactly one
                                 // stays visible.
                                 id="s2-bc7708e9-597e-42dd-a81b-3396af038a06",
-                                target_cat=condition_target_cat.SUB,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="bg-template-size-type-v"
                             }
                         },
@@ -997,14 +1000,14 @@ namespace PhotoApp.View
                                 // Delayed by 1000, which lets the page-entry animation finish
                                 // before the background changes.
                                 id="s2-8d47eef8-3926-46e8-b53f-f7b48719b01c",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.visible,
                                 do_event_delay=1000,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-b57f4eac-c132-4adc-9561-95fedbe6df5a", space_name="s2", target_uicode="s2-bg-phoprt-v" }
                             },
                             new do_event_info(){
                                 id="s2-cd7b8687-3ae6-4276-806e-b02767b610da",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.hide,
                                 do_event_delay=1000,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-ecfbde3a-c671-4c59-aaf9-14571a5a5e9f", space_name="s2", target_uicode="s2-bg-phoprt-h,s2-bg-phoprt-hv" }
@@ -1020,7 +1023,7 @@ namespace PhotoApp.View
                                 // Landscape background choice; shows the h variant and hides the v
                                 // and hv variants.
                                 id="s2-654ce785-47cd-4dd0-ab76-a6d41b19e6d4",
-                                target_cat=condition_target_cat.SUB,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="bg-template-size-type-h"
                             }
                         },
@@ -1029,14 +1032,14 @@ namespace PhotoApp.View
                                 // Same 1000 delay as the other ratio handlers so the show and hide
                                 // happen together.
                                 id="s2-94b4bafb-8d6f-4879-95e3-685808eedd57",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.visible,
                                 do_event_delay=1000,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-674abf45-945f-4450-9ae4-39960ef5c279", space_name="s2", target_uicode="s2-bg-phoprt-h" }
                             },
                             new do_event_info(){
                                 id="s2-7e0a01d7-e6d3-4fc5-aefb-8cff11b4ad3e",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.hide,
                                 do_event_delay=1000,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-8a645b1c-3577-4ccc-99c4-76df9670ac47", space_name="s2", target_uicode="s2-bg-phoprt-hv,s2-bg-phoprt-v" }
@@ -1051,7 +1054,7 @@ namespace PhotoApp.View
                             new do_event_conditon(){
                                 // Mixed-ratio background choice; shows hv and hides h and v.
                                 id="s2-85146be9-ea1c-49c2-bc40-b2174b4eef44",
-                                target_cat=condition_target_cat.SUB,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="bg-template-size-type-hv"
                             }
                         },
@@ -1059,14 +1062,14 @@ namespace PhotoApp.View
                             new do_event_info(){
                                 // Same 1000 delay as its siblings.
                                 id="s2-8f1339f9-bc71-4326-b047-88ff439aebc1",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.visible,
                                 do_event_delay=1000,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-e3203e6d-48d5-4bd8-8113-9eb457ee9611", space_name="s2", target_uicode="s2-bg-phoprt-hv" }
                             },
                             new do_event_info(){
                                 id="s2-b68dc7ea-e013-4d9c-8e23-b455957baf79",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.hide,
                                 do_event_delay=1000,
                                 space_name="s2",
                                 do_event_param=new param_info() { id="s2-aea07355-c0e1-4145-94b8-f2ae13a7d722", space_name="s2", target_uicode="s2-bg-phoprt-h,s2-bg-phoprt-v" }
@@ -1085,7 +1088,7 @@ namespace PhotoApp.View
                                 // Resumes both loading animations through the shared page; runs
                                 // synchronously so the reset below sees them restored.
                                 id="s2-721e7233-84e7-4856-a56f-b287fd1c7c03",
-                                do_event=eventtype.交由共通页面执行,
+                                do_event=eventtype.event_ext,
                                 is_asyn=false,
                                 space_name="s2",
                                 do_event_param=new param_info() {
@@ -1096,7 +1099,7 @@ namespace PhotoApp.View
                             },
                             new do_event_info(){
                                 id="s2-956b8f4c-d67e-4458-b4fd-2c3a0586985d",
-                                do_event=eventtype.交由共通页面执行,
+                                do_event=eventtype.event_ext,
                                 is_asyn=false,
                                 do_event_param=new param_info() {
                                     id="s2-550930f1-c0c2-4781-8162-5d97489adeb6",
@@ -1105,7 +1108,7 @@ namespace PhotoApp.View
                             },
                             new do_event_info(){
                                 id="s2-f059c82d-b80e-4c26-b189-b2c4f9be87c9",
-                                do_event=eventtype.交由共通页面执行,
+                                do_event=eventtype.event_ext,
                                 is_asyn=false,
                                 space_name="s2",
                                 events_after_done=new List<condition_event_info>(){
@@ -1121,14 +1124,14 @@ namespace PhotoApp.View
                                                 // Resets the copy count to 1, which matches
                                                 // max_print_count=1 on the count display.
                                                 id = "s2-631cc80f-5b4a-4606-9474-88772941ec18",
-                                                do_event=eventtype.设置变量数值,
+                                                do_event=eventtype.commoncount_value,
                                                 space_name = "s2",
                                                 do_event_param=new param_info() { id="s2-id-param-printcount-value-default", space_name = "s2", val = "1" },
                                             },
                                             new do_event_info()
                                             {//打印结果、QR码、最大支持次数、当前支持次数、打印按钮回到初始状态
                                                 id = "s2-id-ev-show-print-ui",
-                                                do_event=eventtype.显示多个页面,
+                                                do_event=eventtype.visible,
                                                 space_name = "s2",
                                                 do_event_param=new param_info() {
                                                     id="s2-d0a4e632-db2f-40fb-9717-60d6ddd4f150", space_name="s2",
@@ -1138,7 +1141,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id = "s2-5546a894-e3e9-4d4b-b73b-8f36d6613548",
-                                                do_event=eventtype.隐藏多个页面,
+                                                do_event=eventtype.hide,
                                                 space_name = "s2",
                                                 do_event_param=new param_info() {
                                                     id="s2-2b43fd07-46d3-4702-8b91-ec6be433e340",
@@ -1148,7 +1151,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {//ui提示文字准备态
                                                 id = "s2-e7309ea9-0df4-40dc-96c5-fcdf8f5e2229",
-                                                do_event=eventtype.设置图片类型图像成员显示文字,
+                                                do_event=eventtype.text_changed,
                                                 space_name = "s2",
                                                 do_event_param=new param_info() {
                                                     id="s2-804d68c0-1b67-4532-9b97-db0be97f73bf",
@@ -1158,7 +1161,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {//是否允许恢复被隐藏掉的视图
                                                 id = "s2-1718e34e-3352-441b-b94a-cac4ce0e1514",
-                                                do_event=eventtype.开启多个事件监听,
+                                                do_event=eventtype.enable_doevent,
                                                 space_name = "s2",
                                                 do_event_param=new param_info() {
                                                     id="s2-84fa7ffb-cd74-4f88-84c6-2ff4af310516",
@@ -1167,7 +1170,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id="s2-id-ev-autoprint",
-                                                do_event = eventtype.模拟触发事件,
+                                                do_event = eventtype.do_event_ref,
                                                 do_event_delay=1000,
                                                 enable=false,
                                                 space_name = "s2",
@@ -1193,7 +1196,7 @@ namespace PhotoApp.View
                                                                 // When enabled, this replays the close button's
                                                                 // click events, so auto-close goes home the same way
                                                                 // as a manual tap.
-                                                                id = "s2-id-ev-autoclose-afterprint", do_event = eventtype.模拟触发事件,
+                                                                id = "s2-id-ev-autoclose-afterprint", do_event = eventtype.do_event_ref,
                                                                 enable=false,
                                                                 space_name = "s2",
                                                                 do_event_param = new param_info()
@@ -1211,11 +1214,11 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {//移动前的动画
                                                 id="s2-4a957604-9701-4e5f-962c-7bc098f1eb04",
-                                                do_event=eventtype.交由共通页面执行,
+                                                do_event=eventtype.event_ext,
                                                 space_name = "s2",
                                                 do_event_param=new param_info() {
                                                     id="s2-9d64d1b5-3c7b-4790-b1c4-3d9376ffb2db",
-                                                    animation_type=ShaderEffectType.PlayEachFrame,
+                                                    animation_type=ShaderEffectType.Distortion_OldMovie_Show,
                                                     animation_dur_millsec=50*16+1,
                                                     visible_after_event=true,
                                                     space_name="s2",
@@ -1236,7 +1239,7 @@ namespace PhotoApp.View
                                                                 // after the delay, so they are in place for the next
                                                                 // flow.
                                                                 id="s2-39337a45-8fa5-4739-bb2e-0b92fc3f9df7",
-                                                                do_event=eventtype.显示页面,
+                                                                do_event=eventtype.add_page,
                                                                 do_event_delay=1000,
                                                                 space_name="s2",
                                                                 do_event_param=new param_info() { id="s2-f3b25f7a-c11d-4c25-8f2c-214c792c5fea", space_name="s2", target_uicode = "s2-page_slt_printtmplat-edit,s2-page-pho-main-video-confirm" }
@@ -1244,7 +1247,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="s2-d932046b-863a-4bff-ad05-c5eff3624322",
-                                                                do_event=eventtype.显示页面,
+                                                                do_event=eventtype.add_page,
                                                                 do_event_delay=500,
                                                                 space_name="s2",
                                                                 do_event_param=new param_info() { id="s2-d8ea3e69-898b-4432-9ef9-018ef042fc04", space_name="s2", target_uicode = "s2-page_loading" }
@@ -1270,7 +1273,7 @@ namespace PhotoApp.View
                                 // four handlers; this one shows both the print controls and the QR
                                 // background.
                                 id="s2-84d77503-1f72-40b8-bbfd-ce80f10740a9",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_val="enableprintqr-all",
                                 target_sysvar_param="enableprintqr",
                             }
@@ -1281,14 +1284,14 @@ namespace PhotoApp.View
                                 // Shows every print control plus the QR background; the
                                 // event_ext_name only labels the step.
                                 id="s2-728a96be-1f83-4416-b7a8-4029a211e9df",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.event_ext,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-b0a9db02-9d62-465d-99db-d5b8a526f855",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg,s2-curr_doprint,s2-opt-container,s2-text-printcount-1,s2-text-printcount-2", },
                                 event_ext_name = "同时显示 二维码   和   打印",
                             },
                             new do_event_info(){
                                 id="s2-e1b25602-3587-4018-b6ea-c89fa3e64717",
-                                do_event=eventtype.允许隐藏的动作被恢复,
+                                do_event=eventtype.enable_doevent,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-54128878-6a8b-4a79-97df-f81101e6d61b",space_name="s2", val_text="true",val_uicode="id-ev-show-print-ui",val="enable", },
                                 event_name = "允许隐藏的动作被恢复",
@@ -1302,7 +1305,7 @@ namespace PhotoApp.View
                             new do_event_conditon(){
                                 // Mode "qr": QR download only, no printing.
                                 id="s2-ef435e5c-f645-4404-a19f-7b4002d4aaed",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_val="enableprintqr-qr",
                                 target_sysvar_param="enableprintqr",
                             }
@@ -1313,20 +1316,20 @@ namespace PhotoApp.View
                                 // Shows only the QR background; the next step hides all print
                                 // controls.
                                 id="s2-0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.event_ext,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-f9f0d9f6-a0c3-4582-b026-b65fde874ac9",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg", },
                                 event_ext_name = "显示 二维码",
                             },
                             new do_event_info(){
                                 id="s2-0d2c1570-220c-434d-beea-e0218054fc9a",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.hide,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-5ba30dbe-848b-40ca-bb27-80b112f63c9d",space_name="s2",target_uicode="s2-img-tip-after-print,s2-loading-when-prt,s2-curr_doprint,s2-opt-container,s2-text-printcount-1,s2-text-printcount-2", },
                             },
                             new do_event_info(){
                                 id="s2-fb861474-64c8-47de-8eee-2bc6ff9aa5e3",
-                                do_event=eventtype.允许隐藏的动作被恢复,
+                                do_event=eventtype.disable_do_event,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-147963c4-428b-4e79-aadb-4a00bda809b2",space_name="s2", val_text="false",val_uicode="id-ev-show-print-ui",val="enable", },
                                 event_name = "允许隐藏的动作被恢复",
@@ -1340,7 +1343,7 @@ namespace PhotoApp.View
                             new do_event_conditon(){
                                 // Mode "print": printing only, with the QR background hidden.
                                 id="s2-7b36e235-45da-4e8f-a79f-7d0d610509cb",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_val="enableprintqr-print",
                                 target_sysvar_param="enableprintqr",
                             }
@@ -1350,20 +1353,20 @@ namespace PhotoApp.View
                             new do_event_info(){
                                 // Hides the QR background; the next step shows the print controls.
                                 id="s2-0cae4e13-299b-4646-9068-7294fe4c9611",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.event_ext,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg", },
                                 event_ext_name = "显示 打印",
                             },
                             new do_event_info(){
                                 id="s2-24183638-61ef-43ee-91ee-fc0c36d11667",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.visible,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-4d461fc5-8f07-493f-875a-d93c57e5306b",space_name="s2",target_uicode="s2-curr_doprint,s2-opt-container,s2-text-printcount-1,s2-text-printcount-2", },
                             },
                             new do_event_info(){
                                 id="s2-44203d86-bffc-475b-b562-0fe744801b21",
-                                do_event=eventtype.允许隐藏的动作被恢复,
+                                do_event=eventtype.enable_doevent,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-cead715b-72c8-4159-8464-4a8168e7b53e",space_name="s2", val_text="true",val_uicode="id-ev-show-print-ui",val="enable", },
                                 event_name = "允许隐藏的动作被恢复",
@@ -1378,7 +1381,7 @@ namespace PhotoApp.View
                                 // Mode "none": hides both the QR background and the print
                                 // controls.
                                 id="s2-547ec41e-d77e-483d-84a7-2181662bdb10",
-                                target_sysvar=condition_target_sysvar.系统环境变量,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_val="enableprintqr-none",
                                 target_sysvar_param="enableprintqr",
                             }
@@ -1389,14 +1392,14 @@ namespace PhotoApp.View
                                 // Hides the QR background, the loader, the tip and all print
                                 // controls together.
                                 id="s2-1eeb6bf0-1673-46fb-a647-765a7393b67f",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.event_ext,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-f136ef23-7bf1-4188-b890-03de82ce4e31",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg,s2-img-tip-after-print,s2-loading-when-prt,s2-curr_doprint,s2-opt-container,s2-text-printcount-1,s2-text-printcount-2", },
                                 event_ext_name = "隐藏 二维码  和  打印",
                             },
                             new do_event_info(){
                                 id="s2-3508457c-12ea-4cf4-b2b3-3bd1da362ff3",
-                                do_event=eventtype.允许隐藏的动作被恢复,
+                                do_event=eventtype.disable_do_event,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-6bac9657-4aba-4c3f-8c80-c8c6890fbedf",space_name="s2", val_text="false",val_uicode="id-ev-show-print-ui",val="enable", },
                                 event_name = "允许隐藏的动作被恢复",
@@ -1417,14 +1420,14 @@ namespace PhotoApp.View
                                 // Cancels the delayed print steps by their fixed ids, so the
                                 // 2000-delay swap cannot run after leaving the page.
                                 id="s2-7e911173-7c72-4ab9-9bf9-d79bf6557a86",
-                                do_event=eventtype.删除正在运行的延迟异步任务,
+                                do_event=eventtype.disable_do_event,
                                 space_name = "s2",
                                 do_event_param=new param_info(){ id="s2-19ffb766-3dd9-44ed-83d9-66cc3db08cd1", space_name="s2", target_uicode="s2-id-ev-prt-1,s2-id-ev-prt-2,s2-id-ev-prt-3,s2-id-ev-prt-4,s2-id-ev-prt-5,s2-id-ev-prt-5,s2-id-ev-prt-7" }
                             },
                             new do_event_info()
                             {
                                 id="s2-90aecea1-2753-4eac-98f1-27f818844cdb",
-                                do_event=eventtype.显示多个页面,
+                                do_event=eventtype.visible,
                                 space_name = "s2",
                                 do_event_param=new param_info() {
                                     id="s2-d03ecb8e-f948-4961-ab4c-8e76bf9abf88",
@@ -1435,7 +1438,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id="s2-479b8ac0-f005-4336-aba3-50fe4c7c5bcb",
-                                do_event=eventtype.隐藏多个页面,
+                                do_event=eventtype.hide,
                                 space_name = "s2",
                                 do_event_param=new param_info() {
                                     id="s2-ae4879f4-92f0-4e12-b513-77cd6328e729",

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 namespace PhotoApp.View
 {
     /// <summary>
@@ -33,8 +36,8 @@ namespace PhotoApp.View
             {
                 id = "s2-7985bfdb-aaab-42cf-94b9-cb5fdb68e470",
                 uicode = "s2-pho_mul_bg-video-confirm",
-                layer_type = layertype.静态图片,
-                stretch = System.Windows.Media.Stretch.UniformToFill,
+                layer_type = layertype.Img,
+                stretch = Stretch.UniformToFill,
                 width = 800,
                 height = 480,
                 fit_to_parent_scl = true,
@@ -46,8 +49,8 @@ namespace PhotoApp.View
             {
                 id = "s2-f767d7e6-4137-4aa4-9e0d-4b6bfac42707",
                 uicode = "s2-b98a2bae-1664-42f5-ae66-a40e45a83b33",
-                horizontalAlignment = System.Windows.HorizontalAlignment.Center,
-                verticalAlignment = System.Windows.VerticalAlignment.Center,
+                horizontalAlignment = HorizontalAlignment.Center,
+                verticalAlignment = VerticalAlignment.Center,
                 width = 800,
                 height = 480,
                 fit_to_parent_scl = true,
@@ -66,12 +69,12 @@ namespace PhotoApp.View
                 id = "s2-60ba2927-5da8-402e-9e70-edbe4028bbc0",
                 uicode = "s2-img-title-pho-video-confirm",
                 uiname = "顶部title图片",
-                layer_type = uibase.layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 244,
                 height = 88,
                 left = 100492,
                 top = 31,
-                bitmap_caling_mode = CSUI.CSUI_Model_v1_02.bitmap_caling_mode.剪切库,
+                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                 space_name = "s2",
             };
             // Home button. In order, it shows the default page, hides the main photo page and
@@ -83,7 +86,7 @@ namespace PhotoApp.View
                 id = "s2-d0b3a0be-c888-4175-b9a6-2aa6ed6fbf70",
                 uicode = "s2-pho-close-video-confirm",
                 uiname = "返回主页",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 75,
                 height = 75,
                 left = 100531,
@@ -102,7 +105,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id= "s2-62ae3f36-de18-4261-9c67-d10fb452f859",
-                                do_event=eventtype.显示元素,
+                                do_event=eventtype.visible,
                                 is_asyn=false,
                                 space_name="s2",
                                 do_event_param=new param_info
@@ -115,7 +118,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id= "s2-a946a667-e4ec-4ce0-84be-740541137d9d",
-                                do_event=eventtype.隐藏元素,
+                                do_event=eventtype.hide,
                                 is_asyn=false,
                                 space_name="s2",
                                 do_event_param=new param_info
@@ -129,7 +132,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id= "s2-485bbba6-8eca-4415-bbe0-42f3e219899c",
-                                do_event=eventtype.新建页面,
+                                do_event=eventtype.add_page,
                                 space_name="s2",
                                 do_event_param=new param_info
                                 {
@@ -141,13 +144,13 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id= "s2-d969a32a-a51e-4673-b5f0-084a3380354d",
-                                do_event=eventtype.页面跳转,
+                                do_event=eventtype.do_animation,
                                 do_event_delay=200,
                                 space_name="s2",
                                 do_event_param=new param_info
                                 {
                                     id="s2-35b8bf6e-1671-4576-8863-233adf941f4f",
-                                    animation_type=ShaderEffectType.Slide_movie,
+                                    animation_type=ShaderEffectType.Distortion_OldMovie_Show,
                                     animation_dur_millsec=801,
                                     visible_after_event=false,
                                     space_name="s2",
@@ -165,7 +168,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id="s2-cf54a44b-fa64-41c6-b7b5-46956048d90d",
-                                                do_event=eventtype.页面删除,
+                                                do_event=eventtype.remove_page,
                                                 space_name="s2",
                                                 do_event_param=new param_info
                                                 {
@@ -192,7 +195,7 @@ namespace PhotoApp.View
                 id = "s2-1d506552-dccc-497a-9c8a-9a1e558987b4",
                 uicode = "s2-code-back-pho-video-confirm",
                 uiname = "返回上一个页面-风格选择页面",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 75,
                 height = 75,
                 left = 100620,
@@ -209,7 +212,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "s2-e88732bc-1056-4022-a766-74fcb9dc800c",
-                                do_event = eventtype.显示元素,
+                                do_event = eventtype.visible,
                                 is_asyn=false,
                                 space_name = "s2",
                                 event_name="显示上一个页面",
@@ -224,7 +227,7 @@ namespace PhotoApp.View
                             {
                                 id = "s2-d03ee861-ddf7-45f4-a327-b5bff20da080",
                                 //确认图片回退
-                                do_event = eventtype.事件复用,
+                                do_event = eventtype.do_event_ref,
                                 is_asyn=false,
                                 space_name = "s2",
                                 event_name="显示上一个页面",
@@ -267,13 +270,13 @@ namespace PhotoApp.View
                 id = "s2-f0f16c64-df11-46a3-aabf-06f943ebbdb8",
                 uicode = "s2-confirm-video",
                 media_start_pos_ms = 300,
-                layer_type = uibase.layertype.动态视频,
+                layer_type = layertype.Media,
                 width = 330,
                 height = 330,
                 is_audio_enable = false,
                 is_auto_play = false,
                 is_dynamic = true,
-                bg_img_file_type = BackgroungImgType.文件路径,
+                bg_img_file_type = bg_img_file_type.file_path_normal,
                 file_path = "{cache-dir-name}\\video\\cut\\{mergename}-cut-1.mp4",
                 events_after_click = new List<condition_event_info>
                 {
@@ -288,7 +291,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "s2-7e7c6966-4759-4de5-90e5-6ab6cae47cb4",
-                                do_event = eventtype.新建页面,
+                                do_event = eventtype.add_page,
                                 space_name = "s2",
                                 do_event_param = new param_info{
                                     id = "s2-4ef2e769-fc67-4a58-9e92-3066c09b66b7",
@@ -300,12 +303,12 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "s2-bbeafc2b-68bc-4e83-9ee8-3f25e2effafa",
-                                do_event = eventtype.显示元素,
+                                do_event = eventtype.do_animation,
                                 space_name = "s2",
                                 do_event_param = new param_info
                                 {
                                     id = "s2-209cd370-586d-4a21-8404-f1fd9d11c7d2",
-                                    animation_type=ShaderEffectType.Side_TopToBottom_sketchy,
+                                    animation_type=ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromUp,
                                     visible_after_event=true,
                                     space_name = "s2",
                                     target_uicode = "s2-btn-video-play-confirm"
@@ -339,7 +342,7 @@ namespace PhotoApp.View
                                 // render and leave a black frame. Per the event's own note, the
                                 // delay must stay at 100 ms or more.
                                 id = "s2-578c56e9-d629-4e70-ba65-32112559f57b",
-                                do_event = eventtype.播放视频,
+                                do_event = eventtype.media_play,
                                 space_name = "s2",
                                 do_event_param= new param_info
                                 {
@@ -352,7 +355,7 @@ namespace PhotoApp.View
                             {
                                 id = "s2-ev-ani-hide-btn-play",
                                 do_event_delay=150,
-                                do_event = eventtype.隐藏元素,
+                                do_event = eventtype.hide,
 
                                 space_name = "s2",
                                 do_event_param= new param_info
@@ -373,7 +376,7 @@ namespace PhotoApp.View
             {
                 id = "s2-80ad0feb-f8c9-4bf1-9dc5-7b1bcc85c944",
                 uicode = "s2-img-video-frame-first",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 330,
                 height = 330,
                 file_path = "{cache-dir-name}\\video\\frame\\{mergename}-frame-first.jpg",
@@ -384,7 +387,7 @@ namespace PhotoApp.View
             {
                 id = "s2-fdf91949-2779-449c-856d-40d541ce1184",
                 uicode = "s2-1a51ac08-1ea6-4414-b036-96c3abbd46b3",
-                layer_type = uibase.layertype.背景图片,
+                layer_type = layertype.Img,
                 width = 330,
                 height = 330,
                 bg_color = "50,0,0,0",
@@ -397,7 +400,7 @@ namespace PhotoApp.View
                 id = "s2-464c1dc9-44da-4e04-b082-73086fea1c96",
                 uicode = "s2-img-video-play-arraw",
                 uiname = "视频播放按钮",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 130,
                 height = 130,
                 left = 100,
@@ -405,12 +408,12 @@ namespace PhotoApp.View
                 file_path = "solu_assets\\screen-ver-trans\\video-play.png",
                 relative_info_centerH = new relative_loca_info
                 {
-                    rela_type = relative_type.RefCenterH,
+                    rela_type = relative_type.centerH,
                     ref_uicode = "s2-img-video-frame-first"
                 },
                 relative_info_centerV = new relative_loca_info
                 {
-                    rela_type = relative_type.RefCenterV,
+                    rela_type = relative_type.centerV,
                     ref_uicode = "s2-img-video-frame-first"
                 },
                 space_name = "s2",
@@ -439,7 +442,7 @@ namespace PhotoApp.View
                 uicode = "s2-confirm-pho-0",
                 uiname = "照片1",
                 enable_viewbox_corner = true,
-                layer_type = uibase.layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 330,
                 height = 326,
                 left = 430,
@@ -450,7 +453,7 @@ namespace PhotoApp.View
                 corner_bottomRight = 15,
                 corner_bottomLeft = 15,
                 is_dynamic = true,
-                bg_img_file_type = uibase.BackgroungImgType.文件路径,
+                bg_img_file_type = bg_img_file_type.file_path_normal,
                 space_name = "s2",
                 effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
             };
@@ -459,11 +462,11 @@ namespace PhotoApp.View
                 id = "s2-a5e749a4-c7e4-4dcc-a85a-48dddd554481",
                 uicode = "s2-img-look-up-text-video-copy-copy",
                 uiname = "录制视频-底部文字",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 800,
                 height = 58,
                 top = 617,
-                bitmap_caling_mode = CSUI.CSUI_Model_v1_02.bitmap_caling_mode.剪切库,
+                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                 file_path = "solu_assets\\common\\tip-pho-vd.png",
                 space_name = "s2",
             };
@@ -484,10 +487,10 @@ namespace PhotoApp.View
             {
                 id = "s2-1f1b97f7-ed0d-4568-978a-c772d904398e",
                 uicode = "s2-img_real_1_pho_next-video-confirm",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 250,
                 height = 71,
-                bitmap_caling_mode = CSUI.CSUI_Model_v1_02.bitmap_caling_mode.剪切库,
+                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                 enable_btnstyle = true,
                 file_path = "solu_assets\\screen-ver\\next.png",
                 bg_color = "1,0,0,0",
@@ -505,7 +508,7 @@ namespace PhotoApp.View
                                 // the started-preview delay. Then the player is rebuilt, and the
                                 // shared do_events_1 continues to the following page.
                                 id= "s2-5153b9d4-476c-4580-b910-7c1fa310f3d5",
-                                do_event =eventtype.投影源修改,
+                                do_event =eventtype.update_img_source,
                                 is_asyn=false,
                                 space_name ="s2",
                                 do_event_param = new param_info
@@ -519,7 +522,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                  id="s2-618a5b15-773a-43f1-add0-ff7a49bd3243",
-                                 do_event=eventtype.动画容器,
+                                 do_event=eventtype.visible,
                                   do_event_delay=1000,//需要大于started preview 的延时。
                                  space_name ="s2",
                                  do_event_param = new param_info
@@ -533,7 +536,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "s2-5767b634-f797-4cb8-883e-9241f5a0e3ae",
-                                do_event = eventtype.新建页面,
+                                do_event = eventtype.add_page,
                                 space_name = "s2",
                                 do_event_param = new param_info{
                                     id = "s2-973b050a-4cf8-488a-b96b-453723a149f8",
@@ -545,7 +548,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "8ea2a250-6716-42d7-a8b8-49fb0add61c7",
-                                do_event = eventtype.事件复用,
+                                do_event = eventtype.do_event_ref,
                                 space_name = "s2",
                                 do_event_param = new param_info
                                 {
@@ -587,7 +590,7 @@ namespace PhotoApp.View
                                                 new do_event_conditon
                                                 {
                                                     id = "s2-0c0ea94e-2ef6-4560-8d9c-3c62877a4db4",
-                                                    target_sysvar=condition_target_sysvar.全局变量,
+                                                    target_sysvar=condition_target_sysvar.KeyValueDict,
                                                     target_val="6",
                                                     target_sysvar_param="curr_photype"
                                                 },
@@ -607,7 +610,7 @@ namespace PhotoApp.View
             {
                 id = "s2-1f1b97f7-ed0d-4568-978a-c772d904398e-mask",
                 uicode = "2f769bcf-395a-406e-9acb-6d568e0d3239",
-                layer_type = uibase.layertype.背景图片,
+                layer_type = layertype.Img,
                 width = 250,
                 height = 71,
                 bg_color = "0,0,0,0",
@@ -621,7 +624,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "73a4a4f1-698e-4ddf-b5fc-584dbd4e3295",
-                                do_event = eventtype.事件复用,
+                                do_event = eventtype.do_event_ref,
                                 do_event_param = new param_info
                                 {
                                     id = "7c64d2fa-898e-4559-89d3-f5cdffecec7e",
@@ -682,7 +685,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "s2-5db1f409-5a3a-409f-a1c6-4c2a3a5fd4a1",
-                                                do_event=eventtype.后台执行事件,
+                                                do_event=eventtype.do_event_ref,
                                                 space_name="s2",
                                                 do_event_param=new param_info
                                                 {
@@ -695,7 +698,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "s2-24b619df-8875-4a8c-b238-d1f21f319f29",
-                                                do_event = eventtype.新建页面,
+                                                do_event = eventtype.add_page,
                                                 space_name = "s2",
                                                 do_event_param = new param_info{
                                                     id = "s2-68278462-efef-481c-b02b-43774e58a950",
@@ -707,7 +710,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "s2-a1ec5ebb-4f74-41dd-b7fc-cbe5e501bba0",
-                                                do_event = eventtype.事件复用,
+                                                do_event = eventtype.do_event_ref,
                                                 space_name = "s2",
                                                 do_event_param = new param_info
                                                 {
@@ -727,13 +730,13 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id= "s2-13e40d54-fb3b-43e9-8f59-d787e2439e21",
-                                do_event=eventtype.页面跳转,
+                                do_event=eventtype.do_animation,
                                 do_event_delay=200,
                                 space_name="s2",
                                 do_event_param=new param_info
                                 {
                                     id="s2-40e78a21-9702-4f0b-8e63-af705b6bd6b3",
-                                    animation_type=ShaderEffectType.Slide_movie,
+                                    animation_type=ShaderEffectType.Distortion_OldMovie_Show,
                                     animation_dur_millsec=801,
                                     visible_after_event=false,
                                     space_name="s2",
@@ -756,7 +759,7 @@ namespace PhotoApp.View
                             new do_event_info
                                 {
                                     id = "s2-16494e09-1829-4d70-b131-1935c712f088",
-                                    do_event = eventtype.隐藏元素,
+                                    do_event = eventtype.hide,
                                     is_asyn=false,
                                     space_name = "s2",
                                     do_event_param = new param_info
@@ -770,7 +773,7 @@ namespace PhotoApp.View
                                 new do_event_info
                                 {
                                     id = "s2-fa1289b3-3d89-4c4f-baea-b85f03e549f6",
-                                    do_event = eventtype.配置项赋值,
+                                    do_event = eventtype.enable_doevent,
                                     is_asyn=false,
                                     space_name = "s2",
                                     do_event_param = new param_info
@@ -786,7 +789,7 @@ namespace PhotoApp.View
                                 new do_event_info
                                 {
                                     id= "s2-babf2ed7-dff5-4333-8ca2-6fb561be4efc",
-                                    do_event=eventtype.隐藏元素,
+                                    do_event=eventtype.hide,
                                     is_asyn=false,
                                     space_name="s2",
                                     do_event_param=new param_info
@@ -800,7 +803,7 @@ namespace PhotoApp.View
                                 new do_event_info
                                 {
                                     id= "s2-bbe0edb7-ae39-4205-b9ac-5009fcf2b1a4",
-                                    do_event=eventtype.显示元素,
+                                    do_event=eventtype.visible,
                                     is_asyn=false,
                                     space_name="s2",
                                     do_event_param=new param_info
@@ -823,8 +826,8 @@ namespace PhotoApp.View
             {
                 id = "s2-847770c2-ffab-4944-9632-b4d15f0813cd",
                 uicode = "s2-page-counter-pho-video-confirm",
-                layer_type = layertype.进度条倒计时,
-                stretch = System.Windows.Media.Stretch.UniformToFill,
+                layer_type = layertype.PageCountDown,
+                stretch = Stretch.UniformToFill,
                 width = 76,
                 height = 16,
                 left = 1758,
@@ -843,7 +846,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "s2-63fd2816-a375-43a8-a6e0-8e4ef518f30e",
-                                do_event = eventtype.事件复用,
+                                do_event = eventtype.do_event_ref,
                                 space_name = "s2",
                                 do_event_param = new param_info
                                 {
@@ -868,7 +871,7 @@ namespace PhotoApp.View
             {
                 id = "s2-fd5688b2-9334-4884-bb1e-4817cde2d228-mask",
                 uicode = "eabd4df5-e027-432b-93dc-f73fa5580faa",
-                layer_type = uibase.layertype.背景图片,
+                layer_type = layertype.Img,
                 width = 250,
                 height = 71,
                 left = 121,
@@ -884,7 +887,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "cdd1d47b-3390-424e-b688-631350a2e304",
-                                do_event = eventtype.事件复用,
+                                do_event = eventtype.do_event_ref,
                                 do_event_param = new param_info
                                 {
                                     id = "b6691fdb-29ea-4cc2-944e-70ddaef4012d",
@@ -904,10 +907,10 @@ namespace PhotoApp.View
                 id = "s2-a1b420dd-1eb5-4f23-b12c-76b154decdec",
                 uicode = "s2-img_real_1_pho_re-video-confirm",
                 uiname = "重新拍照按钮",
-                layer_type = layertype.静态图片,
+                layer_type = layertype.Img,
                 width = 250,
                 height = 71,
-                bitmap_caling_mode = CSUI.CSUI_Model_v1_02.bitmap_caling_mode.剪切库,
+                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                 enable_btnstyle = true,
                 file_path = "solu_assets\\screen-ver\\repho.png",
                 bg_color = "1,0,0,0",
@@ -956,7 +959,7 @@ namespace PhotoApp.View
                             // When first-frame extraction finishes, the cover image is reloaded,
                             // because the jpg may not yet exist when the page is built.
                             id = "s2-78d5a50f-c339-4eee-9dce-dc314b39e484",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="video-frame-first-done"
                         },
                     },
@@ -965,7 +968,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-0881934e-2946-4f33-8771-1e859e5837e4",
-                            do_event = eventtype.图片源修改,
+                            do_event = eventtype.update_img_source,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -991,14 +994,14 @@ namespace PhotoApp.View
                             // the cover and play overlay, loads the cut clip, then brings up the
                             // retake and next buttons.
                             id = "s2-fb80afc5-5715-404d-963e-86f41d8c055c",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="video-cut-done"
                         },
                         new do_event_conditon
                         {
                             id = "s2-1bb568e7-7313-4b5d-93e8-89756ebd929f",
                             name="视频是否允许接收，开点击停止录制后才开始接收",
-                            target_sysvar=condition_target_sysvar.全局变量,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="true",
                             target_sysvar_param="can-receive-video"
                         },
@@ -1010,7 +1013,7 @@ namespace PhotoApp.View
                             // Steps here run synchronously (is_asyn false), so each cover or video
                             // source is in place before the next step shows it.
                             id = "s2-dfa7b352-ae42-4266-b235-63bc170b5e5d",
-                            do_event = eventtype.图片源修改,
+                            do_event = eventtype.update_img_source,
                             is_asyn=false,
                             space_name = "s2",
                             do_event_param = new param_info
@@ -1025,7 +1028,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-9f761ebb-9bc2-4834-a397-fa5c993cd28f",
-                            do_event = eventtype.显示元素,
+                            do_event = eventtype.visible,
                             is_asyn=false,
                             space_name = "s2",
                             do_event_param = new param_info
@@ -1039,7 +1042,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-58b8d147-efab-4c9c-9213-96213a48c167",
-                            do_event = eventtype.视频源修改,
+                            do_event = eventtype.event_ext,
                             is_asyn=false,
                             space_name = "s2",
                             do_event_param = new param_info
@@ -1064,7 +1067,7 @@ namespace PhotoApp.View
                                         {
                                             id="7af3994a-768d-4f5c-90b2-50c642a03197",
                                             do_event_delay=1000,
-                                            do_event=eventtype.事件复用,
+                                            do_event=eventtype.do_event_ref,
                                             space_name = "s2",
                                             do_event_param = new param_info
                                             {
@@ -1083,7 +1086,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-62bf4d32-7b3a-4710-9653-d364f34c0a28",
-                            do_event = eventtype.视频源修改,
+                            do_event = eventtype.event_ext,
                             is_asyn=false,
                             space_name = "s2",
                             do_event_param = new param_info
@@ -1099,7 +1102,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-fa8f602e-fa2c-4819-bc7f-893e98d2266f",
-                            do_event = eventtype.事件复用,
+                            do_event = eventtype.do_event_ref,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1126,7 +1129,7 @@ namespace PhotoApp.View
                             // player after 200 ms. Then the next button's do_events_1 is replayed,
                             // so the visitor is moved on without pressing anything.
                             id = "s2-d933d76b-0dec-454b-966c-356199381055",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="video-cut-done-capture"
                         },
 
@@ -1138,7 +1141,7 @@ namespace PhotoApp.View
                         {
                             id = "s2-cf3b4550-bc73-46ad-8347-9db970788306",
                             do_event_delay=200,
-                            do_event = eventtype.视频源修改,
+                            do_event = eventtype.img_path_changed,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1153,7 +1156,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-5cb7f12b-c03d-464f-ab47-3b92fdc676c3",
-                            do_event = eventtype.事件复用,
+                            do_event = eventtype.do_event_ref,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1181,7 +1184,7 @@ namespace PhotoApp.View
                             // Dropping the page checks would let the key act while another page is
                             // showing.
                             id="s2-22ae1320-3b14-4166-8716-fe533042b763",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_vdconfirm_home",
                         },
                         //有模拟点击的操作，可能已经在执行中，导致重复性操作，导致崩溃。
@@ -1189,8 +1192,8 @@ namespace PhotoApp.View
                         {
                              id="s2-c9dcf78b-2e50-462a-816a-c0ae6822a3e6",
                              name="快捷键模式临时是否可用",
-                             target_sysvar=condition_target_sysvar.全局变量,
-                             compare_type=comppare_type.等于,
+                             target_sysvar=condition_target_sysvar.KeyValueDict,
+                             compare_type=comppare_type.Same,
                              target_val="1",
                              target_sysvar_param="fast-key-inpage-disable",
 
@@ -1199,14 +1202,14 @@ namespace PhotoApp.View
                         {
                             id="s2-1973e2b4-8c71-4803-b1b3-e562d9aef3a5",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.全局变量,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="page-pho-main-video-confirm",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon
                         {
                             id="s2-30c99671-2494-4dd5-a3a3-f17f31139f70",
-                            target_cat=condition_target_cat.uitrigger,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="s2-page-pho-main-video-confirm",
                             target_val="true",
                         },
@@ -1220,7 +1223,7 @@ namespace PhotoApp.View
                             // repeated key press is not handled as a second navigation while the
                             // first one is still running.
                             id = "s2-21cc1bce-f5f3-4a97-80e6-24bc41bc5362",
-                            do_event = eventtype.统一配置信息修改,
+                            do_event = eventtype.event_ext,
                             space_name = "s2",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                             event_ext_name="fastkey-doing"
@@ -1228,7 +1231,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-c6836eb7-c692-4867-9ea2-3b10eb27bb44",
-                            do_event = eventtype.事件复用,
+                            do_event = eventtype.do_event_ref,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1253,7 +1256,7 @@ namespace PhotoApp.View
                             // Back hotkey. It uses the same four gating conditions as the home
                             // hotkey, then replays the back button's click handler.
                             id="s2-7de56043-1143-4566-9799-9f5c0fcd977b",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_vdconfirm_pageup",
                         },
                         //有模拟点击的操作，可能已经在执行中，导致重复性操作，导致崩溃。
@@ -1261,8 +1264,8 @@ namespace PhotoApp.View
                         {
                              id="s2-c80f4222-e6f9-44e5-b70e-10892f9de217",
                              name="快捷键模式临时是否可用",
-                             target_sysvar=condition_target_sysvar.全局变量,
-                             compare_type=comppare_type.等于,
+                             target_sysvar=condition_target_sysvar.KeyValueDict,
+                             compare_type=comppare_type.Same,
                              target_val="1",
                              target_sysvar_param="fast-key-inpage-disable",
 
@@ -1271,14 +1274,14 @@ namespace PhotoApp.View
                         {
                             id="s2-f06fc033-f0b3-4438-b6c8-6484d2db78b1",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.全局变量,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="page-pho-main-video-confirm",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon
                         {
                             id="s2-73fcc8aa-18a3-4e71-81cf-e598c20fad2e",
-                            target_cat=condition_target_cat.uitrigger,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="s2-page-pho-main-video-confirm",
                             target_val="true",
                         },
@@ -1289,7 +1292,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-2b2cfc27-1112-43eb-98a3-d9219a706bca",
-                            do_event = eventtype.统一配置信息修改,
+                            do_event = eventtype.event_ext,
                             space_name = "s2",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                             event_ext_name="fastkey-doing"
@@ -1297,7 +1300,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-f36aa9f1-4eb7-4574-b530-191e63038e72",
-                            do_event = eventtype.事件复用,
+                            do_event = eventtype.do_event_ref,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1321,7 +1324,7 @@ namespace PhotoApp.View
                             // Retake hotkey. It has the same gating, then replays the retake
                             // button's click handler directly.
                             id="s2-e86c3ecf-ec38-4582-8a6c-15ad05d119f8",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_vdconfirm_repho",
                         },
                         //有模拟点击的操作，可能已经在执行中，导致重复性操作，导致崩溃。
@@ -1329,8 +1332,8 @@ namespace PhotoApp.View
                         {
                              id="s2-0c59308a-87fe-42a7-abdb-6b24ed35c7ce",
                              name="快捷键模式临时是否可用",
-                             target_sysvar=condition_target_sysvar.全局变量,
-                             compare_type=comppare_type.等于,
+                             target_sysvar=condition_target_sysvar.KeyValueDict,
+                             compare_type=comppare_type.Same,
                              target_val="1",
                              target_sysvar_param="fast-key-inpage-disable",
 
@@ -1339,14 +1342,14 @@ namespace PhotoApp.View
                         {
                             id="s2-8b41db1c-0a86-4583-8045-18aa843a9fd8",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.全局变量,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="page-pho-main-video-confirm",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon
                         {
                             id="s2-8e860468-31c3-448c-999d-8ac7b60f7991",
-                            target_cat=condition_target_cat.uitrigger,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="s2-page-pho-main-video-confirm",
                             target_val="true",
                         },
@@ -1357,7 +1360,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-656cf85c-df91-4bfb-8a97-a38d8985da16",
-                            do_event = eventtype.事件复用,
+                            do_event = eventtype.do_event_ref,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1381,7 +1384,7 @@ namespace PhotoApp.View
                             // Next hotkey. It has the same gating and the in-progress marker, then
                             // replays the next button's click handler.
                             id="s2-0dffd48f-f829-4b3b-9dcc-c0b963c28023",
-                            target_cat=condition_target_cat.订阅事件,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_vdconfirm_next",
                         },
                         //有模拟点击的操作，可能已经在执行中，导致重复性操作，导致崩溃。
@@ -1389,8 +1392,8 @@ namespace PhotoApp.View
                         {
                              id="s2-c7475476-f5fd-45a6-8510-2153b87d3e7a",
                              name="快捷键模式临时是否可用",
-                             target_sysvar=condition_target_sysvar.全局变量,
-                             compare_type=comppare_type.等于,
+                             target_sysvar=condition_target_sysvar.KeyValueDict,
+                             compare_type=comppare_type.Same,
                              target_val="1",
                              target_sysvar_param="fast-key-inpage-disable",
 
@@ -1399,14 +1402,14 @@ namespace PhotoApp.View
                         {
                             id="s2-c63a02b2-9e3d-43f3-b663-3e3633418940",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.全局变量,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="page-pho-main-video-confirm",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon
                         {
                             id="s2-38255b3d-c48e-48ab-bf81-0eb9ad829318",
-                            target_cat=condition_target_cat.uitrigger,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="s2-page-pho-main-video-confirm",
                             target_val="true",
                         },
@@ -1417,7 +1420,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-ffa77d3e-7be1-4946-90b5-701c84415aaa",
-                            do_event = eventtype.统一配置信息修改,
+                            do_event = eventtype.event_ext,
                             space_name = "s2",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                             event_ext_name="fastkey-doing"
@@ -1425,7 +1428,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-cd039af5-7c22-41fa-8757-6889dbfd8d4d",
-                            do_event = eventtype.事件复用,
+                            do_event = eventtype.do_event_ref,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1456,7 +1459,7 @@ namespace PhotoApp.View
                             // Pauses the loading indicator before anything is drawn, so it does
                             // not sit over the preview.
                             id = "s2-dc57ba8d-7f94-4439-a6b3-cc8b0271ac49",
-                            do_event = eventtype.统一配置信息修改,
+                            do_event = eventtype.event_ext,
                             is_asyn=false,
                             space_name = "s2",
                             event_ext_name="pause-loading"
@@ -1464,7 +1467,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-94c97f52-3b4d-417e-a04b-519dfacdc8fb",
-                            do_event = eventtype.显示元素,
+                            do_event = eventtype.visible,
                             space_name = "s2",
                             do_event_param = new param_info
                             {
@@ -1477,7 +1480,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="s2-6e0019b6-d581-4853-94ba-7c641900b65c",
-                            do_event=eventtype.事件复用,
+                            do_event=eventtype.do_event_ref,
                             do_event_delay=300,
                             space_name = "s2",
                             do_event_param = new param_info
@@ -1492,7 +1495,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="s2-b1fabe13-b980-47b8-9a41-6ae60177db41",
-                            do_event=eventtype.统一配置信息修改,
+                            do_event=eventtype.event_ext,
                             space_name="s2",
                             do_event_param=new param_info
                             {

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 
 namespace PhotoApp.View
@@ -51,7 +54,7 @@ namespace PhotoApp.View
             // update.
             var do_event = new System.do_event_info()
             {
-                do_event = System.eventtype.reload_uiitem_img,
+                do_event = System.eventtype.img_path_changed,
                 do_event_param = new System.param_info()
                 {
                     target_uicode = "img-sltphotype-aipreview",
@@ -102,11 +105,11 @@ namespace PhotoApp.View
                         id = "55a8540e-3161-4372-86f4-3abbf6024666",
                         uicode = "ea7fd851-7baa-46ee-b425-4ead3e06c5ff",
                         uiname = "亚克力毛玻璃背景",
-                        layer_type = System.layertype.背景图层,
+                        layer_type = System.layertype.PureColor,
                         width = 1920,
                         height = 1080,
                         fit_to_screen_scl = true,
-                        bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                        bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                         file_path = "solu_assets\\screen-ver\\img_pay_qr_bg_up.png",
                         effect_name = "AcrylicBrush"
                     },
@@ -114,7 +117,7 @@ namespace PhotoApp.View
                     {
                         id = "3cec6913-e346-432c-90a2-fa4d7940f928",
                         uicode = "d20579c2-057f-447b-a491-c12f7b6980a8",
-                        layer_type = System.layertype.背景图层,
+                        layer_type = System.layertype.PureColor,
                         width = 1920,
                         height = 1080,
                         fit_to_screen_scl = true,
@@ -156,12 +159,12 @@ namespace PhotoApp.View
                                          id = "75547a7e-7941-475b-a009-6d06be22710d",
                                          uicode = "img-sltphotype-aipreview",
                                         uiname = "风格类型-预览图",
-                                        layer_type = System.layertype.预览用变动图片img,
+                                        layer_type = System.layertype.Img,
                                         width = 588,
                                         height = 457,
                                         left = 666,
                                         top = 247,
-                           bitmap_caling_mode = System.bitmap_caling_mode.自适应填充
+                           bitmap_caling_mode = System.bitmap_caling_mode.HighQuality
                                     },
                                     #endregion
                                     #region lable
@@ -170,12 +173,12 @@ namespace PhotoApp.View
                                         id = "84c63934-9125-4cfb-a971-562540127b9f",
                                         uicode = "tipstr-slt-phostyle",
                                         uiname = "说明-当前已选择风格",
-                           layer_type = System.layertype.图层think_user_message,
+                           layer_type = System.layertype.Text,
                                         width = 460,
                                         height =30,
                                         left = 729,
                                         top = 724,
-                           bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                           bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                          enable_click = false,
                                          text_color = "255,255,255,255",
                                         text = "当前已选择风格",
@@ -193,7 +196,7 @@ namespace PhotoApp.View
                                         height =176,
                                         left = 498,
                                         top = 836,
-                           bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                           bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                            ele_childs = new List<System.uiitem_base>()
                                          {
                                               new System.uiitem_base()
@@ -206,7 +209,7 @@ namespace PhotoApp.View
                                                 id = "3845d92d-163f-4c39-8659-220e13678474",
                                                 uicode = "d8f21697-e6e6-4ebc-b5a7-081886edd457",
                                                 uiname = "模糊背景",
-                                                layer_type = System.layertype.背景图层,
+                                                layer_type = System.layertype.PureColor,
                                                 width = 416,
                                                 height =176,
                                                 corner = 10,
@@ -214,7 +217,7 @@ namespace PhotoApp.View
                                                 corner_topRight = 10,
                                                 corner_bottomRight = 10,
                                                 corner_bottomLeft =  10,
-                              bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                              bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                 enable_click = false,
                                                 border_thickness = "1",
                                                 border_color = "255,255,255",
@@ -228,11 +231,11 @@ namespace PhotoApp.View
                                                 {
                                                     id = "6e9fd450-904b-4c9f-bd27-8e344fb9958d",
                                                     uicode = "d54ba219-fb01-4348-9249-060ceaf57efa",
-                                                    layer_type = System.layertype.纯图片,
+                                                    layer_type = System.layertype.Img,
                                                     width = 416,
                                                     height =85,
                                                     top = 15,
-                               bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                               bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                     enable_click = false,
                                                     file_path = "solu_assets\\common\\photype-user.png",
                                                     text_color = "255,255,255,255",
@@ -245,11 +248,11 @@ namespace PhotoApp.View
                                                 {
                                                     id = "84058dca-5303-475a-ab39-5c203d4dda5d",
                                                     uicode = "btn-slt-prttype-back-copy-copy-copy",
-                                                    layer_type = System.layertype.文本图层,
+                                                    layer_type = System.layertype.Text,
                                                     width = 416,
                                                     height =40,
                                                     top = 120,
-                               bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                               bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                     enable_click = false,
                                                     text_color = "255,255,255,255",
                                                     text = "手机上传",
@@ -262,10 +265,10 @@ namespace PhotoApp.View
                                                     id = "57dcac48-1f6d-487b-98b8-b82e9e14efc9",
                                                     uicode = "btn-slt-phoype-upload-ev",
                                                     uiname = "按钮-手机上传",
-                                                    layer_type = System.layertype.背景图层,
+                                                    layer_type = System.layertype.PureColor,
                                                     width = 416,
                                                     height =176,
-                               bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                               bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                     bg_color = "1,138,138,138",
                                                         events_after_click = new List<System.condition_event_info>()
                                                     {
@@ -283,7 +286,7 @@ namespace PhotoApp.View
                                                                     // page with the code "page-pho-upload" being
                                                                     // registered.
                                                                     id = "c40babff-416e-4f8d-a0c8-314f83152b2c",
-                                                                    do_event = System.eventtype.reload_main_page,
+                                                                    do_event = System.eventtype.add_page,
                                                                     do_event_param = new System.param_info()
                                                                     {
                                                                         id = "dad8a859-5937-4f8d-8639-c55fc2153055",
@@ -311,7 +314,7 @@ namespace PhotoApp.View
                                         height =176,
                                         left = 998,
                                         top = 836,
-                           bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                           bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                            ele_childs = new List<System.uiitem_base>()
                                          {
 
@@ -324,7 +327,7 @@ namespace PhotoApp.View
                                                 id = "ad4440ed-c640-4df4-a4b3-1060cab25cfa",
                                                 uicode = "4454ef57-5586-414f-a694-08d0d03949df",
                                                 uiname = "模糊背景",
-                                                layer_type = System.layertype.背景图层,
+                                                layer_type = System.layertype.PureColor,
                                                 width = 416,
                                                 height =176,
                                                 corner = 10,
@@ -332,7 +335,7 @@ namespace PhotoApp.View
                                                 corner_topRight = 10,
                                                 corner_bottomRight = 10,
                                                 corner_bottomLeft =  10,
-                              bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                              bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                 enable_click = false,
                                                 border_thickness = "1",
                                                 border_color = "255,255,255",
@@ -346,11 +349,11 @@ namespace PhotoApp.View
                                                 {
                                                     id = "a5278ae4-6c37-40db-9fc9-d3a3e2be3983",
                                                     uicode = "2392763d-7bd6-483f-b971-a55f8d3a1136",
-                                                    layer_type = System.layertype.纯图片,
+                                                    layer_type = System.layertype.Img,
                                                     width = 416,
                                                     height =85,
                                                     top = 15,
-                               bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                               bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                     file_path = "solu_assets\\common\\photype-pho.png"
                                                 },
                                             #endregion 
@@ -359,11 +362,11 @@ namespace PhotoApp.View
                                                 {
                                                     id = "bb5cb662-1d64-4396-9282-ae95e635658e",
                                                     uicode = "btn-slt-prttype-back-copy-copy-copy-copy",
-                                                    layer_type = System.layertype.文本图层,
+                                                    layer_type = System.layertype.Text,
                                                     width = 416,
                                                     height =40,
                                                     top = 120,
-                               bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                               bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                     enable_click = false,
                                                     text_color = "255,255,255,255",
                                                     text = "拍 照",
@@ -376,10 +379,10 @@ namespace PhotoApp.View
                                                     id = "0a478613-6163-4f37-a1a6-09320c8d75f6",
                                                     uicode = "btn-slt-phoype-cam-ev",
                                                     uiname = "按钮-拍照",
-                                                    layer_type = System.layertype.背景图层,
+                                                    layer_type = System.layertype.PureColor,
                                                     width = 416,
                                                     height =176,
-                               bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                               bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                                     bg_color = "1,138,138,138",
                                                         events_after_click = new List<System.condition_event_info>()
                                                     {
@@ -397,7 +400,7 @@ namespace PhotoApp.View
                                                                     // event; the pho_cam event below waits 1000 ms so it
                                                                     // does not fire during the page change.
                                                                     id = "1218ef52-8263-4850-972c-0c62fe425f8c",
-                                                                    do_event = System.eventtype.reload_main_page,
+                                                                    do_event = System.eventtype.add_page,
                                                                     do_event_param = new System.param_info()
                                                                     {
                                                                         id = "8a33b7a0-ef8d-4a8d-af7d-04850dab494a",
@@ -407,7 +410,7 @@ namespace PhotoApp.View
                                                                 new System.do_event_info()
                                                                 {
                                                                     id = "4d4072eb-3a19-4706-85aa-d235cc970114",
-                                                                    do_event = System.eventtype.pho_cam,
+                                                                    do_event = System.eventtype.start_real_liveview,
                                                                     do_event_delay = 1000,// 避免点击 createnew 时差
                                                                      do_event_param = new System.param_info()
                                                                     {
@@ -432,7 +435,7 @@ namespace PhotoApp.View
                                         id ="5af359d3-39b6-4040-9b36-e376ed02867a",
                                         uicode = "code-gohome-sltphotype",
                                         uiname = "返回主页",
-                                        layer_type = System.layertype.纯图片,
+                                        layer_type = System.layertype.Img,
                                         width = 76,
                                         height =76,
                                         left = 604,
@@ -458,7 +461,7 @@ namespace PhotoApp.View
                                                         // can use this message to reset their state before
                                                         // the page changes.
                                                         id = "8c35e625-1ef5-47ca-b089-19ef984fc81e",
-                                                        do_event = System.eventtype.pub_msg,
+                                                        do_event = System.eventtype.publish_subscriber,
                                                         do_event_param = new System.param_info()
                                                         {
                                                             id = "568c4e30-ac7f-4b01-aec7-d8857a2a5dce",
@@ -468,13 +471,13 @@ namespace PhotoApp.View
                                                      new System.do_event_info()
                                                     {
                                                         id = "912c0dcd-3162-45ae-8d68-55d172e6b503",
-                                                        do_event = System.eventtype.update_pg_event,
+                                                        do_event = System.eventtype.list_refresh,
                                                         is_asyn = false
                                                     },
                                                     new System.do_event_info()
                                                     {
                                                         id = "b9911522-9697-4614-b8e3-adf287fdbda5",
-                                                        do_event = System.eventtype.active_page,
+                                                        do_event = System.eventtype.visible,
                                                         is_asyn = false,
                                                         do_event_param = new System.param_info()
                                                         {
@@ -485,12 +488,12 @@ namespace PhotoApp.View
                                                     new System.do_event_info()
                                                     {
                                                         id = "bf9002e1-f1c2-4827-9880-23ae2e99e4a6",
-                                                        do_event = System.eventtype.add_animation,
+                                                        do_event = System.eventtype.do_animation,
                                                         do_event_delay = 200,
                                                         do_event_param = new System.param_info()
                                                         {
                                                             id = "d529fca7-fb34-4bca-9caa-4c80279c92bc",
-                                                            animation_type = System.ShaderEffectType.eff_Mirage2,
+                                                            animation_type = System.ShaderEffectType.Distortion_Ripple_Show,
                                                             animation_dur_millsec = 801,
                                                             visible_after_event = false,
                                                             target_uicode = "page-sltphotype,ai1-page_slt_comic_style"
@@ -513,7 +516,7 @@ namespace PhotoApp.View
                                                                         // the same pages as the fade-out above, or some
                                                                         // pages stay hidden.
                                                                         id = "205b63b6-27f6-4af8-aa58-cf4cf77c525c",
-                                                                        do_event = System.eventtype.show_ui,
+                                                                        do_event = System.eventtype.visible,
                                                                         do_event_param = new System.param_info()
                                                                         {
                                                                             id = "ff5dad99-ccd6-4b03-8c2f-cc8e71a3132b",
@@ -535,12 +538,12 @@ namespace PhotoApp.View
                                         id ="cb287e42-1958-4500-ba6f-db36c5c7b675",
                                         uicode = "img-title-sltphotype",
                                         uiname = "顶部title图片",
-                                        layer_type = System.layertype.纯图片,
+                                        layer_type = System.layertype.Img,
                                         width = 356,
                                         height =128,
                                         left = 780,
                                         top = 40,
-                                        bitmap_caling_mode = System.bitmap_caling_mode.自适应填充,
+                                        bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
                                         file_path = "solu_assets\\screen-ver\\title-pho.png"
                                     },
                                     #endregion
@@ -550,7 +553,7 @@ namespace PhotoApp.View
                                         id ="b396b080-f552-46ed-be65-fc28a2a68bab",
                                         uicode = "code-back-sltphotype",
                                         uiname = "返回上一个页面",
-                                        layer_type = System.layertype.纯图片,
+                                        layer_type = System.layertype.Img,
                                         width = 76,
                                         height =76,
                                         left = 1236,
@@ -573,19 +576,19 @@ namespace PhotoApp.View
                                                         // Takes no parameters; the "curr-page-code-change"
                                                         // handler works out what to record on its own.
                                                         id = "2459c7df-2682-48f2-9415-929030552945",
-                                                        do_event = System.eventtype.run_cm_code,
+                                                        do_event = System.eventtype.event_ext,
                                                         event_ext_name = "curr-page-code-change",
                                                     },
                                                      new System.do_event_info()
                                                     {
                                                         id = "fe47c321-59c9-40f5-8fe7-05c2d535fe27",
-                                                        do_event = System.eventtype.update_pg_event,
+                                                        do_event = System.eventtype.list_refresh,
                                                         is_asyn = false
                                                     },
                                                       new System.do_event_info()
                                                     {
                                                         id = "93d9436b-bc8a-4809-82e1-76516d186efb",
-                                                        do_event = System.eventtype.gofront_page,
+                                                        do_event = System.eventtype.add_page,
                                                         do_event_param = new System.param_info()
                                                         {
                                                             id = "c2d0aade-000e-41d7-9dc7-4349eb7862e6",
@@ -595,12 +598,12 @@ namespace PhotoApp.View
                                                     new System.do_event_info()
                                                     {
                                                         id = "48eb2389-63d6-41ed-b191-3093411a4800",
-                                                        do_event = System.eventtype.add_animation,
+                                                        do_event = System.eventtype.do_animation,
                                                         do_event_delay = 200,
                                                         do_event_param = new System.param_info()
                                                         {
                                                             id = "3c88a77e-85eb-4339-8aaa-29a23a69a903",
-                                                            animation_type = System.ShaderEffectType.eff_Mirage2,
+                                                            animation_type = System.ShaderEffectType.Distortion_Ripple_Show,
                                                             animation_dur_millsec = 801,
                                                             visible_after_event = false,
                                                             target_uicode = "page-sltphotype"
@@ -619,7 +622,7 @@ namespace PhotoApp.View
                                                                     {
                                                                         // This uicode must match the fade-out target above.
                                                                         id = "64c2864e-5062-49ce-85a0-a131d60637b3",
-                                                                        do_event = System.eventtype.show_ui,
+                                                                        do_event = System.eventtype.visible,
                                                                         do_event_param = new System.param_info()
                                                                         {
                                                                             id = "1a08cf01-7ce7-48b3-ae01-b01a01acc8ac",
@@ -657,7 +660,7 @@ namespace PhotoApp.View
                                 // the preview is requested while loading is paused, and a missing
                                 // preview only logs an error; the rest of the list still runs.
                                 id = "e7c809e2-d6e9-49e5-98ac-8e0dbcd4b234",
-                                do_event = System.eventtype.run_cm_code,
+                                do_event = System.eventtype.event_ext,
                                 do_event_param = new System.param_info()
                                 {
                                     id = "caaac39b-f979-4f34-bab7-6e901355f758",
@@ -669,14 +672,14 @@ namespace PhotoApp.View
                             new System.do_event_info()
                             {
                                 id = "c57d1d3a-b511-47b5-b1b6-21fa589ae143",
-                                do_event = System.eventtype.run_cm_code,
+                                do_event = System.eventtype.event_ext,
                                 is_asyn = false,
                                 event_ext_name = "pause-loading",
                             },
                             new System.do_event_info()
                             {
                                 id = "e0696346-9d7d-4d13-bdce-b82c44f6a784",
-                                do_event = System.eventtype.pub_msg,
+                                do_event = System.eventtype.publish_subscriber,
                                 do_event_param = new System.param_info()
                                 {
                                     id = "df1bb8e1-5566-4853-ba50-8b7364d88402",
@@ -686,7 +689,7 @@ namespace PhotoApp.View
                             new System.do_event_info()
                             {
                                 id = "c9f9710d-0cd6-4e0b-96ee-67646b5b3329",
-                                do_event = System.eventtype.run_cm_code,
+                                do_event = System.eventtype.event_ext,
                               event_ext_name = "resume-loading",
                                 is_asyn = false,
                                 do_event_param = new System.param_info()
@@ -698,12 +701,12 @@ namespace PhotoApp.View
                                 new System.do_event_info()
                                 {
                                     id = "84739ae5-e873-41a2-b45d-1628bf633845",
-                                    do_event = System.eventtype.add_animation,
+                                    do_event = System.eventtype.do_animation,
                                     do_event_delay = 100,
                                     do_event_param = new System.param_info()
                                     {
                                         id = "dabf375c-1e95-47ed-ac30-3a16abfb855c",
-                                        animation_type = System.ShaderEffectType.eff_Mirage1,
+                                        animation_type = System.ShaderEffectType.Distortion_Ripple_Show,
                                         animation_dur_millsec = 567,
                                         visible_after_event = true,
                                         target_uicode = "page-sltphotype"

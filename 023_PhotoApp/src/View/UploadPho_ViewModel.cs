@@ -4,6 +4,9 @@ namespace PhotoApp.View
     using Enums;
     using System.Linq;
     using global::System;
+    using HorizontalAlignment = System.HorizontalAlignment;
+    using VerticalAlignment = System.VerticalAlignment;
+    using Stretch = System.Stretch;
     /// <summary>
     /// Drives the phone-upload page: shows a QR code, downloads the customer's photos and feeds
     /// them through capture processing as if they came from the camera.
@@ -48,7 +51,7 @@ namespace PhotoApp.View
             {
                 new do_event_info()
                 {
-                    do_event = eventtype.call_ref_events,
+                    do_event = eventtype.do_event_ref,
                     do_event_delay = 200,
                     do_event_param = new param_info(){
                         target_uicode = "img_real_1_pho_next-video-confirm", ref_event_name = "do_events_1" },
@@ -56,7 +59,7 @@ namespace PhotoApp.View
                 },
                 new do_event_info()
                 {
-                    do_event = eventtype.collapsed,
+                    do_event = eventtype.hide,
                     do_event_delay = 1000,
                     do_event_param = new param_info()
                     {
@@ -226,7 +229,7 @@ namespace PhotoApp.View
                 // in the list for the confirm step.
                 curr_upload_done_files.Add(tempFile);
 
-                Tool.ServerVersionHelper.download_from_url(uri, tempFile, enable_throw:true);
+                Tool.ServerVersionHelper.download_from_url(uri, tempFile, skipWhenExists: false);
                 if (!System.IO.File.Exists(tempFile))
                 {
                     MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, DalmeroLang.trans("下载用户照片失败"));
@@ -243,7 +246,7 @@ namespace PhotoApp.View
                                 {
                                     // set_pho without a path presumably loads the preview from a
                                     // source set elsewhere; preview numbers start at 1.
-                                    do_event = eventtype.set_pho,
+                                    do_event = eventtype.update_img_source,
                                     do_event_param = new param_info()
                                     {
                                         target_uicode="img-user-upload-preview-"+(i+1),
@@ -251,7 +254,7 @@ namespace PhotoApp.View
                                 },
                                 new do_event_info()
                                 {
-                                    do_event = eventtype.collapsed,
+                                    do_event = eventtype.hide,
                                     do_event_param = new param_info()
                                     {
                                         target_uicode = "text-upload-todo-message",
@@ -314,7 +317,7 @@ namespace PhotoApp.View
                 height = StaticTool.RoundInt(targUicts[0].height);
 
                 var realUicts = StaticTool.SearchObjectsWithAttribute<uiitem_base>(targUicts[0])
-                    .Where(a=>a.layer_type== layertype.image && a.is_dynamic)
+                    .Where(a=>a.layer_type== layertype.Img && a.is_dynamic)
                     .FirstOrDefault();
                 if (realUicts != null)
                 {
@@ -377,7 +380,7 @@ namespace PhotoApp.View
                     {
                         // The same QR image is placed in every preview slot as a placeholder until
                         // real photos arrive.
-                        do_event = eventtype.set_pho,
+                        do_event = eventtype.img_path_changed,
                         do_event_param = new param_info()
                         {
                             target_uicode = "img-uploadaddr-qr,img-user-upload-preview-1,img-user-upload-preview-2,img-user-upload-preview-3,img-user-upload-preview-4,",
@@ -394,7 +397,7 @@ namespace PhotoApp.View
                     },
                     new do_event_info()
                     {
-                        do_event = eventtype.collapsed,
+                        do_event = eventtype.hide,
                         do_event_param = new param_info()
                         {
                             target_uicode = "text-upload-done-message",

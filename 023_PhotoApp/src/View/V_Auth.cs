@@ -2,6 +2,9 @@ using PhotoApp.Modules;
 
 using System.Collections.Generic;
 using System.Windows.Controls;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -35,7 +38,7 @@ namespace PhotoApp.View
                     new uiitem_base() {
                         // Layers are listed back to front: the acrylic effect layer sits under the
                         // dark mask and the input component.
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -43,7 +46,7 @@ namespace PhotoApp.View
                     },
                     // layer 1 : dark mask
                     new uiitem_base() {
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -77,7 +80,7 @@ namespace PhotoApp.View
                                         height = 550,
                                         left = 89,
                                         top = 582,
-                                        bitmap_caling_mode = bitmap_caling_mode.Full_Min,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         ext_1 = "TypeByName:UC_AuthPwdInput;",
                                     },
                                 }
@@ -93,16 +96,16 @@ namespace PhotoApp.View
                             new do_event_info() {
                                 // The interval value is passed as the string "300", not as a
                                 // number.
-                                do_event = eventtype.更新SocketEvent,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info(){ val = "300" },
                                 event_name = "更新socket数据获取频率",
                                 event_ext_name = "update-socket-interval",
                             },
                              new do_event_info() {
-                                 do_event = eventtype.事件_UI透明度动画定时间_切换至目标页面before动画事件,
+                                 do_event = eventtype.do_animation,
                                  do_event_delay=100,
                                  do_event_param = new param_info(){
-                                     animation_type = ShaderEffectType.directii,
+                                     animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                      animation_dur_millsec = 567,
                                      visible_after_event = true,
                                      target_uicode = "page-auth-pwd",
@@ -145,7 +148,7 @@ namespace PhotoApp.View
                         // lookup made by these values.
                         id="b67fb8f7-52a4-4db3-b94f-57f767da16e8",
                         uicode="c01a1513-0922-49bd-9388-9787a10da4b9",
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -155,7 +158,7 @@ namespace PhotoApp.View
                     new uiitem_base() {
                         id="f97400ce-7fc3-4cd9-8c93-89891b5e8901",
                         uicode="927f3061-4fb6-41fa-a432-d0c577fd2bbc",
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -190,7 +193,7 @@ namespace PhotoApp.View
                                         uiname = "签名组件",
                                         width = 1080,
                                         height = 1920,
-                                        bitmap_caling_mode = bitmap_caling_mode.Full_Min,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         ext_1 = "TypeByName:UC_FaceRec;",
                                     },
                                 }
@@ -208,11 +211,11 @@ namespace PhotoApp.View
                                  // A 100 ms delay, then a 567 ms fade, so the page is fully shown
                                  // about 667 ms after loading.
                                  id="bcbbb5b3-d5ce-4834-9d12-a0c7ba9a8ecf",
-                                 do_event = eventtype.事件_UI透明度动画定时间_切换至目标页面before动画事件,
+                                 do_event = eventtype.do_animation,
                                  do_event_delay=100,
                                  do_event_param = new param_info(){
                                      id="80a2e3d8-2751-4b4e-9774-00c764030d95",
-                                     animation_type = ShaderEffectType.directii,
+                                     animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                      animation_dur_millsec = 567,
                                      visible_after_event = true,
                                      target_uicode = "page-auth-face",

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Media;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -27,24 +30,24 @@ namespace PhotoApp.View
                 fit_to_screen_scl = true,
                 ele_childs = new List<uiitem_base>()
                 {
-				                 new uiitem_base() {id="2ba26bc6-4fcd-4cd1-b1d7-d0efc73e1065", uicode="pure-mask-loading", layer_type=layertype.pure_layer, stretch=Stretch.Fill, fit_to_screen_scl=true, bg_color="255,227,227,227", },
-				new uiitem_base() {id="774fa453-ef35-4ea3-b714-ab5e827e1233", uicode="pho_loading_bg", layer_type=layertype.bitmap, stretch=Stretch.UniformToFill, fit_to_screen_scl=true, file_path="solu_assets\\screen-ver\\none.png", },
+				                 new uiitem_base() {id="2ba26bc6-4fcd-4cd1-b1d7-d0efc73e1065", uicode="pure-mask-loading", layer_type=layertype.PureColor, stretch=Stretch.Fill, fit_to_screen_scl=true, bg_color="255,227,227,227", },
+				new uiitem_base() {id="774fa453-ef35-4ea3-b714-ab5e827e1233", uicode="pho_loading_bg", layer_type=layertype.Img, stretch=Stretch.UniformToFill, fit_to_screen_scl=true, file_path="solu_assets\\screen-ver\\none.png", },
 new uiitem_base()
 {
     id = "30289d48-f7b4-421b-b657-98a38b51576e",
     uicode = "6dc4395f-88a3-4ca8-8ee1-95080b50f0ce",
     enable_viewbox_corner = true,
-    horizontalAlignment = System.Windows.HorizontalAlignment.Center,
-    verticalAlignment = System.Windows.VerticalAlignment.Center,
+    horizontalAlignment = HorizontalAlignment.Center,
+    verticalAlignment = VerticalAlignment.Center,
     width = 1080.0,
     height = 1920.0,
     enable_align_correct = true,
     ele_childs = new List<uiitem_base>()
     {
-         new uiitem_base() {id="4f6b04f9-516d-40a0-a1d8-e952711d44ae", uicode="pho_mul_bg_tmplt_inner", layer_type=layertype.bitmap, stretch=Stretch.Fill, width=1080.0, height=1920.0, file_path="solu_assets\\screen-ver\\none.png", },
-        new uiitem_base() {id="c1519b71-2642-4720-bd6e-8f560a857321", uicode="img-title-waiting", uiname="顶部title图片", layer_type=layertype.bitmap, width=464.0, height=200.0, left=310.0, top=66.0, bitmap_caling_mode=bitmap_caling_mode.Constraint, file_path="solu_assets\\screen-ver\\title-print.png", },
-        new uiitem_base() {id="b5a9698d-6372-461f-ab76-d37945cc6587", uicode="img-lg-waiting", uiname="logo", layer_type=layertype.bitmap, width=306.0, height=63.0, left=30.0, top=30.0, bitmap_caling_mode=bitmap_caling_mode.Constraint, file_path="solu_assets\\screen-hor\\dalmero-hor.png", },
-        new uiitem_base() {id="f8620465-067d-44da-83e4-08f18c0a056a", uicode="code-gohome-loading", uiname="返回主页", layer_type=layertype.bitmap, width=111.0, height=111.0, left=75.0, top=105.0, enable_btnstyle=true, file_path="solu_assets\\screen-ver\\home.png", bg_color="1,0,0,0", events_after_click = [ 
+         new uiitem_base() {id="4f6b04f9-516d-40a0-a1d8-e952711d44ae", uicode="pho_mul_bg_tmplt_inner", layer_type=layertype.Img, stretch=Stretch.Fill, width=1080.0, height=1920.0, file_path="solu_assets\\screen-ver\\none.png", },
+        new uiitem_base() {id="c1519b71-2642-4720-bd6e-8f560a857321", uicode="img-title-waiting", uiname="顶部title图片", layer_type=layertype.Img, width=464.0, height=200.0, left=310.0, top=66.0, bitmap_caling_mode=bitmap_caling_mode.HighQuality, file_path="solu_assets\\screen-ver\\title-print.png", },
+        new uiitem_base() {id="b5a9698d-6372-461f-ab76-d37945cc6587", uicode="img-lg-waiting", uiname="logo", layer_type=layertype.Img, width=306.0, height=63.0, left=30.0, top=30.0, bitmap_caling_mode=bitmap_caling_mode.HighQuality, file_path="solu_assets\\screen-hor\\dalmero-hor.png", },
+        new uiitem_base() {id="f8620465-067d-44da-83e4-08f18c0a056a", uicode="code-gohome-loading", uiname="返回主页", layer_type=layertype.Img, width=111.0, height=111.0, left=75.0, top=105.0, enable_btnstyle=true, file_path="solu_assets\\screen-ver\\home.png", bg_color="1,0,0,0", events_after_click = [ 
 	new condition_event_info() 
 	{ 
 		// This is the click handler for the home button. It reaches the go-home steps only through
@@ -70,7 +73,7 @@ new uiitem_base()
 								// Moving the switch ahead of close_camera would leave the camera
 								// open while the start screen is shown.
 								id = "52d48a8c-52c7-4d33-8f22-5578566dae65", 
-								do_event = eventtype.notify_mid_host, 
+								do_event = eventtype.publish_subscriber, 
 								do_event_param = new param_info() 
 								{ 
 									id = "16d74145-af45-4ee3-aa3b-be0eabf26ce4", 
@@ -80,12 +83,12 @@ new uiitem_base()
 							new do_event_info() 
 							{ 
 								id = "4347c4f7-c237-4296-8007-766b84693b0c", 
-								do_event = eventtype.close_camera, 
+								do_event = eventtype.stop_real_liveview, 
 							},  
 							new do_event_info() 
 							{ 
 								id = "3035b558-7adf-4238-8a0c-06c5dd419a29", 
-								do_event = eventtype.switch_to_page, 
+								do_event = eventtype.add_page, 
 								is_asyn = false,
 								do_event_param = new param_info() 
 								{ 
@@ -96,7 +99,7 @@ new uiitem_base()
 							new do_event_info() 
 							{ 
 								id = "7a7a35f0-bae9-4087-b44b-40c8fb1d08f5", 
-								do_event = eventtype.hide_page, 
+								do_event = eventtype.hide, 
 								is_asyn = false,
 								do_event_param = new param_info() 
 								{ 
@@ -108,11 +111,11 @@ new uiitem_base()
 							{ 
 								id = "dfedb50b-9748-4282-b521-fba2e2a0bc5f", 
 								do_event_delay = 200, 
-								do_event = eventtype.animation, 
+								do_event = eventtype.do_animation, 
 								do_event_param = new param_info() 
 								{ 
 									id = "f90b176a-7ce3-4e29-bf05-2ae51e0571c7", 
-									animation_type = System.Windows.Media.Effects.ShaderEffectType.Animation4, 
+									animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show, 
 									animation_dur_millsec = 801, 
 									visible_after_event = false, 
 									target_uicode = "page_loading", 
@@ -133,7 +136,7 @@ new uiitem_base()
 												// after going home it ends up hidden first and then
 												// shown again here.
 												id = "308ee0ad-493e-43a9-a566-15ddb5609ed7", 
-												do_event = eventtype.show_page, 
+												do_event = eventtype.add_page, 
 												do_event_param = new param_info() 
 												{ 
 													id = "8f0278a4-fba0-4909-891c-dc45316c10be", 
@@ -166,7 +169,7 @@ new uiitem_base()
 												// config entry has to hold exactly that string for
 												// the second screen to take part.
 												id = "e60055d6-2916-4e7d-bf4b-7033df9e3861", 
-												target_sysvar = condition_target_sysvar.sysparam_config_cur, 
+												target_sysvar = condition_target_sysvar.KeyValueDict, 
 												target_val = "true", 
 												target_sysvar_param = "enable-screen2", 
 											},  
@@ -178,7 +181,7 @@ new uiitem_base()
 												// list on the target item. Here it points at its
 												// click chain.
 												id = "34b12c99-7838-4d9c-a986-fb11317337b6", 
-												do_event = eventtype.trigger_ref_event, 
+												do_event = eventtype.do_event_ref, 
 												do_event_param = new param_info() 
 												{ 
 													id = "57f5d3ad-1872-4410-bbf3-1783c1b12aa7", 
@@ -197,8 +200,8 @@ new uiitem_base()
 		], 
 	},  
 ]},
-new uiitem_base() {id="0cb03c8f-9156-47be-9269-fa60105528c9", uicode="d3-prt-common-loading", uiname="3D阴影背景-通用", visible=false, layer_type=layertype.uwp_layer, width=600.0, height=900.0, left=240.0, top=480.0, ext_1="DropShadowEffectUwp;visible-ref:pho_loading_imgresult;hide-ref:pho_loading_imgresult;", },
-new uiitem_base() {id="774fa453-ef35-4ea3-b714-ab5e827e1234", uicode="pho_loading_imgresult", visible=false, layer_type=layertype.bitmap, stretch=Stretch.UniformToFill, width=600.0, height=900.0, left=240.0, top=480.0, file_path="solu_assets\\screen-hor\\none.png", },
+new uiitem_base() {id="0cb03c8f-9156-47be-9269-fa60105528c9", uicode="d3-prt-common-loading", uiname="3D阴影背景-通用", visible=false, layer_type=layertype.Ext, width=600.0, height=900.0, left=240.0, top=480.0, ext_1="DropShadowEffectUwp;visible-ref:pho_loading_imgresult;hide-ref:pho_loading_imgresult;", },
+new uiitem_base() {id="774fa453-ef35-4ea3-b714-ab5e827e1234", uicode="pho_loading_imgresult", visible=false, layer_type=layertype.Img, stretch=Stretch.UniformToFill, width=600.0, height=900.0, left=240.0, top=480.0, file_path="solu_assets\\screen-hor\\none.png", },
 new uiitem_base()
 {
     id = "266f6698-0111-4f09-9a21-01e2ae2492a0",
@@ -210,11 +213,11 @@ new uiitem_base()
     height = 88.0,
     left = 380.0,
     top = 1690.0,
-    bitmap_caling_mode = bitmap_caling_mode.Constraint,
+    bitmap_caling_mode = bitmap_caling_mode.HighQuality,
     bg_color = "1,0,0,0",
     ele_childs = new List<uiitem_base>()
     {
-         new uiitem_base() {id="578e5d6c-cd64-43e4-ba38-06d74db21427", uicode="img_real_1_background-copy", uiname="按钮：后台运行", layer_type=layertype.bitmap, width=315.0, height=88.0, bitmap_caling_mode=bitmap_caling_mode.Constraint, enable_btnstyle=true, file_path="solu_assets\\screen-ver\\stp-next.png", events_after_click = [ 
+         new uiitem_base() {id="578e5d6c-cd64-43e4-ba38-06d74db21427", uicode="img_real_1_background-copy", uiname="按钮：后台运行", layer_type=layertype.Img, width=315.0, height=88.0, bitmap_caling_mode=bitmap_caling_mode.HighQuality, enable_btnstyle=true, file_path="solu_assets\\screen-ver\\stp-next.png", events_after_click = [ 
 	new condition_event_info() 
 	{ 
 		// The camera is closed synchronously before "addto-task-background" runs, so the
@@ -227,7 +230,7 @@ new uiitem_base()
 				// hidden a second later, which keeps it from being pressed twice while the task is
 				// handed to the background.
 				id = "e07b995b-b92b-474c-9070-94bfb41ce025", 
-				do_event = eventtype.change_src, 
+				do_event = eventtype.update_img_source, 
 				is_asyn = false,
 				do_event_param = new param_info() 
 				{ 
@@ -238,7 +241,7 @@ new uiitem_base()
 			new do_event_info() 
 			{ 
 				id = "c5a204c5-e856-4da5-b669-c46171dab1c3", 
-				do_event = eventtype.hide_control, 
+				do_event = eventtype.hide, 
 				do_event_delay = 1000,
 				do_event_param = new param_info() 
 				{ 
@@ -249,14 +252,14 @@ new uiitem_base()
 			new do_event_info() 
 			{ 
 				id = "d273b30e-e101-46ec-aeed-01b361a96046", 
-				do_event = eventtype.close_camera, 
+				do_event = eventtype.stop_real_liveview, 
 				is_asyn = false,
 			},  
 			new do_event_info() 
 			{ 
 				id = "c1a60cd7-d331-4f74-bf06-d116fcf43be4", 
 				event_name = "添加到后台任务", 
-				do_event = eventtype.general_extended, 
+				do_event = eventtype.event_ext, 
 				event_ext_name = "addto-task-background", 
 			},  
 		], 
@@ -264,9 +267,9 @@ new uiitem_base()
 ], effect_name = "DropShadowEffect;255,255,255,255;20;60;5;0.8", },
     }
 },
-new uiitem_base() {layer_type=layertype.pure_layer, width=600.0, height=900.0, left=240.0, top=480.0, bg_color="50,0,0,0", visible=false, ext_1="visible-ref:pho_loading_imgresult;hide-ref:pho_loading_imgresult;cut-by-template;", },
-new uiitem_base() {id="ab2bac11-7e6e-4de2-bf12-2f6ca9fe5114", uicode="vd-loading", layer_type=layertype.videoInUi, width=350.0, height=350.0, left=360.0, top=760.0, is_auto_play=false, alpha_tolerance=0.80000000000000004, alpha_method=1, file_path="solu_assets\\screen-ver\\mp4\\loading.mp4", alpha_color="1,0,1", },
-new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", layer_type=layertype.audio, is_media_loop=false, is_auto_play=false, file_path="solu_assets\\common\\wav\\请稍等.wav", },
+new uiitem_base() {layer_type=layertype.PureColor, width=600.0, height=900.0, left=240.0, top=480.0, bg_color="50,0,0,0", visible=false, ext_1="visible-ref:pho_loading_imgresult;hide-ref:pho_loading_imgresult;cut-by-template;", },
+new uiitem_base() {id="ab2bac11-7e6e-4de2-bf12-2f6ca9fe5114", uicode="vd-loading", layer_type=layertype.Media, width=350.0, height=350.0, left=360.0, top=760.0, is_auto_play=false, alpha_tolerance=0.80000000000000004, alpha_method=1, file_path="solu_assets\\screen-ver\\mp4\\loading.mp4", alpha_color="1,0,1", },
+new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", layer_type=layertype.Audio, is_media_loop=false, is_auto_play=false, file_path="solu_assets\\common\\wav\\请稍等.wav", },
     }
 },
 				},
@@ -284,7 +287,7 @@ new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", 
 				// other page that needs a different rate has to set its own value again.
 				id = "d0c840d2-3c77-4a85-8975-dd29703d522e", 
 				event_name = "更新socket数据获取频率", 
-				do_event = eventtype.general_extended, 
+				do_event = eventtype.event_ext, 
 				do_event_param = new param_info() 
 				{ 
 					id = "4fdfb8f1-36c3-4ca9-97ed-cd506f0f1521", 
@@ -295,14 +298,14 @@ new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", 
 			new do_event_info() 
 			{ 
 				id = "07956c30-cbfe-4909-b2fe-a55e9e00054d", 
-				do_event = eventtype.general_extended, 
+				do_event = eventtype.event_ext, 
 				is_asyn = false,
 				event_ext_name = "pause-loading", 
 			},  
 			new do_event_info() 
 			{ 
 				id = "bca430f8-34a8-4ba6-9577-318c6afa9ac2", 
-				do_event = eventtype.general_extended, 
+				do_event = eventtype.event_ext, 
 				is_asyn = false,
 				do_event_param = new param_info() 
 				{ 
@@ -314,11 +317,11 @@ new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", 
 			new do_event_info() 
 			{ 
 				id = "b7a83772-4fb1-43a5-afa4-0de82bfc6cee", 
-				do_event = eventtype.general_extended, 
+				do_event = eventtype.event_ext, 
 				do_event_param = new param_info() 
 				{ 
 					id = "bcf71e77-5bf4-47fe-a79d-e35cea109db8", 
-					animation_type = System.Windows.Media.Effects.ShaderEffectType.Animation7, 
+					animation_type = ShaderEffectType.Mengpai_Transition_Fade_Hide, 
 					animation_dur_millsec = 801, 
 					visible_after_event = true, 
 					target_uicode = "page_loading", 
@@ -329,7 +332,7 @@ new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", 
 			new do_event_info() 
 			{ 
 				id = "05d7b215-465b-4656-8fb8-fe1f38db9a1a", 
-				do_event = eventtype.play_video, 
+				do_event = eventtype.media_play, 
 				do_event_param = new param_info() 
 				{ 
 					id = "f65c6586-f895-44b2-b3b9-63315fbd760c", 
@@ -339,7 +342,7 @@ new uiitem_base() {id="dabe3dd1-c524-48da-8b3a-250831bbcfc5", uicode="ad-wait", 
 			new do_event_info() 
 			{ 
 				id = "42b586dd-60c2-42fb-8192-2770b3540c3f", 
-				do_event = eventtype.play_media_noloop, 
+				do_event = eventtype.media_play, 
 				do_event_delay = 1000,
 				do_event_param = new param_info() 
 				{ 

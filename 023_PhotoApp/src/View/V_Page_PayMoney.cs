@@ -1,6 +1,9 @@
 namespace PhotoApp.View
 {
     using System.Collections.Generic;
+    using HorizontalAlignment = System.HorizontalAlignment;
+    using VerticalAlignment = System.VerticalAlignment;
+    using Stretch = System.Stretch;
 
     /// <summary>
     /// This class builds the static layout and event tree for the pay page ("page-pay"). Other
@@ -35,8 +38,8 @@ namespace PhotoApp.View
                         // overlay at about 60% opacity.
                         id="431a22d6-dbc4-432e-b3cc-e9a0ff24dac0",
                         uicode="id-page-idx-bg-copy",
-                        layer_type=layertype.bitmap,
-                        stretch=System.Windows.Media.Stretch.UniformToFill,
+                        layer_type=layertype.Img,
+                        stretch=Stretch.UniformToFill,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -48,8 +51,8 @@ namespace PhotoApp.View
                         uicode="9a24bdf3-3f8d-41ae-956c-bea6241a6e50",
                         enable_viewbox_corner=true,
 
-                        horizontalAlignment=System.Windows.HorizontalAlignment.Center,
-                        verticalAlignment=System.Windows.VerticalAlignment.Center,
+                        horizontalAlignment=HorizontalAlignment.Center,
+                        verticalAlignment=VerticalAlignment.Center,
                         width=1080,
                         height=1920,
                         enable_align_correct=true,
@@ -63,7 +66,7 @@ namespace PhotoApp.View
                                 // side of 622.
                                 id="d4692b96-6def-4090-88c9-2fa25d20aed6",
                                 uicode="636f6488-0862-425c-acd7-b9df128fdd5d",
-                                stretch=System.Windows.Media.Stretch.UniformToFill,
+                                stretch=Stretch.UniformToFill,
                                 width=622,
                                 height=942,
                                 left=233,
@@ -82,7 +85,7 @@ namespace PhotoApp.View
                                         // up.
                                         id="067a68d9-4b82-4628-b4e4-185efe234569",
                                         uicode="img_pay_qr_bg",
-                                        layer_type=layertype.bitmap,
+                                        layer_type=layertype.Img,
                                         width=622,
                                         height=942,
                                         corner=30,
@@ -90,26 +93,26 @@ namespace PhotoApp.View
                                         corner_topRight=30,
                                         corner_bottomRight=30,
                                         corner_bottomLeft=30,
-                                        bitmap_caling_mode=bitmap_caling_mode.uniformToFill,
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                         bg_color="255,255,255,255",
                                     },
                                     new uiitem_base()
                                     {
                                         id="253d0c32-a342-4279-8051-b2d6038c1b15",
                                         uicode="img_pay_qr_bg_up",
-                                        layer_type=layertype.image,
+                                        layer_type=layertype.Img,
                                         width=515,
                                         height=665,
                                         left=53,
                                         top=64,
-                                        bitmap_caling_mode=bitmap_caling_mode.uniformToFill,
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                         file_path=@"solu_assets\screen-ver\img_pay_qr_bg_up.png",
                                     },
                                     new uiitem_base()
                                     {
                                         id="0c9e04e0-3d47-4689-be60-fb3bab0c3781",
                                         uicode="pay-loading",
-                                        layer_type=layertype.balloon,
+                                        layer_type=layertype.PageLoading,
                                         width=208,
                                         height=208,
                                         left=207,
@@ -120,13 +123,13 @@ namespace PhotoApp.View
                                         id="8ed651d9-731f-4930-a203-648b731538f3",
                                         uicode="img-qr-pay",
                                         uiname="付款码",
-                                        layer_type=layertype.image,
-                                        stretch=System.Windows.Media.Stretch.Fill,
+                                        layer_type=layertype.Img,
+                                        stretch=Stretch.Fill,
                                         width=308,
                                         height=308,
                                         left=157,
                                         top=272,
-                                        bitmap_caling_mode=bitmap_caling_mode.center,
+                                        bitmap_caling_mode=bitmap_caling_mode.Unspecified,
                                         file_path=@"cache\\pay-qr\\{mergename}.png",
                                     },
                                     new uiitem_base()
@@ -134,13 +137,13 @@ namespace PhotoApp.View
                                         id="d3c453bd-1fb7-4969-9e82-4853a53e1af8",
                                         uicode="text-pay-money",
                                         uiname="付款金额",
-                                        layer_type=layertype.笔书黑简体_56,
+                                        layer_type=layertype.Text,
 
                                         width=336,
                                         height=42,
                                         left=143,
                                         top=654,
-                                        bitmap_caling_mode=bitmap_caling_mode.uniformToFill,
+                                        bitmap_caling_mode=bitmap_caling_mode.HighQuality,
                                         enable_click=false,
                                         file_path=@"solu_assets\screen-ver\bg-idx-2.jpg",
                                         text_color="255,138,138,138",
@@ -151,7 +154,7 @@ namespace PhotoApp.View
                                     {
                                         id="ba5f3131-0040-4ec1-82b4-157826776386",
                                         uicode="uicode-btn-pay-back",
-                                        stretch=System.Windows.Media.Stretch.Fill,
+                                        stretch=Stretch.Fill,
                                         clip_to_bounds=false,
                                         width=514,
                                         height=108,
@@ -180,13 +183,13 @@ namespace PhotoApp.View
                                                     new do_event_info(){
                                                         // subscribe_publish_by_val publishes the string in
                                                         // val as the message name, here "cancel-pay-query".
-                                                        do_event = eventtype.subscribe_publish_by_val,
+                                                        do_event = eventtype.publish_subscriber,
                                                         do_event_param = new param_info(){
                                                             val = "cancel-pay-query",
                                                         }
                                                     },
                                                     new do_event_info(){
-                                                        do_event = eventtype.update_val_by_key,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info(){
                                                             key = "pay2-done",
                                                             val = "cancel"
@@ -194,11 +197,11 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                         id = "6aa44de3-4788-4cbc-8e7b-84ef708166ef",
-                                                        do_event = eventtype.animation_uiitem,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_param = new param_info()
                                                         {
                                                             id = "e3900b1e-9a71-414e-bd4b-045610f54e8e",
-                                                            animation_type = System.Windows.Media.Effects.ShaderEffectType.是何动画_更多效果推荐_X_X__120__右滑四折后右进_右出,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                                             animation_dur_millsec = 801,
                                                             target_uicode = "page-pay",
                                                             visible_after_event = false,
@@ -207,7 +210,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                         id = "2bf38e39-5f5d-42c5-aa78-0becd100995f",
-                                                        do_event = eventtype.common_subscribe_publish,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name = "curr-page-code-change",
                                                     },
                                                 }
@@ -223,8 +226,8 @@ namespace PhotoApp.View
                                                 // invisible.
                                                 id="6656729f-7dfd-47c9-b291-25c545df2919",
                                                 uicode="img_pay_qr_bg_dn",
-                                                layer_type=layertype.image,
-                                                stretch=System.Windows.Media.Stretch.Fill,
+                                                layer_type=layertype.Img,
+                                                stretch=Stretch.Fill,
                                                 width=514,
                                                 height=108,
                                                 file_path=@"solu_assets\screen-ver\img_pay_qr_bg_dn.png",
@@ -239,8 +242,8 @@ namespace PhotoApp.View
                                 id="7f3c8f4a-3cb6-433e-ab90-34c52f95db6a",
                                 uicode="page-counter-pay",
                                 uiname="倒计时",
-                                layer_type=layertype.dynamic_countdown_pay,
-                                stretch=System.Windows.Media.Stretch.UniformToFill,
+                                layer_type=layertype.PageCountDown,
+                                stretch=Stretch.UniformToFill,
                                 width=76,
                                 height=16,
                                 left=1081,
@@ -266,7 +269,7 @@ namespace PhotoApp.View
                                                 // their events_after_click would silently turn this
                                                 // into a no-op.
                                                 id="d090317c-fe79-484f-bc82-ec30748d8d41",
-                                                do_event= eventtype.marked_event,
+                                                do_event= eventtype.do_event_ref,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="33d7427d-33cc-49ac-9921-fd919583f5b4",
@@ -296,7 +299,7 @@ namespace PhotoApp.View
                             new do_event_conditon()
                             {
                                 id = "0acdcd6d-3f70-4080-a611-e58d2cfcfa45",
-                                target_cat=condition_target_cat.subscriber_type,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="pay-sltstyles-success",
                             },
                         },
@@ -307,7 +310,7 @@ namespace PhotoApp.View
                                 // This branch runs when "pay-sltstyles-success" is published. It
                                 // has no page-visibility condition, so it fires whenever that
                                 // success message arrives.
-                                do_event= eventtype.common_subscribe_publish,
+                                do_event= eventtype.event_ext,
                                 event_ext_name="after-pay-success",
                             },
                         }
@@ -326,30 +329,30 @@ namespace PhotoApp.View
                                 // page-code checks keep the shortcut from firing after the page
                                 // has been left but before a new page code is set.
                                 id = "2f496ef8-d889-436c-ab3b-431935484545",
-                                target_cat=condition_target_cat.subscriber_type,
+                                target_cat=condition_target_cat.Subscriber,
                                 subscriber_type="fastkey:page_pay_return",
                             },
                             new do_event_conditon()
                             {
                                 id = "e0595b25-c7e7-4843-ad3b-4ee1c28f0123",
                                 name="快捷键模式临时是否可用",
-                                target_sysvar=condition_target_sysvar.local_custom_key,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_sysvar_param="fast-key-inpage-disable",
-                                compare_type=comppare_type.equal,
+                                compare_type=comppare_type.Same,
                                 target_val="1",
                             },
                             new do_event_conditon()
                             {
                                 id = "2fd34927-d211-4d5c-bbe8-b2e0720a5d22",
                                 name="指定页面可见",
-                                target_sysvar=condition_target_sysvar.local_custom_key,
+                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                 target_sysvar_param="curr_page_code",
                                 target_val="page-pay",
                             },
                             new do_event_conditon()
                             {
                                 id = "7bf53356-7e28-4600-816c-ad335b0393e6",
-                                target_cat=condition_target_cat.cur_element,
+                                target_cat=condition_target_cat.CustomEle,
                                 target_uicode="page-pay",
                                 target_val="true" //安装目标事件务必要都可见的条件
                             },
@@ -362,14 +365,14 @@ namespace PhotoApp.View
                                 // events are replayed. It marks that a shortcut is in progress, so
                                 // other handlers can ignore repeated presses.
                                 id = "b5d9b29c-fecf-476d-98a6-1a6bc52ab377",
-                                do_event= eventtype.common_subscribe_publish,
+                                do_event= eventtype.event_ext,
                                 event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
                                 event_ext_name="fastkey-doing"
                             },
                             new do_event_info()
                             {
                                 id = "55967d42-f422-454f-9d8c-523573775464",
-                                do_event= eventtype.marked_event,
+                                do_event= eventtype.do_event_ref,
                                 do_event_param=new param_info()
                                 {
                                     id="67226c95-9574-4c36-a07a-148d86efa6f3",
@@ -401,7 +404,7 @@ namespace PhotoApp.View
                                 id = "c3e48ea3-3c38-4e9a-8d56-aa46e2d7aea1",
                                 event_name="更新socket数据获取频率",
                                 event_ext_name="update-socket-interval",
-                                do_event= eventtype.common_subscribe_publish,
+                                do_event= eventtype.event_ext,
                                 do_event_param=new param_info()
                                 {
                                     id="f41b25d4-9266-4eb4-9661-5cb41f2e0da5",
@@ -411,14 +414,14 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id = "4c0108bc-b5ff-48cb-845d-2a31037b28bf",
-                                do_event= eventtype.common_subscribe_publish,
+                                do_event= eventtype.event_ext,
                                 is_asyn=false,
                                 event_ext_name="pause-loading",
                             },
                             new do_event_info()
                             {
                                 id = "aabb241f-b10a-4974-94c5-fbc551aa0e50",
-                                do_event= eventtype.common_subscribe_publish,
+                                do_event= eventtype.event_ext,
                                 is_asyn=false,
                                 event_ext_name="resume-loading",
                                 do_event_param=new param_info()
@@ -430,7 +433,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id = "9e66c675-be9e-4db2-9dca-eeb9602d0231",
-                                do_event= eventtype.update_val_by_key,
+                                do_event= eventtype.keyvalue_changed,
                                 is_asyn=false,
                                 event_name="更新付款金额",
                                 do_event_param=new param_info()
@@ -444,7 +447,7 @@ namespace PhotoApp.View
                             {
                                 id = "2a85e322-f37f-45a3-8f20-b2e51fbe42c6",
                                 event_name="更新付款金额",
-                                do_event=eventtype.lyt_refresh_anim_target_info,
+                                do_event=eventtype.reset_effect,
                                 do_event_param=new param_info()
                                 {
                                     id="ab8dca8b-e2b8-4b47-a4de-18420d3a28c6",
@@ -454,7 +457,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id = "1d7f04fa-81b6-4388-9b4e-cdd4c38befcb",
-                                do_event=eventtype.reset_aniT_2_start,
+                                do_event=eventtype.do_animation,
                                 is_asyn=false,
                                 do_event_param=new param_info(){
                                     id="7bbb57fd-cd01-4158-ba86-c4ef1e1f4687",
@@ -464,7 +467,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id = "c82c6726-ec76-4aa9-a746-3f5c4d3ed10c",
-                                do_event=eventtype.to_image_at_start,
+                                do_event=eventtype.update_img_source,
                                 is_asyn=false,
                                 do_event_param=new param_info(){
                                     id="e1401f47-3204-476c-9072-bc7de62958dc",
@@ -474,12 +477,12 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id="268b83f6-25fd-4e07-be5e-9e57790172b7",
-                                do_event=eventtype.animation_uiitem,
+                                do_event=eventtype.do_animation,
                                 do_event_delay=100,
                                 do_event_param=new param_info()
                                 {
                                     id="25b4a51f-f3dc-4260-83bd-980784da81f7",
-                                    animation_type = System.Windows.Media.Effects.ShaderEffectType.是何动画_更多效果推荐_X_X___67_X_幕布滑动_左滑,
+                                    animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToLeft,
                                     animation_dur_millsec=567,
                                     target_uicode="page-pay",
                                     visible_after_event=true
@@ -510,7 +513,7 @@ namespace PhotoApp.View
                                                 // parameter name, which is read from a key at run
                                                 // time.
                                                 id="4a81c6bd-4a0b-4d9c-b74a-0a62adcc65ac",
-                                                do_event= eventtype.common_subscribe_publish,
+                                                do_event= eventtype.event_ext,
                                                 event_name="请求支付条码",
                                                 event_ext_name="request-pay",
                                                 do_event_param=new param_info()
@@ -544,7 +547,7 @@ namespace PhotoApp.View
                                                                 // curr_pay_money after the request.
                                                                 id="2113c275-7cea-4259-ab76-c5eab94e3e2a",
                                                                 event_name="更新付款金额",
-                                                                do_event=eventtype.lyt_refresh_anim_target_info,
+                                                                do_event=eventtype.reset_effect,
                                                                 do_event_param=new param_info()
                                                                 {
                                                                     id="ecc02e8c-5682-40f8-af61-d6268536445f",
@@ -554,7 +557,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="03e8d165-2eeb-45bd-9ed1-5684ab22cd27",
-                                                                do_event=eventtype.to_image_at_done,
+                                                                do_event=eventtype.update_img_source,
                                                                 is_asyn=false,
                                                                 do_event_param=new param_info(){
                                                                     id="e51aed0e-e670-48d4-a77d-f30edc62f3ac",
@@ -564,11 +567,11 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="ba96fec7-b512-4110-b51e-b3c8601d8b37",
-                                                                do_event=eventtype.animation_uiitem,
+                                                                do_event=eventtype.do_animation,
                                                                 do_event_param=new param_info()
                                                                 {
                                                                     id="52864789-7985-48d1-a2a4-93aecbfcddca",
-                                                                    animation_type = System.Windows.Media.Effects.ShaderEffectType.是何动画_更多效果推荐_X_X___67_X_幕布滑动_左滑,
+                                                                    animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToLeft,
                                                                     visible_after_event = true,
                                                                     target_uicode = "img-qr-pay"
                                                                 }
@@ -576,7 +579,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="0740df99-69b3-49a9-aeba-2e23e4d62aaf",
-                                                                do_event=eventtype.to_image_at_start,
+                                                                do_event=eventtype.update_img_source,
                                                                 do_event_param=new param_info()
                                                                 {
                                                                     id="9399b8ff-08b4-420c-863b-ae30873ccc6f",
@@ -586,7 +589,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="0a77ecc7-a2f4-4cfc-9b52-2f4d710da7e4",
-                                                                do_event=eventtype.common_subscribe_publish,
+                                                                do_event=eventtype.event_ext,
                                                                 do_event_delay=1000,
                                                                 do_event_param=new param_info()
                                                                 {
@@ -600,7 +603,7 @@ namespace PhotoApp.View
                                                             {
                                                                 id="982b1a6d-8206-476b-b6e5-6b211d5caac6",
                                                                 event_name="延迟模拟付款成功",
-                                                                do_event=eventtype.subscribe_publish_by_val,
+                                                                do_event=eventtype.publish_subscriber,
                                                                 do_event_delay=2000,
                                                                 enable=false,
                                                                 do_event_param=new param_info()

@@ -3,6 +3,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 namespace PhotoApp.View
 {
     /*
@@ -42,7 +45,7 @@ namespace PhotoApp.View
             {
                 id = "c8ab8cc0-b3aa-4cea-8649-531607818922",
                 uicode = "pure-mask-aistyle",
-                layer_type = layertype.纯遮罩层,
+                layer_type = layertype.PureColor,
                 stretch = Stretch.Fill,
                 fit_to_screen_scl = true,
                 bg_color = "255,226,226,226",
@@ -51,7 +54,7 @@ namespace PhotoApp.View
             {
                 id = "bd478b85-2d4a-4701-abfd-26c45d79f0d6",
                 uicode = "ai1-ai_bg",
-                layer_type = layertype.图片,
+                layer_type = layertype.Img,
                 stretch = Stretch.UniformToFill,
                 fit_to_screen_scl = true,
             });
@@ -91,7 +94,7 @@ namespace PhotoApp.View
                         id = "cca276b0-3331-422a-97b8-f993e40e3609",
                         uicode = "txt_cat_slt_title_bg",
                         uiname = "背景",
-                        layer_type = layertype.UC_图片,
+                        layer_type = layertype.Img,
                         stretch = Stretch.Fill,
                         clip_to_bounds = false,
                         left = -10,
@@ -113,7 +116,7 @@ namespace PhotoApp.View
                         height = 81,
                         left = 240,
                         top = 300,
-                        bitmap_caling_mode = bitmap_caling_mode.fill,
+                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                         enable_click = false,
                         ele_childs = new List<uiitem_base>
                         {
@@ -123,7 +126,7 @@ namespace PhotoApp.View
                                 id = "21be7656-6662-43c5-a322-b89df34599ff",
                                 uicode = "txt_cat_slt_title",
                                 uiname = "分类名称",
-                                layer_type = layertype.文字,
+                                layer_type = layertype.Text,
                                 horizontalAlignment = HorizontalAlignment.Left,
                                 clip_to_bounds = false,
                                 width = 193 - 20,
@@ -147,7 +150,7 @@ namespace PhotoApp.View
                         uicode = "247714ce-2e19-4e22-8d11-dbd2ae046778",
                         uiname = "功能背景",
                         visible = false,
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         stretch = Stretch.UniformToFill,
                         width = 1080,
                         height = 1920,
@@ -161,12 +164,12 @@ namespace PhotoApp.View
                         id = "07e96792-2446-4f4b-838f-a98ef44c8dd1",
                         uicode = "img-title-slt-style",
                         uiname = "顶部title图片",
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         width = 464,
                         height = 200,
                         left = 310,
                         top = 66,
-                        bitmap_caling_mode = bitmap_caling_mode.fill,
+                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                         file_path = "solu_assets\\screen-ver\\title-style.png",
                     });
                 }
@@ -178,12 +181,12 @@ namespace PhotoApp.View
                         id = "b32bd9f4-8806-438c-be8f-4c681cf7f558",
                         uicode = "img-lg-style",
                         uiname = "logo",
-                        layer_type = layertype.图片,
+                        layer_type = layertype.Img,
                         width = 17 + 289,
                         height = 17 + 46,
                         left = 30,
                         top = 30,
-                        bitmap_caling_mode = bitmap_caling_mode.fill,
+                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                         file_path = "solu_assets\\screen-hor\\pepe-hor.png",
                     });
                 }
@@ -228,7 +231,7 @@ namespace PhotoApp.View
                                 // is_asyn = false makes this run to completion before the hide and
                                 // show steps that follow.
                                 id="8c891486-b357-4bbd-9f0f-f962b6581527",
-                                do_event=eventtype.执行匿名类型功能,
+                                do_event=eventtype.event_ext,
                                 is_asyn = false,
                                 do_event_param=new param_info()
                                 {
@@ -240,7 +243,7 @@ namespace PhotoApp.View
                               new do_event_info
                             {
                                 id="5a78ad85-9e55-4d5c-a93c-707d3cd225d4",
-                                do_event=eventtype.禁用控件,
+                                do_event=eventtype.enable_click_false,
                                 is_asyn = false,
                                 do_event_param=new param_info()
                                 {
@@ -251,7 +254,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id="f422a479-36ea-45c1-a9f8-752d14ff0a89",
-                                do_event=eventtype.可视设置,
+                                do_event=eventtype.visible,
                                 is_asyn = false,
                                 do_event_param=new param_info()
                                 {
@@ -262,11 +265,11 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id="46e3e83f-409d-450f-b523-e0715c43ea67",
-                                do_event=eventtype.动画播放,
+                                do_event=eventtype.do_animation,
                                 do_event_param=new param_info()
                                 {
                                     id="6424e193-2de6-4bde-9e6a-b2dc0e0692a3",
-                                    animation_type=ShaderEffectType.CUSTOM_切换选中状态,
+                                    animation_type=ShaderEffectType.dlt_selected,
                                     animation_dur_millsec=600,
                                     visible_after_event =true,   //如果是目标元素，必须填写，如果是本身只需要播放动画而不需要显示的，则填false；这样方便在连续动画过程中连续不间断的造型
                                     target_uicode="[animation-currSlt-when-click]",
@@ -275,7 +278,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id="eca7ec88-9458-4f2e-a587-b699aaad3db2",
-                                do_event=eventtype.数据设置,
+                                do_event=eventtype.keyvalue_changed,
                                 is_asyn = false,
                                 event_name = "每次更换分类，则清空选中的风格项",
                                 do_event_param=new param_info()
@@ -289,7 +292,7 @@ namespace PhotoApp.View
                             {
 
                                 id="c2d7ee78-cd26-4629-adfd-3265a091a03f",
-                                do_event=eventtype.数据设置,
+                                do_event=eventtype.keyvalue_changed,
                                 is_asyn = false,
                                 event_name = "每次更换分类，则清空选中的风格项",
                                 do_event_param=new param_info()
@@ -302,11 +305,11 @@ namespace PhotoApp.View
                              new do_event_info()
                              {
                                  id="d8c92d4b-6d59-4a23-b98a-398d123ba8aa",
-                                 do_event=eventtype.动画播放,
+                                 do_event=eventtype.do_animation,
                                  do_event_param=new param_info()
                                  {
                                      id="483353f3-7f92-4c22-b323-081f1ceb0c29",
-                                     animation_type=ShaderEffectType.CUSTOM_切换选中状态,
+                                     animation_type=ShaderEffectType.dlt_selected,
                                   visible_after_event =true,   //如果是目标元素，必须填写，如果是本身只需要播放动画而不需要显示的，则填false；这样方便在连续动画过程中连续不间断的造型
                                      target_uicode="container_cat-[photype]_[left-menu-num]_slt",
                                  },
@@ -314,12 +317,12 @@ namespace PhotoApp.View
                              new do_event_info()
                              {
                                  id="9e97bcd0-2b0f-4adf-8990-86819f12d433",
-                                 do_event=eventtype.动画播放,
+                                 do_event=eventtype.do_animation,
                                  is_asyn = false,
                                  do_event_param=new param_info()
                                  {
                                      id="cf2a3677-89a1-4795-be63-94ec0344ef52",
-                                     animation_type=ShaderEffectType.CUSTOM_切换选中状态,
+                                     animation_type=ShaderEffectType.dlt_selected,
                                   visible_after_event =true,   //如果是目标元素，必须填写，如果是本身只需要播放动画而不需要显示的，则填false；这样方便在连续动画过程中连续不间断的造型
                                      target_uicode="content_group-[photype]_[left-menu-num]",
                                  },
@@ -327,7 +330,7 @@ namespace PhotoApp.View
                                new do_event_info()
                                 {
                                     id="81080a78-0792-45a4-b955-d7f18841320d",
-                                    do_event=eventtype.更新文字,
+                                    do_event=eventtype.text_changed,
                                     do_event_param=new param_info()
                                     {
                                         id="b279fd8c-1ac4-4ae6-b9c5-cbf34ec590a7",
@@ -338,7 +341,7 @@ namespace PhotoApp.View
                                  new do_event_info()
                             {
                                 id="10571c8a-711b-4c9d-8089-bbe38d043e30",
-                                do_event=eventtype.更新资源,
+                                do_event=eventtype.img_path_changed,
                                 do_event_param=new param_info()
                                 {
                                     id="9d27bc73-a1e8-4cf1-b254-4b50d8ddc464",
@@ -360,7 +363,7 @@ namespace PhotoApp.View
                                                 {
                                                      new do_event_conditon(){
                                                         id="c08734fc-7a99-4d93-bfcd-a4365f977414",
-                                                        target_sysvar=condition_target_sysvar.系统变量值,
+                                                        target_sysvar=condition_target_sysvar.KeyValueDict,
                                                         target_val="true",
                                                          target_sysvar_param="enable-screen2",
                                                      },
@@ -370,7 +373,7 @@ namespace PhotoApp.View
                                                      new do_event_info()
                                                     {
                                                         id="9d4fd125-ba29-48a9-a532-ab9ff914617b",
-                                                        do_event=eventtype.手动设置指定事件后的事件触发器,
+                                                        do_event=eventtype.do_event_ref,
                                                         do_event_param=new param_info()
                                                         {
                                                             id="531f1baa-eebe-447d-a8b9-49c8d3202f73",
@@ -399,7 +402,7 @@ namespace PhotoApp.View
                                   id = "a5e3d716-8581-483b-b5f5-e34dbfc61cf1",
                                   uicode = "img-bg-default-catitem-[photype]-[left-menu-num]",
                                   uiname = "背景",
-                                  layer_type = layertype.图片,
+                                  layer_type = layertype.Img,
                                   stretch = Stretch.Fill,
                                   clip_to_bounds = false,
 
@@ -417,7 +420,7 @@ namespace PhotoApp.View
                                     id = "c1b32dca-cb2d-41a4-b762-1f8ce7d25ae6",
                                     uicode = "txt_cat-[photype]_[left-menu-num]",
                                     uiname = "分类名称",
-                                    layer_type = layertype.文字,
+                                    layer_type = layertype.Text,
                                     horizontalAlignment = HorizontalAlignment.Left,
                                     clip_to_bounds = false,
                                     width = 240,
@@ -442,7 +445,7 @@ namespace PhotoApp.View
                                     id = "ab36eb56-f158-4d21-b7a7-6555ba4099b5",
                                     uicode = "118534d7-2b75-44a9-834f-be6455de92a7",
                                     uiname = "背景",
-                                    layer_type = layertype.纯遮罩层,
+                                    layer_type = layertype.PureColor,
                                     stretch = Stretch.Fill,
                                     clip_to_bounds = false,
                                     width = 193,
@@ -473,7 +476,7 @@ namespace PhotoApp.View
                                                 // in the click list: animations are stopped before
                                                 // the visibility changes.
                                                 id="3516949a-8c10-4954-a552-2dee1582f3a0",
-                                                do_event=eventtype.执行匿名类型功能,
+                                                do_event=eventtype.event_ext,
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
                                                 {
@@ -485,7 +488,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id="077099de-f70a-45fd-9c0f-d752abf246c7",
-                                                do_event=eventtype.禁用控件,
+                                                do_event=eventtype.enable_click_false,
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
                                                 {
@@ -496,7 +499,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id="3bb84d3b-c8dc-4ece-868d-ec7e2da254d7",
-                                                do_event=eventtype.可视设置,
+                                                do_event=eventtype.visible,
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
                                                 {
@@ -507,11 +510,11 @@ namespace PhotoApp.View
                                              new do_event_info()
                                             {
                                                 id="1ecf2411-dc45-4f6a-a4f0-233c4f1cca37",
-                                                do_event=eventtype.动画播放,
+                                                do_event=eventtype.do_animation,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="366c01b2-1098-4af5-b664-c818c35ad89c",
-                                                    animation_type=ShaderEffectType.CUSTOM_切换选中状态,
+                                                    animation_type=ShaderEffectType.dlt_selected,
                                                     animation_dur_millsec=600,
                                                     visible_after_event =true,   //如果是目标元素，必须填写，如果是本身只需要播放动画而不需要显示的，则填false；这样方便在连续动画过程中连续不间断的造型
                                                     target_uicode="[animation-currSlt-when-click]",
@@ -521,7 +524,7 @@ namespace PhotoApp.View
                                             {
                                                 id="680fd33c-68ff-4f48-b916-f0000334c80a",
                                                 event_name = "更新标题3-页面加载时会执行，一定要稍微延迟，否则可能会被元素本身的初始化覆盖，延迟必须>50ms",
-                                                do_event=eventtype.更新文字,
+                                                do_event=eventtype.text_changed,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="68feef70-b784-47ba-ba72-126959df7e1f",
@@ -564,7 +567,7 @@ namespace PhotoApp.View
                                         id = "a6d23a3d-51ec-4de1-b625-7e2fcdccc675",
                                         uicode = "img-bg-catitem-[photype]-[left-menu-num]",
                                         uiname = "背景",
-                                        layer_type = layertype.图片,
+                                        layer_type = layertype.Img,
                                         stretch = Stretch.Fill,
                                         clip_to_bounds = false,
                                         left = -10,
@@ -579,7 +582,7 @@ namespace PhotoApp.View
                                     id = "5aa242f1-d77c-4819-9a16-0384f127ac0c",
                                     uicode = "txt_cat-[photype]_[left-menu-num]_slt",
                                     uiname = "分类名称",
-                                    layer_type = layertype.文字,
+                                    layer_type = layertype.Text,
                                     horizontalAlignment = HorizontalAlignment.Left,
                                     clip_to_bounds = false,
                                     width = 240,
@@ -600,7 +603,7 @@ namespace PhotoApp.View
                                     uicode = "8fdad4be-0adf-4421-8afb-b9a7d75ef6df",
                                 uiname = "背景",
                                     visible = false,
-                                    layer_type = layertype.纯遮罩层,
+                                    layer_type = layertype.PureColor,
                                     stretch = Stretch.Fill,
                                     clip_to_bounds = false,
                                     width = 193,
@@ -608,7 +611,7 @@ namespace PhotoApp.View
 
                                     corner_topRight = 40,
                                     corner_bottomRight = 40,
-                                    bitmap_caling_mode = bitmap_caling_mode.fill,
+                                    bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                     border_thickness = "6",
                                     border_color = "255,255,255,255",
                                     bg_color = "1,255,255,255",
@@ -679,7 +682,7 @@ namespace PhotoApp.View
                             uicode = "container-slt-[photype]-[groupno]-[itemno]-bg",
                             uiname = "旋转背景",
                             visible = false,
-                            layer_type = layertype.图片,
+                            layer_type = layertype.Img,
                             width = 420,
                             height = 650,
                             left = -10 - 5,
@@ -696,12 +699,12 @@ namespace PhotoApp.View
                             id = "b785ca85-3797-4357-a255-3c0fc0e40b80",
                             uicode = "img-demo-[photype]-[groupno]-[itemno]",
                             uiname = "示例图",
-                            layer_type = layertype.图片,
+                            layer_type = layertype.Img,
                             width = 350,
                             height = 580,
                             left = 20,
                             top = 20,
-                            bitmap_caling_mode = bitmap_caling_mode.fill,
+                            bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                             count_down_reverse = true,
                             file_path = "[demo-img-file-path]",
 
@@ -725,7 +728,7 @@ namespace PhotoApp.View
                                                 // ms later, so a double tap cannot select twice or
                                                 // trigger generation twice.
                                                 id="eba71ee9-e76b-453c-b9de-b53e1cf2c921",
-                                                do_event=eventtype.瞬间禁用控件透明,
+                                                do_event=eventtype.enable_click_false,
                                                 event_name="禁止点击多次",
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
@@ -737,7 +740,7 @@ namespace PhotoApp.View
                                         new do_event_info()
                                         {
                                             id="75d2ffe6-8e86-4f82-a8a9-0b3c24da4c89",
-                                            do_event=eventtype.瞬间启用控件透明,
+                                            do_event=eventtype.enable_click_true,
                                             do_event_delay = 500,
                                             do_event_param=new param_info()
                                             {
@@ -748,7 +751,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id="5a6365dd-f5c3-4a0e-8501-0a78013e7734",
-                                                do_event=eventtype.数据设置,
+                                                do_event=eventtype.keyvalue_changed,
                                                 event_name="重置选中操作类型",
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
@@ -760,7 +763,7 @@ namespace PhotoApp.View
                                             },
                                             new do_event_info
                                             {
-                                                do_event=eventtype.数据设置,
+                                                do_event=eventtype.keyvalue_changed,
                                                 event_name="重置选中操作类型",
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
@@ -773,7 +776,7 @@ namespace PhotoApp.View
                                              new do_event_info()
                                             {
                                                 id="1b368d8e-5d58-4969-bcb7-ff30875d2ebd",
-                                                do_event=eventtype.手动设置指定事件后的事件触发器,
+                                                do_event=eventtype.do_event_ref,
                                                 is_asyn = false,
                                                 event_name="重置选中操作类型",
                                                 do_event_param=new param_info()
@@ -802,7 +805,7 @@ namespace PhotoApp.View
                                                             {
                                                                 new do_event_conditon(){
                                                                     id="2e2e78a4-3d94-4ee8-8059-1a4e626a470f",
-                                                                    target_sysvar=condition_target_sysvar.系统变量值,
+                                                                    target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                     target_val="true",
                                                                     target_sysvar_param="enable-screen2",
                                                                 },
@@ -812,7 +815,7 @@ namespace PhotoApp.View
                                                                  new do_event_info()
                                                                 {
                                                                     id="d14e8124-9ce7-4d61-afa2-36462ee450ad",
-                                                                    do_event=eventtype.更新资源,
+                                                                    do_event=eventtype.img_path_changed,
                                                                     do_event_param=new param_info()
                                                                     {
                                                                         id="e0f3c8a8-51c9-4568-8d15-5593f2b0388d",
@@ -844,7 +847,7 @@ namespace PhotoApp.View
                                                 // this item's own highlight would be hidden again by
                                                 // the join list.
                                                 id="e0718ebe-b8e0-478e-8858-36a7fd5fb418",
-                                                do_event=eventtype.禁用控件,
+                                                do_event=eventtype.enable_click_false,
                                                 is_asyn = false,
                                                 event_name="单选模式，取消其他所有已选中项",
                                                 do_event_param=new param_info()
@@ -856,19 +859,19 @@ namespace PhotoApp.View
                                             new do_event_info
                                         {
                                             id="885f8e5f-2be4-43d7-be3a-4674fd402c9a",
-                                            do_event=eventtype.动画播放,
+                                            do_event=eventtype.do_animation,
                                             do_event_param=new param_info()
                                             {
                                                 id="94e7c175-f3d0-4b9f-949c-e7518e3cc300",
                                                 target_uicode="container-slt-[photype]-[groupno]-[itemno]-bg",
-                                                animation_type=ShaderEffectType.CUSTOM_切换选中状态,
+                                                animation_type=ShaderEffectType.dlt_selected,
                                              visible_after_event =true,   //如果是目标元素，必须填写，如果是本身只需要播放动画而不需要显示的，则填false；这样方便在连续动画过程中连续不间断的造型
                                             },
                                         },
                                       new do_event_info()
                                             {
                                                 id="2e996290-8520-4f11-bdb1-46885bde3cbd",
-                                                do_event=eventtype.数据设置,
+                                                do_event=eventtype.keyvalue_changed,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="p-ai-style-slt-[photype]-[groupno]-[itemno]",
@@ -900,9 +903,9 @@ namespace PhotoApp.View
                                                         // to the top at 1000 ms, after the page has moved
                                                         // on.
                                                         id="d6035304-b6cf-440f-99e4-2e4e25275a0f",
-                                                        target_sysvar = condition_target_sysvar.系统变量值,
+                                                        target_sysvar = condition_target_sysvar.KeyValueDict,
                                                         target_sysvar_param="aistyle-slt-type",
-                                                        compare_type = comppare_type.不匹配,
+                                                        compare_type = comppare_type.SameNot,
                                                         target_val="fastkey",
                                                    },
                                                 },
@@ -915,7 +918,7 @@ namespace PhotoApp.View
                                                             // generation and payment path.
                                                             id="ecf1b066-d765-4596-8400-a534f97f2e03",
                                                             event_name="直接选中点击的风格01",
-                                                            do_event=eventtype.手动设置指定事件后的事件触发器,
+                                                            do_event=eventtype.do_event_ref,
                                                             do_event_delay =100,
                                                             do_event_param=new param_info()
                                                             {
@@ -929,7 +932,7 @@ namespace PhotoApp.View
                                                          {
                                                             id="00845b90-fa93-4acc-b85f-4a8c8fd87639",
                                                             event_name="所有列表滚动到顶部",
-                                                            do_event=eventtype.执行匿名类型功能,
+                                                            do_event=eventtype.event_ext,
                                                             do_event_delay=1000,
                                                             event_ext_name= "scroll_lst_to_top",
                                                         },
@@ -948,7 +951,7 @@ namespace PhotoApp.View
                                                         // item and scrolls it into view. Confirming is left
                                                         // to the separate confirm shortcut.
                                                         id="13e6e06a-3dc3-47b4-b421-b60a29b62ee5",
-                                                        target_sysvar = condition_target_sysvar.系统变量值,
+                                                        target_sysvar = condition_target_sysvar.KeyValueDict,
                                                         target_sysvar_param="aistyle-slt-type",
                                                         target_val="fastkey",
                                                    },
@@ -959,7 +962,7 @@ namespace PhotoApp.View
                                                          {
                                                             id="81b1caae-8853-453e-8d8d-7bef959295f0",
                                                             event_name="滚动到目标",
-                                                            do_event=eventtype.执行匿名类型功能,
+                                                            do_event=eventtype.event_ext,
                                                             event_ext_name= "scroll_target_to_view",
                                                         },
                                                     },
@@ -1009,7 +1012,7 @@ namespace PhotoApp.View
                                         visible = false,
                                         ext_1 = "UC_BG_List",
                                         ext_2 = "single-row-offset-v:-0;item-count-per-row:2;row-height-pct:0.387;item-ver-align:top;item-margin:0,0;single-one-center;",
-                                        layer_type = layertype.分布式列表,
+                                        layer_type = layertype.ListUniform,
                                         clip_to_bounds = false,
                                         width = 790,
                                         height = 1524,
@@ -1044,7 +1047,7 @@ namespace PhotoApp.View
                 id = "23f29675-e211-452a-92d4-2266473872b7",
                 uicode = "ai1-page_to_print-aistyle-close",
                 uiname = "关闭",
-                layer_type = layertype.纯遮罩层,
+                layer_type = layertype.PureColor,
                 width =55,
                 height = 55,
                 left = 649,
@@ -1063,22 +1066,22 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id="8f5401a9-8d0c-449b-8f9b-fc86176a9486",
-                                do_event=eventtype.还原页面状态,
+                                do_event=eventtype.reset_operate,
                             },
                             new do_event_info
                             {
                                 id="e1dbf715-9716-424c-80c7-e616daa2c103",
-                                do_event=eventtype.执行匿名类型功能,
+                                do_event=eventtype.event_ext,
                                 event_ext_name = "curr-page-code-change",
                             },
                             new do_event_info
                             {
                                 id="b746ab78-1fc5-478f-bb61-c5f7e6c39054",
-                                do_event=eventtype.动画播放,
+                                do_event=eventtype.do_animation,
                                 do_event_param=new param_info()
                                  {
                                      id="c14244b9-6026-4a6a-bcb2-10dd8c775a65",
-                                     animation_type=ShaderEffectType.CUSTOM_隐藏插画_UI_脚本生成效果,
+                                     animation_type=ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                  visible_after_event =false,   //如果是目标元素，必须填写，如果是本身只需要播放动画而不需要显示的，则填false；这样方便在连续动画过程中连续不间断的造型
                                      target_uicode="ai1-page_slt_comic_style",
                                      animation_viewold_code="page-default",
@@ -1093,7 +1096,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id="eb940e1b-faee-4f21-a019-1db4673fb609",
-                                                        do_event=eventtype.移除控件,
+                                                        do_event=eventtype.remove_page,
                                                         do_event_param=new param_info()
                                                         {
                                                             id="a3b90ee0-aa3e-4cd9-a14a-34413208d892",
@@ -1117,13 +1120,13 @@ namespace PhotoApp.View
                 uicode = "ai1-wait_pho_make",
                 uiname = "开始生成",
                 visible = false,
-                layer_type = layertype.图片,
+                layer_type = layertype.Img,
                 effect_name = "DropShadowEffect;255,255,255,255;20;60;5;0.8",
                 width = 266,
                 height = 60,
                 left = 890,
                 top = 980,
-                bitmap_caling_mode = bitmap_caling_mode.fill,
+                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                 enable_btnstyle = true, //如果设置此参数为true，时，则点击时元素将会暂时缩小
 
                 file_path = "solu_assets\\screen-ver\\stp-next.png",
@@ -1145,12 +1148,12 @@ namespace PhotoApp.View
                                 // "curr-ai-style-param-name" is taken from stored data through
                                 // {key:...}, not from the UI, so it is still available.
                                 id="56b3a490-0499-4ce4-a8d0-96d71c88db99",
-                                do_event=eventtype.还原页面状态,
+                                do_event=eventtype.reset_operate,
                             },
                              new do_event_info()
                             {
                                 id="3ab92f18-272e-4e24-b979-d41417f20b7f",
-                                do_event=eventtype.生成新组号,
+                                do_event=eventtype.new_groupno,
                                 is_asyn = false,
                                 event_name = "生成新的组号，注意文件格式与方案内其他地方定义一致",
                                 do_event_param=new param_info()
@@ -1163,7 +1166,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 id="4438928d-d07d-40ab-9623-195762b551d2",
-                                do_event=eventtype.执行匿名类型功能,
+                                do_event=eventtype.event_ext,
                                 event_ext_name="slt-one-aistyle",
                                 is_asyn = false,
                                 do_event_param=new param_info()
@@ -1189,7 +1192,7 @@ namespace PhotoApp.View
                                         // With a single condition in the list, the branch is
                                         // exactly "payment by UI is enabled".
                                         id="0647fee3-c7d3-4bb0-8d25-e40d04885217",
-                                        target_sysvar=condition_target_sysvar.系统变量值,
+                                        target_sysvar=condition_target_sysvar.KeyValueDict,
                                         target_val="true",
                                         target_sysvar_param="curr_pay_by_ui",
                                     },
@@ -1203,7 +1206,7 @@ namespace PhotoApp.View
                                         // the jump to "page-pay" and the page-code update are
                                         // dropped if confirmation fails.
                                         id="ev-confirm-before-pay",
-                                        do_event=eventtype.执行匿名类型功能,
+                                        do_event=eventtype.event_ext,
                                         event_ext_name = "stop-to-check-common",
                                         is_asyn = false,
                                         do_event_param = new param_info()
@@ -1216,7 +1219,7 @@ namespace PhotoApp.View
                                     new do_event_info
                                     {
                                         id="6086c18d-8f9b-4988-985f-2a6000f26cec",
-                                        do_event=eventtype.跳转到制定页面,
+                                        do_event=eventtype.add_page,
                                         do_event_param=new param_info()
                                         {
                                             id="c498aabd-22d3-4c11-95f7-164eec714a2c",
@@ -1226,7 +1229,7 @@ namespace PhotoApp.View
                                       new do_event_info()
                                     {
                                         id="be2e840f-b550-410e-b4c3-e6d74e5eb901",
-                                        do_event=eventtype.执行匿名类型功能,
+                                        do_event=eventtype.event_ext,
                                         event_ext_name = "curr-page-code-change",
                                     },
                                 },
@@ -1258,13 +1261,13 @@ namespace PhotoApp.View
                                                    // the group number and style steps above.
                                                    id="825e63a5-56e1-4fac-8388-a8e9c4fb9ce6",
                                                    event_name="重置操作状态，为模板页面，提前做准备",
-                                                   do_event=eventtype.重置当前操作状态,
+                                                   do_event=eventtype.reset_operate,
                                                 },
                                                  new do_event_info
                                                  {
                                                     id="25478a71-686f-40ef-a3da-b1ced7e5b399",
                                                     event_name="重置操作状态，为模板页面，提前做准备",
-                                                    do_event=eventtype.删除绘图元素,
+                                                    do_event=eventtype.reset_draw,
                                                     do_event_delay=100,
                                                     do_event_param=new param_info()
                                                     {
@@ -1276,7 +1279,7 @@ namespace PhotoApp.View
                                                  {
                                                     id="a1043e2a-3d81-4905-8ef6-7654f966ff6c",
                                                     event_name="重置操作状态，为模板页面，提前做准备",
-                                                    do_event=eventtype.清空表格,
+                                                    do_event=eventtype.clear_children,
                                                     do_event_delay=200,
                                                     do_event_param=new param_info()
                                                     {
@@ -1305,7 +1308,7 @@ namespace PhotoApp.View
                 ext_1 = "16",
                 ext_2 = "2",
                 ext_3 = "80",
-                layer_type = layertype.UC_时间计数器,
+                layer_type = layertype.PageCountDown,
                 stretch = Stretch.UniformToFill,
                 width = 76,
                 height = 16,
@@ -1328,7 +1331,7 @@ namespace PhotoApp.View
                                 // The two uicodes are comma-separated. Both receive
                                 // events_after_click.
                                 id="78b28875-ffee-4739-8650-5db6287c188b",
-                                do_event=eventtype.手动设置指定事件后的事件触发器,
+                                do_event=eventtype.do_event_ref,
                                 do_event_param=new param_info()
                                 {
                                     id="c6327a86-3bf1-4ad8-ba46-502446cfe2d3",
@@ -1347,7 +1350,7 @@ namespace PhotoApp.View
                 id = "e7d54822-7c9d-469e-adb3-2cb48b9ef90e",
                 uicode = "code-back-sltstyle",
                 uiname = "返回上一个页面",
-                layer_type = layertype.图片,
+                layer_type = layertype.Img,
                 width = 111,
                 height = 111,
                 left = 894,
@@ -1371,14 +1374,14 @@ namespace PhotoApp.View
                                 // The page code changes first, so the shortcut conditions that
                                 // check "curr_page_code" stop matching this page immediately.
                                 id="2e05f89e-ec1a-4f97-9119-fd13c9d970a3",
-                                do_event=eventtype.执行匿名类型功能,
+                                do_event=eventtype.event_ext,
                                 event_ext_name = "curr-page-code-change",
                             },
                             new do_event_info
                             {
                                 id="80f84b83-6e04-43c6-8b80-80b4b211f41c",
                                 event_name="初始化拍照类型",
-                                do_event=eventtype.手动设置指定事件后的事件触发器,
+                                do_event=eventtype.do_event_ref,
                                 do_event_delay=200,
                                 do_event_param=new param_info()
                                 {
@@ -1390,12 +1393,12 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id="deaf74a9-de2f-4fc5-b59c-a0d2d9c33153",
-                                do_event=eventtype.还原页面状态,
+                                do_event=eventtype.reset_operate,
                             },
                             new do_event_info
                             {
                                 id="a16aa9f6-c5ba-4edd-999a-136c73353044",
-                                do_event=eventtype.重置倒计时,
+                                do_event=eventtype.pagecountdown_start,
                                 do_event_param=new param_info()
                                 {
                                     id="469200f7-58e6-48fa-83f9-ed4e4654d2ed",
@@ -1406,7 +1409,7 @@ namespace PhotoApp.View
                             {
                                 id="e624ebb7-61b0-4820-b911-6bba2db3f67e",
                                 event_name="禁用上一个页面的动画后事件， 防止被动画后事隐藏上一个页面",
-                                do_event=eventtype.设置事件属性,
+                                do_event=eventtype.disable_do_event,
                                 is_asyn = false,
                                 do_event_param=new param_info()
                                 {
@@ -1436,7 +1439,7 @@ namespace PhotoApp.View
                                                 // uses "false", so any other value matches neither
                                                 // branch.
                                                 id="e2c8564b-54bc-4254-b5ab-15ac77e076a9",
-                                                target_sysvar=condition_target_sysvar.系统变量值,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="true",
                                                 target_sysvar_param="cat-page-disable",
                                             },
@@ -1448,7 +1451,7 @@ namespace PhotoApp.View
                                                 // The scene switch comes first, and "page-default"
                                                 // is made visible after it.
                                                 id="d8b3286f-c87a-4f47-867e-57e778bd4535",
-                                                do_event=eventtype.切换场景,
+                                                do_event=eventtype.publish_subscriber,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="607aa594-7c1c-4584-9c9e-75b5ecbf7114",
@@ -1458,7 +1461,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id="0ed95ddd-0371-4b0d-b618-b97b03fc3032",
-                                                do_event=eventtype.可视设置,
+                                                do_event=eventtype.visible,
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
                                                 {
@@ -1480,7 +1483,7 @@ namespace PhotoApp.View
                                                 // and restart its preview GIFs. The GIF list names
                                                 // seven fixed previews.
                                                 id="43c534fc-e6fd-41d6-bfc9-122fb20faf5f",
-                                                target_sysvar=condition_target_sysvar.系统变量值,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="false",
                                                 target_sysvar_param="cat-page-disable",
                                             },
@@ -1494,7 +1497,7 @@ namespace PhotoApp.View
                                                 // never empty.
                                                 id="98443dad-79aa-436d-a5fe-64f378a9584f",
                                                 event_name="显示上一个页面",
-                                                do_event=eventtype.可视设置,
+                                                do_event=eventtype.visible,
                                                 is_asyn = false,
                                                 do_event_param=new param_info()
                                                 {
@@ -1506,7 +1509,7 @@ namespace PhotoApp.View
                                             {
                                                 id="66c6fabd-afd7-479e-828f-3ab913dfe051",
                                                 event_name="启动gif播放",
-                                                do_event=eventtype.播放gif,
+                                                do_event=eventtype.gif_play,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="dfbaf871-a144-4350-af49-accf63dcd890",
@@ -1520,12 +1523,12 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id="83f14238-6ef1-40e3-b8a9-d0bc143bddc7",
-                                do_event=eventtype.动画播放,
+                                do_event=eventtype.do_animation,
                                 do_event_delay=200,
                                 do_event_param=new param_info()
                                 {
                                     id="92c71509-9260-4bb0-89a3-a5366ff6a62d",
-                                    animation_type=ShaderEffectType.CUSTOM_隐藏插画_UI_脚本生成效果,
+                                    animation_type=ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                     animation_dur_millsec=801,
                                     visible_after_event =false,
                                     target_uicode="ai1-page_slt_comic_style",
@@ -1542,7 +1545,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id="30d2d156-1174-4908-ae54-4e5b03e37afd",
-                                                do_event=eventtype.移除控件,
+                                                do_event=eventtype.remove_page,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="da022644-1aa7-491d-be0e-7bfd03cd9494",
@@ -1557,7 +1560,7 @@ namespace PhotoApp.View
                             {
                                 id="80ecc449-a244-497f-9d89-ebfd5986b563",
                                 event_name="所有列表滚动到顶部",
-                                do_event=eventtype.执行匿名类型功能,
+                                do_event=eventtype.event_ext,
                                 do_event_delay=1000,
                                 event_ext_name= "scroll_lst_to_top",
                             },
@@ -1578,7 +1581,7 @@ namespace PhotoApp.View
                                             new do_event_conditon()
                                             {
                                                 id="01d88784-5744-417e-b76c-27821213a080",
-                                                target_sysvar=condition_target_sysvar.系统变量值,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="true",
                                                 target_sysvar_param="enable-screen2",
                                             },
@@ -1591,7 +1594,7 @@ namespace PhotoApp.View
                                                 // back button. That copy must exist on the second
                                                 // screen for the mirror to work.
                                                 id="534dc53c-17f8-45e1-b474-cc8527b25395",
-                                                do_event=eventtype.手动设置指定事件后的事件触发器,
+                                                do_event=eventtype.do_event_ref,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="61ef6608-8a6e-49cd-bb78-f354484d98d3",
@@ -1614,7 +1617,7 @@ namespace PhotoApp.View
                 id = "bc213bbd-e7aa-471a-a16a-515e7796e376",
                 uicode = "code-gohome-sltstyle",
                 uiname = "返回主页",
-                layer_type = layertype.图片,
+                layer_type = layertype.Img,
                 width = 111,
                 height = 111,
                 left = 75,
@@ -1636,7 +1639,7 @@ namespace PhotoApp.View
                                 // The scene changes first. The page below then animates out over
                                 // the new scene.
                                 id="edebd825-a991-4612-8e77-09bc78304792",
-                                do_event=eventtype.切换场景,
+                                do_event=eventtype.publish_subscriber,
                                 do_event_param=new param_info()
                                 {
                                     id="97817d21-096f-46af-89da-794adcc98b7a",
@@ -1646,12 +1649,12 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id="3c400884-d5af-4209-b404-de0e506d5fd4",
-                                do_event=eventtype.还原页面状态,
+                                do_event=eventtype.reset_operate,
                             },
                             new do_event_info
                             {
                                 id="382a979d-bfd4-4151-aa8f-81ceabfc39d4",
-                                do_event=eventtype.可视设置,
+                                do_event=eventtype.visible,
                                 is_asyn = false,
                                 do_event_param=new param_info()
                                 {
@@ -1662,12 +1665,12 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id="1ca40d7b-eaff-4b0a-94ac-841d0d3f0ada",
-                                do_event=eventtype.动画播放,
+                                do_event=eventtype.do_animation,
                                 do_event_delay=200,
                                 do_event_param=new param_info()
                                 {
                                     id="ef7a4422-ca0b-4f97-97a6-1ac07f1152b5",
-                                    animation_type=ShaderEffectType.CUSTOM_隐藏插画_UI_脚本生成效果,
+                                    animation_type=ShaderEffectType.Mengpai_Transition_Fade_Hide,
                                     animation_dur_millsec=801,
                                     visible_after_event =false,
                                     target_uicode="ai1-page_slt_comic_style",
@@ -1684,7 +1687,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id="9bda9555-340b-47d8-950b-9d2dacf06304",
-                                                do_event=eventtype.移除控件,
+                                                do_event=eventtype.remove_page,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="7d8605c8-d40f-401c-b31a-8b9a176838d1",
@@ -1712,7 +1715,7 @@ namespace PhotoApp.View
                                             new do_event_conditon()
                                             {
                                                 id="87789549-5506-4ac3-be0e-7fd69b4690a3",
-                                                target_sysvar=condition_target_sysvar.系统变量值,
+                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                 target_val="true",
                                                 target_sysvar_param="enable-screen2",
                                             },
@@ -1723,7 +1726,7 @@ namespace PhotoApp.View
                                             {
                                                 // This targets the "s2-" home button's click list.
                                                 id="4b00f90c-b946-4460-98d2-ee63d091d2b4",
-                                                do_event=eventtype.手动设置指定事件后的事件触发器,
+                                                do_event=eventtype.do_event_ref,
                                                 do_event_param=new param_info()
                                                 {
                                                     id="7d702eab-081e-4bc0-a6f8-e90d3d0c6bb0",
@@ -1758,15 +1761,15 @@ namespace PhotoApp.View
                             // The message name is the only condition that tells the four handlers
                             // apart.
                             id="577e0edb-3cd9-4804-aa03-703ec964db23",
-                            target_cat=condition_target_cat.订阅消息,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_styleslt_home",
                         },
                         new do_event_conditon()
                         {
                             id="2bae139b-c17e-481f-95c0-2c85d26b520b",
                             name="快捷键模式临时是否可用",
-                            target_sysvar=condition_target_sysvar.系统变量值,
-                            compare_type = comppare_type.不匹配,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
+                            compare_type = comppare_type.SameNot,
                             target_val="1",
                             target_sysvar_param="fast-key-inpage-disable",
                         },
@@ -1774,14 +1777,14 @@ namespace PhotoApp.View
                         {
                             id="1724e067-74e7-48de-bdcd-81df852a8040",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.系统变量值,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="ai1-page_slt_comic_style",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon()
                         {
                             id="a3acb2e2-7e66-4a52-a752-22a5a4730ce4",
-                            target_cat=condition_target_cat.控件可视,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="ai1-page_slt_comic_style",
                             target_val="true",
                         },
@@ -1794,13 +1797,13 @@ namespace PhotoApp.View
                             // key presses can be suppressed while the action runs.
                             id="6a08cb59-d55f-4223-b913-2cbe2999ed43",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="fastkey-doing",
                         },
                         new do_event_info()
                         {
                             id="db669774-2c45-4b30-8bd6-cd20b4295b00",
-                            do_event=eventtype.手动设置指定事件后的事件触发器,
+                            do_event=eventtype.do_event_ref,
                             do_event_param=new param_info()
                             {
                                 id="5646e619-2a04-4421-bdd4-2d3901824601",
@@ -1821,15 +1824,15 @@ namespace PhotoApp.View
                             // The back shortcut reuses the back button's click list, so both paths
                             // behave the same.
                             id="c5c9bb1a-70f6-4194-a17c-f550ad3a5ae7",
-                            target_cat=condition_target_cat.订阅消息,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_styleslt_pageup",
                         },
                         new do_event_conditon()
                         {
                             id="9f1ca38a-b0da-4cfe-8e59-b5d4eafdfe2d",
                             name="快捷键模式临时是否可用",
-                            target_sysvar=condition_target_sysvar.系统变量值,
-                            compare_type = comppare_type.不匹配,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
+                            compare_type = comppare_type.SameNot,
                             target_val="1",
                             target_sysvar_param="fast-key-inpage-disable",
                         },
@@ -1837,14 +1840,14 @@ namespace PhotoApp.View
                         {
                             id="869a3653-6397-4fe2-a35b-a4c08c5fcfcd",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.系统变量值,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="ai1-page_slt_comic_style",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon()
                         {
                             id="9f8715a5-d4a3-4910-904d-a28f1556c56f",
-                            target_cat=condition_target_cat.控件可视,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="ai1-page_slt_comic_style",
                             target_val="true",
                         },
@@ -1856,13 +1859,13 @@ namespace PhotoApp.View
                             // "fastkey-doing" comes first here as well.
                             id="b965741d-9f98-410d-9cbe-a27f0283b7a6",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="fastkey-doing",
                         },
                         new do_event_info()
                         {
                             id="7432bfc2-2973-4680-b944-88cf38a842e4",
-                            do_event=eventtype.手动设置指定事件后的事件触发器,
+                            do_event=eventtype.do_event_ref,
                             do_event_param=new param_info()
                             {
                                 id="b1360db6-00fa-4ec7-982e-8d9bac118b81",
@@ -1882,15 +1885,15 @@ namespace PhotoApp.View
                         {
                             // Cycles to the next style without confirming it.
                             id="9e2d90d4-49d8-4a46-a0c7-1b75417de96c",
-                            target_cat=condition_target_cat.订阅消息,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_styleslt_changestyle",
                         },
                         new do_event_conditon()
                         {
                             id="854a808c-81e8-4045-807c-c4b59c8b2e5e",
                             name="快捷键模式临时是否可用",
-                            target_sysvar=condition_target_sysvar.系统变量值,
-                            compare_type = comppare_type.不匹配,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
+                            compare_type = comppare_type.SameNot,
                             target_val="1",
                             target_sysvar_param="fast-key-inpage-disable",
                         },
@@ -1898,14 +1901,14 @@ namespace PhotoApp.View
                         {
                             id="bbf5f66f-4cf6-4acf-8a45-1d3838e58249",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.系统变量值,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="ai1-page_slt_comic_style",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon()
                         {
                             id="8b737ea6-0bff-456f-9677-f30756224eb3",
-                            target_cat=condition_target_cat.控件可视,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="ai1-page_slt_comic_style",
                             target_val="true",
                         },
@@ -1919,14 +1922,14 @@ namespace PhotoApp.View
                             // click branch and jump to generation.
                             id="ba32c211-6c9d-4c9b-b901-85f34550874d",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="fastkey-doing",
                         },
                         new do_event_info()
                         {
                             id="0b9b4fa4-7563-4f75-82ac-b7bf4bbf847d",
                             event_name="选中操作类型",
-                            do_event=eventtype.数据设置,
+                            do_event=eventtype.keyvalue_changed,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -1938,7 +1941,7 @@ namespace PhotoApp.View
                         new do_event_info()
                         {
                             id="ee5164fa-08d5-46ef-aef6-f1f3d2e17dfb",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="style-fastkey-slt-next",
                         },
                     },
@@ -1954,15 +1957,15 @@ namespace PhotoApp.View
                             // The confirm shortcut fires the next button's click list after 100
                             // ms, then scrolls the lists to the top after 1000 ms.
                             id="ff19e34e-44af-4a16-9a38-5fbf6f8281b5",
-                            target_cat=condition_target_cat.订阅消息,
+                            target_cat=condition_target_cat.Subscriber,
                             subscriber_type="fastkey:page_styleslt_confirm",
                         },
                         new do_event_conditon()
                         {
                             id="172beee2-3478-496d-911c-a89d29ed8a1d",
                             name="快捷键模式临时是否可用",
-                            target_sysvar=condition_target_sysvar.系统变量值,
-                            compare_type = comppare_type.不匹配,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
+                            compare_type = comppare_type.SameNot,
                             target_val="1",
                             target_sysvar_param="fast-key-inpage-disable",
                         },
@@ -1970,22 +1973,22 @@ namespace PhotoApp.View
                         {
                             id="d39749be-0304-4b9c-bf0d-a1121829242a",
                             name="指定页面可见",
-                            target_sysvar=condition_target_sysvar.系统变量值,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
                             target_val="ai1-page_slt_comic_style",
                             target_sysvar_param="curr_page_code",
                         },
                         new do_event_conditon()
                         {
                             id="c8c5a69f-fe57-40b4-8494-143061409b2b",
-                            target_cat=condition_target_cat.控件可视,
+                            target_cat=condition_target_cat.CustomEle,
                             target_uicode="ai1-page_slt_comic_style",
                             target_val="true",
                         },
                         new do_event_conditon()
                         {
                             id="29f3bfa8-135e-4b5a-b3b7-e4c6501178d9",
-                            target_sysvar=condition_target_sysvar.系统变量值,
-                            compare_type = comppare_type.不匹配,
+                            target_sysvar=condition_target_sysvar.KeyValueDict,
+                            compare_type = comppare_type.SameNot,
                             target_sysvar_param="curr-ai-style-param-name",
                         },
                     },
@@ -1996,14 +1999,14 @@ namespace PhotoApp.View
                             // "fastkey-doing" comes first, as in the other handlers.
                             id="ae0e1dab-4115-43e3-89e8-b5f19167564e",
                             event_name="标记在执行快捷键事件，可用于防止重复性操作快捷键",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="fastkey-doing",
                         },
                         new do_event_info()
                         {
                             id="e689b583-d138-4852-9193-09985cfe3abb",
                             event_name="直接选中点击的风格02",
-                            do_event=eventtype.手动设置指定事件后的事件触发器,
+                            do_event=eventtype.do_event_ref,
                             do_event_delay=100,
                             do_event_param=new param_info()
                             {
@@ -2016,7 +2019,7 @@ namespace PhotoApp.View
                         {
                             id="9f4daa9d-4924-42d9-be6a-5e7e482b3ec8",
                             event_name="所有列表滚动到顶部",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             do_event_delay=1000,
                             event_ext_name="scroll_lst_to_top",
                         },
@@ -2042,7 +2045,7 @@ namespace PhotoApp.View
                             // The value is in milliseconds, as a string.
                             id="2e8e0ddf-08f0-41c0-9069-8a6d886e94c4",
                             event_name="更新socket数据获取频率",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="update-socket-interval",
                             do_event_param=new param_info()
                             {
@@ -2054,7 +2057,7 @@ namespace PhotoApp.View
                         {
                             id="04e3be33-924d-4f7e-ac20-7d926448a8c4",
                             event_name="所有风格项都取消选中,数据初始化；ui的重置page remove时已经预先处理了",
-                            do_event=eventtype.数据设置,
+                            do_event=eventtype.keyvalue_changed,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2065,7 +2068,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="55e3337f-aadc-40e0-8363-513e28d32490",
-                            do_event=eventtype.重置倒计时,
+                            do_event=eventtype.pagecountdown_start,
                             do_event_param=new param_info()
                             {
                                 id="c2d932d0-5fbd-40e3-95ae-a6cbaf2ac1d2",
@@ -2075,7 +2078,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="14351a78-1568-4aaf-a7cc-e51cec9ddde0",
-                            do_event=eventtype.手动设置指定事件后的事件触发器,
+                            do_event=eventtype.do_event_ref,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2087,7 +2090,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="d14ae70c-ff02-4de4-a9f5-1128f9b60a25",
-                            do_event=eventtype.顺序执行事件组,
+                            do_event=eventtype.keyvalue_changed,
                             do_event_param=new param_info()
                             {
                                 id="aa0ea999-d798-4edc-b464-d4760ffc43af",
@@ -2099,7 +2102,7 @@ namespace PhotoApp.View
                                         // other inside a 顺序执行事件组.
                                         id="3890e56c-9c86-4730-ae28-ec90745d21ca",
                                         event_name="重置计数变量",
-                                        do_event=eventtype.重置计数变量,
+                                        do_event=eventtype.keyvalue_changed,
                                         is_asyn = false,
                                         do_event_param=new param_info()
                                         {
@@ -2110,7 +2113,7 @@ namespace PhotoApp.View
                                     new do_event_info
                                     {
                                         id="9d74d17b-3ea9-4241-9799-d7021e8a94c4",
-                                        do_event=eventtype.禁用控件,
+                                        do_event=eventtype.enable_click_false,
                                         do_event_param=new param_info()
                                         {
                                             id="a8c6c702-9a6e-4449-983e-6d0c47463c22",
@@ -2124,7 +2127,7 @@ namespace PhotoApp.View
                         {
                             id="7c7e83b9-bd09-4790-b80f-59590fb1bba6",
                             event_name="恢复动画后事件，使其可用；防止已经被其他设置为不可用",
-                            do_event=eventtype.设置事件属性,
+                            do_event=eventtype.enable_doevent,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2138,7 +2141,7 @@ namespace PhotoApp.View
                         {
                             id="id-ev-removepage-after-stylesltshown",
                             event_name="异步 在显示完成风格选择后，移除拍照类型选择页面",
-                            do_event=eventtype.移除控件,
+                            do_event=eventtype.remove_page,
                             do_event_delay=1000,
                             do_event_param=new param_info()
                             {
@@ -2149,12 +2152,12 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="190b1d8a-2b59-4b4f-9fb2-1a5d011fc0ba",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="animation_local",
                             do_event_param=new param_info()
                             {
                                 id="6558469b-fd78-40a9-a5cf-25a78f5770a0",
-                                animation_type=ShaderEffectType.CUSTOM_切换选中状态,
+                                animation_type=ShaderEffectType.dlt_selected,
                                 animation_dur_millsec=801,
                                 visible_after_event =true,
                                 target_uicode="ai1-page_slt_comic_style",
@@ -2187,7 +2190,7 @@ namespace PhotoApp.View
                             // The param keeps a readable fixed id rather than a GUID. Leave the id
                             // as it is.
                             id="b5de7c59-8397-4938-8dc4-0e9d40434931",
-                            do_event=eventtype.手动设置指定事件后的事件触发器,
+                            do_event=eventtype.do_event_ref,
                             do_event_param=new param_info()
                             {
                                 id="id-param-sltstyle-slt-first",
@@ -2199,7 +2202,7 @@ namespace PhotoApp.View
                         {
                             id="383ffc31-494b-435a-81f1-8db4b9c61527",
                             event_name="默认当前没有任何选中风格",
-                            do_event=eventtype.数据设置,
+                            do_event=eventtype.keyvalue_changed,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2211,7 +2214,7 @@ namespace PhotoApp.View
                         {
                             id="e349a19a-c7ce-4ed5-9a27-8a40a26bd38b",
                             event_name="所有风格列表滚动到顶部",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="scroll_lst_to_top",
                             do_event_param=new param_info()
                             {
@@ -2223,7 +2226,7 @@ namespace PhotoApp.View
                         {
                             id="56baf28b-8eae-4c95-ba6d-fb5bc281a203",
                             event_name="所有风格项都取消选中",
-                            do_event=eventtype.禁用控件,
+                            do_event=eventtype.enable_click_false,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2235,7 +2238,7 @@ namespace PhotoApp.View
                         {
                             id="4b5e75ee-0697-47c1-a4e1-5ebb69ce5320",
                             event_name="所有风格项都取消选中",
-                            do_event=eventtype.禁用控件,
+                            do_event=eventtype.enable_click_false,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2247,7 +2250,7 @@ namespace PhotoApp.View
                         {
                             id="fb8765c8-37a4-4f9e-912f-f115c503189f",
                             event_name="所有风格项都取消选中",
-                            do_event=eventtype.数据设置,
+                            do_event=eventtype.keyvalue_changed,
                             is_asyn = false,
                             do_event_param=new param_info()
                             {
@@ -2260,7 +2263,7 @@ namespace PhotoApp.View
                             id="0dab9aae-da42-415a-a148-2c8d392eb646",
                             enable=false,
                             event_name="默认选中首个风格，不要默认选中，因为一是选中的样式很丑， 二是会破坏 鼠标滚动功能 使鼠标滚动和快捷键切换 混在一起 ",
-                            do_event=eventtype.执行匿名类型功能,
+                            do_event=eventtype.event_ext,
                             event_ext_name="style-fastkey-slt-next",
                         },
                     },

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -37,7 +40,7 @@ namespace PhotoApp.View
                         // the uniformly stretched image does not cover from showing through.
                         id = "94fb801f-2f28-4925-b1e0-1ed5a6e5921d",
                         uicode = "pure-mask-photype",
-                        layer_type = layertype.layer_color,
+                        layer_type = layertype.PureColor,
                         stretch = Stretch.Fill,
                         fit_to_screen_scl = true,
                         bg_color = "255,226,226,226",
@@ -46,7 +49,7 @@ namespace PhotoApp.View
                      {
                         id = "23f48077-4601-43a8-a191-2fc9fc77318b",
                         uicode = "photype_bg",
-                        layer_type = layertype.layer_image,
+                        layer_type = layertype.Img,
                         stretch = Stretch.Uniform,
                         fit_to_screen_scl = true,
                     },
@@ -70,7 +73,7 @@ namespace PhotoApp.View
                                 id="e8d00ab2-116d-42c3-babc-4870a7ad06e6",
                                 uicode = "45052263-1eb4-4360-88d0-8a133e23567e",
                                 uiname = "功能背景",
-                                layer_type = layertype.layer_image,
+                                layer_type = layertype.Img,
                                 stretch = Stretch.Uniform,
                                 width = 1080,
                                 height = 1920,
@@ -82,9 +85,9 @@ namespace PhotoApp.View
                                 id="42fec7ff-f8cb-4ecc-91fb-9f6a9eab3776",
                                 uicode="img-title-photype",
                                 uiname = "顶部title图片",
-                                layer_type= layertype.layer_image,
+                                layer_type= layertype.Img,
                                 width = 563,height = 194,left =253,top=88,
-                                bitmap_caling_mode = bitmap_caling_mode.DIP_calc,
+                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                 file_path ="solu_assets\\screen-ver\\title-pho-type.png",
                             },
                             new uiitem_base
@@ -92,9 +95,9 @@ namespace PhotoApp.View
                                 id="082f1223-7100-4e59-9472-b2e78dd821c6",
                                 uicode="img-lg-photype",
                                 uiname = "logo",
-                                layer_type= layertype.layer_image,
+                                layer_type= layertype.Img,
                                 width = 306,height = 63,left = 30,top = 30,
-                                bitmap_caling_mode = bitmap_caling_mode.DIP_calc,
+                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                 file_path ="solu_assets\\screen-hor\\dalmero-hor.png",
                             },
                             //功能列表组
@@ -103,7 +106,7 @@ namespace PhotoApp.View
                                 id = "bf582ce0-8cf2-40fe-bd73-c4edee165b0f",
                                 uicode=  "photype_group_1",
                                 uiname = "组-女生",
-                                layer_type = layertype.layer_container,
+                                layer_type = layertype.BG_Container,
                                 clip_to_bounds = false,
                                 width = 950,height=1580,left = 65,top = 330,
                                 ext_1= "UC_BG_List",
@@ -147,7 +150,7 @@ namespace PhotoApp.View
                                                         // ones, so a second tap arriving during the 500 ms
                                                         // window is refused.
                                                         id = "135ea57d-e42a-4fa2-b18a-bfc0c94fa554",
-                                                        do_event= eventtype.event_reset_down_state,
+                                                        do_event= eventtype.counter_reset,
                                                         event_name = "禁止点击多次",
                                                         is_asyn= false,
                                                         do_event_param=new param_info{
@@ -158,7 +161,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "b00e433d-4de4-4ef4-ba62-9720e61af03f",
-                                                        do_event= eventtype.event_reset_up_state,
+                                                        do_event= eventtype.counter_reset,
                                                         do_event_delay = 500,
                                                         do_event_param=new param_info{
                                                             id = "31d64ffc-7086-4f6c-b386-59363743bc60",
@@ -168,7 +171,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "95ca0e4e-57f3-48bb-a3de-6f17575f7fc4",
-                                                        do_event= eventtype.event_run_sub_group,
+                                                        do_event= eventtype.do_event_ref,
                                                         is_asyn= false,
                                                         do_event_param=new param_info{
                                                             id = "1b285a94-ed69-42b8-8902-fd51ab1dd5aa",
@@ -179,7 +182,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "4607b931-8974-49ec-b0b2-7e8f7f85a4da",
-                                                        do_event= eventtype.event_run_sub_group,
+                                                        do_event= eventtype.do_event_ref,
                                                         is_asyn= false,
                                                         do_event_param=new param_info{
                                                             id = "3d4664bf-f4a7-422b-882f-c7b19fc39e93",
@@ -202,7 +205,7 @@ namespace PhotoApp.View
                                                 id = "7da352f7-7b90-47b2-9ec6-1100c8b7058b",
                                                 uicode= "bg-container-photype-slt-[photype]-[groupno]-[itemno]",
                                                 visible=false,
-                                                layer_type = layertype.layer_image,
+                                                layer_type = layertype.Img,
                                                 stretch = Stretch.Fill,
                                                 fit_to_parent_scl = true,
                                                 fit_to_parent_scl_top = -30,
@@ -213,13 +216,13 @@ namespace PhotoApp.View
                                                 id="a86edad3-5a22-414b-bf30-f73d4736008f",
                                                 uicode = "img-demo-[photype]-[groupno]-[itemno]-photype",
                                                 uiname = "动态图",
-                                                layer_type= layertype.layer_assembly_gif,
+                                                layer_type= layertype.Gif,
                                                 width = 430,height=250,
                                                 fit_to_parent_scl = true,
                                                 fit_to_parent_scl_left = 60,
                                                 fit_to_parent_scl_right = 110,
                                                 fit_to_parent_scl_bottom = 155,
-                                                bitmap_caling_mode = bitmap_caling_mode.DIP_calc,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 count_down_reverse = true,
                                                 file_path = "[demo-img-file-path]",
                                                 count_down_inner_margin = "30,26,25,15",
@@ -229,13 +232,13 @@ namespace PhotoApp.View
                                                 id="f2f6a56a-4dd9-443c-bcb1-4bde1b488b61",
                                                 uicode = "img-demo-[photype]-[groupno]-[itemno]-photype-title",
                                                 uiname = "底座标题",
-                                                layer_type= layertype.layer_image,
+                                                layer_type= layertype.Img,
                                                 width = 430,height=230,top =220,
                                                 fit_to_parent_scl = true,
                                                 fit_to_parent_scl_left = 10,
                                                 fit_to_parent_scl_top = 220,
                                                 fit_to_parent_scl_right = 10,
-                                                bitmap_caling_mode = bitmap_caling_mode.DIP_calc,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 count_down_reverse = true,
                                                 file_path = "[demo-img-file-path-title]",
                                                 count_down_inner_margin = "30,26,25,15"
@@ -245,7 +248,7 @@ namespace PhotoApp.View
                                                 id="8a8875f5-24b2-4342-afb1-45679ba409ae",
                                                 uicode = "4d8a5781-a11e-4f6a-8d41-99964161fcc3",
                                                 uiname = "触摸事件层",
-                                                layer_type= layertype.layer_color,
+                                                layer_type= layertype.PureColor,
                                                 width = 430,height=230,
                                                 fit_to_parent_scl = true,
                                                 bg_color="0,0,0,0"
@@ -274,7 +277,7 @@ namespace PhotoApp.View
                                                         // so they do not keep animating while hidden. The
                                                         // list is fixed at seven names.
                                                         id = "3b00a593-9d8c-4244-898c-e739b07ced8e",
-                                                        do_event = eventtype.event_gif_stop,
+                                                        do_event = eventtype.gif_stop,
                                                         event_name = "停止gif播放",
                                                         is_asyn = false,
                                                         do_event_param = new param_info
@@ -286,7 +289,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "57ac70b3-722c-455d-b4e6-b2fa797c8682",
-                                                        do_event = eventtype.event_var_setValue,
+                                                        do_event = eventtype.event_ext,
                                                         is_asyn = false,
                                                         event_name = "一定要在上面keyvalue_changed事件的后面",
                                                         event_ext_name = "slt-one-photype",
@@ -294,7 +297,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "id-after-slt-one-photype-goto-page-[itemno]-1",
-                                                        do_event = eventtype.event_goto_page,
+                                                        do_event = eventtype.add_page,
                                                         event_name = "一定要在上面event_ext事件的后面",
                                                         is_asyn = false,
                                                         do_event_param = new param_info
@@ -315,7 +318,7 @@ namespace PhotoApp.View
                                                                 conditions = new List<do_event_conditon>
                                                                 {
                                                                     new do_event_conditon
-                                                                    { id = "831c86b5-5cdb-4a40-809f-e2ff2034b536", target_sysvar = condition_target_sysvar.global_var, target_sysvar_param = "enable-screen2", target_val = "true", },
+                                                                    { id = "831c86b5-5cdb-4a40-809f-e2ff2034b536", target_sysvar = condition_target_sysvar.KeyValueDict, target_sysvar_param = "enable-screen2", target_val = "true", },
                                                                 },
                                                                 events = new List<do_event_info>
                                                                 {
@@ -325,7 +328,7 @@ namespace PhotoApp.View
                                                                         // head start before the second screen follows to its
                                                                         // own copy of the style page.
                                                                         id = "59a52cca-5d6a-44c4-8b1a-86dc4b6900fe",
-                                                                        do_event = eventtype.event_goto_page,
+                                                                        do_event = eventtype.add_page,
                                                                         do_event_delay = 100,
                                                                         do_event_param = new param_info
                                                                         {
@@ -340,7 +343,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "5df538f1-fd01-4bbe-a66e-e442bb0a1fa0",
-                                                        do_event = eventtype.event_var_setValue,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name = "curr-page-code-change",
                                                     },
                                                 }
@@ -367,7 +370,7 @@ namespace PhotoApp.View
                                                         // placeholder. Both do_events_1 and the confirm
                                                         // shortcut depend on this value.
                                                         id = "2e7a6b2b-1525-4d5d-a7a0-e9ea57fa08cc",
-                                                        do_event = eventtype.event_keyvalue_changed,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         is_asyn= false,
                                                         do_event_param = new param_info{
                                                             id="674a8ba0-7201-45de-a84a-36b4c0ddd87f",
@@ -378,7 +381,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info{
                                                         id = "4d9b0382-0ddb-4579-91d7-ee0577564b41",
-                                                        do_event = eventtype.event_hide_group_1,
+                                                        do_event = eventtype.hide,
                                                         is_asyn= false,
                                                         do_event_param = new param_info
                                                         {
@@ -390,12 +393,12 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "a9aa5bfe-7b6b-4e3e-b81e-e1c6c9e466a4",
-                                                        do_event = eventtype.event_show_group,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_param = new param_info
                                                         {
                                                             id="af70e357-b5c2-4158-8565-19ac9fdbb2f9",
                                                             target_uicode = "bg-container-photype-slt-[photype]-[groupno]-[itemno]",
-                                                            animation_type = ShaderEffectType.ShaderEffect_slide_fade_show_from_bottom,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                             visible_after_event = true
                                                         }
                                                     },
@@ -412,7 +415,7 @@ namespace PhotoApp.View
                                 id = "252b3170-18d1-4c6f-95fb-14666a9400f0",
                                 uicode = "ai1-page_to_print-aistyle-close-photype",
                                 uiname = "关闭",
-                                layer_type = layertype.layer_color,
+                                layer_type = layertype.PureColor,
                                 width = 55,height = 55,
                                 left = 649,top = 9,
                                 bg_color="1,255,0,0",
@@ -433,21 +436,21 @@ namespace PhotoApp.View
                                                     // before navigation does not carry over to the next
                                                     // page.
                                                     id = "f3d04565-66a5-4819-a5c8-56eee369a1fb",
-                                                    do_event = eventtype.event_reset_clk_state,
+                                                    do_event = eventtype.counter_reset,
                                                 },
                                                   new do_event_info{
                                                      id = "b3db3a38-6871-4f94-b358-e940a417c1f4",
-                                                     do_event = eventtype.event_var_setValue,
+                                                     do_event = eventtype.event_ext,
                                                      event_ext_name = "curr-page-code-change",
                                                  },
                                                  new do_event_info{
                                                     id = "f97af958-5e71-48fc-a37b-e06018eae82e",
-                                                    do_event = eventtype.event_show_group,
+                                                    do_event = eventtype.do_animation,
                                                     do_event_param = new param_info
                                                     {
                                                         id="25365191-411b-4537-a0ae-06b881a63fd3",
                                                         target_uicode = "ai1-page_slt_comic_style",
-                                                        animation_type = ShaderEffectType.ShaderEffect_slide_fade_show_from_left,
+                                                        animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft,
                                                         visible_after_event = false,
                                                         animation_viewold_code="page-default"
                                                     },
@@ -463,7 +466,7 @@ namespace PhotoApp.View
                                                                         // Without this show the style page would end hidden
                                                                         // after its animation.
                                                                         id = "3bff2a82-e8af-4a51-a27e-4375be77196c",
-                                                                        do_event=eventtype.event_show,
+                                                                        do_event=eventtype.visible,
                                                                         do_event_param = new param_info
                                                                         {
                                                                             id="03ab1a6c-7ea4-404b-bfc0-ba3921c6ed53",
@@ -485,7 +488,7 @@ namespace PhotoApp.View
                             {
                                 id="dddb8996-471c-4757-b193-bcb40810b017",
                                 uicode = "page-counter-photype",
-                                layer_type = layertype.layer_assembly_path,
+                                layer_type = layertype.Path,
                                 uiname = "倒计时",
                                 stretch = Stretch.Uniform,
                                 width = 76,height = 16,left = 916,top = 166,
@@ -506,7 +509,7 @@ namespace PhotoApp.View
                                             target_uicode = "code-gohome-photype",
                                             ref_event_name="events_after_click",
                                             },
-                                            do_event= eventtype.event_run_sub_group,
+                                            do_event= eventtype.do_event_ref,
                                         }
                                     }
                                 } },
@@ -522,7 +525,7 @@ namespace PhotoApp.View
                                 id = "1a6d39fa-b32e-4916-bc56-8e4abbfeb4c4",
                                 uicode = "code-gohome-photype",
                                 uiname = "返回主页",
-                                layer_type = layertype.layer_image,
+                                layer_type = layertype.Img,
                                 width = 111,height = 111,
                                 left = 75,top = 105,
                                 enable_btnstyle = true,
@@ -545,7 +548,7 @@ namespace PhotoApp.View
                                                 // tidy up this page and the second screen after the
                                                 // route change is requested.
                                                 id = "19beb7b7-3fa4-4080-81d8-e8582d0d101d",
-                                                do_event = eventtype.event_router_nav_url,
+                                                do_event = eventtype.publish_subscriber,
                                                 do_event_param = new param_info{
                                                     id = "f4b5cfe5-be6c-434b-a37f-601ceefaeed9",
 
@@ -554,17 +557,17 @@ namespace PhotoApp.View
                                             },
                                             new do_event_info{
                                                 id = "752b851c-fa6c-42e1-bfbb-9a85968241a7",
-                                                do_event = eventtype.event_var_setValue,
+                                                do_event = eventtype.event_ext,
                                                 event_ext_name = "curr-page-code-change",
                                             },
                                               new do_event_info{
                                                   id = "e5947a4b-15c9-4f54-8a29-acc1c5e0de97",
-                                                do_event=eventtype.event_reset_clk_state},
+                                                do_event=eventtype.counter_reset},
 
                                             new do_event_info
                                             {
                                                 id = "a8db44d0-52be-4433-8adb-dab9831c87e3",
-                                                do_event= eventtype.event_switch_page,
+                                                do_event= eventtype.add_page,
                                                 is_asyn= false,
                                                 do_event_param = new param_info
                                                 {
@@ -575,13 +578,13 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "179a60ae-77c0-4b5c-825a-5ee68bd25973",
-                                                do_event = eventtype.event_show_group,
+                                                do_event = eventtype.do_animation,
                                                 do_event_delay = 200,
                                                 do_event_param = new param_info
                                                 {
                                                     id="051a25e7-de14-4b08-8299-4542f2ec32bc",
                                                     target_uicode = "ai1-page_slt_pho_type",
-                                                    animation_type = ShaderEffectType.ShaderEffect_slide_fade_show_from_left,
+                                                    animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft,
                                                     animation_dur_millsec = 801,
                                                     visible_after_event = false
                                                 },
@@ -608,7 +611,7 @@ namespace PhotoApp.View
                                                                             id="718647aa-2948-4a5d-a750-fab62904fc8a",
                                                                             target_uicode = "ai1-page_slt_pho_type"
                                                                         },
-                                                                         do_event = eventtype.event_show,
+                                                                         do_event = eventtype.visible,
                                                                     },
                                                                 }
                                                            }
@@ -631,7 +634,7 @@ namespace PhotoApp.View
                                                         conditions = new List<do_event_conditon>
                                                         {
                                                             new do_event_conditon
-                                                            { id= "43560804-7209-47dc-8d5b-05da681bc363", target_sysvar=condition_target_sysvar.global_var,target_sysvar_param= "enable-screen2", target_val ="true",},
+                                                            { id= "43560804-7209-47dc-8d5b-05da681bc363", target_sysvar=condition_target_sysvar.KeyValueDict,target_sysvar_param= "enable-screen2", target_val ="true",},
                                                         }
                                                         , events = new List<do_event_info>{
                                                             new do_event_info{
@@ -647,7 +650,7 @@ namespace PhotoApp.View
                                                                ref_event_name="events_after_click"
 
                                                },
-                                                do_event= eventtype.event_run_sub_group,}
+                                                do_event= eventtype.do_event_ref,}
                                                         } }
                                                 }
                                             }
@@ -675,13 +678,13 @@ namespace PhotoApp.View
                          conditions = new List<do_event_conditon>
                          {
                              new do_event_conditon
-                            { id="2ac2a88a-afc1-4caf-84fa-c2b015d4fb3b",target_cat=condition_target_cat.global_subscribe_channel, subscriber_type="fastkey:page_photype_home"},
+                            { id="2ac2a88a-afc1-4caf-84fa-c2b015d4fb3b",target_cat=condition_target_cat.Subscriber, subscriber_type="fastkey:page_photype_home"},
                              new do_event_conditon
-                            { id="58589e50-a113-4e67-9ab9-9bfc6bd9d038", target_sysvar= condition_target_sysvar.global_var,target_sysvar_param="fast-key-inpage-disable",compare_type=comppare_type.is_not_equal, target_val="1",name="快捷键模式临时是否可用" },
+                            { id="58589e50-a113-4e67-9ab9-9bfc6bd9d038", target_sysvar= condition_target_sysvar.KeyValueDict,target_sysvar_param="fast-key-inpage-disable",compare_type=comppare_type.SameNot, target_val="1",name="快捷键模式临时是否可用" },
                             new do_event_conditon
-                            { id="9f17d930-eabe-47de-82ca-fbe797db14d8",target_sysvar= condition_target_sysvar.global_var,target_sysvar_param="curr_page_code", target_val= "ai1-page_slt_pho_type",name="指定页面可见" },
+                            { id="9f17d930-eabe-47de-82ca-fbe797db14d8",target_sysvar= condition_target_sysvar.KeyValueDict,target_sysvar_param="curr_page_code", target_val= "ai1-page_slt_pho_type",name="指定页面可见" },
                             new do_event_conditon
-                            { id="0e443957-3b17-4c6f-981e-dc6e6ac759cb", target_cat=condition_target_cat.ele_base, target_uicode = "ai1-page_slt_pho_type", target_val="true" },
+                            { id="0e443957-3b17-4c6f-981e-dc6e6ac759cb", target_cat=condition_target_cat.CustomEle, target_uicode = "ai1-page_slt_pho_type", target_val="true" },
 
 
                          },
@@ -690,14 +693,14 @@ namespace PhotoApp.View
                                      // Set before the action runs, so repeated presses can be
                                      // recognised while this one is in progress.
                                      id = "363942b6-2a88-4d9b-8bdd-77b5a59f95d5",
-                                     do_event = eventtype.event_var_setValue,
+                                     do_event = eventtype.event_ext,
                                      event_ext_name = "fastkey-doing",
                                      event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                               },
                               new do_event_info
                                         {
                                             id = "4cf82996-aab9-4606-8501-a2348ecd1f78",
-                                            do_event=eventtype.event_run_sub_group,
+                                            do_event=eventtype.do_event_ref,
                                             do_event_param = new param_info
                                             { id="5b022246-3b54-4b28-8287-f41afecdaea1",target_uicode = "code-gohome-photype",ref_event_name="events_after_click"},
                                       },
@@ -709,13 +712,13 @@ namespace PhotoApp.View
                          conditions = new List<do_event_conditon>
                          {
                              new do_event_conditon
-                            { id="4e713701-9d25-4711-a2ef-8a2e537cddbc",target_cat=condition_target_cat.global_subscribe_channel, subscriber_type="fastkey:page_photype_catchange"},
+                            { id="4e713701-9d25-4711-a2ef-8a2e537cddbc",target_cat=condition_target_cat.Subscriber, subscriber_type="fastkey:page_photype_catchange"},
                              new do_event_conditon
-                            { id="3a018a56-a99b-4265-895b-aa196d4263eb", target_sysvar= condition_target_sysvar.global_var,target_sysvar_param="fast-key-inpage-disable",compare_type=comppare_type.is_not_equal, target_val="1",name="快捷键模式临时是否可用" },
+                            { id="3a018a56-a99b-4265-895b-aa196d4263eb", target_sysvar= condition_target_sysvar.KeyValueDict,target_sysvar_param="fast-key-inpage-disable",compare_type=comppare_type.SameNot, target_val="1",name="快捷键模式临时是否可用" },
                             new do_event_conditon
-                            { id="f3c76572-a7d9-4512-ada6-a832ec0028d4",target_sysvar= condition_target_sysvar.global_var,target_sysvar_param="curr_page_code", target_val= "ai1-page_slt_pho_type",name="指定页面可见" },
+                            { id="f3c76572-a7d9-4512-ada6-a832ec0028d4",target_sysvar= condition_target_sysvar.KeyValueDict,target_sysvar_param="curr_page_code", target_val= "ai1-page_slt_pho_type",name="指定页面可见" },
                             new do_event_conditon
-                            { id="d2caa31c-8278-4661-8d65-a99e253bbd6f", target_cat=condition_target_cat.ele_base, target_uicode = "ai1-page_slt_pho_type", target_val="true" },
+                            { id="d2caa31c-8278-4661-8d65-a99e253bbd6f", target_cat=condition_target_cat.CustomEle, target_uicode = "ai1-page_slt_pho_type", target_val="true" },
 
 
                          },
@@ -725,13 +728,13 @@ namespace PhotoApp.View
                                      // "photype-fastkey-slt-next". Moving the selection is left to
                                      // whatever handles that name.
                                      id = "6afec4be-0427-4ca7-af7b-3c96a1eb7ead",
-                                     do_event = eventtype.event_var_setValue,
+                                     do_event = eventtype.event_ext,
                                      event_ext_name = "fastkey-doing",
                                      event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                               },
                               new do_event_info{
                                      id = "c279af19-f721-4984-9b0b-a0817965fdee",
-                                     do_event = eventtype.event_var_setValue,
+                                     do_event = eventtype.event_ext,
                                      event_ext_name = "photype-fastkey-slt-next"
                               },
 
@@ -744,17 +747,17 @@ namespace PhotoApp.View
                          conditions = new List<do_event_conditon>
                          {
                              new do_event_conditon
-                            { id="bbbf9d62-fa16-416d-b20c-504ced768e71",target_cat=condition_target_cat.global_subscribe_channel, subscriber_type="fastkey:page_photype_confirm"},
+                            { id="bbbf9d62-fa16-416d-b20c-504ced768e71",target_cat=condition_target_cat.Subscriber, subscriber_type="fastkey:page_photype_confirm"},
                              new do_event_conditon
-                            { id="dcb46c4f-a501-4a12-8fa8-0693a947a894", target_sysvar= condition_target_sysvar.global_var,compare_type=comppare_type.is_not_equal,target_sysvar_param="fast-key-inpage-disable",  target_val="1",name="快捷键模式临时是否可用" },
+                            { id="dcb46c4f-a501-4a12-8fa8-0693a947a894", target_sysvar= condition_target_sysvar.KeyValueDict,compare_type=comppare_type.SameNot,target_sysvar_param="fast-key-inpage-disable",  target_val="1",name="快捷键模式临时是否可用" },
                             new do_event_conditon
-                            { id="03325edf-d6d9-4918-841b-8d6e4f3ba5b2",target_sysvar= condition_target_sysvar.global_var,target_sysvar_param="curr_page_code", target_val= "ai1-page_slt_pho_type",name="指定页面可见" },
+                            { id="03325edf-d6d9-4918-841b-8d6e4f3ba5b2",target_sysvar= condition_target_sysvar.KeyValueDict,target_sysvar_param="curr_page_code", target_val= "ai1-page_slt_pho_type",name="指定页面可见" },
 
 
                             new do_event_conditon
-                            { id="79d5c80b-1cf8-44d9-8c2d-35dbcd9382bb", target_cat=condition_target_cat.ele_base, target_uicode = "ai1-page_slt_pho_type", target_val="true" },
+                            { id="79d5c80b-1cf8-44d9-8c2d-35dbcd9382bb", target_cat=condition_target_cat.CustomEle, target_uicode = "ai1-page_slt_pho_type", target_val="true" },
                             new do_event_conditon
-                            { id="6373a81d-510d-4664-bd97-3e09c263f956", target_sysvar= condition_target_sysvar.global_var, target_sysvar_param="curr_photype", compare_type=comppare_type.is_not_equal},
+                            { id="6373a81d-510d-4664-bd97-3e09c263f956", target_sysvar= condition_target_sysvar.KeyValueDict, target_sysvar_param="curr_photype", compare_type=comppare_type.SameNot},
 
 
                          },
@@ -767,14 +770,14 @@ namespace PhotoApp.View
                                      // "container-photype-slt-1-1-3". Only tiles in group 1-1 can
                                      // be reached this way.
                                      id = "23f87c5a-7b47-47f7-b5d2-5d1434e09181",
-                                     do_event = eventtype.event_var_setValue,
+                                     do_event = eventtype.event_ext,
                                      event_ext_name = "fastkey-doing",
                                      event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                               },
                               new do_event_info{
                                      id = "f0d53253-4f3f-4b54-aefc-c75d2c0976bd",
                                      event_name ="直接选中点击的类型",
-                                     do_event=eventtype.event_run_sub_group,
+                                     do_event=eventtype.do_event_ref,
                                      do_event_delay=100,
                                      do_event_param=new param_info{ id="fd154a56-f5ae-4bcd-9fb3-a42516c0d1df",target_uicode= "container-photype-slt-1-1-{key:curr_photype_global}",ref_event_name="do_events_1"}
                               },
@@ -802,22 +805,22 @@ namespace PhotoApp.View
                                                             do_event_param=new param_info{id="dffa01b9-a92f-4b8f-ab36-1165b76533bc",val="1000"},
                                                             event_ext_name = "update-socket-interval",
                                            event_name = "更新socket数据获取频率",
-                                                            do_event = eventtype.event_var_setValue,
+                                                            do_event = eventtype.event_ext,
                                                         },
                                                         new do_event_info{
                                                             id = "df2d35a3-9e13-4c44-8914-f68c130ad585",
                                                             do_event_param=new param_info{id="6be79f15-a033-4cec-8afe-d0bfeb02faba",target_uicode = "page-counter-photype"},
-                                                            do_event = eventtype.event_restart_layer_time_count
+                                                            do_event = eventtype.pagecountdown_start
                                                         },
                                                         new do_event_info{
                                                             id = "a2d609b8-fc9b-455d-9058-141c24dcdfd2",
                                                             do_event_param=new param_info{id="929a33f3-5040-4857-8a86-a389f2ece727",target_uicode = "ai1-ai-item-1-hover,ai1-ai-item-3-hover"},
-                                                            do_event = eventtype.event_hide_group_1,
+                                                            do_event = eventtype.hide,
                                                         },
                                                         new do_event_info
                                                         {
                                                             id = "00a14ed4-d888-4aa1-a8ce-4250c25053f7",
-                                                      do_event = eventtype.event_var_setValue,
+                                                      do_event = eventtype.event_ext,
                                                             event_ext_name = "animation_local",
                                                             do_event_param = new param_info
                                                             {
@@ -830,7 +833,7 @@ namespace PhotoApp.View
                                                         },new do_event_info
                                                         {
                                                               id = "18ac365e-3dd6-4aee-be89-6492b3da4570",
-                                                            do_event= eventtype.event_run_sub_group,
+                                                            do_event= eventtype.do_event_ref,
                                                             do_event_delay = 200,
                                                             do_event_param=new param_info
                                                             {
@@ -863,7 +866,7 @@ namespace PhotoApp.View
                                             // categories elsewhere means extending this literal.
                                             id="57e438f5-61f5-428c-b6f1-4d30aeb48fca",
                                             event_name = "取消所有选中的风格项",
-                                            do_event= eventtype.event_hide_group_1,
+                                            do_event= eventtype.hide,
                                             is_asyn= false,
                                             do_event_param= new param_info
                                             {
@@ -876,7 +879,7 @@ namespace PhotoApp.View
                                         {
                                             id="9c5fc095-2d69-40e3-81fb-8f50d9aca78d",
                                             event_name = "默认当前没有任何选中风格",
-                                            do_event = eventtype.event_keyvalue_changed,
+                                            do_event = eventtype.keyvalue_changed,
                                             do_event_param=new param_info
                                             {
                                                 id="ce7a513a-33eb-4b94-bdea-24ca23cc33c0",
@@ -887,7 +890,7 @@ namespace PhotoApp.View
                                         {
                                             id="e4e245c8-f441-416b-b928-c2db9bdcb867",
                                             event_name = "默认当前没有任何选中拍照类型",
-                                            do_event = eventtype.event_keyvalue_changed,
+                                            do_event = eventtype.keyvalue_changed,
                                             do_event_param=new param_info
                                             {
                                                 id="16b0031d-3e44-4404-9bb6-4faa8d9646c4",
@@ -914,7 +917,7 @@ namespace PhotoApp.View
                               // Targets the list container "photype_group_1" by uicode. A rename
                               // of that container must be reflected here.
                               id="7c736ad2-5ed2-4020-bd7f-0343aa13e0b9",
-                              do_event= eventtype.event_var_setValue,
+                              do_event= eventtype.event_ext,
                               do_event_param = new param_info
                               {
                                   id="12b3485c-461e-47e0-83a1-d3db9e65926f",

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using static System.eventtype;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -40,11 +43,11 @@ namespace PhotoApp.View
 						id = "55a8540e-3161-4372-86f4-3abbf6024666",
 						uicode = "8ac1a09a-eab5-4654-bef0-51d2c0fb31f8",
 						uiname = "亚克力毛玻璃背景",
-						layer_type = layertype.layer_image,
+						layer_type = layertype.Img,
 						width = 1080d,
 						height = 1920d,
 						fit_to_screen_scl = true,
-						bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+						bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 						file_path = @"solu_assets\screen-ver\img_pay_qr_bg_up.png",
 						effect_name = "AcrylicBrush",
 					},
@@ -56,7 +59,7 @@ namespace PhotoApp.View
 					{
 						id = "ca01252d-4015-447a-a143-843ff5cc6ee8",
 						uicode = "913a59c5-1e75-4ed2-a5c0-79eb84c6395e",
-						layer_type = layertype.layer_image,
+						layer_type = layertype.Img,
 						width = 1080d,
 						height = 1920d,
 						bg_color = "80,0,0,0",
@@ -105,12 +108,12 @@ namespace PhotoApp.View
 										id = "75547a7e-7941-475b-a009-6d06be22710d",
 										uicode = "img-sltphotype-aipreview",
 										uiname = "风格类型-预览图",
-										layer_type = layertype.layer_xml|layertype.layer_image,
+										layer_type = layertype.Img|layertype.Img,
 										width = 920d,
 										height = 715d,
 										left = 80d,
 										top = 480d,
-										bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+										bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 									},
 
 									/*
@@ -121,12 +124,12 @@ namespace PhotoApp.View
 										id = "84c63934-9125-4cfb-a971-562540127b9f",
 										uicode = "tipstr-slt-phostyle",
 										uiname = "说明-当前已选择风格",
-										layer_type = layertype.layer_text,
+										layer_type = layertype.Text,
 										width = 460d,
 										height = 30d,
 										left = 330d,
 										top = 1230d,
-										bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+										bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 										enable_click = false,
 										text_color = "255,255,255,255",
 										text = "当前已选择风格",
@@ -146,7 +149,7 @@ namespace PhotoApp.View
 										height = 176d,
 										left = 80d,
 										top = 1390d,
-										bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+										bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 										ele_childs = new List<uiitem_base>()
 										{
 											/*模糊背景*/
@@ -160,7 +163,7 @@ namespace PhotoApp.View
 												id = "3845d92d-163f-4c39-8659-220e13678474",
 												uicode = "d8f21697-e6e6-4ebc-b5a7-081886edd457",
 												uiname = "模糊背景",
-												layer_type = layertype.layer_image,
+												layer_type = layertype.Img,
 												width = 416d,
 												height = 176d,
 												corner = 10d,
@@ -168,7 +171,7 @@ namespace PhotoApp.View
 												corner_topRight = 10d,
 												corner_bottomRight = 10d,
 												corner_bottomLeft = 10d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												enable_click = false,
 												border_thickness = "1",
 												border_color = "255,255,255",
@@ -185,11 +188,11 @@ namespace PhotoApp.View
 											{
 												id = "6e9fd450-904b-4c9f-bd27-8e344fb9958d",
 												uicode = "9eb97166-b3ce-4ba3-851f-fe02252d0b5b",
-												layer_type = layertype.layer_image_file,
+												layer_type = layertype.Img,
 												width = 416d,
 												height = 85d,
 												top = 15d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												enable_click = false,
 												file_path = @"solu_assets\common\photype-user.png",
 
@@ -204,11 +207,11 @@ namespace PhotoApp.View
 											{
 												id = "84058dca-5303-475a-ab39-5c203d4dda5d",
 												uicode = "btn-slt-prttype-back-copy-copy-copy",
-												layer_type = layertype.layer_text,
+												layer_type = layertype.Text,
 												width = 416d,
 												height = 40d,
 												top = 120d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												enable_click = false,
 
 												text_color = "255,255,255,255",
@@ -223,10 +226,10 @@ namespace PhotoApp.View
 												id = "57dcac48-1f6d-487b-98b8-b82e9e14efc9",
 												uicode = "btn-slt-phoype-upload-ev",
 												uiname = "按钮-手机上传",
-												layer_type = layertype.layer_image,
+												layer_type = layertype.Img,
 												width = 416d,
 												height = 176d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												bg_color = "1,138,138,138",
 
 												events_after_click=new List<condition_event_info>()
@@ -248,7 +251,7 @@ namespace PhotoApp.View
 																// path; the upload page is drawn over this one while
 																// this page remains in the tree.
 																id = "c40babff-416e-4f8d-a0c8-314f83152b2c",
-																do_event = eventtype.event_animation_view_visible,
+																do_event = eventtype.visible,
 																do_event_param = new param_info()
 																{
 																	id = "dad8a859-5937-4f8d-8639-c55fc2153055",
@@ -278,7 +281,7 @@ namespace PhotoApp.View
 										height = 176d,
 										left = 580d,
 										top = 1390d,
-										bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+										bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 										ele_childs = new List<uiitem_base>()
 										{
 											/*模糊背景*/
@@ -291,7 +294,7 @@ namespace PhotoApp.View
 												id = "ad4440ed-c640-4df4-a4b3-1060cab25cfa",
 												uicode = "4454ef57-5586-414f-a694-08d0d03949df",
 												uiname = "模糊背景",
-												layer_type = layertype.layer_image,
+												layer_type = layertype.Img,
 												width = 416d,
 												height = 176d,
 												corner = 10d,
@@ -299,7 +302,7 @@ namespace PhotoApp.View
 												corner_topRight = 10d,
 												corner_bottomRight = 10d,
 												corner_bottomLeft = 10d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												enable_click=false,
 												border_thickness="1",
 												border_color="255,255,255",
@@ -316,11 +319,11 @@ namespace PhotoApp.View
 											{
 												id = "a5278ae4-6c37-40db-9fc9-d3a3e2be3983",
 												uicode = "2392763d-7bd6-483f-b971-a55f8d3a1136",
-												layer_type = layertype.layer_image_file,
+												layer_type = layertype.Img,
 												width = 416d,
 												height = 85d,
 												top = 15d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												file_path = @"solu_assets\common\photype-pho.png",
 											},
 											/*
@@ -330,11 +333,11 @@ namespace PhotoApp.View
 											{
 												id = "bb5cb662-1d64-4396-9282-ae95e635658e",
 												uicode = "btn-slt-prttype-back-copy-copy-copy-copy",
-												layer_type = layertype.layer_text,
+												layer_type = layertype.Text,
 												width = 416d,
 												height = 40d,
 												top = 120d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												enable_click = false,
 
 												text_color = "255,255,255,255",
@@ -349,10 +352,10 @@ namespace PhotoApp.View
 												id = "0a478613-6163-4f37-a1a6-09320c8d75f6",
 												uicode = "btn-slt-phoype-cam-ev",
 												uiname = "按钮-拍照",
-												layer_type = layertype.layer_image,
+												layer_type = layertype.Img,
 												width = 416d,
 												height = 176d,
-												bitmap_caling_mode = bitmap_caling_mode.stretch_uniform,
+												bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 												bg_color = "1,138,138,138",
 
 												events_after_click=new List<condition_event_info>()
@@ -369,7 +372,7 @@ namespace PhotoApp.View
 															new do_event_info()
 															{
 																id = "1218ef52-8263-4850-972c-0c62fe425f8c",
-																do_event = eventtype.event_animation_view_visible,
+																do_event = eventtype.visible,
 																do_event_param = new param_info()
 																{
 																	id = "8a33b7a0-ef8d-4a8d-af7d-04850dab494a",
@@ -381,7 +384,7 @@ namespace PhotoApp.View
 															new do_event_info()
 															{
 																id = "4d4072eb-3a19-4706-85aa-d235cc970114",
-																do_event = eventtype.event_closepage,
+																do_event = eventtype.remove_page,
 																do_event_delay = 1000,
 																do_event_param = new param_info()
 																{
@@ -407,7 +410,7 @@ namespace PhotoApp.View
 						id = "52ef650e-2179-4ee2-8123-7d9408640643",
 						uicode = "code-gohome-sltphotype",
 						uiname = "返回主页",
-						layer_type = layertype.layer_image_file,
+						layer_type = layertype.Img,
 						width = 111d,
 						height = 111d,
 						left = 75d,
@@ -432,7 +435,7 @@ namespace PhotoApp.View
 										// page, so any state it clears is already gone when the
 										// default page is shown again.
 										id = "412852ad-ad15-4e6b-9205-e870b31a6008",
-										do_event = eventtype.event_host_order,
+										do_event = eventtype.publish_subscriber,
 										do_event_param = new param_info()
 										{
 											id = "6c47b5ee-0c8b-48ef-9bba-978f55b43327",
@@ -448,7 +451,7 @@ namespace PhotoApp.View
 									new do_event_info()
 									{
 										id = "d9f1f467-4fb3-4c17-b109-d9cd0927f76a",
-										do_event = eventtype.event_set_page_frontend_on_default_page,
+										do_event = eventtype.list_refresh,
 										is_asyn = false,
 									},
 
@@ -456,7 +459,7 @@ namespace PhotoApp.View
 									new do_event_info()
 									{
 										id = "ede658db-18d5-4519-9d01-a0da584921ac",
-										do_event = eventtype.event_jumppage,
+										do_event = eventtype.add_page,
 										is_asyn = false,
 										do_event_param = new param_info()
 										{
@@ -468,12 +471,12 @@ namespace PhotoApp.View
 									new do_event_info()
 									{
 										id = "b6f0d2f1-870e-4b0d-9729-569367427ab3",
-										do_event = eventtype.event_animation_fading,
+										do_event = eventtype.do_animation,
 										do_event_delay=200,
 										do_event_param = new param_info()
 										{
 											id = "14328339-0c53-451b-a02a-1c0a7088661a",
-											animation_type = ShaderEffectType.SlideAndFade,
+											animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
 											animation_dur_millsec=801,
 											target_uicode = "page-sltphotype,ai1-page_slt_comic_style",
 											visible_after_event=false,
@@ -496,7 +499,7 @@ namespace PhotoApp.View
 														// visible_after_event = false, so the pages end up
 														// both invisible and marked hidden.
 														id = "96dc599c-66a4-4f38-a1c9-07eb57acd3b2",
-														do_event = eventtype.event_animation_view_hidden,
+														do_event = eventtype.hide,
 														do_event_param = new param_info()
 														{
 															id = "fbcfc854-7235-449f-b630-8aee4e25fd9d",
@@ -521,12 +524,12 @@ namespace PhotoApp.View
 						id = "53be0a53-2616-428b-8803-a0993e101cdf",
 						uicode = "img-title-sltphotype",
 						uiname = "顶部title图片",
-						layer_type = layertype.layer_image_file,
+						layer_type = layertype.Img,
 						width = 464d,
 						height = 200d,
 						left = 310d,
 						top = 66d,
-						bitmap_caling_mode = System.bitmap_caling_mode.stretch_uniform,
+						bitmap_caling_mode = System.bitmap_caling_mode.HighQuality,
 						file_path = @"solu_assets\screen-ver\title-pho.png",
 					},
 
@@ -538,7 +541,7 @@ namespace PhotoApp.View
 						id = "7e08ea47-0e27-481f-bf77-d1f037fc0c4f",
 						uicode = "code-back-sltphotype",
 						uiname = "返回上一个页面",
-						layer_type = layertype.layer_image_file,
+						layer_type = layertype.Img,
 						width = 111d,
 						height = 111d,
 						left = 894d,
@@ -562,7 +565,7 @@ namespace PhotoApp.View
 										// Invoked with no parameter; the "curr-page-code-change"
 										// handler works out the page change itself.
 										id = "1d085979-3d8c-4bae-9df6-bfb30dfaf290",
-										do_event = eventtype.event_custom_invoke,
+										do_event = eventtype.event_ext,
 										event_ext_name="curr-page-code-change",
 									},
 
@@ -573,7 +576,7 @@ namespace PhotoApp.View
 									new do_event_info()
 									{
 										id = "6605f53c-4533-4b0f-bdb4-38b51933608f",
-										do_event = eventtype.event_set_page_frontend_on_default_page,
+										do_event = eventtype.list_refresh,
 										is_asyn = false,
 									},
 
@@ -581,7 +584,7 @@ namespace PhotoApp.View
 									new do_event_info()
 									{
 										id = "2f3ff9a2-1dd5-4a1e-888a-06dba3c22558",
-										do_event = eventtype.event_animation_frame_switch_stop,
+										do_event = eventtype.stop_animation,
 										do_event_param = new param_info()
 										{
 											id = "ef7f84ca-6505-43e0-854d-85417dba94c4",
@@ -592,12 +595,12 @@ namespace PhotoApp.View
 									new do_event_info()
 									{
 										id = "736866b8-0005-4bda-a327-2450cd462f48",
-										do_event = eventtype.event_animation_fading,
+										do_event = eventtype.do_animation,
                                         do_event_delay = 200,
 										do_event_param = new param_info()
 										{
 											id = "cd1214ce-c6c1-4a14-af9d-6c428703b12c",
-											animation_type = ShaderEffectType.SlideAndFade,
+											animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
 											animation_dur_millsec=801,
 											target_uicode = "page-sltphotype",
 											visible_after_event=false,
@@ -617,7 +620,7 @@ namespace PhotoApp.View
 													{
 														// Finishes the back navigation.
 														id = "395b46ac-a715-4e1e-919a-e7758be3ecea",
-														do_event = eventtype.event_animation_view_hidden,
+														do_event = eventtype.hide,
 														do_event_param = new param_info()
 														{
 															id = "5a187d4b-4391-44d7-984a-b95bf991e7fd",
@@ -656,7 +659,7 @@ namespace PhotoApp.View
 								// "update-socket-interval" handler receives it as text through
 								// param_info.val.
 								id = "e7c809e2-d6e9-49e5-98ac-8e0dbcd4b234",
-								do_event = event_custom_invoke,						
+								do_event = eventtype.event_ext,						
 								event_ext_name = "update-socket-interval",
 								event_name = "更新socket数据获取频率",
 								do_event_param= new param_info()
@@ -670,7 +673,7 @@ namespace PhotoApp.View
 							new do_event_info()
 							{
 								id = "c57d1d3a-b511-47b5-b1b6-21fa589ae143",
-								do_event = event_custom_invoke,
+								do_event = eventtype.event_ext,
 								is_asyn = false,	
 								event_ext_name = "pause-loading",
 							},
@@ -684,12 +687,12 @@ namespace PhotoApp.View
 									val = "photype-page-loaded"
 								},
 								id = "2392edf0-0981-4a45-8de8-de1dd330c4ad",
-								do_event = eventtype.event_host_order,
+								do_event = eventtype.publish_subscriber,
 							},
 							new do_event_info()
 							{
 								id = "c9f9710d-0cd6-4e0b-96ee-67646b5b3329",
-								do_event = event_custom_invoke,
+								do_event = eventtype.event_ext,
 								is_asyn = false,	
 								event_ext_name = "resume-loading",
 								do_event_param = new param_info()
@@ -703,12 +706,12 @@ namespace PhotoApp.View
 							new do_event_info()
 							{
 								id = "84739ae5-e873-41a2-b45d-1628bf633845",
-								do_event = eventtype.event_animation_fading,
+								do_event = eventtype.do_animation,
 								do_event_delay = 100,
 								do_event_param = new param_info()
 								{
 									id = "dabf375c-1e95-47ed-ac30-3a16abfb855c",
-									animation_type = ShaderEffectType.SlideAndFadeIn,
+									animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
 									animation_dur_millsec=567,
 									visible_after_event=true,
 									target_uicode = "page-sltphotype",

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -38,8 +41,8 @@ namespace PhotoApp.View
                         // background images leave uncovered.
                         id = "ee24d161-fea4-4649-b770-136a3a906e81",
                         uicode ="pure-mask-print",
-                        layer_type = layertype.PureColorLayer,
-                        stretch = System.Windows.Media.Stretch.Fill,
+                        layer_type = layertype.PureColor,
+                        stretch = Stretch.Fill,
                         fit_to_screen_scl = true,
                         bg_color =  "255,227,227,227",
                     },
@@ -48,10 +51,10 @@ namespace PhotoApp.View
                     {
                         id = "ae53ee3d-4978-48e8-a6b4-f590ec3890c2",
                         uicode ="pho_mul_bg_toprint",
-                        layer_type = layertype.PictureLayer,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = Stretch.UniformToFill,
                         fit_to_screen_scl = true,
-                        bitmap_caling_mode = bitmap_caling_mode.UniformToFill,
+                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                         file_path = "solu_assets\\screen-ver\\none.png"
                     },
 
@@ -60,8 +63,8 @@ namespace PhotoApp.View
                         id = "7feff339-eae1-4530-a95c-84acec754555",
                         uicode ="afb41576-8650-4e65-bd71-a822841b2dce",
                         enable_viewbox_corner = true,
-                        horizontalAlignment = System.Windows.HorizontalAlignment.Center,
-                        verticalAlignment = System.Windows.VerticalAlignment.Center,
+                        horizontalAlignment = HorizontalAlignment.Center,
+                        verticalAlignment = VerticalAlignment.Center,
                         width = 1080,
                         height= 1920,
                         enable_align_correct = true,
@@ -75,8 +78,8 @@ namespace PhotoApp.View
                                 // fit_to_screen_scl so the page scales to other screen sizes.
                                 id = "adb752de-b052-4681-aba1-f5995c574703",
                                 uicode ="pho_mul_bg_toprint_inner",
-                                layer_type = layertype.PictureLayer,
-                                stretch = System.Windows.Media.Stretch.Fill,
+                                layer_type = layertype.Img,
+                                stretch = Stretch.Fill,
                                 width = 1080,
                                 height= 1920,
                                 left = 1,
@@ -89,12 +92,12 @@ namespace PhotoApp.View
                                 id = "a6810887-0788-4e7b-a5b3-645c11ee2b56",
                                 uicode ="img-title-prt",
                                 uiname = "顶部title图片",
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 464,
                                 height= 200,
                                 left = 310,
                                 top = 66,
-                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                 file_path = "solu_assets\\screen-hor\\title-print.png"
                             },
 
@@ -103,12 +106,12 @@ namespace PhotoApp.View
                                 id = "1926702f-5266-4f1f-9e44-9f19a8a60dc9",
                                 uicode ="img-lg-prt",
                                 uiname = "logo",
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 306,
                                 height= 63,
                                 left = 30,
                                 top = 30,
-                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                 file_path = "solu_assets\\screen-hor\\dalmero-hor.png"
                             },
 
@@ -116,9 +119,9 @@ namespace PhotoApp.View
                             {
                                 id = "0ff04852-7974-45a9-b89d-73371a9c3af6",
                                 uicode ="page-counter-prt",
-                                layer_type = layertype.CountDownEffectLayerText,
+                                layer_type = layertype.PageCountDownNum,
 
-                                stretch = System.Windows.Media.Stretch.UniformToFill,
+                                stretch = Stretch.UniformToFill,
                                 width = 76,
                                 height= 16,
                                 left = 916,
@@ -147,7 +150,7 @@ namespace PhotoApp.View
                                                 // therefore closes the page on both screens at once,
                                                 // not only on the main one.
                                                 id = "07ba9c35-135e-44fd-b8dd-21d888efc0ac",
-                                                do_event = eventtype.CtrlPageState,
+                                                do_event = eventtype.do_event_ref,
 
                                                 do_event_param = new param_info
                                                 {
@@ -170,8 +173,8 @@ namespace PhotoApp.View
                                 uicode ="pho_mul_bg_toprint_inner-copy-copy",
                                 uiname = "内容区mask背景",
                                 visible = false,
-                                layer_type = layertype.PictureLayer,
-                                stretch = System.Windows.Media.Stretch.Fill,
+                                layer_type = layertype.Img,
+                                stretch = Stretch.Fill,
                                 width = 1080,
                                 height= 1920,
                                 file_path = "solu_assets\\screen-hor\\print-inner-bg.png"
@@ -182,12 +185,12 @@ namespace PhotoApp.View
                                 id = "60dc9575-93e8-4f3a-8c43-43ff545c1817",
                                 uicode ="curr_qr_printtmplt_bg",
                                 uiname = "二维码背景",
-                                stretch = System.Windows.Media.Stretch.Fill,
+                                stretch = Stretch.Fill,
                                 width = 319,
                                 height= 341,
                                 left = 185,
                                 top = 1270 + 92 + 43,
-                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                 ele_childs = new List<uiitem_base>
                                 {
                                     new uiitem_base
@@ -200,10 +203,10 @@ namespace PhotoApp.View
                                         // animation sit in the QR slot until the code is shown.
                                         id = "8ec298a9-02f6-47db-b4a2-e7dc27d408c5",
                                         uicode ="img_curr_qr_printtmplt_bg",
-                                        layer_type = layertype.PictureLayer,
+                                        layer_type = layertype.Img,
                                         width = 319,
                                         height = 341,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         file_path = "solu_assets\\screen-ver-trans\\qr-bg.png",
                                         bg_color = "255,182,182,182",
                                     },
@@ -214,13 +217,13 @@ namespace PhotoApp.View
                                         uicode ="curr_qr_printtmplt",
                                         uiname = "二维码",
                                         visible = false,
-                                        layer_type = layertype.PictureLayer,
+                                        layer_type = layertype.Img,
                                         width = 168,
                                         height= 168,
                                         left = 75,
                                         top = 142,
-                                        bitmap_caling_mode = bitmap_caling_mode.NonUniformFill,
-                                        bg_img_file_type = bg_img_file_type.BitmapPath_NOT_URL,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
+                                        bg_img_file_type = bg_img_file_type.file_path_normal,
                                     },
 
                                     new uiitem_base
@@ -228,8 +231,8 @@ namespace PhotoApp.View
                                         id = "04da64cd-6d93-4b1e-a286-ee9226826da7",
                                         uicode ="loading-when-qr",
                                         uiname = "打印中",
-                                        layer_type = layertype.Animation2DLayer,
-                                        stretch = System.Windows.Media.Stretch.Fill,
+                                        layer_type = layertype.Img,
+                                        stretch = Stretch.Fill,
                                         width = 148,
                                         height= 148,
                                         left = 85,
@@ -248,7 +251,7 @@ namespace PhotoApp.View
                                 height= 313,
                                 left = 527 + 3,
                                 top = 1271 + 162 + 3,
-                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                 file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
                                 ele_childs = new List<uiitem_base>
                                 {
@@ -261,7 +264,7 @@ namespace PhotoApp.View
                                         id = "302bcfd1-a470-484c-9d9a-7855463b9241",
                                         uicode ="opt-container",
                                         uiname = "加减容器",
-                                        stretch = System.Windows.Media.Stretch.Fill,
+                                        stretch = Stretch.Fill,
                                         clip_to_bounds = false,
                                         width = 470 ,
                                         height = 313,
@@ -276,10 +279,10 @@ namespace PhotoApp.View
                                                 uicode ="3c33f968-d623-48fe-9420-e0e6fa21a47e",
                                                 uiname = "TEST",
                                                 visible = false,
-                                                layer_type = layertype.PureColorLayer,
+                                                layer_type = layertype.PureColor,
                                                 width = 470,
                                                 height = 313,
-                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
                                                 text_color = "255,255,255,255",
                                                 text = "打印份数" ,
@@ -293,11 +296,11 @@ namespace PhotoApp.View
                                                 id = "7b80c11c-467c-44d3-97f2-bc0756515b44",
                                                 uicode ="text-printcount-1",
                                                 uiname = "文字：打印分数",
-                                                layer_type = layertype.TextLayer,
+                                                layer_type = layertype.Text,
                                                 width = 172,
                                                 height = 50,
                                                 left = 80 + 12,
-                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 file_path = "solu_assets\\screen-ver-trans\\char-dyfs.png",
                                                 text_color = "255,255,255,255",
                                                 text = "打印份数",
@@ -311,12 +314,12 @@ namespace PhotoApp.View
                                                 id = "cef3a652-0310-40d8-9689-2c057fa0094c",
                                                 uicode ="bdde05d4-1e10-47c9-8b0f-314ba6c2c04a",
                                                 uiname = "加减操作的横条背景",
-                                                layer_type = layertype.PictureLayer,
-                                                stretch = System.Windows.Media.Stretch.Fill,
+                                                layer_type = layertype.Img,
+                                                stretch = Stretch.Fill,
                                                 width = 357,
                                                 height= 82,
                                                 top = 67 + 8,
-                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 file_path = "solu_assets\\screen-ver-trans\\jia-jian-bg.png",
                                                 text_color = "255,255,255,255",
                                                 text = "打印份数",
@@ -329,8 +332,8 @@ namespace PhotoApp.View
                                             {
                                                 id = "a2048f51-4fe1-47aa-a8cf-cb7ea4e6c8dd",
                                                 uicode ="curr_count_value",
-                                                layer_type = layertype.TextBoxLayer,
-                                                stretch = System.Windows.Media.Stretch.Fill,
+                                                layer_type = layertype.TextInput,
+                                                stretch = Stretch.Fill,
                                                 width = 121,
                                                 height = 54,
                                                 left = 92 + 25,
@@ -371,7 +374,7 @@ namespace PhotoApp.View
                                                                 // "curr_count_value" text box, which also carries
                                                                 // max_print_count = 1.
                                                                 id = "13ae2fa2-d17b-4434-aa24-1c77e0a33ff9",
-                                                                do_event = eventtype.SetValueDown,
+                                                                do_event = eventtype.commoncount_lower,
                                                             }
                                                         }
                                                     }
@@ -386,7 +389,7 @@ namespace PhotoApp.View
                                                         // among these fields.
                                                         id = "31b5650e-1f8e-4535-8ba6-d5b9e34b35c7",
                                                         uicode ="code-img-jian",
-                                                        layer_type = layertype.PictureLayer,
+                                                        layer_type = layertype.Img,
                                                         width = 54,
                                                         height = 54,
                                                         corner = 16,
@@ -394,7 +397,7 @@ namespace PhotoApp.View
                                                         corner_topRight = 16,
                                                         corner_bottomRight = 16,
                                                         corner_bottomLeft = 16,
-                                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                         text_size = 26,
                                                         max_print_count = 1,
                                                     }
@@ -435,7 +438,7 @@ namespace PhotoApp.View
                                                                 // RESET_UpDown_CLICK_EVENT_COUNT step clears that
                                                                 // count when leaving the page.
                                                                 id = "e26601bd-c5ba-484e-b030-9f410f135f64",
-                                                                do_event = eventtype.SetValueUp,
+                                                                do_event = eventtype.commoncount_upper,
                                                             }
                                                         }
                                                     }
@@ -449,7 +452,7 @@ namespace PhotoApp.View
                                                         // minus buttons look the same.
                                                         id = "4614c716-87a1-4b01-8d66-a7eb6743f2db",
                                                         uicode ="code-img-jia",
-                                                        layer_type = layertype.PictureLayer,
+                                                        layer_type = layertype.Img,
                                                         width = 54,
                                                         height = 54,
                                                         corner = 16,
@@ -457,7 +460,7 @@ namespace PhotoApp.View
                                                         corner_topRight = 16,
                                                         corner_bottomRight = 16,
                                                         corner_bottomLeft = 16,
-                                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                         text_size = 26,
                                                         max_print_count = 1,
                                                     },
@@ -473,8 +476,8 @@ namespace PhotoApp.View
                                         uicode ="loading-when-prt",
                                         uiname = "打印中",
                                         visible = false,
-                                        layer_type = layertype.Animation2DLayer,
-                                        stretch = System.Windows.Media.Stretch.Fill,
+                                        layer_type = layertype.Img,
+                                        stretch = Stretch.Fill,
                                         width = 102,
                                         height= 102,
                                         left = 127,
@@ -492,7 +495,7 @@ namespace PhotoApp.View
                                         height = 71,
                                         left = 50 - 2,
                                         top = 162 + 43,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         enable_btnstyle = true,
 
                                         events_after_click = new List<condition_event_info>{
@@ -518,7 +521,7 @@ namespace PhotoApp.View
                                                         // step above this one would let that step run
                                                         // without authorisation.
                                                         id = "ev_check_auth_before_click_btn_prt",
-                                                        do_event = eventtype.StartForceDo,
+                                                        do_event = eventtype.event_ext,
                                                         is_asyn = false,
 
                                                         event_name = "阻塞执行：检测打印鉴权，当接收到指定的信号，才继续执行该事件的后续事件； " +
@@ -533,7 +536,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "cb263091-48f8-4a3a-8bff-930303edc20a",
-                                                        do_event = eventtype.WaitFor,
+                                                        do_event = eventtype.do_event_ref,
                                                         do_event_delay = 500,
                                                         events_after_done = new List<condition_event_info>
                                                         {
@@ -554,7 +557,7 @@ namespace PhotoApp.View
                                                                         // here) so that toggling one by id does not switch
                                                                         // the other.
                                                                         id = "id-ev-autoclose-afterprint-2",
-                                                                        do_event = eventtype.CtrlPageState,
+                                                                        do_event = eventtype.do_event_ref,
                                                                         enable = false,
                                                                         do_event_param = new param_info
                                                                         {
@@ -566,7 +569,7 @@ namespace PhotoApp.View
                                                                     new do_event_info
                                                                     {
                                                                         id = "b929e698-5128-45ab-bdc8-276e3ba5fef1",
-                                                                        do_event = eventtype.StartForceDo,
+                                                                        do_event = eventtype.event_ext,
                                                                         event_name = "上报打印完成",
                                                                         event_ext_name = "print-finish",
                                                                     },
@@ -577,12 +580,12 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "id-ev-prt-1",
-                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 100,
                                                         do_event_param = new param_info
                                                         {
                                                             id = "28f4c6d6-c949-44b5-af8c-3e985b9a17f7",
-                                                            animation_type = ShaderEffectType.Average,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                             visible_after_event = false,
                                                             target_uicode = "curr_doprint",
                                                         }
@@ -590,12 +593,12 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "a5688fb1-d6a4-48e9-b342-b0cab3308f59",
-                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 100,
                                                         do_event_param = new param_info
                                                         {
                                                             id = "4f8445cd-9656-4857-ad9a-126ed7c69c46",
-                                                            animation_type = ShaderEffectType.Slide_From_Right_Fade,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                                             visible_after_event = false,
                                                             target_uicode = "opt-container",
                                                         }
@@ -603,24 +606,24 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "527c1b85-4178-43b0-8fdd-88bb82a70656",
-                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 200,
                                                         do_event_param = new param_info
                                                         {
                                                             id = "bb1b65d5-053a-402e-acad-2fd843ed304f",
-                                                            animation_type = ShaderEffectType.Slide_From_Bottom_Size_To_Full,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                             target_uicode = "loading-when-prt",
                                                         }
                                                     },
                                                     new do_event_info
                                                     {
                                                         id = "id-ev-prt-2",
-                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 100,
                                                         do_event_param = new param_info
                                                         {
                                                             id = "76e395a2-a3d3-471b-98ac-54372664c044",
-                                                            animation_type = ShaderEffectType.Average,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                                             visible_after_event = false,
                                                             target_uicode = "img-tip-before-print",
                                                         }
@@ -628,12 +631,12 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "id-ev-prt-3",
-                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 400,
                                                         do_event_param = new param_info
                                                         {
                                                             id = "3cb66ebb-c517-4763-b1f0-70bd0487f73f",
-                                                            animation_type = ShaderEffectType.Slide_From_Right_Visible,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                                             visible_after_event = true,
                                                             target_uicode = "img-tip-after-print",
                                                         }
@@ -641,12 +644,12 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "id-ev-prt-4",
-                                                        do_event = eventtype.AnimationEffect,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 500,
                                                         do_event_param = new param_info
                                                         {
                                                             id = "a36ebc8d-9789-4037-84e0-e288765e6b6d",
-                                                            animation_type = ShaderEffectType.Slide_From_Up_To_Normal_Secondary,
+                                                            animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromUp,
                                                             visible_after_event = true,
                                                             target_uicode = "img-tip-after-print-text",
                                                         }
@@ -654,7 +657,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "id-ev-prt-5",
-                                                        do_event = eventtype.DelayDoEvents,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 10000,
                                                         do_event_param = new param_info
                                                         {
@@ -671,7 +674,7 @@ namespace PhotoApp.View
                                                                     // animation fades out. The two texts share the same
                                                                     // slot (295 x 31 at 63,21), so the hide must come
                                                                     // before the show.
-                                                                    do_event = eventtype.SetUIUnvisible,
+                                                                    do_event = eventtype.hide,
 
                                                                     do_event_param = new param_info
                                                                     {
@@ -681,11 +684,11 @@ namespace PhotoApp.View
                                                                 new do_event_info
                                                                 {
                                                                     id = "a66c357c-6009-448a-ab74-49c83c3cf444",
-                                                                    do_event = eventtype.AnimationEffect,
+                                                                    do_event = eventtype.do_animation,
                                                                     do_event_param = new param_info
                                                                     {
                                                                         id = "c21dbf41-e100-44f8-91e1-a79c9e24d7a5",
-                                                                        animation_type = ShaderEffectType.Slide_From_Left,
+                                                                        animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromLeft,
                                                                         visible_after_event = true,
                                                                         target_uicode = "img-tip-after-print-text2",
                                                                     }
@@ -694,12 +697,12 @@ namespace PhotoApp.View
                                                                 new do_event_info
                                                                 {
                                                                     id = "67c5e9f1-572c-4946-8525-92665fd24f6f",
-                                                                    do_event = eventtype.AnimationEffect,
+                                                                    do_event = eventtype.do_animation,
                                                                     do_event_delay = 100,
                                                                     do_event_param = new param_info
                                                                     {
                                                                         id = "5fa5de8f-4cc9-44d4-bb81-e1409289865f",
-                                                                        animation_type = ShaderEffectType.Slide_From_Right_Fade,
+                                                                        animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                                                         visible_after_event = false,
                                                                         target_uicode = "loading-when-prt",
                                                                     }
@@ -730,7 +733,7 @@ namespace PhotoApp.View
                                                                         // The comparison is on the string "true", so a
                                                                         // config value of "True" or "1" would not match.
                                                                         id = "e2110bb8-e3c5-4316-abc8-a061c3762dba",
-                                                                        target_sysvar = condition_target_sysvar.SysConfig,
+                                                                        target_sysvar = condition_target_sysvar.KeyValueDict,
                                                                         target_val = "true",
                                                                         target_sysvar_param = "enable-screen2"
                                                                     },
@@ -744,7 +747,7 @@ namespace PhotoApp.View
                                                                         // second screen is confirmed separately from this
                                                                         // one.
                                                                         id = "e53ffc10-eb11-422d-b895-04ff6cc38454",
-                                                                        do_event = eventtype.CtrlPageState,
+                                                                        do_event = eventtype.do_event_ref,
                                                                         do_event_param = new param_info
                                                                         {
                                                                             id = "a67c4105-6855-4168-8d66-6d9d74138477",
@@ -771,10 +774,10 @@ namespace PhotoApp.View
                                                 // also hides this image.
                                                 id = "8c53eea5-c277-474f-9d48-9799f9ca7afb",
                                                 uicode ="img_curr_doprint",
-                                                layer_type = layertype.PictureLayer,
+                                                layer_type = layertype.Img,
                                                 width = 260,
                                                 height = 71,
-                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 text_size = 26,
                                                 max_print_count = 1,
                                                 file_path = "solu_assets\\screen-ver\\img-prt.png",
@@ -803,8 +806,8 @@ namespace PhotoApp.View
                                                 // lets the 410 x 52 row adjust to its children.
                                                 id = "34c3f12d-7184-4d48-8972-0b930a9ce472",
                                                 uicode ="img-tip-after-print-bg",
-                                                layer_type = layertype.PictureLayer,
-                                                stretch = System.Windows.Media.Stretch.Fill,
+                                                layer_type = layertype.Img,
+                                                stretch = Stretch.Fill,
                                                 width = 57,
                                                 height = 57,
                                                 file_path = "solu_assets\\screen-ver\\prt.png",
@@ -814,12 +817,12 @@ namespace PhotoApp.View
                                             {
                                                 id = "ad17f168-79d2-47cf-b38a-0da2e9e1c421",
                                                 uicode ="img-tip-after-print-text",
-                                                layer_type = layertype.TextLayer,
+                                                layer_type = layertype.Text,
                                                 width = 295,
                                                 height = 31,
                                                 left = 63,
                                                 top = 21,
-                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 enable_click = false,
                                                 text_color = "200,255,255,255",
                                                 text = "正在打印，请稍后......",
@@ -829,12 +832,12 @@ namespace PhotoApp.View
                                             new uiitem_base
                                             {
                                                 uicode ="img-tip-after-print-text2",
-                                                layer_type = layertype.TextLayer,
+                                                layer_type = layertype.Text,
                                                 width = 295,
                                                 height = 31,
                                                 left = 63,
                                                 top = 21,
-                                                bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                                 enable_click = false,
                                                 text_color = "200,255,255,255",
                                                 text = "打印已完成，请返回主页",
@@ -856,7 +859,7 @@ namespace PhotoApp.View
                                 uicode ="loading-when-aigcdoing",
                                 uiname = "ai 合成中",
                                 visible = false,
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 361,
                                 height= 313,
                                 left = 527 + 3,
@@ -869,7 +872,7 @@ namespace PhotoApp.View
                                 uicode ="bg-phoprt-v",
                                 uiname = "旋转背景-v",
                                 visible = false,
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 945,
                                 height= 1250,
                                 left = 70,
@@ -883,7 +886,7 @@ namespace PhotoApp.View
                                 uicode ="bg-phoprt-hv",
                                 uiname = "旋转背景-hv",
                                 visible = false,
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 945,
                                 height= 1250,
                                 left = 70,
@@ -896,7 +899,7 @@ namespace PhotoApp.View
                                 uicode ="bg-phoprt-h",
                                 uiname = "旋转背景-h",
                                 visible = false,
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 945,
                                 height= 1250,
                                 left = 70,
@@ -909,7 +912,7 @@ namespace PhotoApp.View
                                 id = "0cb03c8f-9156-47be-9269-fa60105528c3",
                                 uicode = "d3-prt-common",
                                 uiname = "3D阴影背景-通用",
-                                layer_type = layertype.BackGroundForUIItemEffectLayer,
+                                layer_type = layertype.PureColor,
                                 width = 647,
                                 height= 952,
                                 left = 219,
@@ -940,7 +943,7 @@ namespace PhotoApp.View
                                         uicode ="bg-white-merge-result-bg",
                                         uiname = "原图背景",
                                         visible = false,
-                                        layer_type = layertype.PureColorLayer,
+                                        layer_type = layertype.PureColor,
                                         width = 647,
                                         height= 952,
                                         left = -20,
@@ -961,10 +964,10 @@ namespace PhotoApp.View
                                         id = "e658bce2-5949-4946-9d4f-3dc0bc7e14d3",
                                         uicode ="bg-white-merge-result",
                                         uiname = "白色背景",
-                                        layer_type = layertype.PureColorLayer,
+                                        layer_type = layertype.PureColor,
                                         width = 647,
                                         height= 952,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         bg_color = "255,255,255,255",
                                         effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                         ext_1 = "OpacityMaskDisabled"
@@ -974,10 +977,10 @@ namespace PhotoApp.View
                                         id = "b4e51b79-d62f-42a5-803f-b1ab8537f93c",
                                         uicode ="print-curr_slt_printtmplt",
                                         uiname = "结果图预览",
-                                        layer_type = layertype.BackGroundForUIItemEffectLayer,
+                                        layer_type = layertype.PureColor,
                                         width = 647,
                                         height= 952,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         file_path = "{cache-dir-name}\\merge\\{mergename}.{key:merge-fmt-tail}",
                                         effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                         ext_1 = "UC_PrintAni",
@@ -988,10 +991,10 @@ namespace PhotoApp.View
                                     {
                                         uicode ="print-curr_slt_printtmplt-ar2-video",
                                         uiname = "结果图预览-视频",
-                                        layer_type = layertype.MediaElementLayer,
+                                        layer_type = layertype.Media,
                                         width = 647,
                                         height= 952,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         file_path = "{cache-dir-name}\\merge-video\\{mergename}.mp4",
                                     },
                                 },
@@ -1020,10 +1023,10 @@ namespace PhotoApp.View
                                         id = "1dc078c4-011c-44fe-82be-5311f9e04b59",
                                         uicode ="bg-white-merge-result-back",
                                         uiname = "白色背景",
-                                        layer_type = layertype.PureColorLayer,
+                                        layer_type = layertype.PureColor,
                                         width = 647,
                                         height= 952,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         bg_color = "0,255,255,255",
                                         effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                         ext_1 = "OpacityMaskDisabled"
@@ -1035,10 +1038,10 @@ namespace PhotoApp.View
                                         id = "ed86aa9e-dc95-43f8-b002-c69c14db778f",
                                         uicode ="print-curr_slt_printtmplt-init",
                                         uiname = "原图预览",
-                                        layer_type = layertype.PictureLayer,
+                                        layer_type = layertype.Img,
                                         width = 647,
                                         height= 952,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         file_path = "{cache-dir-name}\\thumb-blur\\init_20_{mergename}-1.jpg",
                                         effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                     },
@@ -1048,11 +1051,11 @@ namespace PhotoApp.View
                                         id = "d15610f7-5e1f-4b69-9b00-7e84f75a4c11",
                                         uicode ="print-curr_slt_printtmplt-init2",
                                         uiname = "原图预览-需要拉伸 UniformToFill，因为ai图可能与原图有少许的尺寸差异，避免盖不住原图的情况出现",
-                                        layer_type = layertype.PictureLayer,
-                                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                                        layer_type = layertype.Img,
+                                        stretch = Stretch.UniformToFill,
                                         width = 647,
                                         height= 952,
-                                        bitmap_caling_mode = bitmap_caling_mode.UniformToFit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         file_path = "{cache-dir-name}\\thumb-blur\\result_25_{mergename}.jpg",
                                     },
 
@@ -1060,7 +1063,7 @@ namespace PhotoApp.View
                                     {
                                         id = "c885aa9f-210f-4b00-93b5-2f42ebf5893a",
                                         uicode ="06fcd6d6-5831-4924-b24d-9950a3d3d8ce",
-                                        layer_type = layertype.PureColorLayer,
+                                        layer_type = layertype.PureColor,
                                         width = 647,
                                         height= 952,
                                         bg_color = "50,0,0,0",
@@ -1074,8 +1077,8 @@ namespace PhotoApp.View
                                 uicode ="loading-when-prt-init",
                                 uiname = "打印中",
                                 visible = false,
-                                layer_type = layertype.Animation2DLayer,
-                                stretch = System.Windows.Media.Stretch.Fill,
+                                layer_type = layertype.Img,
+                                stretch = Stretch.Fill,
                                 width = 275,
                                 height= 275,
                                 left = 405,
@@ -1088,7 +1091,7 @@ namespace PhotoApp.View
                                 id = "3cd61b57-4cba-4dd5-b4d6-ddfe0922cb17",
                                 uicode ="page_to_print-real_1_close",
                                 uiname = "关闭按钮",
-                                layer_type = layertype.PictureLayer,
+                                layer_type = layertype.Img,
                                 width = 111,
                                 height= 111,
                                 left = 75,
@@ -1117,7 +1120,7 @@ namespace PhotoApp.View
                                                 // navigation applies before anything else in this
                                                 // list changes the screen.
                                                 id = "331a10a0-2c98-44a3-8cec-4c8045bd6d7a",
-                                                do_event = eventtype.ConfirmToGoPage,
+                                                do_event = eventtype.publish_subscriber,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "39be089c-fb7e-49b5-a739-d7dafd8c1448",
@@ -1127,12 +1130,12 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "94e46e87-bc23-4d7f-9232-f19dbbf731c5",
-                                                do_event = eventtype.CLEAR_ALL_BACKTRAN_MODE,
+                                                do_event = eventtype.reset_operate,
                                             },
                                             new do_event_info
                                             {
                                                 id = "e683f81b-d809-4b44-81a9-72308646f311",
-                                                do_event = eventtype.SetUIVisible,
+                                                do_event = eventtype.visible,
                                                 is_asyn = false,
                                                 do_event_param = new param_info
                                                 {
@@ -1144,7 +1147,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "2ced36fa-b034-47f7-89cb-ecd199f83b4b",
-                                                do_event = eventtype.SetUIUnvisible,
+                                                do_event = eventtype.hide,
                                                 is_asyn = false,
                                                 do_event_param = new param_info
                                                 {
@@ -1156,12 +1159,12 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "8e62e16a-0bb1-45ef-b4fc-7597901df787",
-                                                do_event = eventtype.AnimationEffect,
+                                                do_event = eventtype.do_animation,
                                                 do_event_delay = 200,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "3443010e-7bdc-40dc-ae9c-0119c63b8d3f",
-                                                    animation_type = ShaderEffectType.Slide_From_Right_Fade,
+                                                    animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                                     animation_dur_millsec = 800 + 1,
                                                     visible_after_event = false,
                                                     target_uicode = "page_to_print",
@@ -1182,7 +1185,7 @@ namespace PhotoApp.View
                                                                 // as layout positions and enabled flags, does not
                                                                 // carry over.
                                                                 id = "6018be28-1cf4-4d2e-8ae4-44b6d762464f",
-                                                                do_event = eventtype.ClearItem,
+                                                                do_event = eventtype.clear_children,
                                                                 do_event_param = new param_info
                                                                 {
                                                                     id = "f52d252a-b2cb-4693-8a92-748f52784977",
@@ -1197,7 +1200,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "a986757d-f690-4dea-9766-0c420941e323",
-                                                do_event = eventtype.RESET_UpDown_CLICK_EVENT_COUNT,
+                                                do_event = eventtype.counter_reset,
                                             },
                                             new do_event_info
                                             {
@@ -1220,7 +1223,7 @@ namespace PhotoApp.View
                                                                 // The string comparison is exact. Only the value
                                                                 // "true" mirrors the close to the second screen.
                                                                 id = "0d8a2d9d-a688-4986-8847-d7fe87f5b35f",
-                                                                target_sysvar = condition_target_sysvar.SysConfig,
+                                                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                                                 target_val = "true",
                                                                 target_sysvar_param = "enable-screen2"
                                                             },
@@ -1233,7 +1236,7 @@ namespace PhotoApp.View
                                                                 // keeps the second screen's teardown identical to a
                                                                 // tap on its home button.
                                                                 id = "0fbc93fe-d9e3-4eb1-8ff9-cfde19bdfdee",
-                                                                do_event = eventtype.CtrlPageState,
+                                                                do_event = eventtype.do_event_ref,
                                                                 do_event_param = new param_info
                                                                 {
                                                                     id = "df3bbe4f-b268-47d4-99ba-783f2964258a",
@@ -1271,7 +1274,7 @@ namespace PhotoApp.View
                                 // The subscriber type string must match the name the key source
                                 // publishes. The print shortcut uses "fastkey:page_prt_prt".
                                 id = "5aff8605-f6e4-4790-beda-78e47ff909c4",
-                                target_cat = condition_target_cat.SubscriberType,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "fastkey:page_prt_home"
                             },
 
@@ -1279,8 +1282,8 @@ namespace PhotoApp.View
                             {
                                 id = "5dc81cf9-51bb-4710-8611-8c87e3369813",
                                 name = "快捷键模式临时是否可用",
-                                target_sysvar = condition_target_sysvar.SysConfig,
-                                compare_type = comppare_type.Equal,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
+                                compare_type = comppare_type.Same,
                                 target_val = "1",
                                 target_sysvar_param = "fast-key-inpage-disable"
                             },
@@ -1288,14 +1291,14 @@ namespace PhotoApp.View
                             {
                                 id = "c848a73f-e9b9-4eb1-b2d2-4b44d1ad7bec",
                                 name = "指定页面可见",
-                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "page_to_print",
                                 target_sysvar_param = "curr_page_code"
                             },
                             new do_event_conditon
                             {
                                 id = "d5393168-c115-47b9-a442-9abfa38d3038",
-                                target_cat = condition_target_cat.UIVisible,
+                                target_cat = condition_target_cat.CustomEle,
                                 target_uicode = "page_to_print",
                                 target_val = "true"
                             },
@@ -1308,14 +1311,14 @@ namespace PhotoApp.View
                                 // that, per its event_name, a repeated key press can be refused
                                 // while this one is still in progress.
                                 id = "571bd1f8-c9a7-4ed2-a488-82fc8eeac399",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                                 event_ext_name = "fastkey-doing",
                             },
                             new do_event_info
                             {
                                 id = "98ef4628-2150-4fe8-85fa-5f41c3ebaf16",
-                                do_event = eventtype.CtrlPageState,
+                                do_event = eventtype.do_event_ref,
                                 do_event_param = new param_info
                                 {
                                     id = "06a59f85-990d-419b-8c8f-bf682eae85f1",
@@ -1340,15 +1343,15 @@ namespace PhotoApp.View
                                 // (visible_after_event = false), so after the first press the
                                 // shortcut can no longer fire a second print on the same visit.
                                 id = "02284e46-013e-41b7-b637-8507bcaacc30",
-                                target_cat = condition_target_cat.SubscriberType,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "fastkey:page_prt_prt"
                             },
                             new do_event_conditon
                             {
                                 id = "5f7c7a72-2854-47ba-96e4-576f4becc6be",
                                 name = "快捷键模式临时是否可用",
-                                target_sysvar = condition_target_sysvar.SysConfig,
-                                compare_type = comppare_type.Equal,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
+                                compare_type = comppare_type.Same,
                                 target_val = "1",
                                 target_sysvar_param = "fast-key-inpage-disable"
                             },
@@ -1356,14 +1359,14 @@ namespace PhotoApp.View
                             {
                                 id = "9a0e7d4b-0988-4488-8c75-dc02e40952c8",
                                 name = "指定页面可见",
-                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "page_to_print",
                                 target_sysvar_param = "curr_page_code"
                             },
                             new do_event_conditon
                             {
                                 id = "725c5add-b32e-40a8-b11c-4dbb3e970d62",
-                                target_cat = condition_target_cat.UIVisible,
+                                target_cat = condition_target_cat.CustomEle,
                                 target_uicode = "page_to_print",
                                 target_val = "true"
                             },
@@ -1371,7 +1374,7 @@ namespace PhotoApp.View
                             new do_event_conditon
                             {
                                 id = "3abb1b84-cef0-444d-b6cd-2fb9117bf4ca",
-                                target_cat = condition_target_cat.UIVisible,
+                                target_cat = condition_target_cat.CustomEle,
                                 target_uicode = "curr_doprint",
                                 target_val = "true"
                             },
@@ -1384,14 +1387,14 @@ namespace PhotoApp.View
                                 // button's own click chain, so the shortcut goes through the same
                                 // authorisation step as a tap.
                                 id = "c76cfd6f-d29f-4ac0-904d-1ee0bda770da",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                                 event_ext_name = "fastkey-doing",
                             },
                             new do_event_info
                             {
                                 id = "70369e19-9e04-4d8f-b5f5-5e46b33bf2f8",
-                                do_event = eventtype.CtrlPageState,
+                                do_event = eventtype.do_event_ref,
                                 do_event_param = new param_info
                                 {
                                     id = "48cd2746-d42c-4d26-81b5-337fc507bd6c",
@@ -1415,7 +1418,7 @@ namespace PhotoApp.View
                                 // are hidden. All three are the same 945 x 1250 at 70,210, so they
                                 // cover one another.
                                 id = "bc7708e9-597e-42dd-a81b-3396af038a06",
-                                target_cat = condition_target_cat.SubscriberType,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "bg-template-size-type-v"
                             },
                         },
@@ -1427,7 +1430,7 @@ namespace PhotoApp.View
                                 // swap happens in the same tick, not with a frame where two
                                 // backgrounds, or none, are visible.
                                 id = "8d47eef8-3926-46e8-b53f-f7b48719b01c",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.visible,
                                 do_event_delay = 1000,
                                 do_event_param = new param_info
                                 {
@@ -1438,7 +1441,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "cd7b8687-3ae6-4276-806e-b02767b610da",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.hide,
                                 do_event_delay = 1000,
                                 do_event_param = new param_info
                                 {
@@ -1460,7 +1463,7 @@ namespace PhotoApp.View
                                 // "-v". The trailing comma in the hide list means an empty uicode
                                 // is passed along with the two names.
                                 id = "654ce785-47cd-4dd0-ab76-a6d41b19e6d4",
-                                target_cat = condition_target_cat.SubscriberType,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "bg-template-size-type-h"
                             }
                         },
@@ -1472,7 +1475,7 @@ namespace PhotoApp.View
                                 // one delay without the other would let two backgrounds overlap,
                                 // or leave a gap with none, for the difference.
                                 id = "94b4bafb-8d6f-4879-95e3-685808eedd57",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.visible,
                                 do_event_delay = 1000,
                                 do_event_param = new param_info
                                 {
@@ -1483,7 +1486,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "7e0a01d7-e6d3-4fc5-aefb-8cff11b4ad3e",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.hide,
                                 do_event_delay = 1000,
                                 do_event_param = new param_info
                                 {
@@ -1504,7 +1507,7 @@ namespace PhotoApp.View
                                 // Mixed orientation background: shows "bg-phoprt-hv" and hides the
                                 // portrait and landscape ones.
                                 id = "85146be9-ea1c-49c2-bc40-b2174b4eef44",
-                                target_cat = condition_target_cat.SubscriberType,
+                                target_cat = condition_target_cat.Subscriber,
                                 subscriber_type = "bg-template-size-type-hv"
                             }
                         },
@@ -1515,7 +1518,7 @@ namespace PhotoApp.View
                                 // Keep this delay equal to the paired hide so the swap happens in
                                 // one step.
                                 id = "8f1339f9-bc71-4326-b047-88ff439aebc1",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.visible,
                                 do_event_delay = 1000,
                                 do_event_param = new param_info
                                 {
@@ -1526,7 +1529,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "b68dc7ea-e013-4d9c-8e23-b455957baf79",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.hide,
                                 do_event_delay = 1000,
                                 do_event_param = new param_info
                                 {
@@ -1554,7 +1557,7 @@ namespace PhotoApp.View
                                 // "startprint". The two waits listen for different signals and
                                 // must not be renamed to match.
                                 id = "ev_check_auth_when_load_pageprt",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 do_event_delay = 500,
                                 event_name = "阻塞执行：检测打印鉴权，当接收到指定的信号，才继续执行该事件的后续事件； " +
                                             "，do-not-continue-if-not-success 如果当前未完成确认，则放弃后续事件的执行",
@@ -1580,7 +1583,7 @@ namespace PhotoApp.View
                                 // the print controls' animation state, check authorisation, then
                                 // run the block that resets and shows the page.
                                 id = "e48132f8-f27b-4809-8217-839b90ba2513",
-                                do_event = eventtype.SetSpeedRatio,
+                                do_event = eventtype.pause_animation,
                                 is_asyn = false,
                                 do_event_param = new param_info
                                 {
@@ -1593,7 +1596,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "b325482a-51b4-438f-b73e-b4bcd87ec093",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info
                                 {
                                     id = "f1a26c2f-bbcc-46bc-b54f-1918272b9706",
@@ -1606,7 +1609,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "5194da11-fc1a-4c8a-bd19-547f89fcedd3",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 is_asyn = false,
                                 event_ext_name ="pause-loading"
                             },
@@ -1614,7 +1617,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "721e7233-84e7-4856-a56f-b287fd1c7c03",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 is_asyn = false,
                                 do_event_param = new param_info
                                 {
@@ -1626,7 +1629,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "8b63111b-9996-4a1d-99fd-7d8c9744ff4b",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 is_asyn = false,
                                 do_event_param = new param_info
                                 {
@@ -1638,7 +1641,7 @@ namespace PhotoApp.View
 
                             new do_event_info
                             {
-                                do_event = eventtype.ConfirmToGoPage,
+                                do_event = eventtype.publish_subscriber,
                                 event_name = "检测打印鉴权",
                                 do_event_param = new param_info
                                 {
@@ -1648,7 +1651,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "f059c82d-b80e-4c26-b189-b2c4f9be87c9",
-                                do_event = eventtype.StartForceDo,
+                                do_event = eventtype.event_ext,
                                 is_asyn = false,
                                 events_after_done = new List<condition_event_info>
                                 {
@@ -1667,7 +1670,7 @@ namespace PhotoApp.View
                                                 // The copy count starts at "1" on every load,
                                                 // whatever was chosen on the last visit.
                                                 id = "631cc80f-5b4a-4606-9474-88772941ec18",
-                                                do_event = eventtype.SourceData,
+                                                do_event = eventtype.commoncount_value,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "id-param-printcount-value-default",
@@ -1678,7 +1681,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "id-ev-show-print-ui",
-                                                do_event = eventtype.SetUIVisible,
+                                                do_event = eventtype.visible,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "d0a4e632-db2f-40fb-9717-60d6ddd4f150",
@@ -1688,7 +1691,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "5546a894-e3e9-4d4b-b73b-8f36d6613548",
-                                                do_event = eventtype.SetUIUnvisible,
+                                                do_event = eventtype.hide,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "2b43fd07-46d3-4702-8b91-ec6be433e340",
@@ -1698,7 +1701,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "1718e34e-3352-441b-b94a-cac4ce0e1514",
-                                                do_event = eventtype.ClearAllAnimationState,
+                                                do_event = eventtype.stop_animation,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "84fa7ffb-cd74-4f88-84c6-2ff4af310516",
@@ -1709,7 +1712,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "d7702f34-9faf-4542-ab98-e545119deb5c",
-                                                do_event = eventtype.RESET_COUNTER_TO_WAIT_PRINT,
+                                                do_event = eventtype.counter_reset,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "70c4d6d1-389a-4574-86e5-cddd34f08fee",
@@ -1720,7 +1723,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "id-ev-autoprint",
-                                                do_event = eventtype.CtrlPageState,
+                                                do_event = eventtype.do_event_ref,
                                                 do_event_delay = 1000,
                                                 enable = false,
                                                 do_event_param = new param_info
@@ -1747,7 +1750,7 @@ namespace PhotoApp.View
                                                                 // so each auto-close can be enabled by id on its
                                                                 // own.
                                                                 id = "id-ev-autoclose-afterprint",
-                                                                do_event = eventtype.CtrlPageState,
+                                                                do_event = eventtype.do_event_ref,
                                                                 enable = false,
                                                                 do_event_param = new param_info
                                                                 {
@@ -1764,12 +1767,12 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "4a957604-9701-4e5f-962c-7bc098f1eb04",
-                                                do_event = eventtype.StartForceDo,
+                                                do_event = eventtype.event_ext,
 
                                                 do_event_param = new param_info
                                                 {
                                                     id = "9d64d1b5-3c7b-4790-b1c4-3d9376ffb2db",
-                                                    animation_type = ShaderEffectType.Slide_From_Bottom_Size_To_Full,
+                                                    animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromBottom,
                                                     animation_dur_millsec = 800 + 1,
                                                     visible_after_event = true,
                                                     target_uicode = "page_to_print",
@@ -1794,7 +1797,7 @@ namespace PhotoApp.View
                                                                 // 1000 ms and 500 ms, so the loading page goes first
                                                                 // and the edit and video-confirm pages follow.
                                                                 id = "39337a45-8fa5-4739-bb2e-0b92fc3f9df7",
-                                                                do_event = eventtype.ClearItem,
+                                                                do_event = eventtype.clear_children,
                                                                 do_event_delay = 1000,
                                                                 do_event_param = new param_info
                                                                 {
@@ -1806,7 +1809,7 @@ namespace PhotoApp.View
                                                             new do_event_info
                                                             {
                                                                 id = "d932046b-863a-4bff-ad05-c5eff3624322",
-                                                                do_event = eventtype.ClearItem,
+                                                                do_event = eventtype.clear_children,
                                                                 do_event_delay = 500,
                                                                 do_event_param = new param_info
                                                                 {
@@ -1841,7 +1844,7 @@ namespace PhotoApp.View
                                 // step enables "id-ev-show-print-ui", so later loads show the
                                 // print controls again.
                                 id = "84d77503-1f72-40b8-bbfd-ce80f10740a9",
-                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "enableprintqr-all",
                                 target_sysvar_param = "enableprintqr"
                             },
@@ -1853,7 +1856,7 @@ namespace PhotoApp.View
                                 // The list includes "text-printcount-2", which is not declared in
                                 // this tree. Only "text-printcount-1" exists here.
                                 id = "728a96be-1f83-4416-b7a8-4029a211e9df",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info
                                 {
                                     id = "b0a9db02-9d62-465d-99db-d5b8a526f855",
@@ -1864,7 +1867,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "3e9494ee-cecf-49df-9f9a-68d5135ff73c",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.set_item_property,
                                 do_event_param = new param_info
                                 {
                                     id = "83a2fcc6-db1c-42bc-a296-cf58f64d9573",
@@ -1879,7 +1882,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "e1b25602-3587-4018-b6ea-c89fa3e64717",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.enable_doevent,
                                 do_event_param = new param_info
                                 {
                                     id = "54128878-6a8b-4a79-97df-f81101e6d61b",
@@ -1905,7 +1908,7 @@ namespace PhotoApp.View
                                 // load block's SetUIVisible would bring the print button back on
                                 // the next load.
                                 id = "ef435e5c-f645-4404-a19f-7b4002d4aaed",
-                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "enableprintqr-qr",
                                 target_sysvar_param = "enableprintqr"
                             },
@@ -1918,7 +1921,7 @@ namespace PhotoApp.View
                                 // stays hidden (visible = false) until something else makes it
                                 // visible.
                                 id = "0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info
                                 {
                                     id = "f9f0d9f6-a0c3-4582-b026-b65fde874ac9",
@@ -1929,7 +1932,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "0d2c1570-220c-434d-beea-e0218054fc9a",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.hide,
                                 do_event_param = new param_info
                                 {
                                     id = "5ba30dbe-848b-40ca-bb27-80b112f63c9d",
@@ -1939,7 +1942,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "ff001ef7-1d04-4158-9c01-52a50860e567",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.set_item_property,
                                 do_event_param = new param_info
                                 {
                                     id = "43f8d936-60b6-4ebb-b6b8-8adbfc4551c2",
@@ -1953,7 +1956,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "fb861474-64c8-47de-8eee-2bc6ff9aa5e3",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.disable_do_event,
                                 do_event_param = new param_info
                                 {
                                     id = "147963c4-428b-4e79-aadb-4a00bda809b2",
@@ -1976,7 +1979,7 @@ namespace PhotoApp.View
                                 // to left 330 (x 330 to 691), and "id-ev-show-print-ui" is enabled
                                 // so the print controls are shown again on every load.
                                 id = "7b36e235-45da-4e8f-a79f-7d0d610509cb",
-                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "enableprintqr-print",
                                 target_sysvar_param = "enableprintqr"
                             },
@@ -1989,7 +1992,7 @@ namespace PhotoApp.View
                                 // event_ext_name describes what the layout ends up as, not this
                                 // single step.
                                 id = "0cae4e13-299b-4646-9068-7294fe4c9611",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info
                                 {
                                     id = "9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",
@@ -2000,7 +2003,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "24183638-61ef-43ee-91ee-fc0c36d11667",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.visible,
                                 do_event_param = new param_info
                                 {
                                     id = "4d461fc5-8f07-493f-875a-d93c57e5306b",
@@ -2010,7 +2013,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "e689fde1-0679-4bae-8251-e62759f824bb",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.set_item_property,
                                 do_event_param = new param_info
                                 {
                                     id = "ee91e116-83e0-4572-867d-67281104d662",
@@ -2025,7 +2028,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "44203d86-bffc-475b-b562-0fe744801b21",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.enable_doevent,
                                 do_event_param = new param_info
                                 {
                                     id = "cead715b-72c8-4159-8464-4a8168e7b53e",
@@ -2050,7 +2053,7 @@ namespace PhotoApp.View
                                 // not show the print controls again. The print shortcut then never
                                 // fires, because it requires "curr_doprint" to be visible.
                                 id = "547ec41e-d77e-483d-84a7-2181662bdb10",
-                                target_sysvar = condition_target_sysvar.SysConfig,
+                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                 target_val = "enableprintqr-none",
                                 target_sysvar_param = "enableprintqr"
                             },
@@ -2062,7 +2065,7 @@ namespace PhotoApp.View
                                 // The hide list matches the union of the QR-only and print-only
                                 // hide lists, so nothing from either option is left showing.
                                 id = "1eeb6bf0-1673-46fb-a647-765a7393b67f",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info
                                 {
                                     id = "f136ef23-7bf1-4188-b890-03de82ce4e31",
@@ -2073,7 +2076,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "3508457c-12ea-4cf4-b2b3-3bd1da362ff3",
-                                do_event = eventtype.OtherUIPara_Update,
+                                do_event = eventtype.disable_do_event,
                                 do_event_param = new param_info
                                 {
                                     id = "6bac9657-4aba-4c3f-8c80-c8c6890fbedf",
@@ -2104,7 +2107,7 @@ namespace PhotoApp.View
                                 // load, so the same print animations are cleared on entry and on
                                 // removal.
                                 id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86",
-                                do_event = eventtype.ClearAllAnimation,
+                                do_event = eventtype.stop_animation,
                                 do_event_param = new param_info
                                 {
                                     id = "19ffb766-3dd9-44ed-83d9-66cc3db08cd1",
@@ -2115,7 +2118,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "90aecea1-2753-4eac-98f1-27f818844cdb",
-                                do_event = eventtype.SetUIVisible,
+                                do_event = eventtype.visible,
                                 do_event_param = new param_info
                                 {
                                     id = "d03ecb8e-f948-4961-ab4c-8e76bf9abf88",
@@ -2126,7 +2129,7 @@ namespace PhotoApp.View
                             new do_event_info
                             {
                                 id = "479b8ac0-f005-4336-aba3-50fe4c7c5bcb",
-                                do_event = eventtype.SetUIUnvisible,
+                                do_event = eventtype.hide,
                                 do_event_param = new param_info
                                 {
                                     id = "ae4879f4-92f0-4e12-b513-77cd6328e729",

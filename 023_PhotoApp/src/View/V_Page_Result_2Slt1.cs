@@ -5,6 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -62,7 +65,7 @@ namespace PhotoApp.View
                         // content, both full-screen at 1080x1920.
                         id = "bafac5e6-09bb-4a52-8ebe-2fe7d9d1112c",
                         uicode = "d149ede4-e8a2-46b6-a8e0-120efff58a93",
-                        layer_type = layertype.grid_layer,
+                        layer_type = layertype.BG_Container,
                         width = 1080,
                         height = 1920,
                         fit_to_screen_scl = true,
@@ -72,7 +75,7 @@ namespace PhotoApp.View
                     {
                         id = "8d408fd2-9031-400a-a360-41b3d67c8628",
                         uicode = "534f0d7b-57ec-4176-97f6-55b419769ff7",
-                        layer_type = layertype.grid_layer,
+                        layer_type = layertype.BG_Container,
                         width = 1080,
                         height = 1920,
                         fit_to_screen_scl = true,
@@ -83,8 +86,8 @@ namespace PhotoApp.View
                         id = "37a30294-f489-4312-b4c1-07f87b764c6a",
                         uicode = "9a3bec78-cd1d-4355-9bc3-beef47d49982",
                         enable_viewbox_corner = true,
-                        horizontalAlignment = System.Windows.HorizontalAlignment.Center,
-                        verticalAlignment = System.Windows.VerticalAlignment.Center,
+                        horizontalAlignment = HorizontalAlignment.Center,
+                        verticalAlignment = VerticalAlignment.Center,
                         width = 1080,
                         height = 1920,
                         enable_align_correct = true,
@@ -116,7 +119,7 @@ namespace PhotoApp.View
                                         height = 850,
                                         left = 80,
                                         top = 280,
-                                        bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         file_path = "cache\\upload.jpg",
                                         ele_childs = new List<uiitem_base> {
                                             new uiitem_base
@@ -127,10 +130,10 @@ namespace PhotoApp.View
                                                 id = "b351c37d-a858-455b-9bd0-78de37f318e6",
                                                 uicode = "img-user-slt-preview-1",
                                                 uiname = "可供选择的图像1",
-                                                layer_type = layertype.pic_layer,
+                                                layer_type = layertype.Img,
                                                 width = 200,
                                                 height = 200,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 file_path = "cache\\upload1.jpg",
                                             },
                                             new uiitem_base
@@ -138,11 +141,11 @@ namespace PhotoApp.View
                                                 id = "88c03cf4-7232-4ece-b2e9-c0b3d1f5f21b",
                                                 uicode = "img-user-slt-preview-2",
                                                 uiname = "可供选择的图像2",
-                                                layer_type = layertype.pic_layer,
+                                                layer_type = layertype.Img,
                                                 width = 200,
                                                 height = 200,
                                                 left = 200,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 file_path = "cache\\upload2.jpg",
                                             },
                                         },
@@ -153,12 +156,12 @@ namespace PhotoApp.View
                                         id = "511d41bf-18e2-4785-8386-4ed4e53903dd",
                                         uicode = "text-slt-done-message",
                                         uiname = "说明-选择提醒",
-                                        layer_type = layertype.text_layer,
+                                        layer_type = layertype.Text,
                                         width = 860,
                                         height = 30,
                                         left = 130,
                                         top = 1160,
-                                        bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         enable_click = false,
                                         text_color = "255,255,255,255",
                                         text = "请选择您喜欢的一张",
@@ -173,7 +176,7 @@ namespace PhotoApp.View
                                         height = 176,
                                         left = 80,
                                         top = 1290,
-                                        bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         ele_childs = new List<uiitem_base> {
                                             new uiitem_base()
                                             {
@@ -183,7 +186,7 @@ namespace PhotoApp.View
                                                 id = "69c27413-58ed-48e7-9135-def92ae6fc3d",
                                                 uicode = "6dcfb451-13d4-44bc-bcdf-022bd3cb205e",
                                                 uiname = "模糊背景",
-                                                layer_type = layertype.grid_layer,
+                                                layer_type = layertype.BG_Container,
                                                 width = 416,
                                                 height = 176,
                                                 corner = 10,
@@ -191,7 +194,7 @@ namespace PhotoApp.View
                                                 corner_topRight = 10,
                                                 corner_bottomRight = 10,
                                                 corner_bottomLeft = 10,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 enable_click = false,
                                                 border_thickness = "1",
                                                 border_color = "255,255,255",
@@ -204,7 +207,7 @@ namespace PhotoApp.View
                                             {
                                                 id = "902228c2-49cb-4e96-b975-7e3429adb39d",
                                                 uicode = "dd15cf16-8b4b-4054-bfd0-cc498efcf45c",
-                                                layer_type = layertype.pic_layer,
+                                                layer_type = layertype.Img,
                                                 width = 416,
                                                 height = 85,
                                                 top = 15,
@@ -213,11 +216,11 @@ namespace PhotoApp.View
                                             new uiitem_base
                                             {
                                                 id = "a47b9208-113b-4890-9e45-e0581844bbbb",
-                                                layer_type = layertype.text_layer,
+                                                layer_type = layertype.Text,
                                                 width = 416,
                                                 height = 40,
                                                 top = 120,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 enable_click = false,
                                                 text_color = "255,255,255,255",
                                                 text = "重新生成",
@@ -228,10 +231,10 @@ namespace PhotoApp.View
                                                 id = "f30e405f-5281-4359-9171-7777b27d6e9f",
                                                 uicode = "5b20b8ff-c622-4bb6-9cd4-0d129d0beda3",
                                                 uiname = "按钮-重新生成",
-                                                layer_type = layertype.grid_layer,
+                                                layer_type = layertype.BG_Container,
                                                 width = 416,
                                                 height = 176,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 bg_color = "1,138,138,138",
                                                 events_after_click = new List<condition_event_info>
                                                 {
@@ -245,7 +248,7 @@ namespace PhotoApp.View
                                                                 // The nearly transparent bg_color (alpha 1) on this
                                                                 // grid is what keeps it hit-testable while
                                                                 // invisible.
-                                                                do_event = eventtype.msg,
+                                                                do_event = eventtype.publish_subscriber,
                                                                 do_event_param = new param_info{
                                                                     id = "13ece9a1-c5e5-4be9-9448-eede82e389bf",
                                                                     val = "ai-rst-2-slt-1-remake"
@@ -269,7 +272,7 @@ namespace PhotoApp.View
                                         height = 176,
                                         left = 580,
                                         top = 1290,
-                                        bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                        bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                         ele_childs = new List<uiitem_base> {
                                             new uiitem_base()
                                             {
@@ -279,7 +282,7 @@ namespace PhotoApp.View
                                                 id = "ae3a9cb1-607d-46c8-8386-eb6dc3217476",
                                                 uicode = "8bfe808e-4156-4910-be94-e112bcfdcbd9",
                                                 uiname = "模糊背景",
-                                                layer_type = layertype.grid_layer,
+                                                layer_type = layertype.BG_Container,
                                                 width = 416,
                                                 height = 176,
                                                 corner = 10,
@@ -287,7 +290,7 @@ namespace PhotoApp.View
                                                 corner_topRight = 10,
                                                 corner_bottomRight = 10,
                                                 corner_bottomLeft = 10,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 enable_click = false,
                                                 border_thickness = "1",
                                                 border_color = "255,255,255",
@@ -300,7 +303,7 @@ namespace PhotoApp.View
                                             {
                                                 id = "d253ff40-1f6f-4028-91df-4564f1fb01da",
                                                 uicode = "09cbf59c-5d94-43ee-aa49-195912d9240e",
-                                                layer_type = layertype.pic_layer,
+                                                layer_type = layertype.Img,
                                                 width = 416,
                                                 height = 85,
                                                 top = 15,
@@ -310,11 +313,11 @@ namespace PhotoApp.View
                                             {
                                                 id = "185e67cc-6d22-4263-9bff-2ea720c54a7a",
                                                 uicode = "btn-slt-prttype-back-copy-copy-copy-copy-copy-copy-copy-copy",
-                                                layer_type = layertype.text_layer,
+                                                layer_type = layertype.Text,
                                                 width = 416,
                                                 height = 40,
                                                 top = 120,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 enable_click = false,
                                                 text_color = "255,255,255,255",
                                                 text = "我选好了",
@@ -325,10 +328,10 @@ namespace PhotoApp.View
                                                 id = "127e9e24-57c3-4621-aaa7-09612d14d528",
                                                 uicode = "btn-slt-ai-2-slt-1-confirm",
                                                 uiname = "按钮-确认结果",
-                                                layer_type = layertype.grid_layer,
+                                                layer_type = layertype.BG_Container,
                                                 width = 416,
                                                 height = 176,
-                                                bitmap_caling_mode = bitmap_caling_mode.real_size,
+                                                bitmap_caling_mode = bitmap_caling_mode.Unspecified,
                                                 bg_color = "1,138,138,138",
                                                 events_after_click = new List<condition_event_info>
                                                 {
@@ -342,7 +345,7 @@ namespace PhotoApp.View
                                                                 // The event value must equal the key subscribed in
                                                                 // GetPage.
                                                                 id = "c4ac76fc-3623-4fa3-bdaf-2d6c69e15ba1",
-                                                                do_event = eventtype.msg,
+                                                                do_event = eventtype.publish_subscriber,
                                                                 do_event_param = new param_info{
                                                                     id = "8e68eaf8-6734-4819-9399-48be2bf5fa77",
                                                                     val = "ai-2-slt-1-confirm"
@@ -373,7 +376,7 @@ namespace PhotoApp.View
                             new do_event_info{
                                 // The interval is passed as a string, because param val is text.
                                 id = "b501605f-e2be-4ca6-b3af-890d01a08f9e",
-                                do_event = eventtype.eventbus,
+                                do_event = eventtype.event_ext,
                                 event_name = "更新socket数据获取频率",
                                 event_ext_name = "update-socket-interval",
                                 do_event_param = new param_info{
@@ -383,13 +386,13 @@ namespace PhotoApp.View
                             },
                             new do_event_info{
                                 id = "a08a8b39-0cf8-4eb4-bffa-8cfa72334648",
-                                do_event = eventtype.eventbus,
+                                do_event = eventtype.event_ext,
                                 event_ext_name = "pause-loading",
                                 is_asyn = false,
                             },
                             new do_event_info{
                                 id = "c40868c9-02d3-4461-9ecf-afb3be5ac360",
-                                do_event = eventtype.eventbus,
+                                do_event = eventtype.event_ext,
                                 event_ext_name = "resume-loading",
                                 is_asyn = false,
                                 do_event_param = new param_info{
@@ -399,11 +402,11 @@ namespace PhotoApp.View
                             },
                             new do_event_info{
                                 id = "33917547-9c39-456b-8cc6-5f8a2995f9e0",
-                                do_event = eventtype.animation,
+                                do_event = eventtype.do_animation,
                                 do_event_delay = 100,
                                 do_event_param = new param_info{
                                     id = "8fc145bb-cdb5-46fc-a340-573bc0016653",
-                                    animation_type = ShaderEffectType.AnimationShowFromRight,
+                                    animation_type = ShaderEffectType.Mengpai_Transition_SlideIn_Show_FromRight,
                                     animation_dur_millsec = 500+67,
                                     target_uicode = "page-aipho-2-slt-1",
                                     visible_after_event = true,
@@ -441,17 +444,17 @@ namespace PhotoApp.View
                 // hides this page to the right after 200 ms.
                 UI_INST.do_events(new List<do_event_info>{
                     new do_event_info{
-                        do_event=eventtype.style_info,
+                        do_event=eventtype.do_event_ref,
                         do_event_param = new param_info{
                             target_uicode="ai4-bg-btn-remake",
                             ref_event_name="events_after_click"
                         }
                     },
                     new do_event_info{
-                        do_event=eventtype.animation,
+                        do_event=eventtype.do_animation,
                         do_event_delay=100+100,
                         do_event_param=new param_info{
-                            animation_type =ShaderEffectType.AnimationHideToRight,
+                            animation_type =ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight,
                             visible_after_event=false,
                             target_uicode="page-aipho-2-slt-1",
                         },
@@ -503,8 +506,8 @@ namespace PhotoApp.View
                 FileNameHelper.CheckDir(local1);
                 // The downloads block this handler until both files are written. The image size
                 // read below depends on local1 already existing.
-                ServerVersionHelper.download_from_url(url1, local1, is_force_download: false, is_blocking: true);
-                ServerVersionHelper.download_from_url(url2, local2, is_force_download: false, is_blocking: true);
+                ServerVersionHelper.download_from_url(url1, local1, skipWhenExists: true);
+                ServerVersionHelper.download_from_url(url2, local2, skipWhenExists: true);
                 // Refilled after both downloads succeed. A failed download throws before this
                 // point and keeps the previous map.
                 localpath_url_dict.Clear();
@@ -527,18 +530,18 @@ namespace PhotoApp.View
                 {
                     ui.LoadItems(2, imgitemsize.Width, imgitemsize.Height);
                     ui.SetSelectedIndex(-1);
-                }, priority: 0, deley: 20, timeout: 2000);
+                }, delayMillSec: 20, checkMaxMillSec: 2000);
                 // Pauses "loading-1-1", renders both images synchronously into their slots, then
                 // shows this page.
                 UI_INST.do_events(new List<do_event_info>{
                     new do_event_info{
-                        do_event=eventtype.pause,
+                        do_event=eventtype.media_stop,
                         do_event_param = new param_info{
                             target_uicode="loading-1-1",
                         }
                     },
                     new do_event_info{
-                        do_event=eventtype.render_local_img,
+                        do_event=eventtype.img_path_changed,
                         do_event_param = new param_info{
                             target_uicode="img-user-slt-preview-1",
                             val_img_path=local1,
@@ -546,7 +549,7 @@ namespace PhotoApp.View
                         is_asyn=false,
                     },
                     new do_event_info{
-                        do_event=eventtype.render_local_img,
+                        do_event=eventtype.img_path_changed,
                         do_event_param = new param_info{
                             target_uicode="img-user-slt-preview-2",
                             val_img_path=local2,
@@ -554,7 +557,7 @@ namespace PhotoApp.View
                         is_asyn=false,
                     },
                     new do_event_info{
-                        do_event=eventtype.page,
+                        do_event=eventtype.add_page,
                         do_event_param = new param_info{
                             target_uicode="page-aipho-2-slt-1",
                         }
@@ -595,7 +598,7 @@ namespace PhotoApp.View
                         StaticTool.begin_do_ui_directly_into_uwpqueue(() =>
                         {
                             AnimationHelper_Uwp.PlayShakeAnimation(uitip, 1.0f, 0.85);
-                        }, priority: 0);
+                        });
                     }
                     return;
                 }
@@ -609,10 +612,10 @@ namespace PhotoApp.View
                     new do_event_info{
                         // Hides the page before handing off. The hand-off below does not wait for
                         // the animation to finish.
-                        do_event=eventtype.animation,
+                        do_event=eventtype.do_animation,
                         do_event_param=new param_info
                         {
-                            animation_type =ShaderEffectType.AnimationHideToRight,
+                            animation_type =ShaderEffectType.Mengpai_Transition_SlideIn_Hide_ToRight,
                             visible_after_event=false,
                             target_uicode="page-aipho-2-slt-1",
                         },
@@ -640,7 +643,7 @@ namespace PhotoApp.View
                 var glinfo = curr_glinfo;
                 var wait_did = new do_event_info
                 {
-                    do_event = eventtype.eventbus,
+                    do_event = eventtype.event_ext,
                     event_ext_name = "aigc-server-success",//ai服务成功！
                     subscriber_data = new object[] { outdata, true, glinfo },
                 };

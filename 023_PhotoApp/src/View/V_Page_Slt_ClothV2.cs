@@ -4,6 +4,9 @@ namespace PhotoApp.View
     using System.Windows;
     using global::System;
     using Enums;
+    using HorizontalAlignment = System.HorizontalAlignment;
+    using VerticalAlignment = System.VerticalAlignment;
+    using Stretch = System.Stretch;
     /// <summary>
     /// Builds the data tree for the second outfit-picking page; the framework renders it and runs
     /// its event lists, this class only describes layout and wiring.
@@ -44,8 +47,8 @@ namespace PhotoApp.View
                         // rather than letterboxes, so the edges of the image may be cut on screens
                         // that are not 9:16.
                         uicode = "pho_mul_clothv2",
-                        layer_type = layertype.image,
-                        stretch = System.Windows.Media.Stretch.UniformToFill,
+                        layer_type = layertype.Img,
+                        stretch = Stretch.UniformToFill,
                         fit_to_screen_scl = true,
                         file_path = @"solu_assets\screen-ver\none.png",
                     },
@@ -65,7 +68,7 @@ namespace PhotoApp.View
                                 // Background shape under the main container; its colour string is
                                 // passed through as given, and the layout keeps the same 1080 by
                                 // 1920 canvas as the page.
-                                layer_type = layertype.shape,
+                                layer_type = layertype.PureColor,
                                 bg_color = "0,255,0,0",
                                 width = 1080,
                                 height = 1920,
@@ -75,7 +78,7 @@ namespace PhotoApp.View
                             #region 主容器
                             new uiitem_base()
                             {
-                                stretch = System.Windows.Media.Stretch.UniformToFill,
+                                stretch = Stretch.UniformToFill,
                                 width = 1080,
                                 height = 1920,
                                 corner = 30,
@@ -105,7 +108,7 @@ namespace PhotoApp.View
                                                 uicode = "code-slt-cloth-v2",
                                                 uiname = "选择衣服",
                                                 visible = true,
-                                                layer_type = layertype.uc_by_uiitem,
+                                                layer_type = layertype.Ext,
                                                 width = 1080,
                                                 height = 1630,
                                                 ext_1 = "TypeByName:UC_ChooseCloth_UwpV2",
@@ -120,7 +123,7 @@ namespace PhotoApp.View
                                         id= "04bb0a06-4f0b-4706-af1a-1d79699db2b4",
                                         uicode = "code-gohome-clothv2",
                                         uiname = "返回主页",
-                                        layer_type = layertype.container,
+                                        layer_type = layertype.BG_Container,
                                         width = 111,
                                         height = 111,
                                         left = 75,
@@ -145,7 +148,7 @@ namespace PhotoApp.View
                                                         // Sends cancel before navigation so whatever waits
                                                         // on before-choose-cloth-v2 is released before the
                                                         // page disappears.
-                                                        do_event = eventtype.fire_msg,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info()
                                                         {
                                                             val = "cancel",
@@ -155,7 +158,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                         id= "8f2dce56-df5d-4d3c-9639-dc27b20b0e51",
-                                                        do_event=eventtype.call_func,
+                                                        do_event=eventtype.publish_subscriber,
                                                         do_event_param=new param_info()
                                                         {
                                                             id = "3dcc97da-0e30-4849-8cea-852e1d3d227a",
@@ -165,7 +168,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                         id = "75b368a7-4443-4ccd-963c-ced83573075a",
-                                                        do_event = eventtype.reset_sub_containter,
+                                                        do_event = eventtype.reset_operate,
                                                     },
                                                     new do_event_info()
                                                     {
@@ -180,7 +183,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info()
                                                     {
-                                                        do_event = eventtype.call_ref_events,
+                                                        do_event = eventtype.do_event_ref,
                                                         do_event_param = new param_info()
                                                         {
                                                             target_uicode = "pho-close",
@@ -190,7 +193,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                         id = "84865246-2d0a-41ab-9e01-80ed5ab3cca0",
-                                                        do_event=eventtype.call_func,
+                                                        do_event=eventtype.publish_subscriber,
                                                         is_asyn = false,
                                                         do_event_param = new param_info()
                                                         {
@@ -210,21 +213,21 @@ namespace PhotoApp.View
                                         id= "07e96792-2446-4f4b-838f-a98ef44c8dd1",
                                         uicode = "img-title-clothv2",
                                         uiname = "顶部title图片",
-                                        layer_type = layertype.container,
+                                        layer_type = layertype.BG_Container,
                                         width = 464,
                                         height = 200,
                                         left = 310,
                                         top = 66,
                                         top_init = 66,
                                         left_init= 310,
-                                        bitmap_caling_mode = bitmap_caling_mode.fit
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality
                                     },
                                     new uiitem_base()
                                     {
                                         id = "e7d54822-7c9d-469e-adb3-2cb48b9ef90e",
                                         uicode="code-back-clothv2",
                                         uiname = "返回上一个页面",
-                                        layer_type = layertype.container,
+                                        layer_type = layertype.BG_Container,
                                         width = 111,
                                         height = 111,
                                         left = 1080-75-111,
@@ -247,12 +250,12 @@ namespace PhotoApp.View
                                                         // Leaving this out keeps the top-right menu divider
                                                         // at the old page's position.
                                                         id = "2e05f89e-ec1a-4f97-9119-fd13c9d970a3",
-                                                        do_event = eventtype.fire_event,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name="curr-page-code-change",//用来使更新右上角切换菜单的分割线位置
                                                     },
                                                     new do_event_info()
                                                     {
-                                                        do_event = eventtype.fire_msg,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info()
                                                         {
                                                             val = "cancel",
@@ -267,12 +270,12 @@ namespace PhotoApp.View
                                     {
                                         id = "d105a5d7-a693-462f-836f-13f82a389370",
                                         uicode="img_clothv2_next",
-                                        layer_type = layertype.container,
+                                        layer_type = layertype.BG_Container,
                                         width = 330,
                                         height = 130,
                                         left = 1080-180-330,
                                         top =1690,
-                                        bitmap_caling_mode = bitmap_caling_mode.fit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         enable_btnstyle = true,
                                         events_after_click= new List<condition_event_info>()
                                         {
@@ -291,7 +294,7 @@ namespace PhotoApp.View
                                                         // done by whatever handles click-clothv2-next; the
                                                         // page itself only forwards the call.
                                                         id = "64f226a4-97a6-4af2-b67f-52ac1f271af6",
-                                                        do_event=eventtype.call_func,
+                                                        do_event=eventtype.publish_subscriber,
                                                         do_event_param = new param_info()
                                                         {
                                                             val = "click-clothv2-next"
@@ -305,13 +308,13 @@ namespace PhotoApp.View
                                     new uiitem_base()
                                     {
                                         uicode="img_clothv2_pre",
-                                        layer_type = layertype.image,
+                                        layer_type = layertype.Img,
                                         file_path = @"solu_assets\common\step-up.png",
                                         width = 330,
                                         height = 130,
                                         left = 180,
                                         top =1690,
-                                        bitmap_caling_mode = bitmap_caling_mode.fit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         enable_btnstyle = true,
                                         events_after_click= new List<condition_event_info>()
                                         {
@@ -325,7 +328,7 @@ namespace PhotoApp.View
                                                     {
                                                         // Calls the handler synchronously with no further
                                                         // page steps after it.
-                                                        do_event=eventtype.call_func,
+                                                        do_event=eventtype.publish_subscriber,
                                                         do_event_param = new param_info()
                                                         {
                                                             val = "click-clothv2-pre"
@@ -356,7 +359,7 @@ namespace PhotoApp.View
                                                 // over it.
                                                 uicode="clothv2-saving-text",
                                                 uiname = "保存中",
-                                                layer_type= layertype.text,
+                                                layer_type= layertype.Text,
                                                 width = 385,
                                                 height = 50,
                                                 left = 0,
@@ -372,8 +375,8 @@ namespace PhotoApp.View
                                             new uiitem_base()
                                             {
                                                 uicode="clothv2-loading-bg",
-                                                layer_type=layertype.animate_from_webp,
-                                                stretch = System.Windows.Media.Stretch.UniformToFill,
+                                                layer_type=layertype.Gif,
+                                                stretch = Stretch.UniformToFill,
                                                 width = 385,
                                                 height = 330+60,
                                                 left = 0,
@@ -402,7 +405,7 @@ namespace PhotoApp.View
                             {
                                 // The interval value is a string and is presumably parsed by the
                                 // handler of update-socket-interval.
-                                do_event = eventtype.fire_event,
+                                do_event = eventtype.event_ext,
                                 do_event_param=new param_info()
                                 {
                                     val="300",
@@ -412,7 +415,7 @@ namespace PhotoApp.View
                             },
                             new do_event_info()
                             {
-                                do_event = eventtype.fire_event,
+                                do_event = eventtype.event_ext,
                                 is_asyn=false,
                                 event_ext_name="pause-loading",
                                 do_event_param = new param_info()
@@ -422,7 +425,7 @@ namespace PhotoApp.View
                             },
                             new do_event_info()
                             {
-                                do_event = eventtype.collapsed,
+                                do_event = eventtype.hide,
                                 is_asyn=false,
                                 do_event_param = new param_info()
                                 {

@@ -6,6 +6,9 @@ using System.Media;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 namespace PhotoApp.View
 {
     /// <summary>
@@ -59,8 +62,8 @@ namespace PhotoApp.View
                         // component is alpha, so 255 means fully opaque.
                         id = "9a5a7320-72db-402d-931a-ba44a4c117ef",
                         uicode = "pure-mask-pho-copy",
-                        layer_type = layertype.纯遮罩,
-                        stretch =System.Windows.Media.Stretch.Fill,
+                        layer_type = layertype.PureColor,
+                        stretch =Stretch.Fill,
                         fit_to_screen_scl = true,
                         bg_color = "255,227,227,227",
                     },
@@ -68,7 +71,7 @@ namespace PhotoApp.View
                     {
                         id = "7985bfdb-aaab-42cf-94b9-cb5fdb68e470",
                         uicode = "pho_mul_bg-video-confirm",
-                        layer_type = layertype.图,
+                        layer_type = layertype.Img,
                         stretch = Stretch.UniformToFill,
                         fit_to_screen_scl = true,
                         file_path = "solu_assets\\screen-ver\\none.png"
@@ -78,8 +81,8 @@ namespace PhotoApp.View
                         id = "f767d7e6-4137-4aa4-9e0d-4b6bfac42707",
                         uicode = "b98a2bae-1664-42f5-ae66-a40e45a83b33",
                         enable_viewbox_corner = true,
-                        horizontalAlignment = System.Windows.HorizontalAlignment.Center,
-                        verticalAlignment = System.Windows.VerticalAlignment.Center,
+                        horizontalAlignment = HorizontalAlignment.Center,
+                        verticalAlignment = VerticalAlignment.Center,
                         width = 1080,
                         height = 1920,
                         enable_align_correct = true,
@@ -101,7 +104,7 @@ namespace PhotoApp.View
                                         // may be cropped.
                                         id = "f5b32181-2939-444c-99e2-967dcbbf3cf5",
                                         uicode = "pho_mul_bg_inner-copy",
-                                        layer_type = layertype.图,
+                                        layer_type = layertype.Img,
                                         width=1080,height=1920,
                                         stretch = Stretch.UniformToFill,
                                         file_path = "solu_assets\\screen-ver\\none.png"
@@ -112,7 +115,7 @@ namespace PhotoApp.View
                                         uicode = "4089bfdf-4e4d-42c7-b5f8-41aad2bb4707",
                                         uiname = "功能背景",
                                         visible = false,
-                                        layer_type = layertype.图,
+                                        layer_type = layertype.Img,
                                         width=1080,height=1920,
                                         file_path = "solu_assets\\screen-ver\\none.png"
                                     },
@@ -121,12 +124,12 @@ namespace PhotoApp.View
                                         id="60ba2927-5da8-402e-9e70-edbe4028bbc0",
                                         uicode = "img-title-pho-video-confirm",
                                         uiname="顶部title图片",
-                                        layer_type = layertype.图,
+                                        layer_type = layertype.Img,
                                         width = 464,
                                         height = 200,
                                         left = 310,
                                         top = 66,
-                                        bitmap_caling_mode = bitmap_caling_mode.UP_STRETCH_UNIFORM_DROPS_BORDERS_FIRST,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
                                     },
                                     //logo
                                     new uiitem_base()
@@ -135,13 +138,13 @@ namespace PhotoApp.View
                                         uicode = "img-lg-pho-video-confirm",
                                         uiname="logo",
                                         visible=false,
-                                        layer_type = layertype.图,
+                                        layer_type = layertype.Img,
                                         width = 306,
                                         height = 63,
                                         left = 30,
                                         top =30,
                                         file_path = "solu_assets\\screen-hor\\pepe-hor.png",
-                                        bitmap_caling_mode = bitmap_caling_mode.UP_STRETCH_UNIFORM_DROPS_BORDERS_FIRST,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
                                     },
                                    //返回按钮
                                     new uiitem_base()
@@ -149,7 +152,7 @@ namespace PhotoApp.View
                                         id = "d0b3a0be-c888-4175-b9a6-2aa6ed6fbf70",
                                         uicode = "pho-close-video-confirm",
                                         uiname="返回主页",
-                                        layer_type = layertype.图,
+                                        layer_type = layertype.Img,
                                         width = 111,
                                         height = 111,
                                         left = 75,
@@ -172,14 +175,14 @@ namespace PhotoApp.View
                                                         // are plain string markers. Their meaning lives in
                                                         // the runtime, and changing the text changes which
                                                         // handler picks them up.
-                                                        do_event = eventtype.标记,
+                                                        do_event = eventtype.publish_subscriber,
                                                         do_event_param = new param_info(){
                                                             val = "cancel-curr-phogroup"
                                                         }
                                                     },
                                                     new do_event_info(){
                                                         id = "c279960e-a429-4ad8-baf8-bd8426958f0a",
-                                                        do_event = eventtype.赋值,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param=new param_info(){
                                                             id = "a382fec7-bd42-4e12-97d1-f55c41d5eda5",
                                                             val="false",
@@ -189,7 +192,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                         id = "caeccfcd-46cb-4145-9f46-ae00b2ffaf03",
-                                                        do_event = eventtype.标记,
+                                                        do_event = eventtype.publish_subscriber,
                                                         do_event_param = new param_info(){
                                                            id = "758b05e6-6b0b-4d4b-8cf4-de6d6f48d6df",
                                                            val="home"
@@ -197,12 +200,12 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                       id = "09c17e4b-dff4-4f42-80bd-31c62e495216",
-                                                      do_event = eventtype.播放音效,
+                                                      do_event = eventtype.audio_play,
                                                       is_asyn = false,
                                                     },
                                                     new do_event_info(){
                                                       id = "2df6a38f-d582-47f5-8678-5359c6f5b408",
-                                                      do_event = eventtype.暂停媒体,
+                                                      do_event = eventtype.media_stop,
                                                       do_event_param = new param_info(){
                                                          id = "e99674f9-1839-456e-bd7d-b182856fc36b",
                                                          target_uicode="real_1"
@@ -211,7 +214,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                       id = "62ae3f36-de18-4261-9c67-d10fb452f859",
-                                                      do_event = eventtype.显示,
+                                                      do_event = eventtype.visible,
                                                       do_event_param = new param_info(){
                                                          id = "ac6f0b25-983b-4fa5-97fc-dc8549aaf617",
                                                          target_uicode="page-default"
@@ -220,7 +223,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                       id = "a946a667-e4ec-4ce0-84be-740541137d9d",
-                                                      do_event = eventtype.隐藏,
+                                                      do_event = eventtype.hide,
                                                       do_event_param = new param_info(){
                                                          id = "b2b635ca-5f5c-42c3-a128-90b8db11b43b",
                                                          target_uicode="page-pho-main"
@@ -229,7 +232,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                         id = "485bbba6-8eca-4415-bbe0-42f3e219899c",
-                                                        do_event = eventtype.停止媒体,
+                                                        do_event = eventtype.media_stop,
                                                         do_event_param = new param_info(){
                                                            id = "07c3cb35-31f6-4da1-bcbb-151804de14f6",
                                                            target_uicode="confirm-video"
@@ -237,11 +240,11 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info(){
                                                         id = "d969a32a-a51e-4673-b5f0-084a3380354d",
-                                                        do_event = eventtype.滤镜动效,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay=200,
                                                         do_event_param = new param_info(){
                                                            id = "35b8bf6e-1671-4576-8863-233adf941f4f",
-                                                           animation_type = ShaderEffectType.animation_2_scale_to_small_with_fade,
+                                                           animation_type = ShaderEffectType.ui_close_scaleversion_keepposition,
                                                            animation_dur_millsec = 801,
                                                            visible_after_event = false,
                                                            target_uicode="page-pho-main-video-confirm",
@@ -262,7 +265,7 @@ namespace PhotoApp.View
                                                                         // hidden and takes it out of layout.
                                                                         // visible_after_event = false alone only hides it.
                                                                         id="cf54a44b-fa64-41c6-b7b5-46956048d90d",
-                                                                        do_event=eventtype.折叠,
+                                                                        do_event=eventtype.hide,
                                                                         do_event_param=new param_info()
                                                                         {
                                                                             id="a0397707-a0c1-4068-97d9-4a9c49fdcc5e",
@@ -292,7 +295,7 @@ namespace PhotoApp.View
                                                                 // value stored with any other spelling does not
                                                                 // match, and the second screen is then not updated.
                                                                 id="111cff6f-596e-4947-8b51-779ddcde17e0",
-                                                                target_sysvar=condition_target_sysvar.sys_boolvar,
+                                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                 target_val="true",
                                                                 target_sysvar_param = "enable-screen2",
                                                             },
@@ -304,7 +307,7 @@ namespace PhotoApp.View
                                                                 // "s2-pho-close-video-confirm". The twin must define
                                                                 // that list, or nothing happens on screen 2.
                                                                 id = "321515a5-0ef6-41ba-aedf-ae3fd7a87624",
-                                                                do_event = eventtype.触发事件,
+                                                                do_event = eventtype.do_event_ref,
                                                                 do_event_param=new param_info(){
                                                                     id = "80667c60-e4ab-4f0f-a4ed-87f7618a2742",
                                                                     target_uicode="s2-pho-close-video-confirm",
@@ -324,7 +327,7 @@ namespace PhotoApp.View
                                         id = "1d506552-dccc-497a-9c8a-9a1e558987b4",
                                         uicode = "code-back-pho-video-confirm",
                                         uiname="返回上一个页面-风格选择页面",
-                                        layer_type = layertype.图,
+                                        layer_type = layertype.Img,
                                         width = 111,
                                         height = 111,
                                         left = 894,
@@ -347,13 +350,13 @@ namespace PhotoApp.View
                                                       // switch, so listeners learn of the page change
                                                       // before the previous page is shown.
                                                       id = "27d2086c-52ff-4ca6-a994-0964d12a13e3",
-                                                      do_event = eventtype.设置系统事件,
+                                                      do_event = eventtype.event_ext,
                                                       event_ext_name = "curr-page-code-change"
                                                     },
                                                     new do_event_info()
                                                     {
                                                       id = "e88732bc-1056-4022-a766-74fcb9dc800c",
-                                                      do_event = eventtype.显示,
+                                                      do_event = eventtype.visible,
                                                       do_event_param = new param_info(){
                                                          id = "6a297bb2-e182-4ad4-9a79-60451b704a81",
                                                          target_uicode="page-pho-main",
@@ -364,7 +367,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                       id = "d03ee861-ddf7-45f4-a327-b5bff20da080",
-                                                      do_event = eventtype.触发事件,
+                                                      do_event = eventtype.do_event_ref,
                                                       do_event_param = new param_info(){
                                                          id = "59346cfa-8d4c-46ce-aed9-58d3e7e1cced",
                                                          target_uicode="real_1_pho-re-video-confirm",
@@ -391,7 +394,7 @@ namespace PhotoApp.View
                                                                     // As elsewhere, only the exact string "true" enables
                                                                     // the mirror.
                                                                     id="3bdd87f5-1814-4cc6-9313-c3ab37c1fc3e",
-                                                                    target_sysvar=condition_target_sysvar.sys_boolvar,
+                                                                    target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                     target_val="true",
                                                                     target_sysvar_param = "enable-screen2",
                                                                 },
@@ -403,7 +406,7 @@ namespace PhotoApp.View
                                                                     // exist on the second screen for the mirror to do
                                                                     // anything.
                                                                     id = "31aa7429-9641-467c-9c13-342d3b111c19",
-                                                                    do_event = eventtype.触发事件,
+                                                                    do_event = eventtype.do_event_ref,
                                                                     do_event_param=new param_info(){
                                                                         id = "05c5d915-5321-4404-a7e4-237d0d0ae8f9",
                                                                         target_uicode="s2-code-back-pho-video-confirm",
@@ -423,7 +426,7 @@ namespace PhotoApp.View
                                             id = "15b91488-9a0c-45c5-a095-02efdef2c869",
                                             uicode = "d3-record-confirm-vd",
                                             uiname ="3D阴影背景-通用",
-                                            layer_type=layertype.底部扩展区域,
+                                            layer_type=layertype.BG_Container,
                                             width = 618,
                                             height = 618,
                                             left = 232,
@@ -465,12 +468,12 @@ namespace PhotoApp.View
                                                       id = "f0f16c64-df11-46a3-aabf-06f943ebbdb8",
                                                       uicode = "confirm-video",
                                                       media_start_pos_ms = 300,
-                                                      layer_type = layertype.视频,
+                                                      layer_type = layertype.Media,
                                                       width = 618,
                                                       height = 618,
                                                       is_auto_play=false,
                                                       is_dynamic=true,
-                                                      bg_img_file_type = bg_img_file_type.network_stream,
+                                                      bg_img_file_type = bg_img_file_type.file_path_normal,
                                                       file_path = "{cache-dir-name}\\video\\cut\\{mergename}-cut-1.mp4",
                                                       events_after_click = new List<condition_event_info>(){
                                                         new condition_event_info()
@@ -487,7 +490,7 @@ namespace PhotoApp.View
                                                                // play starts again from the 300 ms start position
                                                                // instead of resuming where it left off.
                                                                id = "7e7c6966-4759-4de5-90e5-6ab6cae47cb4",
-                                                               do_event = eventtype.停止媒体,
+                                                               do_event = eventtype.media_stop,
                                                                do_event_param = new param_info(){
                                                                   id = "4ef2e769-fc67-4a58-9e92-3066c09b66b7",
                                                                   target_uicode = "confirm-video"
@@ -496,10 +499,10 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                id = "bbeafc2b-68bc-4e83-9ee8-3f25e2effafa",
-                                                               do_event = eventtype.显示,
+                                                               do_event = eventtype.do_animation,
                                                                do_event_param = new param_info(){
                                                                   id = "209cd370-586d-4a21-8404-f1fd9d11c7d2",
-                                                                  animation_type = ShaderEffectType.animation_2_scale_to_big_with_fade,
+                                                                  animation_type = ShaderEffectType.ZoomIn,
                                                                   visible_after_event = true,
                                                                   target_uicode = "btn-video-play-confirm"
                                                                }
@@ -530,7 +533,7 @@ namespace PhotoApp.View
                                                                // the required order. The hide step below depends on
                                                                // playback already having begun.
                                                                id = "578c56e9-d629-4e70-ba65-32112559f57b",
-                                                               do_event = eventtype.开始媒体,
+                                                               do_event = eventtype.media_play,
                                                                do_event_param = new param_info(){
                                                                   id = "a97e77cb-414f-40a3-a5e6-6b05ceb29852",
                                                                   target_uicode = "confirm-video"
@@ -539,7 +542,7 @@ namespace PhotoApp.View
                                                             new do_event_info()
                                                             {
                                                                 id="ev-ani-hide-btn-play",
-                                                                do_event=eventtype.隐藏,
+                                                                do_event=eventtype.hide,
                                                                 do_event_delay=150,
                                                                 do_event_param=new param_info(){
                                                                     id="f1ed6b75-ef61-4238-b4eb-de6fc2000e57",
@@ -560,7 +563,7 @@ namespace PhotoApp.View
                                                           // built.
                                                           id ="80ad0feb-f8c9-4bf1-9dc5-7b1bcc85c944",
                                                           uicode = "img-video-frame-first",
-                                                          layer_type = layertype.图,
+                                                          layer_type = layertype.Img,
                                                           width=618,height=618,
                                                           file_path = "{cache-dir-name}\\video\\frame\\{mergename}-frame-first.jpg"
                                                         },
@@ -568,7 +571,7 @@ namespace PhotoApp.View
                                                         {
                                                           id="fdf91949-2779-449c-856d-40d541ce1184",
                                                           uicode = "1a51ac08-1ea6-4414-b036-96c3abbd46b3",
-                                                          layer_type = layertype.纯遮罩,
+                                                          layer_type = layertype.PureColor,
                                                           width=618,height=618,
                                                           bg_color = "50,0,0,0"
                                                         },
@@ -578,17 +581,17 @@ namespace PhotoApp.View
                                                           id="464c1dc9-44da-4e04-b082-73086fea1c96",
                                                           uicode="img-video-play-arraw",
                                                           uiname="视频播放按钮",
-                                                          layer_type = layertype.图,
+                                                          layer_type = layertype.Img,
                                                           width=158,height=158,
                                                           left=230,
                                                           top=230,
                                                           file_path = "solu_assets\\screen-ver-trans\\video-play.png",
                                                           relative_info_centerH = new relative_loca_info(){
-                                                            rela_type = relative_type.以参考元素为中心上下,
+                                                            rela_type = relative_type.centerV,
                                                             ref_uicode = "img-video-frame-first",
                                                           },
                                                           relative_info_centerV = new relative_loca_info(){
-                                                            rela_type = relative_type.以参考元素为中心左右,
+                                                            rela_type = relative_type.centerH,
                                                             ref_uicode = "img-video-frame-first",
                                                           }
                                                         }
@@ -602,7 +605,7 @@ namespace PhotoApp.View
                                             id = "7b5bf373-7deb-47c0-b304-bdd815c8b9ab",
                                             uicode = "d3-record-confirm-img",
                                             uiname ="3D阴影背景-通用",
-                                            layer_type=layertype.底部扩展区域,
+                                            layer_type=layertype.BG_Container,
                                             width = 618,
                                             height = 618,
                                             left = 232,
@@ -619,7 +622,7 @@ namespace PhotoApp.View
                                             uicode = "confirm-pho-0",
                                             uiname ="照片1",
                                             enable_viewbox_corner=true,
-                                            layer_type = layertype.图,
+                                            layer_type = layertype.Img,
                                             width = 618,
                                             height = 618,
                                             left = 232,
@@ -630,7 +633,7 @@ namespace PhotoApp.View
                                             corner_bottomRight = 15,
                                             corner_bottomLeft =15,
                                             is_dynamic=true,
-                                            bg_img_file_type = bg_img_file_type.network_stream,
+                                            bg_img_file_type = bg_img_file_type.file_path_normal,
                                             effect_name = "DropShadowEffect;255,0,0,0;10;315;8;0.3",
                                     },
                                     //下一步按钮
@@ -656,10 +659,10 @@ namespace PhotoApp.View
                                                 // container's.
                                                 id = "1f1b97f7-ed0d-4568-978a-c772d904398e",
                                                 uicode = "img_real_1_pho_next-video-confirm",
-                                                layer_type = layertype.图,
+                                                layer_type = layertype.Img,
                                                 width = 312,
                                                 height = 87,
-                                                bitmap_caling_mode = bitmap_caling_mode.UP_STRETCH_UNIFORM_DROPS_BORDERS_FIRST,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
                                                 enable_btnstyle=true,
                                                 file_path="solu_assets\\screen-ver\\next.png",
                                                 bg_color = "1,0,0,0",
@@ -678,7 +681,7 @@ namespace PhotoApp.View
                                                                 // ms, so a second tap within that second finds the
                                                                 // button already changed.
                                                                 id = "5153b9d4-476c-4580-b910-7c1fa310f3d5",
-                                                                do_event = eventtype.切换,
+                                                                do_event = eventtype.add_page,
                                                                 is_asyn = false,//异步回导致隐藏一直不灵验
                                                                 do_event_param = new param_info(){
                                                                     id = "1f0c058e-a550-4f6d-9b20-8ed9a3899a75",
@@ -688,7 +691,7 @@ namespace PhotoApp.View
                                                             new do_event_info(){
                                                                 id = "618a5b15-773a-43f1-add0-ff7a49bd3243",
                                                                 do_event_delay = 1000,
-                                                                do_event = eventtype.收起,
+                                                                do_event = eventtype.hide,
                                                                 do_event_param = new param_info(){
                                                                     id = "e501b3f0-fad6-4225-9ebb-ed8e43413a45",
                                                                     target_uicode = "real_1_next-video-confirm"
@@ -696,11 +699,11 @@ namespace PhotoApp.View
                                                             },
                                                             new do_event_info(){
                                                                 id = "ce3c849a-86f6-40ba-a43f-71c7e9f50f0c",
-                                                                do_event = eventtype.播放音效,
+                                                                do_event = eventtype.audio_play,
                                                             },
                                                             new do_event_info(){
                                                                 id = "5767b634-f797-4cb8-883e-9241f5a0e3ae",
-                                                                do_event = eventtype.停止媒体,
+                                                                do_event = eventtype.media_stop,
                                                                 do_event_param = new param_info(){
                                                                     id = "973b050a-4cf8-488a-b96b-453723a149f8",
                                                                     target_uicode = "confirm-video"
@@ -709,7 +712,7 @@ namespace PhotoApp.View
                                                             new do_event_info(){
                                                                 id="test",
                                                                 event_name="最终确认图片和视频后，继续下一个页面",
-                                                                do_event = eventtype.触发事件,
+                                                                do_event = eventtype.do_event_ref,
                                                                 do_event_param=new param_info(){
                                                                     id="21806016-46ac-4918-8bb1-7b4a58bdfa55",
                                                                     target_uicode = "img_real_1_pho_next-video-confirm",
@@ -729,7 +732,7 @@ namespace PhotoApp.View
                                                                   {
                                                                     new do_event_conditon(){
                                                                         id="3f45617d-8343-400d-ba1c-79800bb74fa8",
-                                                                        target_sysvar=condition_target_sysvar.sys_boolvar,
+                                                                        target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                         target_val="true",
                                                                         target_sysvar_param = "enable-screen2",
                                                                     },
@@ -737,7 +740,7 @@ namespace PhotoApp.View
                                                                   events = new List<do_event_info>(){
                                                                     new do_event_info(){
                                                                         id = "a4af3ecf-0ac7-4473-a31b-5b41f81e459f",
-                                                                        do_event = eventtype.触发事件,
+                                                                        do_event = eventtype.do_event_ref,
                                                                         do_event_param=new param_info(){
                                                                             id = "6db79b38-5e7b-4f1e-85ad-034e1a9fe167",
                                                                             target_uicode="s2-img_real_1_pho_next-video-confirm",
@@ -767,12 +770,12 @@ namespace PhotoApp.View
                                                                 // is set to "false", so its handler still sees the
                                                                 // session flagged as active.
                                                                 id = "f3bac220-98a1-4242-b2b3-2264badd3757",
-                                                                do_event = eventtype.设置系统事件,
+                                                                do_event = eventtype.event_ext,
                                                                 event_ext_name = "ver-goto-page-after-clicknext"
                                                             },
                                                             new do_event_info(){
                                                                 id = "4b49dcc7-374a-4143-a85c-bb021ad58ea9",
-                                                                do_event = eventtype.赋值,
+                                                                do_event = eventtype.keyvalue_changed,
                                                                 do_event_param = new param_info(){
                                                                     id = "1a7d5c88-6b06-4313-8dfe-8e9ea3628955",
                                                                     val = "false",
@@ -788,7 +791,7 @@ namespace PhotoApp.View
                                                                         conditions = new List<do_event_conditon>(){
                                                                             new do_event_conditon(){
                                                                                 id = "0c0ea94e-2ef6-4560-8d9c-3c62877a4db4",
-                                                                                target_sysvar = condition_target_sysvar.sys_boolvar,
+                                                                                target_sysvar = condition_target_sysvar.KeyValueDict,
                                                                                 target_val = "6",
                                                                                 target_sysvar_param = "curr_photype",
                                                                             },
@@ -833,7 +836,7 @@ namespace PhotoApp.View
                                                         // Listeners cannot tell retake and back apart from
                                                         // this event alone.
                                                         id = "0a4e84a9-a258-4bd5-a032-711f22323f5f",
-                                                        do_event = eventtype.设置系统事件,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name = "curr-page-code-change"
                                                     },
                                                     new do_event_info()
@@ -855,11 +858,11 @@ namespace PhotoApp.View
                                                                         // one comma-separated string. The runtime splits it,
                                                                         // so no spaces are allowed around the commas.
                                                                         id = "79aab743-f116-4f3e-97f7-38c97065be2c",
-                                                                        do_event = eventtype.播放音效,
+                                                                        do_event = eventtype.audio_play,
                                                                     },
                                                                     new do_event_info(){
                                                                         id = "5db1f409-5a3a-409f-a1c6-4c2a3a5fd4a1",
-                                                                        do_event = eventtype.停止动画,
+                                                                        do_event = eventtype.stop_animation,
                                                                         do_event_param = new param_info(){
                                                                             id = "51545f26-ccf4-46f4-bde4-9d7987374ff9",
                                                                             target_uicode = "bg2-loading-1-1,bg2-loading-1-2,bg2-loading-1-3,bg2-loading-1-4"
@@ -867,7 +870,7 @@ namespace PhotoApp.View
                                                                     },
                                                                     new do_event_info(){
                                                                         id = "24b619df-8875-4a8c-b238-d1f21f319f29",
-                                                                        do_event = eventtype.停止媒体,
+                                                                        do_event = eventtype.media_stop,
                                                                         do_event_param = new param_info(){
                                                                             id = "68278462-efef-481c-b02b-43774e58a950",
                                                                             target_uicode = "confirm-video"
@@ -875,7 +878,7 @@ namespace PhotoApp.View
                                                                     },
                                                                     new do_event_info(){
                                                                         id = "a1ec5ebb-4f74-41dd-b7fc-cbe5e501bba0",
-                                                                        do_event = eventtype.触发事件,
+                                                                        do_event = eventtype.do_event_ref,
                                                                         do_event_param = new param_info(){
                                                                             id = "0285e80b-433e-441d-a9d4-278232bdb5d3",
                                                                             target_uicode = "page-pho-main",
@@ -890,11 +893,11 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                         id = "13e40d54-fb3b-43e9-8f59-d787e2439e21",
-                                                        do_event = eventtype.滤镜动效,
+                                                        do_event = eventtype.do_animation,
                                                         do_event_delay = 200,
                                                         do_event_param = new param_info(){
                                                             id = "40e78a21-9702-4f0b-8e63-af705b6bd6b3",
-                                                            animation_type = ShaderEffectType.animation_2_scale_to_small_with_fade,
+                                                            animation_type = ShaderEffectType.ui_close_scaleversion_keepposition,
                                                             animation_dur_millsec = 801,
                                                             visible_after_event = false,
                                                             target_uicode = "page-pho-main-video-confirm",
@@ -917,7 +920,7 @@ namespace PhotoApp.View
                                                             new do_event_conditon(){
                                                                 // Only the exact string "true" enables this mirror.
                                                                 id="6f22c971-348e-4572-88c8-4a30fb8601fe",
-                                                                target_sysvar=condition_target_sysvar.sys_boolvar,
+                                                                target_sysvar=condition_target_sysvar.KeyValueDict,
                                                                 target_val="true",
                                                                 target_sysvar_param = "enable-screen2",
                                                             },
@@ -928,7 +931,7 @@ namespace PhotoApp.View
                                                                 // "s2-real_1_pho-re-video-confirm" on the second
                                                                 // screen.
                                                                 id = "7062384d-2245-4ae2-ae37-01a40de98a7a",
-                                                                do_event = eventtype.触发事件,
+                                                                do_event = eventtype.do_event_ref,
                                                                 do_event_param=new param_info(){
                                                                     id = "e234041b-66a2-4b1d-b19a-f3d590c8cc52",
                                                                     target_uicode="s2-real_1_pho-re-video-confirm",
@@ -953,10 +956,10 @@ namespace PhotoApp.View
                                                 id = "a1b420dd-1eb5-4f23-b12c-76b154decdec",
                                                 uicode = "img_real_1_pho_re-video-confirm",
                                                 uiname="重新拍照按钮",
-                                                layer_type = layertype.图,
+                                                layer_type = layertype.Img,
                                                 width = 312,
                                                 height = 87,
-                                                bitmap_caling_mode = bitmap_caling_mode.UP_STRETCH_UNIFORM_DROPS_BORDERS_FIRST,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
+                                                bitmap_caling_mode = bitmap_caling_mode.HighQuality,//兼容原生动图，启用这两个模式，可以根据图片宽高自动缩放，不会改变图片的宽高比
                                                 enable_btnstyle=true,
                                                 file_path="solu_assets\\screen-ver\\repho.png",
                                                 bg_color = "1,0,0,0",
@@ -984,7 +987,7 @@ namespace PhotoApp.View
                                                           // restart at the first shot. The target_uicode field
                                                           // carries the index here, not an element name.
                                                           id="5268e75d-b354-4974-9068-2186c4286bcd",
-                                                          do_event= eventtype.切换图片,
+                                                          do_event= eventtype.update_img_source,
                                                           is_asyn = false,
                                                           desc = "重新从第一张开始拍摄",
                                                           do_event_param=new param_info(){
@@ -995,7 +998,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                         id="c6307064-ca47-4878-8c6f-7f04c5be0167",
-                                                        do_event = eventtype.设置系统事件,
+                                                        do_event = eventtype.event_ext,
                                                         event_ext_name = "reset-video-frames",
                                                         is_asyn = false,
                                                         desc="清空当前照片缓存的视频帧",
@@ -1008,7 +1011,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                           id = "16494e09-1829-4d70-b131-1935c712f088",
-                                                          do_event = eventtype.隐藏,
+                                                          do_event = eventtype.hide,
                                                           is_asyn = false,
                                                           desc = "隐藏3张已有拍照",
                                                           do_event_param = new param_info(){
@@ -1019,7 +1022,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                           id = "cd226f6a-cb5b-444c-a29c-341a1f7239ca",
-                                                          do_event = eventtype.播放视频或动图,
+                                                          do_event = eventtype.media_play,
                                                           is_asyn = false,
                                                           desc = "恢复预览",
                                                           do_event_param = new param_info(){
@@ -1032,7 +1035,7 @@ namespace PhotoApp.View
                                                         id = "fa1289b3-3d89-4c4f-baea-b85f03e549f6",
                                                         is_asyn = false,
                                                         event_name = "启用自动拍摄下一张",
-                                                        do_event = eventtype.控件赋值,
+                                                        do_event = eventtype.enable_doevent,
                                                         do_event_param = new param_info(){
                                                             id = "92af3bbf-89f0-49bd-8526-0c9b37dd1bb7",
                                                             val_text = "true",
@@ -1043,7 +1046,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                           id = "babf2ed7-dff5-4333-8ca2-6fb561be4efc",
-                                                          do_event = eventtype.隐藏,
+                                                          do_event = eventtype.hide,
                                                           is_asyn = false,
                                                           desc = "隐藏覆盖层",
                                                           do_event_param = new param_info(){
@@ -1054,7 +1057,7 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                           id = "bbe0edb7-ae39-4205-b9ac-5009fcf2b1a4",
-                                                          do_event = eventtype.显示,
+                                                          do_event = eventtype.visible,
                                                           is_asyn = false,
                                                           do_event_param = new param_info(){
                                                               id="9b8a7317-e4c9-4228-b71d-d40fbd5a75e9",
@@ -1069,7 +1072,7 @@ namespace PhotoApp.View
                                     {
                                       id = "847770c2-ffab-4944-9632-b4d15f0813cd",
                                       uicode = "page-counter-pho-video-confirm",
-                                      layer_type = layertype.贝塞尔曲线动画,
+                                      layer_type = layertype.Path,
                                       stretch = Stretch.UniformToFill,
                                       width = 76,
                                       height = 16,
@@ -1097,7 +1100,7 @@ namespace PhotoApp.View
                                                   // no "enable-screen2" check. A missing
                                                   // "s2-pho-close" twin is then only a no-op target.
                                                   id = "63fd2816-a375-43a8-a6e0-8e4ef518f30e",
-                                                  do_event = eventtype.触发事件,
+                                                  do_event = eventtype.do_event_ref,
                                                   do_event_param = new param_info(){
                                                     id = "4f91bd6e-b716-4668-885f-de583fa5b58d",
                                                     target_uicode="pho-close,s2-pho-close",
@@ -1128,7 +1131,7 @@ namespace PhotoApp.View
                           // been written. Refreshing the image reloads it from disk; without the
                           // refresh the poster stays at whatever was loaded before.
                           id = "78d5a50f-c339-4eee-9dce-dc314b39e484",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "video-frame-first-done",
                         },
                       },
@@ -1137,7 +1140,7 @@ namespace PhotoApp.View
                           // Only "img-video-frame-first" on this page is refreshed here. The
                           // "-pho" poster is refreshed by the cut-done handler below.
                           id = "0881934e-2946-4f33-8771-1e859e5837e4",
-                          do_event = eventtype.刷新图片,
+                          do_event = eventtype.update_img_source,
                           do_event_param = new param_info(){
                             id = "9a12f76a-edef-41f8-a248-0a7b179d92d6",
                             target_uicode = "img-video-frame-first"
@@ -1155,13 +1158,13 @@ namespace PhotoApp.View
                           // is set after stop-recording is tapped, so cut notices that arrive
                           // earlier are dropped instead of replacing the clip.
                           id = "fb80afc5-5715-404d-963e-86f41d8c055c",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "video-cut-done",
                         },
                         new do_event_conditon(){
                           id = "8be66763-2614-44c4-9d7c-1bf6ab3c03a8",
                           name = "视频是否允许接收，开点击停止录制后才开始接收",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
                           target_val = "true",
                           target_sysvar_param = "can-receive-video",
                         },
@@ -1175,7 +1178,7 @@ namespace PhotoApp.View
                           // the clip has loaded, which avoids the black frame named in
                           // event_ext_name.
                           id = "17eec3ba-0e60-4468-a100-0f41dded5b47",
-                          do_event = eventtype.赋值,
+                          do_event = eventtype.keyvalue_changed,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "4d27536a-b638-404d-b9d0-cfca8f62bdee",
@@ -1185,7 +1188,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "dfa7b352-ae42-4266-b235-63bc170b5e5d",
-                          do_event = eventtype.刷新图片,
+                          do_event = eventtype.update_img_source,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "26db3b22-b962-4d59-b436-b4956f901c80",
@@ -1195,7 +1198,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "9f761ebb-9bc2-4834-a397-fa5c993cd28f",
-                          do_event = eventtype.显示,
+                          do_event = eventtype.visible,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "43b84752-71e9-4ec8-89fd-6940213026cf",
@@ -1205,7 +1208,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "58b8d147-efab-4c9c-9213-96213a48c167",
-                          do_event = eventtype.更新媒体,
+                          do_event = eventtype.event_ext,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "03964e94-004a-4502-850d-db3bedf99371",
@@ -1217,7 +1220,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "62bf4d32-7b3a-4710-9653-d364f34c0a28",
-                          do_event = eventtype.更新媒体,
+                          do_event = eventtype.event_ext,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "96a9b0b1-e0de-4ef7-9085-3ddfd5d53c99",
@@ -1229,7 +1232,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "fa8f602e-fa2c-4819-bc7f-893e98d2266f",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info(){
                             id = "b13b56a5-0227-4c75-a58f-c9c509a819f7",
                             target_uicode = "btn-stop-record",
@@ -1248,7 +1251,7 @@ namespace PhotoApp.View
                           // the recorded-clip path above. Any "video-cut-done-capture" notice both
                           // reloads "confirm-video" and continues to the next page.
                           id = "d933d76b-0dec-454b-966c-356199381055",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "video-cut-done-capture",
                         },
                       },
@@ -1257,7 +1260,7 @@ namespace PhotoApp.View
                           // The 200 ms delay runs before the reload. Because the continue trigger
                           // that follows has no delay, it may start before this reload does.
                           id = "cf3b4550-bc73-46ad-8347-9db970788306",
-                          do_event = eventtype.更新媒体,
+                          do_event = eventtype.img_path_changed,
                           do_event_delay = 200,
                           do_event_param = new param_info(){
                             id = "2c543717-ac71-48fd-b153-4710726bf6cb",
@@ -1268,7 +1271,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "5cb7f12b-c03d-464f-ab47-3b92fdc676c3",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info(){
                             id = "60a84ee9-6000-435c-8260-78579abb4a2c",
                             target_uicode = "img_real_1_pho_next",
@@ -1290,27 +1293,27 @@ namespace PhotoApp.View
                           // keep a key press from acting on this page while another page is
                           // current.
                           id = "22ae1320-3b14-4166-8716-fe533042b763",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "fastkey:page_vdconfirm_home",
                         },
                         new do_event_conditon(){
                           id = "c9dcf78b-2e50-462a-816a-c0ae6822a3e6",
                           name = "快捷键模式临时是否可用",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
-                          compare_type = comppare_type.not_equal,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
+                          compare_type = comppare_type.SameNot,
                           target_val = "1",
                           target_sysvar_param = "fast-key-inpage-disable",
                         },
                         new do_event_conditon(){
                           id = "1973e2b4-8c71-4803-b1b3-e562d9aef3a5",
                           name = "指定页面可见",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
                           target_val = "page-pho-main-video-confirm",
                           target_sysvar_param = "curr_page_code",
                         },
                         new do_event_conditon(){
                           id = "30c99671-2494-4dd5-a3a3-f17f31139f70",
-                          target_cat = condition_target_cat.ui_visible,
+                          target_cat = condition_target_cat.CustomEle,
                           target_uicode = "page-pho-main-video-confirm",
                           target_val = "true",
                         },
@@ -1320,13 +1323,13 @@ namespace PhotoApp.View
                           // "fastkey-doing" is raised before the click is forwarded, so the flag
                           // is already set while the home sequence runs.
                           id = "21cc1bce-f5f3-4a97-80e6-24bc41bc5362",
-                          do_event = eventtype.设置系统事件,
+                          do_event = eventtype.event_ext,
                           event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                           event_ext_name = "fastkey-doing"
                         },
                         new do_event_info(){
                           id = "c6836eb7-c692-4867-9ea2-3b10eb27bb44",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info(){
                             id = "46b55f47-9e40-4bd7-bbd6-1ccae1f3f5b7",
                             target_uicode = "pho-close-video-confirm",
@@ -1344,27 +1347,27 @@ namespace PhotoApp.View
                           // "fastkey:page_vdconfirm_pageup". It forwards to the back button, which
                           // in turn runs the retake flow.
                           id = "7de56043-1143-4566-9799-9f5c0fcd977b",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "fastkey:page_vdconfirm_pageup",
                         },
                         new do_event_conditon(){
                           id = "c80f4222-e6f9-44e5-b70e-10892f9de217",
                           name = "快捷键模式临时是否可用",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
-                          compare_type = comppare_type.not_equal,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
+                          compare_type = comppare_type.SameNot,
                           target_val = "1",
                           target_sysvar_param = "fast-key-inpage-disable",
                         },
                         new do_event_conditon(){
                           id = "f06fc033-f0b3-4438-b6c8-6484d2db78b1",
                           name = "指定页面可见",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
                           target_val = "page-pho-main-video-confirm",
                           target_sysvar_param = "curr_page_code",
                         },
                         new do_event_conditon(){
                           id = "73fcc8aa-18a3-4e71-81cf-e598c20fad2e",
-                          target_cat = condition_target_cat.ui_visible,
+                          target_cat = condition_target_cat.CustomEle,
                           target_uicode = "page-pho-main-video-confirm",
                           target_val = "true",
                         },
@@ -1373,13 +1376,13 @@ namespace PhotoApp.View
                         new do_event_info(){
                           // Raises "fastkey-doing", then fires the back button's click events.
                           id = "2b2cfc27-1112-43eb-98a3-d9219a706bca",
-                          do_event = eventtype.设置系统事件,
+                          do_event = eventtype.event_ext,
                           event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                           event_ext_name = "fastkey-doing"
                         },
                         new do_event_info(){
                           id = "f36aa9f1-4eb7-4574-b530-191e63038e72",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info(){
                             id = "5e9e933a-dfe6-494e-a3e2-6e18db03347d",
                             target_uicode = "code-back-pho-video-confirm",
@@ -1397,27 +1400,27 @@ namespace PhotoApp.View
                           // the other shortcuts it writes a log line instead of raising
                           // "fastkey-doing".
                           id = "e86c3ecf-ec38-4582-8a6c-15ad05d119f8",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "fastkey:page_vdconfirm_repho",
                         },
                         new do_event_conditon(){
                           id = "0c59308a-87fe-42a7-abdb-6b24ed35c7ce",
                           name = "快捷键模式临时是否可用",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
-                          compare_type = comppare_type.not_equal,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
+                          compare_type = comppare_type.SameNot,
                           target_val = "1",
                           target_sysvar_param = "fast-key-inpage-disable",
                         },
                         new do_event_conditon(){
                           id = "8b41db1c-0a86-4583-8045-18aa843a9fd8",
                           name = "指定页面可见",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
                           target_val = "page-pho-main-video-confirm",
                           target_sysvar_param = "curr_page_code",
                         },
                         new do_event_conditon(){
                           id = "8e860468-31c3-448c-999d-8ac7b60f7991",
-                          target_cat = condition_target_cat.ui_visible,
+                          target_cat = condition_target_cat.CustomEle,
                           target_uicode = "page-pho-main-video-confirm",
                           target_val = "true",
                         },
@@ -1427,7 +1430,7 @@ namespace PhotoApp.View
                           // Only logs the text "视频确认页-重新生成". The retake click is forwarded by the
                           // next step.
                           id = "f2e522d8-10f7-4a81-b8a9-b0e03f44b6b2",
-                          do_event = eventtype.日志,
+                          do_event = eventtype.test_msg,
                           do_event_param = new param_info(){
                             id = "9e7dd786-929b-4b75-bcb4-87d60bdc9960",
                             val = "视频确认页-重新生成"
@@ -1435,7 +1438,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "656cf85c-df91-4bfb-8a97-a38d8985da16",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info(){
                             id = "ec79f485-3c6c-4a51-95fc-59d4437a35eb",
                             target_uicode = "real_1_pho-re-video-confirm",
@@ -1453,27 +1456,27 @@ namespace PhotoApp.View
                           // the Next image's click events, so it takes the same toggle, 1000 ms
                           // collapse and mirror path as a tap.
                           id = "0dffd48f-f829-4b3b-9dcc-c0b963c28023",
-                          target_cat = condition_target_cat.subscriber,
+                          target_cat = condition_target_cat.Subscriber,
                           subscriber_type = "fastkey:page_vdconfirm_next",
                         },
                         new do_event_conditon(){
                           id = "c7475476-f5fd-45a6-8510-2153b87d3e7a",
                           name = "快捷键模式临时是否可用",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
-                          compare_type = comppare_type.not_equal,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
+                          compare_type = comppare_type.SameNot,
                           target_val = "1",
                           target_sysvar_param = "fast-key-inpage-disable",
                         },
                         new do_event_conditon(){
                           id = "c63a02b2-9e3d-43f3-b663-3e3633418940",
                           name = "指定页面可见",
-                          target_sysvar = condition_target_sysvar.sys_boolvar,
+                          target_sysvar = condition_target_sysvar.KeyValueDict,
                           target_val = "page-pho-main-video-confirm",
                           target_sysvar_param = "curr_page_code",
                         },
                         new do_event_conditon(){
                           id = "38255b3d-c48e-48ab-bf81-0eb9ad829318",
-                          target_cat = condition_target_cat.ui_visible,
+                          target_cat = condition_target_cat.CustomEle,
                           target_uicode = "page-pho-main-video-confirm",
                           target_val = "true",
                         },
@@ -1483,13 +1486,13 @@ namespace PhotoApp.View
                           // Raises "fastkey-doing", then forwards the press to
                           // "img_real_1_pho_next-video-confirm".
                           id = "ffa77d3e-7be1-4946-90b5-701c84415aaa",
-                          do_event = eventtype.设置系统事件,
+                          do_event = eventtype.event_ext,
                           event_name = "标记在执行快捷键事件，可用于防止重复性操作快捷键",
                           event_ext_name = "fastkey-doing"
                         },
                         new do_event_info(){
                           id = "cd039af5-7c22-41fa-8757-6889dbfd8d4d",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info(){
                             id = "c82c3780-e66c-4a06-80d7-21089dc319b6",
                             target_uicode = "img_real_1_pho_next-video-confirm",
@@ -1514,7 +1517,7 @@ namespace PhotoApp.View
                             // Because this runs on load, every visit to this page resets the
                             // interval to 1000 regardless of what the previous page used.
                             id = "2192b865-5639-4e6d-803a-10f578ab7dbd",
-                            do_event = eventtype.设置系统事件,
+                            do_event = eventtype.event_ext,
                             do_event_param=new param_info(){
                                id = "98b6da42-9fcf-495a-9f75-2c2bdda07c8d",
                                val = "1000"
@@ -1525,7 +1528,7 @@ namespace PhotoApp.View
                         new do_event_info()
                         {
                           id = "4b7e8b0d-c292-43a8-8f8b-883032488a8d",
-                          do_event = eventtype.循环动画,
+                          do_event = eventtype.do_animation,
                           do_event_param = new param_info(){
                            id = "3d8734a1-a927-4ff7-b5fd-571133ea8f8b",
                            target_uicode= "page-counter-pho-video-confirm"
@@ -1534,14 +1537,14 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                                 id = "dc57ba8d-7f94-4439-a6b3-cc8b0271ac49",
-                                do_event = eventtype.设置系统事件,
+                                do_event = eventtype.event_ext,
                                 is_asyn=false,
                                 event_ext_name = "pause-loading",
                         },
                         new do_event_info()
                         {
                           id = "94c97f52-3b4d-417e-a04b-519dfacdc8fb",
-                          do_event = eventtype.显示,
+                          do_event = eventtype.visible,
                           desc="显示btn-video-play-confirm很重要，为了防止黑视频的问题",
                           do_event_param = new param_info(){
                            id = "2e855107-1265-4d48-8a1a-4084b9dacf2e",
@@ -1551,7 +1554,7 @@ namespace PhotoApp.View
                         new do_event_info()
                         {
                           id = "6e0019b6-d581-4853-94ba-7c641900b65c",
-                          do_event = eventtype.触发事件,
+                          do_event = eventtype.do_event_ref,
                           do_event_param = new param_info()
                           {
                             id = "d805797c-0dc1-45ab-aaf1-3f9bbee640a4",
@@ -1562,7 +1565,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                                 id = "b1fabe13-b980-47b8-9a41-6ae60177db41",
-                                do_event = eventtype.设置系统事件,
+                                do_event = eventtype.event_ext,
                                 event_ext_name = "animation_local",
                                 do_event_param=new param_info(){
                                   id = "354676e0-9bed-4b53-a89f-8d234c4f0441",

@@ -3,6 +3,9 @@ using Shazzam;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Windows.UI;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -35,7 +38,7 @@ namespace PhotoApp.View
                         // only width and height are swapped.
                         id="b03fc818-09ca-4f52-8a79-ad0b68c31ad3",
                         uicode="3165a83d-ac87-420d-b177-449c9156d79d",
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1920,
                         height=1080,
                         fit_to_screen_scl=true,
@@ -45,7 +48,7 @@ namespace PhotoApp.View
                     new uiitem_base() {
                         id="f5e1d9b7-062e-4593-8b2b-c7ff469f81b1",
                         uicode="3b6828dd-50ef-4c2b-b886-815ca58175e0",
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1920,
                         height=1080,
                         fit_to_screen_scl=true,
@@ -102,7 +105,7 @@ namespace PhotoApp.View
                                         height = 1080,
                                         left = 0,
                                         top = 0,
-                                        bitmap_caling_mode = bitmap_caling_mode.Full_Min,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         ext_1 = "TypeByName:UC_SignFast;",
                                     },
                                 ],
@@ -120,11 +123,11 @@ namespace PhotoApp.View
                                  // target_uicode must stay equal to the page uicode "page-sign",
                                  // or the fade does not show this page.
                                  id="7a40f3f0-fc04-4822-bb64-5450cec5d54f",
-                                 do_event = eventtype.事件_UI透明度动画定时间_切换至目标页面before动画事件,
+                                 do_event = eventtype.do_animation,
                                  do_event_delay=100,
                                  do_event_param = new param_info(){
                                      id="af628cc4-8aaf-49e9-a0cf-504065008d63",
-                                     animation_type = ShaderEffectType.directii,
+                                     animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                      animation_dur_millsec = 567,
                                      visible_after_event = true,
                                      target_uicode = "page-sign",
@@ -166,7 +169,7 @@ namespace PhotoApp.View
                         // the face page, which the password page sets to "0,0,0,0".
                         id="b03fc818-09ca-4f52-8a79-ad0b68c31ad3",
                         uicode="3165a83d-ac87-420d-b177-449c9156d79d",
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -176,7 +179,7 @@ namespace PhotoApp.View
                     new uiitem_base() {
                         id="f5e1d9b7-062e-4593-8b2b-c7ff469f81b1",
                         uicode="3b6828dd-50ef-4c2b-b886-815ca58175e0",
-                        layer_type = layertype.sharder,
+                        layer_type = layertype.PureColor,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -234,7 +237,7 @@ namespace PhotoApp.View
                                         left = 0,
                                         top = 0,
                                         fit_to_screen_scl = true,
-                                        bitmap_caling_mode = bitmap_caling_mode.Full_Min,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
                                         ext_1 = "TypeByName:UC_SignFast;",
                                     },
                                 ],
@@ -250,11 +253,11 @@ namespace PhotoApp.View
                         events = new List<do_event_info>(){
                              new do_event_info() {
                                  id="7a40f3f0-fc04-4822-bb64-5450cec5d54f",
-                                 do_event = eventtype.事件_UI透明度动画定时间_切换至目标页面before动画事件,
+                                 do_event = eventtype.do_animation,
                                  do_event_delay=100,
                                  do_event_param = new param_info(){
                                      id="af628cc4-8aaf-49e9-a0cf-504065008d63",
-                                     animation_type = ShaderEffectType.directii,
+                                     animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                      animation_dur_millsec = 567,
                                      visible_after_event = true,
                                      target_uicode = "page-sign",

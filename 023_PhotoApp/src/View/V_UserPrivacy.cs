@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
+using HorizontalAlignment = System.HorizontalAlignment;
+using VerticalAlignment = System.VerticalAlignment;
+using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
@@ -30,7 +33,7 @@ namespace PhotoApp.View
                         // The background image uses Stretch.Fill on the full 1920 by 1080 area;
                         // h.png is the landscape image and v.png the portrait one.
                         uicode="img-bg-user-privacy",
-                        layer_type = layertype.image,
+                        layer_type = layertype.Img,
                         width=1920,
                         height=1080,
                         fit_to_screen_scl=true,
@@ -66,7 +69,7 @@ namespace PhotoApp.View
                                         height = 110,
                                         left = 530,
                                         top = 890,
-                                        layer_type = layertype.image,
+                                        layer_type = layertype.Img,
                                         file_path = @"solu_assets\common\user-privacy\not.png",
                                         enable_btnstyle =true,
                                         events_after_click = new List<condition_event_info> {
@@ -78,7 +81,7 @@ namespace PhotoApp.View
                                                     new do_event_info() {
                                                         // The click only sets the value; this page defines
                                                         // no navigation or closing step after it.
-                                                        do_event = eventtype.设置全局环境变量,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info(){
                                                             val= "cancel" ,
                                                             key= "finish-auth-startbtn-privacy",
@@ -95,7 +98,7 @@ namespace PhotoApp.View
                                         height = 110,
                                         left = 980,
                                         top = 890,
-                                        layer_type = layertype.image,
+                                        layer_type = layertype.Img,
                                         file_path = @"solu_assets\common\user-privacy\ok.png",
                                         enable_btnstyle =true,
                                         events_after_click = new List<condition_event_info> {
@@ -106,7 +109,7 @@ namespace PhotoApp.View
                                                     new do_event_info() {
                                                         // The accept and decline buttons must use the same
                                                         // key, since readers check a single setting.
-                                                        do_event = eventtype.设置全局环境变量,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info(){
                                                             val= "true" ,
                                                             key= "finish-auth-startbtn-privacy",
@@ -129,16 +132,16 @@ namespace PhotoApp.View
                             new do_event_info() {
                                 // The value is a string that the event handler interprets; keep it
                                 // numeric.
-                                do_event = eventtype.更新SocketEvent,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info(){ val = "300" },
                                 event_name = "更新socket数据获取频率",
                                 event_ext_name = "update-socket-interval",
                             },
                              new do_event_info() {
-                                 do_event = eventtype.事件_UI透明度动画定时间_切换至目标页面before动画事件,
+                                 do_event = eventtype.do_animation,
                                  do_event_delay=100,
                                  do_event_param = new param_info(){
-                                     animation_type = ShaderEffectType.directii,
+                                     animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                      animation_dur_millsec = 567,
                                      visible_after_event = true,
                                      target_uicode = "page-user-privacy",
@@ -178,7 +181,7 @@ namespace PhotoApp.View
                         // The background is stretched to the 1080 by 1920 canvas, so the image
                         // should have that aspect ratio to avoid distortion.
                         uicode="img-bg-user-privacy",
-                        layer_type = layertype.image,
+                        layer_type = layertype.Img,
                         width=1080,
                         height=1920,
                         fit_to_screen_scl=true,
@@ -214,7 +217,7 @@ namespace PhotoApp.View
                                         height = 140,
                                         left = 90,
                                         top = 1445,
-                                        layer_type = layertype.image,
+                                        layer_type = layertype.Img,
                                         file_path = @"solu_assets\common\user-privacy\not.png",
                                         enable_btnstyle =true,
                                         events_after_click = new List<condition_event_info> {
@@ -226,7 +229,7 @@ namespace PhotoApp.View
                                                     new do_event_info() {
                                                         // The global setting event is used here only to
                                                         // record the user's choice.
-                                                        do_event = eventtype.设置全局环境变量,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info(){
                                                             val= "cancel" ,
                                                             key= "finish-auth-startbtn-privacy",
@@ -243,7 +246,7 @@ namespace PhotoApp.View
                                         height = 140,
                                         left = 550,
                                         top = 1445,
-                                        layer_type = layertype.image,
+                                        layer_type = layertype.Img,
                                         file_path = @"solu_assets\common\user-privacy\ok.png",
                                         enable_btnstyle =true,
                                         events_after_click = new List<condition_event_info> {
@@ -254,7 +257,7 @@ namespace PhotoApp.View
                                                     new do_event_info() {
                                                         // Keep the key in step with the landscape page and
                                                         // with whatever reads it.
-                                                        do_event = eventtype.设置全局环境变量,
+                                                        do_event = eventtype.keyvalue_changed,
                                                         do_event_param = new param_info(){
                                                             val= "true" ,
                                                             key= "finish-auth-startbtn-privacy",
@@ -276,16 +279,16 @@ namespace PhotoApp.View
                         events = new List<do_event_info>(){
                             new do_event_info() {
                                 // The socket interval is updated again on every load of this page.
-                                do_event = eventtype.更新SocketEvent,
+                                do_event = eventtype.event_ext,
                                 do_event_param = new param_info(){ val = "300" },
                                 event_name = "更新socket数据获取频率",
                                 event_ext_name = "update-socket-interval",
                             },
                              new do_event_info() {
-                                 do_event = eventtype.事件_UI透明度动画定时间_切换至目标页面before动画事件,
+                                 do_event = eventtype.do_animation,
                                  do_event_delay=100,
                                  do_event_param = new param_info(){
-                                     animation_type = ShaderEffectType.directii,
+                                     animation_type = ShaderEffectType.Mengpai_Transition_Fade_Show,
                                      animation_dur_millsec = 567,
                                      visible_after_event = true,
                                      target_uicode = "page-user-privacy",

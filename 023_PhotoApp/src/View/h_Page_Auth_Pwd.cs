@@ -5,6 +5,9 @@ namespace PhotoApp.View
     using PhotoApp.Enums;
     using PhotoApp.Modules;
     using global::System;
+    using HorizontalAlignment = System.HorizontalAlignment;
+    using VerticalAlignment = System.VerticalAlignment;
+    using Stretch = System.Stretch;
 
     /// <summary>
     /// Password prompt overlay that any flow needing a password check can show; it starts hidden
@@ -36,7 +39,7 @@ namespace PhotoApp.View
                     {
                         // Acrylic blur layer over whatever is behind it, with a transparent shape
                         // above; together they give a blurred backdrop for the prompt.
-                        layer_type = layertype.shape,
+                        layer_type = layertype.PureColor,
                         width = 1920,
                         height = 1080,
                         fit_to_screen_scl = true,
@@ -44,7 +47,7 @@ namespace PhotoApp.View
                     },
                     new uiitem_base()
                     {
-                        layer_type = layertype.shape,
+                        layer_type = layertype.PureColor,
                         width = 1920,
                         height = 1080,
                         fit_to_screen_scl = true,
@@ -65,7 +68,7 @@ namespace PhotoApp.View
                             {
                                 // The input component is placed at 89,582 with size 910x550,
                                 // inside the 1920x1080 scaled box.
-                                stretch = System.Windows.Media.Stretch.UniformToFill,
+                                stretch = Stretch.UniformToFill,
                                 width = 1920,
                                 height = 1080,
                                 bg_color = "0,0,0,0",
@@ -83,7 +86,7 @@ namespace PhotoApp.View
                                         height = 550,   
                                         left = 89,  
                                         top = 582,    
-                                        bitmap_caling_mode = bitmap_caling_mode.fit,
+                                        bitmap_caling_mode = bitmap_caling_mode.HighQuality,
 
                                         ext_1 = "TypeByName:UC_AuthPwdInput;",
                                     },
@@ -105,7 +108,7 @@ namespace PhotoApp.View
                             {
                                 // Sets socket polling to 300 while the prompt is open, the same
                                 // value the outfit pages use.
-                                do_event = eventtype.fire_event,
+                                do_event = eventtype.event_ext,
                                 do_event_param=new param_info()
                                 {
                                     val="300",
@@ -115,11 +118,11 @@ namespace PhotoApp.View
                             },
                             new do_event_info()
                             {
-                                do_event = eventtype.delay,
+                                do_event = eventtype.do_animation,
                                 do_event_delay = 100,
                                 do_event_param = new param_info()
                                 {
-                                    animation_type= ShaderEffectType.TransparentWithBlur_Positive_In_300_567_out_567_300,
+                                    animation_type= ShaderEffectType.Mengpai_Transition_Fade_Show,
                                     animation_dur_millsec = 567,
                                     visible_after_event = true,
                                     target_uicode="page-auth-pwd",

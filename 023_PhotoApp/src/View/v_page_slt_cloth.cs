@@ -4,6 +4,9 @@ namespace PhotoApp.View
     using System.Windows;
     using global::System;
     using Enums;
+    using HorizontalAlignment = System.HorizontalAlignment;
+    using VerticalAlignment = System.VerticalAlignment;
+    using Stretch = System.Stretch;
     /// <summary>
     /// Builds the first outfit-picking page, which starts hidden and is shown by events elsewhere.
     /// </summary>
@@ -50,7 +53,7 @@ namespace PhotoApp.View
                             {
                                 // Rounded main container; its children are positioned on the same
                                 // 1080 by 1920 canvas.
-                                stretch = System.Windows.Media.Stretch.UniformToFill,
+                                stretch = Stretch.UniformToFill,
                                 width = 1080,
                                 height = 1920,
                                 corner = 30,
@@ -65,7 +68,7 @@ namespace PhotoApp.View
                                         // uicode.
                                         uicode="code-slt-cloth-confirmbtn",
                                         uiname = "临时放置在这里，便于使用通用的素材替换",
-                                        layer_type = layertype.image,
+                                        layer_type = layertype.Img,
                                         top = 0,
                                         width = 274,
                                         height = 87,
@@ -95,7 +98,7 @@ namespace PhotoApp.View
                                                 uicode = "code-slt-cloth",
                                                 uiname = "选择衣服",
                                                 visible = true,
-                                                layer_type = layertype.uc_by_uiitem,
+                                                layer_type = layertype.Ext,
                                                 width = 1080,
                                                 height = 1170,
                                                 top = 0,
@@ -125,7 +128,7 @@ namespace PhotoApp.View
                             new do_event_info()
                             {
                                 // The socket interval is set to 300, the same as the other pages.
-                                do_event = eventtype.fire_event,
+                                do_event = eventtype.event_ext,
                                 do_event_param=new param_info()
                                 {
                                     val="300",
@@ -135,13 +138,13 @@ namespace PhotoApp.View
                             },
                             new do_event_info()
                             {
-                                do_event = eventtype.fire_event,
+                                do_event = eventtype.event_ext,
                                 is_asyn=false,
                                 event_ext_name="pause-loading",
                             },
                             new do_event_info()
                             {
-                                do_event = eventtype.fire_event,
+                                do_event = eventtype.event_ext,
                                 is_asyn=false,
                                 event_ext_name="resume-loading",
                                 do_event_param = new param_info()
