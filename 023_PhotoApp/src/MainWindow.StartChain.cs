@@ -79,6 +79,10 @@ namespace PhotoApp
                     return;
                 }
                 GlobalInfo.DefaultSolution = solu;
+                // The built-in pages (View/solu_builtin, in the solution's orientation) join it: each page whose
+                // uicode the solution lacks. They are built here once, with the handlers their GetPage registers.
+                var solu_codes = StaticTool.SearchObjectsWithAttribute<uiitem_base>(solu.solu).Select(a => a.uicode).ToList();
+                (solu.solu.ele_childs ??= new List<uiitem_base>()).AddRange(View.solu_builtin.Get(solu.solu.width > solu.solu.height).solu.ele_childs.Where(a => !solu_codes.Contains(a.uicode)));
 
                 List<uiitem_base> items = StaticTool.SearchObjectsWithAttribute<uiitem_base>(solu.solu);
                 UISetFast.init();

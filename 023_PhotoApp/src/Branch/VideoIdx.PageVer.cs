@@ -5,13 +5,12 @@ namespace PhotoApp.Branch
     internal partial class VideoIdx
     {
         /// <summary>
-        /// The page tree of the running version: a copy of the station's solution that the start
-        /// (InitAndGotoDefaultSolu) put in GlobalInfo.DefaultSolution, so callers may change it
-        /// freely; null before a solution is loaded.
+        /// The built-in page tree (View/solu_builtin, built once by the start chain, InitAndGotoDefaultSolu):
+        /// a copy, so callers may change it freely; null before it is built.
         /// </summary>
         internal uiitem_base get_page_ver()
         {
-            var solu = GlobalInfo.DefaultSolution?.solu;
+            var solu = View.solu_builtin.Instance?.solu;
             return solu == null ? null : StaticTool.DeepCopy<uiitem_base>(solu);
         }
     }

@@ -517,7 +517,7 @@ namespace PhotoApp.View
 							{ 
 								// subscriber_type ties this entry to the named hotkey action, and
 								// the remaining conditions only filter it.
-								id="s2-691a178d-02e9-4bf7-b1d4-46ea41fbc3d6", target_cat=condition_target_cat.CustomEle, 
+								id="s2-691a178d-02e9-4bf7-b1d4-46ea41fbc3d6", target_cat=condition_target_cat.Subscriber, 
 								subscriber_type="fastkey:page_template_home"
 							}, 
 							new System.do_event_conditon()
@@ -568,7 +568,7 @@ namespace PhotoApp.View
 								// These are the same four gates as the home hotkey, with the next
 								// action subscribed instead, so both keys are blocked together
 								// whenever the page or the sys var rules them out.
-								id="s2-87d72369-81d6-41e8-befe-f31264d48a0e", target_cat=condition_target_cat.CustomEle, 
+								id="s2-87d72369-81d6-41e8-befe-f31264d48a0e", target_cat=condition_target_cat.Subscriber, 
 								subscriber_type="fastkey:page_template_next"
 							}, 
 							new System.do_event_conditon()

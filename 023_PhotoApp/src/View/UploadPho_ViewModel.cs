@@ -23,8 +23,8 @@ namespace PhotoApp.View
 
         public UploadPho_ViewModel()
         {
-            // Subscribes for the life of this instance, so creating a second instance makes every
-            // message be handled twice.
+            // Subscribes for the life of this instance; the upload page (built once by solu_builtin)
+            // creates the one instance.
             MsgManager.AddActionToSubscriber("page-pho-upload-page-load", Page_Load);
             MsgManager.AddActionToSubscriber("give-up-upload", When_Give_Up_Upload);
             MsgManager.AddActionToSubscriber("user-upload-done", When_User_Upload_Done);

@@ -19,8 +19,8 @@ namespace PhotoApp.View
         /// </summary>
         public uiitem_base GetPage()
         {
-            // Both helpers' events are initialised on every call, before the page tree exists, so
-            // repeated builds of this page repeat this setup.
+            // Both helpers' events are initialised before the page tree exists; solu_builtin builds this page
+            // once, so they are registered once.
             AuthApiHelper.InitEvent();
             AuthHelper.InitEvent();
             // Page size 1080 by 1920 is the portrait design canvas; fit_to_screen_scl scales it to

@@ -37,8 +37,8 @@ namespace PhotoApp.View
         /// </summary>
         Dictionary<string, string> localpath_url_dict = new Dictionary<string, string>();
         /// <summary>
-        /// Returns the page tree and registers this instance's handlers as a side effect. Calling
-        /// it more than once subscribes again, and the handlers are never removed here.
+        /// Returns the page tree and registers this instance's handlers as a side effect; solu_builtin
+        /// calls it once, and the handlers are never removed here.
         /// </summary>
         public uiitem_base GetPage()
         {

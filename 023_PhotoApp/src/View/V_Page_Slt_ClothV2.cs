@@ -24,8 +24,7 @@ namespace PhotoApp.View
         /// </summary>
         public uiitem_base GetPage()
         {
-            // Runs on every GetPage call; if the helper adds handlers without guarding against
-            // repeats, building the page twice would register them twice.
+            // solu_builtin builds this page once, so the helper's handlers are registered once.
             ModelsServer.ChooseClothHelperV2.InitEvent();
             return new uiitem_base()
             {

@@ -20,7 +20,7 @@ namespace PhotoApp.View
         /// </summary>
         public uiitem_base GetPage()
         {
-            // The sign helper's events are set up before the page is built, on every call.
+            // The sign helper's events are set up before the page is built; solu_builtin builds it once.
             SignHelper.InitEvents();
             return new uiitem_base()
             {
@@ -151,7 +151,7 @@ namespace PhotoApp.View
         /// </summary>
         public uiitem_base GetPage()
         {
-            // Like the landscape page, this calls SignHelper.InitEvents again on every build.
+            // Like the landscape page, this calls SignHelper.InitEvents; solu_builtin builds one of the two, once.
             SignHelper.InitEvents();
             return new uiitem_base()
             {

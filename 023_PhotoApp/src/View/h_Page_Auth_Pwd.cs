@@ -21,7 +21,7 @@ namespace PhotoApp.View
         /// </summary>
         public uiitem_base GetPage()
         {
-            // Called on every GetPage, so repeated page builds will repeat this registration.
+            // solu_builtin builds this page once, so this registration runs once.
             AuthApiHelper.InitEvent();
             AuthHelper.InitEvent();
             return new uiitem_base()

@@ -19,7 +19,7 @@ namespace PhotoApp.View
         public uiitem_base GetPage()
         {
 
-            // Runs on every GetPage call, so rebuilding the page repeats this registration.
+            // solu_builtin builds this page once, so this registration runs once.
             ModelsServer.ChooseClothHelper.InitEvent();
 
             // The page code here is page-slt-cloth; the V2 page uses a different code, so both can
