@@ -404,7 +404,7 @@ namespace PhotoApp.View
                                                                             }
                                                                         },
                                                                         new do_event_info {
-                                                                        id = "id-ev-prt-5", do_event = eventtype.do_animation, do_event_delay = 10000,
+                                                                        id = "id-ev-prt-5", do_event = eventtype.do_events_without_condition_inorder, do_event_delay = 10000,
                                                                             do_event_param = new param_info {
                                                                                 id = "655f8bf0-1f93-4fc4-81cb-d3814d56abd9",
                                                                                 do_events = new do_event_info[]{

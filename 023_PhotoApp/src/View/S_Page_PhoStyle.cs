@@ -1205,7 +1205,7 @@ namespace PhotoApp.View
                                             new do_event_info()
                                             {
                                                 id="s2-d14ae70c-ff02-4de4-a9f5-1128f9b60a25",
-                                                do_event= eventtype.update_img_source,
+                                                do_event= eventtype.do_events_without_condition_inorder,
                                                 space_name="s2" ,
                                                 do_event_param=new param_info(){
                                                 id="s2-aa0ea999-d798-4edc-b464-d4760ffc43af",

@@ -2090,7 +2090,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id="d14ae70c-ff02-4de4-a9f5-1128f9b60a25",
-                            do_event=eventtype.keyvalue_changed,
+                            do_event=eventtype.do_events_without_condition_inorder,
                             do_event_param=new param_info()
                             {
                                 id="aa0ea999-d798-4edc-b464-d4760ffc43af",

@@ -657,7 +657,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "id-ev-prt-5",
-                                                        do_event = eventtype.do_animation,
+                                                        do_event = eventtype.do_events_without_condition_inorder,
                                                         do_event_delay = 10000,
                                                         do_event_param = new param_info
                                                         {
