@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using HorizontalAlignment = System.HorizontalAlignment;
 using VerticalAlignment = System.VerticalAlignment;
 using Stretch = System.Stretch;
 

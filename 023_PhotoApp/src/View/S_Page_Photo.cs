@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using HorizontalAlignment = System.HorizontalAlignment;
-using VerticalAlignment = System.VerticalAlignment;
-using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using HorizontalAlignment = System.HorizontalAlignment;
-using VerticalAlignment = System.VerticalAlignment;
-using Stretch = System.Stretch;
 
 
 namespace PhotoApp.View

@@ -4,9 +4,6 @@ namespace PhotoApp.View
     using Enums;
     using System.Linq;
     using global::System;
-    using HorizontalAlignment = System.HorizontalAlignment;
-    using VerticalAlignment = System.VerticalAlignment;
-    using Stretch = System.Stretch;
     /// <summary>
     /// Drives the phone-upload page: shows a QR code, downloads the customer's photos and feeds
     /// them through capture processing as if they came from the camera.

@@ -4,9 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using OpenCvSharp.Extensions;
 using Point = System.Windows.Point;
-using HorizontalAlignment = System.HorizontalAlignment;
-using VerticalAlignment = System.VerticalAlignment;
-using Stretch = System.Stretch;
 
 namespace PhotoApp.View;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Windows.UI;
 using HorizontalAlignment = System.HorizontalAlignment;
 using VerticalAlignment = System.VerticalAlignment;
-using Stretch = System.Stretch;
 
 namespace PhotoApp.View
 {
