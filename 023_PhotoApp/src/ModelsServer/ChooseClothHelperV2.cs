@@ -55,7 +55,7 @@ namespace PhotoApp.ModelsServer
                 // queued reset compares its captured value with this one and returns without
                 // reloading.
                 _clothV2ResetGeneration++;
-                string clothV2PageCode = "page-slt-cloth-v2";
+                string clothV2PageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
                 System.GlobalInfoInst glbinfo = System.GlobalInfo.Instance;
                 // Park the page item at left 0 before the page event, so the page is added where
                 // it will be shown and not at the off-screen position a previous hide left on it.
@@ -163,7 +163,7 @@ namespace PhotoApp.ModelsServer
         /// </summary>
         internal static void ApplyClothV2PageOffScreenImmediate()
         {
-            FrameworkElement pageRoot = GetClothV2PageRootFrameworkElement("page-slt-cloth-v2");
+            FrameworkElement pageRoot = GetClothV2PageRootFrameworkElement(PhotoApp.View.V_Page_Slt_ClothV2.page_code);
             if (pageRoot == null) return;
             ApplyClothV2OffsetFast(pageRoot, ClothV2OffScreenX);
         }
@@ -181,7 +181,7 @@ namespace PhotoApp.ModelsServer
         {
             try
             {
-                string pageCode = "page-slt-cloth-v2";
+                string pageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
 
                 StopClothV2MediaOnUiThread();
                 // The page item stays visible = true with left = 10000, so its layout is kept and
@@ -269,7 +269,7 @@ namespace PhotoApp.ModelsServer
         /// </summary>
         private static void UpdateClothV2PageItemPosition(double left)
         {
-            string pageCode = "page-slt-cloth-v2";
+            string pageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
             if (!MainWindow.solu_code_item_dict.ContainsKey(pageCode))
                 return;
 
@@ -281,7 +281,7 @@ namespace PhotoApp.ModelsServer
 
         private static void ApplyClothV2PageOnScreen(bool onScreen)
         {
-            string pageCode = "page-slt-cloth-v2";
+            string pageCode = PhotoApp.View.V_Page_Slt_ClothV2.page_code;
             double offsetX = onScreen ? 0 : ClothV2OffScreenX;
 
             foreach (FrameworkElement fe in CollectClothV2PageFrameworkElements(pageCode))
