@@ -181,8 +181,8 @@ namespace PhotoApp
             solu_item_cut_by_pho.Clear();
             UI_INST.item_parent_dict.Clear();
             // The solution's pages (is_page: goto_page adds them, their after-load events run when shown) are its
-            // top-level items; a solution that marks none (the built-in one) has those marked.
-            if (root != null && root.ele_childs != null && !StaticTool.SearchObjectsWithAttribute<uiitem_base>(root).Any(a => a.is_page))
+            // top-level items; a solution that marks none of its own (the joined built-in pages are marked) has those marked.
+            if (root != null && root.ele_childs != null && !StaticTool.SearchObjectsWithAttribute<uiitem_base>(root).Except(View.solu_builtin.Instance?.solu.ele_childs ?? new List<uiitem_base>()).Any(a => a.is_page))
                 root.ele_childs.ForEach(a => { if (a != null) a.is_page = true; });
             ready_cache_for_eles(root);
         }

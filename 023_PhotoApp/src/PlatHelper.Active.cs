@@ -15,7 +15,7 @@ namespace PhotoApp
         /// <summary>
         /// 设备授权验证（WinActive 启动时 is_login=true；WebSocketHelper 每 10 秒 is_watcher=true）。
         /// 返回 true：平台确认设备已授权（离线时：本地授权文件 cache-cfg\au 仍有效）；
-        /// false：平台确认未授权（device_un_regist=true 平台没有该设备或以 HTTP 错误拒绝，等待激活；false 已注册但授权 token 无效）；
+        /// false：平台确认未授权（device_un_regist=true 平台没有该设备、以 HTTP 错误拒绝或答复无法读取，等待激活；false 已注册但授权 token 无效）；
         /// null：无法从平台得到结论（netError=true 时平台没有任何答复，local_shouquan_unmatch 说明本地授权是否无效）。
         /// 平台每次确认授权后，重写离线授权文件 cache-cfg\au（起始日期、登录次数、使用秒数、设备码）。
         /// </summary>
@@ -25,13 +25,14 @@ namespace PhotoApp
             netError = false;
             device_un_regist = null;
             local_shouquan_unmatch = null;
+            bool answered = false;
             try
             {
                 // The watcher only asks whether the token still holds; the login registers the device and
                 // receives the device info with its authorised solutions.
                 string url = is_watcher ? url_device_tokencheck : url_deviceV2;
                 string body = JsonConvert.SerializeObject(new { deviceCode = deviceCode, deviceId = deviceId, version = GlobalInfo.deviceVer });
-                if (!SecHelper.PostCommon(url, body, "", out string resp, out bool answered) || string.IsNullOrWhiteSpace(resp))
+                if (!SecHelper.PostCommon(url, body, "", out string resp, out answered) || string.IsNullOrWhiteSpace(resp))
                 {
                     if (answered)
                     {
@@ -87,6 +88,8 @@ namespace PhotoApp
             {
                 msg = ex.Message;
                 Loger.error(ex);
+                // An answer the platform gave but that can't be read is no licence either: its refusal.
+                if (answered) { device_un_regist = true; return false; }
                 return null;
             }
         }
