@@ -162,8 +162,9 @@ namespace PhotoApp.Tool
         /// <summary>
         /// A photo arrived from a camera: writes the full photo, crops it to the configured photo
         /// area (after the configured rotate-flip) into the cut file, writes the shown photo and a
-        /// thumbnail, then calls the done actions (shown path, thumbnail path) and the actions
-        /// waiting for a photo.
+        /// thumbnail, then calls the done actions (shown path, thumbnail path; with none, publishes
+        /// FinishCapturePho/FinishCapturePhoSmall for GlobalInfo.curr_pho_idx), the actions waiting for
+        /// a photo, and publishes "camera-capture-pho-small".
         /// </summary>
         internal static void After_PhotoCaptured(Action<string> action_pho_done_small, Action<string> action_pho_done, byte[] full_bytes,
             string savepath_full, string savepath_cut, string savepath, string savepath_thumb)
@@ -213,9 +214,12 @@ namespace PhotoApp.Tool
                 GlobalInfo.capture_pho_last = savepath;
                 GlobalInfo.capture_pho_last_small = savepath_thumb;
                 PhoTriggerByDevice.reset_trigger_state();
-                action_pho_done?.Invoke(savepath);
-                action_pho_done_small?.Invoke(savepath_thumb);
+                // Without done actions (a photo fed in by the phone-upload page) the same messages go out as for a shot.
+                (action_pho_done ?? (p => MsgManager.PublishMsg(PubMsgType.FinishCapturePho, p, GlobalInfo.curr_pho_idx)))(savepath);
+                (action_pho_done_small ?? (p => MsgManager.PublishMsg(PubMsgType.FinishCapturePhoSmall, p, GlobalInfo.curr_pho_idx)))(savepath_thumb);
                 run_actions_after_do("pho");
+                // The pages waiting for each processed photo (UploadPho_ViewModel) go on from here.
+                MsgManager.PublishMsgToSubscriber_NoWait("camera-capture-pho-small", savepath_thumb);
             }
             catch (Exception ex)
             {

@@ -390,7 +390,7 @@ namespace PhotoApp.View
                                                         // unlock-success is handled, or the matching branch
                                                         // will not be found.
                                                         id = "a14955e4-1a1e-4a9e-b337-c4698c7b1b20"
-                                                        ,do_event = eventtype.show_cfg_multi
+                                                        ,do_event = eventtype.find_method
                                                         ,do_event_delay = 50
                                                         ,do_event_param = new param_info(){ id = "39c7d482-14fd-4f07-b3eb-a5e101c26c94", val_api_param = "false,,do_unlock," }
                                                         ,event_name = "弹出输入密码的页面"
@@ -449,7 +449,7 @@ namespace PhotoApp.View
                                                         // The camera button follows the same locked path as
                                                         // the settings button, but records show_cfg_camera.
                                                         id = "57094788-beab-47b9-b0bf-57748e026d08"
-                                                        ,do_event = eventtype.show_cfg_multi
+                                                        ,do_event = eventtype.find_method
                                                         ,do_event_delay = 50
                                                         ,do_event_param = new param_info(){ id = "a9110966-bd00-45db-9bf4-85fb5b44d026", val_api_param = "false,,do_unlock," }
                                                         ,event_name = "弹出输入密码的页面"
@@ -492,7 +492,7 @@ namespace PhotoApp.View
                                                         // action-after-unlock is written before the password
                                                         // page appears.
                                                         id = "ad631de3-0cbb-410a-a391-7d695dc9852e"
-                                                        ,do_event = eventtype.show_cfg_multi
+                                                        ,do_event = eventtype.find_method
                                                         ,do_event_delay = 50
                                                         ,do_event_param = new param_info(){ id = "1aaeeebc-99d6-4875-ae28-f228e05c1abf", val_api_param = "false,,do_unlock," }
                                                         ,event_name = "弹出输入密码的页面"
@@ -578,7 +578,7 @@ namespace PhotoApp.View
                                                         // The reload button follows the same locked path,
                                                         // recording show_cfg_updatadata.
                                                         id = "d95612f2-f036-4355-9386-c31b6d6f1486"
-                                                        ,do_event = eventtype.show_cfg_multi
+                                                        ,do_event = eventtype.find_method
                                                         ,do_event_delay = 50
                                                         ,do_event_param = new param_info(){ id = "f3a1c8c6-65b9-4dec-8eff-9f714581eee3", val_api_param = "false,,do_unlock," }
                                                         ,event_name = "弹出输入密码的页面"
@@ -636,7 +636,7 @@ namespace PhotoApp.View
                                                         // The window-size button follows the same locked
                                                         // path, recording win_size_toggle.
                                                         id = "ee387188-d1c9-4022-9890-9106effa6563"
-                                                        ,do_event = eventtype.show_cfg_multi
+                                                        ,do_event = eventtype.find_method
                                                         ,do_event_delay = 50
                                                         ,do_event_param = new param_info(){ id = "25fa0195-88c2-4a90-9898-e50dd4941062", val_api_param = "false,,do_unlock," }
                                                         ,event_name = "弹出输入密码的页面"

@@ -432,7 +432,7 @@ events_after_loaded = new List<condition_event_info>
             new do_event_info
             {
                 id = "2a85e322-f37f-45a3-8f20-b2e51fbe42c6",
-                do_event = eventtype.do_animation,
+                do_event = eventtype.text_update,
                 do_event_param = new param_info{ id = "ab8dca8b-e2b8-4b47-a4de-18420d3a28c6", target_uicode = "text-pay-money" },
                 event_name = "更新付款金额",
             },
@@ -501,7 +501,7 @@ events_after_done = new List<condition_event_info>
                 // Redraws the amount now that request-pay is done. At load the amount was reset to
                 // "--", so a previous order's amount is never shown while the code is loading.
                 id = "2113c275-7cea-4259-ab76-c5eab94e3e2a",
-                do_event = eventtype.do_animation,
+                do_event = eventtype.text_update,
                 do_event_param = new param_info{ id = "ecc02e8c-5682-40f8-af61-d6268536445f", target_uicode = "text-pay-money" },
                 event_name = "更新付款金额",
             },

@@ -327,7 +327,7 @@ namespace PhotoApp.View
             _界面1.ele_childs[2].ele_childs[5].events_after_click[0].events.Add(new do_event_info() { id = "921a1791-33fe-4410-a3ef-e1261c0d32ef", do_event = eventtype.list_refresh, is_asyn = false });
             // Back works by simulating a click on code-back-sltstyle, so it reuses that element's
             // own back handling rather than choosing a target here.
-            _界面1.ele_childs[2].ele_childs[5].events_after_click[0].events.Add(new do_event_info() { id = "06ab81b5-97b4-4975-a6c0-a03c741381b2", do_event = eventtype.do_event_ref, do_event_param = new param_info() { id = "a8729684-9a45-4a0b-9f8f-52d3575a6536", target_uicode = "code-back-sltstyle" } });
+            _界面1.ele_childs[2].ele_childs[5].events_after_click[0].events.Add(new do_event_info() { id = "06ab81b5-97b4-4975-a6c0-a03c741381b2", do_event = eventtype.do_event_ref, do_event_param = new param_info() { id = "a8729684-9a45-4a0b-9f8f-52d3575a6536", target_uicode = "code-back-sltstyle", ref_event_name = "events_after_click" } });
             // Like the home path, this step has no id and sets "give-up-upload" before the
             // animated hide.
             _界面1.ele_childs[2].ele_childs[5].events_after_click[0].events.Add(new do_event_info() { do_event = eventtype.publish_subscriber, do_event_param = new param_info() { val = "give-up-upload" } });

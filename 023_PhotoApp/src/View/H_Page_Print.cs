@@ -331,7 +331,7 @@ namespace PhotoApp.View
                                                                             // events_after_done runs. The auto-close jump there
                                                                             // is disabled, so only the print-finish report to
                                                                             // backStorage fires by default.
-                                                                            id = "cb263091-48f8-4a3a-8bff-930303edc20a", do_event = eventtype.do_event_ref, do_event_delay = 500,
+                                                                            id = "cb263091-48f8-4a3a-8bff-930303edc20a", do_event = eventtype.print, do_event_delay = 500,
                                                                             events_after_done = new List<condition_event_info>
                                                                             {
                                                                                 new condition_event_info{

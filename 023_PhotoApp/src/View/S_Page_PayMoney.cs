@@ -257,7 +257,7 @@ event_ext_name="resume-loading"},
 new do_event_info
 {
 id = "s2-2a85e322-f37f-45a3-8f20-b2e51fbe42c6",
-do_event = eventtype.do_event_ref,
+do_event = eventtype.text_update,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-ab8dca8b-e2b8-4b47-a4de-18420d3a28c6",
@@ -329,7 +329,7 @@ events = new List<do_event_info>
 {new do_event_info
 {
 id = "s2-2113c275-7cea-4259-ab76-c5eab94e3e2a",
-do_event = eventtype.do_event_ref,
+do_event = eventtype.text_update,
 space_name = "s2",
 do_event_param = new param_info
 {id = "s2-ecc02e8c-5682-40f8-af61-d6268536445f",

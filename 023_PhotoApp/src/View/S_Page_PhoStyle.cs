@@ -852,7 +852,7 @@ namespace PhotoApp.View
                                                                             new do_event_info()
                                                                             {
                                                                                     id="s2-25478a71-686f-40ef-a3da-b1ced7e5b399",
-                                                                                    do_event= eventtype.do_event_ref,
+                                                                                    do_event= eventtype.reset_draw,
                                                                                     do_event_param= new param_info(){id="s2-fbb92d6b-a623-402a-955f-9c9b66a5f0e8", target_uicode="s2-curr_draw" ,space_name="s2"},
                                                                                     do_event_delay=100,
                                                                                     space_name="s2" ,

@@ -685,7 +685,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "s2-5db1f409-5a3a-409f-a1c6-4c2a3a5fd4a1",
-                                                do_event=eventtype.do_event_ref,
+                                                do_event=eventtype.stop_animation,
                                                 space_name="s2",
                                                 do_event_param=new param_info
                                                 {

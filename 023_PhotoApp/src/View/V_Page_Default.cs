@@ -356,7 +356,7 @@ target_sysvar_param = "lock-state"
 }, 
 events = new System.Collections.Generic.List<do_event_info>()
 {
-new do_event_info { id = "a14955e4-1a1e-4a9e-b337-c4698c7b1b20", do_event = eventtype.show_cfg_multi, do_event_delay = 50, do_event_param = new param_info{
+new do_event_info { id = "a14955e4-1a1e-4a9e-b337-c4698c7b1b20", do_event = eventtype.find_method, do_event_delay = 50, do_event_param = new param_info{
 id = "39c7d482-14fd-4f07-b3eb-a5e101c26c94", 
 val_api_param = "false,,do_unlock," 
 }, event_name = "弹出输入密码的页面" },
@@ -417,7 +417,7 @@ target_sysvar_param = "lock-state"
 }, 
 events = new System.Collections.Generic.List<do_event_info>()
 {
-new do_event_info { id = "57094788-beab-47b9-b0bf-57748e026d08", do_event = eventtype.show_cfg_multi, do_event_delay = 50, do_event_param = new param_info{
+new do_event_info { id = "57094788-beab-47b9-b0bf-57748e026d08", do_event = eventtype.find_method, do_event_delay = 50, do_event_param = new param_info{
 id = "a9110966-bd00-45db-9bf4-85fb5b44d026", 
 val_api_param = "false,,do_unlock," 
 }, event_name = "弹出输入密码的页面" },
@@ -451,7 +451,7 @@ new condition_event_info
 id = "4f17ed82-2e15-4dae-9268-93793c890c65", 
 events = new System.Collections.Generic.List<do_event_info>()
 {
-new do_event_info { id = "ad631de3-0cbb-410a-a391-7d695dc9852e", do_event = eventtype.show_cfg_multi, do_event_delay = 50, do_event_param = new param_info{
+new do_event_info { id = "ad631de3-0cbb-410a-a391-7d695dc9852e", do_event = eventtype.find_method, do_event_delay = 50, do_event_param = new param_info{
 id = "1aaeeebc-99d6-4875-ae28-f228e05c1abf", 
 val_api_param = "false,,do_unlock," 
 }, event_name = "弹出输入密码的页面" },
@@ -540,7 +540,7 @@ target_sysvar_param = "lock-state"
 }, 
 events = new System.Collections.Generic.List<do_event_info>()
 {
-new do_event_info { id = "d95612f2-f036-4355-9386-c31b6d6f1486", do_event = eventtype.show_cfg_multi, do_event_delay = 50, do_event_param = new param_info{
+new do_event_info { id = "d95612f2-f036-4355-9386-c31b6d6f1486", do_event = eventtype.find_method, do_event_delay = 50, do_event_param = new param_info{
 id = "f3a1c8c6-65b9-4dec-8eff-9f714581eee3", 
 val_api_param = "false,,do_unlock," 
 }, event_name = "弹出输入密码的页面" },
@@ -602,7 +602,7 @@ target_sysvar_param = "lock-state"
 }, 
 events = new System.Collections.Generic.List<do_event_info>()
 {
-new do_event_info { id = "8a83eb84-c485-42e4-9871-90525ff12bb8", do_event = eventtype.show_cfg_multi, do_event_delay = 50, do_event_param = new param_info{
+new do_event_info { id = "8a83eb84-c485-42e4-9871-90525ff12bb8", do_event = eventtype.find_method, do_event_delay = 50, do_event_param = new param_info{
 id = "6f1a74e8-c365-439b-bcec-7a6f4ef4b16e", 
 val_api_param = "false,,do_unlock," 
 }, event_name = "弹出输入密码的页面" },

@@ -447,7 +447,7 @@ namespace PhotoApp.View
                             {
                                 id = "2a85e322-f37f-45a3-8f20-b2e51fbe42c6",
                                 event_name="更新付款金额",
-                                do_event=eventtype.reset_effect,
+                                do_event=eventtype.text_update,
                                 do_event_param=new param_info()
                                 {
                                     id="ab8dca8b-e2b8-4b47-a4de-18420d3a28c6",
@@ -547,7 +547,7 @@ namespace PhotoApp.View
                                                                 // curr_pay_money after the request.
                                                                 id="2113c275-7cea-4259-ab76-c5eab94e3e2a",
                                                                 event_name="更新付款金额",
-                                                                do_event=eventtype.reset_effect,
+                                                                do_event=eventtype.text_update,
                                                                 do_event_param=new param_info()
                                                                 {
                                                                     id="ecc02e8c-5682-40f8-af61-d6268536445f",

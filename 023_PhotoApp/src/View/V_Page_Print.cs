@@ -536,7 +536,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "cb263091-48f8-4a3a-8bff-930303edc20a",
-                                                        do_event = eventtype.do_event_ref,
+                                                        do_event = eventtype.print,
                                                         do_event_delay = 500,
                                                         events_after_done = new List<condition_event_info>
                                                         {
