@@ -1072,7 +1072,7 @@ namespace PhotoApp.View
                                     new do_event_info {
                                         // Mode "all" shows the QR and the print controls together.
                                         id = "728a96be-1f83-4416-b7a8-4029a211e9df", event_ext_name = "同时显示 二维码   和   打印",
-                                        do_event = eventtype.event_ext,
+                                        do_event = eventtype.visible,
                                         do_event_param = new param_info { id = "b0a9db02-9d62-465d-99db-d5b8a526f855",
                                             target_uicode = "curr_qr_printtmplt_bg,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
                                         }
@@ -1105,7 +1105,7 @@ namespace PhotoApp.View
                                         // is then disabled so later loads do not show the print
                                         // controls again.
                                         id = "0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0", event_ext_name = "显示 二维码",
-                                        do_event = eventtype.event_ext,
+                                        do_event = eventtype.visible,
                                         do_event_param = new param_info { id = "f9f0d9f6-a0c3-4582-b026-b65fde874ac9",
                                             target_uicode = "curr_qr_printtmplt_bg"
                                         }
@@ -1143,7 +1143,7 @@ namespace PhotoApp.View
                                         // moves container-print-all to top 460, then re-enables
                                         // id-ev-show-print-ui.
                                         id = "0cae4e13-299b-4646-9068-7294fe4c9611", event_ext_name = "显示 打印",
-                                        do_event = eventtype.event_ext,
+                                        do_event = eventtype.hide,
                                         do_event_param = new param_info { id = "9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",
                                             target_uicode = "curr_qr_printtmplt_bg"
                                         }
@@ -1180,7 +1180,7 @@ namespace PhotoApp.View
                                     new do_event_info {
                                         // This hides all of them and then disables
                                         // id-ev-show-print-ui so they stay hidden.
-                                        id = "1eeb6bf0-1673-46fb-a647-765a7393b67f", event_ext_name = "隐藏 二维码  和  打印", do_event = eventtype.event_ext,
+                                        id = "1eeb6bf0-1673-46fb-a647-765a7393b67f", event_ext_name = "隐藏 二维码  和  打印", do_event = eventtype.hide,
                                         do_event_param = new param_info { id = "f136ef23-7bf1-4188-b890-03de82ce4e31",
                                             target_uicode = "curr_qr_printtmplt_bg,img-tip-after-print,loading-when-prt,curr_doprint,opt-container,text-printcount-1,text-printcount-2"
                                         }

@@ -1284,7 +1284,7 @@ namespace PhotoApp.View
                                 // Shows every print control plus the QR background; the
                                 // event_ext_name only labels the step.
                                 id="s2-728a96be-1f83-4416-b7a8-4029a211e9df",
-                                do_event=eventtype.event_ext,
+                                do_event=eventtype.visible,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-b0a9db02-9d62-465d-99db-d5b8a526f855",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg,s2-curr_doprint,s2-opt-container,s2-text-printcount-1,s2-text-printcount-2", },
                                 event_ext_name = "同时显示 二维码   和   打印",
@@ -1316,7 +1316,7 @@ namespace PhotoApp.View
                                 // Shows only the QR background; the next step hides all print
                                 // controls.
                                 id="s2-0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0",
-                                do_event=eventtype.event_ext,
+                                do_event=eventtype.visible,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-f9f0d9f6-a0c3-4582-b026-b65fde874ac9",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg", },
                                 event_ext_name = "显示 二维码",
@@ -1353,7 +1353,7 @@ namespace PhotoApp.View
                             new do_event_info(){
                                 // Hides the QR background; the next step shows the print controls.
                                 id="s2-0cae4e13-299b-4646-9068-7294fe4c9611",
-                                do_event=eventtype.event_ext,
+                                do_event=eventtype.hide,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg", },
                                 event_ext_name = "显示 打印",
@@ -1392,7 +1392,7 @@ namespace PhotoApp.View
                                 // Hides the QR background, the loader, the tip and all print
                                 // controls together.
                                 id="s2-1eeb6bf0-1673-46fb-a647-765a7393b67f",
-                                do_event=eventtype.event_ext,
+                                do_event=eventtype.hide,
                                 space_name = "s2",
                                 do_event_param=new param_info() { id="s2-f136ef23-7bf1-4188-b890-03de82ce4e31",space_name="s2",target_uicode="s2-curr_qr_printtmplt_bg,s2-img-tip-after-print,s2-loading-when-prt,s2-curr_doprint,s2-opt-container,s2-text-printcount-1,s2-text-printcount-2", },
                                 event_ext_name = "隐藏 二维码  和  打印",

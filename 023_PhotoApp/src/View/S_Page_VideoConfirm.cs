@@ -1042,7 +1042,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-58b8d147-efab-4c9c-9213-96213a48c167",
-                            do_event = eventtype.event_ext,
+                            do_event = eventtype.img_path_changed,
                             is_asyn=false,
                             space_name = "s2",
                             do_event_param = new param_info
@@ -1086,7 +1086,7 @@ namespace PhotoApp.View
                         new do_event_info
                         {
                             id = "s2-62bf4d32-7b3a-4710-9653-d364f34c0a28",
-                            do_event = eventtype.event_ext,
+                            do_event = eventtype.img_path_changed,
                             is_asyn=false,
                             space_name = "s2",
                             do_event_param = new param_info

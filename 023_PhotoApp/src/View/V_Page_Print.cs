@@ -1856,7 +1856,7 @@ namespace PhotoApp.View
                                 // The list includes "text-printcount-2", which is not declared in
                                 // this tree. Only "text-printcount-1" exists here.
                                 id = "728a96be-1f83-4416-b7a8-4029a211e9df",
-                                do_event = eventtype.event_ext,
+                                do_event = eventtype.visible,
                                 do_event_param = new param_info
                                 {
                                     id = "b0a9db02-9d62-465d-99db-d5b8a526f855",
@@ -1921,7 +1921,7 @@ namespace PhotoApp.View
                                 // stays hidden (visible = false) until something else makes it
                                 // visible.
                                 id = "0b4857f3-4d7c-4bba-a12d-bf2ff68b8ee0",
-                                do_event = eventtype.event_ext,
+                                do_event = eventtype.visible,
                                 do_event_param = new param_info
                                 {
                                     id = "f9f0d9f6-a0c3-4582-b026-b65fde874ac9",
@@ -1992,7 +1992,7 @@ namespace PhotoApp.View
                                 // event_ext_name describes what the layout ends up as, not this
                                 // single step.
                                 id = "0cae4e13-299b-4646-9068-7294fe4c9611",
-                                do_event = eventtype.event_ext,
+                                do_event = eventtype.hide,
                                 do_event_param = new param_info
                                 {
                                     id = "9b3a1bd6-254f-4eb7-bb84-5650ffb13ad2",
@@ -2065,7 +2065,7 @@ namespace PhotoApp.View
                                 // The hide list matches the union of the QR-only and print-only
                                 // hide lists, so nothing from either option is left showing.
                                 id = "1eeb6bf0-1673-46fb-a647-765a7393b67f",
-                                do_event = eventtype.event_ext,
+                                do_event = eventtype.hide,
                                 do_event_param = new param_info
                                 {
                                     id = "f136ef23-7bf1-4188-b890-03de82ce4e31",

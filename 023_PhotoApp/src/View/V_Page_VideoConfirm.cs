@@ -1208,7 +1208,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "58b8d147-efab-4c9c-9213-96213a48c167",
-                          do_event = eventtype.event_ext,
+                          do_event = eventtype.img_path_changed,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "03964e94-004a-4502-850d-db3bedf99371",
@@ -1220,7 +1220,7 @@ namespace PhotoApp.View
                         },
                         new do_event_info(){
                           id = "62bf4d32-7b3a-4710-9653-d364f34c0a28",
-                          do_event = eventtype.event_ext,
+                          do_event = eventtype.img_path_changed,
                           is_asyn = false,
                           do_event_param = new param_info(){
                             id = "96a9b0b1-e0de-4ef7-9085-3ddfd5d53c99",
