@@ -86,7 +86,7 @@ namespace PhotoApp
                         // 200 ms. The element's ext_1 value "color" is the marker that
                         // save_sign_img later searches for.
                         UI_INST.do_events(new List<do_event_info>{
-                            new do_event_info { do_event= eventtype.visible, do_event_delay=50,do_event_param= new param_info() {
+                            new do_event_info { do_event= eventtype.do_animation, do_event_delay=50,do_event_param= new param_info() {
                                     target_uicode = "page-sign",
                                     visible_after_event = false,
                                     animation_type = ShaderEffectType.Transition_WaterEffect_Show
@@ -161,7 +161,7 @@ namespace PhotoApp
                         DataCache.EventResult[ret_key] = false;
                         UI_INST.do_events(new do_event_info
                         {
-                            do_event = eventtype.visible,
+                            do_event = eventtype.do_animation,
                             do_event_delay = 200,
                             do_event_param = new param_info
                             {
