@@ -430,10 +430,10 @@ namespace PhotoApp.View
                                                     new do_event_info()
                                                     {
                                                         // When the booth is already open, the camera button
-                                                        // calls om_unlock directly. When it is locked, it
+                                                        // opens the camera settings directly. When it is locked, it
                                                         // reaches the same call through the show_cfg_camera
                                                         // branch.
-                                                        id = "328a06e0-1620-4c7c-a4e6-470e5ffbbae4",do_event = eventtype.show_cfg_multi
+                                                        id = "328a06e0-1620-4c7c-a4e6-470e5ffbbae4",do_event = eventtype.show_cfg_camera
                                                     }
                                                 }
                                             },new condition_event_info()
@@ -892,7 +892,7 @@ namespace PhotoApp.View
                                             ,new do_event_info()
                                             { 
                                                 id = "53eec40a-cf7a-4f9e-8298-5f592404bc53"
-                                                ,do_event = eventtype.show_cfg_multi
+                                                ,do_event = eventtype.show_cfg_camera
                                             }
                                         }
                                     }

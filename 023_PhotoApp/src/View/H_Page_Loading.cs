@@ -124,7 +124,7 @@ namespace PhotoApp.View
                                                 enable = false,
                                                 events_after_done = new List<condition_event_info>{
                                                     new condition_event_info{
-                                                        // Going home: send "home", open the home menu,
+                                                        // Going home: send "home", close the camera,
                                                         // resume the default page, pause the loading,
                                                         // template and main pages, then slide this page out
                                                         // and switch to the main page.
@@ -141,7 +141,7 @@ namespace PhotoApp.View
                                                             },
                                                             new do_event_info{
                                                                 id = "4347c4f7-c237-4296-8007-766b84693b0c",
-                                                                do_event = eventtype.show_cfg_multi,
+                                                                do_event = eventtype.stop_real_liveview,
                                                             },
                                                             new do_event_info{
                                                                 id = "3035b558-7adf-4238-8a0c-06c5dd419a29",
@@ -327,7 +327,7 @@ namespace PhotoApp.View
                                                     },
                                                     new do_event_info{
                                                         id = "d273b30e-e101-46ec-aeed-01b361a96046",
-                                                        do_event = eventtype.show_cfg_multi,
+                                                        do_event = eventtype.stop_real_liveview,
                                                         is_asyn = false,
                                                     },
                                                     new do_event_info{

@@ -399,7 +399,7 @@ target_sysvar_param = "lock-state"
 }, 
 events = new System.Collections.Generic.List<do_event_info>()
 {
-new do_event_info { id = "328a06e0-1620-4c7c-a4e6-470e5ffbbae4", do_event = eventtype.start_real_liveview }
+new do_event_info { id = "328a06e0-1620-4c7c-a4e6-470e5ffbbae4", do_event = eventtype.show_cfg_camera }
 }
 },
 new condition_event_info
@@ -848,7 +848,7 @@ id = "b8735a25-2cfa-4707-9ca7-3e4deea90b96",
 val = "opennot",
 key = "lock-state"
 }, event_name = "恢复锁状态，因为是临时解锁" },
-new do_event_info { id = "d5294948-04ae-445e-9437-1485a518f82e", do_event = eventtype.start_real_liveview }
+new do_event_info { id = "d5294948-04ae-445e-9437-1485a518f82e", do_event = eventtype.show_cfg_camera }
 }
 },
 new condition_event_info
