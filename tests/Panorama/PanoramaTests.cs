@@ -59,6 +59,21 @@ namespace Tests.Panorama
 
         // The PDFs cups-pdf wrote since `since` (a job number may come again, so by time), waiting up
         // to 30 s for `count` of them.
+        // The start of a print's window: once the earlier tests' jobs have left the queue and their files are
+        // older than the one second of slack the file times need.
+        static DateTime Before()
+        {
+            for (int i = 0; i < 150; i++)
+            {
+                var lp = Process.Start(new ProcessStartInfo("lpstat", "-o") { UseShellExecute = false, RedirectStandardOutput = true });
+                string jobs = lp.StandardOutput.ReadToEnd(); lp.WaitForExit();
+                if (jobs.Trim().Length == 0) break;
+                Thread.Sleep(200);
+            }
+            Thread.Sleep(1100);
+            return DateTime.UtcNow.AddSeconds(-1);
+        }
+
         static string[] NewPdfs(DateTime since, int count)
         {
             Func<string[]> made = () => Directory.Exists(PdfDir)
@@ -97,7 +112,7 @@ namespace Tests.Panorama
         [Fact]
         public void Job_file_prints_the_strips_writes_1_and_closes()
         {
-            DateTime before = DateTime.UtcNow.AddSeconds(-1);
+            DateTime before = Before();
             string[] result = RunJob(Image(4000, 1500), "6x8");
             Assert.Equal(new[] { "1", "" }, result);
             Assert.Equal(2, NewPdfs(before, 2).Length);
@@ -125,7 +140,7 @@ namespace Tests.Panorama
         public void Tool_prints_the_job_file_and_answers_true()
         {
             File.WriteAllText(Dir + "pano.json", "{\"printer_name\":\"PDF\",\"img_file_path\":\"" + Image(4000, 1500) + "\"}");
-            DateTime before = DateTime.UtcNow.AddSeconds(-1);
+            DateTime before = Before();
             string output = Run("Tool.PanoramaPrint.exe", B64("pano.json") + " " + B64("1"));
             Assert.Equal(new[] { "true" }, Answers(output));
             Assert.False(File.Exists(Dir + "pano.json"));
@@ -138,7 +153,7 @@ namespace Tests.Panorama
         public void Tool_prints_a_24_bit_jpeg_in_its_colours()
         {
             File.WriteAllText(Dir + "pano.json", "{\"printer_name\":\"PDF\",\"img_file_path\":\"" + Image(400, 150, "jpg") + "\"}");
-            DateTime before = DateTime.UtcNow.AddSeconds(-1);
+            DateTime before = Before();
             Assert.Equal(new[] { "true" }, Answers(Run("Tool.PanoramaPrint.exe", B64("pano.json") + " " + B64("1"))));
             string[] pdfs = NewPdfs(before, 2);
             Assert.Equal(2, pdfs.Length);
@@ -220,7 +235,7 @@ namespace Tests.Panorama
             string icc = Path.Combine(Tables, "ICCTblData_0010.csv");
             try
             {
-                DateTime before = DateTime.UtcNow.AddSeconds(-1);
+                DateTime before = Before();
                 using (FormPanoramaApp form = Open())
                 {
                     Assert.Equal("PDF", Find(form, "Label_PrinterName").Text);
