@@ -392,6 +392,19 @@ namespace PhotoApp.ModelsServer
             // maps the crop's longer side to 1080.
             int w = (rect.Width * dRatio2dVideo).RoundInt();
             int h = (rect.Height * dRatio2dVideo).RoundInt();
+            bool re = make_video_job(videoLayerInfo2, w, h, total_duration, output_file, curr_pho_group_no, curr_group_uid, mergename, detailLog, out msg);
+
+            return re;
+            #endregion
+        }
+
+        /// <summary>
+        /// Writes the vmerge job for these layers (w x h, total_duration seconds) and runs the merge tool on it
+        /// (VideoUploadHelper.MakeVideoExe), which writes output_file. Also used for the AR video template.
+        /// </summary>
+        internal static bool make_video_job(List<VideoLayerActionInfo> videoLayerInfo2, int w, int h, double total_duration, string output_file,
+            string curr_pho_group_no, string curr_group_uid, string mergename, System.Text.StringBuilder detailLog, out string msg)
+        {
             // This job description is written as JSON and passed to the merge executable. Its
             // field names are the contract with that tool.
             var videoMake2dPackage = new
@@ -441,7 +454,6 @@ namespace PhotoApp.ModelsServer
             bool re = VideoUploadHelper.MakeVideoExe(cfgditem, curr_pho_group_no, curr_group_uid, mergename, detailLog, out msg);
 
             return re;
-            #endregion
         }
 
         /// <summary>

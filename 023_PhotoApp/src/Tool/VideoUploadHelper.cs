@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Newtonsoft.Json;
 using OpenCvSharp;
 using PhotoApp.Enums;
 using PhotoApp.Models;
@@ -121,47 +120,8 @@ namespace PhotoApp.Tool
                 double total = layers.Max(a => a.end);
                 if (total <= 0 && vinfo != null) total = vinfo.video_sec;
 
-                var job = new
-                {
-                    resolution = w.ToString() + ":" + h.ToString(),
-                    outh = "1080",
-                    OutFile = output_file,
-                    totalTime = total,
-                    width = w,
-                    height = h,
-                    fps = StaticTool.ValInt(CfgHelper.GetCommonSetVal("ar_video_out_fps", "30")),
-                    gif_out_resolution = StaticTool.ValInt(CfgHelper.GetCommonSetVal("gif_out_resolution", "480")),
-                    gif_out_framerate = StaticTool.ValInt(CfgHelper.GetCommonSetVal("gif_out_framerate", "30")),
-                    gif_out_colorcount = StaticTool.ValInt(CfgHelper.GetCommonSetVal("gif_out_colorcount", "256")),
-                    videoList = layers.Select(a => new
-                    {
-                        muted = a.muted,
-                        zIndex = a.zIndex,
-                        zIndexParent = a.zIndexParent,
-                        id = a.id,
-                        idParent = a.idParent,
-                        start = a.start,
-                        end = a.end,
-                        url = a.url,
-                        url_init = a.url_init,
-                        name = a.name,
-                        x = a.property_info.x,
-                        y = a.property_info.y,
-                        w = a.property_info.w,
-                        h = a.property_info.h,
-                        keepRatio = false,
-                        rotate = a.property_info.rotate,
-                        scale = a.property_info.scale
-                    }).ToList()
-                };
-                string dir = AppDomain.CurrentDomain.BaseDirectory + @"api\vmerge\cache";
-                Directory.CreateDirectory(dir);
-                string job_file = Path.Combine(dir, Guid.NewGuid().ToString() + ".data");
-                File.WriteAllText(job_file, JsonConvert.SerializeObject(job));
-                FileNameHelper.CheckDir(output_file);
-
                 var log = new StringBuilder();
-                var ok = MakeVideoExe(job_file, mergename, "", mergename, log, out string msg);
+                var ok = ModelsServer._Step_VideoMaker_Gif2Video.make_video_job(layers, w, h, total, output_file, mergename, "", mergename, log, out string msg);
                 stdoutlog = log.ToString();
                 if (ok) uploaded.videoPath = output_file;
                 return ok && File.Exists(output_file);
