@@ -378,31 +378,7 @@ namespace PhotoApp
                             Window parent = StaticTool.ParentWindow(UI_INST_Uwp.curr_win_uwp.gridroot);
                             MoveRootToHost(UI_INST_Uwp.curr_win_uwp, UI_INST_Uwp.curr_win_uwp.gridroot);
                             UI_INST_Uwp.curr_win_uwp.Show();
-                        global::DisplaySystem.DisplayInfo[] displays = global::DisplaySystem.GetAllDisplays();
-						global::DisplaySystem.CoordinateTransformer transformer = new global::DisplaySystem.CoordinateTransformer(displays);
-
-						System.Drawing.Point winmain_loc_phy = transformer.VirtualToPhysical(new System.Drawing.Point((int)(GlobalInfo.DefaultSolution.solu.left + curr_screen.Bounds.Left), (int)(GlobalInfo.DefaultSolution.solu.top + curr_screen.Bounds.Top)));
-						System.Drawing.Point winmain_loc_phy_center = transformer.VirtualToPhysical(new System.Drawing.Point((int)(GlobalInfo.DefaultSolution.solu.left + curr_screen.Bounds.Left + curr_screen.Bounds.Width / 2), (int)(GlobalInfo.DefaultSolution.solu.top + curr_screen.Bounds.Top + curr_screen.Bounds.Height / 2)));
-						UI_INST_Uwp.curr_win_uwp.WindowState = WindowState.Normal;
-                        UI_INST_Uwp.curr_win_uwp.Left = winmain_loc_phy.X;
-                        UI_INST_Uwp.curr_win_uwp.Top = winmain_loc_phy.Y;
-                        // Twice the distance from the top-left corner to the transformed center
-                        // gives the screen size in physical coordinates. Measuring this way
-                        // reflects any scaling applied by the transformer between those two
-                        // points.
-                        UI_INST_Uwp.curr_win_uwp.viewboxRoot.Width = (winmain_loc_phy_center.X - winmain_loc_phy.X) * StaticTool.RoundInt(2);
-                        UI_INST_Uwp.curr_win_uwp.viewboxRoot.Height = (winmain_loc_phy_center.Y - winmain_loc_phy.Y) * StaticTool.RoundInt(2);
-
-                        parent.Hide();
-                        UI_INST_Uwp.curr_win_uwp.Show();
-                        UI_INST_Uwp.curr_win_uwp.Activate();
-                        // The window is placed in Normal state on the target screen before being
-                        // maximized, so maximizing happens on that monitor.
-                        UI_INST_Uwp.curr_win_uwp.WindowState = WindowState.Maximized;
-                        UI_INST_Uwp.curr_win_uwp.ShowInTaskbar = true;
-                        winmain.ShowInTaskbar = false;
-
-                        curr_window_active_handle = new WindowInteropHelper(UI_INST_Uwp.curr_win_uwp).Handle;
+                        place_uwp_window_fullscreen(curr_screen, parent);
                     }
 
 
@@ -484,29 +460,46 @@ namespace PhotoApp
         }
 
         /// <summary>
-        /// The start's placement of the UWP window, as ToggleBorderStyle's full-screen branch does: on the screen
-        /// under the cursor at the solution's offset, its viewbox the screen's physical size, maximized; MainWindow
-        /// then lies over it as its transparent overlay (do_set_uwp_content_win_loc), its content collapsed until a
-        /// menu or pop-up shows.
+        /// The UWP window full screen on curr_screen at the solution's offset (ToggleBorderStyle's full-screen branch
+        /// and the start): parent, the window the root came from, is hidden before it shows.
         /// </summary>
-        internal void show_uwp_fullscreen_under_overlay()
+        void place_uwp_window_fullscreen(System.Windows.Forms.Screen curr_screen, Window parent)
         {
-            System.Windows.Forms.Screen curr_screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
             global::DisplaySystem.DisplayInfo[] displays = global::DisplaySystem.GetAllDisplays();
             global::DisplaySystem.CoordinateTransformer transformer = new global::DisplaySystem.CoordinateTransformer(displays);
+
             System.Drawing.Point winmain_loc_phy = transformer.VirtualToPhysical(new System.Drawing.Point((int)(GlobalInfo.DefaultSolution.solu.left + curr_screen.Bounds.Left), (int)(GlobalInfo.DefaultSolution.solu.top + curr_screen.Bounds.Top)));
             System.Drawing.Point winmain_loc_phy_center = transformer.VirtualToPhysical(new System.Drawing.Point((int)(GlobalInfo.DefaultSolution.solu.left + curr_screen.Bounds.Left + curr_screen.Bounds.Width / 2), (int)(GlobalInfo.DefaultSolution.solu.top + curr_screen.Bounds.Top + curr_screen.Bounds.Height / 2)));
             UI_INST_Uwp.curr_win_uwp.WindowState = WindowState.Normal;
             UI_INST_Uwp.curr_win_uwp.Left = winmain_loc_phy.X;
             UI_INST_Uwp.curr_win_uwp.Top = winmain_loc_phy.Y;
+            // Twice the distance from the top-left corner to the transformed center
+            // gives the screen size in physical coordinates. Measuring this way
+            // reflects any scaling applied by the transformer between those two
+            // points.
             UI_INST_Uwp.curr_win_uwp.viewboxRoot.Width = (winmain_loc_phy_center.X - winmain_loc_phy.X) * StaticTool.RoundInt(2);
             UI_INST_Uwp.curr_win_uwp.viewboxRoot.Height = (winmain_loc_phy_center.Y - winmain_loc_phy.Y) * StaticTool.RoundInt(2);
+
+            parent?.Hide();
             UI_INST_Uwp.curr_win_uwp.Show();
             UI_INST_Uwp.curr_win_uwp.Activate();
+            // The window is placed in Normal state on the target screen before being
+            // maximized, so maximizing happens on that monitor.
             UI_INST_Uwp.curr_win_uwp.WindowState = WindowState.Maximized;
             UI_INST_Uwp.curr_win_uwp.ShowInTaskbar = true;
             winmain.ShowInTaskbar = false;
+
             curr_window_active_handle = new WindowInteropHelper(UI_INST_Uwp.curr_win_uwp).Handle;
+        }
+
+        /// <summary>
+        /// The start's placement of the UWP window (place_uwp_window_fullscreen) on the screen under the cursor; MainWindow
+        /// then lies over it as its transparent overlay (do_set_uwp_content_win_loc), its content collapsed until a
+        /// menu or pop-up shows.
+        /// </summary>
+        internal void show_uwp_fullscreen_under_overlay()
+        {
+            place_uwp_window_fullscreen(System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position), null);
 
             isFullScreen = true;
             do_set_uwp_content_win_loc_go = true;
