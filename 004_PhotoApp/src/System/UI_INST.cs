@@ -1829,7 +1829,12 @@ namespace System
                             }
                             dict_time_ev.Clear();
                         }
+                    // A blocking "do-not-continue-if-not-success" step: PublishMsg runs its handler on
+                    // this thread, and a false verdict it stores drops the rest of this list.
+                    bool stop_if_refused = !ev.is_asyn && ev.do_event_param != null && ev.do_event_param.val == "do-not-continue-if-not-success";
+                    if (stop_if_refused) DataCache.EventResult.Remove("event-excute-result-" + ev.id);
                     MsgManager.PublishMsg(PhotoApp.Enums.PubMsgType.DoEventCommon, ev);
+                    if (stop_if_refused && DataCache.EventResult.TryGetValue("event-excute-result-" + ev.id, out bool ev_ok) && !ev_ok) break;
                     continue;
                 }
 
