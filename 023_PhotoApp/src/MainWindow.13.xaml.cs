@@ -429,8 +429,7 @@ namespace PhotoApp
 
                                     uc_start = UI_INST_Uwp.uielement_uiitem_uicode_fe[uc.uicode].FirstOrDefault();
                                     // A page's after-load events run when it is shown (UC_BG_Uwp skips them for pages).
-                                    if (uc.events_after_loaded != null && uc.events_after_loaded.Any())
-                                        UI_INST.do_events(uc.events_after_loaded);
+                                    do_page_events_after_loaded(uc);
                                 }
                             }
                         }

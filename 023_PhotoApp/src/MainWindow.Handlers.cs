@@ -96,12 +96,16 @@ namespace PhotoApp
                     if (!UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(code)) continue;
                     var uc_src = UI_INST_Uwp.uielement_uiitem_uicode_fe[code].FirstOrDefault();
                     var uc_start = UI_INST_Uwp.try_get_container(uc_src);
-                    UI_INST_Uwp.uielement_uiitem_uicode_item[code].FirstOrDefault().visible = true;
+                    var uc_item = UI_INST_Uwp.uielement_uiitem_uicode_item[code].FirstOrDefault();
+                    uc_item.visible = true;
                     ev_info.events_after_done_processed = true;
                     StaticTool.begin_do_ui(uc_start, () =>
                     {
+                        // A hidden page shown here runs its after-load events, as goto_page_uwp does.
+                        bool page_shown = uc_start.Visibility != Windows.UI.Xaml.Visibility.Visible;
                         uc_start.Visibility = Windows.UI.Xaml.Visibility.Visible;
                         UI_INST_Uwp.do_update_visible_by_ref(code);
+                        if (page_shown) do_page_events_after_loaded(uc_item);
                         UI_INST.do_events(ev_info.events_after_done, ev_info.is_asyn);
                     });
                     Loger.ev(ev_info.id + "事件中，显示目标对象" + code + "成功。");
@@ -113,6 +117,15 @@ namespace PhotoApp
                 Loger.info_detail_group_api($"API-{glbinfo.pho_group_set_filename.curr_pho_group_no}-{glbinfo.curr_group_uid}", $"发生了异常：{ex?.ToString()},{ex.StackTrace}");
                 return false;
             }
+        }
+
+        /// <summary>
+        /// 页面显示时执行其 events_after_loaded（UC_BG_Uwp 创建页面时跳过它们）：goto_page_uwp 与 EVENT_visible_uwp 每次显示页面时调用。
+        /// </summary>
+        internal static void do_page_events_after_loaded(uiitem_base page)
+        {
+            if (page != null && page.is_page && page.events_after_loaded != null && page.events_after_loaded.Any())
+                UI_INST.do_events(page.events_after_loaded);
         }
         #endregion
 

@@ -57,8 +57,8 @@ namespace PhotoApp.UC
                 UpdateToItemVal(curr_uiitem);
                 LoadItems();
 
-                // Page items are skipped here: goto_page_uwp runs their after-load events when the
-                // page is shown. An empty list runs nothing.
+                // Page items are skipped here: goto_page_uwp and EVENT_visible_uwp run their
+                // after-load events when the page is shown. An empty list runs nothing.
                 if (curr_uiitem.events_after_loaded != null && curr_uiitem.events_after_loaded.Any()
                     && !curr_uiitem.is_page
                     )
