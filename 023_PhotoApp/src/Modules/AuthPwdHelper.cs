@@ -19,6 +19,8 @@ namespace PhotoApp.Modules
             string res_key = "event-excute-result-" + ev_info.id;
             // 清掉上一次的结果，避免上一次的通过带到本次
             GlobalInfo.key_val_dict["finish-auth-startbtn"] = "";
+            //跳转到密码/NFC卡号鉴权页
+            UIHelper.GoToPage("page-auth-pwd", 0);
 
             string inputcode = "ele-auth-pwd";
             string pwd = StaticTool.GetPropertySafe(StaticTool.GetPropertySafe(DataCache.DataPlat, "type"), "clientAuthPassword").ToString();
@@ -50,18 +52,21 @@ namespace PhotoApp.Modules
                 if (res == "true")
                 {
                     DataCache.EventResult[res_key] = true;
+                    UIHelper.ClosePage("page-auth-pwd", 0);
                     return true;
                 }
                 if (res == "cancel")
                 {
                     tip = "用户取消了鉴权！".trans();
                     DataCache.EventResult[res_key] = false;
+                    UIHelper.ClosePage("page-auth-pwd", 0);
                     return false;
                 }
                 Thread.Sleep(200);
             }
             tip = "授权失败或超时，该页面即将退出！".trans();
             DataCache.EventResult[res_key] = false;
+            UIHelper.ClosePage("page-auth-pwd", 0);
             return false;
         }
     }
