@@ -418,6 +418,9 @@ namespace PhotoApp
                                 GlobalInfo.key_val_dict.AddOrUpdate($"{pageitem.uicode}_page_above", page_above);
 
                             var uwpContainer = UI_INST_Uwp.curr_win_uwp.gridContainer;
+                            // A page with a non-empty space_name goes to the second screen's window
+                            // (the start creates it), but only when that screen is enabled.
+                            if (StaticTool.ValStr(pageitem.space_name) != "" && GlobalInfo.enable_screen2) uwpContainer = UI_INST.curr_win_uwp_800.gridContainer;
 
                             var uc = UI_INST_Uwp.uielement_uiitem_uicode_item[pageitem.uicode].First();
 

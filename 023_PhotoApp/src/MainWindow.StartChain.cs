@@ -101,7 +101,23 @@ namespace PhotoApp
                     UI_INST_Uwp.curr_win_uwp = winuwp;
                     winuwp.init(solu.solu.width, solu.solu.height);
                     winuwp.Show();
-                    winuwp.gridContainer.Children.Add(UI_INST_Uwp.Get_View(solu.solu));
+                    var solu_view = UI_INST_Uwp.Get_View(solu.solu);
+                    // The second screen (enable_screen2, set in Page_Set_ARSign): its window, sized and placed
+                    // as saved there, takes the pages with a space_name (the S_ pages, "s2") before the
+                    // solution's view joins the main window; goto_page_uwp shows them there.
+                    if (GlobalInfo.enable_screen2)
+                    {
+                        UI_INST.curr_win_uwp_800 = new WinUwp800();
+                        UI_INST.curr_win_uwp_800.SetContentSize(GlobalInfo.curr_localcfg.screen2_loc_width, GlobalInfo.curr_localcfg.screen2_loc_height);
+                        UI_INST.curr_win_uwp_800.init(GlobalInfo.curr_localcfg.screen2_loc_width, GlobalInfo.curr_localcfg.screen2_loc_height);
+                        Page_Set_ARSign.show_screen2(UI_INST.curr_win_uwp_800);
+                        foreach (var fe in solu.solu.ele_childs.Where(a => a.isScreen2() && UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(a.uicode)).Select(a => UI_INST_Uwp.uielement_uiitem_uicode_fe[a.uicode].First()))
+                        {
+                            (fe.Parent as Windows.UI.Xaml.Controls.Panel)?.Children.Remove(fe);
+                            UI_INST.curr_win_uwp_800.gridContainer.Children.Add(fe);
+                        }
+                    }
+                    winuwp.gridContainer.Children.Add(solu_view);
                     show_uwp_fullscreen_under_overlay();
                     new Branch.VideoIdx().init();
 

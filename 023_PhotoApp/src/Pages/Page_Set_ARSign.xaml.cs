@@ -127,20 +127,7 @@ namespace PhotoApp.Pages
 				{
 					if (win_screen2 != null)
 					{
-						win_screen2.Topmost = GlobalInfo.curr_localcfg.screen2_topmost;
-						// Index Screen.AllScreens only when the saved index is within the current
-						// screen count, because monitors can be unplugged after saving.
-						if (GlobalInfo.curr_localcfg.screen2_idx + 1 <= Screen.AllScreens.Length)
-						{
-							var cur_screen = Screen.AllScreens[GlobalInfo.curr_localcfg.screen2_idx];
-
-							// Saved left and top are offsets inside the chosen screen. For
-							// example, an offset of 100 on a screen whose Bounds.Left is 1920 puts
-							// the window at 1920 + 100 = 2020.
-							win_screen2.Left = GlobalInfo.curr_localcfg.screen2_loc_left + cur_screen.Bounds.Left;
-							win_screen2.Top = GlobalInfo.curr_localcfg.screen2_loc_top + cur_screen.Bounds.Top;
-						}
-						win_screen2.Show();
+						show_screen2(win_screen2);
 					}
 				}
 				else
@@ -1009,6 +996,28 @@ namespace PhotoApp.Pages
 
 			if (sclst.Count > sltIdx)
 				this.cb_screen_lst.SelectedIndex = sltIdx;
+		}
+
+		/// <summary>
+		/// Places the second-screen window from the saved settings and shows it (save() and the
+		/// start, which creates it when enable_screen2 is on).
+		/// </summary>
+		internal static void show_screen2(Window win_screen2)
+		{
+			win_screen2.Topmost = GlobalInfo.curr_localcfg.screen2_topmost;
+			// Index Screen.AllScreens only when the saved index is within the current
+			// screen count, because monitors can be unplugged after saving.
+			if (GlobalInfo.curr_localcfg.screen2_idx + 1 <= Screen.AllScreens.Length)
+			{
+				var cur_screen = Screen.AllScreens[GlobalInfo.curr_localcfg.screen2_idx];
+
+				// Saved left and top are offsets inside the chosen screen. For
+				// example, an offset of 100 on a screen whose Bounds.Left is 1920 puts
+				// the window at 1920 + 100 = 2020.
+				win_screen2.Left = GlobalInfo.curr_localcfg.screen2_loc_left + cur_screen.Bounds.Left;
+				win_screen2.Top = GlobalInfo.curr_localcfg.screen2_loc_top + cur_screen.Bounds.Top;
+			}
+			win_screen2.Show();
 		}
 
 		private void Button_Click_4(object sender, RoutedEventArgs e)
