@@ -80,7 +80,7 @@ namespace PhotoApp.View
             _界面1.ele_childs[2].ele_childs[0].ele_childs[2].ele_childs[3].events_after_click[0].events.Add(new do_event_info()
             {
                 id = "7f4fa611-1656-496f-9e46-c84ea0a4bb93",
-                do_event = eventtype.add_page,
+                do_event = eventtype.hide,
                 do_event_delay = 1000,
                 do_event_param = new param_info()
                 {
@@ -381,9 +381,9 @@ namespace PhotoApp.View
             // as its target.
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "a32ccf06-a871-4783-87f4-9e76d4d5be39", do_event = eventtype.event_ext, is_asyn = false, event_ext_name = "pause-loading" });
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "cc140a9e-544a-484d-b73c-613c348a7782", do_event = eventtype.event_ext, is_asyn = false, event_ext_name = "resume-loading", do_event_param = new param_info() { id = "0b7a3839-c400-4b03-81fa-a0dae4ee8439", target_uicode = "pay-loading" } });
-            // Synchronous and before the QR container is shown. Each load begins from the success
-            // container's action, then the QR state.
-            _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "9c11818b-87af-4649-933d-4f562acc6579", do_event = eventtype.add_page, is_asyn = false, do_event_param = new param_info() { id = "380c63e1-1bef-487e-bd9c-1237a4ad714d", target_uicode = "container-upload-success" } });
+            // Synchronous and before the QR container is shown. Each load begins by hiding the
+            // success container, then shows the QR state.
+            _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "9c11818b-87af-4649-933d-4f562acc6579", do_event = eventtype.hide, is_asyn = false, do_event_param = new param_info() { id = "380c63e1-1bef-487e-bd9c-1237a4ad714d", target_uicode = "container-upload-success" } });
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "999d25cc-476a-44f0-9754-ebc6aaa498b8", do_event = eventtype.visible, is_asyn = false, do_event_param = new param_info() { id = "970e1667-a521-4953-a301-500e733c6965", target_uicode = "container-addr-qr" } });
             // Sets the state "page-pho-upload-page-load" before the fade-in starts.
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "ddcffa6d-6c58-4b0e-81cc-f8f60687770a", do_event = eventtype.publish_subscriber, do_event_param = new param_info() { id = "8c81f7f2-2476-42e0-870b-09a3478a5a71", val = "page-pho-upload-page-load" } });
