@@ -241,7 +241,7 @@ new uiitem_base
                                     new uiitem_base
                                     {
                                         id = "e346877e-93df-4908-b0ae-4bea221c441f",
-                                        layer_type = layertype.PageCountDown,
+                                        layer_type = layertype.PageCountDownPath,
                                         uicode = "page-counter-pay",
                                         uiname = "倒计时",
                                         count_down_during_millsec = 60000,

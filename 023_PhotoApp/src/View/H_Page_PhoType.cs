@@ -437,7 +437,7 @@ namespace PhotoApp.View {
                                new uiitem_base{
                                    id = "677553db-0fa5-420a-84c4-be279af94d62",
                                    uicode = "page-counter-photype",
-                                   uiname="倒计时", layer_type = System.layertype.PageCountDownNum,
+                                   uiname="倒计时", layer_type = System.layertype.PageCountDownPath,
                                    stretch=Stretch.UniformToFill,width=76, height=16,
                                    left = 1758,
                                    top = 96,

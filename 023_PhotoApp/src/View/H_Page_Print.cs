@@ -88,7 +88,7 @@ namespace PhotoApp.View
                                         },
                                         new uiitem_base {
                                             id = "0ff04852-7974-45a9-b89d-73371a9c3af6", uicode = "page-counter-prt",
-                                            layer_type = layertype.PageCountDown, stretch = Stretch.UniformToFill,
+                                            layer_type = layertype.PageCountDownPath, stretch = Stretch.UniformToFill,
                                             width = 76, height = 16, left = 1758, top = 96,
                                             count_down_during_millsec = 60000,
                                             text_color = "255,255,255,255",

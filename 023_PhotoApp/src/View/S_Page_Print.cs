@@ -113,7 +113,7 @@ namespace PhotoApp.View
                                     new uiitem_base(){
                                         id="s2-0ff04852-7974-45a9-b89d-73371a9c3af6",
                                         uicode="s2-page-counter-prt",
-                                        layer_type=layertype.PageCountDown,
+                                        layer_type=layertype.PageCountDownPath,
                                         stretch=Stretch.Fill,
                                         width=76,
                                         height=16,

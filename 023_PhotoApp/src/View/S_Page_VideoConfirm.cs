@@ -818,7 +818,7 @@ namespace PhotoApp.View
                     }
                 }
             };
-            // A progress-bar countdown of 60000 ms, which is one minute. When it runs out, it
+            // A countdown of 60000 ms, which is one minute. When it runs out, it
             // replays the home button's click handler, so an idle visitor is returned to the
             // start. The text holds one vector glyph per key, 0 to 9 and s, used to draw the
             // remaining time.
@@ -826,7 +826,7 @@ namespace PhotoApp.View
             {
                 id = "s2-847770c2-ffab-4944-9632-b4d15f0813cd",
                 uicode = "s2-page-counter-pho-video-confirm",
-                layer_type = layertype.PageCountDown,
+                layer_type = layertype.PageCountDownPath,
                 stretch = Stretch.UniformToFill,
                 width = 76,
                 height = 16,

@@ -242,7 +242,7 @@ namespace PhotoApp.View
                                 id="7f3c8f4a-3cb6-433e-ab90-34c52f95db6a",
                                 uicode="page-counter-pay",
                                 uiname="倒计时",
-                                layer_type=layertype.PageCountDown,
+                                layer_type=layertype.PageCountDownPath,
                                 stretch=Stretch.UniformToFill,
                                 width=76,
                                 height=16,

@@ -1308,7 +1308,7 @@ namespace PhotoApp.View
                 ext_1 = "16",
                 ext_2 = "2",
                 ext_3 = "80",
-                layer_type = layertype.PageCountDown,
+                layer_type = layertype.PageCountDownPath,
                 stretch = Stretch.UniformToFill,
                 width = 76,
                 height = 16,

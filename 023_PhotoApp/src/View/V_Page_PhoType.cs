@@ -150,7 +150,7 @@ namespace PhotoApp.View
                                                         // ones, so a second tap arriving during the 500 ms
                                                         // window is refused.
                                                         id = "135ea57d-e42a-4fa2-b18a-bfc0c94fa554",
-                                                        do_event= eventtype.counter_reset,
+                                                        do_event= eventtype.enable_click_false,
                                                         event_name = "禁止点击多次",
                                                         is_asyn= false,
                                                         do_event_param=new param_info{
@@ -161,7 +161,7 @@ namespace PhotoApp.View
                                                     new do_event_info
                                                     {
                                                         id = "b00e433d-4de4-4ef4-ba62-9720e61af03f",
-                                                        do_event= eventtype.counter_reset,
+                                                        do_event= eventtype.enable_click_true,
                                                         do_event_delay = 500,
                                                         do_event_param=new param_info{
                                                             id = "31d64ffc-7086-4f6c-b386-59363743bc60",
@@ -488,7 +488,7 @@ namespace PhotoApp.View
                             {
                                 id="dddb8996-471c-4757-b193-bcb40810b017",
                                 uicode = "page-counter-photype",
-                                layer_type = layertype.Path,
+                                layer_type = layertype.PageCountDownPath,
                                 uiname = "倒计时",
                                 stretch = Stretch.Uniform,
                                 width = 76,height = 16,left = 916,top = 166,

@@ -119,7 +119,7 @@ namespace PhotoApp.View
                             {
                                 id = "0ff04852-7974-45a9-b89d-73371a9c3af6",
                                 uicode ="page-counter-prt",
-                                layer_type = layertype.PageCountDownNum,
+                                layer_type = layertype.PageCountDownPath,
 
                                 stretch = Stretch.UniformToFill,
                                 width = 76,
@@ -1712,7 +1712,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "d7702f34-9faf-4542-ab98-e545119deb5c",
-                                                do_event = eventtype.counter_reset,
+                                                do_event = eventtype.pagecountdown_start,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "70c4d6d1-389a-4574-86e5-cddd34f08fee",

@@ -1072,7 +1072,7 @@ namespace PhotoApp.View
                                     {
                                       id = "847770c2-ffab-4944-9632-b4d15f0813cd",
                                       uicode = "page-counter-pho-video-confirm",
-                                      layer_type = layertype.Path,
+                                      layer_type = layertype.PageCountDownPath,
                                       stretch = Stretch.UniformToFill,
                                       width = 76,
                                       height = 16,
@@ -1528,7 +1528,7 @@ namespace PhotoApp.View
                         new do_event_info()
                         {
                           id = "4b7e8b0d-c292-43a8-8f8b-883032488a8d",
-                          do_event = eventtype.do_animation,
+                          do_event = eventtype.pagecountdown_start,
                           do_event_param = new param_info(){
                            id = "3d8734a1-a927-4ff7-b5fd-571133ea8f8b",
                            target_uicode= "page-counter-pho-video-confirm"
