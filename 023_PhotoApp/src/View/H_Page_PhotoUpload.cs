@@ -80,7 +80,7 @@ namespace PhotoApp.View
             _界面1.ele_childs[2].ele_childs[0].ele_childs[2].ele_childs[3].events_after_click[0].events.Add(new do_event_info()
             {
                 id = "7f4fa611-1656-496f-9e46-c84ea0a4bb93",
-                do_event = eventtype.add_page,
+                do_event = eventtype.hide,
                 do_event_delay = 1000,
                 do_event_param = new param_info()
                 {
@@ -214,7 +214,7 @@ namespace PhotoApp.View
                 text = "0:M1.72972,1.68115 Q1.82857,0.964467 2.38462,0.482558 Q2.94067,0.000650406 3.65735,0.000650406 L16.0387,0.000650406 L14.3088,12.382 Q14.1852,13.0987 13.6415,13.5806 Q13.0978,14.0625 12.3811,14.0625 L0,14.0625 L1.72972,1.68115 Z M6.35109,2.3237 L5.01658,11.7147 L9.68738,11.7147 L11.0219,2.3237 L6.35109,2.3237 Z;1:M5.06652 14.3086L0.371009 14.3086L1.92794 3.23705L0.000310659 3.50889L0.371009 0.938716L7.0683 -0.000389099L5.06652 14.3086Z;2:M10.8183 2.34713L6.0981 2.34713L5.87568 4.22534L1.18017 4.22534L1.77329 -0.00062561L15.8351 -0.00062561L14.6489 8.45131L4.7883 8.45131L4.34346 11.7382L13.2649 11.7382L14.3276 10.7991L13.8581 14.0859L1.47673 14.0859Q0.760042 14.0859 0.339917 13.604Q-0.0802079 13.1221 0.018645 12.4054L0.908322 6.10355L10.2746 6.10355L10.8183 2.34713Z;3:M10.2561 7.95832L1.80413 7.95832L2.1254 5.61056L10.5773 5.61056L11.0469 2.3237L1.65585 2.3237L1.97712 0.000650406L16.0637 0.000650406L14.309 12.382Q14.2102 13.0987 13.6541 13.5806Q13.0981 14.0625 12.4061 14.0625L6.20931e-05 14.0625L0.346047 11.7147L9.71237 11.7147L10.2561 7.95832Z;4:M2.27335 0.000650406L7.66083 0.000650406L5.09066 8.89742L8.74822 8.89742L9.88503 0.91504L9.06949 0.000650406L14.7041 0.000650406L13.4437 8.89742L15.3219 8.89742L15.0007 11.2452L13.1225 11.2452L12.727 14.0625L8.03153 14.0625L8.42694 11.2452L-0.000270963 11.2452L0.321001 8.89742L2.81704 0.593768L2.27335 0.000650406Z;5:M9.68738 11.664L10.3052 7.43799L0.914181 7.43799L1.85328 0.839545L1.03775 -0.000704765L16.0387 -0.000704765L15.7174 2.27291L6.35109 2.27291L5.93097 5.09023L15.322 5.09023L14.4076 11.664L14.3088 12.3312Q14.1852 13.0479 13.6415 13.5298Q13.0978 14.0117 12.3811 14.0117L-0.000208735 14.0117L0.44463 10.7248L1.26017 11.664L9.68738 11.664Z;6:M15.5138 2.3237L6.14753 2.3237L5.77683 4.91859L15.1431 4.91859L13.8828 14.0625L1.47673 14.0625Q0.760042 14.0625 0.339917 13.5806Q-0.0802079 13.0987 0.018645 12.382L1.77329 0.000650406L15.8351 0.000650406L15.5138 2.3237ZM5.45556 7.26635L4.81301 11.7147L9.50853 11.7147L10.1264 7.26635L5.45556 7.26635Z;7:M14.0863 2.34713L7.26542 14.0859L2.59462 14.0859L9.31662 2.34713L-0.000270963 2.34713L0.345714 -0.00062561L14.4075 -0.00062561L14.0863 2.34713Z;8:M1.72972 1.70459Q1.85328 0.987905 2.40933 0.493639Q2.96538 -0.00062561 3.65735 -0.00062561L16.0634 -0.00062561L14.3088 12.4054Q14.2099 13.1221 13.6539 13.604Q13.0978 14.0859 12.3811 14.0859L-0.000208735 14.0859L1.72972 1.70459ZM6.35109 2.34713L5.88154 5.634L10.5771 5.634L11.0466 2.34713L6.35109 2.34713ZM5.56027 7.98176L5.01658 11.7382L9.7121 11.7382L10.2558 7.98176L5.56027 7.98176Z;9:M10.108 8.89742L0.741646 8.89742L1.97731 0.000650406L16.0639 0.000650406L14.3092 12.382Q14.2104 13.0987 13.6543 13.5806Q13.0983 14.0625 12.4063 14.0625L0.000248373 14.0625L0.370947 11.7147L9.71255 11.7147L10.108 8.89742ZM6.35155 2.3237L5.73372 6.54966L10.454 6.54966L11.0471 2.3237L6.35155 2.3237Z;s:M7.36479 8.05721L7.58721 6.40142L0.4698 6.40142L1.43362 0.000686646L12.8017 0.000686646L12.3322 3.06513L8.22976 3.06513L8.3039 2.37316L5.46187 2.37316L5.21474 4.02895L12.1097 4.02895L11.6155 8.77389Q11.4425 9.49058 10.8246 9.96013Q10.2068 10.4297 9.49013 10.4297L0.000248373 10.4297L0.4698 7.1181L1.18648 8.05721L7.36479 8.05721Z;",
                 uicode = "page-counter-pay-copy-copy-copy",
                 uiname = "倒计时",
-                layer_type = layertype.PageCountDown,
+                layer_type = layertype.PageCountDownPath,
                 ext_1 = "16",
                 ext_2 = "2",
                 ext_3 = "80"
@@ -381,9 +381,9 @@ namespace PhotoApp.View
             // as its target.
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "a32ccf06-a871-4783-87f4-9e76d4d5be39", do_event = eventtype.event_ext, is_asyn = false, event_ext_name = "pause-loading" });
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "cc140a9e-544a-484d-b73c-613c348a7782", do_event = eventtype.event_ext, is_asyn = false, event_ext_name = "resume-loading", do_event_param = new param_info() { id = "0b7a3839-c400-4b03-81fa-a0dae4ee8439", target_uicode = "pay-loading" } });
-            // Synchronous and before the QR container is shown. Each load begins from the success
-            // container's action, then the QR state.
-            _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "9c11818b-87af-4649-933d-4f562acc6579", do_event = eventtype.add_page, is_asyn = false, do_event_param = new param_info() { id = "380c63e1-1bef-487e-bd9c-1237a4ad714d", target_uicode = "container-upload-success" } });
+            // Synchronous and before the QR container is shown. Each load begins by hiding the
+            // success container, then shows the QR state.
+            _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "9c11818b-87af-4649-933d-4f562acc6579", do_event = eventtype.hide, is_asyn = false, do_event_param = new param_info() { id = "380c63e1-1bef-487e-bd9c-1237a4ad714d", target_uicode = "container-upload-success" } });
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "999d25cc-476a-44f0-9754-ebc6aaa498b8", do_event = eventtype.visible, is_asyn = false, do_event_param = new param_info() { id = "970e1667-a521-4953-a301-500e733c6965", target_uicode = "container-addr-qr" } });
             // Sets the state "page-pho-upload-page-load" before the fade-in starts.
             _界面1.events_after_loaded[0].events.Add(new do_event_info() { id = "ddcffa6d-6c58-4b0e-81cc-f8f60687770a", do_event = eventtype.publish_subscriber, do_event_param = new param_info() { id = "8c81f7f2-2476-42e0-870b-09a3478a5a71", val = "page-pho-upload-page-load" } });
