@@ -498,7 +498,7 @@ namespace PhotoApp.View
 												id="cd524a55-64dc-48b2-8c4d-787b7d3488b5",
 												uicode="content_group-[photype]_[groupno]",
 												uiname="组-[photype]-[groupno]",
-												layer_type=layertype.BG_Container,
+												layer_type=layertype.Ext,
 												clip_to_bounds=false,
 												width=1545,
 												height=910,

@@ -100,7 +100,7 @@ namespace PhotoApp.View {
                                   new System.uiitem_base(){
                                     id ="c3ca7ff0-438b-4359-96ce-a96baf7bb91a",
                                     uicode="photype_group_1",
-                                    uiname="组-女生", layer_type = System.layertype.BG_Container,
+                                    uiname="组-女生", layer_type = System.layertype.Ext,
                                     clip_to_bounds = false,
                                     ext_1="UC_BG_List",
                                     ext_2="single-row-offset-v:-0;item-count-per-row:3;row-height-pct:0.48;item-ver-align:top;item-margin:100,0;disable-scroll;",

@@ -492,7 +492,7 @@ namespace PhotoApp.View
                                                                 uicode="s2-content_group-[photype]_[groupno]",
                                                                 uiname="组-[photype]-[groupno]",
                                                                 visible=false,
-                                                                layer_type= layertype.PureColor,
+                                                                layer_type= layertype.Ext,
                                                                 clip_to_bounds=false,
                                                                 ext_1="UC_BG_List",
                                                                 ext_2="item-margin:0;single-row-offset-v:-50;item-count-per-row:1;use-viewbox;viewbox-height:420;item-ver-align:top;item-margin:0,0;single-one-center;disable-mask;content-margin-bottom:0;item-margin:0;",

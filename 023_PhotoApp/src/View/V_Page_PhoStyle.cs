@@ -1012,7 +1012,7 @@ namespace PhotoApp.View
                                         visible = false,
                                         ext_1 = "UC_BG_List",
                                         ext_2 = "single-row-offset-v:-0;item-count-per-row:2;row-height-pct:0.387;item-ver-align:top;item-margin:0,0;single-one-center;",
-                                        layer_type = layertype.ListUniform,
+                                        layer_type = layertype.Ext,
                                         clip_to_bounds = false,
                                         width = 790,
                                         height = 1524,

@@ -106,7 +106,7 @@ namespace PhotoApp.View
                                 id = "bf582ce0-8cf2-40fe-bd73-c4edee165b0f",
                                 uicode=  "photype_group_1",
                                 uiname = "组-女生",
-                                layer_type = layertype.BG_Container,
+                                layer_type = layertype.Ext,
                                 clip_to_bounds = false,
                                 width = 950,height=1580,left = 65,top = 330,
                                 ext_1= "UC_BG_List",
