@@ -209,7 +209,7 @@ namespace PhotoApp.View
                                     #region 增加保存按钮
                                     new uiitem_base()
                                     {
-                                        id= "07e96792-2446-4f4b-838f-a98ef44c8dd1",
+                                        id= "0f956bf5-1f56-4461-9299-b6e47d9c3f5a",
                                         uicode = "img-title-clothv2",
                                         uiname = "顶部title图片",
                                         layer_type = layertype.BG_Container,
@@ -223,7 +223,7 @@ namespace PhotoApp.View
                                     },
                                     new uiitem_base()
                                     {
-                                        id = "e7d54822-7c9d-469e-adb3-2cb48b9ef90e",
+                                        id = "5c292c47-6cae-4c9b-a741-eae0531f4238",
                                         uicode="code-back-clothv2",
                                         uiname = "返回上一个页面",
                                         layer_type = layertype.BG_Container,
