@@ -41,7 +41,7 @@ namespace PhotoApp
 
                 var tcode = "";
                 if (param != null)
-                    tcode = FileNameHelper.GetFmtName(param.target_uicode,"", glbinfo);
+                    tcode = FileNameHelper.GetFmtName(param.target_uicode ?? param.val_uicode,"", glbinfo);// the "enable" form carries the event id in val_uicode
                 // A missing parameter or an empty formatted target means there is nothing to
                 // enable, and the method returns false.
                 if (string.IsNullOrWhiteSpace(tcode))

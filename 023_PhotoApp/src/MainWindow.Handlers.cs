@@ -304,9 +304,9 @@ namespace PhotoApp
                 if (glbinfo == null) glbinfo = GlobalInfo.Instance;
 
                 var p = ev_info.do_event_param;
-                // "col-col-set": val_uicode, val and val_text are parallel comma lists; element i
-                // gets property val[i] = val_text[i], and its view is refreshed.
-                if (p.val_api_param == "col-col-set")
+                // "col-col-set" and "updateui" (one element without col-col-set): val_uicode, val and
+                // val_text are parallel comma lists; element i gets property val[i] = val_text[i], and its view is refreshed.
+                if (p.val_api_param == "col-col-set" || p.apiname == "updateui")
                 {
                     var codes = FileNameHelper.GetFmtName(p.val_uicode, "", glbinfo).Split(',');
                     var keys = StaticTool.ValStr(p.val).Split(',');

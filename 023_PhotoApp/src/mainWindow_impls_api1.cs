@@ -630,7 +630,7 @@ namespace PhotoApp
                 var param = ev_info.do_event_param;
 
                 var targetUiCodes = "";
-                if (param != null) targetUiCodes = FileNameHelper.GetFmtName(param.target_uicode, "", glbinfo);
+                if (param != null) targetUiCodes = FileNameHelper.GetFmtName(param.target_uicode ?? param.val_uicode, "", glbinfo);// the "enable" form carries the event id in val_uicode
                 if (string.IsNullOrWhiteSpace(targetUiCodes)) return false;
 
                 foreach (var tmp_uicode in targetUiCodes.Split(',').Where(a => !string.IsNullOrWhiteSpace(a)))
