@@ -554,7 +554,7 @@ namespace PhotoApp.View
 																				// double tap inside 500 ms does not select twice or
 																				// start two jumps.
 																				id="0dcba49a-4499-4e35-b5d1-bf7b19c240dc",
-																				do_event=eventtype.disable_do_event,
+																				do_event=eventtype.enable_click_false,
 																				is_asyn=false,
 																				do_event_param=new param_info {
 																					id="f34d9430-b60a-42cc-98ca-fb8801b9fba9",
@@ -564,7 +564,7 @@ namespace PhotoApp.View
 																			},
 																			new do_event_info {
 																				id="2ef1d4f7-ce0f-496e-b661-33cc7205ba0d",
-																				do_event=eventtype.enable_doevent,
+																				do_event=eventtype.enable_click_true,
 																				do_event_delay=500,
 																				do_event_param=new param_info {
 																					id="31398295-5cb3-47af-953b-bc4f4e66d22b",

@@ -989,7 +989,7 @@ namespace PhotoApp.View
                                                     do_event_param = new param_info { id = "2b43fd07-46d3-4702-8b91-ec6be433e340", target_uicode = "img-tip-after-print,img-tip-after-print-text,img-tip-after-print-text2,loading-when-prt" }
                                                 },
                                                 new do_event_info {
-                                                    id = "1718e34e-3352-441b-b94a-cac4ce0e1514", do_event = eventtype.enable_click_true,
+                                                    id = "1718e34e-3352-441b-b94a-cac4ce0e1514", do_event = eventtype.enable_doevent,
                                                     do_event_param = new param_info { id = "84fa7ffb-cd74-4f88-84c6-2ff4af310516",
                                                         target_uicode = "id-ev-prt-1,id-ev-prt-2,id-ev-prt-3,id-ev-prt-4,id-ev-prt-5,id-ev-prt-5,id-ev-prt-7"
                                                     }
@@ -1206,7 +1206,7 @@ namespace PhotoApp.View
                                         // This lock list matches the unlock list in the loaded
                                         // reset, so the print events stay locked while the page is
                                         // off screen.
-                                        id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86", do_event = eventtype.enable_click_false,
+                                        id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86", do_event = eventtype.disable_do_event,
                                         do_event_param = new param_info { id = "19ffb766-3dd9-44ed-83d9-66cc3db08cd1",
                                                     target_uicode = "id-ev-prt-1,id-ev-prt-2,id-ev-prt-3,id-ev-prt-4,id-ev-prt-5,id-ev-prt-5,id-ev-prt-7"
                                                 }

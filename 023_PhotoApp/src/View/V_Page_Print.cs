@@ -1701,7 +1701,7 @@ namespace PhotoApp.View
                                             new do_event_info
                                             {
                                                 id = "1718e34e-3352-441b-b94a-cac4ce0e1514",
-                                                do_event = eventtype.stop_animation,
+                                                do_event = eventtype.enable_doevent,
                                                 do_event_param = new param_info
                                                 {
                                                     id = "84fa7ffb-cd74-4f88-84c6-2ff4af310516",
@@ -2107,7 +2107,7 @@ namespace PhotoApp.View
                                 // load, so the same print animations are cleared on entry and on
                                 // removal.
                                 id = "7e911173-7c72-4ab9-9bf9-d79bf6557a86",
-                                do_event = eventtype.stop_animation,
+                                do_event = eventtype.disable_do_event,
                                 do_event_param = new param_info
                                 {
                                     id = "19ffb766-3dd9-44ed-83d9-66cc3db08cd1",
