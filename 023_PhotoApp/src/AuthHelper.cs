@@ -100,17 +100,7 @@
                   }
 
                   // #######################自动的登录发起
-                  string inputcode = "ele-auth-pwd"; 
-                  string pwd = StaticTool.GetPropertySafe(StaticTool.GetPropertySafe(DataCache.DataPlat, "type"), "clientAuthPassword").ToString();
-                  if (UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(inputcode))
-                  {
-                      StaticTool.begin_do_ui_directly_into_uwpqueue(new Action(() =>
-                      {
-                          UC_AuthPwdInput ele = UI_INST_Uwp.uielement_uiitem_uicode_fe[inputcode].FirstOrDefault() as UC_AuthPwdInput;
-                          if (ele == null) return;
-                          ele.set_pwd_ok(pwd);
-                      }));
-                  }
+                  set_auth_pwd_input();
 
                   if(!wait_auth(ev_info))
                   {
@@ -141,6 +131,24 @@
                   Loger.error("获取api授权超时时常遇到了异常：" + ex);
               }
               return fail_method;
+          }
+
+          /// <summary>
+          /// 把平台设置的客户端密码交给鉴权输入框（ele-auth-pwd），用于比对用户的输入
+          /// </summary>
+          internal static void set_auth_pwd_input()
+          {
+              string inputcode = "ele-auth-pwd";
+              string pwd = StaticTool.GetPropertySafe(StaticTool.GetPropertySafe(DataCache.DataPlat, "type"), "clientAuthPassword").ToString();
+              if (UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(inputcode))
+              {
+                  StaticTool.begin_do_ui_directly_into_uwpqueue(new Action(() =>
+                  {
+                      UC_AuthPwdInput ele = UI_INST_Uwp.uielement_uiitem_uicode_fe[inputcode].FirstOrDefault() as UC_AuthPwdInput;
+                      if (ele == null) return;
+                      ele.set_pwd_ok(pwd);
+                  }));
+              }
           }
 
           /// <summary>

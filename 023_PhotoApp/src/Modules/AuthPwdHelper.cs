@@ -22,17 +22,7 @@ namespace PhotoApp.Modules
             //跳转到密码/NFC卡号鉴权页
             UIHelper.GoToPage("page-auth-pwd", 0);
 
-            string inputcode = "ele-auth-pwd";
-            string pwd = StaticTool.GetPropertySafe(StaticTool.GetPropertySafe(DataCache.DataPlat, "type"), "clientAuthPassword").ToString();
-            if (UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(inputcode))
-            {
-                StaticTool.begin_do_ui_directly_into_uwpqueue(new Action(() =>
-                {
-                    UC_AuthPwdInput ele = UI_INST_Uwp.uielement_uiitem_uicode_fe[inputcode].FirstOrDefault() as UC_AuthPwdInput;
-                    if (ele == null) return;
-                    ele.set_pwd_ok(pwd);
-                }));
-            }
+            AuthHelper.set_auth_pwd_input();
 
             int iSpan = 180;
             try
