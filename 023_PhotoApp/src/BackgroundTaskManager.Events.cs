@@ -33,17 +33,7 @@ namespace PhotoApp
         /// </summary>
         internal static void EVENT_preview_ai_group_one()
         {
-            try
-            {
-                if (BackgroundTaskManager_Ai_2.IsSecondAi(GlobalInfo.Instance))
-                    BackgroundTaskManager_Ai_2.AddTaskToQueue_Aigc();
-                else
-                    BackgroundTaskManager_Ai_1.AddTaskToQueue_Aigc();
-            }
-            catch (Exception ex)
-            {
-                Loger.error(ex);
-            }
+            EVENT_aigenimg_alls_done();
         }
     }
 }
