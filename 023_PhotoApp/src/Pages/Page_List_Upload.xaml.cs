@@ -448,20 +448,7 @@ namespace PhotoApp.Pages
         /// Writes the upload settings (GlobalInfo.pho_group_set_upload) to their local file,
         /// encrypted like LocalCfgGetter.Save, which GetCfg_Upload reads back.
         /// </summary>
-        bool save()
-        {
-            try
-            {
-                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(GlobalInfo.pho_group_set_upload);
-                System.IO.File.WriteAllText(GlobalInfo.file_localsett_upload, strinfo.get_enc_data_str());
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Loger.error(ex);
-            }
-            return false;
-        }
+        bool save() => Page_Set_Upload.save(GlobalInfo.pho_group_set_upload);
 
         /// <summary>
         /// A radio click fires even when the button is already checked. The early return skips a

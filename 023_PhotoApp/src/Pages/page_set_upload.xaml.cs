@@ -91,18 +91,21 @@ namespace PhotoApp.Pages
         }
 
         /// <summary>
-        /// This property is what the buttons invoke. The ActionClose field is never called in this
-        /// class.
-        /// </summary>
-        /// <summary>
         /// Writes the bound settings to their local file, encrypted like LocalCfgGetter.Save, which
         /// GetCfg_* reads back; false on failure.
         /// </summary>
-        bool save()
+        bool save() => save(this.DataContext as CfgUploadInfo);
+
+        /// <summary>
+        /// Writes the upload settings to their local file, encrypted like LocalCfgGetter.Save, which
+        /// GetCfg_Upload reads back; false on failure. This page, Page_Set_Upload_Simple and
+        /// Page_List_Upload save through it.
+        /// </summary>
+        internal static bool save(CfgUploadInfo info)
         {
             try
             {
-                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(this.DataContext as CfgUploadInfo);
+                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(info);
                 System.IO.File.WriteAllText(GlobalInfo.file_localsett_upload, strinfo.get_enc_data_str());
                 return true;
             }
@@ -113,6 +116,10 @@ namespace PhotoApp.Pages
             return false;
         }
 
+        /// <summary>
+        /// This property is what the buttons invoke. The ActionClose field is never called in this
+        /// class.
+        /// </summary>
         public Action action_close { get; set; }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
@@ -199,20 +206,7 @@ namespace PhotoApp.Pages
         /// Writes the bound settings to their local file, encrypted like LocalCfgGetter.Save, which
         /// GetCfg_* reads back; false on failure.
         /// </summary>
-        bool save()
-        {
-            try
-            {
-                var strinfo = Newtonsoft.Json.JsonConvert.SerializeObject(this.DataContext as CfgUploadInfo);
-                System.IO.File.WriteAllText(GlobalInfo.file_localsett_upload, strinfo.get_enc_data_str());
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Loger.error(ex);
-            }
-            return false;
-        }
+        bool save() => Page_Set_Upload.save(this.DataContext as CfgUploadInfo);
 
         public Action action_close { get; set; }
 
