@@ -85,6 +85,10 @@ namespace AI
                 for (; ; )
                 {
                     Thread.Sleep(2000);
+                    if (cts.Token.IsCancellationRequested)
+                    {
+                        return;
+                    }
                     try
                     {
                         bool rk = _GetDrawResult(curr_param_info.key, paintingSign,out drawSuccess, out outRstImgUrl, out outMsg);
@@ -114,8 +118,7 @@ namespace AI
             {
                 Loger.info($"等的绘画结果超时，不再等待：{paintingSign}");
                 msg = $"{msg} 绘画超时，不再等待";
-                // Cancelling the token does not stop a loop that is already running, because the
-                // loop never checks the token; the task keeps polling in the background.
+                // Cancelling the token makes the polling loop stop before its next query.
                 cts.Cancel();
                 return false;
             }
