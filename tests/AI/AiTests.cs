@@ -100,6 +100,21 @@ namespace Tests.AI
         }
 
         [Fact]
+        public void Workflow_mode_without_size_inputs_uses_the_default_size()
+        {
+            using (var svc = new AiServiceHost())
+            {
+                File.WriteAllText(Path.Combine(dir, "api.base.txt"), svc.BaseUrl);
+                File.WriteAllText(Path.Combine(dir, "enable.workflow.txt"), "1\n");
+                var lines = Run("30", "{\"workflowId\":\"w\",\"inputs\":[{\"paramName\":\"image\",\"value\":\"任务图片\"}]}");
+
+                Assert.Equal(new[] { "true", "OK" }, new[] { lines[0], lines[2] });
+                // The default 900x900, corrected to the image's 4:3.
+                using (var b = Load(lines[1])) { Assert.Equal(new Size(900, 675), b.Size); AssertMirrored(b); }
+            }
+        }
+
+        [Fact]
         public void Test_file_mode_returns_the_resized_image_without_network()
         {
             File.WriteAllText(Path.Combine(dir, "test"), "0\n");

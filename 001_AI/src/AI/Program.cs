@@ -121,9 +121,9 @@ namespace AI
                 // 重新解析 json
                 int[] arr = GetWidthAndHeight(jsonstr);
 
-                // Length 2 means the JSON parsed. It does not guarantee that both sizes are above
-                // zero.
-                if (arr.Length == 2)
+                // Length 2 means the JSON parsed; a size of 0 (entry missing) falls back to the
+                // default below.
+                if (arr.Length == 2 && arr[0] > 0 && arr[1] > 0)
                 {
                     reqW = arr[0];
                     reqH = arr[1];
@@ -157,10 +157,28 @@ namespace AI
             {
                 Loger.info(string.Format(@"入参尺寸与原图片比例({0}:{1})不一致，从{2},{3}修正为：{4},{5}", img.Width, img.Height, jp.width, jp.height, imgSize.Width, imgSize.Height));
 
-                // The corrected size is written as top-level width and height in both modes, and
-                // then the body is serialised again.
-                jp.width = imgSize.Width;
-                jp.height = imgSize.Height;
+                // The corrected size is written as top-level width and height in plain mode, or
+                // into the inputs entries in workflow mode, and then the body is serialised again.
+                if (!enable_workflow)
+                {
+                    jp.width = imgSize.Width;
+                    jp.height = imgSize.Height;
+                }
+                else
+                {
+                    JArray inputs = jp["inputs"] as JArray;
+                    if (inputs != null)
+                    {
+                        foreach (JToken input in inputs)
+                        {
+                            string paramName = (string)input["paramName"];
+                            if (paramName == "width")
+                                input["value"] = imgSize.Width;
+                            else if (paramName == "height")
+                                input["value"] = imgSize.Height;
+                        }
+                    }
+                }
                 jsonstr = JsonConvert.SerializeObject(jp);
             }
 
