@@ -107,9 +107,6 @@ namespace AI
                 }
 
             }, cts.Token);
-            // The polling task may still be running here, so this value can be empty or partial;
-            // it is read again after the wait completes.
-            msg = outMsg;
 
 
             // sec_maxwait is in seconds, so 60 waits 60000 ms; a total of 0 or less than one
@@ -117,7 +114,7 @@ namespace AI
             if (!task.Wait(curr_param_info.sec_maxwait * 1000))
             {
                 Loger.info($"等的绘画结果超时，不再等待：{paintingSign}");
-                msg = $"{msg} 绘画超时，不再等待";
+                msg = $"{Volatile.Read(ref outMsg)} 绘画超时，不再等待";
                 // Cancelling the token makes the polling loop stop before its next query.
                 cts.Cancel();
                 return false;

@@ -117,18 +117,19 @@ namespace GALNEVIA
             }, token);
 
             //启动任务并输出结果
-            msg = outMsg;
 
             // sec_maxwait is in seconds, so 60 gives a 60000 ms wait. Polling sleeps 2 s before
             // each query, so a 60 s limit allows about 30 queries.
             if (!t.Wait(curr_param_info.sec_maxwait * 1000)) //等待的最大时间
             {
-                msg = msg + " 绘画超时，不再等待";
+                msg = Volatile.Read(ref outMsg) + " 绘画超时，不再等待";
                 // Cancelling only sets the token. The loop sees it at the top of its next pass, so
                 // one more query may still run after this method has returned.
                 tokenSource.Cancel();
                 return false;
             }
+
+            msg = outMsg;
 
             //返回结果
             success = (drawSuccess == true) && string.IsNullOrWhiteSpace(outRstImgUrl) == false;
