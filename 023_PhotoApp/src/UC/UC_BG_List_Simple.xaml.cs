@@ -88,7 +88,7 @@ namespace PhotoApp.UC
                 var fit = StaticTool.SearchObjectsWithAttribute<uiitem_base>(item).LastOrDefault
                             (a => a.layer_type == layertype.Img && !string.IsNullOrWhiteSpace(a.file_path));
 
-                string img = @"D:\LORROVEX\萌拍机\src\自助客户端\随便-WPF\Resources\6038a66f9c12c4a0b0f624fcebdce18a.png";
+                string img = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "6038a66f9c12c4a0b0f624fcebdce18a.png");
                 if (fit != null)
                     img = fit.file_path;
 

@@ -65,7 +65,7 @@ namespace PhotoApp.UC
                 // Uses the last image layer with a file path found in the item; items with none
                 // fall back to the fixed image path below.
                 var last_img = StaticTool.SearchObjectsWithAttribute<uiitem_base>(item).LastOrDefault(a => a.layer_type == layertype.Img && !string.IsNullOrWhiteSpace(a.file_path));
-                var use_img = @"D:\LORROVEX\萌拍机\src\自助客户端\随便-WPF\Resources\6038a66f9c12c4a0b0f624fcebdce18a.png";
+                var use_img = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "6038a66f9c12c4a0b0f624fcebdce18a.png");
                 if (last_img != null)
                 {
                     use_img = last_img.file_path;
