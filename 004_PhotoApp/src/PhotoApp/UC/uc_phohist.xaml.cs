@@ -51,12 +51,18 @@ namespace PhotoApp.UC
                 dict_col_bottom.Add(i, 0);
             }
 
-            // Every file in the folder is read as an image for its size. A non-image file throws
-            // here and the control is never built.
+            // Every file in the folder is read as an image for its size. A file that cannot be
+            // read as an image is skipped.
             string[] imgs = Directory.GetFiles(GlobalInfo.dir_phohist);
             foreach (string img in imgs)
             {
-                dict_img_size.Add(img, get_img_size(img));
+                try
+                {
+                    dict_img_size.Add(img, get_img_size(img));
+                }
+                catch (Exception)
+                {
+                }
             }
 
 
