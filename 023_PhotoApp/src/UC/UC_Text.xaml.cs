@@ -81,8 +81,8 @@ namespace PhotoApp.UC
             else Visibility = System.Windows.Visibility.Collapsed;
             Width = uiitem.width;
             Height = uiitem.height;
-            // Assigns the font size to itself, so the size stays whatever the TextBox already had.
-            tb.FontSize = tb.FontSize;
+            // Applies the configured size; an unset size keeps the template default.
+            if (uiitem.text_size > 0) tb.FontSize = uiitem.text_size;
             if (uiitem.text_is_ver)
             {
                 // Vertical text: a box one character wide forces one character per line.

@@ -78,8 +78,11 @@ namespace PhotoApp.UC
             this.Width = uiitem.width;
             this.Height = uiitem.height;
 
-            // Assigns the size to itself, so the font size never changes here.
-            tb.FontSize = tb.FontSize;
+            // Applies the configured size; an unset size keeps the template default.
+            if (uiitem.text_size > 0)
+            {
+                tb.FontSize = uiitem.text_size;
+            }
             if (uiitem.text_is_ver)
             {
                 // Vertical text is set narrower than the font size, so characters wrap one per
