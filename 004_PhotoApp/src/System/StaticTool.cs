@@ -1274,15 +1274,20 @@ namespace System
 
         public static void RemoveClickEvent(this Button b)
         {
-            object eventClick = typeof(Control).GetField("EventClick",
-                System.Reflection.BindingFlags.NonPublic | 
-                System.Reflection.BindingFlags.Static).GetValue(b);
-
-            object events = b.GetType().GetProperty("Events", 
-                System.Reflection.BindingFlags.Instance | 
+            object store = typeof(UIElement).GetProperty("EventHandlersStore",
+                System.Reflection.BindingFlags.Instance |
                 System.Reflection.BindingFlags.NonPublic).GetValue(b, null);
+            if (store == null) { return; }
 
-            ((System.ComponentModel.EventHandlerList)events).RemoveHandler(eventClick, ((System.ComponentModel.EventHandlerList)events)[eventClick]);
+            var handlers = (RoutedEventHandlerInfo[])store.GetType().GetMethod("GetRoutedEventHandlers",
+                System.Reflection.BindingFlags.Instance |
+                System.Reflection.BindingFlags.Public).Invoke(store, new object[] { Button.ClickEvent });
+            if (handlers == null) { return; }
+
+            foreach (var h in handlers)
+            {
+                b.RemoveHandler(Button.ClickEvent, h.Handler);
+            }
         }
         public static string UpperLower(this string str, bool is_lower, bool is_upper)
         {

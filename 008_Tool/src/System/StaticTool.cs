@@ -786,14 +786,12 @@ namespace System
 
         public static void RemoveClickEvent(this System.Windows.Controls.Button b)
         {
-            // Reads a non-public static field and a non-public instance property by name. If
-            // either is not found, f1 or pi is null and the next line throws.
-            FieldInfo f1 = typeof(System.Windows.Controls.Control).GetField("EventClick", BindingFlags.Static | BindingFlags.NonPublic);
-            object obj = f1.GetValue(b);
-            PropertyInfo pi = b.GetType().GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance);
-            EventHandlerList list = (EventHandlerList)pi.GetValue(b, null);
-            // Removes every handler stored under the Click key in one call.
-            list.RemoveHandler(obj, list[obj]);
+            // Reads the non-public routed-event store and removes every Click handler in it.
+            object store = typeof(UIElement).GetProperty("EventHandlersStore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b, null);
+            if (store == null) return;
+            var handlers = (RoutedEventHandlerInfo[])store.GetType().GetMethod("GetRoutedEventHandlers", BindingFlags.Public | BindingFlags.Instance).Invoke(store, new object[] { System.Windows.Controls.Button.ClickEvent });
+            if (handlers == null) return;
+            foreach (var h in handlers) b.RemoveHandler(System.Windows.Controls.Button.ClickEvent, h.Handler);
         }
 
         /// <summary>

@@ -1753,12 +1753,11 @@ namespace System
         /// <param name="b"></param>
         public static void RemoveClickEvent(this Button b)
         {
-            FieldInfo f1 = typeof(Control).GetField("EventClick", BindingFlags.Static | BindingFlags.NonPublic);
-            object obj = f1.GetValue(b);
-            PropertyInfo pi = b.GetType().GetProperty("Events",
-            BindingFlags.NonPublic | BindingFlags.Instance);
-            EventHandlerList list = (EventHandlerList)pi.GetValue(b, null);
-            list.RemoveHandler(obj, list[obj]);
+            object store = typeof(UIElement).GetProperty("EventHandlersStore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b, null);
+            if (store == null) return;
+            var handlers = (RoutedEventHandlerInfo[])store.GetType().GetMethod("GetRoutedEventHandlers", BindingFlags.Public | BindingFlags.Instance).Invoke(store, new object[] { Button.ClickEvent });
+            if (handlers == null) return;
+            foreach (var h in handlers) b.RemoveHandler(Button.ClickEvent, h.Handler);
         }
 
         /// <summary>
