@@ -346,14 +346,14 @@ namespace System
                 }
                 else if (s.layer_type == layertype.PureColor)
                 {
-                    // InnerShadow is replaced by the else branch below, because the next test is
-                    // not an else-if; for any non-Ellipse value a Border always wins.
+                    // InnerShadow, Ellipse and Border are exclusive choices; any other value gets
+                    // a Border.
                     if (s.ext_1 == "InnerShadow")//内阴影
                     {
                         fe_content = new UC_InnerShadow(s);
                     }
 
-                    if (s.ext_1 == nameof(Ellipse))
+                    else if (s.ext_1 == nameof(Ellipse))
                     {
                         fe_content = new Ellipse()
                         {
@@ -846,8 +846,8 @@ namespace System
                     s.top = res;
                 }
             }
-            // The bottom anchor result is computed but never assigned, so bottom anchors have no
-            // effect.
+            // The bottom anchor places the item so that its bottom edge sits at the computed
+            // position.
             if (s.relative_info_bottom != null && !string.IsNullOrWhiteSpace(s.relative_info_bottom.ref_uicode))
             {
                 var rei = uicode_item.Get(s.relative_info_bottom.ref_uicode).FirstOrDefault();
@@ -858,6 +858,7 @@ namespace System
                     {
                         res = rei.top + s.relative_info_bottom.rela_val;
                     }
+                    s.top = res - s.height;
                 }
             }
             //需注意：宽自动低 
