@@ -304,6 +304,13 @@ namespace Tool.Set
                     dgv.Rows.Clear();
                     dgv.DataSource = curr_data_lst;
                 }
+                else
+                {
+                    curr_data_lst = new List<USoluInfo>();
+                    dgv.DataSource = null;
+                    dgv.Rows.Clear();
+                    dgv.DataSource = curr_data_lst;
+                }
             }
             catch (Exception ex)
             {

@@ -176,9 +176,13 @@ namespace Tests.ToolSet
                 f.Show();
                 Get<TabControl>(f, "tabControl1").SelectedIndex = 4; // 方案管理
                 var uc = Get<UC_SoluList>(f, "uC_SoluList1");
-                typeof(UC_SoluList).GetMethod("load_data", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, new object[] { 1 });
+                var load = typeof(UC_SoluList).GetMethod("load_data", BindingFlags.NonPublic | BindingFlags.Instance);
+                load.Invoke(uc, new object[] { 1 });
                 var dgv = Get<DataGridView>(uc, "dgv");
                 Assert.Equal(2, dgv.Rows.Count);
+                load.Invoke(uc, new object[] { 2 }); // a type with no list file shows an empty list
+                Assert.Equal(0, dgv.Rows.Count);
+                load.Invoke(uc, new object[] { 1 });
                 var click = typeof(UC_SoluList).GetMethod("Dgv_CellClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 Action<int, int> cell = (col, row) => click.Invoke(uc, new object[] { dgv, new DataGridViewCellEventArgs(col, row) });
 
