@@ -129,9 +129,9 @@ namespace System
                 if (File.Exists(lanDefaultPath))
                 {
                     defaultLangCode = File.ReadAllText(lanDefaultPath).Trim();
-                    // A saved code that is not a known language falls back to the first known one,
-                    // which is null when the table is empty.
-                    if (!lan_code_name_dict.ContainsKey(defaultLangCode))
+                    // A saved code that is not a known language falls back to the first known one;
+                    // with an empty table the saved code is kept.
+                    if (lan_code_name_dict.Count > 0 && !lan_code_name_dict.ContainsKey(defaultLangCode))
                         defaultLangCode = lan_code_name_dict.Keys.FirstOrDefault();
                 }
             }
@@ -454,12 +454,12 @@ namespace System
             }
         }
         /// <summary>
-        /// Used for re-translation; checks order matters because a HeaderedContentControl matches
-        /// the ContentControl case first and has its Content, not its Header, translated.
+        /// Used for re-translation; a HeaderedContentControl is excluded from the ContentControl
+        /// case so its Header, not its Content, is translated.
         /// </summary>
         private static void trans_single(this DependencyObject gridroot)
         {
-            if (gridroot is ContentControl)
+            if (gridroot is ContentControl && !(gridroot is HeaderedContentControl))
             {
                 ContentControl item = gridroot as ContentControl;
                 // Content is converted to a string, so a tracked control whose content is an

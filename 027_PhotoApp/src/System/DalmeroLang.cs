@@ -491,7 +491,7 @@ namespace System
         /// </summary>
         static void trans_single(this DependencyObject gridroot)
         {
-            if (gridroot is ContentControl)
+            if (gridroot is ContentControl && !(gridroot is HeaderedContentControl))
             {
                 ContentControl content_control = gridroot as ContentControl;
 
