@@ -900,9 +900,9 @@ namespace System
                 }
             }
 
-            // Objects whose type lacks TAttribute return an empty list, which drops a match found
-            // above.
-            if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0) { return new List<object>(); }
+            // Objects whose type lacks TAttribute return the match found above, without searching
+            // their children.
+            if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0) { return foundObjects; }
 
             // 遍历所有属性
             foreach (var property in ps)
@@ -956,9 +956,9 @@ namespace System
                 foundObjects.Add(v1);
             }
 
-            // An object whose type lacks TAttribute, including a matching one, returns an empty
-            // list. The search therefore only finds objects of attribute-marked types.
-            if (obj == null || obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0) { return new List<T>(); }
+            // An object whose type lacks TAttribute returns only its own match; its children are
+            // not searched.
+            if (obj == null || obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0) { return foundObjects; }
 
             // 获取对象的所有属性
             var properties = obj.GetType().GetProperties();
@@ -1052,7 +1052,7 @@ namespace System
             {
                 foundObjects.Add(obj);
             }
-            if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0) { return new List<object>(); }
+            if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0) { return foundObjects; }
 
             // 获取对象的所有属性
             var properties = obj.GetType().GetProperties();

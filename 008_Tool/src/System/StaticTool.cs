@@ -530,11 +530,11 @@ namespace System
                     rtn.Add(obj);
                 }
             }
-            // A type without TAttribute returns a new empty list, so a match added to rtn just
-            // above is dropped and never returned.
+            // A type without TAttribute returns what was matched so far, without searching its
+            // children.
             if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0)
             {
-                return new List<object>(); // 如果对象本身没有 Root 特性，则不需要检查子属性
+                return rtn; // 如果对象本身没有 Root 特性，则不需要检查子属性
             }
 
 
@@ -585,9 +585,9 @@ namespace System
 
             if (obj == null || obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0)
             {
-                // A match added at the top is discarded when the object's type lacks TAttribute,
-                // so T instances are found only inside attributed types.
-                return new List<T>(); // 如果对象本身没有 Root 特性，则不需要检查子属性
+                // When the object's type lacks TAttribute, only a match added at the top is
+                // returned and its children are not searched.
+                return rtn; // 如果对象本身没有 Root 特性，则不需要检查子属性
             }
             PropertyInfo[] properties = obj.GetType().GetProperties();
 
@@ -636,7 +636,7 @@ namespace System
 
             if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0)
             {
-                return new List<object>(); // 如果对象本身没有 Root 特性，则不需要检查子属性
+                return rtn; // 如果对象本身没有 Root 特性，则不需要检查子属性
             }
              
             PropertyInfo[] properties = obj.GetType().GetProperties();

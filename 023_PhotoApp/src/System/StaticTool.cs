@@ -1327,7 +1327,7 @@ namespace System
             // 检查自身类型是否有指定属性
             if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0)
             {
-                return new List<object>();
+                return list;
             }
 
            
@@ -1385,7 +1385,7 @@ namespace System
             // 检查自身类型是否有指定属性
             if (obj == null || obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0)
             {
-                return new List<T>();
+                return list;
             }
 
             {
@@ -1493,7 +1493,7 @@ namespace System
             // 检查自身类型是否有指定属性
             if (obj.GetType().GetCustomAttributes(typeof(TAttribute), true).Length == 0)
             {
-                return new List<object>();
+                return list;
             }
 
             {
