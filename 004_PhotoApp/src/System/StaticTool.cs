@@ -1130,7 +1130,7 @@ namespace System
                 var pi = typeDest.GetProperty(soucrePropertyInfo.Name);
                 // Only properties with the same name and exact same type are copied. Values are
                 // shared, not cloned, so reference-type members point to the same objects.
-                if (pi != null && pi.PropertyType == soucrePropertyInfo.PropertyType)
+                if (pi != null && pi.CanWrite && pi.PropertyType == soucrePropertyInfo.PropertyType)
                 {
                     object sourceValue = soucrePropertyInfo.GetValue(paramInstance);//获取参数实例的该属性的值
                     pi.SetValue(result, sourceValue);

@@ -716,7 +716,7 @@ namespace System
                 PropertyInfo targetProp = targetType.GetProperty(prop.Name);
 
                 // 如果找到同名属性且类型匹配，则赋值
-                if (targetProp != null && targetProp.PropertyType == prop.PropertyType)
+                if (targetProp != null && targetProp.CanWrite && targetProp.PropertyType == prop.PropertyType)
                 {
                     object value = prop.GetValue(paramInstance); // 获取源对象的属性值
                     targetProp.SetValue(newObject, value);       // 设置目标对象的属性值

@@ -31,7 +31,7 @@ namespace System
                 //根据名称获取对应属性信息
                 System.Reflection.PropertyInfo archiveInstance = type.GetProperty(pi.Name);
                 //这里如果类型不想等也为空
-                if (archiveInstance != null && archiveInstance.PropertyType == pi.PropertyType)
+                if (archiveInstance != null && archiveInstance.CanWrite && archiveInstance.PropertyType == pi.PropertyType)
                 {
                     //取当前属性值
                     object tempValue = pi.GetValue(paramInstance);

@@ -1581,7 +1581,7 @@ namespace System
 
         /// <summary>
         /// Copies only public properties whose name and exact type match, and the copy is shallow.
-        /// Properties that cannot be read or written throw.
+        /// Properties that cannot be read throw; ones that cannot be written are skipped.
         /// </summary>
         public static T ConvertTo<T>(this object paramInstance) where T : new()
         {
@@ -1601,7 +1601,7 @@ namespace System
                 var targetProp = typeT.GetProperty(prop.Name);
 
                 // 如果泛型类型T中存在同名属性且属性类型相同，则进行赋值操作  
-                if (targetProp != null && targetProp.PropertyType == prop.PropertyType)
+                if (targetProp != null && targetProp.CanWrite && targetProp.PropertyType == prop.PropertyType)
                 {
                     // 获取当前属性的值  
                     object val = prop.GetValue(paramInstance);
