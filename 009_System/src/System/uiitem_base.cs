@@ -1089,6 +1089,7 @@ namespace System
 
 	}
 
+    [Serializable]
     public class relative_loca_info
     {
         public string ref_uicode { get; set; }
