@@ -102,7 +102,7 @@ namespace Tool.Ani
                     while (CounterGo)
                     {
                         // Clamped so the shown value never exceeds 100%.
-                        double pctcurr = Math.Min(1, (_millsec_done / _millsec_all));
+                        double pctcurr = _millsec_all > 0 ? Math.Min(1, (_millsec_done / _millsec_all)) : 1;
                         if (curr_loadingInfo.UseNumberProgress)
                         {
                             tb_text.Dispatcher.Invoke(() =>
@@ -218,6 +218,7 @@ namespace Tool.Ani
             {
                 sb_dispear.Stop();
             }
+            is_pause = false;
             CounterGo = false;
             AnimationGo = false;
         }
