@@ -106,7 +106,7 @@ namespace Tool.Ani
                     CounterGo = true;
                     while (CounterGo)
                     {
-                        double pctcurr = Math.Min(1, (_millsec_done / _millsec_all));
+                        double pctcurr = _millsec_all <= 0 ? 1 : Math.Min(1, (_millsec_done / _millsec_all));
                         // Each image stands for a tenth of progress. At 0.37, img_10, img_9 and
                         // img_8 are opaque and img_7 is at 0.7.
                         int itemcount = (int)(pctcurr / 0.1);
