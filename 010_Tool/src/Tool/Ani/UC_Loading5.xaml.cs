@@ -230,6 +230,7 @@ namespace Tool.Ani
 
             sb_main.Stop();
             sb_dispear?.Stop();
+            is_pause = false;
             CounterGo = false;
             this.AnimationGo = false;
         }
