@@ -53,6 +53,7 @@ namespace Tool.Ani
                 return;
             }
             sb_main.Stop();
+            is_pause = false;
             CounterGo = false;
             AnimationGo = false;
         }
