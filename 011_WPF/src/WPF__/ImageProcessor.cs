@@ -50,8 +50,8 @@ namespace WPF调色
                 try
                 {
                     // ProcessRows reads every pixel as four bytes B,G,R,A, and the result is
-                    // created as Bgra32. The source is therefore expected in a 32-bit BGRA layout.
-                    source.CopyPixels(pixels, stride, 0);
+                    // created as Bgra32. The source is therefore converted to Bgra32 before copying.
+                    new FormatConvertedBitmap(source, PixelFormats.Bgra32, null, 0).CopyPixels(pixels, stride, 0);
                 }
                 catch (Exception ex)
                 {
