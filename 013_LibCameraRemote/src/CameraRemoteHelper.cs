@@ -332,19 +332,26 @@ namespace Lib.CameraRemote
             finally
             {
                 // Runs however the loop ends: peer close, bad length, or cancellation. The app is
-                // told the camera disconnected each time.
-                Disconnect();
-                SafeInvoke(action_canon_camera_disconnected);
+                // told the camera disconnected unless a newer connection has replaced this one.
+                bool replaced;
+                lock (conn_lock)
+                {
+                    replaced = token.IsCancellationRequested && tcp_client != null;
+                    if (!replaced)
+                        Disconnect();
+                }
+                if (!replaced)
+                    SafeInvoke(action_canon_camera_disconnected);
             }
         }
 
         private static void StartKeepAliveLoop()
         {
             // Calling Init again while the loop is running does not start a second loop.
+            keep_alive_enabled = true;
             if (keep_alive_task != null && !keep_alive_task.IsCompleted)
                 return;
 
-            keep_alive_enabled = true;
             // Runs until Close clears the flag. Every 2 seconds it reconnects if needed and sends
             // a heartbeat, so a dropped camera is retried without app action.
             keep_alive_task = Task.Run(() =>

@@ -85,5 +85,47 @@ namespace Tests.Issue2
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void Init_after_Close_keeps_reconnecting_a_dropped_camera()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            // The camera is not up yet: this only sets the address the keep-alive loop uses.
+            CameraRemoteHelper.Connect("127.0.0.1", port);
+            CameraRemoteHelper.Init(null, null, null, null, null);
+            CameraRemoteHelper.Close();
+            CameraRemoteHelper.Init(null, null, null, null, null);
+
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            int accepted = 0;
+            // The camera drops its first link at once; the keep-alive loop has to connect again.
+            Task.Run(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var c = listener.AcceptTcpClient();
+                        if (Interlocked.Increment(ref accepted) == 1) c.Close();
+                    }
+                }
+                catch (Exception) { }
+            });
+            try
+            {
+                CameraRemoteHelper.Connect("127.0.0.1", port);
+                for (int i = 0; i < 100 && Volatile.Read(ref accepted) < 2; i++) Thread.Sleep(100);
+                Assert.True(Volatile.Read(ref accepted) >= 2, "no reconnect after the camera dropped");
+            }
+            finally
+            {
+                CameraRemoteHelper.Close();
+                listener.Stop();
+            }
+        }
     }
 }
