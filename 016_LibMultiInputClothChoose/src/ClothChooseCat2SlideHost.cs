@@ -85,7 +85,10 @@ namespace Lib.MultiInput.ClothChoose
 
             foreach (FrameworkElement p in _panels)
             {
-                p.Width = _panelWidth;
+                if (_panelWidth > 0)
+                {
+                    p.Width = _panelWidth;
+                }
                 if (panelHeight > 0)
                 {
                     p.Height = panelHeight;
