@@ -46,6 +46,10 @@ namespace Lib.MultiInput.ClothChoose
         /// completion typewriter is not overwritten.
         /// </summary>
         private ClothChooseGuidePhase _phase = ClothChooseGuidePhase.Idle;
+        /// <summary>
+        /// Last seen selected count per group (category index, group index); Reset clears it.
+        /// </summary>
+        private readonly Dictionary<(int, int), int> _lastSelectedCounts = new Dictionary<(int, int), int>();
 
         public void SetSubmitAnchor(FrameworkElement anchor) => _submitAnchor = anchor;
 
@@ -186,6 +190,7 @@ namespace Lib.MultiInput.ClothChoose
             CancelGuide();
             _allCompleteDialogShown = false;
             _flowCompleteHintActive = false;
+            _lastSelectedCounts.Clear();
             _overlay?.Reset();
             ClothChooseSubmitButtonPulse.Stop();
             ClothChooseCat1RailPulse.Stop();
@@ -246,10 +251,12 @@ namespace Lib.MultiInput.ClothChoose
             var content = GetCat2Content(cat1, cat2);
             int min = ClothChooseRequiredBadgeEvaluator.GetCat2MinCount(cat2Info);
             int count = ClothChooseRequiredBadgeEvaluator.GetCat2SelectedCount(content);
-            // Assumes one change adds one item: the group was short before if count minus one is
-            // below min. Example: min 2, count 2 means 1 < 2, so it just completed; count 3 means
-            // 2 < 2 is false.
-            bool wasIncomplete = min > 0 && count - 1 < min;
+            // Compares against the last seen count for this group; with none seen yet, assumes one
+            // change added one item. Example: min 2, previous 1, count 2 means it just completed;
+            // previous 3, count 2 means it was already complete.
+            int prevCount = _lastSelectedCounts.TryGetValue((cat1, cat2), out var lastCount) ? lastCount : count - 1;
+            _lastSelectedCounts[(cat1, cat2)] = count;
+            bool wasIncomplete = min > 0 && prevCount < min;
             bool nowComplete = min > 0 && count >= min;
             bool isRequired = ClothChooseRequiredBadgeEvaluator.IsCat2Required(cat2Info);
             bool justCompleted = isRequired && nowComplete && wasIncomplete;
