@@ -192,11 +192,17 @@ namespace Lib.MultiInput.ClothChoose.DrawBrushes
             {
                 // FileShare.ReadWrite lets files that another process has open still be read. The
                 // bitmap is copied and converted to PArgb, so no file stays locked and drawing is
-                // faster.
-                using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                using (var src = new DrawingBitmap(fs))
+                // faster. Files that cannot be decoded as images are skipped.
+                try
                 {
-                    sequenceBitmaps.Add(GdiBitmapHelper.ConvertToPArgb(new DrawingBitmap(src)));
+                    using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var src = new DrawingBitmap(fs))
+                    {
+                        sequenceBitmaps.Add(GdiBitmapHelper.ConvertToPArgb(new DrawingBitmap(src)));
+                    }
+                }
+                catch (System.ArgumentException)
+                {
                 }
             }
 
@@ -239,10 +245,16 @@ namespace Lib.MultiInput.ClothChoose.DrawBrushes
 
             foreach (var path in files)
             {
-                using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                using (var src = new DrawingBitmap(fs))
+                try
                 {
-                    sequenceBitmaps.Add(GdiBitmapHelper.ConvertToPArgb(new DrawingBitmap(src)));
+                    using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var src = new DrawingBitmap(fs))
+                    {
+                        sequenceBitmaps.Add(GdiBitmapHelper.ConvertToPArgb(new DrawingBitmap(src)));
+                    }
+                }
+                catch (System.ArgumentException)
+                {
                 }
             }
         }
