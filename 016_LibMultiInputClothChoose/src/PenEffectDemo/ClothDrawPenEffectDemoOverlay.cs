@@ -525,6 +525,7 @@ namespace Lib.MultiInput.ClothChoose.PenEffectDemo
             // Waits by time, not the Completed event, with 40 ms of slack; cancellation is only
             // seen after the wait.
             await Task.Delay(durationMs + 40);
+            storyboard.Stop();
 
             if (IsCancelled(runId))
                 throw new OperationCanceledException();
