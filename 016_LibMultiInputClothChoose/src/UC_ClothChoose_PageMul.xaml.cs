@@ -565,7 +565,7 @@ namespace Lib.MultiInput.ClothChoose
                 {
                     // By the time the deferred work runs, the content may have been reloaded, so
                     // check the index against the current children.
-                    if (_selectedCat1Index < 0 || _selectedCat1Index >= gridrootcontent.Children.Count)
+                    if (index < 0 || index >= gridrootcontent.Children.Count)
                     {
                         return;
                     }
