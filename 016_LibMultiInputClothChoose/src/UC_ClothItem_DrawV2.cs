@@ -84,6 +84,7 @@ namespace Lib.MultiInput.ClothChoose
         private bool isRasterMode;
         private bool pointerCaptured;
         private bool inkCommitInProgress;
+        private readonly System.Threading.SemaphoreSlim _inkCommitGate = new System.Threading.SemaphoreSlim(1, 1);
         private WriteableBitmap _rasterLiveWritable;
         private DrawingBitmap _rasterLiveMergeBuffer;
         private byte[] _rasterBlitScratch;
@@ -679,7 +680,7 @@ namespace Lib.MultiInput.ClothChoose
                 await CommitRasterBitmapAsync(stampBmp);
             }
 
-            inkPresenter.StrokeContainer.Clear();
+            RemoveCommittedInkStrokes(inkPresenter.StrokeContainer, strokes);
             activeRasterBrush?.PrepareForNextStroke();
             ReleaseRasterLiveBuffers();
             raster_live_image.Source = null;
@@ -1354,19 +1355,18 @@ namespace Lib.MultiInput.ClothChoose
         }
 
         /// <summary>
-        /// Commits ink once the presenter has collected a stroke. The inkCommitInProgress flag
-        /// drops any StrokesCollected that arrives while an earlier commit is still awaiting, and
-        /// the finally block always clears it, so one failed export cannot lock out later strokes.
+        /// Commits ink once the presenter has collected a stroke. A StrokesCollected that arrives
+        /// while an earlier commit is still awaiting waits for it, and the finally block always
+        /// releases the gate, so one failed export cannot lock out later strokes.
         /// </summary>
         private async void OnStrokesCollected(InkPresenter sender, InkStrokesCollectedEventArgs args)
         {
+            if (args?.Strokes == null) return;
+            await _inkCommitGate.WaitAsync();
             try
             {
-                if (args?.Strokes == null) return;
-                // Strokes collected while a commit is pending are not lost. They stay in the
-                // stroke container and are picked up by the next commit, because it reads the
-                // whole container and not just args.Strokes.
-                if (inkCommitInProgress) return;
+                // Strokes collected while a commit is pending wait here for it to finish. That
+                // commit removes only the strokes it exported, so these stay in the container.
 
                 if (IsFluorescentHybridMode())
                 {
@@ -1389,7 +1389,7 @@ namespace Lib.MultiInput.ClothChoose
                 // The live strokes are cleared only after a layer was actually added. If the
                 // export fails, the ink stays on screen and is not silently lost.
                 if (await CommitInkStrokesAsync(strokesToCommit))
-                    sender.StrokeContainer.Clear();
+                    RemoveCommittedInkStrokes(sender.StrokeContainer, strokesToCommit);
             }
             catch
             {
@@ -1398,7 +1398,16 @@ namespace Lib.MultiInput.ClothChoose
             finally
             {
                 inkCommitInProgress = false;
+                _inkCommitGate.Release();
             }
+        }
+
+        private static void RemoveCommittedInkStrokes(InkStrokeContainer container, IReadOnlyList<InkStroke> committed)
+        {
+            var commitSet = new HashSet<InkStroke>(committed);
+            foreach (var s in container.GetStrokes())
+                s.Selected = commitSet.Contains(s);
+            container.DeleteSelected();
         }
 
         /// <summary>
