@@ -108,7 +108,7 @@ namespace Lib.MultiInput.ClothChoose
 				curr_group.ForceHeightEqualWidth,
 				out double itemWidth,
 				out double itemHeight);
-			int total_rows = (int)Math.Floor((curr_group.ele_childs.Count * 1.0) / (curr_group.ColCount * 1.0));
+			int total_rows = (int)Math.Ceiling((curr_group.ele_childs.Count * 1.0) / (curr_group.ColCount * 1.0));
 			int total_columns = curr_group.ColCount;
 			cv.Height = ClothChooseListLayoutHelper.CanvasExtent(total_rows, itemHeight, spacing);
 			_scrollHint?.SetScrollStep(ClothChooseListLayoutHelper.RowStride(itemHeight, spacing));
