@@ -80,7 +80,10 @@ namespace Lib.MultiInput.ClothChoose
                 delBtn.Visibility = Visibility.Collapsed;
                 delBtn.IsHitTestVisible = false;
             }
-            VisualStateGroup commonStates = VisualStateManager.GetVisualStateGroups(this)
+            var templateRoot = VisualTreeHelper.GetChildrenCount(this) > 0
+                ? VisualTreeHelper.GetChild(this, 0) as FrameworkElement
+                : null;
+            VisualStateGroup commonStates = (templateRoot != null ? VisualStateManager.GetVisualStateGroups(templateRoot) : null)
                 ?.FirstOrDefault(g => g.Name == "CommonStates");
             if (commonStates == null) return;
             SetStateTransparent(commonStates, "Focused");
@@ -256,7 +259,9 @@ namespace Lib.MultiInput.ClothChoose
             {
                 path = ResolvePath(path);
                 if (!File.Exists(path)) return null;
-                return File.ReadAllBytes(path).GetImageFrameAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                var bitmapImage = new BitmapImage();
+                bitmapImage.SetSource(new MemoryStream(File.ReadAllBytes(path)).AsRandomAccessStream());
+                return bitmapImage;
             }
             catch (IOException) { return null; }
             catch { return null; }
@@ -269,7 +274,9 @@ namespace Lib.MultiInput.ClothChoose
             {
                 path = ResolvePath(path);
                 if (!File.Exists(path)) return null;
-                return File.ReadAllBytes(path).GetImageFrameAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                var bitmapImage = new BitmapImage();
+                bitmapImage.SetSource(new MemoryStream(File.ReadAllBytes(path)).AsRandomAccessStream());
+                return bitmapImage;
             }
             catch (IOException) { return null; }
             catch { return null; }

@@ -68,12 +68,10 @@ internal static class GdiBitmapHelper
             return null;
         }
 
-        // Blocks the calling thread until the asynchronous decode has finished.
-        return ImageLoadHelper
-            .GetImageFrameAsync(pngBytes, -1)
-            .ConfigureAwait(false)
-            .GetAwaiter()
-            .GetResult();
+        // Decodes synchronously on the calling thread, so no continuation needs its context.
+        var bitmapImage = new BitmapImage();
+        bitmapImage.SetSource(new MemoryStream(pngBytes).AsRandomAccessStream());
+        return bitmapImage;
     }
 
     public static WriteableBitmap? CreateOrResizeWriteableBitmap(
