@@ -96,7 +96,13 @@ namespace Lib.Trans
             // Keys in the XML hold line breaks as the two-character escapes \r and \n, so real
             // breaks are escaped before lookup; the loader reverses this only for values.
             string key = text.Replace("\r", "\\r").Replace("\n", "\\n");
-            if (ResourceMap.TryGetValue(key, out string translated))
+            string translated;
+            bool found;
+            lock (SyncRoot)
+            {
+                found = ResourceMap.TryGetValue(key, out translated);
+            }
+            if (found)
             {
                 // An entry that exists but is blank counts as untranslated, so the source text is
                 // kept instead of an empty label.
