@@ -340,12 +340,12 @@ namespace 切割
                         dstRect.Intersect(e.MarginBounds);
                         int offsetX = 0; int offsetY = 0;
                         if (pInfo.content_align_hor == PAlignHor.near) offsetX = 0;
-                        else if (pInfo.content_align_hor == PAlignHor.center) offsetX = (imgViewWidth / 2 - dstRect.Width / 2).RoundInt();
-                        else if (pInfo.content_align_hor == PAlignHor.far) offsetX = (imgViewWidth - dstRect.Width).RoundInt();
+                        else if (pInfo.content_align_hor == PAlignHor.center) offsetX = (imgViewWidth / 2f - dstRect.Width * sourceDpi / 200).RoundInt();
+                        else if (pInfo.content_align_hor == PAlignHor.far) offsetX = (imgViewWidth - dstRect.Width * sourceDpi / 100).RoundInt();
                         if (pInfo.content_align_ver == PAlignVer.near) offsetY = 0;
-                        else if (pInfo.content_align_ver == PAlignVer.center) offsetY = (imgViewHeight / 2 - dstRect.Height / 2).RoundInt();
-                        else if (pInfo.content_align_ver == PAlignVer.far) offsetY = (imgViewHeight - dstRect.Height).RoundInt();
-                        srcRect = new RectangleF(offsetX, offsetY, dstRect.Width, dstRect.Height);
+                        else if (pInfo.content_align_ver == PAlignVer.center) offsetY = (imgViewHeight / 2f - dstRect.Height * sourceDpi / 200).RoundInt();
+                        else if (pInfo.content_align_ver == PAlignVer.far) offsetY = (imgViewHeight - dstRect.Height * sourceDpi / 100).RoundInt();
+                        srcRect = new RectangleF(offsetX, offsetY, dstRect.Width * sourceDpi / 100, dstRect.Height * sourceDpi / 100);
                     }
 
 
@@ -406,12 +406,13 @@ namespace 切割
                     }
                     else
                     {
-                        // Only the position of dstRect is used here. The image is drawn at its own
-                        // resolution, and the overlay is not drawn in this mode.
-                        e.Graphics.DrawImageUnscaled(image, dstRect.X.RoundInt(), dstRect.Y.RoundInt());
+                        // The visible part of the image is drawn into the placed, clipped area. The
+                        // overlay is not drawn in this mode.
+                        e.Graphics.DrawImage(image, dstRect, srcRect, GraphicsUnit.Pixel);
                     }
 
                     image.Dispose();
+                    fgimg?.Dispose();
                     Loger.info("绘制完成");
 
 

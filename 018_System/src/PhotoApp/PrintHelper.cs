@@ -249,11 +249,11 @@ namespace PhotoApp
                         }
                         else if (pInfo.content_align_hor == PAlignHor.center)
                         {
-                            gx = (int)(iimg.Width / 2 - bounds.Width / 2);
+                            gx = (int)(iimg.Width / 2f - bounds.Width * horDpi / 200);
                         }
                         else if (pInfo.content_align_hor == PAlignHor.far)
                         {
-                            gx = (int)(iimg.Width - bounds.Width);
+                            gx = (int)(iimg.Width - bounds.Width * horDpi / 100);
                         }
 
                         int gy = 0;
@@ -263,13 +263,13 @@ namespace PhotoApp
                         }
                         else if (pInfo.content_align_ver == PAlignVer.center)
                         {
-                            gy = (int)(iimg.Height / 2 - bounds.Height / 2);
+                            gy = (int)(iimg.Height / 2f - bounds.Height * horDpi / 200);
                         }
                         else if (pInfo.content_align_ver == PAlignVer.far)
                         {
-                            gy = (int)(iimg.Height - bounds.Height);
+                            gy = (int)(iimg.Height - bounds.Height * horDpi / 100);
                         }
-                        graphic = new RectangleF(gx, gy, bounds.Width, bounds.Height);
+                        graphic = new RectangleF(gx, gy, bounds.Width * horDpi / 100, bounds.Height * horDpi / 100);
                     }
 
                     if (pInfo.content_fit_to_paper)
@@ -278,8 +278,8 @@ namespace PhotoApp
                     }
                     else
                     {
-                        // Only the top-left corner is taken from bounds here.
-                        e.Graphics.DrawImageUnscaled(iimg, new System.Drawing.Point((int)bounds.X, (int)bounds.Y));
+                        // The visible part of the image is drawn into the placed, clipped bounds.
+                        e.Graphics.DrawImage(iimg, bounds, graphic, GraphicsUnit.Pixel);
                     }
 
                     Loger.info("绘制完成一张");
@@ -303,7 +303,14 @@ namespace PhotoApp
             pdoc.PrinterSettings.Copies = (short)pInfo.print_rst_count;
 
             // With StandardPrintController set above, no progress dialog is shown.
-            pdoc.Print();
+            try
+            {
+                pdoc.Print();
+            }
+            finally
+            {
+                iimg.Dispose();
+            }
         }
     }
 
