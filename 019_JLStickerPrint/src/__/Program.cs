@@ -168,12 +168,12 @@ namespace 切割
                     bool isLog = File.Exists(AppDomain.CurrentDomain.BaseDirectory + "qlog");//如果qlog文件存在，就进行查询日志记录
                     DateTime start_Time = DateTime.Now;
                     bool isSta = false;//是否已经处于饱满状态或查询超时了
-                    // The loop compares this bound against elapsed seconds, so the wait can last
-                    // up to 6500 seconds (2000 * 3 + 500).
+                    // The loop compares this bound against elapsed milliseconds, so the wait can last
+                    // up to 6500 milliseconds (2000 * 3 + 500).
                     int maxQuerySec = 2000 * 3 + 500;
                     DateTime sta_time = DateTime.Now;
                     bool slStaOK = false;
-                    while ((DateTime.Now - start_Time).TotalSeconds < maxQuerySec)
+                    while ((DateTime.Now - start_Time).TotalMilliseconds < maxQuerySec)
                     {
                         string status = "";
                         try
