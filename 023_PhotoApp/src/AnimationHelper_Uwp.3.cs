@@ -362,6 +362,7 @@ namespace PhotoApp
             rotationAnimation.Duration = TimeSpan.FromMilliseconds(duration);
 
             var scopedBatch = Compositor.CreateScopedBatch(CompositionBatchTypes.Animation);
+            visual.StartAnimation("RotationAngleInDegrees", rotationAnimation);
             scopedBatch.Completed += (s, e) =>
             {
                 animationCompleteCallback?.Invoke();
@@ -405,6 +406,7 @@ namespace PhotoApp
             storyboard.Children.Add(doubleAnimation);
             Storyboard.SetTarget(doubleAnimation, prj);
             Storyboard.SetTargetProperty(doubleAnimation, "RotationY");
+            storyboard.Completed += (s, e) => animationCompleteCallback?.Invoke();
             storyboard.Begin();
         }
 
