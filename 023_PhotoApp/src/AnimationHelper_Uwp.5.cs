@@ -466,7 +466,7 @@ namespace PhotoApp
                 if (double.IsNaN(MyElement.Width) || MyElement.Width == 0)
                 {
                     MyElement.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-                    MyElement.Arrange(new Rect(0, 0, MyElement.Width, MyElement.Height));
+                    MyElement.Arrange(new Rect(0, 0, MyElement.DesiredSize.Width, MyElement.DesiredSize.Height));
                 }
             });
 
