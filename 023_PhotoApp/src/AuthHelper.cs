@@ -229,7 +229,7 @@
                                       event_ext_name = "stop-to-check-auth",
                                       do_event_param = new param_info(){
                                           val = "do-not-continue-if-not-success",
-                                          val_text = "startpho-ready"
+                                          val_text = "pholoaded-ready"
                                       }
                                   });
                                   MessageBoxExt.Show("已经重新发起了授权请求。请您重新扫码添加企业微信或关注公众号！".trans(), "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
