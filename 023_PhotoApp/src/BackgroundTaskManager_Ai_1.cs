@@ -328,8 +328,10 @@ namespace PhotoApp
                 catch (Exception exx)  // 这是 [P0-2修复] 的外层 try-catch
                 {
                     // Catches anything the inner steps did not handle so an exception cannot
-                    // escape the background delegate; no restore is done on this path.
+                    // escape the background delegate; the task is restored to the queue here too.
                     Loger.error(exx);
+                    try { restore_gctask(ginfo); } catch (Exception rex) { Loger.error(rex); }
+                    MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_Error, PepeLang.trans("后台处理异常，任务已保留，请重试！"));
                 }
             }));
         }

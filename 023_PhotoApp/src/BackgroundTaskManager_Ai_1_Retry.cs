@@ -314,6 +314,8 @@ namespace PhotoApp
                     catch (Exception ex)
                     { 
                         Loger.error(ex);
+                        try { restore_gctask(ginfo); } catch (Exception rex) { Loger.error(rex); }
+                        MsgManager.PublishMsg(PubMsgType.Message, new object[] { PhotoApp.Enums.LogMessageType.UI_Error, PepeLang.trans("后台处理异常，任务已保留，请重试！") });
                     }
                 }
                 ));
