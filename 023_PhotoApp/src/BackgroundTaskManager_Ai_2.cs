@@ -493,12 +493,14 @@ namespace PhotoApp
                         // an image that can take a border.
                         if (StaticTool.ValStr(hecMergePath).ToLower().EndsWith(".mp4"))
                         {
-                            // print_path is deleted before downloading, so the File.Exists check
-                            // afterwards reflects only this download and never an older file.
-                            StaticTool.Try_Delete(print_path, 3, 500);
+                            // The merge-video path that download_mp4 writes to is deleted before
+                            // downloading, so the File.Exists check afterwards reflects only this
+                            // download and never an older file.
+                            var mp4_path = System.Text.RegularExpressions.Regex.Replace(print_path.Replace(@"\merge-print\", @"\merge-video\"), ".jpg", ".mp4", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                            StaticTool.Try_Delete(mp4_path, 3, 500);
 
                             download_mp4(hecMergePath, cfginfo, glbinfo, print_path);
-                            if (File.Exists(print_path))
+                            if (File.Exists(mp4_path))
                             {
                                 if (ModelsServer.Step_Watch.Success_AI_2_Mode1_Result_Download(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), hecMergePath, print_path, "下载二次ai结果视频成功：" + hecMergePath) == 2)
                                 {
@@ -947,10 +949,11 @@ namespace PhotoApp
                         {
                             if (StaticTool.ValStr(hecMergePath).ToLower().EndsWith(".mp4"))
                             {
-                                StaticTool.Try_Delete(print_path, 3, 500);
+                                var mp4_path = System.Text.RegularExpressions.Regex.Replace(print_path.Replace(@"\merge-print\", @"\merge-video\"), ".jpg", ".mp4", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                                StaticTool.Try_Delete(mp4_path, 3, 500);
 
                                 download_mp4(hecMergePath, cfginfo, glbinfo, print_path);
-                                if (File.Exists(print_path))
+                                if (File.Exists(mp4_path))
                                 {
                                     if (ModelsServer.Step_Watch.Success_AI_2_Mode2_Result_Download(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), hecMergePath, print_path, "下载二次ai结果视频成功：" + hecMergePath) == 2)
                                     {
@@ -1258,7 +1261,7 @@ namespace PhotoApp
         /// <summary>
         /// Downloads a video result only when AI video download is enabled, or when the album's
         /// style needs local editing. Otherwise nothing is written, and the caller's File.Exists
-        /// check on print_path fails.
+        /// check on the merge-video path fails.
         /// </summary>
         private static void download_mp4(string resultURL, AppLockInfo cfginfo, GlobalInfoInst glbinfo, string print_path)
         {
