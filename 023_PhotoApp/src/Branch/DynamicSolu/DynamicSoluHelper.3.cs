@@ -43,7 +43,7 @@ namespace PhotoApp.Branch.DynamicSolu
                         // before parsing, so "120px" becomes 120.
                         chi.width = StaticTool.ValDb(((string)ele.style.width).Replace("px", ""));
                         chi.height = StaticTool.ValDb(((string)ele.style.height).Replace("px", ""));
-                        chi.visible = ele.type == "visible";
+                        chi.visible = (string)ele.style.visibility != "hidden";
                         chi.render_rotate_angle = (double)ele.transform.rotation;
                         chi.render_scale = (double)ele.transform.scale;
                         if (chi.layer_type == layertype.Img)
