@@ -115,7 +115,7 @@ namespace PhotoApp.Branch.DynamicSolu
                         uia_ele.height = StaticTool.ValDb(((string)element.style.height).Replace("px", ""));
 
                         // 可见性
-                        uia_ele.visible = (element.type == "visible");
+                        uia_ele.visible = ((string)element.style.visibility != "hidden");
 
                         // 渲染角度
                         uia_ele.render_rotate_angle = (double)element.transform.rotation;
