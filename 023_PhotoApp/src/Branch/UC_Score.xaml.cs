@@ -38,6 +38,17 @@ namespace PhotoApp.Branch
         }
         public void SubscribeRemove()
         {
+            MsgManager.SubscribeRemove(
+               PubMsgType.MouseDrag_ResultChanged,
+               OnMouseDrag_ResultChanged);
+
+            MsgManager.SubscribeRemove(
+              PubMsgType.MouseDragStart,
+              OnMouseDragStart);
+
+            MsgManager.SubscribeRemove(
+                 PubMsgType.MouseDragStop,
+                 OnMouseDragStop);
         }
         void update_score_value()
         {

@@ -141,7 +141,7 @@ namespace PhotoApp.UC
         #region 可类似抽象1个控件 处理 订阅和事件的注销
         public void SubscribeRemove()
         {
-
+            MsgManager.SubscribeRemove(PubMsgType.DoEventCommon, OnDoEventCommon);
         }
         #endregion
 
