@@ -460,8 +460,8 @@ namespace CameraControl.Devices.Example
                         return;
                     }
 
-                    // LastIndexOf throws if the name has no dot. The inner catch then logs it, but
-                    // processing continues below with whatever bytes were last cached.
+                    // LastIndexOf throws if the name has no dot. The inner catch then logs it and
+                    // this photo is not passed on.
                     string extension = filename.Substring(filename.LastIndexOf("."));
                     string fileName = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                     // Target paths normally come from pho_start. When none was set, for example
@@ -504,6 +504,7 @@ namespace CameraControl.Devices.Example
                 catch (Exception ex)
                 {
                     Loger.error(ex.Message);
+                    return;
                 }
 
                 // Test hooks applied after the real image is read: sim mode replaces it with a
@@ -525,9 +526,8 @@ namespace CameraControl.Devices.Example
                     curr_capturepho_savepath_full_bytes = File.ReadAllBytes(ManualTaskManager.manual_file_init);
                 }
 
-                // This runs even when the inner try failed. The pipeline may then receive null
-                // bytes or the bytes of the previous capture, because the fields are reused across
-                // calls.
+                // This runs only when the inner try succeeded, because the fields are reused
+                // across calls.
                 PhotoApp.Tool.CameraManager.After_PhotoCaptured(action_pho_done_small, action_pho_done, curr_capturepho_savepath_full_bytes, curr_capturepho_savepath_full, curr_capturepho_savepath_cut, curr_capturepho_savepath, curr_capturepho_savepath_thumb);
             }
             catch (Exception ee)
@@ -582,6 +582,7 @@ namespace CameraControl.Devices.Example
                 catch (Exception ex)
                 {
                     Loger.error(ex.Message);
+                    return;
                 }
 
                 if (GlobalInfo.sim_live || Loger.log_sim_pho)
@@ -646,6 +647,7 @@ namespace CameraControl.Devices.Example
                 catch (Exception ex)
                 {
                     Loger.error(ex.Message);
+                    return;
                 }
 
                 if (ManualTaskManager.manual_mode_going)
@@ -653,8 +655,7 @@ namespace CameraControl.Devices.Example
                     curr_capturepho_savepath_full_bytes = File.ReadAllBytes(ManualTaskManager.manual_file_init);
                 }
 
-                // The cached bytes, filtered or manual, are written out. If the read above failed,
-                // they may be from an earlier capture or null.
+                // The cached bytes, filtered or manual, are written out.
                 File.WriteAllBytes(dir, curr_capturepho_savepath_full_bytes);
 
                 PhoTriggerByDevice.simulate_receive_one_pho(dir);
@@ -761,6 +762,9 @@ namespace CameraControl.Devices.Example
                 catch (Exception ex)
                 {
                     Loger.info("camera", ex.Message);
+                    ReleasePhotoInCamera(eventArgs);
+                    CameraManager.SetDeviceBusy_False(eventArgs.CameraDevice);
+                    return;
                 }
 
                 //释放拍摄缓存
@@ -880,6 +884,12 @@ namespace CameraControl.Devices.Example
                     //不直接到存文件， 是读的数据写的文件
                     this.curr_capturepho_savepath_full_bytes = eventArgs.CameraDevice.TransferFile(eventArgs.Handle);
                     Loger.info("camera", "完成读取图片到缓存");
+
+                    if (this.curr_capturepho_savepath_full_bytes == null)
+                    {
+                        eventArgs.CameraDevice.TransferFile(eventArgs.Handle, dir);
+                        this.curr_capturepho_savepath_full_bytes = File.ReadAllBytes(dir);
+                    }
 
                     CheckImgFilter();
                     File.WriteAllBytes(dir, curr_capturepho_savepath_full_bytes);
