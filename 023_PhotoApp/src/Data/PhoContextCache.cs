@@ -25,6 +25,9 @@ namespace PhotoApp.Data
         private static readonly object _dbLock = new object();
         private static readonly object _cacheInitLock = new object();
 
+        // Set when the first load failed; saves then upsert instead of replacing the table.
+        private static bool _loadFailed;
+
         private static readonly string DbFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "pho_context.db");
         private static readonly string ConnectionString = $"Data Source={DbFilePath};Version=3;";
 
@@ -62,7 +65,7 @@ namespace PhotoApp.Data
 
         /// <summary>
         /// 将当前内存中的「pho 上下文 KV」结果保存到内部 SQLite（覆盖表 pho_context_kv），
-        /// 保证进程退出后仍可恢复；保存前表中旧内容会被清除。
+        /// 保证进程退出后仍可恢复；保存前表中旧内容会被清除（首次加载失败时则只覆盖同名键）。
         /// </summary>
         internal static void groupno_ginfo_dict_cache_save()
         {
@@ -142,6 +145,7 @@ namespace PhotoApp.Data
                 catch (Exception ex)
                 {
                     Loger.error(ex);
+                    _loadFailed = true;
                     return new Dictionary<string, string>(StringComparer.Ordinal);
                 }
             }
@@ -171,17 +175,18 @@ namespace PhotoApp.Data
                             using (var delCmd = conn.CreateCommand())
                             {
                                 delCmd.Transaction = tx;
-                                // The table is fully replaced. Keys removed from memory disappear
-                                // from the database on the next save.
+                                // The table is fully replaced unless the first load failed. Keys
+                                // removed from memory disappear from the database on the next save.
                                 delCmd.CommandText = "DELETE FROM pho_context_kv;";
-                                delCmd.ExecuteNonQuery();
+                                if (!_loadFailed)
+                                    delCmd.ExecuteNonQuery();
                             }
 
                             using (var insCmd = conn.CreateCommand())
                             {
                                 insCmd.Transaction = tx;
                                 insCmd.CommandText = @"
-INSERT INTO pho_context_kv (k, v, updated_at)
+INSERT OR REPLACE INTO pho_context_kv (k, v, updated_at)
 VALUES (@k, @v, @t);";
                                 var pK = new SQLiteParameter("@k", DbType.String);
                                 var pV = new SQLiteParameter("@v", DbType.String);
