@@ -213,9 +213,9 @@ namespace PhotoApp
                         if (aivideo_show_type < 2 && !File.Exists(videoname))
                         {
                             if (!File.Exists(videoname))
-                                videoname = filename_vid2;
+                                videoname = aivideo_show_type == 0 ? filename_vid2 : filename_vid_ai2;
                             if (!File.Exists(videoname))
-                                videoname = filename_vid;
+                                videoname = aivideo_show_type == 0 ? filename_vid : filename_vid_ai;
                         }
 
                         // Last resort is a recovered AI video; this gives an empty path when none
