@@ -158,7 +158,7 @@ namespace PhotoApp {
                             // A null `visible_after_event` leaves the item's visibility untouched.
                             // Only an explicit true or false overrides it before the animation
                             // starts.
-                            if (ev_info.do_event_param.visible_after_event != null) {
+                            if (ev_info.do_event_param.visible_after_event != null && ui_item != null) {
                                 ui_item.visible = ev_info.do_event_param.visible_after_event.Value;
                             }
 
@@ -225,7 +225,7 @@ namespace PhotoApp {
                 // An exclusion list uses the form "except:a,b". The prefix is removed and the
                 // remaining names are formatted like target names before they are subtracted. For
                 // example, targets {a,b,c} with "except:b" leave {a,c}.
-                var filters = StaticTool.ValStr(ani_info.val_text);     // 排除过滤器
+                var filters = StaticTool.ValStr(ani_info?.val_text);     // 排除过滤器
                 if (filters.StartsWith("except:")) {
                     // `Replace` removes every occurrence of "except:", not only the leading one.
                     filters = filters.Replace("except:", "");
@@ -309,7 +309,7 @@ namespace PhotoApp {
                     }
                 }
 
-                var filters = StaticTool.ValStr(ani_info.val_text);     // 排除过滤器
+                var filters = StaticTool.ValStr(ani_info?.val_text);     // 排除过滤器
                 if (filters.StartsWith("except:")) {
                     filters = filters.Replace("except:", "");
                     var ignors = FileNameHelper.GetFmtName(filters, "", glbinfo).Split(',');
@@ -526,7 +526,7 @@ namespace PhotoApp {
                     }
                 }
 
-                var filters = StaticTool.ValStr(ani_info.val_text);     // 排除过滤器
+                var filters = StaticTool.ValStr(ani_info?.val_text);     // 排除过滤器
                 if (filters.StartsWith("except:")) {
                     filters = filters.Replace("except:", "");
                     var ignors = FileNameHelper.GetFmtName(filters, "", glbinfo).Split(',');

@@ -88,7 +88,7 @@ namespace PhotoApp
                     fi.Visibility = Visibility.Visible;
                     fi.BeginStoryboard(anitmp);
                     var item = fi.DataContext as uiitem_base;
-                    if (ev_info.do_event_param.visible_after_event != null) item.visible = ev_info.do_event_param.visible_after_event.Value;
+                    if (ev_info.do_event_param.visible_after_event != null && item != null) item.visible = ev_info.do_event_param.visible_after_event.Value;
 
                     // This sits inside the loop, so the follow-up events are queued once for each
                     // animated element. They run on a pool thread, not the UI thread.

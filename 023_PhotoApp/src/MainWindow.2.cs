@@ -162,7 +162,7 @@ namespace PhotoApp
                                 // Visibility is set only when the event supplies a value, right
                                 // after the animation starts. Without a value, the element keeps
                                 // its current visibility.
-                                if (ev_info.do_event_param.visible_after_event != null)
+                                if (ev_info.do_event_param.visible_after_event != null && ui != null)
                                     ui.visible = ev_info.do_event_param.visible_after_event.Value;
                             }
                         });
