@@ -296,9 +296,10 @@ namespace PhotoApp
                     return;
                 foreach (uiitem_base u in us)
                 {
-                    if (u != null)
-                        sumcount.Add(u.takepho_idx);
-                    else if (u.ele_childs != null && u.ele_childs.Any())
+                    if (u == null)
+                        continue;
+                    sumcount.Add(u.takepho_idx);
+                    if (u.ele_childs != null && u.ele_childs.Any())
                     {
                         find_pho_count(u.ele_childs, ref sumcount);
                     }
