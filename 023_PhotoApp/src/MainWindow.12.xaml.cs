@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -43,13 +44,16 @@ namespace PhotoApp
                     StaticTool.begin_do_ui(this, () => {
                         try
                         {
-                            pop_common.Content = null;
+                            bool still_shown = pop_common.Content == fe;
+                            if (still_shown)
+                                pop_common.Content = null;
                             // Once the popup is closed, the element is dropped from the open-popup
                             // list and its message subscriptions are released.
                             pop_common_eles.Remove(fe);
                             if (fe is IMsgManager)
                                 (fe as IMsgManager).SubscribeRemove();
-                            this.grid_pop_common.Visibility = Visibility.Collapsed;
+                            if (still_shown)
+                                this.grid_pop_common.Visibility = Visibility.Collapsed;
                             if (GlobalInfo.IsUwp)
                             {
                                 StaticTool.do_ui(this, () => {
@@ -755,15 +759,18 @@ namespace PhotoApp
                 catch (Exception) { }
             }
         }
+        [DllImport("kernel32.dll", EntryPoint = "GetProcessId")]
+        private static extern int get_process_id_of_handle(IntPtr handle);
         void close_loading_one()
         {
+            int loading_id = get_process_id_of_handle(process_loading);
             foreach (var process in Process.GetProcessesByName(pname_loading))
             {
                 try
                 {
-                    // Only the process whose handle equals the stored loading handle is killed.
-                    // Errors, including access denied when reading the handle, are ignored.
-                    if (process.Handle != process_loading) continue;
+                    // Only the process whose id matches the stored loading handle is killed.
+                    // Errors, including access denied when reading the process, are ignored.
+                    if (loading_id == 0 || process.Id != loading_id) continue;
                     process.Kill();
                 }
                 catch (Exception) { }
