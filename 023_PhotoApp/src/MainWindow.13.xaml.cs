@@ -332,11 +332,9 @@ namespace PhotoApp
                                                 if (uc.wpfUserControl is ContentControl cc_uishow_owner)
                                                 {
                                                     cc_uishow_owner.Content = temp_uc.wpfUserControl;
-                                                // Because AddControl sets everPagedRemoveAdd first,
-                                                // this condition is always true. The content
-                                                // assigned just above is therefore cleared straight
-                                                // away.
-                                                if (everPagedRemoveAdd || autoRemoveAdd)
+                                                // The content is cleared only when no page was
+                                                // added here and removal was requested.
+                                                if (!everPagedRemoveAdd && autoRemoveAdd)
                                                     cc_uishow_owner.Content = null;
                                                 }
                                             }
