@@ -458,7 +458,7 @@ namespace PhotoApp
                 Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "将要打印数量：" + pcount.ToString());
                 var pinfo = PrintPool.get_print_param_info(FileNameHelper.GetFmtName("{key:curr-ai-style-param-name}", "", glbinfo), false);
                 PrintFlowDiagnostics.Log("EVENT_print-printer-plan-resolved", glbinfo, "isNull=" + (pinfo == null).ToString() + ",printer=" + (pinfo?.printer_name ?? string.Empty) + ",solution=" + (pinfo?.solu_name ?? string.Empty));
-                Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "使用打印方案：" + pinfo.solu_name);
+                Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "使用打印方案：" + pinfo?.solu_name);
 
 
                 // The history printer settings win only when they name a printer; otherwise the
