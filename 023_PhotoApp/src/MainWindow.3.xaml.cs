@@ -271,8 +271,8 @@ namespace PhotoApp
                     Loger.ev(ev_info.id + "事件中，目标方法无效，无法处理。");
                     return false;
                 }
-                Type[] types = null;
-                // Without a types field, types stays null. Type.GetType returns null for names it
+                Type[] types = Type.EmptyTypes;
+                // Without a types field, types stays empty. Type.GetType returns null for names it
                 // cannot resolve, and those nulls go into the signature array.
                 if (ss.Length > 3)
                     types = StaticTool.ValStr(ss[3]).Split(';').Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => Type.GetType(a)).ToArray();
@@ -398,11 +398,10 @@ namespace PhotoApp
                         //添加到当前父元素中
                         if (ev_info.do_event_param.add_idx > -1)
                         {
-                            // The index is clamped to [0, Count-1] rather than [0, Count], so a
-                            // requested index at or past the end inserts before the last child
-                            // instead of appending. With 3 children and add_idx 5, the new item
-                            // goes in at 2. With an empty list, it goes in at 0.
-                            uiitem.ele_childs.Insert(Math.Max(0, Math.Min(uiitem.ele_childs.Count - 1, ev_info.do_event_param.add_idx)), uiinfo_new);
+                            // The index is clamped to [0, Count], so a requested index at or past
+                            // the end appends. With 3 children and add_idx 5, the new item goes in
+                            // at 3. With an empty list, it goes in at 0.
+                            uiitem.ele_childs.Insert(Math.Max(0, Math.Min(uiitem.ele_childs.Count, ev_info.do_event_param.add_idx)), uiinfo_new);
                         }
                         else
                             uiitem.ele_childs.Add(uiinfo_new);
@@ -452,7 +451,7 @@ namespace PhotoApp
                             // Same clamping as for the model list. The canvas index only sets the
                             // order among the children. Drawing order is decided by the ZIndex set
                             // above.
-                            canv.Children.Insert(Math.Max(0, Math.Min(canv.Children.Count - 1, ev_info.do_event_param.add_idx)), target_add);
+                            canv.Children.Insert(Math.Max(0, Math.Min(canv.Children.Count, ev_info.do_event_param.add_idx)), target_add);
                         }
                         else
                             canv.Children.Add(target_add);
@@ -565,7 +564,7 @@ namespace PhotoApp
                         //添加到当前父元素中
                         if (ev_info.do_event_param.add_idx > -1)
                         {
-                            uiitem.ele_childs.Insert(Math.Max(0, Math.Min(uiitem.ele_childs.Count - 1, ev_info.do_event_param.add_idx)), uiinfo_new);
+                            uiitem.ele_childs.Insert(Math.Max(0, Math.Min(uiitem.ele_childs.Count, ev_info.do_event_param.add_idx)), uiinfo_new);
                         }
                         else
                             uiitem.ele_childs.Add(uiinfo_new);
@@ -615,7 +614,7 @@ namespace PhotoApp
                         (target_add as Windows.UI.Xaml.FrameworkElement).DataContext.As<uiitem_base>().is_del_into_cache = false;
                         if (ev_info.do_event_param.add_idx > -1)
                         {
-                            canv.Children.Insert(Math.Max(0, Math.Min(canv.Children.Count - 1, ev_info.do_event_param.add_idx)), target_add);
+                            canv.Children.Insert(Math.Max(0, Math.Min(canv.Children.Count, ev_info.do_event_param.add_idx)), target_add);
                         }
                         else
                             canv.Children.Add(target_add);
