@@ -112,9 +112,7 @@ namespace PhotoApp
                             }
                         });
 
-                        // This case and close-win-hst break out of the switch and so return false,
-                        // even though their work was queued.
-                        break;
+                        return true;
                     case "close-win-hst":
                         // The main window is shown and put back in the taskbar before the current
                         // window closes, so there is no moment with no window on screen.
@@ -132,7 +130,7 @@ namespace PhotoApp
                                 Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "发生了异常：" + ex.ToString() + "," + ex.StackTrace);
                             }
                         }));
-                        break;
+                        return true;
                     case "animation_local"://本地UI动画，传递target_uicode，执行目标UI的方式
 
                         // When the event belongs to an outer page, the check handles it and the

@@ -648,7 +648,7 @@ namespace PhotoApp
                             ele.BeginAnimation(FrameworkElement.RenderTransformProperty, null);
                         }
                     });
-
+                    return true;
                 }
                 else if (param == "close-win-hst")
                 {
@@ -668,6 +668,7 @@ namespace PhotoApp
                             Loger.warn(ev_info.id + "事件中,没有进行close-win操作。");
                         }
                     }));
+                    return true;
                 }
                 else if (param == "animation_local")
                 {
