@@ -1643,7 +1643,7 @@ namespace PhotoApp
                 // Only settable scalar properties (string, int, long, double, bool, float) are
                 // copied from the live element. Lists, nested elements and enums keep their
                 // deserialized values.
-                var types = new[] { "string", "int32", "int64", "double", "bool", "float" };
+                var types = new[] { "string", "int32", "int64", "double", "bool", "float", "boolean", "single" };
                 foreach (var item in final_list)
                 {
                     item.render_type = 0;

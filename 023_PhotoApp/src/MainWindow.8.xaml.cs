@@ -88,7 +88,7 @@ namespace PhotoApp
                     .Where(a => a != null)
                     .Distinct()
                     .ToArray();
-                var allowedPrimitiveTypes = new HashSet<string>(new[] { "string", "int32", "int64", "double", "bool", "float" });
+                var allowedPrimitiveTypes = new HashSet<string>(new[] { "string", "int32", "int64", "double", "bool", "float", "boolean", "single" });
                 foreach (var refItem in mergeTreeItems.Where(a => !string.IsNullOrWhiteSpace(a.uicode)))
                 {
                     uiitem_base resolvedItem = null;

@@ -76,7 +76,7 @@ namespace PhotoApp
                 // property set.
                 Type its_type = res.First().GetType();
                 var properties = its_type.GetProperties();
-                string[] primitive_types = new string[] { "string", "int32", "int64", "double", "bool", "float" };
+                string[] primitive_types = new string[] { "string", "int32", "int64", "double", "bool", "float", "boolean", "single" };
 
 
                 foreach (uiitem_base item in res)
