@@ -445,8 +445,10 @@ namespace PhotoApp
         }
         async Task HandleClient(NamedPipeServerStream pipe)
         {
-            reader = new StreamReader(pipe);
-            writer = new StreamWriter(pipe) { AutoFlush = true };
+            var clientReader = new StreamReader(pipe);
+            var clientWriter = new StreamWriter(pipe) { AutoFlush = true };
+            reader = clientReader;
+            writer = clientWriter;
 
             await Task.Run(async () =>
             {
@@ -455,7 +457,7 @@ namespace PhotoApp
                     string clientId = pipe.GetHashCode().ToString();
                     // 持续读取消息
                     string message;
-                    while ((message = await reader.ReadLineAsync()) != null)
+                    while ((message = await clientReader.ReadLineAsync()) != null)
                     {
                         CmdInfo info = Newtonsoft.Json.JsonConvert.DeserializeObject<CmdInfo>(message);
                         if (info.CmdType == "do_events:events_after_loaded")
@@ -484,8 +486,8 @@ namespace PhotoApp
                 }
                 finally
                 {
-                    reader.Dispose();
-                    writer.Dispose();
+                    clientReader.Dispose();
+                    clientWriter.Dispose();
                     pipe.Dispose();
                 }
             });
