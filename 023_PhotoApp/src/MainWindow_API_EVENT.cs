@@ -128,7 +128,7 @@ namespace PhotoApp {
                             var target1 = target as UC_Viewbox_Corner_Visual;
                             if (target1 == null) {
                                 Loger.error($"disable_edit_mode时间中目标类型未找到！实际为{target.GetType()?.ToString()}");
-                                return;
+                                continue;
                             }
                             if (set_to_enable) {
                                 target1.wb_rotate.Visibility = System.Windows.Visibility.Visible;
@@ -185,7 +185,7 @@ namespace PhotoApp {
                             var target1 = target as UC_Viewbox_Corner_Visual_Uwp;
                             if (target1 == null) {
                                 Loger.error($"disable_edit_mode时间中目标类型未找到！实际为{target?.GetType()?.ToString()}");
-                                return;
+                                continue;
                             }
                             if (set_to_enable) {
                                 target1.wb_rotate.Visibility = global::Windows.UI.Xaml.Visibility.Visible;
