@@ -309,7 +309,7 @@ namespace PhotoApp
                         if (pic_item != null)
                         {
                             string pic_path = pic_item.file_path;
-                            var pic_size = ImgHelper.GetImgSize(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(pic_path, "")));
+                            var pic_size = ImgHelper.GetImgSize(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(pic_path, "", glbinfo)));
                             if (pic_size.Width > 0)
                             {
                                 scale_now = pic_size.Width / (double)pic_item.width;
@@ -462,9 +462,8 @@ namespace PhotoApp
                 if (isLog)
                 {
                     string ai_style = FileNameHelper.GetFmtName("{key:curr-ai-style-param-name}", "", glbinfo);
-                    // The print style is looked up under an empty space name here, not under
-                    // ev_info.space_name as above.
-                    var print_set = GlobalInfo.curr_print_style_lst[""]
+                    // The print style is looked up under ev_info.space_name, as above.
+                    var print_set = GlobalInfo.curr_print_style_lst[StaticTool.ValStr(ev_info.space_name)]
                         .FirstOrDefault(a => a.aistyle_id == ai_style);
                     System.Drawing.Size sz_plan = PrintPool.get_curr_tmplt_size();
                     int wd = sz_plan.Width;
