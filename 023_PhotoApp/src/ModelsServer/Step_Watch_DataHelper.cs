@@ -213,10 +213,10 @@ ALTER TABLE task_info ADD COLUMN paid_amount_yuan REAL DEFAULT 0;";
                             // also stops its member tasks.
                             cmd.CommandText = @"
 SELECT 1 FROM task_info where ( task_id = @taskuid or  task_id = @groupuid) and  is_finish_all ==2";
-                            // A null id is bound as an empty string rather than NULL. A row whose
-                            // task_id is empty would then match too.
-                            cmd.Parameters.Add(new SQLiteParameter("@taskuid", (object)taskuid ?? string.Empty));
-                            cmd.Parameters.Add(new SQLiteParameter("@groupuid", (object)groupuid ?? string.Empty));
+                            // A null or empty id is bound as NULL, which matches no row, so a row whose
+                            // task_id is empty does not match it.
+                            cmd.Parameters.Add(new SQLiteParameter("@taskuid", string.IsNullOrEmpty(taskuid) ? (object)DBNull.Value : taskuid));
+                            cmd.Parameters.Add(new SQLiteParameter("@groupuid", string.IsNullOrEmpty(groupuid) ? (object)DBNull.Value : groupuid));
 
                             using (var reader = cmd.ExecuteReader())
                             {
