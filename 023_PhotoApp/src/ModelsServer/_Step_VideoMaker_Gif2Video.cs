@@ -133,7 +133,7 @@ namespace PhotoApp.ModelsServer
             // hold within that span.
             foreach (var vditem in videos)
             {
-                var dur = GetGifSec(vditem.file_path);
+                var dur = GetGifSec(FileNameHelper.absolutePath(FileNameHelper.GetFmtName(vditem.file_path, "", GlobalInfo.GetGlobalInfoByMergeName(mergename))));
                 if (dur > total_duration) { total_duration = dur; }
             }
             Loger.info("gif将要合成的视频，使用最大gif时长为：" + total_duration);
