@@ -150,7 +150,11 @@ namespace PhotoApp.Module
                     // DoTryTaskAgain.
                     var ginfo = GlobalInfo.mergename_global_dict.Values.FirstOrDefault(a => FileNameHelper.GetFmtName("{mergename}", inst: a) == groupno_new);
                     bool needWaitAi;
-                    do_ext_start_ai_gen_in_server(ginfo, out needWaitAi);
+                    if (!do_ext_start_ai_gen_in_server(ginfo, out needWaitAi))
+                    {
+                        msg = "do_ext_start_ai_gen_in_server尝试失败！";
+                        return false;
+                    }
                     // The result is awaited only when the server accepted a generation request and
                     // AI tasks are queued. Otherwise the template-edit step runs directly on
                     // whatever already exists.
