@@ -71,6 +71,7 @@ namespace PhotoApp.Pages
             load();
         }
         Dictionary<string, UploadTaskInfoGroup> groupno_info_dict = new Dictionary<string, UploadTaskInfoGroup>();
+        private readonly object groupno_info_lock = new object();
         private Brush brush_green = null;
         private Brush brush_red = null;
 
@@ -80,7 +81,8 @@ namespace PhotoApp.Pages
             {
                 // The dictionary is emptied before rebuilding because calc_sumcount counts
                 // everything in it. Stale groups would skew the done badge.
-                groupno_info_dict.Clear();
+                lock (groupno_info_lock)
+                    groupno_info_dict.Clear();
                 this.do_ui(() => {
                     rbUploadAuto.IsChecked = !GlobalInfo.pho_group_set_upload.sp_upload_manual;
                     rbUploadManual.IsChecked = GlobalInfo.pho_group_set_upload.sp_upload_manual;
@@ -145,7 +147,8 @@ namespace PhotoApp.Pages
                     }
 
                     upinfo.file_init = initFilePath;
-                    groupno_info_dict[upinfo.group_name] = upinfo;
+                    lock (groupno_info_lock)
+                        groupno_info_dict[upinfo.group_name] = upinfo;
                     // The group-level status callback also points at this page's counter so the
                     // badge follows uploads.
                     upinfo.ar_upload_status_changed_action = calc_sumcount;
@@ -175,7 +178,8 @@ namespace PhotoApp.Pages
                         upinfo.file_init = upinfo.file_init.Insert(init_find_index, "-1");
                     upinfo.ar_upload_status_changed_action = calc_sumcount;
                     var key = upinfo.group_name;
-                    groupno_info_dict[key] = upinfo;
+                    lock (groupno_info_lock)
+                        groupno_info_dict[key] = upinfo;
                     foreach (var ainfo in upinfo.UploadBaseFiles)
                     {
                         ainfo.upload_status_change_action = (ainfo) =>
@@ -316,13 +320,18 @@ namespace PhotoApp.Pages
             {
                 // A group counts as done when its done count equals its task count. A group with
                 // zero tasks therefore counts as done (0 == 0).
-                var donegroup = groupno_info_dict.Count(b => b.Value.count_upload_done == b.Value.count_upload_task);
+                int donegroup, totalgroup;
+                lock (groupno_info_lock)
+                {
+                    donegroup = groupno_info_dict.Count(b => b.Value.count_upload_done == b.Value.count_upload_task);
+                    totalgroup = groupno_info_dict.Count;
+                }
                 this.do_ui(() =>
                 {
                     this.run_group_done.Text = donegroup.ToString();
                     // The badge is green only when every group is done. An empty list gives 0 >=
                     // 0, which is also green.
-                    if (donegroup >= groupno_info_dict.Count)
+                    if (donegroup >= totalgroup)
                         this.border_donegroup.Background = this.brush_green;
                     else
                         this.border_donegroup.Background = this.brush_red;
@@ -621,7 +630,9 @@ namespace PhotoApp.Pages
         {
             // This counts the groups whose done count differs from the task count. The loop below
             // still calls ContinueProcess on every group.
-            int totalTaskNotFinish = groupno_info_dict.Count - groupno_info_dict.Count(b => b.Value.count_upload_done == b.Value.count_upload_task);
+            int totalTaskNotFinish;
+            lock (groupno_info_lock)
+                totalTaskNotFinish = groupno_info_dict.Count - groupno_info_dict.Count(b => b.Value.count_upload_done == b.Value.count_upload_task);
             if (totalTaskNotFinish == 0)
             {
                 MessageBoxExt.ShowAutoClose(PepeLang.trans("当前没有需要重传的数据") + "！");
