@@ -97,7 +97,7 @@ namespace PhotoApp.Pages
                     {
                         if (serverConfig.TryGetProperty("Port", out JsonElement portElement))
                         {
-                            str_port =  portElement.GetInt16().ToString();
+                            str_port =  portElement.GetInt32().ToString();
                         }
                     }
                 }
@@ -142,7 +142,7 @@ namespace PhotoApp.Pages
                 return;
             }
             //更新端口号配置
-            if (port != 5000)
+            if (port > 0)
             {
                 try
                 {
