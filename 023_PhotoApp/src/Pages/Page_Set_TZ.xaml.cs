@@ -38,7 +38,7 @@ namespace PhotoApp.Pages
 				// Defaults used when no config file exists: enabled, with a margin of 100.
 				this.cb_enable_aqq.IsChecked = new bool?(true);
 				this.tb_aq_margin.Text = "100";
-				string text = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\tz.safeare.enable";
+				string text = AppDomain.CurrentDomain.BaseDirectory + "cache-cfg\\tz.safeare.enable";
                 if (File.Exists(text))
 				{
 					// File format: line 1 is the margin, and any line equal to "enable:1" after
