@@ -105,10 +105,9 @@ namespace PhotoApp.Pages
             {
                 for (int i = 0; i < sealPrintInfos.Count; i++)
                 {
-                    // A shape is found by exact equality of all four bounds with the detected
-                    // rectangle. If the operator changed position or size with the update button,
-                    // there is no match and no per-shape file is written for that index.
-                    var item = this.result.Find(x => x.Bounds.Width == sealPrintInfos[i].ModelWidth && x.Bounds.Height == sealPrintInfos[i].ModelHeight&& x.Bounds.X== sealPrintInfos[i].ModelX && x.Bounds.Y== sealPrintInfos[i].ModelY);
+                    // A shape is found through the cropped image of the control that owns this
+                    // PrintInfo, so edited position or size still give a match.
+                    var item = this.result.Find(x => uCSealModels.Exists(u => ReferenceEquals(u.PrintInfo, sealPrintInfos[i]) && ReferenceEquals(u.CroppedImage, x.CroppedImage)));
                     if (item != null)
                     {
                         var encoder = new PngBitmapEncoder();
@@ -124,11 +123,14 @@ namespace PhotoApp.Pages
                 }
             }
             // souce is null if no image was loaded and no SealModel.png existed, in which case
-            // this line throws.
-            var c= ComposeImages(souce.PixelWidth, souce.PixelHeight, uCSealModels);
-            // This overwrites the SealModel.png that Window_Loaded reads back next time, so later
-            // loads detect shapes at their edited positions.
-            SaveToFile(c, System.AppDomain.CurrentDomain.BaseDirectory +"SealModel.png");
+            // nothing is composed or saved.
+            if (souce != null)
+            {
+                var c= ComposeImages(souce.PixelWidth, souce.PixelHeight, uCSealModels);
+                // This overwrites the SealModel.png that Window_Loaded reads back next time, so later
+                // loads detect shapes at their edited positions.
+                SaveToFile(c, System.AppDomain.CurrentDomain.BaseDirectory +"SealModel.png");
+            }
             eventhandle?.Invoke();
             this.Close();
         }
@@ -287,10 +289,10 @@ namespace PhotoApp.Pages
                         (double)pattern.PrintInfo.ModelHeight);
                     //超出范围的就进行裁剪
                     if (rect.Right > canvasWidth)
-                        rect.Width = canvasWidth - rect.X;
+                        rect.Width = Math.Max(0, canvasWidth - rect.X);
 
                     if (rect.Bottom > canvasHeight)
-                        rect.Height = canvasHeight - rect.Y;
+                        rect.Height = Math.Max(0, canvasHeight - rect.Y);
                     // With the width or height cut, the image is squeezed to fit instead of being
                     // cropped.
                     drawingContext.DrawImage(pattern.CroppedImage, rect);
