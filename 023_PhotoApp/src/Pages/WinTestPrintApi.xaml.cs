@@ -99,7 +99,7 @@ namespace PhotoApp.Pages
 
             set_pinfo = new PrintTestInfo()
             {
-                PrtFile = System.AppDomain.CurrentDomain.BaseDirectory + "solu_assets\\common\\print-test\\" + file,
+                PrtFile = System.AppDomain.CurrentDomain.BaseDirectory + "solu_assets\\common\\print-test-api\\" + file,
                 CutType = cb_cuttype.SelectedIndex-1,
             };
             this.DialogResult = true;
