@@ -98,7 +98,7 @@ namespace PhotoApp.Pages
         {
             // A fresh list is made on every load, so a failed or empty queue never leaves old rows
             // on screen.
-            curr_rstlst = new List<PrtUIInfo>();
+            var rstlst = new List<PrtUIInfo>();
 
             // Covers a null dictionary, no printers, and printers whose lists are all empty; each
             // shows the "no tasks" tip.
@@ -120,10 +120,15 @@ namespace PhotoApp.Pages
                 {
                     foreach (var item in PrintPool.printer_queue_dict[pnamelst.Key])
                     {
-                        curr_rstlst.Add(ConvertToUIInfo(item));
+                        rstlst.Add(ConvertToUIInfo(item));
                     }
                 }
             }
+
+            this.Dispatcher.Invoke(() =>
+            {
+                curr_rstlst = rstlst;
+            });
         }
 
         /// <summary>
