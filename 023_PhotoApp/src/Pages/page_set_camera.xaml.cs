@@ -61,6 +61,8 @@ namespace PhotoApp.Pages
                     };
                 }
 
+                Camera = null;
+
                 // The camera counts as valid only when its configured name appears in the detected
                 // device list.
                 cameraValid = GlobalInfo.curr_localcfg != null
