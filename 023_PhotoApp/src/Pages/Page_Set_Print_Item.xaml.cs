@@ -720,11 +720,12 @@ namespace PhotoApp.Pages
 
         private PrintParamInfo get_data_fromui_uv()
         {
-            // Only UV mode and the three print flags are taken from the form; everything else
+            // Only the name, UV mode and the three print flags are taken from the form; everything else
             // stays as loaded.
             PrintParamInfo pinfo = StaticTool.DeepCopy(cfginfo);
             try
             {
+                pinfo.solu_name = tb_solu_name.Text;
                 if (rb_uv_type_manual.IsChecked.GetValueOrDefault())
                     pinfo.uv_type = 0;
                 else

@@ -157,6 +157,9 @@ namespace PhotoApp.Pages
                     contentitem.Children.Add(btn);
                     rb.Checked += Rb_Checked;
                     rb.Unchecked += Rb_Checked;
+                    var cb_enable = contentitem.Children[0] as CheckBox;
+                    cb_enable.Checked += (s, e) => Rb_Checked(rb, e);
+                    cb_enable.Unchecked += (s, e) => Rb_Checked(rb, e);
                     rb.PreviewMouseLeftButtonDown += Rb_PreviewMouseLeftButtonDown;
                     spcontainer.Children.Add(rb);
                 }
@@ -222,7 +225,7 @@ namespace PhotoApp.Pages
             }
         }
         /// <summary>
-        /// Fires on both Checked and Unchecked of a printer button. The enable flag is taken from
+        /// Fires on both Checked and Unchecked of a printer button and of its enable CheckBox. The enable flag is taken from
         /// that printer's CheckBox, not from the radio state. The work runs after a 50 ms UI delay,
         /// then the pool tip is re-evaluated and the owner is notified.
         /// </summary>
@@ -1073,6 +1076,7 @@ namespace PhotoApp.Pages
             var r = StaticTool.DeepCopy(cfginfo);
             try
             {
+                r.solu_name = tb_solu_name.Text;
                 r.uv_type = cb_uv_printer_type.SelectedIndex == 0 ? 0 : 1;
                 r.uv_upload_type = cb_uv_upload_type.SelectedIndex == 0 ? 0 : 1;
                 // UV always stores type 3, whatever the radio state is.
