@@ -561,9 +561,9 @@ namespace PhotoApp.Pages
             try
             {
                 var menuItem = sender as MenuItem;
-                // This walks visual parents from the menu item until a TreeViewItem is found.
-                // Reaching the root yields null, and the warning below is shown.
-                var treeViewItem = FindParent<TreeViewItem>(menuItem);
+                // This resolves the TreeViewItem from the context menu's placement target. If none
+                // is found, the warning below is shown.
+                var treeViewItem = GetMenuTreeViewItem(menuItem);
                 var node = treeViewItem?.Tag as UwpControlNode;
 
                 if (node != null)
@@ -586,7 +586,7 @@ namespace PhotoApp.Pages
             try
             {
                 var menuItem = sender as MenuItem;
-                var treeViewItem = FindParent<TreeViewItem>(menuItem);
+                var treeViewItem = GetMenuTreeViewItem(menuItem);
                 var node = treeViewItem?.Tag as UwpControlNode;
 
                 if (node != null)
@@ -609,7 +609,7 @@ namespace PhotoApp.Pages
             try
             {
                 var menuItem = sender as MenuItem;
-                var treeViewItem = FindParent<TreeViewItem>(menuItem);
+                var treeViewItem = GetMenuTreeViewItem(menuItem);
                 var node = treeViewItem?.Tag as UwpControlNode;
 
                 if (node != null)
@@ -791,6 +791,20 @@ namespace PhotoApp.Pages
             {
                 MessageBox.Show(PepeLang.trans_fmt("刷新子控件时出错: {0}", ex.Message), PepeLang.trans("刷新错误"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
+        }
+
+        // 辅助方法：由右键菜单项获取对应的树节点
+        private TreeViewItem GetMenuTreeViewItem(MenuItem menuItem)
+        {
+            DependencyObject current = menuItem;
+            while (current != null && !(current is ContextMenu))
+            {
+                current = LogicalTreeHelper.GetParent(current) ?? (current is Visual ? VisualTreeHelper.GetParent(current) : null);
+            }
+            var target = (current as ContextMenu)?.PlacementTarget;
+            return target as TreeViewItem
+                ?? (target != null ? FindParent<TreeViewItem>(target) : null)
+                ?? treeViewControls.SelectedItem as TreeViewItem;
         }
 
         // 辅助方法：查找父级控件
