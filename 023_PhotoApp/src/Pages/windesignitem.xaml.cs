@@ -144,7 +144,10 @@ namespace PhotoApp.Pages
                     slt_item_idx_default = 0;
                 else if (slt_item_idx_default > itemlst.Count - 1)
                     slt_item_idx_default = itemlst.Count - 1;
-                SltBorder(instance.ug_img_container.Children[slt_item_idx_default] as Border);
+                var slt_bd = instance.ug_img_container.Children.OfType<Border>().FirstOrDefault(b => fe_idx_dict.ContainsKey(b) && fe_idx_dict[b] == slt_item_idx_default)
+                    ?? instance.ug_img_container.Children[0] as Border;
+                slt_item_idx_default = fe_idx_dict[slt_bd];
+                SltBorder(slt_bd);
                 instance.SetData(itemlst[slt_item_idx_default]);
                 curr_slt_uiitem_idx = slt_item_idx_default; //默认
             }
