@@ -43,9 +43,14 @@ namespace PhotoApp.Pages
             // process.
             var pro=System.Diagnostics.Process.Start( AppDomain.CurrentDomain.BaseDirectory + "PhotoApp.Page.exe", page_cat_name);
            
-            // MainWindowHandle is read right after start with no wait, so it can still be zero if
-            // the child has not created its window yet; SetParent then has nothing to reparent.
-            var pro_mainhandle = pro.MainWindowHandle;
+            // MainWindowHandle is polled until the child has created its window, so SetParent
+            // has a window to reparent.
+            while (pro.MainWindowHandle == IntPtr.Zero && !pro.HasExited)
+            {
+                System.Threading.Thread.Sleep(1);
+                pro.Refresh();
+            }
+            var pro_mainhandle = pro.HasExited ? IntPtr.Zero : pro.MainWindowHandle;
 
             UI_INST.pagecat_process[page_cat_name] = pro_mainhandle;
             UI_INST_Uwp.pagecat_window[page_cat_name] = this;
