@@ -352,6 +352,7 @@ namespace PhotoApp
                     Loger.error(ex);
                 }
             });
+            thread_query_aigc_result.IsBackground = true;
             thread_query_aigc_result.Start();
             Loger.info("成功启动了ai合成任务的轮询查询任务");
         }

@@ -369,6 +369,7 @@ namespace CameraControl.Devices.Example
                             }
                         }
                     });
+                    _liveViewTimer.IsBackground = true;
                     _liveViewTimer.Start();
                 }
             }
