@@ -70,7 +70,7 @@ namespace PhotoApp
                 // Only top-level settings (empty group_id) are candidates, and the last match in
                 // file order wins. When a per-type detail list exists, the category id must also
                 // be listed under that photype.
-                PrintParamInfo pinfo = print_param_sett_list.LastOrDefault(a => a.adapt_to_photypes != null && a.adapt_to_photypes.Contains(photype) && string.IsNullOrWhiteSpace(a.group_id) && (a.adapt_to_photypes_detail != null && a.adapt_to_photypes_detail.Count > 0 ? a.adapt_to_photypes_detail[photype].Contains(target_cat_2_id) : true));
+                PrintParamInfo pinfo = print_param_sett_list.LastOrDefault(a => a.adapt_to_photypes != null && a.adapt_to_photypes.Contains(photype) && string.IsNullOrWhiteSpace(a.group_id) && (a.adapt_to_photypes_detail != null && a.adapt_to_photypes_detail.Count > 0 && a.adapt_to_photypes_detail.ContainsKey(photype) ? a.adapt_to_photypes_detail[photype].Contains(target_cat_2_id) : true));
 
                 if (pinfo != null && auto_goto_next_printer)
                 {
@@ -155,32 +155,38 @@ namespace PhotoApp
                         {
                             //首先检查当前队列的情况，如果为空，则等待插入
                             //清除已完成或已取消的任务
-                            List<PrintQueueItemInfo> lst_done = printer_queue_dict[printername].Where(a => a.pcount <= 0).ToList();
-                            if (lst_done.Any())
+                            List<PrintQueueItemInfo> lst_done;
+                            PrintQueueItemInfo job;
+                            bool close = false;
+                            lock (printer_queue_locker)
                             {
+                                lst_done = printer_queue_dict[printername].Where(a => a.pcount <= 0).ToList();
                                 foreach (PrintQueueItemInfo done in lst_done)
                                 {
                                     printer_queue_dict[printername].Remove(done);
                                 }
-                                save_print_queue();
+                                // Disabled items are skipped but not removed. They stay in the queue
+                                // and in the saved file until their pcount reaches 0.
+                                job = printer_queue_dict[printername].FirstOrDefault(a => a.pcount > 0 && !a.disable);
+                                if (job == null)
+                                {
+                                    // The idle clock starts the first time the queue is found empty,
+                                    // if no job has set it yet.
+                                    if (!printer_queue_dict_lasttime.ContainsKey(printername)) printer_queue_dict_lasttime[printername] = DateTime.Now;
+                                    // After more than 5 seconds with no runnable job, the worker
+                                    // removes itself and ends. A later enqueue starts a fresh worker.
+                                    close = DateTime.Now - printer_queue_dict_lasttime[printername] > TimeSpan.FromSeconds(5);
+                                    if (close)
+                                    {
+                                        // This removal is done under printerpool_thread_dict_locker.
+                                        lock (printerpool_thread_dict_locker) printerpool_thread_dict.Remove(printername);
+                                    }
+                                }
                             }
-                            // Disabled items are skipped but not removed. They stay in the queue
-                            // and in the saved file until their pcount reaches 0.
-                            PrintQueueItemInfo job = printer_queue_dict[printername].FirstOrDefault(a => a.pcount > 0 && !a.disable);
+                            if (lst_done.Any()) save_print_queue();
                             if (job == null)
                             {
-                                // The idle clock starts the first time the queue is found empty,
-                                // if no job has set it yet.
-                                if (!printer_queue_dict_lasttime.ContainsKey(printername)) printer_queue_dict_lasttime[printername] = DateTime.Now;
-                                // After more than 5 seconds with no runnable job, the worker
-                                // removes itself and ends. A later enqueue starts a fresh worker.
-                                bool close = DateTime.Now - printer_queue_dict_lasttime[printername] > TimeSpan.FromSeconds(5);
-                                if (close)
-                                {
-                                    // This removal is done without printerpool_thread_dict_locker.
-                                    printerpool_thread_dict.Remove(printername);
-                                    return;
-                                }
+                                if (close) return;
                                 Thread.Sleep(500);
                                 continue;
                             }
@@ -196,7 +202,7 @@ namespace PhotoApp
                                 Loger.error(ex);
                             }
                             //记录上一次处理的时间戳，用于空闲5秒后主动关闭线程
-                            printer_queue_dict_lasttime[printername] = DateTime.Now;
+                            lock (printer_queue_locker) printer_queue_dict_lasttime[printername] = DateTime.Now;
                             Thread.Sleep(200);
                         }
                         catch (Exception ex)
@@ -360,6 +366,8 @@ namespace PhotoApp
                         pinfo.NFC_Url = string.Empty;
                         Loger.error("NFC写入方式AlbumOpenType=2获取微信Scheme失败，已阻止本次物理打印：" + convert_error);
                         MsgManager.PublishMsg(Enums.PubMsgType.Message, new object[] { Enums.LogMessageType.UI_Error, PepeLang.trans("获取微信小程序NFC地址失败，本次打印已暂停，请重试：") + convert_error });
+                        if (printqueue_info != null) { printqueue_info.disable = true; save_print_queue(); }
+                        return;
                     }
                 }
                 else
