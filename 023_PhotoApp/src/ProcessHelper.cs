@@ -114,6 +114,7 @@ namespace PhotoApp
                     Loger.error("外部进程执行结束，用时：" + sw.ElapsedMilliseconds.ToString() + "毫秒，超时：" + exeFile + " " + exeArgs);
                     return false;
                 }
+                process.WaitForExit();
                 sw.Stop();
                 if (process.ExitCode != 0)
                 {
@@ -167,6 +168,7 @@ namespace PhotoApp
                     Loger.error("外部进程执行结束，用时：" + sw.ElapsedMilliseconds.ToString() + "毫秒，超时：" + exeFile + " " + exeArgs);
                     return false;
                 }
+                process.WaitForExit();
                 sw.Stop();
                 if (process.ExitCode != 0)
                 {
@@ -221,6 +223,7 @@ namespace PhotoApp
                     Loger.error("外部进程执行结束，用时：" + sw.ElapsedMilliseconds.ToString() + "毫秒，超时：" + exeFile + " " + exeArgs);
                     return false;
                 }
+                process.WaitForExit();
                 sw.Stop();
                 if (process.ExitCode != 0)
                 {

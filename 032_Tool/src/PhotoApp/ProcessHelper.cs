@@ -153,6 +153,7 @@ namespace PhotoApp
                 }
                 else
                 {
+                    process.WaitForExit();
                     status.Stop();
                     // Only exit code 0 counts as success. Any other code is logged as an error
                     // with the elapsed time.
@@ -234,6 +235,7 @@ namespace PhotoApp
                 }
                 else
                 {
+                    process.WaitForExit();
                     status.Stop();
                     if (process.ExitCode != 0)
                     {
@@ -310,6 +312,7 @@ namespace PhotoApp
                 }
                 else
                 {
+                    process.WaitForExit();
                     status.Stop();
                     if (process.ExitCode != 0)
                     {
