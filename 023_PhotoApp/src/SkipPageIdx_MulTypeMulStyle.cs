@@ -78,8 +78,8 @@ namespace PhotoApp
             #region 
             {
                 var cc = items.FirstOrDefault(a=>a.uicode=="page-default");
-                // Throws if page-default or its events_after_subscribe is missing.
-                var eva = cc.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
+                // Nothing is disabled if page-default or its events_after_subscribe is missing.
+                var eva = cc == null || cc.events_after_subscribe == null ? new List<do_event_info>() : cc.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
                     .Where(a => a.do_event == eventtype.media_play && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
                 foreach (var ev in eva)
                 {
@@ -146,8 +146,8 @@ namespace PhotoApp
                 var cc_undertarg = StaticTool.SearchObjectsWithAttribute<uiitem_base>(cc);
 
                 var coutnerinnew = cc_undertarg.FirstOrDefault(a => a.layer_type == layertype.counter_download_release);
-                // Throws when the target page contains no counter_download_release element.
-                var targparent = cc_undertarg.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => b.uicode == coutnerinnew.uicode));
+                // Finds no parent when the target page contains no counter_download_release element.
+                var targparent = cc_undertarg.FirstOrDefault(a => coutnerinnew != null && a.ele_childs != null && a.ele_childs.Any(b => b.uicode == coutnerinnew.uicode));
                 var menuuicode = "container_set_items";
                 var menu = items.FirstOrDefault(a => a.uicode == menuuicode);
                 var menuparent = items.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => b.uicode == menuuicode));

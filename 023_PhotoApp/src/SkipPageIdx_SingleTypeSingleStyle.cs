@@ -102,9 +102,8 @@ namespace PhotoApp
             //清除首页轮播事件
             {
                 var del1 = items.FirstOrDefault(a => a.uicode == "page-default");
-                // Throws if no "page-default" item exists, unlike the block above that checks for
-                // null.
-                var del2 = del1.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
+                // Nothing is disabled if "page-default" or its events_after_subscribe is missing.
+                var del2 = del1 == null || del1.events_after_subscribe == null ? new List<do_event_info>() : del1.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
                     .Where(a => a.do_event == eventtype.visible &&
                     a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
                 foreach(var a in del2)
@@ -193,9 +192,8 @@ namespace PhotoApp
                 var target_all_con = StaticTool.SearchObjectsWithAttribute<uiitem_base>(target);
                 var first_layerbtn = target_all_con.FirstOrDefault(a => a.layer_type == layertype.BUTTON);
 
-                // Throws if the main page has no button, since the button's uicode is read without
-                // a null check.
-                var target_tabbtn = target_all_con.FirstOrDefault(a => a.ele_childs!=null && a.ele_childs.Any(b=>b.uicode == first_layerbtn.uicode));
+                // Finds no tab when the main page has no button.
+                var target_tabbtn = target_all_con.FirstOrDefault(a => first_layerbtn != null && a.ele_childs!=null && a.ele_childs.Any(b=>b.uicode == first_layerbtn.uicode));
                 //2.获取菜单元素
                 var menuuicode = "container_set_items";
                 var menu = items.FirstOrDefault(a => a.uicode == menuuicode);
