@@ -83,10 +83,10 @@ namespace PhotoApp
 
             #region
             {
-                // Assumes page-default exists and has events_after_subscribe; a layout without
-                // either throws here.
+                // A layout without page-default or its events_after_subscribe leaves nothing to
+                // disable here.
                 var cc = items.FirstOrDefault(a=>a.uicode=="page-default");
-                var eva = cc.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
+                var eva = cc == null || cc.events_after_subscribe == null ? new List<do_event_info>() : cc.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
                     .Where(a => a.do_event == eventtype.media_play && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains("img-demo-1-1-")).ToList();
                 foreach (var ev in eva)
                 {
@@ -157,9 +157,9 @@ namespace PhotoApp
                 var cc_undertarg = StaticTool.SearchObjectsWithAttribute<uiitem_base>(cc);
 
                 var coutnerinnew = cc_undertarg.FirstOrDefault(a => a.layer_type == layertype.counter_download_release);
-                // Throws if the target page has no counter_download_release element, since
-                // coutnerinnew would be null.
-                var targparent = cc_undertarg.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => b.uicode == coutnerinnew.uicode));
+                // If the target page has no counter_download_release element, no parent is
+                // found and the menu stays where it is.
+                var targparent = cc_undertarg.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => coutnerinnew != null && b.uicode == coutnerinnew.uicode));
                 var menuuicode = "container_set_items";
                 var menu = items.FirstOrDefault(a => a.uicode == menuuicode);
                 var menuparent = items.FirstOrDefault(a => a.ele_childs != null && a.ele_childs.Any(b => b.uicode == menuuicode));
