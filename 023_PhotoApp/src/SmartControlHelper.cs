@@ -39,9 +39,9 @@ namespace PhotoApp
                     Loger.error("手机控制服务组件缺失：PicControl");
                 } 
                 // The connection attempt always runs, even when the service executable is missing,
-                // and is not awaited, so a refused connect surfaces only as an unobserved task
-                // fault, not in this catch.
-                ConnectAsync("127.0.0.1", 5001);
+                // and is not awaited; a refused connect is logged and retried rather than reaching
+                // this catch.
+                _ = ConnectWithRetryAsync("127.0.0.1", 5001);
             }
             catch (Exception ex)
             {
@@ -49,6 +49,25 @@ namespace PhotoApp
             }
         }
 
+
+        private async Task ConnectWithRetryAsync(string serverIp, int port)
+        {
+            // Only the first failure is logged, so a missing service does not fill the log.
+            var failures = 0;
+            while (true)
+            {
+                try
+                {
+                    await ConnectAsync(serverIp, port);
+                    return;
+                }
+                catch (Exception ex)
+                {
+                    if (failures++ == 0) Loger.error(ex);
+                    await Task.Delay(1000);
+                }
+            }
+        }
 
         public async Task ConnectAsync(string serverIp, int port)
         {
@@ -297,7 +316,7 @@ namespace PhotoApp
             catch 
             {
                 Console.WriteLine("与服务器的连接已断开");
-                ConnectAsync("127.0.0.1", 5001);
+                _ = ConnectWithRetryAsync("127.0.0.1", 5001);
             }
         }
 
