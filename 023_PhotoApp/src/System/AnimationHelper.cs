@@ -114,8 +114,10 @@ namespace System
                 // through this path.
                 if (!storyboard.IsFrozen)
                 {
-                    storyboard.Completed += new EventHandler((a, b) =>
+                    EventHandler on_completed = null;
+                    on_completed = new EventHandler((a, b) =>
                     {
+                        storyboard.Completed -= on_completed;
                         // Stopping removes the animated values held by the storyboard. The Effect
                         // reset two steps later then shows the element's own look rather than the
                         // last keyframe.
@@ -140,6 +142,7 @@ namespace System
                         UI_INST.do_events(event_after_done);
                         callback?.Invoke();
                     });
+                    storyboard.Completed += on_completed;
                 }
 
                 // Beginning as controllable with the element as the name scope lets Stop and other
