@@ -147,7 +147,7 @@ namespace System {
                 return bytes;
             }
             catch (Exception) {
-                return new byte[0];
+                throw;
             }
 
 
