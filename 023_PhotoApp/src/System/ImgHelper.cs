@@ -1082,7 +1082,7 @@ namespace System
                 mask.ConvertTo(outlineMaskFloat, MatType.CV_32FC1, 1.0 / 255.0);
 
                 // 创建描边颜色Mat并转换为浮点型，使用指定的Color
-                Scalar border_color_m = new Scalar(border_color.B, border_color.G, border_color.R, 1);
+                Scalar border_color_m = new Scalar(border_color.B / 255.0, border_color.G / 255.0, border_color.R / 255.0, 1);
                 Mat borderColorMat = new Mat(src.Size(), MatType.CV_32FC4, border_color_m);
                 var border_split = Cv2.Split(borderColorMat);
                 // The mask replaces the constant alpha of 1 set in the scalar above, so the border
@@ -1324,7 +1324,7 @@ namespace System
                 mask.ConvertTo(outlineMaskFloat, MatType.CV_32FC1, 1.0 / 255.0);
 
                 // 创建描边颜色Mat并转换为浮点型，使用指定的Color
-                Scalar border_color_m = new Scalar(border_color.B, border_color.G, border_color.R, 1);
+                Scalar border_color_m = new Scalar(border_color.B / 255.0, border_color.G / 255.0, border_color.R / 255.0, 1);
                 Mat borderColorMat = new Mat(src.Size(), MatType.CV_32FC4, border_color_m);
                 var border_split = Cv2.Split(borderColorMat);
                 border_split[3] = outlineMaskFloat; // 使用外轮廓掩码作为描边区域的Alpha通道
