@@ -258,7 +258,7 @@ namespace System
                         hash_obj_transbefore_dict[it.GetHashCode()] = tb.Text;
                     });
                 }
-                else if (it is ContentControl)
+                else if (it is ContentControl && !(it is HeaderedContentControl))
                 {
                     var tb = it as ContentControl;
                     DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(ContentControl.ContentProperty, typeof(ContentControl));

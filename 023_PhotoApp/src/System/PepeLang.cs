@@ -150,7 +150,7 @@ namespace System
                         hash_obj_transbefore_dict[it.GetHashCode()] = tb.Text;
                     });
                 }
-                else if (it is System.Windows.Controls.ContentControl)
+                else if (it is System.Windows.Controls.ContentControl && !(it is System.Windows.Controls.HeaderedContentControl))
                 {
                     var tb = it as System.Windows.Controls.ContentControl;
                     var dpd = DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.ContentControl.ContentProperty, typeof(System.Windows.Controls.ContentControl));
