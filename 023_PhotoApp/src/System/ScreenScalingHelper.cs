@@ -19,6 +19,9 @@ namespace System {
             [In] System.Drawing.Point pt,
             [In] uint dwFlags);
 
+        [DllImport("user32.dll")]
+        private static extern IntPtr MonitorFromWindow(IntPtr hwnd, uint dwFlags);
+
         /// <summary>
         /// shcore.dll exists only on Windows 8.1 and later, so earlier systems throw on the first
         /// call.
@@ -142,7 +145,10 @@ namespace System {
             // point may land on a different monitor than the window.
             var center = new Point(StaticTool.RoundInt(win.Left + (win.Width / 2)), StaticTool.RoundInt(win.Top + (win.Height / 2)));
 
-            IntPtr monitor = MonitorFromPoint(center, MONITOR_DEFAULTTONEAREST);
+            var hwnd = new System.Windows.Interop.WindowInteropHelper(win).Handle;
+            IntPtr monitor = hwnd != IntPtr.Zero
+                ? MonitorFromWindow(hwnd, MONITOR_DEFAULTTONEAREST)
+                : MonitorFromPoint(center, MONITOR_DEFAULTTONEAREST);
 
             uint dpiX, dpiY;
 
