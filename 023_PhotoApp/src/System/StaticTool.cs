@@ -593,8 +593,12 @@ namespace System
                                 return;
                             }
 
-                            List<Action> lst_action = lst_fe_to_visible.Take(lst_fe_to_visible_idx).ToList();
-                            lst_fe_to_visible_idx = 0;
+                            List<Action> lst_action;
+                            lock (lst_fe_to_visible_lock)
+                            {
+                                lst_action = lst_fe_to_visible.Take(lst_fe_to_visible_idx).ToList();
+                                lst_fe_to_visible_idx = 0;
+                            }
                             // Each action has its own try, so one failing action is logged and the
                             // rest of the batch still runs.
                             foreach (var item in lst_action)
@@ -663,10 +667,13 @@ namespace System
                         }
                         try
                         {
-                            // The slot write and the index increment are not atomic. Any exception
+                            // The slot write and the index increment are made under one lock. Any exception
                             // here, such as a full array, is swallowed and that action is lost.
-                            lst_fe_to_visible[lst_fe_to_visible_idx] = act;
-                            lst_fe_to_visible_idx += 1;
+                            lock (lst_fe_to_visible_lock)
+                            {
+                                lst_fe_to_visible[lst_fe_to_visible_idx] = act;
+                                lst_fe_to_visible_idx += 1;
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -689,8 +696,11 @@ namespace System
                 }
                 try
                 {
-                    lst_fe_to_visible[lst_fe_to_visible_idx] = act;
-                    lst_fe_to_visible_idx += 1;
+                    lock (lst_fe_to_visible_lock)
+                    {
+                        lst_fe_to_visible[lst_fe_to_visible_idx] = act;
+                        lst_fe_to_visible_idx += 1;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -719,8 +729,11 @@ namespace System
                     {
                         try
                         {
-                            lst_fe_to_visible[lst_fe_to_visible_idx] = act;
-                            lst_fe_to_visible_idx += 1;
+                            lock (lst_fe_to_visible_lock)
+                            {
+                                lst_fe_to_visible[lst_fe_to_visible_idx] = act;
+                                lst_fe_to_visible_idx += 1;
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -738,8 +751,11 @@ namespace System
                 if (lst_fe_to_visible == null) return;
                 try
                 {
-                    lst_fe_to_visible[lst_fe_to_visible_idx] = act;
-                    lst_fe_to_visible_idx += 1;
+                    lock (lst_fe_to_visible_lock)
+                    {
+                        lst_fe_to_visible[lst_fe_to_visible_idx] = act;
+                        lst_fe_to_visible_idx += 1;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -2384,8 +2400,9 @@ namespace System
 
         /// <summary>
         /// State for the modern UI batching queue. It is written from worker threads and drained by
-        /// the timer on the interface thread, with no lock.
+        /// the timer on the interface thread, under lst_fe_to_visible_lock.
         /// </summary>
+        private static readonly object lst_fe_to_visible_lock = new object();
         private static global::Windows.UI.Xaml.DispatcherTimer particleTimer = null;
         private static int ui_DispatcherTimer_interval = 5;
         private static Action[] lst_fe_to_visible = null;
