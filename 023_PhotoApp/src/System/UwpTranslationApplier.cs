@@ -67,7 +67,7 @@ namespace System
                     return;
 
                 // An explicit cast to ItemsControl is used to reach the Items collection.
-                foreach (global::Windows.UI.Xaml.Controls.ComboBoxItem item in ((global::Windows.UI.Xaml.Controls.ItemsControl)(gridroot as global::Windows.UI.Xaml.Controls.ComboBox)).Items)
+                foreach (var item in ((global::Windows.UI.Xaml.Controls.ItemsControl)(gridroot as global::Windows.UI.Xaml.Controls.ComboBox)).Items.OfType<global::Windows.UI.Xaml.Controls.ComboBoxItem>())
                 {
                     if (item == null)
                         continue;

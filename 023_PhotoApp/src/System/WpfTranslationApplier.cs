@@ -140,7 +140,7 @@ namespace System
                 if (StaticTool.ValStr((gridroot as FrameworkElement).Tag) == "trans-not")
                     return;
 
-                foreach (ComboBoxItem item in ((gridroot as ComboBox).Items))
+                foreach (var item in ((gridroot as ComboBox).Items).OfType<ComboBoxItem>())
                 {
                     if (item == null)
                         continue;

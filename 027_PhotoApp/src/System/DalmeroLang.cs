@@ -317,7 +317,7 @@ namespace System
         static bool textchange_go = true;
         /// <summary>
         /// Controls tagged "trans-not" or listed in exceptItems are skipped. For a ComboBox, only
-        /// its items are translated, and every item must be a ComboBoxItem.
+        /// its items that are ComboBoxItem are translated.
         /// </summary>
         public static void trans(this DependencyObject gridroot, List<DependencyObject> exceptItems = null)
         {
@@ -326,7 +326,7 @@ namespace System
                 if ((gridroot as FrameworkElement).Tag.ValStr() == "trans-not")
                     return;
 
-                foreach (ComboBoxItem it in (gridroot as ComboBox).Items)
+                foreach (ComboBoxItem it in (gridroot as ComboBox).Items.OfType<ComboBoxItem>())
                 {
                     // Only string content is translated. Other item content is left as is.
                     if (it != null && it.Content != null && it.Content.GetType().Name.ToLower() == "string")
