@@ -85,7 +85,11 @@ namespace System
                 double currentSpeed = one.speed;
                 
                 // 计算总平均值（所有数据的平均，用于显示）
-                List<double> speeds = lst_upload.Select(item => item.speed).ToList();
+                List<double> speeds;
+                lock (Add_One_Upload_Locker)
+                {
+                    speeds = lst_upload.Select(item => item.speed).ToList();
+                }
                 NetworkSpeedAnalysisResult analysisResult = AnalyzeNetworkSpeed(speeds, currentSpeed, true);
                 
                 // The list includes the sample just added, so this block runs for every recorded
@@ -153,7 +157,11 @@ namespace System
                 double currentSpeed = one.speed;
                 
                 // 计算总平均值（所有数据的平均，用于显示）
-                List<double> speeds = lst_download.Select(item => item.speed).ToList();
+                List<double> speeds;
+                lock (Add_One_Download_Locker)
+                {
+                    speeds = lst_download.Select(item => item.speed).ToList();
+                }
                 // Passing false selects the download thresholds, 100 KB/s instead of the upload 50
                 // KB/s.
                 NetworkSpeedAnalysisResult analysisResult = AnalyzeNetworkSpeed(speeds, currentSpeed, false);
