@@ -14,6 +14,8 @@ namespace PhotoApp.Tool
 
         private static bool AutoGoing = false;
 
+        private static int AutoGeneration = 0;
+
         /// <summary>
         /// Starting a new recording drops any earlier one; the callback gets the action count after
         /// each add.
@@ -77,9 +79,10 @@ namespace PhotoApp.Tool
             }
 
             AutoGoing = true;
+            int gen = System.Threading.Interlocked.Increment(ref AutoGeneration);
             Action act_loop = () =>
             {
-                while(AutoGoing)
+                while(AutoGoing && gen == System.Threading.Thread.VolatileRead(ref AutoGeneration))
                 {
                     foreach (OneActionInfo act in lst_action)
                     {
