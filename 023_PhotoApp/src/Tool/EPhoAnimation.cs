@@ -53,7 +53,7 @@ namespace PhotoApp.Tool
                 // Measuring with infinite space lets the element report its natural size, with no
                 // limit from a parent.
                 MyElement.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                MyElement.Arrange(new Windows.Foundation.Rect(0, 0, MyElement.Width, MyElement.Height));
+                MyElement.Arrange(new Windows.Foundation.Rect(0, 0, MyElement.DesiredSize.Width, MyElement.DesiredSize.Height));
             }
         }
 
@@ -523,8 +523,8 @@ namespace PhotoApp.Tool
                 // The incoming projection starts at 0 here, not 180.
                 sProjection.RotationY = 0;
 
-                // eleShow.Opacity is set to 0, but doubleAnimation4 drives it from 1 to 1 once the
-                // storyboard begins.
+                // eleShow.Opacity is set to 0, and doubleAnimation4 fades it in from 0 to 1 once
+                // the storyboard begins.
                 eleShow.Opacity = 0;
 
 
@@ -532,13 +532,13 @@ namespace PhotoApp.Tool
                 DoubleAnimation doubleAnimation1 = new DoubleAnimation
                 {
                     From = 0,
-                    To = 0,
+                    To = -180,
                     Duration = new Duration(TimeSpan.FromMilliseconds(millsecDur)),
                     EasingFunction = easing
                 };
                 DoubleAnimation doubleAnimation2 = new DoubleAnimation
                 {
-                    From = 0,
+                    From = 180,
                     To = 0,
                     Duration = new Duration(TimeSpan.FromMilliseconds(millsecDur)),
                     EasingFunction = easing
@@ -547,13 +547,13 @@ namespace PhotoApp.Tool
                 DoubleAnimation doubleAnimation3 = new DoubleAnimation
                 {
                     From = 1.0d,
-                    To = 1.0d,
+                    To = 0d,
                     Duration = new Duration(TimeSpan.FromMilliseconds(millsecDur)),
                     EasingFunction = easing
                 };
                 DoubleAnimation doubleAnimation4 = new DoubleAnimation
                 {
-                    From = 1.0d,
+                    From = 0,
                     To = 1.0d,
                     Duration = new Duration(TimeSpan.FromMilliseconds(millsecDur)),
                     EasingFunction = easing
@@ -638,8 +638,8 @@ namespace PhotoApp.Tool
                 sVisual.CenterPoint = centerPoint;
 
                 sVisual.RotationAxis = new System.Numerics.Vector3(0, 1, 0);
-                // These starting values hold only until the animations below start, because those
-                // animations begin at 0° and opacity 1.
+                // These starting values match the start of the incoming animations below, so
+                // nothing jumps when they start.
                 sVisual.RotationAngleInDegrees = 180;
                 sVisual.Opacity = 0;
 
@@ -659,16 +659,28 @@ namespace PhotoApp.Tool
                 // shows at that moment.
                 opacityAni.InsertKeyFrame(0.5f, 0.0f);
                 opacityAni.InsertKeyFrame(0.5f, 0.0f);
-                opacityAni.InsertKeyFrame(1.0f, 1f);
+                opacityAni.InsertKeyFrame(1.0f, 0f);
                 opacityAni.Duration = TimeSpan.FromMilliseconds(1000);
 
                 var scopedBatch = Compositor.CreateScopedBatch(CompositionBatchTypes.Animation);
 
+                var sAngleAni = Compositor.CreateScalarKeyFrameAnimation();
+                sAngleAni.InsertKeyFrame(0.0f, 180f);
+                sAngleAni.InsertKeyFrame(0.5f, 270);
+                sAngleAni.InsertKeyFrame(1.0f, 360);
+                sAngleAni.Duration = TimeSpan.FromMilliseconds(1000);
+
+                var sOpacityAni = Compositor.CreateScalarKeyFrameAnimation();
+                sOpacityAni.InsertKeyFrame(0.0f, 0f);
+                sOpacityAni.InsertKeyFrame(0.5f, 0.0f);
+                sOpacityAni.InsertKeyFrame(1.0f, 1f);
+                sOpacityAni.Duration = TimeSpan.FromMilliseconds(1000);
+
                 hVisual.StartAnimation("RotationAngleInDegrees", angleAni);
                 hVisual.StartAnimation("Opacity", opacityAni);
 
-                sVisual.StartAnimation("RotationAngleInDegrees", angleAni);
-                sVisual.StartAnimation("Opacity", opacityAni);
+                sVisual.StartAnimation("RotationAngleInDegrees", sAngleAni);
+                sVisual.StartAnimation("Opacity", sOpacityAni);
 
                 scopedBatch.End();
             }
@@ -1134,7 +1146,7 @@ namespace PhotoApp.Tool
                 eleHide.Visibility = Visibility.Visible;
 
                 hVisual.Opacity = 1;
-                sVisual.Opacity = 1;
+                sVisual.Opacity = 0;
                 hVisual.IsVisible = true;
                 sVisual.IsVisible = true;
 
@@ -1552,9 +1564,9 @@ namespace PhotoApp.Tool
                 eleHide.Visibility = Visibility.Visible;
 
                 hVisual.Opacity = 1;
-                // The incoming element is left at opacity 1 here, unlike the other mask wipes. Its
-                // own visual shows below the masked copy from the start.
-                sVisual.Opacity = 1;
+                // The incoming element starts at opacity 0 here, like the other mask wipes. Only
+                // the masked copy shows it during the wipe.
+                sVisual.Opacity = 0;
                 hVisual.IsVisible = true;
                 sVisual.IsVisible = true;
 
