@@ -63,6 +63,9 @@ namespace PhotoApp.Tool
             // typ1 格式: typ1 (4 字节, ASCII) - PostScript Type 1 fonts
             if (fontData[0] == 't' && fontData[1] == 'y' && fontData[2] == 'p' && fontData[3] == '1') return true;
 
+            // ttcf 格式: ttcf (4 字节, ASCII) - TrueType 字体集合
+            if (fontData[0] == 't' && fontData[1] == 't' && fontData[2] == 'c' && fontData[3] == 'f') return true;
+
             return false;
         }
 
@@ -155,7 +158,9 @@ namespace PhotoApp.Tool
                 // offset 6: searchRange (2 bytes)
                 // offset 8: entrySelector (2 bytes)
                 // offset 10: rangeShift (2 bytes)
-                int numTables = ReadUInt16BE(fontData, 4);
+                // 字体集合 (ttcf) 时，偏移 12 处为第一个字体的表目录位置
+                int dirOffset = (fontData[0] == 't' && fontData[1] == 't' && fontData[2] == 'c' && fontData[3] == 'f') ? (int)ReadUInt32BE(fontData, 12) : 0;
+                int numTables = ReadUInt16BE(fontData, dirOffset + 4);
 
                 // 字体表目录：每个表记录 16 字节（Tag[4] + CheckSum[4] + Offset[4] + Length[4]）
                 // 从偏移 12 开始
@@ -173,7 +178,7 @@ namespace PhotoApp.Tool
                 {
                     // Directory entries start right after the 12-byte header. Example: table 3
                     // sits at 12 + 3 * 16 = 60.
-                    int entryOffset = 12 + i * 16;
+                    int entryOffset = dirOffset + 12 + i * 16;
                     // 边界检查
                     if (entryOffset + 16 > fontData.Length)
                     {
@@ -460,8 +465,8 @@ namespace PhotoApp.Tool
         /// </summary>
         internal static FontFamily GetFontFamilyByName(string text_font)
         {
-            // Fallback family used for empty names, missing files, unreadable name tables and
-            // system font names alike.
+            // Fallback family used for empty names, missing files and unreadable name tables
+            // alike.
             string defualtfonts = "微软雅黑";
             // ValStr runs before the cache lookup, so the cache key is the normalized string and
             // not the raw argument.
@@ -540,9 +545,9 @@ namespace PhotoApp.Tool
                 }
                 else
                 {
-					// Any input that is not a font file path, including installed font names, maps
-					// to the default family.
-					font_cache_dict[text_font] = new Windows.UI.Xaml.Media.FontFamily(defualtfonts);
+					// Any input that is not a font file path, including installed font names, is
+					// used directly as the family name.
+					font_cache_dict[text_font] = new Windows.UI.Xaml.Media.FontFamily(fontPath);
 					return font_cache_dict[text_font];
 				}
             }
