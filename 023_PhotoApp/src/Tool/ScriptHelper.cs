@@ -112,7 +112,7 @@ namespace PhotoApp.Tool
                     continue;
                 }
                 if (requirement.PropertyType == typeof(string))
-                    resultSb.AppendLine(string.Format("{0}{1} = @\"{2}\", ", whiteSpace, requirement.Name, requirement_value));
+                    resultSb.AppendLine(string.Format("{0}{1} = @\"{2}\", ", whiteSpace, requirement.Name, (requirement_value as string)?.Replace("\"", "\"\"")));
                 else if (new[] { "Double", "Int32", "Int64", "Float" }.Contains(requirement.PropertyType.Name))
                 {
                     resultSb.AppendLine(string.Format("{0}{1} = {2}, ", whiteSpace, requirement.Name, requirement_value));
@@ -128,7 +128,7 @@ namespace PhotoApp.Tool
                     // sets.
                     if (items.Any())
                     {
-                        string itemstr = string.Join(",", items.Select(a => "\r\n" + whiteSpace + "  " + get_property_joinstr(a, level + 1)));
+                        string itemstr = string.Join(",", items.Select(a => "\r\n" + whiteSpace + "  " + (a is string ? "@\"" + ((string)a).Replace("\"", "\"\"") + "\"" : get_property_joinstr(a, level + 1))));
                         if (requirement_value is System.Array)
                         {
                             // The element type comes from the first item at runtime, not the
@@ -142,7 +142,7 @@ namespace PhotoApp.Tool
                     }
                 }
                 else if (requirement.PropertyType.IsClass)
-                    resultSb.AppendLine(whiteSpace + requirement.Name + " =  " + get_property_joinstr(requirement_value, level + 1) + " , ");
+                    resultSb.AppendLine(whiteSpace + requirement.Name + " =  " + (requirement_value == null ? "null" : get_property_joinstr(requirement_value, level + 1)) + " , ");
                 else if (requirement.PropertyType.IsValueType && !requirement.PropertyType.IsGenericTypeDefinition)
                     resultSb.AppendLine(string.Format("{0}{1} = new {2}(){3}, ", whiteSpace, requirement.Name, requirement.PropertyType.Name, requirement_value));
                 else
