@@ -272,8 +272,8 @@ namespace PhotoApp.Tool
         /// <summary>
         /// Turns cached frames (and matching audio, if any) into one video per shot under the cut
         /// folder. It returns false when one shot fails to encode or fails its template, and in
-        /// that case the frame caches are kept. An exception inside one shot is logged and the loop
-        /// goes on to the next shot.
+        /// that case the frame caches are kept. An exception inside one shot is logged and the run
+        /// ends with false in the same way.
         /// </summary>
         internal static bool _do_make_video_fromframescache()
         {
@@ -314,13 +314,6 @@ namespace PhotoApp.Tool
                                 video_frames_lst_copy[kv.Key].AddRange(tmpjpg);
                                 CameraManager.video_frames_len_lst[kv.Key].Add(tmpjpg.Length);
                             }
-                        }
-                        // The bitmaps are no longer needed once they are encoded, so they are
-                        // freed before the slow video step.
-                        foreach (var kv in CameraManager.video_frames_lst_bitmap)
-                        {
-                            foreach (var tmpbmp in kv.Value)
-                                tmpbmp.Dispose();
                         }
 
                     }
@@ -517,11 +510,19 @@ namespace PhotoApp.Tool
                         {
                             outputPathsFail.Add(curVideoFileName);
                             Loger.error("视频合成发生了异常：" + ex?.ToString());
+                            return false;
                         }
                     }
                     // The time lists and audio buffers are left here; the reset event clears them.
                     CameraManager.video_frames_lst.Clear();
                     CameraManager.video_frames_len_lst.Clear();
+                    // The bitmaps are freed only once every shot has been built, so a failed run
+                    // can still encode them again.
+                    foreach (var kvb in CameraManager.video_frames_lst_bitmap)
+                    {
+                        foreach (var tmpbmp in kvb.Value)
+                            tmpbmp.Dispose();
+                    }
                     CameraManager.video_frames_lst_bitmap.Clear();
                     return true;
                 }
