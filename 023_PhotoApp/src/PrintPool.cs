@@ -974,7 +974,7 @@ namespace PhotoApp
                                 // the first entry whose GroupNo equals the code is updated.
                                 StaticTool.begin_do_ui(grid_view, () =>
                                 {
-                                    var item = grid_view.ItemsSource as List<HstInfo>;
+                                    var item = grid_view.ItemsSource as IList<HstInfo>;
                                     if (item != null)
                                     {
                                         foreach (var kp in item)

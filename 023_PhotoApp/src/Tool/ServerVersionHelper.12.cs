@@ -349,9 +349,9 @@ namespace PhotoApp.Tool
 
             StaticTool.begin_do_ui(gridView, () =>
              {
-                 // The scroll happens only when ItemsSource is a non-empty List; the first item is
+                 // The scroll happens only when ItemsSource is a non-empty IList; the first item is
                  // the newest after sorting.
-                 var a = gridView.ItemsSource as List<HstInfo>;
+                 var a = gridView.ItemsSource as IList<HstInfo>;
                  if (a != null && a.Count > 0)
                  {
                      gridView.ScrollIntoView(a[0]);
@@ -372,7 +372,7 @@ namespace PhotoApp.Tool
 
             StaticTool.begin_do_ui(gridView, () =>
             {
-                var a = gridView.ItemsSource as List<HstInfo>;
+                var a = gridView.ItemsSource as IList<HstInfo>;
                 if (a != null && a.Count > 0)
                 {
                     // The container of the first item is passed to the pointer-released handler so
