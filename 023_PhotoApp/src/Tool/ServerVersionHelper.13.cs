@@ -257,11 +257,11 @@ namespace PhotoApp.Tool
                     path_img_print = Path.Combine(new FileInfo(path_img_print).Directory.Parent.FullName, @"merge-print-hist") + @"\" + pre_pt;
                     
                     FileNameHelper.CheckDir(path_img_print);
-                    // If merging fails, path_img_print already points at a file that may not exist
-                    // and is still queued; the log text says the original is printed, but that
-                    // variable is not reset.
+                    // If merging fails, path_img_print is reset to the original image so that the
+                    // original is queued, as the log text says.
                     if (!ImgHelper.MergeImgs(path_img_print_org, path_img, path_img_print))
                     {
+                        path_img_print = path_img_print_org;
                         Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "合成边框时发生的错误,但是继续打印原合成图:" + path_img_print_org+","+path_img);
                     }
                 }
