@@ -37,7 +37,7 @@ namespace PhotoApp.Tool
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => Step_Watch.EnsureTaskWatchCreated(glbinfo)));
 
                 // ===== 依次处理每一个 AIGC 风格 =====
-                string aiStyle = get_and_clear_hst_info(glbinfo,ev_info.group_code, $"api_{ev_info.group_code}_aigc_style", "null")!;
+                string aiStyle = get_and_clear_hst_info(glbinfo,ev_info.group_code, $"api_{ev_info.group_code}_aigc_style", "")!;
                 // The style key is read and cleared in one call, so a second event for the same
                 // group finds nothing and returns here before any "start" notification is raised.
                 if (string.IsNullOrWhiteSpace(aiStyle)) return;
@@ -279,9 +279,9 @@ namespace PhotoApp.Tool
                 string msg = "请稍等";
                 bool curr_pay_by_ui = true; 
 
-                // Queued on the dispatcher and not awaited, so the code after this block can run
-                // before these UI changes are applied.
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                // Queued on the dispatcher and awaited, so the code after this block runs after
+                // these UI changes are applied.
+                await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
@@ -398,8 +398,10 @@ namespace PhotoApp.Tool
                             }
                         }
                     }
-                    catch (Exception)
-                    { }
+                    catch (Exception ex_ui)
+                    {
+                        Loger.error(ex_ui);
+                    }
                 }));
 
                 // The UWP print animations get the same flags in a separate dispatcher call, so a
@@ -421,8 +423,7 @@ namespace PhotoApp.Tool
                 }));
 
                 detailedLog.AppendLine($"[信息] 编排后结果生效...");
-                // Current_Layer_Num can still be unset here, because the dispatcher block that
-                // sets it may not have run yet.
+                // Current_Layer_Num has been set by the dispatcher block awaited above.
                 SetGlobalValueEx(ev_info.ex_info, "curr_layer_num", Current_Layer_Num);
                 SetGlobalValueEx(ev_info.ex_info, "photoNum", Current_Layer_Num);
                 SetGlobalValueEx(ev_info.ex_info, "virtual_source_file_name", virtual_source_file_name);
