@@ -75,12 +75,12 @@ namespace PhotoApp.Tool
                     // The space name and codes are reset here because the second-screen block
                     // above left them prefixed.
                     knr.ev_info.do_event_param.target_uicode = "content-tmplt-32-ai-1-1,content-tmplt-32-ai-1-2,content-tmplt-32-ai-1-3,content-tmplt-32-ai-1-4";
-                    ServerVersionHelper.do_EVENT_event_ext_sltoneaistyle(knr.ev_info, ServerVersionHelper.idtag_template_rightcontent, "", false);
+                    await ServerVersionHelper.do_EVENT_event_ext_sltoneaistyle(knr.ev_info, ServerVersionHelper.idtag_template_rightcontent, "", false);
                     if (GlobalInfo.enable_screen2)
                     {
                         knr.ev_info.space_name = GlobalInfo.Screen2Name;
                         knr.ev_info.do_event_param.target_uicode = string.Join(",", knr.ev_info.do_event_param.target_uicode.Split(',').Select(a => GlobalInfo.Screen2Name + "-" + a));
-                        ServerVersionHelper.do_EVENT_event_ext_sltoneaistyle(knr.ev_info, ServerVersionHelper.idtag_template_rightcontent, "", false);
+                        await ServerVersionHelper.do_EVENT_event_ext_sltoneaistyle(knr.ev_info, ServerVersionHelper.idtag_template_rightcontent, "", false);
                     }
                     GlobalInfo.Instance.key_val_dict["is-first-group-done"] = "true";
 
@@ -113,7 +113,7 @@ namespace PhotoApp.Tool
                         foreach (string sname in GlobalInfo.ScreenNamePreArr)
                         {
                             id = sname + "id-condi-aigc-target-countall";
-                            GlobalInfo.key_val_dict["id-condi-aigc-target-countall"] = target_ai_json_count.ToString();
+                            GlobalInfo.key_val_dict[id] = target_ai_json_count.ToString();
                         }
                     }
 
@@ -180,7 +180,7 @@ namespace PhotoApp.Tool
                     // 记录每个版式是否存在AI任务
                     knr.glbinfo.layoutidx_aitaskexists_dict.Clear();
                     knr.glbinfo.layoutidx_alltaskdone_dict.Clear();
-                    for (int i = 0; i < lst_layout.Count; i++)
+                    for (int i = 0; i < (lst_layout?.Count ?? 0); i++)
                     {
                         int lstnumber = i + 1;
                         // The first object found is skipped. A layout counts as AI when any of the
@@ -226,7 +226,9 @@ namespace PhotoApp.Tool
                                     continue;
 
                                 Rectangle rt_container = new Rectangle(StaticTool.RoundInt(white_bg_item.left_init), StaticTool.RoundInt(white_bg_item.top_init), StaticTool.RoundInt(white_bg_item.width_init), StaticTool.RoundInt(white_bg_item.height_init));
-                                uiitem_base item_child_0 = lst_layout[0];
+                                uiitem_base item_child_0 = lst_layout?.FirstOrDefault();
+                                if (item_child_0 == null)
+                                    continue;
                                 // Only the ratio of the first layout matters here. Multiplying
                                 // both sides by 10000 keeps that ratio, e.g. 600x400 becomes
                                 // 6000000x4000000, and every listed background is scaled to fit
@@ -236,7 +238,7 @@ namespace PhotoApp.Tool
                                 // The content and limit backgrounds are pinned to 0,0 inside their
                                 // parent. The other backgrounds keep the offset that the scaling
                                 // produced.
-                                if (codes_force_loc00_innerEle.Contains(itemc))
+                                if (codes_force_loc00_innerEle.Contains(p_itemc))
                                     rect_limit.Location = default(System.Drawing.Point);
 
                                 // UI elements must be changed on the thread of the framework that
@@ -299,7 +301,7 @@ namespace PhotoApp.Tool
                     }
 
                     // 没有AI任务的版式直接通知完成
-                    for (int i = 0; i < lst_layout.Count; i++)
+                    for (int i = 0; i < (lst_layout?.Count ?? 0); i++)
                     {
                         int lstnumber = i + 1;
                         bool is_ai = StaticTool.Get(knr.glbinfo.layoutidx_aitaskexists_dict, i);
