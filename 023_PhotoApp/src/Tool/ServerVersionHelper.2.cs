@@ -167,7 +167,7 @@ namespace PhotoApp.Tool
                     var adv_lst = new List<string>();
                     for (var i = 1; i <= 5; i++)
                     {
-                        if (uicode_item_insolu_dict.ContainsKey("idx-img-" + i.ToString())) adv_lst.Add(StaticTool.GetPropertyValue<string>(StaticTool.Get(uicode_item_insolu_dict, spaceNamePre + ("idx-img-" + i.ToString())), "file_path"));
+                        if (uicode_item_insolu_dict.ContainsKey(spaceNamePre + ("idx-img-" + i.ToString()))) adv_lst.Add(StaticTool.GetPropertyValue<string>(StaticTool.Get(uicode_item_insolu_dict, spaceNamePre + ("idx-img-" + i.ToString())), "file_path"));
                     }
                     // Only advert images whose file exists locally count toward the rotation.
                     adv_lst = adv_lst.Where(a => !string.IsNullOrWhiteSpace(a) && File.Exists(a)).ToList();
