@@ -265,7 +265,7 @@ namespace PhotoApp.Tool
 			else if (!imgurl.ToLower().StartsWith("http"))
 			{
 				string absolutePath = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(imgurl, ""));
-				FileNameHelper.CheckDir(absolutePath);
+				FileNameHelper.CheckDir(toLocalPath);
 				// The copy is skipped when source and target resolve to the same path
 				// (case-insensitive), because copying a file onto itself is an error.
 				if (File.Exists(absolutePath) && absolutePath.ToLower() != FileNameHelper.absolutePath(FileNameHelper.GetFmtName(toLocalPath, "")).ToLower())
@@ -517,6 +517,11 @@ namespace PhotoApp.Tool
                                             .GetResult();
                                         try
                                         {
+                                            if (!httpResponseMessage.IsSuccessStatusCode)
+                                            {
+                                                Loger.error("下载失败，状态码: " + (int)httpResponseMessage.StatusCode + "：" + currentUrl);
+                                                return;
+                                            }
                                             long? contentLength = httpResponseMessage.Content.Headers.ContentLength;
                                             if (!contentLength.HasValue)
                                             {
