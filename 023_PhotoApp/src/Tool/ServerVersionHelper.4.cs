@@ -66,7 +66,7 @@ namespace PhotoApp.Tool
                                 // an Image itself.
                                 img = StaticTool.GetContent_Image_uwp(_fe as IViewContainer);
                             }
-                            if (img == null) return;
+                            if (img == null) continue;
                             // Clearing UriSource before Source lets the BitmapImage drop its
                             // reference to the file, not just the Image.
                             if ((img.Source as BitmapImage) != null)
