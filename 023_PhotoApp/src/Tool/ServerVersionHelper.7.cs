@@ -71,15 +71,15 @@ namespace PhotoApp.Tool
                     return;
                 }
                 var tmpJAObj = JsonConvert.DeserializeObject<ClientTaskListModel>(tmpInfo);
-                // This runs before the null and success check below, so a null deserialization
-                // result or a null data list throws here instead of being skipped. An empty list
+                // A null deserialization result or a null data list is skipped here and by the
+                // check below, so polling goes on. An empty list
                 // is treated as "no client task" and clears IsClienttask before returning.
-                if (tmpJAObj.data.Count() == 0)
+                if (tmpJAObj != null && tmpJAObj.data != null && tmpJAObj.data.Count() == 0)
                 {
                     ginfo.IsClienttask = false;
                     return;
                 }
-                if (tmpJAObj != null && tmpJAObj.success)
+                if (tmpJAObj != null && tmpJAObj.success && tmpJAObj.data != null)
                 {
                     // Only the task whose taskId equals the current group uid counts. Tasks for
                     // other groups are ignored, and polling goes on.
