@@ -557,6 +557,7 @@ namespace PhotoApp.Tool
                                     {
                                         textItem.tb.SelectAll();
                                         textItem.tb.Focus();
+                                        TouchKeyBoardHelper.Show();
                                     }
                                 }
                                 catch (Exception ex)
@@ -564,7 +565,6 @@ namespace PhotoApp.Tool
                                     Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "发生了异常：" + ex + "," + ex.StackTrace);
                                 }
                             }), null);
-                            if (textItem != null) TouchKeyBoardHelper.Show();
                         }
                         else
                         {
@@ -579,6 +579,7 @@ namespace PhotoApp.Tool
                                     {
                                         // On UWP the text is selected without moving focus to it.
                                         textItem.tb.SelectAll();
+                                        TouchKeyBoardHelper.Show();
                                     }
                                 }
                                 catch (Exception ex)
@@ -586,7 +587,6 @@ namespace PhotoApp.Tool
                                     Loger.info_detail_group_api("API-" + glbinfo.pho_group_set_filename.curr_pho_group_no + "-" + glbinfo.curr_group_uid, "发生了异常：" + ex + "," + ex.StackTrace);
                                 }
                             });
-                            if (textItem != null) TouchKeyBoardHelper.Show();
                         }
                     }
                 }
