@@ -205,7 +205,7 @@ namespace PhotoApp.Tool
                 var lstStyle_eles = itemJson.GetPropertySafe("lst_style");
                 // Items with no styles are dropped; GetArrayLength throws if "lst_style" is
                 // present but is not an array.
-                bool hasStyles = lstStyle_eles.GetArrayLength() > 0;
+                bool hasStyles = lstStyle_eles.ValueKind != JsonValueKind.Undefined && lstStyle_eles.GetArrayLength() > 0;
                 // 空
                 if (!hasStyles)
                     continue;
