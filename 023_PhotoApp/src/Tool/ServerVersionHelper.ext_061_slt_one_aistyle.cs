@@ -601,9 +601,9 @@ namespace PhotoApp.Tool
                         var arityt = layout_videolayers_dict[key];
                         GlobalInfo.enable_video_cutout = arityt.Any(a => ImgHelper.GetFileTypeByExtension_FromServer(a.url_init) == LayerType.VideoCutout);
                         LayerType ltype = LayerType.None;
-                        // The length is taken from a layer whose start and end are both 0. That
-                        // makes end − start equal 0 here.
-                        var tgta = arityt.FirstOrDefault(a => a.start == 0 && a.end == 0 && a.type == ltype);
+                        // The length is taken from the first layer that starts at 0 and ends
+                        // after its start.
+                        var tgta = arityt.FirstOrDefault(a => a.start == 0 && a.end > a.start && a.type == ltype);
                         if (tgta != null)
                         {
                             CfgHelper.RecordSecTemp = StaticTool.RoundInt(tgta.end - tgta.start);
