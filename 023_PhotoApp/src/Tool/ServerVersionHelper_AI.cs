@@ -90,8 +90,8 @@ namespace PhotoApp.Tool
                 // The extension is taken from the URL, and anything else falls back to .jpg. For
                 // example, ".../a.MP4" gives ".mp4".
                 string tail = ".jpg";
-                if (rst.ImgUrl.ToLower().EndsWith(".mp4")) tail = ".mp4";
-                else if (rst.ImgUrl.ToLower().EndsWith(".gif")) tail = ".gif";
+                if ((rst.ImgUrl ?? "").ToLower().EndsWith(".mp4")) tail = ".mp4";
+                else if ((rst.ImgUrl ?? "").ToLower().EndsWith(".gif")) tail = ".gif";
 
                 // With style "s1", LstIdx 0 and EleIdx 2, this becomes AI_{mergename}_s1_0_2.jpg
                 // before the merge name is filled in.
@@ -543,9 +543,9 @@ namespace PhotoApp.Tool
                 
                 // 统计完成状态
                 detailedLog.AppendLine($"[步骤7] 检查本组任务完成状态");
-                // A group is complete when no queued slot starts with this style and an
-                // underscore. The prefix stops style "s1" from counting the slot "s10_0_0".
-                bool gc_done_all_in_group = glbinfo.gc_task_ele_queue_dict.Count(a => a.StartsWith(aiStyle + "_")) == 0;
+                // A group is complete when no queued slot starts with this style, this layout
+                // index and an underscore. The prefix stops style "s1" from counting the slot "s10_0_0".
+                bool gc_done_all_in_group = glbinfo.gc_task_ele_queue_dict.Count(a => a.StartsWith(aiStyle + "_" + rst.LstIdx + "_")) == 0;
                 detailedLog.AppendLine($"[步骤7.1] 本组是否全部完成: {gc_done_all_in_group}");
                 
                 // 判断是否本组的已经生成完毕，若是，则进行一些通知操作
