@@ -93,6 +93,7 @@ namespace PhotoApp.Tool
                         }
                     }
                 });
+                particleTimer.IsBackground = true;
                 particleTimer.Start();
             }
             catch (Exception ex)
