@@ -60,8 +60,9 @@ namespace PhotoApp.Tool
                     // load into pho_bg_epho_show_next.
                     curr_show_isinitcurr = true;
                 }
-                // Guards against starting a second loop thread on re-entry; the thread is never
-                // stopped, and it keeps running while standby is off, only skipping ticks.
+                // Guards against starting a second loop thread on re-entry; the thread stops only
+                // when a newer helper replaces this one, and it keeps running while standby is
+                // off, only skipping ticks.
                 if (particleTimer_init) return;
                 particleTimer_init = true;
 
@@ -72,6 +73,7 @@ namespace PhotoApp.Tool
                         // Sleeps before the first check, so the first change comes one full
                         // interval after entering the mode.
                         Thread.Sleep(ui_DispatcherTimer_interval * 1000);
+                        if (!ReferenceEquals(Inst, this)) break;
 
                         try
                         {

@@ -52,6 +52,7 @@ namespace PhotoApp.Tool
                         {
 
                             Thread.Sleep(this.ui_DispatcherTimer_interval * 1000);
+                            if (!ReferenceEquals(StandbyScreenHelper.Inst, this)) break;
                             // Errors are caught per step so one failing slide does not end the
                             // loop.
                             try
@@ -65,6 +66,7 @@ namespace PhotoApp.Tool
                         }
 
                     }));
+                    particleTimer.IsBackground = true;
                     particleTimer.Start();
                 }
             }
