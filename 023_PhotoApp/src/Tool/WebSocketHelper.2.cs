@@ -104,7 +104,9 @@ namespace PhotoApp.Tool
                                     // 接收消息
                                     byte[] buffer = new byte[1024 * 4];// 4K 消息缓冲
 
-                                    WebSocketReceiveResult result = await client.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                                    var firstReceived = await ReceiveWholeMessageAsync(client, buffer);
+                                    WebSocketReceiveResult result = firstReceived.Item1;
+                                    buffer = firstReceived.Item2;
 
                                     //如果连接是正常的，那么不会从这个while退出
                                     bool loop_in_once_conn = true;
@@ -122,8 +124,8 @@ namespace PhotoApp.Tool
                                         try
                                         {
                                             // The count leaves out the last byte, which is the
-                                            // char 30 terminator. This assumes each message
-                                            // arrives whole in one frame of up to 4K. An empty
+                                            // char 30 terminator. The pieces of a longer message
+                                            // are joined into the buffer before this point. An empty
                                             // frame makes the count negative, so the call throws
                                             // and the catch below waits one second before the next
                                             // receive.
@@ -407,7 +409,7 @@ namespace PhotoApp.Tool
                                                                 {
                                                                     Loger.error("被推送：ai合成失败：" + rstinfo.arguments[0].data);
                                                                     string mergeName = FileNameHelper.GetFmtName("{mergename}", "", ginfo);
-                                                                    dynamic failMessage = rstinfo.arguments[0].msg;
+                                                                    dynamic failMessage = (string)rstinfo.arguments[0].msg;
                                                                     // The platform's msg is used when present, otherwise
                                                                     // a default translated text.
                                                                     if (string.IsNullOrWhiteSpace(failMessage)) failMessage = PepeLang.trans("平台通知：AI任务处理失败！");
@@ -827,7 +829,9 @@ namespace PhotoApp.Tool
                                                 // sets how often the pending status and heartbeat
                                                 // are checked.
                                                 await Task.Delay(socket_data_receive_inteval_millsec);
-                                                result = await client.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                                                var received = await ReceiveWholeMessageAsync(client, buffer);
+                                                result = received.Item1;
+                                                buffer = received.Item2;
                                                 if (System.IO.File.Exists(AppDomain.CurrentDomain.BaseDirectory + "test.socket"))
                                                 {
                                                     Loger.info("socket", "成功接收：" + buffer.Length);
@@ -853,6 +857,7 @@ namespace PhotoApp.Tool
                                     {
                                         Loger.info("socket", ee);
                                     }
+                                    await Task.Delay(1000);// 延时 1秒后，重试
                                 }
                                 Loger.info("socket", "连接主动或被动关闭，准备重新连接");
                             }
@@ -889,6 +894,22 @@ namespace PhotoApp.Tool
                     await Task.Delay(1000);// 延时 1秒后，重试
                 }
             }
+        }
+
+        private static async Task<Tuple<WebSocketReceiveResult, byte[]>> ReceiveWholeMessageAsync(WebSocket ws, byte[] buffer)
+        {
+            WebSocketReceiveResult r = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+            int total = r.Count;
+            while (!r.EndOfMessage && !r.CloseStatus.HasValue)
+            {
+                if (total == buffer.Length)
+                {
+                    Array.Resize(ref buffer, buffer.Length * 2);
+                }
+                r = await ws.ReceiveAsync(new ArraySegment<byte>(buffer, total, buffer.Length - total), CancellationToken.None);
+                total += r.Count;
+            }
+            return Tuple.Create(new WebSocketReceiveResult(total, r.MessageType, r.EndOfMessage, r.CloseStatus, r.CloseStatusDescription), buffer);
         }
     }
 }
