@@ -430,7 +430,7 @@ namespace PhotoApp.UC
                 // The animation goes through this attached property because
                 // ScrollViewer.VerticalOffset is read-only and can only be changed by calling its
                 // methods.
-                Storyboard.SetTargetProperty(animation, new PropertyPath("(local:ScrollViewerAnimator.VerticalOffset)"));
+                Storyboard.SetTargetProperty(animation, new PropertyPath(ScrollViewerAnimator.VerticalOffsetProperty));
             }
 
             storyboard.Stop();
