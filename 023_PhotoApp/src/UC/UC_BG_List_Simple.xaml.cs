@@ -27,8 +27,8 @@ namespace PhotoApp.UC
             this.ClipToBounds = uiitem.clip_to_bounds;
 
             this.Width = curr_uiitem.width * curr_uiitem.scale_x;
-            // Height is scaled by scale_x as well, so both sides take the same factor.
-            this.Height = curr_uiitem.height * curr_uiitem.scale_x;
+            // Height is scaled by scale_y, so each side takes its own factor.
+            this.Height = curr_uiitem.height * curr_uiitem.scale_y;
 
             Canvas.SetLeft(this, curr_uiitem.left);
             Canvas.SetTop(this, curr_uiitem.top);

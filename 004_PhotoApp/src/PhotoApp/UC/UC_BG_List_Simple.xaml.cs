@@ -16,7 +16,7 @@ namespace PhotoApp.UC
             InitializeComponent();
             this.ClipToBounds = uiitem.clip_to_bounds;
             this.Width = curr_uiitem.width * curr_uiitem.scale_x;
-            this.Height = curr_uiitem.height * curr_uiitem.scale_x;
+            this.Height = curr_uiitem.height * curr_uiitem.scale_y;
             Canvas.SetLeft(this, curr_uiitem.left);
             Canvas.SetTop(this, curr_uiitem.top);
 
