@@ -729,9 +729,10 @@ namespace PhotoApp.UC
                     {
                         me_from_pool.Visibility = Visibility.Visible;
 
-                        // The incoming video starts fully transparent so show_fade can raise its
-                        // opacity from 0 to 1 without a one-frame flash.
-                        me_from_pool.Opacity = 0d;
+                        // The incoming video's visual starts fully transparent so show_fade can raise
+                        // its opacity from 0 to 1 without a one-frame flash.
+                        me_from_pool.Opacity = 1d;
+                        ElementCompositionPreview.GetElementVisual(me_from_pool).Opacity = 0f;
                         continue;
                     }
                     else
@@ -765,10 +766,13 @@ namespace PhotoApp.UC
 
                 }
 
-                // feitem_swp is null when the entry has fewer than two children; dereferencing it
-                // here throws and the catch logs it.
-                UI_INST_Uwp.ToBitmapImg_Static_Bytes_uwp(img, feitem_swp.file_path);
-                show_slide(img, 801);
+                // feitem_swp is null when the entry has fewer than two children; no image is shown
+                // then.
+                if (feitem_swp != null)
+                {
+                    UI_INST_Uwp.ToBitmapImg_Static_Bytes_uwp(img, feitem_swp.file_path);
+                    show_slide(img, 801);
+                }
 
 
                 //显示效果 mp4 - 淡入动画
@@ -776,7 +780,7 @@ namespace PhotoApp.UC
 
                 // 更新当前显示效果的mp4
                 ele_mp4_curr = ele_mp4_new;
-                ele_img_curr = img;
+                ele_img_curr = feitem_swp != null ? img : null;
 
                 // 在UI线程直接开始播放目标视频
                 if (ele_mp4_new != null)
