@@ -1590,6 +1590,7 @@ namespace Lib.MultiInput.ClothChoose
                 logicalDpi,
                 pixelBuffer.ToArray());
             await encoder.FlushAsync();
+            stream.Seek(0);
 
             var path = CreateDrawImagePath();
             using var fs = new FileStream(path, FileMode.Create, FileAccess.Write);

@@ -691,6 +691,7 @@ namespace PhotoApp.UC
                      pixelsNew.ToArray());
 
                 await encoder.FlushAsync();
+                stream.Seek(0);
 
                 //save
 
@@ -1006,6 +1007,7 @@ namespace PhotoApp.UC
                    pixelsNew.ToArray());
 
                 await encoder.FlushAsync();
+                stream.Seek(0);
 
                 //save
 
