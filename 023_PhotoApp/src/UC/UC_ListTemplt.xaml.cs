@@ -74,7 +74,17 @@ namespace PhotoApp.UC
                     // slot.
                     if (string.IsNullOrWhiteSpace(item.file_path) || !File.Exists(item.file_path))
                         real = AppDomain.CurrentDomain.BaseDirectory + item.file_path;
-                    dict_img_size.Add(item, get_img_size(real));
+                    Size img_size;
+                    try
+                    {
+                        img_size = get_img_size(real);
+                    }
+                    catch (Exception)
+                    {
+                        //unreadable image, use square slot
+                        img_size = new Size(1, 1);
+                    }
+                    dict_img_size[item] = img_size;
                 }
 
 
