@@ -184,9 +184,8 @@ namespace PhotoApp.UC
                 // Ceiling division: 7 items with col_count 3 gives 2 + 1 = 3 pages. col_count of 0
                 // throws and is swallowed by the catch below.
                 page_count_all = all_subs.Count / curr_uiitem.col_count + ((all_subs.Count % curr_uiitem.col_count) > 0 ? 1 : 0);
-                // Starts at -1, so the first goto_page takes Skip(-col_count), which yields
-                // nothing, and that pass shows an empty page.
-                page_idx = -1;
+                // Starts at 0, so the first goto_page shows the first page.
+                page_idx = 0;
 
 
                 StaticTool.begin_do_ui(this, () =>
