@@ -182,9 +182,8 @@ namespace PhotoApp.UC
                 // Ceiling division: 7 items with col_count 3 gives 3 pages. col_count of 0 throws
                 // and is swallowed by the catch.
                 page_count_all = all_subs.Count / curr_uiitem.col_count + ((all_subs.Count % curr_uiitem.col_count) > 0 ? 1 : 0);
-                // -1 makes the first goto_page skip a negative count, which shows an empty page
-                // until page_upper is called.
-                page_idx = -1;
+                // The first goto_page shows the first page.
+                page_idx = 0;
 
 
                 StaticTool.begin_do_ui(this, () =>
