@@ -579,6 +579,18 @@ namespace PhotoApp.UC
                 this.sb_main_visual = AnimationHelper_Uwp.StartDiscreteRotationAnimation_LoadingSplitRotate(this.cv_rotate);
 
                 this.AnimationGo = true;
+
+                // A paused counter run continues from where it stopped.
+                if (this.curr_loadingInfo != null && !this.CounterGo && !(this._is_end && this._millsec_done >= this._millsec_all))
+                {
+                    double done = this._millsec_done;
+                    bool isEnd = this._is_end;
+                    double scl = this._sleep_scale;
+                    StartCounter(this.curr_loadingInfo);
+                    this._millsec_done = done;
+                    this._is_end = isEnd;
+                    this._sleep_scale = scl;
+                }
             }
             catch (Exception ex)
             {

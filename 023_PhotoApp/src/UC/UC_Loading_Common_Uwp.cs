@@ -254,6 +254,18 @@ namespace PhotoApp.UC
                 sb_main_visual = AnimationHelper_Uwp.StartDiscreteRotationAnimation_LoadingSplitRotate(cv_rotate, null);
 
                 AnimationGo = true;
+
+                // A paused counter run continues from where it stopped.
+                if (curr_loadingInfo != null && !CounterGo && !(_is_end && _millsec_done >= _millsec_all))
+                {
+                    double done = _millsec_done;
+                    bool isEnd = _is_end;
+                    double scl = _sleep_scale;
+                    StartCounter(curr_loadingInfo);
+                    _millsec_done = done;
+                    _is_end = isEnd;
+                    _sleep_scale = scl;
+                }
             }
             catch (Exception ex)
             {
