@@ -51,12 +51,19 @@ namespace PhotoApp.UC
                 dict_col_bottom.Add(i, 0);
 
             var dir = GlobalInfo.dir_phohist;
-            // Every file in the folder is read as an image for its size; a non-image file makes
-            // the constructor throw.
+            // Every file in the folder is read as an image for its size; a file that cannot be
+            // read as an image is skipped.
             var files = Directory.GetFiles(dir);
             foreach (var f in files)
             {
-                dict_img_size.Add(f, get_img_size(f));
+                try
+                {
+                    dict_img_size.Add(f, get_img_size(f));
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
             }
 
             foreach (var img in dict_img_size.Keys)
