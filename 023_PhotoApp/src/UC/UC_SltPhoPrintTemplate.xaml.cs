@@ -55,7 +55,7 @@ namespace PhotoApp.UC
             {
                 // The preview file path is the key everywhere, so two templates that share a
                 // preview file throw here.
-                dict_img_size.Add(tmplt.preview_effect_file, get_img_size(tmplt.preview_effect_file));
+                dict_img_size.Add(tmplt.preview_effect_file, get_img_size(System.FileNameHelper.absolutePath(tmplt.preview_effect_file)));
             }
 
             // Each preview is placed at its column's bottom and keeps its aspect ratio, e.g.
@@ -148,7 +148,7 @@ namespace PhotoApp.UC
             // Finds the template by the preview path stored in the tapped image's Tag.
             var ctmplt = System.GlobalInfo.curr_print_tmplt_lst[curr_uiitem.space_name.ValStr()].FirstOrDefault(a => a.preview_effect_file == img_file);
             System.GlobalInfo.curr_print_tmplt = ctmplt;
-            MsgManager.PublishMsgAsyn(PubMsgType.SltPrintTmpltChanged, System.GlobalInfo.curr_phoing_tmplt);
+            MsgManager.PublishMsgAsyn(PubMsgType.SltPrintTmpltChanged, System.GlobalInfo.curr_print_tmplt);
 
             // Runs the follow-up actions configured for this control after the selection is
             // published.
