@@ -651,10 +651,10 @@ namespace PhotoApp.UC
                 var _leftVisual_curr_tmp = _leftVisual_curr;
                 var _rightVisual_curr_tmp = _rightVisual_curr;
 
-                _centerVisual_curr = _rightVisual_curr_tmp;
-                _centerBackVisual_curr = _leftVisual_curr_tmp;
-                _leftVisual_curr = _centerVisual_curr_tmp;
-                _rightVisual_curr = _centerBackVisual_curr_tmp;
+                _centerVisual_curr = _centerVisual_curr_tmp;
+                _centerBackVisual_curr = _centerBackVisual_curr_tmp;
+                _leftVisual_curr = _leftVisual_curr_tmp;
+                _rightVisual_curr = _rightVisual_curr_tmp;
                 _currentIndex = (_currentIndex + 1 + _imageList.Count) % _imageList.Count;
                 batch.End();
             }
