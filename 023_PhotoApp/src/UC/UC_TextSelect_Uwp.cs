@@ -103,7 +103,7 @@ namespace PhotoApp.UC
                 if (string.IsNullOrWhiteSpace(str1) == false)
                 {
                     tb.Items.Add(str1);
-                    if (default_text_dict.ContainsKey(dirname1) == false)
+                    if (dirname1 != null && default_text_dict.ContainsKey(dirname1) == false)
                     {
                         default_text_dict[dirname1] = str1;
                     }

@@ -284,7 +284,7 @@ namespace PhotoApp.UC
             if (!string.IsNullOrWhiteSpace(dstext))
             {
                 tb.Items.Add(dstext);
-                if (!default_text_dict.ContainsKey(fp))
+                if (fp != null && !default_text_dict.ContainsKey(fp))
                     default_text_dict[fp] = dstext;
             }
             // file_path holds the preset choices separated by whitespace. For example, "A B  C"
