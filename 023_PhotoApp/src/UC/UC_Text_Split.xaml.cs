@@ -98,6 +98,15 @@ namespace PhotoApp.UC
                     tbLine.Fill = uiitem.text_color.ToBrush();
                 }
             }
+            else
+            {
+                spContainer.Visibility = Visibility.Visible;
+                if (tbLine != null)
+                {
+                    gridp.Children.Remove(tbLine);
+                    tbLine = null;
+                }
+            }
         }
 
 

@@ -510,6 +510,15 @@ namespace PhotoApp.UC
                     }
                 }
             }
+            else
+            {
+                this.spContainer.Visibility = System.Windows.Visibility.Visible;
+                if (tbLine != null)
+                {
+                    this.gridp.Children.Remove(tbLine);
+                    tbLine = null;
+                }
+            }
         }
 
         public void SubscribeRemove()
