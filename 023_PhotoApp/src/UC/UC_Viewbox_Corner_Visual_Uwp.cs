@@ -418,7 +418,7 @@ namespace PhotoApp.UC
             {
                 System.StaticTool.begin_do_ui(this, () =>
                 {
-                    this.bdvvPressed.Background = StaticToolUwp.ToBrush_Uwp("0,255,0,0");
+                    if (this.bdvvPressed != null) this.bdvvPressed.Background = StaticToolUwp.ToBrush_Uwp("0,255,0,0");
                 },
                 10,
                 CoreDispatcherPriority.Normal);
@@ -600,8 +600,8 @@ namespace PhotoApp.UC
         }
 
         /// <summary>
-        /// Only the drag and scale/rotate result subscriptions are removed. The DragStart, DragStop
-        /// and DoEventCommon subscriptions made in the constructor stay in place.
+        /// Removes the drag, scale/rotate result, DragStart, DragStop and DoEventCommon
+        /// subscriptions made in the constructor.
         /// </summary>
         public void SubscribeRemove()
         {
@@ -609,6 +609,9 @@ namespace PhotoApp.UC
             {
                 System.MsgManager.SubscribeRemove(PhotoApp.Enums.PubMsgType.MouseScaleRotate_ResultChanged, OnMouseScaleRotate_ResultChanged);
                 System.MsgManager.SubscribeRemove(PhotoApp.Enums.PubMsgType.MouseDrag_ResultChanged, OnMouseDrag_ResultChanged);
+                System.MsgManager.SubscribeRemove(PhotoApp.Enums.PubMsgType.MouseDragStart, OnMouseDragStart);
+                System.MsgManager.SubscribeRemove(PhotoApp.Enums.PubMsgType.MouseDragStop, OnMouseDragStop);
+                System.MsgManager.SubscribeRemove(PhotoApp.Enums.PubMsgType.DoEventCommon, OnDoEventCommon);
             }
         }
 
