@@ -97,10 +97,11 @@ namespace PhotoApp.UC
         {
             // Items parked in the cache ignore broadcasts so only the live pad changes its pen.
             if (curr_uiitem.is_del_into_cache) return;
-            // The new thickness item also carries opt, but only width and height are applied here;
-            // opacity takes effect on the next colour change.
+            // The new thickness item also carries opt; width and height are applied here and the
+            // current colour is reapplied so the new opacity takes effect.
             penthick_curr = objs[0] as uiitem_base;
             SetPenThick(penthick_curr.wd, penthick_curr.ht);
+            SetPenColor(GlobalInfo.curr_drawing_pencolor);
         }
 
         private void OnPenBrushChanged(object[] objs)
