@@ -56,7 +56,10 @@ namespace PhotoApp.UC
                     foreach (var u in childs)
                     {
                         // A missing file measures as 1x1, so it lays out as a square cell.
-                        dict_img_size.Add(u, get_img_size(AppDomain.CurrentDomain.BaseDirectory + u.file_path));
+                        System.Drawing.Size sz;
+                        try { sz = get_img_size(AppDomain.CurrentDomain.BaseDirectory + u.file_path); }
+                        catch (Exception) { sz = new System.Drawing.Size(1, 1); }
+                        dict_img_size.Add(u, sz);
                     }
                 }
 
