@@ -1228,6 +1228,7 @@ namespace PhotoApp.UC
                     // Only settings that concern photos are kept here.
                     ImportantSettings = ImportantSettings.Where(a => a.IsAboutPhoto).ToList();
                     var device_ok = GlobalInfo.curr_localcfg != null && GlobalInfo.curr_camera_lst_dig != null && GlobalInfo.curr_camera_lst_dig.Any(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Pho);
+                    Camera = null;
                     if (device_ok)
                     {
                         Camera = GlobalInfo.curr_camera_lst_dig.FirstOrDefault(a => a.DeviceName == GlobalInfo.curr_localcfg.Camera_Pho);
