@@ -50,7 +50,7 @@ namespace PhotoApp.UC_Uwp
         List<TextBlock> strokeTexts;
         uiitem_base itm = null;
         /// <summary>
-        /// The constructor only stores the layout item and an empty list. Until CreateTextElements
+        /// The constructor stores the layout item and an empty list, then builds the elements. Until CreateTextElements
         /// has run, mainText stays null, and UpdateText, UpdateColors, SetFontSize and
         /// SetFontFamily return without doing anything.
         /// </summary>
@@ -58,6 +58,7 @@ namespace PhotoApp.UC_Uwp
         {
             itm = pitem;
             strokeTexts = new List<TextBlock>();
+            CreateTextElements();
         }
         private void CreateTextElements()
         {
