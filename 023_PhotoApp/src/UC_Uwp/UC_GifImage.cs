@@ -163,7 +163,7 @@ namespace PhotoApp.UC_Uwp
                 
                 // 创建新的BitmapImage
                 _bitmapImage = new BitmapImage();
-                _bitmapImage.UriSource = new Uri(@"file:///" + gifPath.Replace('\\', '/'));
+                _bitmapImage.UriSource = new Uri(@"file:///" + System.IO.Path.GetFullPath(gifPath).Replace('\\', '/'));
                 _imageControl.Source = _bitmapImage;
                 // A fresh BitmapImage starts playing, so the flag is reset even if Stop was called
                 // before.
