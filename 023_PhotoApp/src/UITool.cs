@@ -81,11 +81,13 @@ namespace PhotoApp
         {
             StaticTool.begin_do_ui_directly_into_uwpqueue(() =>
             {
-                // Unlike set_item_view_visible, a code with no registered item is not skipped
-                // here, so get_item returns null for it.
+                // As in set_item_view_visible, a code with no registered item is skipped here.
                 foreach(string uicode in uicodes.Split(','))
                 {
                     if(string.IsNullOrWhiteSpace(uicode))
+                        continue;
+
+                    if(get_item(uicode) == null)
                         continue;
 
                     get_item(uicode).text = text;
@@ -141,6 +143,8 @@ namespace PhotoApp
                 // null here.
                 for(int c = 0; c < item.ele_childs.Count; c++)
                 {
+                    if(item.ele_childs[c] == null)
+                        continue;
                     item.ele_childs[c] = get_ui_item_deep(item.ele_childs[c].uicode);
                 }
             }
