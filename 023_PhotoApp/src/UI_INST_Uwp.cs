@@ -783,11 +783,12 @@ namespace PhotoApp
                     }
                     try
                     {
-                        // This blocks the calling thread until the decode task finishes.
-                        // ConfigureAwait(false) keeps the continuation off the captured context.
-                        var img_tmp = GetImageFrameAsync(bs).ConfigureAwait(false).GetAwaiter().GetResult();
+                        // The bytes are decoded synchronously on the calling thread, so no
+                        // continuation needs the captured context.
+                        var img_tmp = new BitmapImage();
+                        img_tmp.SetSource(new MemoryStream(bs).AsRandomAccessStream());
                         // The DecodePixelWidth from ImgDecodeWidthDict is applied only after
-                        // SetSource has already run inside GetImageFrameAsync.
+                        // SetSource has already run above.
                         if (ImgDecodeWidthDict.ContainsKey(imgpath) && ImgDecodeWidthDict[imgpath] > 0)
                         {
                             img_tmp.DecodePixelWidth = ImgDecodeWidthDict[imgpath];
@@ -2261,7 +2262,7 @@ namespace PhotoApp
                 fe.Width = s.width * s.scale_x;
                 fe.Height = s.height * s.scale_y;
 
-                if (s.enable_align_correct)
+                if (s.enable_align_correct && !(s.layer_type == layertype.PureColor && s.ext_1 != "Ellipse"))
                 {
                     set_align(fe, s);
                 }

@@ -602,7 +602,7 @@ namespace System
                 Canvas.SetTop(fe, s.top);
                 fe.Width = s.width * s.scale_x;
                 fe.Height = s.height * s.scale_y;
-                if (s.enable_align_correct)
+                if (s.enable_align_correct && !(s.layer_type == layertype.PureColor && s.ext_1 != "InnerShadow" && s.ext_1 != nameof(Ellipse)))
                 {
                     set_align(fe, s);
                 }

@@ -51,8 +51,10 @@ namespace PhotoApp.UC
                     {
                         var draw_img = VisualToMap(GetBlurEffectBorder(margin, targetWidth, targetHeight, corner), (int)targetWidth, (int)targetHeight);
                         byte[] bytes = ConvertDrawingImageToBitmapImageUwp_Bs(draw_img);
-                        // Blocks on the async call, because an await cannot sit inside a lock.
-                        key_blurmapimg_dict[mapPhotoKey] = UI_INST_Uwp.GetImageFrameAsync(bytes, -1).ConfigureAwait(false).GetAwaiter().GetResult();
+                        // Decoded synchronously, because an await cannot sit inside a lock.
+                        var bmp = new BitmapImage();
+                        bmp.SetSource(new MemoryStream(bytes).AsRandomAccessStream());
+                        key_blurmapimg_dict[mapPhotoKey] = bmp;
                     }
 
                     bdimg = key_blurmapimg_dict[mapPhotoKey];

@@ -151,9 +151,10 @@ namespace PhotoApp.UC
 
                 var img_rotate = new Image();
                 var imgPath = System.FileNameHelper.absolutePath(@"solu_assets\common\sizeall.png");
-                // The image load is awaited synchronously, so the constructor blocks until the
-                // handle icon has decoded.
-                var img_ui = UI_INST_Uwp.GetImageFrameAsync(File.ReadAllBytes(imgPath)).ConfigureAwait(false).GetAwaiter().GetResult();
+                // The handle icon is decoded synchronously on the calling thread, so no
+                // continuation needs the captured context.
+                var img_ui = new BitmapImage();
+                img_ui.SetSource(new MemoryStream(File.ReadAllBytes(imgPath)).AsRandomAccessStream());
                 img_rotate.Source = img_ui;
                 this.wb_rotate.Children.Add(img_rotate);
 
