@@ -543,6 +543,7 @@ namespace PhotoApp
                 // The upload runs in the background loop. This step does not wait for it to
                 // finish.
                 Loger.ev(ev_info.id + "事件中，不需要等待上传结束。");
+                bOK = true;
                 return bOK;
             }
             catch (Exception ex)
