@@ -1291,6 +1291,15 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                                 }
                             }
                         }
+                        else
+                        {
+                            var media = TryGetHostMedia(hosts);
+                            if (media != null)
+                            {
+                                media.Pause();
+                                media.Source = null;
+                            }
+                        }
                     }
 
                 }
