@@ -606,7 +606,7 @@ namespace PhotoApp.View
                 // first download and index 1 the second. An out-of-range index throws and is
                 // caught.
                 var list = localpath_url_dict.Keys.ToList();
-                var curr_url = list[StaticTool.ValInt(curr_index)];
+                var curr_url = localpath_url_dict[list[StaticTool.ValInt(curr_index)]];
                 UI_INST.do_events(new List<do_event_info>
                 {
                     new do_event_info{
