@@ -235,7 +235,7 @@ namespace PhotoApp
         private void cv_camera_container_MouseLeftButtonDown23(object sender, PointerRoutedEventArgs e)
         {
             // A tap on the dimmed backdrop closes the current pop-up.
-            close_pop_common(this.pop_common);
+            close_pop_common(this.pop_common.Content as Windows.UI.Xaml.FrameworkElement);
         }
 
         /// <summary>
@@ -275,7 +275,8 @@ namespace PhotoApp
                 {
                     try
                     {
-                        pop_common.Content = null;
+                        bool still_shown = pop_common.Content == fe;
+                        if (still_shown) pop_common.Content = null;
                         // The element is also removed from the main window's list of open pop-ups,
                         // and its message subscriptions are dropped so it stops receiving
                         // published messages after it closes.
@@ -284,7 +285,7 @@ namespace PhotoApp
                         {
                             (fe as IMsgManager).SubscribeRemove();
                         }
-                        grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
+                        if (still_shown) grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
                     }
                     catch (Exception ex2)
                     {
@@ -637,7 +638,7 @@ namespace PhotoApp
                     this.coreWindow = CoreWindow.GetForCurrentThread();
                 }
                 CoreVirtualKeyStates down = CoreVirtualKeyStates.Down;
-                CoreVirtualKeyStates state = this.coreWindow.GetKeyState(VirtualKey.LeftButton);
+                CoreVirtualKeyStates state = this.coreWindow != null ? this.coreWindow.GetKeyState(VirtualKey.LeftButton) : (e.GetCurrentPoint(grid_mouse_assit_drag).Properties.IsLeftButtonPressed ? down : CoreVirtualKeyStates.None);
                 // The test uses the point stored at press time, not the current point, so a drag
                 // that began in the top 35 pixels keeps moving the window even after the pointer
                 // leaves that strip.

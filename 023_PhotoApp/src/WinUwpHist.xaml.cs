@@ -322,7 +322,8 @@ namespace PhotoApp
                 {
                     try
                     {
-                        pop_common.Content = null;
+                        bool still_shown = pop_common.Content == fe;
+                        if (still_shown) pop_common.Content = null;
 
                         // Removing the element and unsubscribing its message handlers drops the
                         // popup's references. A closed popup then keeps receiving no published
@@ -334,7 +335,7 @@ namespace PhotoApp
                             (fe as IMsgManager).SubscribeRemove();
                         }
 
-                        grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
+                        if (still_shown) grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
                     }
                     catch (Exception ex)
                     {
@@ -772,7 +773,7 @@ namespace PhotoApp
                 // The left-button state is read from the island's CoreWindow, because WPF doesn't
                 // see mouse state over hosted content. Holding it within the top 50 px starts a
                 // title-bar drag.
-                if ((coreWindow.GetKeyState(Windows.System.VirtualKey.LeftButton) & keystateA) == keystateA && pt.Y < 50)
+                if (((coreWindow != null ? coreWindow.GetKeyState(Windows.System.VirtualKey.LeftButton) : (e.GetCurrentPoint(gridContainerRoot).Properties.IsLeftButtonPressed ? keystateA : Windows.UI.Core.CoreVirtualKeyStates.None)) & keystateA) == keystateA && pt.Y < 50)
                 {
                     if (this.WindowState == WindowState.Maximized)
                     {

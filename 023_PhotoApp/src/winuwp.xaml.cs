@@ -623,12 +623,13 @@ namespace PhotoApp {
                 });
                 gridContainer.begin_do_ui(() => {
                     try {
-                        pop_common.Content = null;
+                        bool still_shown = pop_common.Content == fe;
+                        if (still_shown) pop_common.Content = null;
                         MainWindow.winmain.pop_common_eles_uwp.Remove(fe);
                         if (fe is IMsgManager) {
                             (fe as IMsgManager).SubscribeRemove();
                         }
-                        grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
+                        if (still_shown) grid_pop_common.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
                     } catch (Exception ex) {
                         Loger.error(ex);
                     }
