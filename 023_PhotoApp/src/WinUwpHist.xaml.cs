@@ -284,7 +284,7 @@ namespace PhotoApp
         private void cv_camera_container_MouseLeftButtonDown23(object sender, object e)
         {
             stop_sleep();
-            close_pop_common(pop_common);
+            close_pop_common(pop_common.Content as Windows.UI.Xaml.FrameworkElement);
         }
 
         void close_pop_common(Windows.UI.Xaml.FrameworkElement fe)
