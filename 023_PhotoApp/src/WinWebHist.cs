@@ -368,7 +368,14 @@ namespace PhotoApp
                         //替换为最近切换的相片Base64地址
                         htmlstr = htmlstr.Replace(orgstr, newstr); 
                     }
-                    File.WriteAllText(filePath, htmlstr, Encoding.UTF8);
+                    try
+                    {
+                        File.WriteAllText(filePath, htmlstr, Encoding.UTF8);
+                    }
+                    catch (Exception exw)
+                    {
+                        Loger.error("粒子星空页面保存失败：" + exw);
+                    }
                 }
 
                 //从文件系统加载比从字符串加载更可靠
