@@ -76,11 +76,15 @@ namespace PhotoApp.功能
 
 			// Three sources can report the same payment (edge callback, internet poll, this loop).
 			// The per-task flag makes only the first one publish.
-			if (StaticTool.Get(ginfo.key_val_dict, dedup_key) == "1")
+			lock (_queryLock)
 			{
-				PrintFlowDiagnostics.Log("payment-success-duplicate-skipped", ginfo, "taskUid=" + taskUid);
-				Loger.info("收到了重复的支付成功通知，跳过不处理：" + taskUid);
-				return;
+				if (StaticTool.Get(ginfo.key_val_dict, dedup_key) == "1")
+				{
+					PrintFlowDiagnostics.Log("payment-success-duplicate-skipped", ginfo, "taskUid=" + taskUid);
+					Loger.info("收到了重复的支付成功通知，跳过不处理：" + taskUid);
+					return;
+				}
+				ginfo.key_val_dict[dedup_key] = "1";
 			}
 			//传统线下支付1和4:pay-sltstyles-success-afterai
 			if (DataCache.get_style_paytype(ginfo.key_val_dict["curr-ai-style-param-name"]) == 0)
@@ -95,8 +99,8 @@ namespace PhotoApp.功能
 				MsgManager.PublishMsgToSubscriber_NoWait("pay-sltstyles-success-afterai", taskUid);
 			}
 
-			// The flag is set after publishing, so two callers arriving at the same time can both
-			// pass the check above.
+			// The flag is already set under the lock together with the check above, so only one
+			// caller arriving at the same time can pass it.
 			ginfo.key_val_dict[dedup_key] = "1";
 			PrintFlowDiagnostics.Log("payment-success-publish-exit", ginfo, "taskUid=" + taskUid + ",payType=" + DataCache.get_style_paytype(ginfo.key_val_dict["curr-ai-style-param-name"]));
 		}
