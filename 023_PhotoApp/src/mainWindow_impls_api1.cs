@@ -111,7 +111,7 @@ namespace PhotoApp
                             .Split(',');
                 }
 
-                var val_text = StaticTool.ValStr(param.val_text);
+                var val_text = param == null ? "" : StaticTool.ValStr(param.val_text);
                 if (val_text.StartsWith("except:"))
                 {
                     val_text = val_text.Replace("except:", "");
