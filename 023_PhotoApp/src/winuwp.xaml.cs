@@ -596,7 +596,7 @@ namespace PhotoApp {
             UpdateExitButtons();
         }
         private void cv_camera_container_MouseLeftButtonDown23(object sender, object e) {
-            close_pop_common(pop_common);
+            close_pop_common(pop_common.Content as Windows.UI.Xaml.FrameworkElement);
         }
 
         /// <summary>
