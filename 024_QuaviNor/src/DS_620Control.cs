@@ -75,6 +75,10 @@ namespace QuaviNor
 				// Picks the driver classes by process bitness, not by the OS, so a 32-bit process
 				// on 64-bit Windows gets the x86 classes.
 				int num = this.CheckEnvironment();
+				if (Cx2APIWrapper.PrgEnv != null)
+				{
+					NewLateBinding.LateCall(Cx2APIWrapper.PrgEnv, null, "Dispose", new object[0], null, null, null, true);
+				}
 				if (num == 32)
 				{
 					PanoramaModule.PanoEnv = new ClassPanoramaModule_x86();
@@ -86,10 +90,6 @@ namespace QuaviNor
 					Cx2APIWrapper.PrgEnv = new ClassForDS620_x64();
 				}
 				this.sPrintCtrl = new PrinterControler();
-				if (Cx2APIWrapper.PrgEnv != null)
-				{
-					NewLateBinding.LateCall(Cx2APIWrapper.PrgEnv, null, "Dispose", new object[0], null, null, null, true);
-				}
 				this.sPrintCtrl.OpenPort(ref PrinterName, ref PortName);
 				object prgEnv = Cx2APIWrapper.PrgEnv;
 				string memberName = "PortInitialize";
