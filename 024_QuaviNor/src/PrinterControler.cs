@@ -56,7 +56,17 @@ namespace QuaviNor
 
         public void SetPprSize(int size)
         {
-            sPrnSet.PaperSize = 140;
+            // size is an index into Paper.PaperSize, as in setDefaultSetting; -1 marks a size the
+            // printer lacks, and the current paper stays.
+            if (size == -1)
+            {
+                return;
+            }
+            sPaperSize = size;
+            checked
+            {
+                sPrnSet.PaperSize = (short)Paper.PaperSize[sPaperSize].Number;
+            }
         }
 
         public void SetResolution(int reso)
@@ -412,7 +422,10 @@ namespace QuaviNor
                 e.Graphics.DrawImage((Image)sPrintImageArray[0], 0, 0, e.PageBounds.Width, e.PageBounds.Height);
             }
             // Remove drops the first matching element, which is the image just drawn at index 0.
-            sPrintImageArray.Remove(sPrintImageArray[0]);
+            if (sPrintImageArray.Count > 0)
+            {
+                sPrintImageArray.Remove(sPrintImageArray[0]);
+            }
             sHasMorePage = checked(sHasMorePage - 1);
             // sPrintCount grows with every page and is not reset here.
             sPrintCount = checked(sPrintCount + 1);
