@@ -366,6 +366,11 @@ namespace Service.BadgePrint.Local
                     return ApiResponse.Error("path 参数为空");
                 }
 
+                if (!request.IsLocal)
+                {
+                    return ApiResponse.Error("仅允许本机注册文件", 403);
+                }
+
                 if (!File.Exists(filePath))
                 {
                     return ApiResponse.Error($"文件不存在: {filePath}");
