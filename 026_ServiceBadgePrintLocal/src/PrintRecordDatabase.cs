@@ -542,7 +542,7 @@ WHERE guid = @guid;";
             if (string.IsNullOrWhiteSpace(str)) return null;
             if (DateTime.TryParse(str, null, System.Globalization.DateTimeStyles.RoundtripKind, out var dt))
             {
-                return dt.ToLocalTime();
+                return dt.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(dt, DateTimeKind.Local) : dt.ToLocalTime();
             }
             return null;
         }
