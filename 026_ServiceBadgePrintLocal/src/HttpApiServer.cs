@@ -366,7 +366,11 @@ namespace Service.BadgePrint.Local
                     return ApiResponse.Error("path 参数为空");
                 }
 
-                if (!request.IsLocal)
+                string origin = request.Headers["Origin"];
+                bool fromWebPage = origin != null
+                    && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+                        || origin.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
+                if (!request.IsLocal || fromWebPage)
                 {
                     return ApiResponse.Error("仅允许本机注册文件", 403);
                 }

@@ -593,8 +593,19 @@ namespace Service.BadgePrint.Local
                 }
                 else if (pathLower == "/api/file/register" && method == "POST")
                 {
-                    // 浏览器扩展注册本地文件：只返回 URL，不做上传。
-                    HttpHandleFileRegister(stream, body);
+                    // 浏览器扩展注册本地文件：只返回 URL，不做上传。仅接受本机且非网页来源的请求。
+                    string origin;
+                    bool fromWebPage = headers.TryGetValue("origin", out origin)
+                        && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+                            || origin.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
+                    if (!IPAddress.IsLoopback(((IPEndPoint)tcpClient.Client.RemoteEndPoint).Address) || fromWebPage)
+                    {
+                        SendHttpJsonResponse(stream, 403, "{\"code\":403,\"msg\":\"Forbidden\"}");
+                    }
+                    else
+                    {
+                        HttpHandleFileRegister(stream, body);
+                    }
                 }
                 else if (pathLower == "/api/ping")
                 {
