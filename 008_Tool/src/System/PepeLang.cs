@@ -357,6 +357,12 @@ namespace System
                                     run.ToolTip = null;
                             }
                         }
+
+                        var it_tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
+                        if (!string.IsNullOrWhiteSpace(it_tooltip))
+                            it.ToolTip = trans(it_tooltip);
+                        else
+                            it.ToolTip = null;
                     }
                     else
                     {

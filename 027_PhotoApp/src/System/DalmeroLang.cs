@@ -145,7 +145,7 @@ namespace System
         }
         /// <summary>
         /// The saved code is kept only if it is a key of lan_code_name_dict. Otherwise the first
-        /// key is used, which is null when the table is empty. With no saved file, defaultLangCode
+        /// key is used, or the saved code when the table is empty. With no saved file, defaultLangCode
         /// keeps its current value.
         /// </summary>
         internal static string LoadDefaultLan()
@@ -158,7 +158,7 @@ namespace System
                     defaultLangCode = File.ReadAllText(lanDefaultPath).Trim();
                     if (!lan_code_name_dict.ContainsKey(defaultLangCode))
                     {
-                        defaultLangCode = lan_code_name_dict.Keys.FirstOrDefault();
+                        defaultLangCode = lan_code_name_dict.Keys.FirstOrDefault() ?? defaultLangCode;
                     }
                 }
             }
@@ -271,7 +271,7 @@ namespace System
              hash_obj_transbefore_dict[it.GetHashCode()] = tb.Text;
          });
                 }
-                else if (it is System.Windows.Controls.ContentControl)
+                else if (it is System.Windows.Controls.ContentControl && !(it is System.Windows.Controls.HeaderedContentControl))
                 {
                     var tb = it as System.Windows.Controls.ContentControl;
                     System.ComponentModel.DependencyPropertyDescriptor
@@ -385,6 +385,16 @@ namespace System
                             }
 
                         }
+                    }
+
+                    var obj_str_tooltip = get_tooltip_before_trans(obj, obj.ToolTip.ValStr());
+                    if (!string.IsNullOrWhiteSpace(obj_str_tooltip))
+                    {
+                        obj.ToolTip = obj_str_tooltip.trans();
+                    }
+                    else
+                    {
+                        obj.ToolTip = null;
                     }
                 }
                 else
