@@ -88,8 +88,9 @@ namespace System
         {
             uint xxx;
             uint yyy;
-            // The window centre is cast to int, which truncates toward zero.
-            GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point((int)(win.Left + win.Width / 2), (int)(win.Top + win.Height / 2)), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
+            // The centre of the screen that holds the window's handle picks the monitor.
+            var bounds = Screen.FromHandle(new WindowInteropHelper(win).Handle).Bounds;
+            GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
             return Math.Round(xxx * 100d / 96d) / 100d;
         }
     }

@@ -103,9 +103,9 @@ namespace System
         /// <returns></returns>
         public static double GetMonitorScaling(Window win)
         {
-            // The centre is taken from Left, Top, Width and Height; if Width or Height is NaN, the
-            // cast to int does not give a usable point.
-            var focusPoint = new System.Drawing.Point((int)(win.Left + win.Width / 2), (int)(win.Top + win.Height / 2));
+            // The centre of the screen that holds the window's handle picks the monitor.
+            var bounds = Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(win).Handle).Bounds;
+            var focusPoint = new System.Drawing.Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2);
             var hmonitor = MonitorFromPoint(focusPoint, MONITOR_DEFAULTTONEAREST);
             GetDpiForMonitor(hmonitor, MDT_EFFECTIVE_DPI, out uint dpiX, out uint dpiY);
             var scaling = Math.Round(dpiX * 100.0 / 96.0) / 100;
