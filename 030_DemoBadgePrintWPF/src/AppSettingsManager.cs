@@ -203,12 +203,13 @@ namespace Demo.BadgePrint.WPF
                     }
                 }
 
-                // Whatever profile was saved, its file is also copied over default.json, so the
-                // parameterless Instance (profile "default") then reloads from it and sees the
-                // latest saved values.
+                // Whatever profile was saved, its file is also copied over default.json (unless it
+                // already is that file), so the parameterless Instance (profile "default") then
+                // reloads from it and sees the latest saved values.
                 var path_cur = System.AppDomain.CurrentDomain.BaseDirectory + @"cache-cfg\prtsolu-uv\default.json";
                 StaticToolUv.CheckDirUv( path_cur );
-                File.Copy( this._settingsFilePath, path_cur, true );
+                if ( ( new FileInfo( this._settingsFilePath ) ).FullName != ( new FileInfo( path_cur ) ).FullName )
+                    File.Copy( this._settingsFilePath, path_cur, true );
                 // Instance is always the "default" manager, which is a different object from the
                 // one a named profile gets from get_instance; this reload refreshes that shared
                 // copy, not this one.
