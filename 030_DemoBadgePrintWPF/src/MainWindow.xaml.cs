@@ -103,7 +103,7 @@ namespace Demo.BadgePrint.WPF
                 Task.Run(() =>
                 {
                     load_tmplt();
-                    SaveCurrentSettings();
+                    this.Dispatcher.Invoke(() => SaveCurrentSettings());
 
                     // 发布打印孔位改变事件
                     MsgManagerUv.PublishMsgToSubscriber_NoWait("prt-holeset-changed");
@@ -235,7 +235,7 @@ namespace Demo.BadgePrint.WPF
                 Task.Run(() =>
                 {
                     load_tmplt();
-                    SaveCurrentSettings();
+                    this.Dispatcher.Invoke(() => SaveCurrentSettings());
                 });
             }
         }
@@ -298,7 +298,7 @@ namespace Demo.BadgePrint.WPF
                     var filepart = Path.Combine(imgpath, Guid.NewGuid().ToString() + ".png");
 
                     //截取选择区为 所有
-                    get_img_part(imgfile, file_user, rt, filepart);
+                    var partok = get_img_part(imgfile, file_user, rt, filepart);
 
                     // 尝试匹配保存的配置
                     BadgeLocationSettings matchedSaved = null;
@@ -400,7 +400,7 @@ namespace Demo.BadgePrint.WPF
                         //置入 hole-img
                         var img_hole = new Image
                         {
-                            Source = new BitmapImage(new Uri(filepart)),
+                            Source = partok ? new BitmapImage(new Uri(filepart)) : null,
                             Tag = set_init_info,
                             Stretch = System.Windows.Media.Stretch.Fill
                         };
