@@ -281,7 +281,7 @@ namespace Demo.BadgePrint.WPF
                     // Each cut piece gets a fresh GUID name, so repeated loads never overwrite a
                     // file an Image may still be showing.
                     string imgfile = Path.Combine(curr_d, Guid.NewGuid().ToString() + ".png");
-                    get_img_part(file_templt, file_user, rt, imgfile);
+                    bool part_ok = get_img_part(file_templt, file_user, rt, imgfile);
 
                     // 确定这个矩形应该使用哪个配置项设置
                     BadgeLocationSettings matchedConfig = null;
@@ -379,7 +379,7 @@ namespace Demo.BadgePrint.WPF
 
                         Image img = new Image
                         {
-                            Source = new BitmapImage(new Uri(imgfile)),
+                            Source = part_ok ? new BitmapImage(new Uri(imgfile)) : null,
                             Tag = set_init_info,
                             Stretch = Stretch.Fill
                         };

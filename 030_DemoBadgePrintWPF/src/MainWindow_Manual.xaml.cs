@@ -261,7 +261,7 @@ namespace Demo.BadgePrint.WPF
                     // Each hole preview gets its own file name, so previews from earlier loads are
                     // never overwritten while an Image may still be showing them.
                     string filepart = Path.Combine(dir_cache, Guid.NewGuid().ToString() + ".png");
-                    get_img_part(file_templt, file_user, itm, filepart);
+                    var partok = get_img_part(file_templt, file_user, itm, filepart);
 
 
 
@@ -371,7 +371,7 @@ namespace Demo.BadgePrint.WPF
 
                         System.Windows.Controls.Image img = new System.Windows.Controls.Image()
                         {
-                            Source = new BitmapImage(new Uri(filepart)),
+                            Source = partok ? new BitmapImage(new Uri(filepart)) : null,
                             Tag = set_init_info,
                             Stretch = System.Windows.Media.Stretch.Fill,
                         };

@@ -350,7 +350,7 @@ namespace Demo.BadgePrint.WPF
                 {
                     // 截取孔位对应的图片
                     var filepart = Path.Combine(imgfilerst, Guid.NewGuid().ToString() + ".png");
-                    get_img_part(file_templt, file_user, rr, filepart);
+                    var partok = get_img_part(file_templt, file_user, rr, filepart);
 
                     // 优先尝试根据孔位置匹配已保存的设置
                     BadgeLocationSettings savedLocation = null;
@@ -450,7 +450,7 @@ namespace Demo.BadgePrint.WPF
                         // either one act on the same object.
                         System.Windows.Controls.Image img_part = new System.Windows.Controls.Image
                         {
-                            Source = new BitmapImage(new Uri(filepart)),
+                            Source = partok ? new BitmapImage(new Uri(filepart)) : null,
                             Tag = set_init_info,
                             Stretch = Stretch.Fill
                         };

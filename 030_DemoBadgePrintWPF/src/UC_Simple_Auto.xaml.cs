@@ -471,7 +471,7 @@ namespace Demo.BadgePrint.WPF
 
                     // 切图 - 使用唯一的Guid避免文件名冲突
                     string tmp_file_part_save = System.IO.Path.Combine(dir_cache_folder, Guid.NewGuid().ToString() + ".png");
-                    get_img_part(file_templt, file_user, rect, tmp_file_part_save);
+                    var partok = get_img_part(file_templt, file_user, rect, tmp_file_part_save);
 
                     // 查找匹配的保存设置
                     BadgeLocationSettings savedLocation = null;
@@ -575,7 +575,7 @@ namespace Demo.BadgePrint.WPF
                         // The image is loaded from the cut file by URI.
                         Image img_1 = new Image()
                         {
-                            Source = new BitmapImage(new Uri(tmp_file_part_save)),
+                            Source = partok ? new BitmapImage(new Uri(tmp_file_part_save)) : null,
                             Tag = set_init_info,
                             Stretch = System.Windows.Media.Stretch.Fill,//控件的长宽定义了就不会变
                         };
