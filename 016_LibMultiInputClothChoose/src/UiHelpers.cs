@@ -259,28 +259,13 @@ namespace Lib.MultiInput.ClothChoose
             {
                 path = ResolvePath(path);
                 if (!File.Exists(path)) return null;
-                var bitmapImage = new BitmapImage();
-                bitmapImage.SetSource(new MemoryStream(File.ReadAllBytes(path)).AsRandomAccessStream());
-                return bitmapImage;
+                return File.ReadAllBytes(path).GetImageFrame();
             }
             catch (IOException) { return null; }
             catch { return null; }
         }
 
-        internal static BitmapImage LoadBitmapFromFile(string path)
-        {
-            if (string.IsNullOrWhiteSpace(path)) return null;
-            try
-            {
-                path = ResolvePath(path);
-                if (!File.Exists(path)) return null;
-                var bitmapImage = new BitmapImage();
-                bitmapImage.SetSource(new MemoryStream(File.ReadAllBytes(path)).AsRandomAccessStream());
-                return bitmapImage;
-            }
-            catch (IOException) { return null; }
-            catch { return null; }
-        }
+        internal static BitmapImage LoadBitmapFromFile(string path) => LoadBitmapSafe(path);
 
         public static FrameworkElement CreateTabStripIcon(
             string path,
@@ -315,13 +300,13 @@ namespace Lib.MultiInput.ClothChoose
             };
         }
 
-        public static async Task<BitmapImage> GetImageFrameAsync(this byte[] imageBytes, int decodeWd = -1)
+        /// <summary>
+        /// Decodes synchronously on the calling thread, so no continuation needs its context and
+        /// the UI thread may wait for it.
+        /// </summary>
+        public static BitmapImage GetImageFrame(this byte[] imageBytes, int decodeWd = -1)
         {
-            var ms = new InMemoryRandomAccessStream();
-            await ms.WriteAsync(imageBytes.AsBuffer());
-            // Writing leaves the stream position at the end, and SetSource reads from the current
-            // position. Rewinding is required for the bitmap to receive the bytes.
-            ms.Seek(0);
+            var ms = new MemoryStream(imageBytes).AsRandomAccessStream();
             var bitmapImage = new BitmapImage();
             // A width of zero or less keeps the decoded image at its native pixel width.
             if (decodeWd > 0)

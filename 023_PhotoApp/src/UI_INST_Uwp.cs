@@ -783,12 +783,9 @@ namespace PhotoApp
                     }
                     try
                     {
-                        // The bytes are decoded synchronously on the calling thread, so no
-                        // continuation needs the captured context.
-                        var img_tmp = new BitmapImage();
-                        img_tmp.SetSource(new MemoryStream(bs).AsRandomAccessStream());
+                        var img_tmp = bs.GetImageFrame();
                         // The DecodePixelWidth from ImgDecodeWidthDict is applied only after
-                        // SetSource has already run above.
+                        // SetSource has already run in GetImageFrame.
                         if (ImgDecodeWidthDict.ContainsKey(imgpath) && ImgDecodeWidthDict[imgpath] > 0)
                         {
                             img_tmp.DecodePixelWidth = ImgDecodeWidthDict[imgpath];
@@ -2055,6 +2052,17 @@ namespace PhotoApp
                 img.Source = bitmapImage;
                 return true;
             }
+        }
+
+        /// <summary>
+        /// Decodes bytes into a BitmapImage synchronously on the calling thread, so no continuation
+        /// needs the captured context and the UI thread may wait for it.
+        /// </summary>
+        public static BitmapImage GetImageFrame(this byte[] imageBytes)
+        {
+            var bitmapImage = new BitmapImage();
+            bitmapImage.SetSource(new MemoryStream(imageBytes).AsRandomAccessStream());
+            return bitmapImage;
         }
 
         /// <summary>

@@ -68,10 +68,7 @@ internal static class GdiBitmapHelper
             return null;
         }
 
-        // Decodes synchronously on the calling thread, so no continuation needs its context.
-        var bitmapImage = new BitmapImage();
-        bitmapImage.SetSource(new MemoryStream(pngBytes).AsRandomAccessStream());
-        return bitmapImage;
+        return ImageLoadHelper.GetImageFrame(pngBytes, -1);
     }
 
     public static WriteableBitmap? CreateOrResizeWriteableBitmap(

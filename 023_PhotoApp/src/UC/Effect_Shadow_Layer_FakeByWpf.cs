@@ -52,9 +52,7 @@ namespace PhotoApp.UC
                         var draw_img = VisualToMap(GetBlurEffectBorder(margin, targetWidth, targetHeight, corner), (int)targetWidth, (int)targetHeight);
                         byte[] bytes = ConvertDrawingImageToBitmapImageUwp_Bs(draw_img);
                         // Decoded synchronously, because an await cannot sit inside a lock.
-                        var bmp = new BitmapImage();
-                        bmp.SetSource(new MemoryStream(bytes).AsRandomAccessStream());
-                        key_blurmapimg_dict[mapPhotoKey] = bmp;
+                        key_blurmapimg_dict[mapPhotoKey] = UI_INST_Uwp.GetImageFrame(bytes);
                     }
 
                     bdimg = key_blurmapimg_dict[mapPhotoKey];

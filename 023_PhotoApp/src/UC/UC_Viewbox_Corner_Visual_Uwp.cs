@@ -151,10 +151,7 @@ namespace PhotoApp.UC
 
                 var img_rotate = new Image();
                 var imgPath = System.FileNameHelper.absolutePath(@"solu_assets\common\sizeall.png");
-                // The handle icon is decoded synchronously on the calling thread, so no
-                // continuation needs the captured context.
-                var img_ui = new BitmapImage();
-                img_ui.SetSource(new MemoryStream(File.ReadAllBytes(imgPath)).AsRandomAccessStream());
+                var img_ui = UI_INST_Uwp.GetImageFrame(File.ReadAllBytes(imgPath));
                 img_rotate.Source = img_ui;
                 this.wb_rotate.Children.Add(img_rotate);
 
