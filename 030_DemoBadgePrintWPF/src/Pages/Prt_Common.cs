@@ -287,6 +287,8 @@ namespace Demo.BadgePrint.WPF.Pages
             MainWindowSettings settings = settingsManager.GetMainWindowSettings();
 
             string mdoule_file = settings.TemplateImagePath;
+            // A path without ':' is treated as relative to the application base directory.
+            if (!mdoule_file.Contains(":")) mdoule_file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, mdoule_file);
             ImgErrorType rst2 = ImgHelperB.IsFileValidImg(mdoule_file);
             if (rst2 != ImgErrorType.Valid)
             {
