@@ -243,6 +243,8 @@ namespace Demo.BadgePrint.WPF.Pages
 
             // check: 3.template image path
             string tmplt_image_path = mainWindowSettings.TemplateImagePath;
+            if (!tmplt_image_path.Contains(":")) //相对路径时和AppDomain.CurrentDomain.BaseDirectory拼接
+                tmplt_image_path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, tmplt_image_path);
             ImgErrorType checkrst = ImgHelperB.IsFileValidImg(tmplt_image_path);
             if (checkrst != default(ImgErrorType))  //模版图无效
             {
