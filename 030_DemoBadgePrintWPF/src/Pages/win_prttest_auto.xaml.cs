@@ -63,8 +63,17 @@ namespace Demo.BadgePrint.WPF.Pages
                 // Dispatcher, which LogToUI does.
                 System.Threading.Tasks.Task.Run(new Action(async () =>
                 {
-                    PrintInfo prtInfo = await Prt_Common_Auto.SendPrintFileToDeviceAsync(imgfile, this.img_fastslt_imgrst_locinfo,
-                        msg => { LogToUI(tb_log_prtfast_slt, msg); });
+                    PrintInfo prtInfo;
+                    try
+                    {
+                        prtInfo = await Prt_Common_Auto.SendPrintFileToDeviceAsync(imgfile, this.img_fastslt_imgrst_locinfo,
+                            msg => { LogToUI(tb_log_prtfast_slt, msg); });
+                    }
+                    catch (Exception ex)
+                    {
+                        LogerUv.error(ex);
+                        prtInfo = null;
+                    }
 
                     if (prtInfo == null || prtInfo.SendCommandOk == false)
                     {
