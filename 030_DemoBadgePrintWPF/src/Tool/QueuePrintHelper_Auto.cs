@@ -253,6 +253,7 @@ namespace Demo.BadgePrint.WPF.Tool
                     if (ImgHelperB.IsFileValidImg(itemtmp.imgpath_prt) != ImgErrorType.Valid)
                     {
                         itemtmp.status = 0f;
+                        itemtmp.device_order_id = "";
 
                         tobesave.Add(itemtmp);
 
@@ -711,7 +712,7 @@ namespace Demo.BadgePrint.WPF.Tool
                     if (item.status < 0.6f)//还没有到完成状态..取消也算完成状态的
                     {
                         item.device_task_id = e.task_id;
-                        item.device_status = e.status;
+                        if (e.@event != "03") item.device_status = e.status;
                         item.remark = "订单已创建";
                         item.status = 0.6F;
                         hasChanged = true;
@@ -772,9 +773,9 @@ namespace Demo.BadgePrint.WPF.Tool
                     }
                     else
                     {
-                        // Tasks at 1 whose task id differs from the reported order are moved to 2
+                        // Tasks at 1 whose order id differs from the reported order are moved to 2
                         // when the printer reports status 1 or 2.
-                        var lstnook = curr_import_prt_lst.Where(a => a.status == 1 && a.device_task_id != e.order_id && (e.status == "1" || e.status == "2")).ToList();
+                        var lstnook = curr_import_prt_lst.Where(a => a.status == 1 && a.device_order_id != e.order_id && (e.status == "1" || e.status == "2")).ToList();
 
                         foreach (var item in lstnook)
                         {
@@ -1010,9 +1011,9 @@ namespace Demo.BadgePrint.WPF.Tool
 
                     var itemmerge = itemtodo;
 
-                    // The task may be cancelled while its composite was being made. A cancelled
-                    // task is not moved forward.
-                    if (itemmerge.status == 3f)
+                    // The task may be cancelled or marked done while its composite was being made.
+                    // Such a task is not moved forward.
+                    if (itemmerge.status == 3f || itemmerge.status == 2f)
                     {
                         //已经取消的，直接不继续了.
                         continue;
@@ -1043,7 +1044,7 @@ namespace Demo.BadgePrint.WPF.Tool
             finally
             {
                 // Any exception puts the whole batch back to 0 and clears the composite path.
-                // Tasks cancelled in the meantime (3) are left out.
+                // Tasks cancelled (3) or marked done (2) in the meantime are left out.
                 if (!mergeSuccess)
                 {
 
@@ -1052,7 +1053,7 @@ namespace Demo.BadgePrint.WPF.Tool
                     //变回0
                     foreach (var itemmerge in lst_todo)
                     {
-                        if (itemmerge.status == 3f)
+                        if (itemmerge.status == 3f || itemmerge.status == 2f)
                         {
                             //取消了
                             continue;
@@ -1170,7 +1171,7 @@ namespace Demo.BadgePrint.WPF.Tool
 
                 foreach (var itemmerge in lst_todo)
                 {
-                    if (itemmerge.status == 3f)
+                    if (itemmerge.status == 3f || itemmerge.status == 2f)
                     {
                         //已经取消的，直接不继续了.
                         continue;
@@ -1204,7 +1205,7 @@ namespace Demo.BadgePrint.WPF.Tool
                     //变回0.2
                     foreach (var itemmerge in lst_todo)
                     {
-                        if (itemmerge.status == 3f)
+                        if (itemmerge.status == 3f || itemmerge.status == 2f)
                         {
                             //取消了
                             continue;
