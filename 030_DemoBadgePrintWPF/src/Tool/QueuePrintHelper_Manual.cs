@@ -146,6 +146,7 @@ namespace Demo.BadgePrint.WPF.Tool
                 else if (iminfo.status == 1f && ImgHelperB.IsFileValidImg(iminfo.imgpath_prt) != ImgErrorType.Valid)
                 {
                     iminfo.status = 0f;
+                    iminfo.device_order_id = "";
                     needsave.Add(iminfo);
                     correct_end++;
                 }
@@ -599,8 +600,8 @@ namespace Demo.BadgePrint.WPF.Tool
                 for (int i = 0; i < lst_todo.Count; i++)
                 {
                     var v = lst_todo[i];
-                    // Skips tasks set to 3 by clear_data while the merge was running.
-                    if (v.status == 3) continue;
+                    // Skips tasks set to 3 by clear_data, or marked done (2), while the merge was running.
+                    if (v.status == 3 || v.status == 2) continue;
                     v.imgpath_prt = imgfilerst;
                     if (mergeDetailLst != null && mergeDetailLst.Count > i)
                     {
@@ -632,8 +633,8 @@ namespace Demo.BadgePrint.WPF.Tool
                     List<ImportPrtTaskInfo> lst_to_save = new List<ImportPrtTaskInfo>();
                     foreach (var v in lst_todo)
                     {
-                        // 2026-06-13: do not revert tasks already marked as completed (status=3)
-                        if (v.status == 3) continue;
+                        // 2026-06-13: do not revert tasks already marked as completed (status=2 or 3)
+                        if (v.status == 3 || v.status == 2) continue;
                         v.imgpath_prt = "";
                         v.status = 0;
                         lst_to_save.Add(v);
@@ -707,8 +708,8 @@ namespace Demo.BadgePrint.WPF.Tool
                 lst_to_save.Clear();
                 foreach (var v in lst_todo)
                 {
-                    // 2026-06-13: do not revert tasks already marked as completed (status=3)
-                    if (v.status == 3) continue;
+                    // 2026-06-13: do not revert tasks already marked as completed (status=2 or 3)
+                    if (v.status == 3 || v.status == 2) continue;
                     v.imgpath_prt = imgfilerst;
                     v.status = 0.2f;//合成完毕，准备上传到服务器
                     v.merge_time = DateTime.Now;
@@ -731,8 +732,8 @@ namespace Demo.BadgePrint.WPF.Tool
                     // 合成失败时要恢复为待合成状态
                     foreach (var v in lst_todo)
                     {
-                        // 2026-06-13: do not revert tasks already marked as completed (status=3)
-                        if (v.status == 3) continue;
+                        // 2026-06-13: do not revert tasks already marked as completed (status=2 or 3)
+                        if (v.status == 3 || v.status == 2) continue;
                         v.imgpath_prt = "";
                         v.status = 0;
                         lst_to_save.Add(v);
@@ -821,7 +822,7 @@ namespace Demo.BadgePrint.WPF.Tool
                 lst_to_save.Clear();
                 foreach (var v in lst_todo)
                 {
-                    if (v.status == 3) continue;
+                    if (v.status == 3 || v.status == 2) continue;
                     v.upload_time = DateTime.Now;
                     v.imgpath_url = imgfilerst_url;
                     v.status = 0.4f;//上传完毕，准备发送到打印机
@@ -844,7 +845,7 @@ namespace Demo.BadgePrint.WPF.Tool
                     List<ImportPrtTaskInfo> lst_to_save = new List<ImportPrtTaskInfo>();
                     foreach (var v in lst_todo)
                     {
-                        if (v.status == 3) continue;
+                        if (v.status == 3 || v.status == 2) continue;
                         v.status = 0.2f;
                         lst_to_save.Add(v);
                     }
