@@ -103,7 +103,7 @@ namespace Demo.BadgePrint.WPF.Tool
 
                     // A file that shrinks to 0 bytes after Open is flagged as the failure this
                     // diagnostic looks for.
-                    if (sizeAfterOpen == 0)
+                    if (sizeAfterOpen == 0 && sizeBeforeOpen > 0)
                     {
                         Console.WriteLine($"  ❌❌❌ 致命错误：文件变成 0 字节！");
                         Console.WriteLine($"  这个连接字符串格式有问题！");
