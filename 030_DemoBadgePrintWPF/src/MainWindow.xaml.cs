@@ -1110,8 +1110,8 @@ namespace Demo.BadgePrint.WPF
 
                 locinfo.curr_x += mov_h;
                 locinfo.curr_y += mov_v;
-                locinfo.curr_w += inc_w;
-                locinfo.curr_h += inc_h;
+                locinfo.curr_w = Math.Max(0, locinfo.curr_w + inc_w);
+                locinfo.curr_h = Math.Max(0, locinfo.curr_h + inc_h);
                 update_locsize_ui(item);
             }
 

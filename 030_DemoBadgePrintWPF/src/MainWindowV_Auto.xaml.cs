@@ -34,6 +34,7 @@ namespace Demo.BadgePrint.WPF
 
         // 保存读取到的板位设置信息
         private List<BadgeLocationSettings> _savedBadgeLocations = new List<BadgeLocationSettings>();
+        private readonly object load_tmplt_lock = new object();
         public MainWindowV_Auto()
         {
             InitializeComponent();
@@ -238,6 +239,7 @@ namespace Demo.BadgePrint.WPF
             // made while the holes are being built are not written back or saved. The finally
             // block clears it.
             bool load_tmplt_going = true; // 加载模板图片的过程中，配置修改事件暂时不生效
+            System.Threading.Monitor.Enter(load_tmplt_lock);
             try
             {
 
@@ -495,6 +497,7 @@ namespace Demo.BadgePrint.WPF
                 // part way.
                 load_tmplt_going = false;
                 _ = Task.Run(update_printimg);
+                System.Threading.Monitor.Exit(load_tmplt_lock);
             }
         }
 
@@ -1245,8 +1248,8 @@ namespace Demo.BadgePrint.WPF
                 // value.
                 proSet.curr_x += dx;
                 proSet.curr_y += dy;
-                proSet.curr_w += dw;
-                proSet.curr_h += dh;
+                proSet.curr_w = Math.Max(0, proSet.curr_w + dw);
+                proSet.curr_h = Math.Max(0, proSet.curr_h + dh);
 
 
 

@@ -282,12 +282,8 @@ namespace Demo.BadgePrint.WPF
             imgtmplt.Source = bimg;
             tb_size_tmplt.Text = bimg.Width.ToString() + " × " + bimg.Height.ToString() + "";
 
-            // Not awaited, so the save below runs at once with the hole list on the canvas at that
-            // moment.
-            Task.Run(load_tmplt);
-
             // 保存模板图片路径
-            SaveCurrentSettings();
+            Task.Run(load_tmplt).ContinueWith(t => this.Dispatcher.Invoke(() => SaveCurrentSettings()));
         }
 
         string file_templt = "";
@@ -1103,9 +1099,9 @@ namespace Demo.BadgePrint.WPF
 
                 hole.curr_x += movexval;
                 hole.curr_y += movevalx;
-                // Width and height change by the delta with no lower bound.
-                hole.curr_w += movexely;
-                hole.curr_h += movexexes;
+                // Width and height change by the delta, clamped at zero.
+                hole.curr_w = Math.Max(0, hole.curr_w + movexely);
+                hole.curr_h = Math.Max(0, hole.curr_h + movexexes);
                 update_locsize_ui(fe);
             }
 

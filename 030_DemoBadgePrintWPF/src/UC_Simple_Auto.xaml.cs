@@ -33,6 +33,7 @@ namespace Demo.BadgePrint.WPF
         private List<BadgeLocationSettings> _savedBadgeLocations = new List<BadgeLocationSettings>();
         private List<Print_BadgeLocInfo> curr_split_hole_locimgs_loc = new List<Print_BadgeLocInfo>();
         private List<string> curr_split_hole_locimgs_imgs = new List<string>();
+        private readonly object load_tmplt_lock = new object();
 
         public UC_Simple_Auto()
         {
@@ -339,6 +340,7 @@ namespace Demo.BadgePrint.WPF
 
                 if (saveSuccess)
                 {
+                    if (lst_location.Count > 0) _savedBadgeLocations = lst_location;
                     QueuePrintHelper_Auto.Refresh_Config();
                     if (do_check_service)
                     {
@@ -408,9 +410,8 @@ namespace Demo.BadgePrint.WPF
             // Here the size uses BitmapImage Width and Height, which are DIPs. LoadAll shows pixel
             // sizes, so the two can differ for images that are not 96 DPI.
             tb_size_tmplt.Text = Math.Round(bm_templt.Width) + " × " + Math.Round(bm_templt.Height);
-            Task.Run(load_tmplt);
             // 保存底图和底图设置
-            SaveCurrentSettings(true,true);
+            Task.Run(load_tmplt).ContinueWith(t => this.Dispatcher.Invoke(() => SaveCurrentSettings(true, true)));
 
         }
 
@@ -422,6 +423,7 @@ namespace Demo.BadgePrint.WPF
             bool load_tmplt_going = true;//标识自动加载模版中,为了最开始的时候 关闭保存到配置
 
 
+            Monitor.Enter(load_tmplt_lock);
             try
             {
                 Bitmap img_templt = ImgHelperExtUv.ToImgFromFile(file_templt) as Bitmap;
@@ -666,6 +668,7 @@ namespace Demo.BadgePrint.WPF
             {
                 load_tmplt_going = false;
                 Task.Run(update_printimg);
+                Monitor.Exit(load_tmplt_lock);
             }
         }
 
@@ -1265,13 +1268,12 @@ namespace Demo.BadgePrint.WPF
                 var frm_container = ele as FrameworkElement;
                 var loc = frm_container.Tag as UI_BadgeLocInfo;
                 if (loc == null) continue;
-                // Only enabled holes move or resize. The values are not clamped, so width and
-                // height can go to zero or below.
+                // Only enabled holes move or resize. Width and height are clamped at zero.
                 if (!loc.curr_enable) continue;
                 loc.curr_x = loc.curr_x + tmp_x_change;
                 loc.curr_y = loc.curr_y + tmp_y_change;
-                loc.curr_w = loc.curr_w + tmp_w_change;
-                loc.curr_h = loc.curr_h + tmp_h_change;
+                loc.curr_w = Math.Max(0, loc.curr_w + tmp_w_change);
+                loc.curr_h = Math.Max(0, loc.curr_h + tmp_h_change);
                 this.update_locsize_ui(frm_container);
             }
             Task.Run(update_printimg);

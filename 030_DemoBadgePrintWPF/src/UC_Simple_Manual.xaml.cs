@@ -199,6 +199,7 @@ namespace Demo.BadgePrint.WPF
         private string file_templt = "";
         private string file_user = "";
         private List<BadgeLocationSettings> _savedBadgeLocations = new List<BadgeLocationSettings>();
+        private readonly object load_tmplt_lock = new object();
         // 存储上次保存的设置
         private void LoadSavedSettings()
         {
@@ -429,16 +430,15 @@ namespace Demo.BadgePrint.WPF
             this.imgtmplt.Source = img;
             this.tb_size_tmplt.Text = Math.Round(img.Width) + " × " + Math.Round(img.Height);
 
-            Task.Run(load_tmplt);
-
             //保存当前设置
-            SaveCurrentSettings();
+            Task.Run(load_tmplt).ContinueWith(t => this.Dispatcher.Invoke(() => SaveCurrentSettings()));
         }
 
         public void load_tmplt()
         {
             bool load_tmplt_going = true;
             bool loadtmplt_error = false;
+            System.Threading.Monitor.Enter(load_tmplt_lock);
             try
             {
                 // Only the image size is needed here, so the bitmap is disposed at once. A null
@@ -733,6 +733,7 @@ namespace Demo.BadgePrint.WPF
                 load_tmplt_going = false;
                 if (!loadtmplt_error)
                     Task.Run(update_printimg);
+                System.Threading.Monitor.Exit(load_tmplt_lock);
             }
         }
 
@@ -1327,8 +1328,8 @@ namespace Demo.BadgePrint.WPF
                 }
                 curr_info.curr_x += valx;
                 curr_info.curr_y += valy;
-                curr_info.curr_w += valw;
-                curr_info.curr_h += valh;
+                curr_info.curr_w = Math.Max(0, curr_info.curr_w + valw);
+                curr_info.curr_h = Math.Max(0, curr_info.curr_h + valh);
 
                 update_locsize_ui(item as Grid);
             }
