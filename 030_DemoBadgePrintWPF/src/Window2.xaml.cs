@@ -501,11 +501,15 @@ namespace Demo.BadgePrint.WPF
             // updates are then marshalled over.
             this.Dispatcher.Invoke(() =>
             {
+                bool wasHeartbeatConnected = _isHeartbeatConnected;
                 UpdateHeartbeatStatus(isHeartbeatOk);
 
                 // 如果心跳超时或TCP连接断开，且之前是连接状态，则开始重连
-                if ((!isHeartbeatOk || !isTcpConnected) && _isHeartbeatConnected)
+                if ((!isHeartbeatOk || !isTcpConnected) && wasHeartbeatConnected)
                 {
+                    // A socket still open is dropped first; otherwise ConnectAsync returns at once
+                    // without OnConnected and the reconnect loop never ends.
+                    if (isTcpConnected) _printerClient?.Disconnect();
                     UpdateConnectionStatus(false);
                     string reason = !isTcpConnected ? "TCP连接断开".trans() : "心跳超时".trans();
                     AddLog($"{reason}，连接已断开，开始自动重连 - {DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}");
@@ -1047,7 +1051,10 @@ namespace Demo.BadgePrint.WPF
             }
 
             // 立即启动心跳监控以显示状态
-            StartHeartbeatMonitoring();
+            if (_printerClient?.IsConnected == true)
+            {
+                StartHeartbeatMonitoring();
+            }
         }
 
         private void CbEnableHeartbeat_Checked2(object sender, RoutedEventArgs e)
