@@ -94,7 +94,7 @@ namespace System
                         //创建文件
                         using (StreamWriter sw = File.CreateText(logFilePath))
                         {
-                            sw.Write(string.Join("\r\n", log_arr_info[logcat]));
+                            sw.Write(string.Join("\r\n", log_arr_info[logcat]) + "\r\n");
                         }
                     }
                     else
@@ -151,7 +151,7 @@ namespace System
                             //创建文件
                             using (StreamWriter sw = File.CreateText(logFilePath))
                             {
-                                sw.Write(string.Join("\r\n", log_arr_info[logcat]));
+                                sw.Write(string.Join("\r\n", log_arr_info[logcat]) + "\r\n");
                             }
                         }
                         else
