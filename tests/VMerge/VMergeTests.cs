@@ -40,12 +40,12 @@ namespace Tests.VMerge
             using (Process p = Process.Start(psi)) { string o = p.StandardOutput.ReadToEnd(); p.WaitForExit(); Assert.Equal(0, p.ExitCode); return o; }
         }
 
-        string Job(string output, double sec = 1.5, bool fit = true)
+        string Job(string output, double sec = 1.5, bool fit = true, double vidStart = 0)
         {
             string[] urls = { "vid.mp4", "img.png", "anim.gif" };
             double[][] boxes = { new double[] { 0, 0, 320, 240 }, new double[] { 10, 10, 64, 48 }, new double[] { 200, 100, 48, 48 } };
             var layers = new JArray(urls.Select((u, i) => new JObject { ["url"] = Path.Combine(media, u), ["url_init"] = Path.Combine(media, u), ["zIndex"] = (i + 1).ToString(),
-                ["x"] = boxes[i][0], ["y"] = boxes[i][1], ["w"] = boxes[i][2], ["h"] = boxes[i][3], ["start"] = 0, ["end"] = sec, ["video_resize_to_fit_selfscale"] = fit }));
+                ["x"] = boxes[i][0], ["y"] = boxes[i][1], ["w"] = boxes[i][2], ["h"] = boxes[i][3], ["start"] = i == 0 ? vidStart : 0, ["end"] = sec, ["video_resize_to_fit_selfscale"] = fit }));
             var job = new JObject { ["video_filepath"] = Path.Combine(root, output), ["video_sec"] = sec, ["video_width"] = 320, ["video_height"] = 240, ["video_framerate"] = 10,
                 ["gif_resolution"] = 100, ["gif_framerate"] = 5, ["gif_colorcount"] = 32, ["allLayers"] = layers };
             string file = Path.Combine(app, "cache", Guid.NewGuid() + ".data");
@@ -75,6 +75,9 @@ namespace Tests.VMerge
 
         static double Duration(string probe) => double.Parse(probe.Split('\n').Last(), System.Globalization.CultureInfo.InvariantCulture);
 
+        // The mean luma (signalstats YAVG) of the frame at t seconds, from ffprobe.
+        static double Luma(string file, string t) => double.Parse(Tool("ffprobe", "-v error -f lavfi -i \"movie=" + file + ",trim=start=" + t + ",signalstats\" -show_entries frame_tags=lavfi.signalstats.YAVG -of csv=p=0 -read_intervals %+#1").Trim(), System.Globalization.CultureInfo.InvariantCulture);
+
         [Fact]
         public void New_pipeline_makes_the_mp4_with_the_mixed_sound_and_deletes_the_job()
         {
@@ -86,6 +89,16 @@ namespace Tests.VMerge
             Assert.StartsWith("h264,320,240", probe);
             Assert.Contains("aac", probe);
             Assert.InRange(Duration(probe), 1.3, 1.8);
+        }
+
+        [Fact]
+        public void New_pipeline_plays_a_video_placed_later_from_its_own_start()
+        {
+            // the 1.5 s clip placed at 1.5 s of 3 s: at 2.2 s it shows its own 0.7 s, as its sound
+            // does; cut from its own 1.5 s on, it had nothing left and never showed
+            Assert.Equal(new[] { "true", "ok" }, Run(Job("later.mp4", 3, vidStart: 1.5)));
+            double own = Luma(Path.Combine(media, "vid.mp4"), "0.7");
+            Assert.InRange(Luma(Path.Combine(root, "later.mp4"), "2.2"), own - 5, own + 5);
         }
 
         [Fact]

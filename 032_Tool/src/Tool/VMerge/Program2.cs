@@ -667,9 +667,9 @@ namespace Tool.VMerge
                     // output, so a video starting at 0 is trimmed in that case too.
                     if (layer.start > 0 || remainingDuration < outputDuration)
                     {
-                        // trim start=layer.start cuts from the source's own timeline, so a video
-                        // placed at t=3 loses its first 3 seconds.
-                        timeFilter = $",trim=start={layer.start}:duration={remainingDuration},setpts=PTS-STARTPTS";
+                        // The trim keeps the source from its own start, and setpts shifts it to
+                        // layer.start so it lines up with the overlay enable window.
+                        timeFilter = $",trim=duration={remainingDuration},setpts=PTS-STARTPTS+{layer.start}/TB";
                     }
                     else
                     {
@@ -718,15 +718,15 @@ namespace Tool.VMerge
             // 注意：先scale到1x1，然后pad填充黑色，确保base已经是最终尺寸
             string baseFilter = $"[{baseInputIndex}:v]scale=1:1,pad={outputWidth}:{outputHeight}:0:0:color=black";
             // Still images end after -t seconds, so the base from an image input is looped and
-            // trimmed to the full duration; a video base is only trimmed, so a video shorter than
-            // the output gives a shorter base.
+            // trimmed to the full duration; a video base is padded with its last frame and then
+            // trimmed, so it also spans the full duration.
             if (firstLayer.layer_type == LayerType.Image || IsPhotoType(firstLayer.layer_type))
             {
                 baseFilter += $",loop=loop=-1:size=32767,setpts=PTS-STARTPTS,fps={outputFps},trim=duration={outputDuration}";
             }
             else
             {
-                baseFilter += $",fps={outputFps},trim=duration={outputDuration},setpts=PTS-STARTPTS";
+                baseFilter += $",tpad=stop_mode=clone:stop_duration={outputDuration},fps={outputFps},trim=duration={outputDuration},setpts=PTS-STARTPTS";
             }
             Loger.info(string.Format("创建base画布: 使用输入[{0}], 图层类型={1}", baseInputIndex, firstLayer.layer_type));
             baseFilter += baseRef;
@@ -991,7 +991,7 @@ namespace Tool.VMerge
                 
                 // 第一步：旋转（黑色区域透明fillcolor=black@0）
                 // 指定ow/oh确保旋转后的输出尺寸为偶数
-                filters.Add($"rotate={rotateRad}:fillcolor=black@0:ow={rw}:oh={rh}");
+                filters.Add($"format=yuva420p,rotate={rotateRad}:fillcolor=black@0:ow={rw}:oh={rh}");
                 
                 // 第二步：按scale缩放
                 if (layer.scale != 1.0)
@@ -1022,7 +1022,7 @@ namespace Tool.VMerge
                 Loger.info(string.Format("BuildRotateScaleFilter: 旋转{0}°, 原始{1}x{2} → 旋转后{3}x{4}", 
                     layer.rotate, w, h, rw, rh));
                 
-                filters.Add($"rotate={rotateRad}:fillcolor=black@0:ow={rw}:oh={rh}");
+                filters.Add($"format=yuva420p,rotate={rotateRad}:fillcolor=black@0:ow={rw}:oh={rh}");
             }
 
             if (filters.Any())
