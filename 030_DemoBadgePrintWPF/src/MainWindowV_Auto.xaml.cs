@@ -201,6 +201,7 @@ namespace Demo.BadgePrint.WPF
 
                 if (success)
                 {
+                    _savedBadgeLocations = badgeLocationsList;
                     // The tip flag only controls the notification. The settings are written either
                     // way.
                     if (tip) MessageHelperUv.ShowSaveNotification(borderSaveNotification, txtSaveNotification, "已自动保存");

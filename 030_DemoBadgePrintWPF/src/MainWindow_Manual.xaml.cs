@@ -26,6 +26,7 @@ namespace Demo.BadgePrint.WPF
 
         // 保存的孔位配置
         private List<BadgeLocationSettings> _savedBadgeLocations = new List<BadgeLocationSettings>();
+        private readonly object load_tmplt_lock = new object();
 
         public MainWindow_Manual()
         {
@@ -187,6 +188,7 @@ namespace Demo.BadgePrint.WPF
 
                 if (saved)
                 {
+                    _savedBadgeLocations = currentLocations;
                     if (tip) { MessageHelperUv.ShowSaveNotification(borderSaveNotification, txtSaveNotification, "已自动保存"); }
 
                 }
@@ -223,6 +225,7 @@ namespace Demo.BadgePrint.WPF
             // saves, print-image rebuilds and messages for every hole. The finally block clears
             // the flag.
             bool load_tmplt_going = true;
+            System.Threading.Monitor.Enter(load_tmplt_lock);
             try
             {
  
@@ -464,7 +467,7 @@ namespace Demo.BadgePrint.WPF
             {
                 LogerUv.error(exp);
             }
-            finally { load_tmplt_going = false; Task.Run(update_printimg); }
+            finally { load_tmplt_going = false; Task.Run(update_printimg); System.Threading.Monitor.Exit(load_tmplt_lock); }
 
         }
         private void Hole_ui_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -1131,8 +1134,8 @@ namespace Demo.BadgePrint.WPF
 
                 loc.curr_x += mv_x;
                 loc.curr_y += mv_y;
-                loc.curr_w += mv_w;
-                loc.curr_h += mv_h;
+                loc.curr_w = Math.Max(0, loc.curr_w + mv_w);
+                loc.curr_h = Math.Max(0, loc.curr_h + mv_h);
 
 
                 update_locsize_ui(ui);

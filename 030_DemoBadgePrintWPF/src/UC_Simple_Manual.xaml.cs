@@ -368,6 +368,7 @@ namespace Demo.BadgePrint.WPF
 
                 if (succ)
                 {
+                    if (badgeLocations.Count > 0) _savedBadgeLocations = badgeLocations;
                     QueuePrintHelper_Manual.Refresh_Config();
 
                     if (do_check_service)
