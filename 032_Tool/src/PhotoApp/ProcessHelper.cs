@@ -86,11 +86,10 @@ namespace PhotoApp
         /// <param name="dataErrorReceive">如果子进程有STDERR信息返回那么该方法会被主动调用。</param>
         /// <param name="maxWaitMillsec"></param>
         /// <returns></returns>
-        internal  static bool CallExe_Hide_LogInfoError(string exeFile, string exeArgs, Action<string> dataInfoReceive, Action<string> dataErrorReceive, int maxWaitMillsec = 2 * 60)
+        internal  static bool CallExe_Hide_LogInfoError(string exeFile, string exeArgs, Action<string> dataInfoReceive, Action<string> dataErrorReceive, int maxWaitMillsec = 2 * 60000)
         {
 
-            // The default of 2 * 60 is 120 milliseconds, not two minutes. A caller that relies on
-            // the default gets false unless the child exits within 120 ms. Only zero or a negative
+            // The default of 2 * 60000 is two minutes. Only zero or a negative
             // value is replaced by 30000.
             try
             {
@@ -186,9 +185,9 @@ namespace PhotoApp
         /// <param name="dataErrorReceive"></param>
         /// <param name="maxWaitMillsec"></param>
         /// <returns></returns>
-        internal  static bool CallExe_Hide_LogError(string exeFile, string exeArgs, Action<string> dataErrorReceive, int maxWaitMillsec = 2 * 60)
+        internal  static bool CallExe_Hide_LogError(string exeFile, string exeArgs, Action<string> dataErrorReceive, int maxWaitMillsec = 2 * 60000)
         {
-            // The default wait is 120 ms, the same as CallExe_Hide_LogInfoError. STDOUT is not
+            // The default wait is two minutes, the same as CallExe_Hide_LogInfoError. STDOUT is not
             // redirected and goes to the inherited console.
             try
             {
@@ -263,9 +262,9 @@ namespace PhotoApp
         /// <param name="dataInfoReceive"></param>
         /// <param name="maxWaitMillsec"></param>
         /// <returns></returns>
-        internal  static bool CallExe_Hide_LogInfo(string exeFile, string exeArgs, Action<string> dataInfoReceive, int maxWaitMillsec = 2 * 60)
+        internal  static bool CallExe_Hide_LogInfo(string exeFile, string exeArgs, Action<string> dataInfoReceive, int maxWaitMillsec = 2 * 60000)
         {
-            // The default wait is 120 ms. STDERR is not redirected, so it goes to the inherited
+            // The default wait is two minutes. STDERR is not redirected, so it goes to the inherited
             // console.
             try
             {
@@ -342,10 +341,10 @@ namespace PhotoApp
         /// <param name="exeArgs"></param>
         /// <param name="maxWaitMillsec"></param>
         /// <returns></returns>
-        internal  static bool CallExe_Show_Directly(string exeFile, string exeArgs, int maxWaitMillsec = 2 * 60)
+        internal  static bool CallExe_Show_Directly(string exeFile, string exeArgs, int maxWaitMillsec = 2 * 60000)
         {
             // This uses the plain Process.Start overload with the shell and a visible window.
-            // Nothing is redirected, and the default wait is 120 ms.
+            // Nothing is redirected, and the default wait is two minutes.
             try
             {
                 //执行状态判断
