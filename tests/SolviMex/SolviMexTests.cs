@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.SolviMex
 {
-    /// <summary>SolviMex.exe run as the host runs it (issue 7); the window in this process.</summary>
+    /// <summary>SolviMex.exe run as the host runs it; the window in this process.</summary>
     public class SolviMexTests : IDisposable
     {
         static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolviMex.exe");

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.VMerge
 {
     /// <summary>
-    /// vmerge.exe run as PhotoApp runs it (issue 10): from api/vmerge/ (here: links to the built
+    /// vmerge.exe run as PhotoApp runs it: from api/vmerge/ (here: links to the built
     /// files) with Debian's ffmpeg/ffprobe linked in as api/img2vd/ffmpeg.exe and ffprobe.exe, on
     /// a job made of a PNG, a 1.5 s video with sound and a GIF made here by ffmpeg.
     /// </summary>

@@ -7,9 +7,9 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using static Tests.Issue2.ProgramRunner;
+using static Tests.ProgramRunner;
 
-namespace Tests.Issue2
+namespace Tests.SealPrint
 {
     public class SealPrintTests
     {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-namespace Tests.Issue2
+namespace Tests
 {
     static class ProgramRunner
     {

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Lib.CameraRemote;
 using Xunit;
 
-namespace Tests.Issue2
+namespace Tests.CameraRemote
 {
     public class CameraRemoteTests
     {

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using Xunit;
-using static Tests.Issue2.ProgramRunner;
+using static Tests.ProgramRunner;
 
-namespace Tests.Issue2
+namespace Tests.CloseProcess
 {
     public class CloseProcessTests
     {

@@ -3,7 +3,7 @@ using System.IO;
 using Lib.Trans;
 using Xunit;
 
-namespace Tests.Issue2
+namespace Tests.Translation
 {
     public class TranslationTests
     {
