@@ -73,9 +73,9 @@ namespace PhotoApp
         internal bool EVENT_img_to_thumb(do_event_info ev_info, GlobalInfoInst glbinfo = null)
         {
             param_info pinfo;
-            String fn1, fn2;
+            String src_path, thumb_path;
             int mul;
-            Image2 img1, img2;
+            Image2 src_img, thumb_img;
             try
             {
                 if (!LogMethodCall("事件ID：" + ev_info.id, MethodInfo.GetCurrentMethod(), ev_info))
@@ -84,14 +84,14 @@ namespace PhotoApp
                 if (glbinfo == null) glbinfo = GlobalInfo.Instance;
                 //-------------<方法正体>---------------
                 pinfo = ev_info.do_event_param;
-                fn1 = (FileNameHelper.absolutePath(FileNameHelper.GetFmtName(pinfo.val_img_path.ValStr(), "", glbinfo)));
-                if (string.IsNullOrWhiteSpace(fn1) || !File.Exists(fn1))
+                src_path = (FileNameHelper.absolutePath(FileNameHelper.GetFmtName(pinfo.val_img_path.ValStr(), "", glbinfo)));
+                if (string.IsNullOrWhiteSpace(src_path) || !File.Exists(src_path))
                 {
-                    Loger.ev("※※※" + ev_info.id + "事件中，源图像不存在:" + fn1);
+                    Loger.ev("※※※" + ev_info.id + "事件中，源图像不存在:" + src_path);
                     return false;
                 }
-                fn2 = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(pinfo.out_pho_path.ValStr(), "", glbinfo));// 缩略图片的完整路径
-                FileNameHelper.CheckDir(fn2);
+                thumb_path = FileNameHelper.absolutePath(FileNameHelper.GetFmtName(pinfo.out_pho_path.ValStr(), "", glbinfo));// 缩略图片的完整路径
+                FileNameHelper.CheckDir(thumb_path);
                 // The multiplier divides the width and height. For example, 4000x3000 with 4 gives
                 // 1000x750. A multiplier of 0 or less is rejected before dividing. A multiplier
                 // larger than a side makes that side 0, and GetThumbnailImage then throws into the
@@ -105,14 +105,14 @@ namespace PhotoApp
                 // Both images are disposed after saving so the source file is not left locked by
                 // GDI+. If Save throws, the catch returns false and neither image is disposed
                 // here.
-                img1 = Image2.FromFile(fn1);
-                img2 = img1.GetThumbnailImage(
-                    img1.Width / mul, img1.Height / mul,
+                src_img = Image2.FromFile(src_path);
+                thumb_img = src_img.GetThumbnailImage(
+                    src_img.Width / mul, src_img.Height / mul,
                    () => false, IntPtr.Zero
                 );
-                img2.Save(fn2);
-                img2.Dispose();
-                img1.Dispose(); // 杜绝图片句柄占用
+                thumb_img.Save(thumb_path);
+                thumb_img.Dispose();
+                src_img.Dispose(); // 杜绝图片句柄占用
                 // ---------------</方法正体>---------------
                 return true;
             }
@@ -368,9 +368,9 @@ namespace PhotoApp
                             // Descendants are unregistered and fire their removal events first.
                             // The removed element itself comes last.
                             UI_INST.uielement_uiitem.Remove(uc_to_remove);
-                            uiitem_base xx2 = uc_to_remove.DataContext as uiitem_base;
-                            if (xx2 != null)
-                                UI_INST.do_events(xx2.events_after_removed);
+                            uiitem_base removed_item = uc_to_remove.DataContext as uiitem_base;
+                            if (removed_item != null)
+                                UI_INST.do_events(removed_item.events_after_removed);
                             uc_to_remove = null;
                         }
                         catch (Exception)
@@ -439,9 +439,9 @@ namespace PhotoApp
                                 UI_INST.do_events(xx.events_after_removed);
                         }
                         UI_INST_Uwp.uielement_uiitem.Remove(uc_to_remove);
-                        uiitem_base xx2 = uc_to_remove.DataContext as uiitem_base;
-                        if (xx2 != null)
-                            UI_INST.do_events(xx2.events_after_removed);
+                        uiitem_base removed_item = uc_to_remove.DataContext as uiitem_base;
+                        if (removed_item != null)
+                            UI_INST.do_events(removed_item.events_after_removed);
                         uc_to_remove = null;
                     }
                     catch (Exception ex)
@@ -591,20 +591,20 @@ namespace PhotoApp
                 // The timer kills the child after 180 seconds. A killed child leaves WaitForExit
                 // free to return, and the empty or short output is then reported as an interrupted
                 // run rather than a hang.
-                System.Timers.Timer times1 = new System.Timers.Timer(180 * 1000.0);
-                times1.AutoReset = false;
-                times1.Elapsed += (a, b) =>
+                System.Timers.Timer kill_timer = new System.Timers.Timer(180 * 1000.0);
+                kill_timer.AutoReset = false;
+                kill_timer.Elapsed += (a, b) =>
                 {
-                    times1.Stop(); times1.Close(); times1.Dispose();
+                    kill_timer.Stop(); kill_timer.Close(); kill_timer.Dispose();
                     try { p.Kill(); } catch (Exception) { }
                 };
-                times1.Start();
+                kill_timer.Start();
 
                 // Standard output is read only after the process exits. A child that writes more
                 // than the pipe buffer holds before exiting would block here until the timer kills
                 // it.
                 p.WaitForExit();
-                string result = p.StandardOutput.ReadToEnd(); times1.Stop(); times1.Close(); times1.Dispose();
+                string result = p.StandardOutput.ReadToEnd(); kill_timer.Stop(); kill_timer.Close(); kill_timer.Dispose();
                 if (string.IsNullOrWhiteSpace(result))
                 {
                     msg = PepeLang.trans("处理可能被中断");
