@@ -70,19 +70,19 @@ namespace PhotoApp
         /// </summary>
         private static Dictionary<string, string> get_keyvalue_lst(string str)
         {
-            var d1 = new Dictionary<string, string>();
+            var keyvalues = new Dictionary<string, string>();
             if (string.IsNullOrWhiteSpace(str))
-                return d1;
+                return keyvalues;
 
             foreach (var kv in str.Split(';'))
             {
                 var sp = kv.Split(':').Select(a => a.Trim()).ToArray();
                 if (sp.Length == 2)
                 {
-                    d1[sp[0]] = sp[1];
+                    keyvalues[sp[0]] = sp[1];
                 }
             }
-            return d1;
+            return keyvalues;
         }
         static void animation_scalecenter_to(FrameworkElement ele_scale, int dur, double from_scale, double from_opa, double to_scale, double to_opa, bool enable_opa = true)
         {
@@ -90,24 +90,24 @@ namespace PhotoApp
             try
             {
                 var visual = ele_scale.ToVisual();
-                float w1 = 0, h1 = 0;
+                float center_x = 0, center_y = 0;
                 if (ele_scale.ActualWidth > 0)
-                    w1 = (float)(ele_scale.ActualWidth / 2);
+                    center_x = (float)(ele_scale.ActualWidth / 2);
                 else if (ele_scale.Width > 0)
-                    w1 = (float)(ele_scale.Width / 2);
+                    center_x = (float)(ele_scale.Width / 2);
                 else
-                    w1 = (float)(ele_scale.RenderSize.Width / 2);
+                    center_x = (float)(ele_scale.RenderSize.Width / 2);
                 if (ele_scale.ActualHeight > 0)
-                    h1 = (float)(ele_scale.ActualHeight / 2);
+                    center_y = (float)(ele_scale.ActualHeight / 2);
                 else if (ele_scale.Height > 0)
-                    h1 = (float)(ele_scale.Height / 2);
+                    center_y = (float)(ele_scale.Height / 2);
                 else
-                    h1 = (float)(ele_scale.RenderSize.Height / 2);
+                    center_y = (float)(ele_scale.RenderSize.Height / 2);
                 // The center point is half the size, so scaling happens about the middle.
                 // ActualWidth is preferred, then Width, then RenderSize, because before layout
                 // ActualWidth is 0 and Width may be NaN (NaN > 0 is false). For example, a 400×300
                 // element gets a center of (200,150).
-                visual.CenterPoint = new Vector3(w1, h1, 0);
+                visual.CenterPoint = new Vector3(center_x, center_y, 0);
                 var compositor = visual.Compositor;
                 var scopedBatch = compositor.CreateScopedBatch(CompositionBatchTypes.Animation);
                 if (ele_scale != null)
