@@ -47,24 +47,24 @@ namespace PhotoApp
 			var clip = _compositor.CreateInsetClip();
 			_visual.Clip = clip;
 
-			var animation3 = _compositor.CreateScalarKeyFrameAnimation();
-			animation3.Duration = TimeSpan.FromMilliseconds(durMillSec);
-			animation3.InsertKeyFrame((float)0, (float)0, linear);
-			animation3.InsertKeyFrame((float)1, (float)_height, linear);
+			var clipAnimation = _compositor.CreateScalarKeyFrameAnimation();
+			clipAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec);
+			clipAnimation.InsertKeyFrame((float)0, (float)0, linear);
+			clipAnimation.InsertKeyFrame((float)1, (float)_height, linear);
 
-			var animation3_b = _compositor.CreateScalarKeyFrameAnimation();
+			var fadeAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			// The fade lasts three times the slide. With the default 300 ms it is 900 ms, and the
 			// 1.6 control point lets the curve overshoot before it ends at 0.
-			animation3_b.Duration = TimeSpan.FromMilliseconds(durMillSec * 3);
+			fadeAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec * 3);
 			var linear_b = _compositor.CreateCubicBezierEasingFunction(new System.Numerics.Vector2(0, 0f), new System.Numerics.Vector2(0.6f, 1.6f));
-			animation3_b.InsertKeyFrame((float)0, 1);
-			animation3_b.InsertKeyFrame((float)1, (float)0, linear_b);
+			fadeAnimation.InsertKeyFrame((float)0, 1);
+			fadeAnimation.InsertKeyFrame((float)1, (float)0, linear_b);
 
 
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
-			clip.StartAnimation("BottomInset", animation3);
+			clip.StartAnimation("BottomInset", clipAnimation);
 			_visual.StartAnimation("Offset", spring);
-			_visual.StartAnimation("Opacity", animation3_b);
+			_visual.StartAnimation("Opacity", fadeAnimation);
 			batch.Completed += delegate
 			{
 				// The caller's callback runs before the optional stop and reset, so it still sees
@@ -111,13 +111,13 @@ namespace PhotoApp
 			var clip = _compositor.CreateInsetClip();
 			_visual.Clip = clip;
 
-			var animation3 = _compositor.CreateScalarKeyFrameAnimation();
-			animation3.Duration = TimeSpan.FromMilliseconds(durMillSec);
-			animation3.InsertKeyFrame((float)0, (float)0, linear);
-			animation3.InsertKeyFrame((float)1, (float)_width, linear);
+			var clipAnimation = _compositor.CreateScalarKeyFrameAnimation();
+			clipAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec);
+			clipAnimation.InsertKeyFrame((float)0, (float)0, linear);
+			clipAnimation.InsertKeyFrame((float)1, (float)_width, linear);
 
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
-			clip.StartAnimation("RightInset", animation3);
+			clip.StartAnimation("RightInset", clipAnimation);
 			_visual.StartAnimation("Offset", spring);
 			batch.Completed += delegate
 			{
@@ -161,24 +161,24 @@ namespace PhotoApp
 			var clip = _compositor.CreateInsetClip();
 			_visual.Clip = clip;
 
-			var animation3 = _compositor.CreateScalarKeyFrameAnimation();
-			animation3.Duration = TimeSpan.FromMilliseconds(durMillSec);
-			animation3.InsertKeyFrame((float)0, (float)0, linear);
-			animation3.InsertKeyFrame((float)1, (float)_width, linear);
+			var clipAnimation = _compositor.CreateScalarKeyFrameAnimation();
+			clipAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec);
+			clipAnimation.InsertKeyFrame((float)0, (float)0, linear);
+			clipAnimation.InsertKeyFrame((float)1, (float)_width, linear);
 
-			var animation3_b = _compositor.CreateScalarKeyFrameAnimation();
+			var fadeAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			// The fade again lasts three times the slide, 900 ms by default, so opacity is still
 			// falling after the item has left its box.
-			animation3_b.Duration = TimeSpan.FromMilliseconds(durMillSec*3);
+			fadeAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec*3);
 			var linear_b = _compositor.CreateCubicBezierEasingFunction(new System.Numerics.Vector2(0, 0f), new System.Numerics.Vector2(0.6f, 1.6f));
-			animation3_b.InsertKeyFrame((float)0,  1);
-			animation3_b.InsertKeyFrame((float)1,  (float)0, linear_b);
+			fadeAnimation.InsertKeyFrame((float)0,  1);
+			fadeAnimation.InsertKeyFrame((float)1,  (float)0, linear_b);
 
 
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
-			clip.StartAnimation("RightInset", animation3);
+			clip.StartAnimation("RightInset", clipAnimation);
 			_visual.StartAnimation("Offset", spring);
-			_visual.StartAnimation("Opacity", animation3_b);
+			_visual.StartAnimation("Opacity", fadeAnimation);
 			batch.Completed += delegate {
 
                 animationCompleteCallback?.Invoke();
@@ -289,11 +289,11 @@ namespace PhotoApp
 			// Five turns of 1.25 s each gives 6250 ms per cycle.
 			int toral_ms = (int)(1.25 * lay_cnt * 1000);
 
-			var animation1 = _compositor.CreateScalarKeyFrameAnimation();
-			animation1.Duration = System.TimeSpan.FromSeconds(toral_ms / 1000d);
+			var rotationAnimation = _compositor.CreateScalarKeyFrameAnimation();
+			rotationAnimation.Duration = System.TimeSpan.FromSeconds(toral_ms / 1000d);
 			// The animation repeats forever, so the batch completes only when it is stopped. The
 			// callback and the reset below run only then.
-			animation1.IterationBehavior = AnimationIterationBehavior.Forever;
+			rotationAnimation.IterationBehavior = AnimationIterationBehavior.Forever;
 
 			var stepFunction = _compositor.CreateStepEasingFunction();
 			// Together with the step easing, each keyframe jumps straight to its angle instead of
@@ -315,13 +315,13 @@ namespace PhotoApp
 			value_arr = Enumerable.Reverse(value_arr).ToArray();
 			for (var i = 0; i < progress_arr.Length; i++)
 			{
-				animation1.InsertKeyFrame(progress_arr[i], value_arr[i], stepFunction);
+				rotationAnimation.InsertKeyFrame(progress_arr[i], value_arr[i], stepFunction);
 			}
 
 			_visual.StopAnimation("RotationAngleInDegrees");
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
 
-			_visual.StartAnimation("RotationAngleInDegrees", animation1);
+			_visual.StartAnimation("RotationAngleInDegrees", rotationAnimation);
 			batch.Completed += delegate {
 
 				animationCompleteCallback?.Invoke();
@@ -489,21 +489,21 @@ namespace PhotoApp
 			// Any running opacity animation is stopped before the blink takes over that property.
 			_visual.StopAnimation("Opacity");
 
-			var animation1 = _compositor.CreateScalarKeyFrameAnimation();
-			animation1.Duration = TimeSpan.FromMilliseconds(500); ;
-			animation1.IterationBehavior = AnimationIterationBehavior.Forever;
+			var blinkAnimation = _compositor.CreateScalarKeyFrameAnimation();
+			blinkAnimation.Duration = TimeSpan.FromMilliseconds(500); ;
+			blinkAnimation.IterationBehavior = AnimationIterationBehavior.Forever;
 			var stepFunction = _compositor.CreateStepEasingFunction();
 
 			// With step easing, opacity stays at 1 for the first 60% of each 500 ms cycle (300 ms)
 			// and then 0 for 200 ms, which makes a hard blink rather than a fade.
-			animation1.InsertKeyFrame(0, 1, stepFunction);
-			animation1.InsertKeyFrame(0.6f, 0, stepFunction);
-			animation1.InsertKeyFrame(1, 1, stepFunction);
-			animation1.Target = "Opacity";
+			blinkAnimation.InsertKeyFrame(0, 1, stepFunction);
+			blinkAnimation.InsertKeyFrame(0.6f, 0, stepFunction);
+			blinkAnimation.InsertKeyFrame(1, 1, stepFunction);
+			blinkAnimation.Target = "Opacity";
 
 			_visual.StopAnimation("Opacity");
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
-			_visual.StartAnimation("Opacity", animation1);
+			_visual.StartAnimation("Opacity", blinkAnimation);
 
 			batch.Completed += delegate {
 
