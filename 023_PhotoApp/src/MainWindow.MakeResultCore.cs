@@ -270,13 +270,13 @@ namespace PhotoApp
                             // and passed to the composer with the event "png". The original
                             // item_make_info is never changed by this.
                             string item_make_info_fore_str = Newtonsoft.Json.JsonConvert.SerializeObject(item_make_info_fore);
-                            string tmp2 = AppDomain.CurrentDomain.BaseDirectory + @"cache\makedata\" + Guid.NewGuid().ToString();
-                            FileNameHelper.CheckDir(tmp2);
-                            File.WriteAllText(tmp2, item_make_info_fore_str);
+                            string fore_param_file = AppDomain.CurrentDomain.BaseDirectory + @"cache\makedata\" + Guid.NewGuid().ToString();
+                            FileNameHelper.CheckDir(fore_param_file);
+                            File.WriteAllText(fore_param_file, item_make_info_fore_str);
                             string exe_file2 = AppDomain.CurrentDomain.BaseDirectory + "phomaker.exe";
 
                             string evs_fore = "png";
-                            bool fore_ok = TryRunPhotoMaker(exe_file2, tmp2, evs_fore, "视频/AR前景图", out output);
+                            bool fore_ok = TryRunPhotoMaker(exe_file2, fore_param_file, evs_fore, "视频/AR前景图", out output);
                             if (!fore_ok)
                             {
                                 Step_Watch.Failed_Phomaker_PrintFore(FileNameHelper.GetFmtName("{mergename}", "", glbinfo), "合成打印图的前景图失败：进程返回了失败:" + output);
@@ -569,13 +569,13 @@ namespace PhotoApp
         {
             try
             {
-                PrintParamInfo p1 = PrintPool.get_print_param_info(FileNameHelper.GetFmtName("{key:curr-ai-style-param-name}", "", glbinfo), false);
-                if (p1 == null) return;
-                string cfg_file_path = WPF调色.ColorSettingsManager.CfgFileByPrtSoluId(p1.id);
+                PrintParamInfo print_param = PrintPool.get_print_param_info(FileNameHelper.GetFmtName("{key:curr-ai-style-param-name}", "", glbinfo), false);
+                if (print_param == null) return;
+                string cfg_file_path = WPF调色.ColorSettingsManager.CfgFileByPrtSoluId(print_param.id);
                 if (File.Exists(cfg_file_path))
                 {
                     //判断是否需要调色
-                    bool need_transform = WPF调色.ColorSettingsManager.IsNeedProcessByPrtSoluId(p1.id) > 0;
+                    bool need_transform = WPF调色.ColorSettingsManager.IsNeedProcessByPrtSoluId(print_param.id) > 0;
 
                     if (need_transform)
                     {
