@@ -49,16 +49,16 @@ namespace PhotoApp
 
 			var clipAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			clipAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec);
-			clipAnimation.InsertKeyFrame((float)0, (float)0, linear);
-			clipAnimation.InsertKeyFrame((float)1, (float)_height, linear);
+			clipAnimation.InsertKeyFrame(0, 0, linear);
+			clipAnimation.InsertKeyFrame(1, _height, linear);
 
 			var fadeAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			// The fade lasts three times the slide. With the default 300 ms it is 900 ms, and the
 			// 1.6 control point lets the curve overshoot before it ends at 0.
 			fadeAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec * 3);
 			var linear_b = _compositor.CreateCubicBezierEasingFunction(new System.Numerics.Vector2(0, 0f), new System.Numerics.Vector2(0.6f, 1.6f));
-			fadeAnimation.InsertKeyFrame((float)0, 1);
-			fadeAnimation.InsertKeyFrame((float)1, (float)0, linear_b);
+			fadeAnimation.InsertKeyFrame(0, 1);
+			fadeAnimation.InsertKeyFrame(1, 0, linear_b);
 
 
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
@@ -113,8 +113,8 @@ namespace PhotoApp
 
 			var clipAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			clipAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec);
-			clipAnimation.InsertKeyFrame((float)0, (float)0, linear);
-			clipAnimation.InsertKeyFrame((float)1, (float)_width, linear);
+			clipAnimation.InsertKeyFrame(0, 0, linear);
+			clipAnimation.InsertKeyFrame(1, _width, linear);
 
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
 			clip.StartAnimation("RightInset", clipAnimation);
@@ -163,16 +163,16 @@ namespace PhotoApp
 
 			var clipAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			clipAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec);
-			clipAnimation.InsertKeyFrame((float)0, (float)0, linear);
-			clipAnimation.InsertKeyFrame((float)1, (float)_width, linear);
+			clipAnimation.InsertKeyFrame(0, 0, linear);
+			clipAnimation.InsertKeyFrame(1, _width, linear);
 
 			var fadeAnimation = _compositor.CreateScalarKeyFrameAnimation();
 			// The fade again lasts three times the slide, 900 ms by default, so opacity is still
 			// falling after the item has left its box.
 			fadeAnimation.Duration = TimeSpan.FromMilliseconds(durMillSec*3);
 			var linear_b = _compositor.CreateCubicBezierEasingFunction(new System.Numerics.Vector2(0, 0f), new System.Numerics.Vector2(0.6f, 1.6f));
-			fadeAnimation.InsertKeyFrame((float)0,  1);
-			fadeAnimation.InsertKeyFrame((float)1,  (float)0, linear_b);
+			fadeAnimation.InsertKeyFrame(0,  1);
+			fadeAnimation.InsertKeyFrame(1,  0, linear_b);
 
 
 			var batch = _compositor.CreateScopedBatch(Windows.UI.Composition.CompositionBatchTypes.Animation);
