@@ -613,8 +613,8 @@ namespace PhotoApp
                 // The expected output is at least three lines split on CR: a success flag, the
                 // result file path and a message. Each line is Base64-decoded, and any line that
                 // is not valid Base64 is used as plain text.
-                var ss = result.Trim().Split('\r').Select(a => a.Trim()).ToArray();
-                if (ss.Length < 3)
+                var output_lines = result.Trim().Split('\r').Select(a => a.Trim()).ToArray();
+                if (output_lines.Length < 3)
                 {
                     msg = PepeLang.trans("返回结果错误");
                     return false;
@@ -622,11 +622,11 @@ namespace PhotoApp
                 // Success holds only when the first line decodes to "true", compared without
                 // regard to case. Any other text counts as failure, even when a result path is
                 // returned.
-                bool flag = Base64ToString(ss[0]).ToLower() == "true";
-                rstfile = Base64ToString(ss[1]);
-                msg = Base64ToString(ss[2]);
+                bool success = Base64ToString(output_lines[0]).ToLower() == "true";
+                rstfile = Base64ToString(output_lines[1]);
+                msg = Base64ToString(output_lines[2]);
 
-                return flag;
+                return success;
             }
             catch (Exception ex)
             {
