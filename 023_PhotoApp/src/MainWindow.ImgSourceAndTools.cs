@@ -361,9 +361,9 @@ namespace PhotoApp
                             {
                                 (uc_removing.DataContext as uiitem_base).is_del_into_cache = true;
                                 UI_INST.uielement_uiitem.Remove(uc_removing);
-                                uiitem_base xx = uc_removing.DataContext as uiitem_base;
-                                if (xx != null)
-                                    UI_INST.do_events(xx.events_after_removed);
+                                uiitem_base removing_item = uc_removing.DataContext as uiitem_base;
+                                if (removing_item != null)
+                                    UI_INST.do_events(removing_item.events_after_removed);
                             }
                             // Descendants are unregistered and fire their removal events first.
                             // The removed element itself comes last.
@@ -432,11 +432,11 @@ namespace PhotoApp
                         {
                             (uc_removing.DataContext as uiitem_base).is_del_into_cache = true;
                             UI_INST_Uwp.uielement_uiitem.Remove(uc_removing);
-                            uiitem_base xx = uc_removing.DataContext as uiitem_base;
+                            uiitem_base removing_item = uc_removing.DataContext as uiitem_base;
                             // Removal events run through the WPF event runner even in this UWP
                             // path.
-                            if (xx != null)
-                                UI_INST.do_events(xx.events_after_removed);
+                            if (removing_item != null)
+                                UI_INST.do_events(removing_item.events_after_removed);
                         }
                         UI_INST_Uwp.uielement_uiitem.Remove(uc_to_remove);
                         uiitem_base removed_item = uc_to_remove.DataContext as uiitem_base;
