@@ -253,19 +253,18 @@ namespace PhotoApp
                     return false;
                 }
 
-                string s = info_paramer.val_api_param;
-                var ss = s.Split(',');
-                if (ss.Length < 3)
+                var api_parts = info_paramer.val_api_param.Split(',');
+                if (api_parts.Length < 3)
                 {
                     Loger.ev(ev_info.id + "事件中，参数不足，无法处理。");
                     return false;
                 }
                 //是否是静态方法
-                bool isstatic = ss[0].ToLower() == "true";
+                bool isstatic = api_parts[0].ToLower() == "true";
                 //类的路径
-                string typepath = ss[1];
+                string typepath = api_parts[1];
                 //方法名
-                string methodname = ss[2];
+                string methodname = api_parts[2];
                 if (string.IsNullOrWhiteSpace(methodname))
                 {
                     Loger.ev(ev_info.id + "事件中，目标方法无效，无法处理。");
@@ -274,14 +273,14 @@ namespace PhotoApp
                 Type[] types = Type.EmptyTypes;
                 // Without a types field, types stays empty. Type.GetType returns null for names it
                 // cannot resolve, and those nulls go into the signature array.
-                if (ss.Length > 3)
-                    types = StaticTool.ValStr(ss[3]).Split(';').Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => Type.GetType(a)).ToArray();
+                if (api_parts.Length > 3)
+                    types = StaticTool.ValStr(api_parts[3]).Split(';').Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => Type.GetType(a)).ToArray();
                 //参数
                 object[] parameters = null;
                 // Arguments are always passed as strings, so the target method's parameters must
                 // accept string values.
-                if (ss.Length > 4)
-                    parameters = StaticTool.ValStr(ss[4]).Split(';').Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => (object)a).ToArray();
+                if (api_parts.Length > 4)
+                    parameters = StaticTool.ValStr(api_parts[4]).Split(';').Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => (object)a).ToArray();
                 MethodInfo mtd = null;
                 object target = null;
                 // Instance lookup searches non-public methods of this window. If no exact match is
