@@ -466,8 +466,7 @@ namespace PhotoApp
                 //timeout
                 while ((DateTime.Now - start).TotalMilliseconds < ev_info.do_event_param.max_wait_millsec)
                 {
-                    var b = ev_info.do_event_param.conditions.All(a => UI_INST.ConditionMatch(a));
-                    if (b) break;
+                    if (ev_info.do_event_param.conditions.All(a => UI_INST.ConditionMatch(a))) break;
                     Thread.Sleep(500);
                 }
 
