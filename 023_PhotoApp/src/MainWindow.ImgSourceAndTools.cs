@@ -175,8 +175,8 @@ namespace PhotoApp
                         String msg = "";
                         foreach (uiitem_base ui in items_to_update)
                         {
-                            var rr = is_from_cache ? StaticTool.do_update_imgsource(ui, out msg) : StaticTool.do_update_imgsource_nocache(ui, out msg);
-                            if (!rr)
+                            var updated = is_from_cache ? StaticTool.do_update_imgsource(ui, out msg) : StaticTool.do_update_imgsource_nocache(ui, out msg);
+                            if (!updated)
                                 Loger.ev("※※※" + ev_info.id + "事件中，执行图像更新事件失败，" + code + ";" + msg);
                             else
                             {
@@ -244,9 +244,9 @@ namespace PhotoApp
                             String msg = "";
                             foreach (uiitem_base ui in items_to_update)
                             {
-                                var rr = is_from_cache ? StaticTool.do_update_imgsource_uwp(ui, glbinfo) : StaticTool.do_update_imgsource_nocache_uwp(ui, glbinfo);
+                                var updated = is_from_cache ? StaticTool.do_update_imgsource_uwp(ui, glbinfo) : StaticTool.do_update_imgsource_nocache_uwp(ui, glbinfo);
 
-                                if (!rr)
+                                if (!updated)
                                     Loger.ev("※※※" + ev_info.id + "事件中，执行图像更新事件失败，" + code + ";" + msg);
                                 else
                                 {
@@ -262,8 +262,8 @@ namespace PhotoApp
                             String msg = "";
                             foreach (uiitem_base ui in items_to_update)
                             {
-                                var rr = is_from_cache ? StaticTool.do_update_imgsource_uwp(ui) : StaticTool.do_update_imgsource_nocache_uwp(ui);
-                                if (!rr)
+                                var updated = is_from_cache ? StaticTool.do_update_imgsource_uwp(ui) : StaticTool.do_update_imgsource_nocache_uwp(ui);
+                                if (!updated)
                                     Loger.ev("※※※" + ev_info.id + "事件中，执行图像更新事件失败，" + code + ";" + msg);
                                 else
                                 {
