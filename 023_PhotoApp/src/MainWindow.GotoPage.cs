@@ -96,14 +96,14 @@ namespace PhotoApp
             start_exe_loading();
             // The update runs synchronously and reports progress through the callback. The loading
             // UI closes whether it succeeds or fails.
-            var re = ResourceGetter.do_once_update_from_plat(
+            var update_ok = ResourceGetter.do_once_update_from_plat(
                 (pcttmp) =>
                 {
                     progress_goto(pcttmp);
                 });
             close_loading_all();
             // On failure the user can still choose to restart. Only "Yes" continues.
-            if (!re)
+            if (!update_ok)
             {
                 if (MessageBoxExt.Show(
                     $"{PepeLang.trans("向服务器请求资源失败，是否继续重新启动")}？",
