@@ -977,15 +977,13 @@ namespace PhotoApp.功能
             webviewContainerTrans = outerTrans;
             webview2ContentTrans = contentTrans;
             webview2MaskTrans = maskTrans;
-            var cc0 = grid.Children[0];
-            var cc1 = cc0 as Grid; //webview2容器（除此控件外的控件都不能遮挡它）
-            var cc2 = grid.Children[1];
-            webview2_img = cc2 as Image; // 显示 webview 界面的快照
-            if (cc1 == null || webview2_img == null)
+            var webview2_host = grid.Children[0] as Grid; //webview2容器（除此控件外的控件都不能遮挡它）
+            webview2_img = grid.Children[1] as Image; // 显示 webview 界面的快照
+            if (webview2_host == null || webview2_img == null)
                 return;
 
             webview2 = new WebView2();
-            cc1.Children.Add(webview2); //添加webview显示控件
+            webview2_host.Children.Add(webview2); //添加webview显示控件
 
             try
             {
