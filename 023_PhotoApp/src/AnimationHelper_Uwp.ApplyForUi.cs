@@ -189,12 +189,12 @@ namespace PhotoApp
                     // plane and at full depth scale.
                     var fromo = new Vector3((float)from_x, (float)from_y, 0);
                     var fromscale = new Vector3((float)from_w, (float)from_h, 1);
-                    var too = new Vector3((float)to_x, (float)to_y, 0);
+                    var to_offset = new Vector3((float)to_x, (float)to_y, 0);
                     var toscale = new Vector3((float)to_w, (float)to_h, 1);
                     //创建Offset动画
                     var offsetAnim = compositor.CreateVector3KeyFrameAnimation();
                     offsetAnim.InsertKeyFrame(0, fromo, easingFunction);
-                    offsetAnim.InsertKeyFrame(1, too, easingFunction);
+                    offsetAnim.InsertKeyFrame(1, to_offset, easingFunction);
                     offsetAnim.Duration = TimeSpan.FromMilliseconds(dur);
                     //创建Scale动画
                     var sizeAnim = compositor.CreateVector3KeyFrameAnimation();
@@ -297,11 +297,11 @@ namespace PhotoApp
 
                 }), Compositor, d_info, uc_new as FrameworkElement, pinfo.animation_dur_millsec);
                 //记录动画过程中的fe，结束时候更新visibility
-                var fff = (uc_new as FrameworkElement);
+                var fe_new = (uc_new as FrameworkElement);
 
                 // A fresh entry replaces the previous one for the same element. The value is null
                 // when DataContext is not a uiitem_base.
-                fe_item_dict[fff] = fff.DataContext as uiitem_base;
+                fe_item_dict[fe_new] = fe_new.DataContext as uiitem_base;
 
 
 
