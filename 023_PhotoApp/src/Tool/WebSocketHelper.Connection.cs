@@ -229,7 +229,7 @@ namespace PhotoApp.Tool
 
                                                         bool rst_success = (bool)rstinfo.arguments[0].success;
                                                         SecondAIResultModel secondAiresult = JsonConvert.DeserializeObject<SecondAIResultModel>(msg);
-                                                        GcResult rst = (GcResult)JsonConvert.DeserializeObject<GcResult>(JsonConvert.SerializeObject(rstinfo.arguments[0].data));
+                                                        GcResult rst = JsonConvert.DeserializeObject<GcResult>(JsonConvert.SerializeObject(rstinfo.arguments[0].data));
 
                                                         if (rst != null)
                                                         {
