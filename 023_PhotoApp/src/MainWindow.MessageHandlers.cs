@@ -368,11 +368,11 @@ namespace PhotoApp
                 evlist = evlist.DeepCopy();
                 ev_info.events_after_done = evlist;
 
-                foreach (var ev2 in evlist)
+                foreach (var cond_ev in evlist)
                 {
                     // The recursion resolves targets only inside each copied event, so a reference
                     // in a copy must point to an item within that copy's graph.
-                    change_refevent_to_static(ev2);
+                    change_refevent_to_static(cond_ev);
                 }
             }
         }
@@ -393,12 +393,12 @@ namespace PhotoApp
                 {
                     lock (task_queue_dict_locker)
                     {
-                        var ev1 = task_queue_dict[queuename].First();
+                        var queued_ev = task_queue_dict[queuename].First();
                         task_queue_dict[queuename].RemoveAt(0);
-                        var ev_bag = new List<condition_event_info>() { new condition_event_info() { events = new List<do_event_info>() { ev1 } } };
+                        var ev_bag = new List<condition_event_info>() { new condition_event_info() { events = new List<do_event_info>() { queued_ev } } };
                         // do_events runs while holding the shared locker, so every other queue
                         // using task_queue_dict_locker waits until this item has been handed off.
-                        UI_INST.do_events(ev_bag, ev1.is_asyn);
+                        UI_INST.do_events(ev_bag, queued_ev.is_asyn);
                     }
                     Thread.Sleep(200);
                 }
