@@ -153,11 +153,11 @@ namespace PhotoApp
                 // Right - Width/2 is the horizontal centre. For example, Left 1920 and Width 1920
                 // give 3840 - 960 = 2880. The vertical centre is computed the same way, and the
                 // point is then converted to physical pixels.
-                var virtualPoint1 = transformer.VirtualToPhysical(new System.Drawing.Point(primaryScreen.Bounds.Right - primaryScreen.Bounds.Width / 2, primaryScreen.Bounds.Bottom - primaryScreen.Bounds.Height / 2));
+                var centerPoint = transformer.VirtualToPhysical(new System.Drawing.Point(primaryScreen.Bounds.Right - primaryScreen.Bounds.Width / 2, primaryScreen.Bounds.Bottom - primaryScreen.Bounds.Height / 2));
 
 
                 // 调用转换方法
-                var q = new q<string, string, string, int, int, int, int>(ps.Length > 0 ? ps[0].ValStr() : "", ps.Length > 1 ? ps[1].ValStr() : "", ps.Length > 2 ? ps[2].ValStr() : "", 5000, 10000, virtualPoint1.X, virtualPoint1.Y);
+                var q = new q<string, string, string, int, int, int, int>(ps.Length > 0 ? ps[0].ValStr() : "", ps.Length > 1 ? ps[1].ValStr() : "", ps.Length > 2 ? ps[2].ValStr() : "", 5000, 10000, centerPoint.X, centerPoint.Y);
                 string data = JsonConvert.SerializeObject(q);
                 PipeMessageService.SendMessage_Msg(data);
             }
