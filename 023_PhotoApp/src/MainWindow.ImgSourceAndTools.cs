@@ -645,8 +645,8 @@ namespace PhotoApp
             rstlst.Add(it);
             if (it.ele_childs != null)
             {
-                foreach (uiitem_base it2 in it.ele_childs)
-                    FindItem(it2, ref rstlst);
+                foreach (uiitem_base child in it.ele_childs)
+                    FindItem(child, ref rstlst);
             }
         }
         #endregion
