@@ -265,12 +265,12 @@ namespace PhotoApp.Tool
                                                         }
 
                                                         string vdtaskUid = rstinfo.arguments[0].vtaskUid;
-                                                        string msg2 = "";
+                                                        string quit_msg = "";
                                                         // A true result means the user has abandoned this
                                                         // task or video task, so the message is skipped.
-                                                        bool groupvalid = Step_Watch_DataHelper.IsQuitedByUser(taskUid, vdtaskUid, out msg2);
+                                                        bool quited_by_user = Step_Watch_DataHelper.IsQuitedByUser(taskUid, vdtaskUid, out quit_msg);
 
-                                                        if (groupvalid)
+                                                        if (quited_by_user)
                                                         {
                                                             Loger.info("服务端推送了用户已经放弃的拍照：taskUid：" + taskUid + "，vtaskUid：" + vdtaskUid + "，不再继续处理");
                                                             continue;
