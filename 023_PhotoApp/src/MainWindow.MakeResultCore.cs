@@ -226,8 +226,8 @@ namespace PhotoApp
                                 //子层里的所有视频层，还要从子层中排除掉。
 
                                 List<uiitem_base> childlist_this_layer = StaticTool.SearchObjectsWithAttribute<uiitem_base>(ele_layer);
-                                List<uiitem_base> childvideo_list2 = childlist_this_layer.Where(a => a.layer_type == layertype.Media && a.is_dynamic).ToList();
-                                foreach (uiitem_base childvideo in childvideo_list2)
+                                List<uiitem_base> childvideo_list = childlist_this_layer.Where(a => a.layer_type == layertype.Media && a.is_dynamic).ToList();
+                                foreach (uiitem_base childvideo in childvideo_list)
                                 {
                                     childvideo.visible = false;
                                     //从下往上层，如果层里有childsvideo的话
