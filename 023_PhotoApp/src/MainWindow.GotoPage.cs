@@ -347,10 +347,9 @@ namespace PhotoApp
                                 }
                                 else
                                 {
-                                    var uuc = uc;
-                                    this.overlayContentPresenter.Content = uuc.wpfUserControl;
+                                    this.overlayContentPresenter.Content = uc.wpfUserControl;
 
-                                    uc_start = uuc.wpfUserControl;
+                                    uc_start = uc.wpfUserControl;
 
                                     TaskbarItemInfo = new TaskbarItemInfo();
                                     uwpContainer.Visibility = System.Windows.Visibility.Collapsed;
