@@ -207,8 +207,8 @@ namespace PhotoApp
                             // must contain a dot, or Substring throws and the catch below fails
                             // the job. The foreground's print output gets a unique throw-away
                             // name, and that file is deleted after the run.
-                            int fd = item_make_info_fore.small_path.LastIndexOf(".");
-                            item_make_info_fore.small_path = item_make_info_fore.small_path.Substring(0, fd) + "-fore.png";
+                            int dot_idx = item_make_info_fore.small_path.LastIndexOf(".");
+                            item_make_info_fore.small_path = item_make_info_fore.small_path.Substring(0, dot_idx) + "-fore.png";
 
                             List<uiitem_base> uilist = StaticTool.SearchObjectsWithAttribute<uiitem_base>(item_make_info_fore.view);
                             // Hiding the forced white background lets the foreground come out with
@@ -354,11 +354,11 @@ namespace PhotoApp
                     // an infinite factor here.
                     double scale = StaticTool.ValDb(itemobj);
                     var uilist_final = StaticTool.SearchObjectsWithAttribute<uiitem_base>(merge_item_2.view);
-                    var uitemp_cms = uilist_final.Where(a => a.bg_img_file_type == bg_img_file_type.file_qr).Any();
+                    var has_qr_element = uilist_final.Where(a => a.bg_img_file_type == bg_img_file_type.file_qr).Any();
                     // QR codes are only added when some element's background type is cms6qr. A
                     // failure here fails the job, but a QR that was not written does not, since
                     // that is only logged.
-                    if (uitemp_cms)
+                    if (has_qr_element)
                     {
                         try
                         {
@@ -580,13 +580,13 @@ namespace PhotoApp
                     if (need_transform)
                     {
                         //调用远程动态进行
-                        string imgpt = AppDomain.CurrentDomain.BaseDirectory + "Lib.Img.exe";
+                        string lib_img_exe = AppDomain.CurrentDomain.BaseDirectory + "Lib.Img.exe";
                         // The image is given as both input and output, so it is overwritten. The
                         // extension is taken after the last dot, and 100 is passed as the last
                         // argument. Each call is given 8000 ms.
-                        int ind = item_make_info.print_path.LastIndexOf(".");
-                        string ext = item_make_info.print_path.Substring(ind + 1);
-                        bool ok = ProcessHelper.CallExe_Hide_LogNone(imgpt,
+                        int dot_idx = item_make_info.print_path.LastIndexOf(".");
+                        string ext = item_make_info.print_path.Substring(dot_idx + 1);
+                        bool ok = ProcessHelper.CallExe_Hide_LogNone(lib_img_exe,
                       string.Join(" ", new object[] {
                       item_make_info.print_path,
                        cfg_file_path,
@@ -607,9 +607,9 @@ namespace PhotoApp
                             MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.UI_OK, PepeLang.trans("调色成功") + ":" + item_make_info.print_path.Split('\\').Last());
                         }
 
-                        ind = item_make_info.small_path.LastIndexOf(".");
-                        ext = item_make_info.small_path.Substring(ind + 1);
-                        ok = ProcessHelper.CallExe_Hide_LogNone(imgpt,
+                        dot_idx = item_make_info.small_path.LastIndexOf(".");
+                        ext = item_make_info.small_path.Substring(dot_idx + 1);
+                        ok = ProcessHelper.CallExe_Hide_LogNone(lib_img_exe,
                       string.Join(" ", new object[] {
                       item_make_info.small_path,
                        cfg_file_path,
