@@ -187,13 +187,13 @@ namespace PhotoApp
 
                     // Z is fixed at 0 for offset and at 1 for scale so the element stays in its
                     // plane and at full depth scale.
-                    var fromo = new Vector3((float)from_x, (float)from_y, 0);
+                    var from_offset = new Vector3((float)from_x, (float)from_y, 0);
                     var fromscale = new Vector3((float)from_w, (float)from_h, 1);
                     var to_offset = new Vector3((float)to_x, (float)to_y, 0);
                     var toscale = new Vector3((float)to_w, (float)to_h, 1);
                     //创建Offset动画
                     var offsetAnim = compositor.CreateVector3KeyFrameAnimation();
-                    offsetAnim.InsertKeyFrame(0, fromo, easingFunction);
+                    offsetAnim.InsertKeyFrame(0, from_offset, easingFunction);
                     offsetAnim.InsertKeyFrame(1, to_offset, easingFunction);
                     offsetAnim.Duration = TimeSpan.FromMilliseconds(dur);
                     //创建Scale动画
