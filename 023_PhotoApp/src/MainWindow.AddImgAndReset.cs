@@ -128,8 +128,8 @@ namespace PhotoApp
                         if (ele == null) return;
                         // Get_View may return a view that is still attached elsewhere, so it is
                         // detached again before Add.
-                        var p_p = (ele as FrameworkElement).Parent as Panel;
-                        if (p_p != null) p_p.Children.Remove(ele);
+                        var old_panel = (ele as FrameworkElement).Parent as Panel;
+                        if (old_panel != null) old_panel.Children.Remove(ele);
                         // The new picture goes one above the highest ZIndex currently in the
                         // canvas. For example, children at 0, 3 and 7 put it at 8, and an empty
                         // canvas puts it at 1.
@@ -258,8 +258,8 @@ namespace PhotoApp
                         if (cv == null) return;
                         var ele = UI_INST_Uwp.Get_View(uiinfo_new);
                         if (ele == null) return;
-                        var p_p = (ele as Windows.UI.Xaml.FrameworkElement).Parent as Windows.UI.Xaml.Controls.Panel;
-                        if (p_p != null) p_p.Children.Remove(ele);
+                        var old_panel = (ele as Windows.UI.Xaml.FrameworkElement).Parent as Windows.UI.Xaml.Controls.Panel;
+                        if (old_panel != null) old_panel.Children.Remove(ele);
                         var list_ele = cv.Children.Cast<Windows.UI.Xaml.UIElement>().ToList();
                         int max_zindex = 0;
                         if (list_ele.Any())
