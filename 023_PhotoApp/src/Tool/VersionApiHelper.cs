@@ -7,7 +7,7 @@ using Tool.Upgrade3;
 
 namespace PhotoApp.Tool
 {
-    // VersionApiStatus: the first commit's enum (Branch/DynamicSolu/DynamicSoluHelper.4.cs).
+    // VersionApiStatus: the first commit's enum (Branch/DynamicSolu/DynamicSoluHelper.SharedTypes.cs).
     internal class VersionApiResult<T>
     {
         public VersionApiStatus Status { get; set; }
