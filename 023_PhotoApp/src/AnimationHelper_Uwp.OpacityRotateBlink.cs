@@ -61,7 +61,7 @@ namespace PhotoApp
             Vector2 ele_size = get_ele_size(MyElement);
             // Rotation and scale pivot on the centre of the element; for a 200 x 100 element the
             // centre point is (100, 50, 0).
-            visual.CenterPoint = new Vector3((float)(ele_size.X / 2f), (float)(ele_size.Y / 2f), 0f);
+            visual.CenterPoint = new Vector3(ele_size.X / 2f, ele_size.Y / 2f, 0f);
             CubicBezierEasingFunction easing = Compositor.CreateCubicBezierEasingFunction(new Vector2(0.4f, 0f), new Vector2(0.6f, 1f));
             LinearEasingFunction linearEasingFunction = Compositor.CreateLinearEasingFunction();
             ScalarKeyFrameAnimation keyFrameAnimation = Compositor.CreateScalarKeyFrameAnimation();
@@ -105,7 +105,7 @@ namespace PhotoApp
         {
             visual.CompositeMode = CompositionCompositeMode.SourceOver;
             Vector2 ele_size = get_ele_size(MyElement);
-            visual.CenterPoint = new Vector3((float)(ele_size.X / 2f), (float)(ele_size.Y / 2f), 0f);
+            visual.CenterPoint = new Vector3(ele_size.X / 2f, ele_size.Y / 2f, 0f);
             CubicBezierEasingFunction easing = Compositor.CreateCubicBezierEasingFunction(new Vector2(0.4f, 0f), new Vector2(0.6f, 1f));
             LinearEasingFunction linearEasingFunction = Compositor.CreateLinearEasingFunction();
             ScalarKeyFrameAnimation keyFrameAnimation = Compositor.CreateScalarKeyFrameAnimation();

@@ -316,7 +316,7 @@ namespace PhotoApp
             var ele_size = get_ele_size(MyElement);
             // The centre is set to half the element size, so for a 200x80 button the scale pivots
             // on (100, 40) and the press pulses in place.
-            visual.CenterPoint = new Vector3((float)ele_size.X / 2f, (float)ele_size.Y / 2f, 0);
+            visual.CenterPoint = new Vector3(ele_size.X / 2f, ele_size.Y / 2f, 0);
 
 
             SpringVector3NaturalMotionAnimation scaleAnimation = compositor.CreateSpringVector3Animation();
@@ -397,7 +397,7 @@ namespace PhotoApp
             visual.StopAnimation(nameof(visual.Opacity));
 
             var ele_size = get_ele_size(MyElement);
-            visual.CenterPoint = new Vector3((float)ele_size.X / 2f, (float)ele_size.Y / 2f, 0);
+            visual.CenterPoint = new Vector3(ele_size.X / 2f, ele_size.Y / 2f, 0);
 
             MyElement.Visibility = Visibility.Visible;
 
@@ -483,7 +483,7 @@ namespace PhotoApp
             visual.StopAnimation(nameof(visual.Opacity));
 
             var ele_size = get_ele_size(MyElement);
-            visual.CenterPoint = new Vector3((float)ele_size.X / 2f, (float)ele_size.Y / 2f, 0);
+            visual.CenterPoint = new Vector3(ele_size.X / 2f, ele_size.Y / 2f, 0);
 
 
             SpringVector3NaturalMotionAnimation scaleAnimation = compositor.CreateSpringVector3Animation();

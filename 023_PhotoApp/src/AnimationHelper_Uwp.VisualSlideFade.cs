@@ -331,8 +331,8 @@ namespace PhotoApp
             // centre to be meaningful.
             float ListWidth = (float)element.Width;
             float ListHeight = (float)element.Height;
-            float ListWidthHalf = (float)(ListWidth / 2);
-            float ListHeightHalf = (float)(ListHeight / 2);
+            float ListWidthHalf = ListWidth / 2;
+            float ListHeightHalf = ListHeight / 2;
 
             Visual visual = ElementCompositionPreview.GetElementVisual(element);
             // A fourth-column entry of 1/rotationDepth adds depth-based perspective. With the
