@@ -17,23 +17,23 @@ namespace Tool.Set
         /// </summary>
         private void loadData()
 		{
-			string text = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\ui.style";
-			int num = 0;
-			int num2 = 0;
-			if (File.Exists(text))
+			string uiStylePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\ui.style";
+			int horUiType = 0;
+			int verUiType = 0;
+			if (File.Exists(uiStylePath))
 			{
-				string[] source = File.ReadAllLines(text, Encoding.Default);
+				string[] source = File.ReadAllLines(uiStylePath, Encoding.Default);
 				string key = "ui-type-hor:";
-				string text2 = source.FirstOrDefault((string a) => a.StartsWith(key));
-				if (!string.IsNullOrEmpty(text2))
+				string line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
 						// Values other than 0 or 1 fall back to 0. A parse failure also leaves 0.
-						num = int.Parse(text2.Replace(key, string.Empty));
-						if (num != 0 && num != 1)
+						horUiType = int.Parse(line.Replace(key, string.Empty));
+						if (horUiType != 0 && horUiType != 1)
 						{
-							num = 0;
+							horUiType = 0;
 						}
 					}
 					catch (Exception)
@@ -41,15 +41,15 @@ namespace Tool.Set
 					}
 				}
 				key = "ui-type-ver:";
-				text2 = source.FirstOrDefault((string a) => a.StartsWith(key));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						num2 = int.Parse(text2.Replace(key, string.Empty));
-						if (num2 != 0 && num2 != 1)
+						verUiType = int.Parse(line.Replace(key, string.Empty));
+						if (verUiType != 0 && verUiType != 1)
 						{
-							num2 = 0;
+							verUiType = 0;
 						}
 					}
 					catch (Exception)
@@ -58,7 +58,7 @@ namespace Tool.Set
 				}
 			}
 			// 0 selects radioButton1 and radioButton2. 1 selects radioButton3 and radioButton4.
-			if (num == 0)
+			if (horUiType == 0)
 			{
 				radioButton1.Checked = true;
 				radioButton3.Checked = false;
@@ -68,7 +68,7 @@ namespace Tool.Set
 				radioButton1.Checked = false;
 				radioButton3.Checked = true;
 			}
-			if (num2 == 0)
+			if (verUiType == 0)
 			{
 				radioButton2.Checked = true;
 				radioButton4.Checked = false;
@@ -78,25 +78,25 @@ namespace Tool.Set
 				radioButton2.Checked = false;
 				radioButton4.Checked = true;
 			}
-			string text3 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\decode-times";
-			int num3 = 1;
-			int num4 = 2;
-			int num5 = 3;
-			if (File.Exists(text3))
+			string decodeTimesPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\decode-times";
+			int decodeTimes = 1;
+			int borderSelectCount = 2;
+			int faceSelectCount = 3;
+			if (File.Exists(decodeTimesPath))
 			{
-				string[] source = File.ReadAllLines(text3, Encoding.Default);
+				string[] source = File.ReadAllLines(decodeTimesPath, Encoding.Default);
 				// The first line holds a bare count with no key. The keyed counts come from later
 				// lines of the same file.
-				string text2 = source.FirstOrDefault();
-				if (!string.IsNullOrEmpty(text2))
+				string line = source.FirstOrDefault();
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						num3 = int.Parse(text2);
+						decodeTimes = int.Parse(line);
 						// Accepts 1 to 10. Anything outside that range becomes 1.
-						if (num3 <= 0 || num3 > 10)
+						if (decodeTimes <= 0 || decodeTimes > 10)
 						{
-							num3 = 1;
+							decodeTimes = 1;
 						}
 					}
 					catch (Exception)
@@ -104,15 +104,15 @@ namespace Tool.Set
 					}
 				}
 				string key = "page_slt_border_sum:";
-				text2 = source.FirstOrDefault((string a) => a.StartsWith(key));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						num4 = int.Parse(text2.Replace(key, string.Empty));
-						if (num4 <= 0 || num4 > 10)
+						borderSelectCount = int.Parse(line.Replace(key, string.Empty));
+						if (borderSelectCount <= 0 || borderSelectCount > 10)
 						{
-							num4 = 1;
+							borderSelectCount = 1;
 						}
 					}
 					catch (Exception)
@@ -120,15 +120,15 @@ namespace Tool.Set
 					}
 				}
 				key = "page_slt_face_sum:";
-				text2 = source.FirstOrDefault((string a) => a.StartsWith(key));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						num5 = int.Parse(text2.Replace(key, string.Empty));
-						if (num5 <= 0 || num5 > 10)
+						faceSelectCount = int.Parse(line.Replace(key, string.Empty));
+						if (faceSelectCount <= 0 || faceSelectCount > 10)
 						{
-							num5 = 1;
+							faceSelectCount = 1;
 						}
 					}
 					catch (Exception)
@@ -136,26 +136,26 @@ namespace Tool.Set
 					}
 				}
 			}
-			domainUpDown13.Value = num3;
-			domainUpDown14.Value = num4;
-			domainUpDown15.Value = num5;
-			string text4 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\aigc-q";
-			int num6 = 3;
+			domainUpDown13.Value = decodeTimes;
+			domainUpDown14.Value = borderSelectCount;
+			domainUpDown15.Value = faceSelectCount;
+			string aigcOrBorderPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\aigc-q";
+			int aigcWaitMs = 3;
 			// The decimal built from three all-ones words with scale 0 is decimal.MaxValue. The
 			// control therefore has no practical upper limit before the value below is assigned.
 			numericUpDown111.Maximum = new decimal(-1, -1, -1, false, 0);
-			if (File.Exists(text4))
+			if (File.Exists(aigcOrBorderPath))
 			{
-				string[] source = File.ReadAllLines(text4, Encoding.Default);
-				string text2 = source.FirstOrDefault();
-				if (!string.IsNullOrEmpty(text2))
+				string[] source = File.ReadAllLines(aigcOrBorderPath, Encoding.Default);
+				string line = source.FirstOrDefault();
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						num6 = int.Parse(text2);
-						if (num6 <= 0)
+						aigcWaitMs = int.Parse(line);
+						if (aigcWaitMs <= 0)
 						{
-							num6 = 3;
+							aigcWaitMs = 3;
 						}
 					}
 					catch (Exception)
@@ -164,134 +164,134 @@ namespace Tool.Set
 				}
 				// The border.white reads sit inside the aigc-q existence check, so they run only
 				// when aigc-q exists.
-				text4 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\border.white";
-				source = File.Exists(text4) ? File.ReadAllLines(text4, Encoding.Default) : new string[0];
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("适用拍照类型"));
-				if (!string.IsNullOrEmpty(text2))
+				aigcOrBorderPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\border.white";
+				source = File.Exists(aigcOrBorderPath) ? File.ReadAllLines(aigcOrBorderPath, Encoding.Default) : new string[0];
+				line = source.FirstOrDefault((string a) => a.StartsWith("适用拍照类型"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
 						// The value is everything after the last colon.
-						int num7 = text2.LastIndexOf(":");
-						if (num7 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
 							// Comma-separated type ids. Each id checks its own box, and 7 maps to
 							// checkBox19. Ids not listed here are ignored.
-							string[] array = (from a in text2.Substring(num7 + 1).Trim().Split(',')
+							string[] photoTypeIds = (from a in line.Substring(colonIndex + 1).Trim().Split(',')
 								select a.Trim()).ToArray();
-							checkBox17.Checked = array.Contains("1");
-							checkBox18.Checked = array.Contains("2");
-							checkBox19.Checked = array.Contains("7");
-							checkBox21.Checked = array.Contains("4");
-							checkBox22.Checked = array.Contains("5");
-							checkBox20.Checked = array.Contains("6");
+							checkBox17.Checked = photoTypeIds.Contains("1");
+							checkBox18.Checked = photoTypeIds.Contains("2");
+							checkBox19.Checked = photoTypeIds.Contains("7");
+							checkBox21.Checked = photoTypeIds.Contains("4");
+							checkBox22.Checked = photoTypeIds.Contains("5");
+							checkBox20.Checked = photoTypeIds.Contains("6");
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("边框处理类型"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("边框处理类型"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num8 = text2.LastIndexOf(":");
-						if (num8 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string text5 = text2.Substring(num8 + 1);
+							string borderProcessType = line.Substring(colonIndex + 1);
 							// At most one of the three boxes ends up checked. A value other than
 							// 0, 1 or 2 unchecks all three.
-							checkBox23.Checked = text5.Trim() == "0";
-							checkBox24.Checked = text5.Trim() == "1";
-							checkBox25.Checked = text5.Trim() == "2";
+							checkBox23.Checked = borderProcessType.Trim() == "0";
+							checkBox24.Checked = borderProcessType.Trim() == "1";
+							checkBox25.Checked = borderProcessType.Trim() == "2";
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("整体外扩像素范围"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("整体外扩像素范围"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num9 = text2.LastIndexOf(":");
-						if (num9 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string text6 = text2.Substring(num9 + 1);
+							string expandPixels = line.Substring(colonIndex + 1);
 							// int.Parse accepts surrounding whitespace. A value outside the
 							// control's Minimum and Maximum throws, and the control keeps its old
 							// value.
-							numericUpDown2.Value = int.Parse(text6);
+							numericUpDown2.Value = int.Parse(expandPixels);
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("白边颜色"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("白边颜色"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num10 = text2.LastIndexOf(":");
-						if (num10 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
 							// Needs at least four integers in A,R,G,B order, each from 0 to 255.
 							// Fewer items or out-of-range parts throw, and the panel keeps its
 							// colour.
-							int[] array2 = (from a in text2.Substring(num10 + 1).Trim().Split(',')
+							int[] argb = (from a in line.Substring(colonIndex + 1).Trim().Split(',')
 								select int.Parse(a.Trim())).ToArray();
-							panel3.BackColor = Color.FromArgb(array2[0], array2[1], array2[2], array2[3]);
+							panel3.BackColor = Color.FromArgb(argb[0], argb[1], argb[2], argb[3]);
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("白边像素宽度"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("白边像素宽度"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num11 = text2.LastIndexOf(":");
-						if (num11 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string text7 = text2.Substring(num11 + 1);
-							numericUpDown3.Value = int.Parse(text7);
+							string whiteBorderWidth = line.Substring(colonIndex + 1);
+							numericUpDown3.Value = int.Parse(whiteBorderWidth);
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("最外边使用平滑处理"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("最外边使用平滑处理"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num12 = text2.LastIndexOf(":");
-						if (num12 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string text8 = text2.Substring(num12 + 1);
-							checkBox26.Checked = text8.Trim() == "1";
+							string smoothEnable = line.Substring(colonIndex + 1);
+							checkBox26.Checked = smoothEnable.Trim() == "1";
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("最外边平滑像素度"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("最外边平滑像素度"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num13 = text2.LastIndexOf(":");
-						if (num13 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string text9 = text2.Substring(num13 + 1);
-							numericUpDown4.Value = int.Parse(text9);
+							string smoothPixels = line.Substring(colonIndex + 1);
+							numericUpDown4.Value = int.Parse(smoothPixels);
 						}
 					}
 					catch (Exception)
@@ -301,30 +301,30 @@ namespace Tool.Set
 			}
 			// Integer division by 1000, floored at 1. For example, 4500 in aigc-q shows 4. The
 			// default 3 gives 0, which is raised to 1.
-			numericUpDown111.Value = Math.Max(1, num6 / 1000);
-			string text10 = AppDomain.CurrentDomain.BaseDirectory + "..\\api\\img2vd\\cut.cfg";
-			string text11 = "medium";
-			string text12 = "18";
+			numericUpDown111.Value = Math.Max(1, aigcWaitMs / 1000);
+			string cutOrScalePath = AppDomain.CurrentDomain.BaseDirectory + "..\\api\\img2vd\\cut.cfg";
+			string preset = "medium";
+			string crfText = "18";
 			bool enable_audio = false;
-			double num14 = 1.33333;
-			bool checked15 = false;
-			if (File.Exists(text10))
+			double recordPhotoScale = 1.33333;
+			bool enableMask = false;
+			if (File.Exists(cutOrScalePath))
 			{
-				string[] source = File.ReadAllLines(text10, Encoding.Default);
-				string text2 = source.FirstOrDefault((string a) => a.StartsWith("preset"));
-				if (!string.IsNullOrEmpty(text2))
+				string[] source = File.ReadAllLines(cutOrScalePath, Encoding.Default);
+				string line = source.FirstOrDefault((string a) => a.StartsWith("preset"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num15 = text2.LastIndexOf(":");
-						if (num15 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
 							// The value is taken untrimmed. Only an empty or all-whitespace value
 							// falls back to "medium".
-							text11 = text2.Substring(num15 + 1);
-							if (string.IsNullOrWhiteSpace(text11))
+							preset = line.Substring(colonIndex + 1);
+							if (string.IsNullOrWhiteSpace(preset))
 							{
-								text11 = "medium";
+								preset = "medium";
 							}
 						}
 					}
@@ -332,18 +332,18 @@ namespace Tool.Set
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("crf"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("crf"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num16 = text2.LastIndexOf(":");
-						if (num16 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							text12 = text2.Substring(num16 + 1);
-							if (string.IsNullOrWhiteSpace(text12))
+							crfText = line.Substring(colonIndex + 1);
+							if (string.IsNullOrWhiteSpace(crfText))
 							{
-								text12 = "18";
+								crfText = "18";
 							}
 						}
 					}
@@ -351,32 +351,32 @@ namespace Tool.Set
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("audio-enable"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("audio-enable"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num17 = text2.LastIndexOf(":");
-						if (num17 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
 							// Only "true", in any letter case, enables. Every other value
 							// disables.
-							enable_audio = text2.Substring(num17 + 1).ToLower().Trim() == "true";
+							enable_audio = line.Substring(colonIndex + 1).ToLower().Trim() == "true";
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("mask-enable"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("mask-enable"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num18 = text2.LastIndexOf(":");
-						if (num18 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							checked15 = text2.Substring(num18 + 1).ToLower().Trim() == "true";
+							enableMask = line.Substring(colonIndex + 1).ToLower().Trim() == "true";
 						}
 					}
 					catch (Exception)
@@ -384,55 +384,55 @@ namespace Tool.Set
 					}
 				}
 				// record.pho.scale is read only when cut.cfg exists.
-				text10 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\record.pho.scale";
-				if (File.Exists(text10))
+				cutOrScalePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\record.pho.scale";
+				if (File.Exists(cutOrScalePath))
 				{
-					source = File.ReadAllLines(text10, Encoding.Default);
-					text2 = source.FirstOrDefault();
-					if (!string.IsNullOrWhiteSpace(text2))
+					source = File.ReadAllLines(cutOrScalePath, Encoding.Default);
+					line = source.FirstOrDefault();
+					if (!string.IsNullOrWhiteSpace(line))
 					{
 						try
 						{
 							// double.Parse uses the current culture's decimal separator. A failed
 							// parse keeps the default, and a zero or negative value is reset to
 							// it.
-							num14 = double.Parse(text2);
+							recordPhotoScale = double.Parse(line);
 						}
 						catch (Exception)
 						{
 						}
-						if (num14 <= 0.0)
+						if (recordPhotoScale <= 0.0)
 						{
-							num14 = 1.33333;
+							recordPhotoScale = 1.33333;
 						}
 					}
 				}
 			}
-			comboBox1.SelectedItem = text11;
-			domainUpDown16.Value = int.TryParse(text12, out int crf) ? crf : 18;
+			comboBox1.SelectedItem = preset;
+			domainUpDown16.Value = int.TryParse(crfText, out int crf) ? crf : 18;
 			checkBox15.Checked = enable_audio;
-			textBox3.Text = num14.ToString();
-			checkBox28.Checked = checked15;
-			string text13 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\card.font";
-			string text14 = "微软雅黑";
-			if (File.Exists(text13))
+			textBox3.Text = recordPhotoScale.ToString();
+			checkBox28.Checked = enableMask;
+			string fontOrMovePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\card.font";
+			string fontName = "微软雅黑";
+			if (File.Exists(fontOrMovePath))
 			{
 				// Unlike the other files, which use Encoding.Default, this file is read as UTF-8.
-				string[] source = File.ReadAllLines(text13, Encoding.UTF8);
-				string text2 = source.FirstOrDefault();
-				if (!string.IsNullOrEmpty(text2))
+				string[] source = File.ReadAllLines(fontOrMovePath, Encoding.UTF8);
+				string line = source.FirstOrDefault();
+				if (!string.IsNullOrEmpty(line))
 				{
-					text14 = text2;
+					fontName = line;
 				}
 				try
 				{
 					// Any line whose length is a multiple of four and that parses as Base64 is
 					// decoded as UTF-8. Otherwise the FormatException is swallowed and the line is
 					// used as written.
-					if (!string.IsNullOrWhiteSpace(text14) && text14.Length % 4 == 0)
+					if (!string.IsNullOrWhiteSpace(fontName) && fontName.Length % 4 == 0)
 					{
-						byte[] bytes = Convert.FromBase64String(text14);
-						text14 = Encoding.UTF8.GetString(bytes);
+						byte[] bytes = Convert.FromBase64String(fontName);
+						fontName = Encoding.UTF8.GetString(bytes);
 					}
 				}
 				catch (Exception)
@@ -440,36 +440,36 @@ namespace Tool.Set
 				}
 				// The font box and the card.text.move fields are filled only when card.font
 				// exists.
-				textBox1.Text = text14;
-				text13 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\card.text.move";
+				textBox1.Text = fontName;
+				fontOrMovePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\card.text.move";
 				// A missing file becomes an empty array, so none of the three prefixes below
 				// match.
-				source = ((!File.Exists(text13)) ? new string[0] : File.ReadAllLines(text13, Encoding.Default));
+				source = ((!File.Exists(fontOrMovePath)) ? new string[0] : File.ReadAllLines(fontOrMovePath, Encoding.Default));
 				string key = "TextInput:";
-				text2 = source.FirstOrDefault((string a) => a.StartsWith(key));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num19 = text2.LastIndexOf(":");
-						if (num19 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string[] array3 = text2.Substring(num19 + 1).Split(',');
+							string[] fields = line.Substring(colonIndex + 1).Split(',');
 							// Needs exactly four comma-separated integers. All four are parsed
 							// before any control is set, so a bad number leaves all four controls
 							// unchanged.
-							if (array3.Length == 4)
+							if (fields.Length == 4)
 							{
-								int value = int.Parse(array3[0].Trim());
-								int value2 = int.Parse(array3[1].Trim());
-								int value3 = int.Parse(array3[2].Trim());
-								int value4 = int.Parse(array3[3].Trim());
+								int x = int.Parse(fields[0].Trim());
+								int y = int.Parse(fields[1].Trim());
+								int width = int.Parse(fields[2].Trim());
+								int height = int.Parse(fields[3].Trim());
 								// The fields go to the controls in the order 3, 1, 4, 2, not in
 								// the order of the control numbers.
-								domainUpDown3.Value = value;
-								domainUpDown1.Value = value2;
-								domainUpDown4.Value = value3;
-								domainUpDown2.Value = value4;
+								domainUpDown3.Value = x;
+								domainUpDown1.Value = y;
+								domainUpDown4.Value = width;
+								domainUpDown2.Value = height;
 							}
 						}
 					}
@@ -479,25 +479,25 @@ namespace Tool.Set
 				}
 				// "Text:" needs the colon right after "Text", so it does not match the TextInput:
 				// or TextSelect: lines.
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("Text:"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("Text:"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num20 = text2.LastIndexOf(":");
-						if (num20 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string[] array4 = text2.Substring(num20 + 1).Split(',');
-							if (array4.Length == 4)
+							string[] fields = line.Substring(colonIndex + 1).Split(',');
+							if (fields.Length == 4)
 							{
-								int value5 = int.Parse(array4[0].Trim());
-								int value6 = int.Parse(array4[1].Trim());
-								int value7 = int.Parse(array4[2].Trim());
-								int value8 = int.Parse(array4[3].Trim());
-								domainUpDown10.Value = value5;
-								domainUpDown9.Value = value6;
-								domainUpDown12.Value = value7;
-								domainUpDown11.Value = value8;
+								int x = int.Parse(fields[0].Trim());
+								int y = int.Parse(fields[1].Trim());
+								int width = int.Parse(fields[2].Trim());
+								int height = int.Parse(fields[3].Trim());
+								domainUpDown10.Value = x;
+								domainUpDown9.Value = y;
+								domainUpDown12.Value = width;
+								domainUpDown11.Value = height;
 							}
 						}
 					}
@@ -505,25 +505,25 @@ namespace Tool.Set
 					{
 					}
 				}
-				text2 = source.FirstOrDefault((string a) => a.StartsWith("TextSelect:"));
-				if (!string.IsNullOrEmpty(text2))
+				line = source.FirstOrDefault((string a) => a.StartsWith("TextSelect:"));
+				if (!string.IsNullOrEmpty(line))
 				{
 					try
 					{
-						int num21 = text2.LastIndexOf(":");
-						if (num21 != -1)
+						int colonIndex = line.LastIndexOf(":");
+						if (colonIndex != -1)
 						{
-							string[] array5 = text2.Substring(num21 + 1).Split(',');
-							if (array5.Length == 4)
+							string[] fields = line.Substring(colonIndex + 1).Split(',');
+							if (fields.Length == 4)
 							{
-								int value9 = int.Parse(array5[0].Trim());
-								int value10 = int.Parse(array5[1].Trim());
-								int value11 = int.Parse(array5[2].Trim());
-								int value12 = int.Parse(array5[3].Trim());
-								domainUpDown6.Value = value9;
-								domainUpDown5.Value = value10;
-								domainUpDown8.Value = value11;
-								domainUpDown7.Value = value12;
+								int x = int.Parse(fields[0].Trim());
+								int y = int.Parse(fields[1].Trim());
+								int width = int.Parse(fields[2].Trim());
+								int height = int.Parse(fields[3].Trim());
+								domainUpDown6.Value = x;
+								domainUpDown5.Value = y;
+								domainUpDown8.Value = width;
+								domainUpDown7.Value = height;
 							}
 						}
 					}
@@ -532,10 +532,10 @@ namespace Tool.Set
 					}
 				}
 			}
-			string text15 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\prt.ani.set";
-			if (File.Exists(text15))
+			string prtAniSetPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\prt.ani.set";
+			if (File.Exists(prtAniSetPath))
 			{
-				string[] source = File.ReadAllLines(text15, Encoding.Default);
+				string[] source = File.ReadAllLines(prtAniSetPath, Encoding.Default);
 				// Each line must equal the whole "key:1" text after trimming. Spaces around the
 				// colon, or a value other than 1, leave the box unchecked.
 				checkBox1.Checked = source.Any((string a) => a.Trim() == "aizp-animation-enbale:1");
@@ -553,10 +553,10 @@ namespace Tool.Set
 				checkBox13.Checked = source.Any((string a) => a.Trim() == "ar-animation-enbale:1");
 				checkBox14.Checked = source.Any((string a) => a.Trim() == "ar-white-background-enbale:1");
 			}
-			string text16 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\tz.safeare.enable";
-			if (File.Exists(text16))
+			string safeAreaPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\tz.safeare.enable";
+			if (File.Exists(safeAreaPath))
 			{
-				string[] source = File.ReadAllLines(text16, Encoding.Default);
+				string[] source = File.ReadAllLines(safeAreaPath, Encoding.Default);
 				try
 				{
 					// The first line holds the number, and "enable:1" can be on any line. An empty
@@ -568,7 +568,7 @@ namespace Tool.Set
 				}
 				checkBox27.Checked = source.Any((string a) => a.Trim() == "enable:1");
 			}
-			string text17 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\fore-operate.enable";
+			string foreOperatePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\fore-operate.enable";
 			// All six boxes are cleared and then aikx and tz are checked. These two stay checked
 			// only when the file is missing or empty.
 			cb_qj_aipz.Checked = false;
@@ -579,16 +579,16 @@ namespace Tool.Set
 			cb_qj_ar.Checked = false;
 			cb_qj_aikx.Checked = true;
 			cb_qj_tz.Checked = true;
-			if (File.Exists(text17))
+			if (File.Exists(foreOperatePath))
 			{
 				try
 				{
-					string[] array6 = File.ReadAllLines(text17);
-					if (array6.Any())
+					string[] lines = File.ReadAllLines(foreOperatePath);
+					if (lines.Any())
 					{
 						// Only the first line counts. Every box is reset from it, and id 3 maps to
 						// no box.
-						string[] source = (from a in array6[0].Split(',')
+						string[] source = (from a in lines[0].Split(',')
 							select a.Trim()).ToArray();
 						cb_qj_aipz.Checked = source.Contains("1");
 						cb_qj_tz.Checked = source.Contains("2");
@@ -602,10 +602,10 @@ namespace Tool.Set
 				{
 				}
 			}
-			string text18 = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\common.set";
-			if (File.Exists(text18))
+			string commonSetPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\common.set";
+			if (File.Exists(commonSetPath))
 			{
-				string[] lns = File.ReadAllLines(text18, Encoding.Default);
+				string[] lns = File.ReadAllLines(commonSetPath, Encoding.Default);
 				Load_CommonSet_Number(lns, numericUpDown5, "net-timeout-sec");
 				Load_CommonSet_Number(lns, numericUpDown6, "qiniu-upload-timeout-sec-min");
 				Load_CommonSet_Number(lns, numericUpDown7, "qiniu-upload-timeout-sec-max");
@@ -644,10 +644,10 @@ namespace Tool.Set
 				update_ui_by_ai2bordertype();
 				update_gif2vd_enable();
 			}
-			string text19 = AppDomain.CurrentDomain.BaseDirectory + "..\\api\\Qiniu\\domain.upload.txt";
-			if (File.Exists(text19))
+			string qiniuDomainPath = AppDomain.CurrentDomain.BaseDirectory + "..\\api\\Qiniu\\domain.upload.txt";
+			if (File.Exists(qiniuDomainPath))
 			{
-				string[] lns = File.ReadAllLines(text19, Encoding.Default);
+				string[] lns = File.ReadAllLines(qiniuDomainPath, Encoding.Default);
 				Load_CommonSet_Text(lns, tb_qiniu_domain_1, "RsHost", is_end_threeDot: false);
 				Load_CommonSet_Text(lns, tb_qiniu_domain_2, "RsfHost", is_end_threeDot: false);
 				Load_CommonSet_Text(lns, tb_qiniu_domain_3, "ApiHost", is_end_threeDot: false);
@@ -673,22 +673,22 @@ namespace Tool.Set
 			// Matching on key + ":" keeps one key from matching a longer key that starts with it.
 			// For example, "enable_tmplt_gif_to_video" does not pick up the
 			// "enable_tmplt_gif_to_video_fmt:" line.
-			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
-			if (!string.IsNullOrEmpty(text))
+			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(line))
 			{
 				try
 				{
-					int num = text.LastIndexOf(":");
-					if (num != -1)
+					int colonIndex = line.LastIndexOf(":");
+					if (colonIndex != -1)
 					{
 						// 0 selects rb1 and 1 selects rb2. Any other number, or text that does not
 						// parse, leaves the default rb1 selected.
-						int num2 = int.Parse(text.Substring(num + 1));
-						if (num2 == 0)
+						int choice = int.Parse(line.Substring(colonIndex + 1));
+						if (choice == 0)
 						{
 							rb1.Checked = true;
 						}
-						else if (num2 == 1)
+						else if (choice == 1)
 						{
 							rb2.Checked = true;
 						}
@@ -721,15 +721,15 @@ namespace Tool.Set
 		private void Load_CommonSet_Enable(string[] lns, System.Windows.Forms.CheckBox cb, string key)
 		{
 			cb.Checked = false;
-			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
-			if (!string.IsNullOrEmpty(text))
+			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(line))
 			{
 				try
 				{
-					int num = text.LastIndexOf(":");
-					if (num != -1)
+					int colonIndex = line.LastIndexOf(":");
+					if (colonIndex != -1)
 					{
-						cb.Checked = int.Parse(text.Substring(num + 1)) == 1;
+						cb.Checked = int.Parse(line.Substring(colonIndex + 1)) == 1;
 					}
 				}
 				catch (Exception)
@@ -745,15 +745,15 @@ namespace Tool.Set
 		private void Load_CommonSet_DefaultTrue_EnableNot(string[] lns, System.Windows.Forms.CheckBox cb, string key)
 		{
 			cb.Checked = true;
-			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
-			if (!string.IsNullOrEmpty(text))
+			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(line))
 			{
 				try
 				{
-					int num = text.LastIndexOf(":");
-					if (num != -1)
+					int colonIndex = line.LastIndexOf(":");
+					if (colonIndex != -1)
 					{
-						cb.Checked = int.Parse(text.Substring(num + 1)) != 1;
+						cb.Checked = int.Parse(line.Substring(colonIndex + 1)) != 1;
 					}
 				}
 				catch (Exception)
@@ -765,15 +765,15 @@ namespace Tool.Set
 		{
 			// A missing key, unparsable text or a number outside the control's range keeps the
 			// control's current value.
-			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
-			if (!string.IsNullOrEmpty(text))
+			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(line))
 			{
 				try
 				{
-					int num = text.LastIndexOf(":");
-					if (num != -1)
+					int colonIndex = line.LastIndexOf(":");
+					if (colonIndex != -1)
 					{
-						nud.Value = int.Parse(text.Substring(num + 1));
+						nud.Value = int.Parse(line.Substring(colonIndex + 1));
 					}
 				}
 				catch (Exception)
@@ -784,15 +784,15 @@ namespace Tool.Set
 		private void Load_CommonSet_Combobox(string[] lns, System.Windows.Forms.ComboBox cb, string key)
 		{
 			// The value is the item index. An index outside the list keeps the current selection.
-			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
-			if (!string.IsNullOrEmpty(text))
+			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(line))
 			{
 				try
 				{
-					int num = text.LastIndexOf(":");
-					if (num != -1)
+					int colonIndex = line.LastIndexOf(":");
+					if (colonIndex != -1)
 					{
-						cb.SelectedIndex = int.Parse(text.Substring(num + 1));
+						cb.SelectedIndex = int.Parse(line.Substring(colonIndex + 1));
 					}
 				}
 				catch (Exception)
@@ -806,11 +806,11 @@ namespace Tool.Set
 		/// </summary>
 		private void Load_CommonSet_Text(string[] lns, System.Windows.Forms.TextBox tb, string key, bool is_end_threeDot)
 		{
-			string text = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
-			if (!string.IsNullOrEmpty(text))
+			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			if (!string.IsNullOrEmpty(line))
 			{
-				int num = is_end_threeDot ? key.Length : text.LastIndexOf(":");
-				tb.Text = text.Substring(num + 1).Trim();
+				int colonIndex = is_end_threeDot ? key.Length : line.LastIndexOf(":");
+				tb.Text = line.Substring(colonIndex + 1).Trim();
 			}
 		}
 		/// <summary>
