@@ -30,7 +30,7 @@ namespace Tool.Set
         private Button button3;
         private TableLayoutPanel tableLayoutPanel1;
         private Panel panel1;
-        string file_solu_list_hor = "";
+        string file_solu_list = "";
         /// <summary>
         /// Bound directly as the grid's DataSource, so a grid row index is used as the index into
         /// this list.
@@ -277,15 +277,15 @@ namespace Tool.Set
             {
                 // Only -1 is treated as no argument; any other value replaces the current type.
                 if (p_solu_type != -1) solu_type = p_solu_type;
-                file_solu_list_hor = AppDomain.CurrentDomain.BaseDirectory + "..\\cache";
-                if (!Directory.Exists(file_solu_list_hor))
+                file_solu_list = AppDomain.CurrentDomain.BaseDirectory + "..\\cache";
+                if (!Directory.Exists(file_solu_list))
                 {
-                    Directory.CreateDirectory(file_solu_list_hor);
+                    Directory.CreateDirectory(file_solu_list);
                 }
-                file_solu_list_hor = AppDomain.CurrentDomain.BaseDirectory + "..\\cache\\user.solu." + solu_type.ToString();
-                if (File.Exists(file_solu_list_hor))
+                file_solu_list = AppDomain.CurrentDomain.BaseDirectory + "..\\cache\\user.solu." + solu_type.ToString();
+                if (File.Exists(file_solu_list))
                 {
-                    string temp = File.ReadAllText(file_solu_list_hor);
+                    string temp = File.ReadAllText(file_solu_list);
                     temp = Base64ToString(temp);
                     curr_data_lst = Newtonsoft.Json.JsonConvert.DeserializeObject<List<USoluInfo>>(temp);
                     for (int i = 0; i < curr_data_lst.Count; i++)
@@ -515,7 +515,7 @@ namespace Tool.Set
                 string newText = JsonConvert.SerializeObject(curr_data_lst);
                 // The file holds Base64 of the UTF-8 JSON text.
                 newText = StringToBase64(newText);
-                File.WriteAllText(file_solu_list_hor, newText);
+                File.WriteAllText(file_solu_list, newText);
             }
             catch (Exception ex)
             {
