@@ -464,7 +464,7 @@ namespace 切割
             {
                 case PUnitType.mm: return (double)size.len / 2.54 * 0.1;
                 case PUnitType.cm: return (double)size.len / 2.54;
-                case PUnitType.inch: return (double)((double)size.len);
+                case PUnitType.inch: return (double)size.len;
                 default: return (double)size.len;
             }
         }
@@ -495,7 +495,7 @@ namespace 切割
             // ToString and TryParse both use the current culture, so numbers round-trip under the
             // same locale.
             double.TryParse(obj.ToString(), out db);
-            return (double)db;
+            return db;
         }
     }
     public class NfcReader
