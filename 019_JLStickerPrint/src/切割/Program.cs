@@ -114,10 +114,10 @@ namespace 切割
             {
                 // Maps cut_type to the value passed to SetCut2ND. Any cut_type other than 1 or 2
                 // leaves 0.
-                int WaterOvcoat = 0;//要切割的命令
-                if (cut_type == 0) WaterOvcoat = 0x00;//不切割
-                else if (cut_type == 1) WaterOvcoat = 0x78;//标准切割
-                else if (cut_type == 2) WaterOvcoat = 0x3E8;//精准切割
+                int cutCommand = 0;//要切割的命令
+                if (cut_type == 0) cutCommand = 0x00;//不切割
+                else if (cut_type == 1) cutCommand = 0x78;//标准切割
+                else if (cut_type == 2) cutCommand = 0x3E8;//精准切割
 
                 PrintCotroller_ds printController = null;
                 string inited_printer_str = null;
@@ -208,15 +208,15 @@ namespace 切割
                         return false;
                     }
                     #endregion
-                    Loger.info("预发送切割指令:" + WaterOvcoat.ToString());
+                    Loger.info("预发送切割指令:" + cutCommand.ToString());
                     msg = Loger.log_last_all;
                     var inst = DateTime.Now;
-                    int f = 0;
+                    int cutResult = 0;
                     try
                     {
-                        // The SDK signals success with 1. If the call throws, f stays 0 and is
+                        // The SDK signals success with 1. If the call throws, cutResult stays 0 and is
                         // reported as a failure.
-                        f = printController.SetCut2ND(WaterOvcoat);//尝试发送切割命令
+                        cutResult = printController.SetCut2ND(cutCommand);//尝试发送切割命令
                     }
                     catch (Exception ex)
                     {
@@ -224,11 +224,11 @@ namespace 切割
                     }
                     // Elapsed time is measured only for the log line.
                     var sub = ((int)(DateTime.Now - inst).TotalMilliseconds).ToString();
-                    if (f == 1) Loger.info("预发送切割指令成功,用时" + sub + "ms：" + WaterOvcoat.ToString());
-                    else if (f == 0) Loger.info("预发送切割指令失败：" + WaterOvcoat.ToString());//发送切刀命令
-                    else Loger.info("预发送切割指令失败（未知：" + inited.ToString() + "）：" + WaterOvcoat.ToString());
+                    if (cutResult == 1) Loger.info("预发送切割指令成功,用时" + sub + "ms：" + cutCommand.ToString());
+                    else if (cutResult == 0) Loger.info("预发送切割指令失败：" + cutCommand.ToString());//发送切刀命令
+                    else Loger.info("预发送切割指令失败（未知：" + inited.ToString() + "）：" + cutCommand.ToString());
                     msg = Loger.log_last_all;
-                    return f == 1;
+                    return cutResult == 1;
                 }
                 return false;
             }
