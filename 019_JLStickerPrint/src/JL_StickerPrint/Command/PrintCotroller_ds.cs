@@ -98,17 +98,17 @@ namespace JL_StickerPrint.Command
         /// <returns></returns>
         public int GetPICNmuber()
         {
-            int PrintLight = -1;
+            int picCount = -1;
             switch (printmodel)
             {
                 case 1:
-                    PrintLight = ds620.GetPICNmuber();
+                    picCount = ds620.GetPICNmuber();
                     break;
                 case 2:
-                    PrintLight = dsrx1.GetPICNmuber();
+                    picCount = dsrx1.GetPICNmuber();
                     break;
             }
-            return PrintLight;
+            return picCount;
         }
         /// <summary>
         /// 已查询纸质类型
