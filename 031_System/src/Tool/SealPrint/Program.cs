@@ -27,18 +27,18 @@ namespace Tool.SealPrint
 
             try
             {
-                string param2 = string.Empty;
+                string jobFileName = string.Empty;
                 if (!Debugger.IsAttached)
                 {
                     // Both arguments arrive as Base64 of UTF-8 text: args[0] is the job-file name
                     // and args[1] is the image address. A missing args[1] throws, and the catch
                     // below reports it as "false" plus the message.
-                    param2 = Base64ToString(args[0]);
+                    jobFileName = Base64ToString(args[0]);
                     ImgUrl = Base64ToString(args[1]);
                 }
                 else
                 {
-                    param2 = "9e040d4b-157f-47e3-aabd-19f481cd2d53";
+                    jobFileName = "9e040d4b-157f-47e3-aabd-19f481cd2d53";
                     ImgUrl = "https://print-images.example/printh5img/202506/sample.png";
                 }
 
@@ -46,7 +46,7 @@ namespace Tool.SealPrint
                 string type = "1";
                 // BaseDirectory ends with a separator, so the file name is appended directly and
                 // is looked up next to the executable.
-                string filePath = AppDomain.CurrentDomain.BaseDirectory + param2;
+                string filePath = AppDomain.CurrentDomain.BaseDirectory + jobFileName;
                 if (!File.Exists(filePath))
                 {
                     Loger.error("数据文件不存在，无法打印");
