@@ -49,9 +49,9 @@ namespace Lib.Customer
                     }
                 }
             }
-            var old_file_path = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\img-01.png";
-            var new_file_path = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\img-02.png";
-            var new_file_path2 = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\img-03.png";
+            var loading_img_1_path = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\img-01.png";
+            var loading_img_2_path = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\img-02.png";
+            var loading_img_3_path = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\img-03.png";
             var btn_h5_path = AppDomain.CurrentDomain.BaseDirectory + @"solu_assets\customer\imgs\btn-h5.png";
 
 
@@ -68,7 +68,7 @@ namespace Lib.Customer
 
             // This needs the element list to contain "template-item-1-1" with at least one child.
             // FirstOrDefault yields null and First throws if either is missing.
-            var design_template_id = eles.FirstOrDefault ( a => a.uicode == parent_item_code ).ele_childs.First ();
+            var design_template = eles.FirstOrDefault ( a => a.uicode == parent_item_code ).ele_childs.First ();
             var left_top_area = new { Left = 30, Top = 30, Width = 436, Height = 570 };
             // Each message in the carousel is posted this long after the previous step. The wait
             // between images is therefore 2500 ms, separate from the 2200 ms slide duration.
@@ -99,7 +99,7 @@ namespace Lib.Customer
                         width = left_top_area.Width,
                         height = left_top_area.Height,
                         stretch = Stretch.UniformToFill,
-                        file_path = old_file_path,
+                        file_path = loading_img_1_path,
                     },
                       new uiitem_base
                     {
@@ -109,7 +109,7 @@ namespace Lib.Customer
                         width = left_top_area.Width,
                         height = left_top_area.Height,
                         stretch = Stretch.UniformToFill,
-                        file_path = new_file_path,
+                        file_path = loading_img_2_path,
                     },
                        new uiitem_base
                     {
@@ -119,7 +119,7 @@ namespace Lib.Customer
                         width = left_top_area.Width,
                         height = left_top_area.Height,
                         stretch = Stretch.UniformToFill,
-                        file_path = new_file_path2,
+                        file_path = loading_img_3_path,
                     },
                 },
                 events_after_loaded = new List<condition_event_info> //图层载入完成后的事件
