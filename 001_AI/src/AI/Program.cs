@@ -65,10 +65,10 @@ namespace AI
             string key = Base64ToString(args[1]);
 
             // 处理超时时间
-            string istr = Base64ToString(args[2]);
+            string maxWaitText = Base64ToString(args[2]);
             // A timeout that does not parse as an integer falls back to 60 seconds.
             int sec_maxwait = 60;
-            if (!int.TryParse(istr, out sec_maxwait))
+            if (!int.TryParse(maxWaitText, out sec_maxwait))
                 sec_maxwait = 60;
 
             // 消息体字符串
@@ -119,14 +119,14 @@ namespace AI
             else
             {
                 // 重新解析 json
-                int[] arr = GetWidthAndHeight(jsonstr);
+                int[] workflowSize = GetWidthAndHeight(jsonstr);
 
                 // Length 2 means the JSON parsed; a size of 0 (entry missing) falls back to the
                 // default below.
-                if (arr.Length == 2 && arr[0] > 0 && arr[1] > 0)
+                if (workflowSize.Length == 2 && workflowSize[0] > 0 && workflowSize[1] > 0)
                 {
-                    reqW = arr[0];
-                    reqH = arr[1];
+                    reqW = workflowSize[0];
+                    reqH = workflowSize[1];
 
                     Loger.info("从工作流参数解析到有效的尺寸为：" + reqW + "," + reqH);
                 }
@@ -199,8 +199,8 @@ namespace AI
                 Graphics g = Graphics.FromImage(rstImg2);
 
                 // 显示白板信息
-                var sizee = g.MeasureString(DateTime.Now.ToString("yyyy-MM-dd  HH:mm:ss.fff"), new Font("宋体", 30, FontStyle.Bold));
-                g.DrawString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), new Font("宋体", 30, FontStyle.Bold), Brushes.Red, new System.Drawing.PointF(rstImg2.Width / 2 - sizee.Width / 2, rstImg2.Height / 2));
+                var textSize = g.MeasureString(DateTime.Now.ToString("yyyy-MM-dd  HH:mm:ss.fff"), new Font("宋体", 30, FontStyle.Bold));
+                g.DrawString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), new Font("宋体", 30, FontStyle.Bold), Brushes.Red, new System.Drawing.PointF(rstImg2.Width / 2 - textSize.Width / 2, rstImg2.Height / 2));
                 g.Dispose();
 
                 // 保存回本地缓存文件
@@ -487,9 +487,9 @@ namespace AI
         /// </summary>
         public static string ApiUrl(string url)
         {
-            string f = AppDomain.CurrentDomain.BaseDirectory + "api.base.txt";
-            string b = System.IO.File.Exists(f) ? System.IO.File.ReadAllLines(f).FirstOrDefault()?.Trim() : null;
-            return string.IsNullOrEmpty(b) ? url : b.TrimEnd('/') + new Uri(url).PathAndQuery;
+            string apiBaseFile = AppDomain.CurrentDomain.BaseDirectory + "api.base.txt";
+            string apiBase = System.IO.File.Exists(apiBaseFile) ? System.IO.File.ReadAllLines(apiBaseFile).FirstOrDefault()?.Trim() : null;
+            return string.IsNullOrEmpty(apiBase) ? url : apiBase.TrimEnd('/') + new Uri(url).PathAndQuery;
         }
 
         /// <summary>
