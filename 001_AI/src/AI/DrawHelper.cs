@@ -43,14 +43,14 @@ namespace AI
             // ----------1. 向服务器发起绘画请求
 
             string paintingSign = "";
-            bool r = false;
+            bool ok = false;
 
             Loger.info($"开始请求绘画任务");
             // A fourth attempt is never made; msg keeps the reason from the last failed attempt.
             for(int i = 0; i < 3; i++) //最多尝试3次
             {
-                r = _StartMakeDraw(curr_param_info.key, sendJsonBody, out msg, out paintingSign);
-                if (r)
+                ok = _StartMakeDraw(curr_param_info.key, sendJsonBody, out msg, out paintingSign);
+                if (ok)
                 {
                     break;
                 }
@@ -62,7 +62,7 @@ namespace AI
             }
 
 
-            if (!r)
+            if (!ok)
             {
                 Loger.info($"请求绘画任务失败，{msg}");
                 // An empty server message still gives the caller a readable failure reason.
@@ -91,8 +91,8 @@ namespace AI
                     }
                     try
                     {
-                        bool rk = _GetDrawResult(curr_param_info.key, paintingSign,out drawSuccess, out outRstImgUrl, out outMsg);
-                        if (rk)
+                        bool resultDone = _GetDrawResult(curr_param_info.key, paintingSign,out drawSuccess, out outRstImgUrl, out outMsg);
+                        if (resultDone)
                         {
                             return;
                         }
@@ -122,8 +122,8 @@ namespace AI
 
             msg = outMsg;
             // A successful finish without a URL is treated as a failure, so nothing is downloaded.
-            r = (drawSuccess && !string.IsNullOrWhiteSpace(outRstImgUrl));
-            if (!r)
+            ok = (drawSuccess && !string.IsNullOrWhiteSpace(outRstImgUrl));
+            if (!ok)
             {
                 Loger.info($" 查询绘画结果完成。查询结果为失败：{paintingSign},{msg}");
                 if (string.IsNullOrWhiteSpace(msg))
@@ -134,9 +134,9 @@ namespace AI
             }
 
             Loger.info($"查询绘画结果完成。查询结果为成功，准备下载结果图片{paintingSign},{localFileName}");
-            r = _DownloadDrawing(outRstImgUrl, localFileName, out msg);
-            Loger.info($"下载图片结束，下载结果为：{r},{msg},{paintingSign},{localFileName}");
-            return r;
+            ok = _DownloadDrawing(outRstImgUrl, localFileName, out msg);
+            Loger.info($"下载图片结束，下载结果为：{ok},{msg},{paintingSign},{localFileName}");
+            return ok;
         }
 
         /// <summary>
@@ -150,8 +150,8 @@ namespace AI
             {
                 using (WebClient wc = new WebClient())
                 {
-                    byte[] b = wc.DownloadData(imageUrl);
-                    File.WriteAllBytes(localFileName, b);
+                    byte[] imageBytes = wc.DownloadData(imageUrl);
+                    File.WriteAllBytes(localFileName, imageBytes);
                 }
                 return true;
             }
