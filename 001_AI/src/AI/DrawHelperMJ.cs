@@ -83,10 +83,10 @@ namespace AI
                         return;
                     try
                     {
-                        var b = _GetDrawResult(curr_param_info.key, paintingSign, out drawSuccess, out outRstImgUrl, out outMsg);
+                        var resultDone = _GetDrawResult(curr_param_info.key, paintingSign, out drawSuccess, out outRstImgUrl, out outMsg);
                         // True means the job reached a final state, either success or fail; false
                         // keeps polling until the timeout.
-                        if (b == true)
+                        if (resultDone == true)
                             return;
                     }
                     catch (System.Exception e)
@@ -230,9 +230,9 @@ namespace AI
                 var fieldData = obj["data"];
                 //成功状态  默认 fail =失败，success=成功
                 string state = fieldData != null ? (string)fieldData["state"] : "";
-                int bTimeOut = 0;
+                int progressComplete = 0;
                 if (fieldData != null && fieldData["progress"] != null && (string)fieldData["progress"] == "100%" )
-                    bTimeOut = 1;
+                    progressComplete = 1;
 
 
                 var fieldAudit = fieldData != null ? fieldData["audit"] : null;
@@ -242,7 +242,7 @@ namespace AI
 
                 // A job counts as finished only when progress reads exactly "100%" and state is
                 // "success" or "fail"; any other progress text keeps the poll going.
-                var bRet = code == 0 && success && bTimeOut==1 &&   ((state ?? "") == "success" || (state ?? "").ToLower() == "fail");
+                var bRet = code == 0 && success && progressComplete==1 &&   ((state ?? "") == "success" || (state ?? "").ToLower() == "fail");
 
                 // A "success" state without an image URL is still treated as a failed drawing.
                 drawSuccess = (state ?? "") == "success" && !string.IsNullOrWhiteSpace(imgUrl);
