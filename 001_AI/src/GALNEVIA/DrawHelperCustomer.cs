@@ -163,9 +163,9 @@ namespace GALNEVIA
                 using (WebClient wc = new WebClient())
                 {
                     // The whole image is held in memory before it is written.
-                    byte[] bt1 = wc.DownloadData(imageUrl);
+                    byte[] imageBytes = wc.DownloadData(imageUrl);
                     // An existing file at localFileName is overwritten.
-                    System.IO.File.WriteAllBytes(localFileName, bt1);
+                    System.IO.File.WriteAllBytes(localFileName, imageBytes);
                 }
                 return true;
             }
@@ -199,10 +199,10 @@ namespace GALNEVIA
                 HttpResponseMessage response = httpClient.PostAsync(this.url_draw_run, httpContent).Result;
                 // Non-2xx status codes throw here and are reported through the catch as resultMsg.
                 response.EnsureSuccessStatusCode(); //如果不是200就抛出异常
-                var b = response.Content.ReadAsStringAsync().Result;
+                var responseText = response.Content.ReadAsStringAsync().Result;
                 response.Dispose();
-                Loger.info("成功发送绘画请求，从服务器接收到数据："+b);
-                dynamic obj = JsonConvert.DeserializeObject(b);
+                Loger.info("成功发送绘画请求，从服务器接收到数据："+responseText);
+                dynamic obj = JsonConvert.DeserializeObject(responseText);
 
                 int code = (int)obj["code"];
                 resultMsg += (string)obj["msg"];
@@ -250,11 +250,11 @@ namespace GALNEVIA
                 httpContent.Headers.Add("Auth-Token", key);
                 HttpResponseMessage response = httpClient.PostAsync(this.url_draw_result, httpContent).Result;
                 response.EnsureSuccessStatusCode(); //如果不是200就抛出异常
-                var b = response.Content.ReadAsStringAsync().Result;
+                var responseText = response.Content.ReadAsStringAsync().Result;
                 response.Dispose();
-                Loger.info("查询绘画结果，从服务器收到数据：" + b);
+                Loger.info("查询绘画结果，从服务器收到数据：" + responseText);
 
-                dynamic obj = JsonConvert.DeserializeObject(b);
+                dynamic obj = JsonConvert.DeserializeObject(responseText);
 
                 // A missing code is treated as 0, so responses without a code field can still
                 // count as finished.
