@@ -139,7 +139,7 @@ namespace 切割
                 byte[] snr = new byte[100];
                 // CheckResult throws on a nonzero code. The catch below then returns false, and
                 // the RF reset is skipped.
-                CheckResult(NfcReader.SOY_SC_Card_n(hDev, 0x01, out snrLen, snr), "寻卡失败");
+                CheckResult(NfcReader.SOY_SC_Card_n(hDev, (byte)SearchMode.AllCards, out snrLen, snr), "寻卡失败");
 
                 // 2. 调用原始写入函数
                 bool isSuccess = WriteLongStringToM1Card(hDev, url, 4);
