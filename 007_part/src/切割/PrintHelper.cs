@@ -44,8 +44,7 @@ namespace 切割
             {
                 if (!string.IsNullOrWhiteSpace(printername) && printername != str) continue;
                 PrinterSettings.PrinterResolutionCollection prClt = new PrinterSettings() { PrinterName = str }.PrinterResolutions;
-                var ls = prClt.Cast<PrinterResolution>().ToList();
-                return ls;
+                return prClt.Cast<PrinterResolution>().ToList();
             }
             return new List<PrinterResolution>();
         }
@@ -443,8 +442,7 @@ namespace 切割
             pd.Print();
             // Always returns true once pd.Print() returns. NFC and drawing failures are reported
             // only in the logs.
-            var ret = true;
-            return ret;
+            return true;
         }
 
 
