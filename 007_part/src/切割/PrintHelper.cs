@@ -26,9 +26,9 @@ namespace 切割
         public static List<string> GetPrinters()
         {
             List<string> printerNames = new List<string>();
-            foreach (String str in PrinterSettings.InstalledPrinters)
+            foreach (String printer in PrinterSettings.InstalledPrinters)
             {
-                printerNames.Add(str);
+                printerNames.Add(printer);
             }
             return printerNames;
         }
@@ -40,10 +40,10 @@ namespace 切割
         /// </summary>
         public static List<PrinterResolution> GetPrinterDpis(string printername)
         {
-            foreach (String str in PrinterSettings.InstalledPrinters)
+            foreach (String printer in PrinterSettings.InstalledPrinters)
             {
-                if (!string.IsNullOrWhiteSpace(printername) && printername != str) continue;
-                PrinterSettings.PrinterResolutionCollection prClt = new PrinterSettings() { PrinterName = str }.PrinterResolutions;
+                if (!string.IsNullOrWhiteSpace(printername) && printername != printer) continue;
+                PrinterSettings.PrinterResolutionCollection prClt = new PrinterSettings() { PrinterName = printer }.PrinterResolutions;
                 return prClt.Cast<PrinterResolution>().ToList();
             }
             return new List<PrinterResolution>();
