@@ -28,11 +28,11 @@ namespace System
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
                     var name = DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    var z = Path.Combine(path, name);
-                    if (!File.Exists(z))
+                    var logFile = Path.Combine(path, name);
+                    if (!File.Exists(logFile))
                     {
                         //Create a file to write to.
-                        using (StreamWriter sw = File.CreateText(z))
+                        using (StreamWriter sw = File.CreateText(logFile))
                         {
                             sw.WriteLine(str);
                             log_last_all = str.ToString();
@@ -40,7 +40,7 @@ namespace System
                     }
                     else
                     {
-                        using (StreamWriter sw = File.AppendText(z))
+                        using (StreamWriter sw = File.AppendText(logFile))
                         {
                             sw.WriteLine(str);
                             log_last_all = str.ToString();
