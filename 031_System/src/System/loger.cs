@@ -36,19 +36,19 @@ namespace System
                         Directory.CreateDirectory(path);
                     // "yyyyMMdd" gives eight digits, so the files sort by day by name.
                     string logName = "error-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    string path1 = Path.Combine(path, logName);
+                    string logFile = Path.Combine(path, logName);
                     // CreateText and AppendText both leave the line at the end of the file. The
                     // branch only matters for the first line of the day.
-                    if (!File.Exists(path1))
+                    if (!File.Exists(logFile))
                     {
-                        using (StreamWriter sw = File.CreateText(path1))
+                        using (StreamWriter sw = File.CreateText(logFile))
                         {
                             sw.WriteLine(str);
                         }
                     }
                     else
                     {
-                        using (StreamWriter sw = File.AppendText(path1))
+                        using (StreamWriter sw = File.AppendText(logFile))
                         {
                             sw.WriteLine(str);
                         }
@@ -71,17 +71,17 @@ namespace System
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
                     string logName = "info-" +DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    string path1 = Path.Combine(path, logName);
-                    if (!File.Exists(path1))
+                    string logFile = Path.Combine(path, logName);
+                    if (!File.Exists(logFile))
                     {
-                        using (StreamWriter sw = File.CreateText(path1))
+                        using (StreamWriter sw = File.CreateText(logFile))
                         {
                             sw.WriteLine(str);
                         }
                     }
                     else
                     {
-                        using (StreamWriter sw = File.AppendText(path1))
+                        using (StreamWriter sw = File.AppendText(logFile))
                         {
                             sw.WriteLine(str);
                         }
@@ -106,17 +106,17 @@ namespace System
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
                     string logName = "time-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    string path1 = Path.Combine(path, logName);
-                    if (!File.Exists(path1))
+                    string logFile = Path.Combine(path, logName);
+                    if (!File.Exists(logFile))
                     {
-                        using (StreamWriter sw = File.CreateText(path1))
+                        using (StreamWriter sw = File.CreateText(logFile))
                         {
                             sw.WriteLine(str);
                         }
                     }
                     else
                     {
-                        using (StreamWriter sw = File.AppendText(path1))
+                        using (StreamWriter sw = File.AppendText(logFile))
                         {
                             sw.WriteLine(str);
                         }
@@ -142,17 +142,17 @@ namespace System
                     // logcat becomes the file-name prefix, so each category gets its own daily
                     // file.
                     string logName = logcat + "-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    string path1 = Path.Combine(path, logName);
-                    if (!File.Exists(path1))
+                    string logFile = Path.Combine(path, logName);
+                    if (!File.Exists(logFile))
                     {
-                        using (StreamWriter sw = File.CreateText(path1))
+                        using (StreamWriter sw = File.CreateText(logFile))
                         {
                             sw.WriteLine(str);
                         }
                     }
                     else
                     {
-                        using (StreamWriter sw = File.AppendText(path1))
+                        using (StreamWriter sw = File.AppendText(logFile))
                         {
                             sw.WriteLine(str);
                         }
