@@ -24,7 +24,7 @@ namespace Tool.Set
 			{
 				string[] source = File.ReadAllLines(uiStylePath, Encoding.Default);
 				string key = "ui-type-hor:";
-				string line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				string line = source.FirstOrDefault(a => a.StartsWith(key));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -41,7 +41,7 @@ namespace Tool.Set
 					}
 				}
 				key = "ui-type-ver:";
-				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				line = source.FirstOrDefault(a => a.StartsWith(key));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -104,7 +104,7 @@ namespace Tool.Set
 					}
 				}
 				string key = "page_slt_border_sum:";
-				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				line = source.FirstOrDefault(a => a.StartsWith(key));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -120,7 +120,7 @@ namespace Tool.Set
 					}
 				}
 				key = "page_slt_face_sum:";
-				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				line = source.FirstOrDefault(a => a.StartsWith(key));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -166,7 +166,7 @@ namespace Tool.Set
 				// when aigc-q exists.
 				aigcOrBorderPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\border.white";
 				source = File.Exists(aigcOrBorderPath) ? File.ReadAllLines(aigcOrBorderPath, Encoding.Default) : new string[0];
-				line = source.FirstOrDefault((string a) => a.StartsWith("适用拍照类型"));
+				line = source.FirstOrDefault(a => a.StartsWith("适用拍照类型"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -191,7 +191,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("边框处理类型"));
+				line = source.FirstOrDefault(a => a.StartsWith("边框处理类型"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -211,7 +211,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("整体外扩像素范围"));
+				line = source.FirstOrDefault(a => a.StartsWith("整体外扩像素范围"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -230,7 +230,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("白边颜色"));
+				line = source.FirstOrDefault(a => a.StartsWith("白边颜色"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -250,7 +250,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("白边像素宽度"));
+				line = source.FirstOrDefault(a => a.StartsWith("白边像素宽度"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -266,7 +266,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("最外边使用平滑处理"));
+				line = source.FirstOrDefault(a => a.StartsWith("最外边使用平滑处理"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -282,7 +282,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("最外边平滑像素度"));
+				line = source.FirstOrDefault(a => a.StartsWith("最外边平滑像素度"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -311,7 +311,7 @@ namespace Tool.Set
 			if (File.Exists(cutOrScalePath))
 			{
 				string[] source = File.ReadAllLines(cutOrScalePath, Encoding.Default);
-				string line = source.FirstOrDefault((string a) => a.StartsWith("preset"));
+				string line = source.FirstOrDefault(a => a.StartsWith("preset"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -332,7 +332,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("crf"));
+				line = source.FirstOrDefault(a => a.StartsWith("crf"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -351,7 +351,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("audio-enable"));
+				line = source.FirstOrDefault(a => a.StartsWith("audio-enable"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -368,7 +368,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("mask-enable"));
+				line = source.FirstOrDefault(a => a.StartsWith("mask-enable"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -446,7 +446,7 @@ namespace Tool.Set
 				// match.
 				source = ((!File.Exists(fontOrMovePath)) ? new string[0] : File.ReadAllLines(fontOrMovePath, Encoding.Default));
 				string key = "TextInput:";
-				line = source.FirstOrDefault((string a) => a.StartsWith(key));
+				line = source.FirstOrDefault(a => a.StartsWith(key));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -479,7 +479,7 @@ namespace Tool.Set
 				}
 				// "Text:" needs the colon right after "Text", so it does not match the TextInput:
 				// or TextSelect: lines.
-				line = source.FirstOrDefault((string a) => a.StartsWith("Text:"));
+				line = source.FirstOrDefault(a => a.StartsWith("Text:"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -505,7 +505,7 @@ namespace Tool.Set
 					{
 					}
 				}
-				line = source.FirstOrDefault((string a) => a.StartsWith("TextSelect:"));
+				line = source.FirstOrDefault(a => a.StartsWith("TextSelect:"));
 				if (!string.IsNullOrEmpty(line))
 				{
 					try
@@ -538,20 +538,20 @@ namespace Tool.Set
 				string[] source = File.ReadAllLines(prtAniSetPath, Encoding.Default);
 				// Each line must equal the whole "key:1" text after trimming. Spaces around the
 				// colon, or a value other than 1, leave the box unchecked.
-				checkBox1.Checked = source.Any((string a) => a.Trim() == "aizp-animation-enbale:1");
-				checkBox2.Checked = source.Any((string a) => a.Trim() == "aizp-white-background-enbale:1");
-				checkBox3.Checked = source.Any((string a) => a.Trim() == "tz-animation-enbale:1");
-				checkBox4.Checked = source.Any((string a) => a.Trim() == "tz-white-background-enbale:1");
-				checkBox5.Checked = source.Any((string a) => a.Trim() == "bxt-animation-enbale:1");
-				checkBox6.Checked = source.Any((string a) => a.Trim() == "bxt-white-background-enbale:1");
-				checkBox7.Checked = source.Any((string a) => a.Trim() == "fzh-animation-enbale:1");
-				checkBox8.Checked = source.Any((string a) => a.Trim() == "fzh-white-background-enbale:1");
-				checkBox9.Checked = source.Any((string a) => a.Trim() == "aikx-animation-enbale:1");
-				checkBox10.Checked = source.Any((string a) => a.Trim() == "aikx-white-background-enbale:1");
-				checkBox11.Checked = source.Any((string a) => a.Trim() == "kp-animation-enbale:1");
-				checkBox12.Checked = source.Any((string a) => a.Trim() == "kp-white-background-enbale:1");
-				checkBox13.Checked = source.Any((string a) => a.Trim() == "ar-animation-enbale:1");
-				checkBox14.Checked = source.Any((string a) => a.Trim() == "ar-white-background-enbale:1");
+				checkBox1.Checked = source.Any(a => a.Trim() == "aizp-animation-enbale:1");
+				checkBox2.Checked = source.Any(a => a.Trim() == "aizp-white-background-enbale:1");
+				checkBox3.Checked = source.Any(a => a.Trim() == "tz-animation-enbale:1");
+				checkBox4.Checked = source.Any(a => a.Trim() == "tz-white-background-enbale:1");
+				checkBox5.Checked = source.Any(a => a.Trim() == "bxt-animation-enbale:1");
+				checkBox6.Checked = source.Any(a => a.Trim() == "bxt-white-background-enbale:1");
+				checkBox7.Checked = source.Any(a => a.Trim() == "fzh-animation-enbale:1");
+				checkBox8.Checked = source.Any(a => a.Trim() == "fzh-white-background-enbale:1");
+				checkBox9.Checked = source.Any(a => a.Trim() == "aikx-animation-enbale:1");
+				checkBox10.Checked = source.Any(a => a.Trim() == "aikx-white-background-enbale:1");
+				checkBox11.Checked = source.Any(a => a.Trim() == "kp-animation-enbale:1");
+				checkBox12.Checked = source.Any(a => a.Trim() == "kp-white-background-enbale:1");
+				checkBox13.Checked = source.Any(a => a.Trim() == "ar-animation-enbale:1");
+				checkBox14.Checked = source.Any(a => a.Trim() == "ar-white-background-enbale:1");
 			}
 			string safeAreaPath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\tz.safeare.enable";
 			if (File.Exists(safeAreaPath))
@@ -566,7 +566,7 @@ namespace Tool.Set
 				catch (Exception)
 				{
 				}
-				checkBox27.Checked = source.Any((string a) => a.Trim() == "enable:1");
+				checkBox27.Checked = source.Any(a => a.Trim() == "enable:1");
 			}
 			string foreOperatePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\fore-operate.enable";
 			// All six boxes are cleared and then aikx and tz are checked. These two stay checked
@@ -673,7 +673,7 @@ namespace Tool.Set
 			// Matching on key + ":" keeps one key from matching a longer key that starts with it.
 			// For example, "enable_tmplt_gif_to_video" does not pick up the
 			// "enable_tmplt_gif_to_video_fmt:" line.
-			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			string line = lns.FirstOrDefault(a => a.StartsWith(key + ":"));
 			if (!string.IsNullOrEmpty(line))
 			{
 				try
@@ -721,7 +721,7 @@ namespace Tool.Set
 		private void Load_CommonSet_Enable(string[] lns, System.Windows.Forms.CheckBox cb, string key)
 		{
 			cb.Checked = false;
-			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			string line = lns.FirstOrDefault(a => a.StartsWith(key + ":"));
 			if (!string.IsNullOrEmpty(line))
 			{
 				try
@@ -745,7 +745,7 @@ namespace Tool.Set
 		private void Load_CommonSet_DefaultTrue_EnableNot(string[] lns, System.Windows.Forms.CheckBox cb, string key)
 		{
 			cb.Checked = true;
-			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			string line = lns.FirstOrDefault(a => a.StartsWith(key + ":"));
 			if (!string.IsNullOrEmpty(line))
 			{
 				try
@@ -765,7 +765,7 @@ namespace Tool.Set
 		{
 			// A missing key, unparsable text or a number outside the control's range keeps the
 			// control's current value.
-			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			string line = lns.FirstOrDefault(a => a.StartsWith(key + ":"));
 			if (!string.IsNullOrEmpty(line))
 			{
 				try
@@ -784,7 +784,7 @@ namespace Tool.Set
 		private void Load_CommonSet_Combobox(string[] lns, System.Windows.Forms.ComboBox cb, string key)
 		{
 			// The value is the item index. An index outside the list keeps the current selection.
-			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			string line = lns.FirstOrDefault(a => a.StartsWith(key + ":"));
 			if (!string.IsNullOrEmpty(line))
 			{
 				try
@@ -806,7 +806,7 @@ namespace Tool.Set
 		/// </summary>
 		private void Load_CommonSet_Text(string[] lns, System.Windows.Forms.TextBox tb, string key, bool is_end_threeDot)
 		{
-			string line = lns.FirstOrDefault((string a) => a.StartsWith(key + ":"));
+			string line = lns.FirstOrDefault(a => a.StartsWith(key + ":"));
 			if (!string.IsNullOrEmpty(line))
 			{
 				int colonIndex = is_end_threeDot ? key.Length : line.LastIndexOf(":");
