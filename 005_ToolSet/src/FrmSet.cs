@@ -444,7 +444,7 @@ namespace Tool.Set
 				fontOrMovePath = AppDomain.CurrentDomain.BaseDirectory + "..\\cache-cfg\\card.text.move";
 				// A missing file becomes an empty array, so none of the three prefixes below
 				// match.
-				source = ((!File.Exists(fontOrMovePath)) ? new string[0] : File.ReadAllLines(fontOrMovePath, Encoding.Default));
+				source = !File.Exists(fontOrMovePath) ? new string[0] : File.ReadAllLines(fontOrMovePath, Encoding.Default);
 				string key = "TextInput:";
 				line = source.FirstOrDefault(a => a.StartsWith(key));
 				if (!string.IsNullOrEmpty(line))
