@@ -222,10 +222,10 @@ namespace 切割
             pd.PrinterSettings.PrinterName = pInfo.printer_name;
             Loger.info("打印机：" + pInfo.printer_name);
             //设定为批量打印需要先设置一下纸张宽高，否则最后会以当前定义为*1的倍数为高度进行打印
-            string filep = AppDomain.CurrentDomain.BaseDirectory + "simu_papersize";
+            string simuPaperSizeFile = AppDomain.CurrentDomain.BaseDirectory + "simu_papersize";
             // The custom paper size is applied only when a "simu_papersize" marker file exists
             // next to the program. Units are hundredths of an inch: 54 mm is 2.126 in, giving 213.
-            if (File.Exists(filep))
+            if (File.Exists(simuPaperSizeFile))
             {
                 pd.DefaultPageSettings.PaperSize = new PaperSize("Custom",
                     ("" + pInfo.paper_size_hor.val_inch() * 100).RoundInt()
@@ -238,9 +238,9 @@ namespace 切割
             
             // Margins takes left, right, top, bottom in that order, in hundredths of an inch,
             // truncated rather than rounded.
-            Margins m = new Margins((int)(SizeHelper.val_inch(pInfo.paper_margin_left) * 100), (int)(SizeHelper.val_inch(pInfo.paper_margin_right) * 100), (int)(SizeHelper.val_inch(pInfo.paper_margin_top) * 100), (int)(SizeHelper.val_inch(pInfo.paper_margin_bottom) * 100));
-            Loger.info("页边距：" + m + ",对齐方式：" + pInfo.content_fit_to_paper_int);
-            pd.DefaultPageSettings.Margins = m;
+            Margins margins = new Margins((int)(SizeHelper.val_inch(pInfo.paper_margin_left) * 100), (int)(SizeHelper.val_inch(pInfo.paper_margin_right) * 100), (int)(SizeHelper.val_inch(pInfo.paper_margin_top) * 100), (int)(SizeHelper.val_inch(pInfo.paper_margin_bottom) * 100));
+            Loger.info("页边距：" + margins + ",对齐方式：" + pInfo.content_fit_to_paper_int);
+            pd.DefaultPageSettings.Margins = margins;
             bool print_end = false;
             pd.PrintPage += (sender, e) =>
             {
@@ -280,11 +280,11 @@ namespace 切割
 
                     if (pInfo.content_fit_to_paper_int == 0)
                     {
-                        // Example: a 300x200 margin box with a 600x300 image gives f = min(0.5,
+                        // Example: a 300x200 margin box with a 600x300 image gives scale = min(0.5,
                         // 0.667) = 0.5, so the image is drawn at 300x150; centering adds 25 to Y.
-                        var f = Math.Min(dstRect.Width / dstW, dstRect.Height / dstH);
-                        dstW = (int)(dstW * f);
-                        dstH = (int)(dstH * f);
+                        var scale = Math.Min(dstRect.Width / dstW, dstRect.Height / dstH);
+                        dstW = (int)(dstW * scale);
+                        dstH = (int)(dstH * scale);
                         if (pInfo.content_align_hor == PAlignHor.center) dstRect.X += (dstRect.Width - dstW) / 2;
                         else if (pInfo.content_align_hor == PAlignHor.far) dstRect.X += dstRect.Width - dstW;
                         if (pInfo.content_align_ver == PAlignVer.center) dstRect.Y += (dstRect.Height - dstH) / 2;
@@ -301,7 +301,7 @@ namespace 切割
                     else
                     {
                         float sourceDpi = printImagePrintDpi;
-                        var rs = GetPrinterDpis(pInfo.printer_name);
+                        var printerDpis = GetPrinterDpis(pInfo.printer_name);
                         // A named quality maps to the sorted Custom resolutions by rank, from
                         // Draft at 1/4 to High at 4/4. With [150, 300, 600, 1200], Medium gives
                         // 0.75*4-1 = 2, which is 600. A kind not in the list gives perc 0 and
@@ -309,16 +309,16 @@ namespace 切割
                         if (pInfo.printer_dpi != null && pInfo.printer_dpi.Kind.GetHashCode() != PrinterResolutionKind.Custom.GetHashCode())
                         {
 
-                            if (rs.Any())
+                            if (printerDpis.Any())
                             {
-                                var CustomRs = rs.Where(a => a.Kind == PrinterResolutionKind.Custom).ToList();
+                                var CustomRs = printerDpis.Where(a => a.Kind == PrinterResolutionKind.Custom).ToList();
                                 if (CustomRs.Any())
                                 {
-                                    var ints = CustomRs.Select(a => a.X).OrderBy(a => a).ToList();
+                                    var customDpiValues = CustomRs.Select(a => a.X).OrderBy(a => a).ToList();
                                     var kinds = new List<PrinterResolutionKind> { PrinterResolutionKind.Draft, PrinterResolutionKind.Low, PrinterResolutionKind.Medium, PrinterResolutionKind.High }.Select(a => a.GetHashCode()).ToList();
                                     var perc = (kinds.IndexOf(pInfo.printer_dpi.Kind.GetHashCode()) + 1) / (double)kinds.Count();
-                                    var index = Math.Min(ints.Count - 1, Math.Max(0, (perc * ints.Count() - 1).RoundInt()));
-                                    sourceDpi = ints[index];
+                                    var index = Math.Min(customDpiValues.Count - 1, Math.Max(0, (perc * customDpiValues.Count() - 1).RoundInt()));
+                                    sourceDpi = customDpiValues[index];
                                 }
                             }
                         }
