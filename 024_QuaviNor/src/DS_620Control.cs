@@ -91,22 +91,18 @@ namespace QuaviNor
 				}
 				this.sPrintCtrl = new PrinterControler();
 				this.sPrintCtrl.OpenPort(ref PrinterName, ref PortName);
-				object prgEnv = Cx2APIWrapper.PrgEnv;
-				string memberName = "PortInitialize";
-				object[] array = new object[]
+				object[] lateArgs = new object[]
 				{
 					PortName
 				};
-				object[] array2 = array;
-				bool[] array3 = new bool[1];
-				array3[0] = true;
-				bool[] array4 = array3;
+				bool[] copyBack = new bool[1];
+				copyBack[0] = true;
 				// The bool array marks the argument as by-ref. When the binder sets the flag, the
 				// callee's updated value is copied back into PortName.
-				object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
-				if (array4[0])
+				object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "PortInitialize", lateArgs, null, null, copyBack);
+				if (copyBack[0])
 				{
-					PortName = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(string));
+					PortName = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(string));
 				}
 				this.DS620 = Conversions.ToInteger(obj);
 				result = this.DS620;
@@ -143,28 +139,24 @@ namespace QuaviNor
 
 		public int SetCut2ND(int d)
 		{
-			object prgEnv = Cx2APIWrapper.PrgEnv;
-			string memberName = "SetCutterMode";
-			object[] array = new object[]
+			object[] lateArgs = new object[]
 			{
 				this.DS620,
 				d
 			};
-			object[] array2 = array;
-			bool[] array3 = new bool[]
+			bool[] copyBack = new bool[]
 			{
 				true,
 				true
 			};
-			bool[] array4 = array3;
-			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
-			if (array4[0])
+			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "SetCutterMode", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			if (array4[1])
+			if (copyBack[1])
 			{
-				d = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[1]), typeof(int));
+				d = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[1]), typeof(int));
 			}
 			int result = Conversions.ToInteger(obj);
 			return result;
@@ -172,20 +164,16 @@ namespace QuaviNor
 
 		public int GetPICNmuber()
 		{
-			object prgEnv = Cx2APIWrapper.PrgEnv;
-			string memberName = "GetMediaCounter";
-			object[] array = new object[]
+			object[] lateArgs = new object[]
 			{
 				this.DS620
 			};
-			object[] array2 = array;
-			bool[] array3 = new bool[1];
-			array3[0] = true;
-			bool[] array4 = array3;
-			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
-			if (array4[0])
+			bool[] copyBack = new bool[1];
+			copyBack[0] = true;
+			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetMediaCounter", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
 			int result = Conversions.ToInteger(obj);
 			return result;
@@ -193,20 +181,16 @@ namespace QuaviNor
 
 		public int GetMediaCounterH_C()
 		{
-			object prgEnv = Cx2APIWrapper.PrgEnv;
-			string memberName = "GetMediaCounterH";
-			object[] array = new object[]
+			object[] lateArgs = new object[]
 			{
 				this.DS620
 			};
-			object[] array2 = array;
-			bool[] array3 = new bool[1];
-			array3[0] = true;
-			bool[] array4 = array3;
-			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
-			if (array4[0])
+			bool[] copyBack = new bool[1];
+			copyBack[0] = true;
+			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetMediaCounterH", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
 			int result = Conversions.ToInteger(obj);
 			return result;
@@ -219,20 +203,16 @@ namespace QuaviNor
 		public string GetPrintStatus()
 		{
 			string text = null;
-			object prgEnv = Cx2APIWrapper.PrgEnv;
-			string memberName = "GetStatus";
-			object[] array = new object[]
+			object[] lateArgs = new object[]
 			{
 				this.DS620
 			};
-			object[] array2 = array;
-			bool[] array3 = new bool[1];
-			array3[0] = true;
-			bool[] array4 = array3;
-			object obj = NewLateBinding.LateGet(prgEnv, null, memberName, array, null, null, array3);
-			if (array4[0])
+			bool[] copyBack = new bool[1];
+			copyBack[0] = true;
+			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array2[0]), typeof(int));
+				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
 			int num = Conversions.ToInteger(obj);
 			// int.MinValue is checked before the bit tests, since its value would fail every group
@@ -380,18 +360,18 @@ namespace QuaviNor
 		/// </summary>
 		private bool WaitingStatusTransition()
 		{
-			object[] array = new object[]
+			object[] lateArgs = new object[]
 			{
 				PrinterGlobal.sPortNo
 			};
-			bool[] array2 = new bool[]
+			bool[] copyBack = new bool[]
 			{
 				true
 			};
-			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
-			if (array2[0])
+			object obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
 			while (Operators.ConditionalCompareObjectNotEqual(obj, 65538, false))
 			{
@@ -403,32 +383,32 @@ namespace QuaviNor
 				// DoEvents keeps the form responsive, so a cancel can set xPrint_Cancel during the
 				// wait.
 				Application.DoEvents();
-				array = new object[]
+				lateArgs = new object[]
 				{
 					PrinterGlobal.sPortNo
 				};
-				array2 = new bool[]
+				copyBack = new bool[]
 				{
 					true
 				};
-				obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
-				if (array2[0])
+				obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", lateArgs, null, null, copyBack);
+				if (copyBack[0])
 				{
-					PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+					PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 				}
 			}
-			array = new object[]
+			lateArgs = new object[]
 			{
 				PrinterGlobal.sPortNo
 			};
-			array2 = new bool[]
+			copyBack = new bool[]
 			{
 				true
 			};
-			obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
-			if (array2[0])
+			obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
 			while (Operators.ConditionalCompareObjectEqual(obj, 65538, false))
 			{
@@ -438,35 +418,35 @@ namespace QuaviNor
 				}
 				Thread.Sleep(1000);
 				Application.DoEvents();
-				array = new object[]
+				lateArgs = new object[]
 				{
 					PrinterGlobal.sPortNo
 				};
-				array2 = new bool[]
+				copyBack = new bool[]
 				{
 					true
 				};
-				obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
-				if (array2[0])
+				obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", lateArgs, null, null, copyBack);
+				if (copyBack[0])
 				{
-					PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+					PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 				}
 			}
-			array = new object[]
+			lateArgs = new object[]
 			{
 				PrinterGlobal.sPortNo
 			};
-			array2 = new bool[]
+			copyBack = new bool[]
 			{
 				true
 			};
-			obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", array, null, null, array2);
-			if (array2[0])
+			obj = NewLateBinding.LateGet(Cx2APIWrapper.PrgEnv, null, "GetStatus", lateArgs, null, null, copyBack);
+			if (copyBack[0])
 			{
-				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(array[0]), typeof(int));
+				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			int num2 = Conversions.ToInteger(obj);
-			return num2 == 65537 || num2 == 65568 || num2 == 65600;
+			int finalStatus = Conversions.ToInteger(obj);
+			return finalStatus == 65537 || finalStatus == 65568 || finalStatus == 65600;
 		}
 
 		private object CheckPanoramaEnable(bool wait)
