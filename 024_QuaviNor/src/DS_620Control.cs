@@ -214,16 +214,16 @@ namespace QuaviNor
 			{
 				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			int num = Conversions.ToInteger(obj);
+			int statusCode = Conversions.ToInteger(obj);
 			// int.MinValue is checked before the bit tests, since its value would fail every group
 			// bit test and fall through to null.
-			if (num == int.MinValue)
+			if (statusCode == int.MinValue)
 			{
 				text = "ERROR!";
 			}
-			else if ((num & 65536) != 0)
+			else if ((statusCode & 65536) != 0)
 			{
-				switch (num)
+				switch (statusCode)
 				{
 				case 65537:
 					text = "空闲";
@@ -251,9 +251,9 @@ namespace QuaviNor
 					break;
 				}
 			}
-			else if ((num & 131072) != 0)
+			else if ((statusCode & 131072) != 0)
 			{
-				switch (num)
+				switch (statusCode)
 				{
 				case 131073:
 					text = "盖子打开";
@@ -275,9 +275,9 @@ namespace QuaviNor
 					break;
 				}
 			}
-			else if ((num & 262144) != 0)
+			else if ((statusCode & 262144) != 0)
 			{
-				switch (num)
+				switch (statusCode)
 				{
 				case 262145:
 					text = "磁头电压错误";
@@ -311,11 +311,11 @@ namespace QuaviNor
 					break;
 				}
 			}
-			else if ((num & 524288) != 0)
+			else if ((statusCode & 524288) != 0)
 			{
 				text = "系统错误";
 			}
-			else if ((num & 1048576) != 0)
+			else if ((statusCode & 1048576) != 0)
 			{
 				text = "FLSH编程模式";
 			}
@@ -451,9 +451,9 @@ namespace QuaviNor
 
 		private object CheckPanoramaEnable(bool wait)
 		{
-			int num = this.sPrintCtrl.GetMediaRemainCount();
+			int remainCount = this.sPrintCtrl.GetMediaRemainCount();
 			string errorStr = null;
-			if (num < 2)
+			if (remainCount < 2)
 			{
 				return false;
 			}
@@ -539,11 +539,11 @@ namespace QuaviNor
 		private bool MakePanoramaImage(string iccTblFilename, int NumofDiv, string LUTFilename, string CorrFilename)
 		{
 			bool result = false;
-			int num = Conversions.ToInteger(NewLateBinding.LateGet(PanoramaModule.PanoEnv, null, "PP_Reset", new object[0], null, null, null));
-			num = this.SetEnvironmentCorrection(CorrFilename);
+			int resultCode = Conversions.ToInteger(NewLateBinding.LateGet(PanoramaModule.PanoEnv, null, "PP_Reset", new object[0], null, null, null));
+			resultCode = this.SetEnvironmentCorrection(CorrFilename);
 			checked
 			{
-				if (num >= 0)
+				if (resultCode >= 0)
 				{
 					ClassPanoramaCommon.StructPanoramaImageParam structPanoramaImageParam;
 					// 2 * 300 = 600 pixels of overlap, the same value DevidePanoramaImage uses.
@@ -576,7 +576,7 @@ namespace QuaviNor
 						}
 					}
 				}
-				return num >= 0;
+				return resultCode >= 0;
 			}
 		}
 
@@ -665,14 +665,14 @@ namespace QuaviNor
 		{
 			if (this.sBmpPanoramaTbl != null)
 			{
-				int num = this.sBmpPanoramaTbl.Length - 1;
+				int lastIndex = this.sBmpPanoramaTbl.Length - 1;
 				checked
 				{
-					for (int num2 = 0; num2 <= num; num2++)
+					for (int i = 0; i <= lastIndex; i++)
 					{
-						if (this.sBmpPanoramaTbl[num2] != null)
+						if (this.sBmpPanoramaTbl[i] != null)
 						{
-							this.sBmpPanoramaTbl[num2].Dispose();
+							this.sBmpPanoramaTbl[i].Dispose();
 						}
 					}
 					this.sBmpPanoramaTbl = null;
