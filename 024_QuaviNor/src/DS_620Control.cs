@@ -551,8 +551,7 @@ namespace QuaviNor
 					structPanoramaImageParam.srcWidth = (uint)this.PAPER_SIZE_WIDTH;
 					structPanoramaImageParam.srcHeight = (uint)this.PAPER_SIZE_HEIGHT;
 					this.PrintSetting();
-					int num2 = NumofDiv - 1;
-					for (int i = num2; i >= 0; i--)
+					for (int i = NumofDiv - 1; i >= 0; i--)
 					{
 						if (i == 0)
 						{
@@ -564,8 +563,7 @@ namespace QuaviNor
 						{
 							break;
 						}
-						bool flag = this.sPrintCtrl.SetPanoramaSetting(result, this.Numeric_OverlapWidth);
-						if (flag)
+						if (this.sPrintCtrl.SetPanoramaSetting(result, this.Numeric_OverlapWidth))
 						{
 							this.sPrintCtrl.DoPrint(ref this.sBmpPanoramaTbl[i], false);
 							Thread.Sleep(5000);
@@ -652,8 +650,7 @@ namespace QuaviNor
 				structDivideParam.srcHeight = (uint)this.sBmpSrc.Height;
 				structDivideParam.dstWidth = (uint)this.PAPER_SIZE_WIDTH;
 				structDivideParam.dstHeight = (uint)this.PAPER_SIZE_HEIGHT;
-				int num = PanoramaModule.Pano_DivImage(ref this.sBmpPanoramaTbl, ref this.sBmpSrc, ref structDivideParam);
-				result = num;
+				result = PanoramaModule.Pano_DivImage(ref this.sBmpPanoramaTbl, ref this.sBmpSrc, ref structDivideParam);
 				return result;
 			}
 		}
