@@ -2712,14 +2712,14 @@ namespace PanoramaPrintSample
         /// <summary>
         /// Two-phase wait for one copy. First it waits until the status equals 0x10002, logged as
         /// Printing, then until the status differs from it. The status after that must be 0x10001,
-        /// 0x10020 or 0x10040 to count as success. Each pass sleeps 1000 ms, so num counts roughly
+        /// 0x10020 or 0x10040 to count as success. Each pass sleeps 1000 ms, so waitSeconds counts roughly
         /// seconds and is logged every fifth pass. The loops end only on the status change or on
         /// xPrint_Cancel.
         /// </summary>
         private bool WaitingStatusTransition()
         {
-            int num = 0;
-            int num2;
+            int waitSeconds = 0;
+            int status;
 
             Console.WriteLine("[等待] 等待打印机状态变为 Printing...");
             while (Operators.ConditionalCompareObjectNotEqual(this.GetPrinterStatus(), 0x10002, false))
@@ -2729,10 +2729,10 @@ namespace PanoramaPrintSample
                     Console.WriteLine("[取消] 用户取消打印");
                     return false;
                 }
-                num++;
-                if ((num % 5) == 0)
+                waitSeconds++;
+                if ((waitSeconds % 5) == 0)
                 {
-                    Console.WriteLine("[等待] 等待中... (" + Conversions.ToString(num) + " 秒)");
+                    Console.WriteLine("[等待] 等待中... (" + Conversions.ToString(waitSeconds) + " 秒)");
                 }
                 Cx2APIWrapper.Sleep(0x3e8);
                 // DoEvents keeps the window responsive, so Button2 can set xPrint_Cancel during
@@ -2740,7 +2740,7 @@ namespace PanoramaPrintSample
                 Application.DoEvents();
             }
             Console.WriteLine("[等待] 打印机状态已变为 Printing");
-            num = 0;
+            waitSeconds = 0;
             Console.WriteLine("[等待] 等待打印机状态变为 Idle...");
             while (Operators.ConditionalCompareObjectEqual(this.GetPrinterStatus(), 0x10002, false))
             {
@@ -2749,24 +2749,24 @@ namespace PanoramaPrintSample
                     Console.WriteLine("[取消] 用户取消打印");
                     return false;
                 }
-                num++;
-                if ((num % 5) == 0)
+                waitSeconds++;
+                if ((waitSeconds % 5) == 0)
                 {
                     // A fresh read just for the log. It can differ from the value the loop
                     // condition tested.
-                    num2 = Conversions.ToInteger(this.GetPrinterStatus());
-                    Console.WriteLine("[等待] 打印中... (" + Conversions.ToString(num) + " 秒, 状态: " + Conversions.ToString(num2) + ")");
+                    status = Conversions.ToInteger(this.GetPrinterStatus());
+                    Console.WriteLine("[等待] 打印中... (" + Conversions.ToString(waitSeconds) + " 秒, 状态: " + Conversions.ToString(status) + ")");
                 }
                 Cx2APIWrapper.Sleep(0x3e8);
                 Application.DoEvents();
             }
             Console.WriteLine("[等待] 打印机状态已变为 Idle");
             // Read once more after the loop. This value, not the loop's last one, decides success.
-            num2 = Conversions.ToInteger(this.GetPrinterStatus());
-            Console.WriteLine("[等待] 最终打印机状态: " + Conversions.ToString(num2));
-            if ((num2 != 0x10001) && (num2 != 0x10020) && (num2 != 0x10040))
+            status = Conversions.ToInteger(this.GetPrinterStatus());
+            Console.WriteLine("[等待] 最终打印机状态: " + Conversions.ToString(status));
+            if ((status != 0x10001) && (status != 0x10020) && (status != 0x10040))
             {
-                Console.WriteLine("[错误] 打印机状态异常: " + Conversions.ToString(num2));
+                Console.WriteLine("[错误] 打印机状态异常: " + Conversions.ToString(status));
                 return false;
             }
             Console.WriteLine("[等待] 打印机状态正常");
@@ -2779,32 +2779,32 @@ namespace PanoramaPrintSample
         /// </summary>
         private bool SetPaperSizeInformation()
         {
-            bool flag1 = true;
+            bool result = true;
             Console.WriteLine("[纸张] 设置纸张尺寸: " + this.ComboBox1.Text);
-            string text1 = this.ComboBox1.Text;
+            string paperSize = this.ComboBox1.Text;
 
-            if (Operators.CompareString(text1, "6x8", false) == 0)
+            if (Operators.CompareString(paperSize, "6x8", false) == 0)
             {
                 this.PAPER_SIZE_WIDTH = PAPER_SIZE_WIDTH_6x8;
                 this.PAPER_SIZE_HEIGHT = PAPER_SIZE_HEIGHT_6x8;
                 this.sPrintCtrl.SetPprSize(Paper.PAPER_A5);
                 Console.WriteLine("[纸张] 纸张尺寸: " + Conversions.ToString(this.PAPER_SIZE_WIDTH) + "x" + Conversions.ToString(this.PAPER_SIZE_HEIGHT) + " (6x8)");
             }
-            else if (Operators.CompareString(text1, "8x10", false) == 0)
+            else if (Operators.CompareString(paperSize, "8x10", false) == 0)
             {
                 this.PAPER_SIZE_WIDTH = PAPER_SIZE_WIDTH_8x10;
                 this.PAPER_SIZE_HEIGHT = PAPER_SIZE_HEIGHT_8x10;
                 this.sPrintCtrl.SetPprSize(Paper.PAPER_8x10);
                 Console.WriteLine("[纸张] 纸张尺寸: " + Conversions.ToString(this.PAPER_SIZE_WIDTH) + "x" + Conversions.ToString(this.PAPER_SIZE_HEIGHT) + " (8x10)");
             }
-            else if (Operators.CompareString(text1, "8x12", false) == 0)
+            else if (Operators.CompareString(paperSize, "8x12", false) == 0)
             {
                 this.PAPER_SIZE_WIDTH = PAPER_SIZE_WIDTH_8x12;
                 this.PAPER_SIZE_HEIGHT = PAPER_SIZE_HEIGHT_8x12;
                 this.sPrintCtrl.SetPprSize(Paper.PAPER_8x12);
                 Console.WriteLine("[纸张] 纸张尺寸: " + Conversions.ToString(this.PAPER_SIZE_WIDTH) + "x" + Conversions.ToString(this.PAPER_SIZE_HEIGHT) + " (8x12)");
             }
-            else if (Operators.CompareString(text1, "A4", false) == 0)
+            else if (Operators.CompareString(paperSize, "A4", false) == 0)
             {
                 this.PAPER_SIZE_WIDTH = PAPER_SIZE_WIDTH_A4;
                 this.PAPER_SIZE_HEIGHT = PAPER_SIZE_HEIGHT_A4;
@@ -2814,9 +2814,9 @@ namespace PanoramaPrintSample
             else
             {
                 Console.WriteLine("[错误] 未知的纸张尺寸: " + this.ComboBox1.Text);
-                flag1 = false;
+                result = false;
             }
-            return flag1;
+            return result;
         }
 
         /// <summary>
@@ -2827,15 +2827,15 @@ namespace PanoramaPrintSample
         /// </summary>
         private void Button_ProcAndPrint_Click(object sender, EventArgs e)
         {
-            int num = Convert.ToInt32((decimal)this.CopyUpDown.Value);
-            bool flag = true;
+            int copies = Convert.ToInt32((decimal)this.CopyUpDown.Value);
+            bool success = true;
             string errorMessage = "";
 
             Console.WriteLine();
             Console.WriteLine("========================================");
             Console.WriteLine("[打印] 开始打印任务");
             Console.WriteLine("========================================");
-            Console.WriteLine("[打印] 打印份数: " + Conversions.ToString(num));
+            Console.WriteLine("[打印] 打印份数: " + Conversions.ToString(copies));
             Console.WriteLine("[打印] 图像文件: " + this.TextBox_SrcImgFilename.Text);
             Console.WriteLine("[打印] 纸张尺寸: " + this.ComboBox1.Text);
             Console.WriteLine("[打印] 分割数量: " + Conversions.ToString(this.Numeric_NumOfDiv.Value));
@@ -2848,9 +2848,9 @@ namespace PanoramaPrintSample
             if (!this.SetPaperSizeInformation())
             {
                 Console.WriteLine("[错误] 设置纸张尺寸失败");
-                flag = false;
+                success = false;
                 errorMessage = "设置纸张尺寸失败: 未知的纸张尺寸 " + this.ComboBox1.Text;
-                this.WriteResultFile(flag, errorMessage);
+                this.WriteResultFile(success, errorMessage);
                 if (IsThirdPartyProcessMode)
                 {
                     this.Close();
@@ -2871,9 +2871,9 @@ namespace PanoramaPrintSample
                 this.xPrint_Cancel = false;
 
                 int copyNumber = 1;
-                int remainingCopies = num;
+                int remainingCopies = copies;
 
-                // Each failing step sets flag false, records the message for the result file and
+                // Each failing step sets success false, records the message for the result file and
                 // breaks, so later copies are not attempted. Example: with 3 copies and a media
                 // shortfall at copy 2, remainingCopies stays at 2 and the media message is
                 // reported.
@@ -2889,7 +2889,7 @@ namespace PanoramaPrintSample
                     if (Conversions.ToBoolean(Operators.NotObject(this.CheckPanoramaEnable(true))))
                     {
                         Console.WriteLine("[错误] 打印机状态异常，无法打印");
-                        flag = false;
+                        success = false;
                         errorMessage = "打印机状态异常，无法打印";
                         break;
                     }
@@ -2902,7 +2902,7 @@ namespace PanoramaPrintSample
                     if (result < 0)
                     {
                         Console.WriteLine("[错误] 图像分割失败，错误代码: " + Conversions.ToString(result));
-                        flag = false;
+                        success = false;
                         // GetErrorMessage supplies the text for the result file. For listed codes,
                         // DevidePanoramaImage has already shown a message box.
                         errorMessage = this.GetErrorMessage(result);
@@ -2914,7 +2914,7 @@ namespace PanoramaPrintSample
                     if (!this.MakePanoramaImage())
                     {
                         Console.WriteLine("[错误] 全景图像处理失败");
-                        flag = false;
+                        success = false;
                         errorMessage = "全景图像处理失败";
                         break;
                     }
@@ -2926,7 +2926,7 @@ namespace PanoramaPrintSample
                     if (!this.WaitingStatusTransition())
                     {
                         Console.WriteLine("[错误] 等待打印机状态转换失败");
-                        flag = false;
+                        success = false;
                         errorMessage = "等待打印机状态转换失败: 打印机状态异常";
                         break;
                     }
@@ -2937,10 +2937,10 @@ namespace PanoramaPrintSample
                     Console.WriteLine("[打印] 第 " + Conversions.ToString(copyNumber - 1) + " 份打印完成，剩余: " + Conversions.ToString(remainingCopies) + " 份");
                 }
 
-                if (flag && remainingCopies > 0)
+                if (success && remainingCopies > 0)
                 {
-                    flag = false;
-                    errorMessage = "打印未完成: 计划打印 " + Conversions.ToString(num) + " 份，实际完成 " + Conversions.ToString(num - remainingCopies) + " 份";
+                    success = false;
+                    errorMessage = "打印未完成: 计划打印 " + Conversions.ToString(copies) + " 份，实际完成 " + Conversions.ToString(copies - remainingCopies) + " 份";
                 }
 
                 // Restores the controls whether the run succeeded or not. ChangeCtrlButtonProperty
@@ -2952,7 +2952,7 @@ namespace PanoramaPrintSample
 
                 Console.WriteLine();
                 Console.WriteLine("========================================");
-                if (flag)
+                if (success)
                 {
                     Console.WriteLine("[打印] 所有打印任务完成");
                 }
@@ -2963,7 +2963,7 @@ namespace PanoramaPrintSample
                 Console.WriteLine("========================================");
 
                 // Writes a result only in job mode. Outside job mode the call does nothing.
-                this.WriteResultFile(flag, errorMessage);
+                this.WriteResultFile(success, errorMessage);
 
                 // Close comes after WriteResultFile, so the result file is complete before the
                 // form goes away.
@@ -3021,8 +3021,8 @@ namespace PanoramaPrintSample
         /// </summary>
         private void UpdateSensorInfomation()
         {
-            float num = 0f;
-            float num2 = 0f;
+            float temperature = 0f;
+            float humidity = 0f;
             PrinterControler controler = this.sPrintCtrl;
             if (controler.IsConnected())
             {
@@ -3042,13 +3042,13 @@ namespace PanoramaPrintSample
                     // shown only when the sensor radio is on and GetSensorValue returns non-zero.
                     // The & operator does not short-circuit, so GetSensorValue runs even when the
                     // immediate radio is selected.
-                    if ((-(this.Radio_CorrSensorValue.Checked ? 1 : 0) & controler.GetSensorValue(ref num, ref num2)) != 0)
+                    if ((-(this.Radio_CorrSensorValue.Checked ? 1 : 0) & controler.GetSensorValue(ref temperature, ref humidity)) != 0)
                     {
                         // F0 rounds to a whole number, e.g. 24.6 shows as "25".
                         // SetEnvironmentCorrection parses this text, so correction in sensor mode
                         // always receives whole degrees and whole percent.
-                        this.Label_CorrSensTempVal.Text = num.ToString("F0");
-                        this.Label_CorrSensHumidVal.Text = num2.ToString("F0");
+                        this.Label_CorrSensTempVal.Text = temperature.ToString("F0");
+                        this.Label_CorrSensHumidVal.Text = humidity.ToString("F0");
                     }
                     else
                     {
@@ -3065,19 +3065,19 @@ namespace PanoramaPrintSample
         /// </summary>
         private void ChangeCtrlButtonProperty(bool bEnable = true)
         {
-            bool flag = false;
+            bool canPrint = false;
             if (bEnable)
             {
                 if (this.sBmpSrc != null)
                 {
-                    flag = true;
+                    canPrint = true;
                 }
             }
             else
             {
-                flag = false;
+                canPrint = false;
             }
-            this.Button_ProcAndPrint.Enabled = flag & this.sPrintCtrl.IsConnected();
+            this.Button_ProcAndPrint.Enabled = canPrint & this.sPrintCtrl.IsConnected();
         }
 
         /// <summary>
@@ -3194,8 +3194,8 @@ namespace PanoramaPrintSample
         {
             IEnumerator enumerator = null;
             List<string>.Enumerator enumerator2 = default(List<string>.Enumerator);
-            string str = "";
-            string str2 = "";
+            string printerName = "";
+            string portName = "";
 
             if (IsThirdPartyProcessMode)
             {
@@ -3208,21 +3208,21 @@ namespace PanoramaPrintSample
                     enumerator = PrinterSettings.InstalledPrinters.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
-                        string str4 = Conversions.ToString(enumerator.Current);
+                        string installedName = Conversions.ToString(enumerator.Current);
                         try
                         {
-                            string str5 = GetPrinterPort.GetPortName(ref str4);
-                            if ((Operators.CompareString(str5, "", false) != 0) && (str5.IndexOf("USB") >= 0))
+                            string installedPort = GetPrinterPort.GetPortName(ref installedName);
+                            if ((Operators.CompareString(installedPort, "", false) != 0) && (installedPort.IndexOf("USB") >= 0))
                             {
-                                availablePrinters.Add(str4);
-                                Console.WriteLine("[打印机] 找到USB打印机: " + str4 + " (端口: " + str5 + ")");
+                                availablePrinters.Add(installedName);
+                                Console.WriteLine("[打印机] 找到USB打印机: " + installedName + " (端口: " + installedPort + ")");
                             }
                         }
                         catch (Exception exception1)
                         {
                             ProjectData.SetProjectError(exception1);
                             Exception ex = exception1;
-                            Console.WriteLine("[警告] 无法访问打印机: " + str4 + ", 错误: " + ex.Message);
+                            Console.WriteLine("[警告] 无法访问打印机: " + installedName + ", 错误: " + ex.Message);
                             ProjectData.ClearProjectError();
                         }
                     }
@@ -3256,8 +3256,8 @@ namespace PanoramaPrintSample
                             // Compares whole names ignoring case; a substring does not match.
                             if (current.Equals(ThirdPartyProcessPrinterName, StringComparison.OrdinalIgnoreCase))
                             {
-                                str = current;
-                                Console.WriteLine("[打印机] 找到匹配的打印机: " + str);
+                                printerName = current;
+                                Console.WriteLine("[打印机] 找到匹配的打印机: " + printerName);
                                 break;
                             }
                         }
@@ -3268,26 +3268,26 @@ namespace PanoramaPrintSample
                     }
                 }
 
-                if (string.IsNullOrEmpty(str) && (availablePrinters.Count > 0))
+                if (string.IsNullOrEmpty(printerName) && (availablePrinters.Count > 0))
                 {
-                    str = availablePrinters[0];
-                    Console.WriteLine("[打印机] 使用第一个可用打印机: " + str);
+                    printerName = availablePrinters[0];
+                    Console.WriteLine("[打印机] 使用第一个可用打印机: " + printerName);
                 }
 
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(printerName))
                 {
                     try
                     {
                         // The port is looked up again for the chosen name, because the value from
                         // the search loop was not kept.
-                        str2 = GetPrinterPort.GetPortName(ref str);
-                        Console.WriteLine("[打印机] 选择的打印机: " + str + " (端口: " + str2 + ")");
+                        portName = GetPrinterPort.GetPortName(ref printerName);
+                        Console.WriteLine("[打印机] 选择的打印机: " + printerName + " (端口: " + portName + ")");
                     }
                     catch (Exception exception2)
                     {
                         ProjectData.SetProjectError(exception2);
                         Exception ex = exception2;
-                        Console.WriteLine("[错误] 获取打印机端口失败: " + str + ", 错误: " + ex.Message);
+                        Console.WriteLine("[错误] 获取打印机端口失败: " + printerName + ", 错误: " + ex.Message);
                         this.Label_PrinterName.Text = "Not connected";
                         this.Timer_Mon.Enabled = false;
                         ProjectData.ClearProjectError();
@@ -3297,11 +3297,11 @@ namespace PanoramaPrintSample
             }
             else
             {
-                DlgPortSelecter selecter1 = new DlgPortSelecter();
-                if (selecter1.ShowDialog() == DialogResult.OK)
+                DlgPortSelecter selecter = new DlgPortSelecter();
+                if (selecter.ShowDialog() == DialogResult.OK)
                 {
-                    str = selecter1.PrinterName;
-                    str2 = selecter1.PortName;
+                    printerName = selecter.PrinterName;
+                    portName = selecter.PortName;
                 }
                 else
                 {
@@ -3309,7 +3309,7 @@ namespace PanoramaPrintSample
                     // label and the timer.
                     if (this.sPrintCtrl.IsConnected())
                     {
-                        this.Label_PrinterName.Text = selecter1.PrinterName;
+                        this.Label_PrinterName.Text = selecter.PrinterName;
                         this.Timer_Mon.Enabled = true;
                         return;
                     }
@@ -3321,17 +3321,17 @@ namespace PanoramaPrintSample
 
             // Both name and port are needed. InitializeAPIWithPrinter runs before OpenPort because
             // it picks the API object by printer name and rebuilds the overcoat list.
-            if (!string.IsNullOrEmpty(str) && !string.IsNullOrEmpty(str2))
+            if (!string.IsNullOrEmpty(printerName) && !string.IsNullOrEmpty(portName))
             {
                 Console.WriteLine("[打印机] 初始化API...");
-                My.MyProject.Forms.DlgPortSelecter.SetPrinterInfo(str, str2);
-                this.InitializeAPIWithPrinter(str);
+                My.MyProject.Forms.DlgPortSelecter.SetPrinterInfo(printerName, portName);
+                this.InitializeAPIWithPrinter(printerName);
                 Console.WriteLine("[打印机] 打开打印机端口...");
-                this.sPrintCtrl.OpenPort(ref str, ref str2);
+                this.sPrintCtrl.OpenPort(ref printerName, ref portName);
                 if (this.sPrintCtrl.IsConnected())
                 {
-                    Console.WriteLine("[打印机] 打印机连接成功: " + str);
-                    this.Label_PrinterName.Text = str;
+                    Console.WriteLine("[打印机] 打印机连接成功: " + printerName);
+                    this.Label_PrinterName.Text = printerName;
                     // Timer_Mon polls status and sensor every 1000 ms only while connected.
                     this.Timer_Mon.Enabled = true;
                 }
@@ -3443,8 +3443,8 @@ namespace PanoramaPrintSample
         {
             if (this.sBmpPanoramaTbl != null)
             {
-                int num2 = this.sBmpPanoramaTbl.Length - 1;
-                for (int i = 0; i <= num2; i++)
+                int lastIndex = this.sBmpPanoramaTbl.Length - 1;
+                for (int i = 0; i <= lastIndex; i++)
                 {
                     if (this.sBmpPanoramaTbl[i] != null)
                     {
@@ -3466,7 +3466,7 @@ namespace PanoramaPrintSample
         /// </summary>
         private int DevidePanoramaImage()
         {
-            int num;
+            int result;
             ClassPanoramaCommon.StructDivideParam param;
             Console.WriteLine("[分割] 开始分割图像...");
             Console.WriteLine("[分割] 源图像尺寸: " + Conversions.ToString(this.sBmpSrc.Width) + "x" + Conversions.ToString(this.sBmpSrc.Height));
@@ -3493,17 +3493,17 @@ namespace PanoramaPrintSample
             Console.WriteLine("  [分割] dstWidth: " + Conversions.ToString(param.dstWidth));
             Console.WriteLine("  [分割] dstHeight: " + Conversions.ToString(param.dstHeight));
             Console.WriteLine("[分割] 执行图像分割...");
-            num = PanoramaModule.Pano_DivImage(ref this.sBmpPanoramaTbl, ref this.sBmpSrc, ref param);
-            if (num < 0)
+            result = PanoramaModule.Pano_DivImage(ref this.sBmpPanoramaTbl, ref this.sBmpSrc, ref param);
+            if (result < 0)
             {
-                Console.WriteLine("[错误] 图像分割失败，错误代码: " + Conversions.ToString(num));
-                this.ErrorMessageOut(num);
+                Console.WriteLine("[错误] 图像分割失败，错误代码: " + Conversions.ToString(result));
+                this.ErrorMessageOut(result);
             }
             else
             {
                 Console.WriteLine("[分割] 图像分割成功");
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -3536,12 +3536,12 @@ namespace PanoramaPrintSample
         /// </summary>
         private int SetEnvironmentCorrection()
         {
-            int num;
-            int num2 = 0;
+            int result;
+            int correctionResult = 0;
             if (this.CheckBox_CorrectEnable)
             {
-                double num3;
-                double num4;
+                double temperature;
+                double humidity;
                 if (this.Radio_CorrSensorValue.Checked)
                 {
                     // Refreshes the labels first, because the correction values are parsed back
@@ -3551,30 +3551,30 @@ namespace PanoramaPrintSample
                     {
                         // When a label shows "--", the parse throws. Error -7 is then shown and 0
                         // is returned, so MakePanoramaImage carries on to the strips.
-                        num3 = Conversions.ToDouble(Label_CorrSensTempVal.Text);
-                        num4 = Conversions.ToDouble(Label_CorrSensHumidVal.Text);
+                        temperature = Conversions.ToDouble(Label_CorrSensTempVal.Text);
+                        humidity = Conversions.ToDouble(Label_CorrSensHumidVal.Text);
                     }
                     catch (Exception exception1)
                     {
                         ProjectData.SetProjectError(exception1);
                         Exception ex = exception1;
                         this.ErrorMessageOut(-7);
-                        num = 0;
+                        result = 0;
                         ProjectData.ClearProjectError();
-                        return num;
+                        return result;
                     }
                 }
                 else
                 {
                     // Immediate mode. Temperature is limited to 0..50 by the control's Maximum;
                     // humidity is limited by the NumericUpDown defaults of 0..100.
-                    num3 = Convert.ToDouble(this.Numeric_CorrImmTempVal.Value);
-                    num4 = Convert.ToDouble(this.Numeric_CorrImmHumidVal.Value);
+                    temperature = Convert.ToDouble(this.Numeric_CorrImmTempVal.Value);
+                    humidity = Convert.ToDouble(this.Numeric_CorrImmHumidVal.Value);
                 }
-                num2 = PanoramaModule.Pano_SetCorrectionParam(num3, num4, this.TextBox_CorrFilename.Text);
+                correctionResult = PanoramaModule.Pano_SetCorrectionParam(temperature, humidity, this.TextBox_CorrFilename.Text);
             }
-            num = num2;
-            return num;
+            result = correctionResult;
+            return result;
         }
 
         /// <summary>
@@ -3587,7 +3587,7 @@ namespace PanoramaPrintSample
         {
             ClassPanoramaCommon.StructPanoramaImageParam param;
             int index;
-            int num3;
+            int result;
             bool bLast = false;
 
             Console.WriteLine("[处理] 开始处理全景图像...");
@@ -3617,10 +3617,10 @@ namespace PanoramaPrintSample
             Console.WriteLine("[处理] 设置环境校正...");
             // A negative code skips the whole strip loop and goes straight to the error report at
             // the end.
-            num3 = this.SetEnvironmentCorrection();
-            if (num3 < 0)
+            result = this.SetEnvironmentCorrection();
+            if (result < 0)
             {
-                Console.WriteLine("[错误] 环境校正设置失败，错误代码: " + Conversions.ToString(num3));
+                Console.WriteLine("[错误] 环境校正设置失败，错误代码: " + Conversions.ToString(result));
             }
             else
             {
@@ -3660,11 +3660,11 @@ namespace PanoramaPrintSample
                         string lutPath2st = TextBox_LUTFilename.Text;
                         // The strip is passed by reference. sBmpPanoramaTbl must still hold the
                         // NumOfDiv entries made by DevidePanoramaImage.
-                        num3 = PanoramaModule.Pano_ProcImage1st(ref this.sBmpPanoramaTbl[index], ref param, ref icctbl, ref lutPath2st);
+                        result = PanoramaModule.Pano_ProcImage1st(ref this.sBmpPanoramaTbl[index], ref param, ref icctbl, ref lutPath2st);
                         TextBox_LUTFilename.Text = lutPath2st;
-                        if (num3 < 0)
+                        if (result < 0)
                         {
-                            Console.WriteLine("[错误] 处理第一个片段失败，错误代码: " + Conversions.ToString(num3));
+                            Console.WriteLine("[错误] 处理第一个片段失败，错误代码: " + Conversions.ToString(result));
                             break;
                         }
                     }
@@ -3672,11 +3672,11 @@ namespace PanoramaPrintSample
                     {
                         Console.WriteLine("[处理] 处理中间片段...");
                         string lutPathMid = TextBox_LUTFilename.Text;
-                        num3 = PanoramaModule.Pano_ProcImageMid(ref this.sBmpPanoramaTbl[index], ref param, ref icctbl, ref lutPathMid);
+                        result = PanoramaModule.Pano_ProcImageMid(ref this.sBmpPanoramaTbl[index], ref param, ref icctbl, ref lutPathMid);
                         TextBox_LUTFilename.Text = lutPathMid;
-                        if (num3 < 0)
+                        if (result < 0)
                         {
-                            Console.WriteLine("[错误] 处理中间片段失败，错误代码: " + Conversions.ToString(num3));
+                            Console.WriteLine("[错误] 处理中间片段失败，错误代码: " + Conversions.ToString(result));
                             break;
                         }
                     }
@@ -3684,11 +3684,11 @@ namespace PanoramaPrintSample
                     {
                         Console.WriteLine("[处理] 处理最后一个片段 (最先打印)...");
                         string lutPathLast = TextBox_LUTFilename.Text;
-                        num3 = PanoramaModule.Pano_ProcImageLast(ref this.sBmpPanoramaTbl[index], ref param, ref icctbl, ref lutPathLast);
+                        result = PanoramaModule.Pano_ProcImageLast(ref this.sBmpPanoramaTbl[index], ref param, ref icctbl, ref lutPathLast);
                         TextBox_LUTFilename.Text = lutPathLast;
-                        if (num3 < 0)
+                        if (result < 0)
                         {
-                            Console.WriteLine("[错误] 处理最后一个片段失败，错误代码: " + Conversions.ToString(num3));
+                            Console.WriteLine("[错误] 处理最后一个片段失败，错误代码: " + Conversions.ToString(result));
                             break;
                         }
                         // bLast turns true only on index 0, the final pass, so SetPanoramaSetting
@@ -3722,12 +3722,12 @@ namespace PanoramaPrintSample
                 }
             }
 
-            // A negative num3 from the correction step or a Pano_ProcImage call produces the
+            // A negative result from the correction step or a Pano_ProcImage call produces the
             // message box and a false return.
-            if (num3 < 0)
+            if (result < 0)
             {
                 Console.WriteLine("[错误] 全景图像处理失败");
-                this.ErrorMessageOut(num3);
+                this.ErrorMessageOut(result);
                 return false;
             }
             else
@@ -3742,109 +3742,109 @@ namespace PanoramaPrintSample
         /// </summary>
         public void ErrorMessageOut(int res)
         {
-            string text1 = "Failed in panorama image process. \r\n";
+            string message = "Failed in panorama image process. \r\n";
             switch (res)
             {
                 case -1:
-                    text1 = text1 + "<< File open error. >>";
+                    message = message + "<< File open error. >>";
                     break;
 
                 case -2:
-                    text1 = text1 + "<< Memory not enough. >>";
+                    message = message + "<< Memory not enough. >>";
                     break;
 
                 case -3:
-                    text1 = text1 + "<< Invalid parameter. >>";
+                    message = message + "<< Invalid parameter. >>";
                     break;
 
                 case -4:
-                    text1 = text1 + "<< Invalid state. >>";
+                    message = message + "<< Invalid state. >>";
                     break;
 
                 case -5:
-                    text1 = text1 + "<< No data. >>";
+                    message = message + "<< No data. >>";
                     break;
 
                 case -6:
-                    text1 = text1 + "<< Invalid internal parameter. >>";
+                    message = message + "<< Invalid internal parameter. >>";
                     break;
 
                 case -7:
-                    text1 = text1 + "<< Internal error. >>";
+                    message = message + "<< Internal error. >>";
                     break;
 
                 case -8:
-                    text1 = text1 + "<< Unsupported. >>";
+                    message = message + "<< Unsupported. >>";
                     break;
 
                 case -9:
-                    text1 = text1 + "<< No duty data. >>";
+                    message = message + "<< No duty data. >>";
                     break;
 
                 case -10:
-                    text1 = text1 + "<< Invalid Environment. >>";
+                    message = message + "<< Invalid Environment. >>";
                     break;
 
                 case -101:
-                    text1 = text1 + "<< Invalid ICC table management file name or path. >>";
+                    message = message + "<< Invalid ICC table management file name or path. >>";
                     break;
 
                 case -105:
-                    text1 = text1 + "<< ICC table has no data. >>";
+                    message = message + "<< ICC table has no data. >>";
                     break;
 
                 case -110:
-                    text1 = text1 + "<< Invalid ICC table file format. >>";
+                    message = message + "<< Invalid ICC table file format. >>";
                     break;
 
                 case -201:
-                    text1 = text1 + "<< ICC profile open error. >>";
+                    message = message + "<< ICC profile open error. >>";
                     break;
 
                 case -206:
-                    text1 = text1 + "<< Creating color transform has failed. >>";
+                    message = message + "<< Creating color transform has failed. >>";
                     break;
 
                 case -207:
-                    text1 = text1 + "<< Color conversion has failed. >>";
+                    message = message + "<< Color conversion has failed. >>";
                     break;
 
                 case -300:
-                    text1 = text1 + "<< Invalid Look-Up Table file name or path. >>";
+                    message = message + "<< Invalid Look-Up Table file name or path. >>";
                     break;
 
                 case -305:
-                    text1 = text1 + "<< Look-Up Table file has no data. >>";
+                    message = message + "<< Look-Up Table file has no data. >>";
                     break;
 
                 case -310:
-                    text1 = text1 + "<< Invalid Look-Up Table file format. >>";
+                    message = message + "<< Invalid Look-Up Table file format. >>";
                     break;
 
                 case -311:
-                    text1 = text1 + "<< The element number of Look-Up Table file is too little. >>";
+                    message = message + "<< The element number of Look-Up Table file is too little. >>";
                     break;
 
                 case -400:
-                    text1 = text1 + "<< Invalid correct table file name or path. >>";
+                    message = message + "<< Invalid correct table file name or path. >>";
                     break;
 
                 case -405:
-                    text1 = text1 + "<< Correct table file has no data. >>";
+                    message = message + "<< Correct table file has no data. >>";
                     break;
 
                 case -410:
-                    text1 = text1 + "<< Invalid correct table file format. >>";
+                    message = message + "<< Invalid correct table file format. >>";
                     break;
 
                 case -411:
-                    text1 = text1 + "<< Correct table file data has overlapped. >>";
+                    message = message + "<< Correct table file data has overlapped. >>";
                     break;
 
                 default:
                     return;
             }
-            MessageBox.Show(text1, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
 
         /// <summary>
@@ -4082,7 +4082,7 @@ namespace PanoramaPrintSample
             if (wait)
             {
                 Console.WriteLine("[检查] 等待全景打印可用...");
-                int num2 = 0;
+                int waitSeconds = 0;
                 // Polls every 1000 ms until panorama printing is reported possible. Cancel is the
                 // only other way out.
                 while (!Cx2APIWrapper.PRINTER_INFO_PanoramaPrint(ref strload))
@@ -4092,10 +4092,10 @@ namespace PanoramaPrintSample
                         Console.WriteLine("[取消] 用户取消打印");
                         return false;
                     }
-                    num2++;
-                    if ((num2 % 5) == 0)
+                    waitSeconds++;
+                    if ((waitSeconds % 5) == 0)
                     {
-                        Console.WriteLine("[检查] 等待中... (" + Conversions.ToString(num2) + " 秒)");
+                        Console.WriteLine("[检查] 等待中... (" + Conversions.ToString(waitSeconds) + " 秒)");
                     }
                     Cx2APIWrapper.Sleep(0x3e8);
                     Application.DoEvents();
@@ -4191,7 +4191,7 @@ namespace PanoramaPrintSample
         /// </summary>
         public int CheckEnvironment()
         {
-            int num;
+            int bitness;
             PlatformID platform = Environment.OSVersion.Platform;
             if (PlatformID.Win32NT == platform)
             {
@@ -4203,13 +4203,13 @@ namespace PanoramaPrintSample
             }
             if (IntPtr.Size == 4)
             {
-                num = 0x20;
+                bitness = 0x20;
             }
             else
             {
-                num = 0x40;
+                bitness = 0x40;
             }
-            return num;
+            return bitness;
         }
     }
 }
