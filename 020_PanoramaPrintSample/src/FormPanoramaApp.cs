@@ -3512,7 +3512,6 @@ namespace PanoramaPrintSample
         /// </summary>
         private bool WaitingForReceiveBuffer()
         {
-            bool flag;
             while (true)
             {
                 if (this.xPrint_Cancel)
@@ -3526,8 +3525,7 @@ namespace PanoramaPrintSample
                 Application.DoEvents();
                 Cx2APIWrapper.Sleep(0x3e8);
             }
-            flag = true;
-            return flag;
+            return true;
         }
 
         /// <summary>
@@ -4061,7 +4059,6 @@ namespace PanoramaPrintSample
         private object CheckPanoramaEnable(bool wait)
         {
             string strload = null;
-            object flag;
             int media_remain_cnt;
 
             Console.WriteLine("[检查] 检查介质剩余数量...");
@@ -4074,8 +4071,7 @@ namespace PanoramaPrintSample
                 {
                     MessageBox.Show("Media remaining number is not enough.", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
-                flag = false;
-                return flag;
+                return false;
             }
 
             Console.WriteLine("[检查] 检查全景打印是否可用...");
@@ -4112,13 +4108,11 @@ namespace PanoramaPrintSample
                     {
                         MessageBox.Show("Can not print the panoramic printing, now.", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
-                    flag = false;
-                    return flag;
+                    return false;
                 }
                 Console.WriteLine("[检查] 全景打印可用");
             }
-            flag = true;
-            return flag;
+            return true;
         }
 
         private void Button2_Click(object sender, EventArgs e)
