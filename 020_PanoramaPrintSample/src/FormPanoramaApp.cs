@@ -2827,7 +2827,7 @@ namespace PanoramaPrintSample
         /// </summary>
         private void Button_ProcAndPrint_Click(object sender, EventArgs e)
         {
-            int copies = Convert.ToInt32((decimal)this.CopyUpDown.Value);
+            int copies = Convert.ToInt32(this.CopyUpDown.Value);
             bool success = true;
             string errorMessage = "";
 
@@ -3478,7 +3478,7 @@ namespace PanoramaPrintSample
             Console.WriteLine("[分割] 分配缓冲区...");
             // Example: 6x8 with 2 panels allocates two bitmaps of 0x984 x 0x734 (2436 x 1844).
             PanoramaModule.Pano_AllocBitmap(ref this.sBmpPanoramaTbl, this.PAPER_SIZE_WIDTH, this.PAPER_SIZE_HEIGHT, Convert.ToInt32(this.Numeric_NumOfDiv.Value));
-            param.numOfDiv = Convert.ToUInt32((decimal)this.Numeric_NumOfDiv.Value);
+            param.numOfDiv = Convert.ToUInt32(this.Numeric_NumOfDiv.Value);
             // 2 * 300 = 600 with the default overlap.
             param.overlapWidth = (uint)Convert.ToInt32((double)(this.Numeric_OverlapWidth * 300f));
             param.srcWidth = (uint)this.sBmpSrc.Width;
@@ -3645,7 +3645,7 @@ namespace PanoramaPrintSample
                 Console.WriteLine("[处理] 开始处理分割后的图像片段 (从后往前)...");
                 // Numeric_NumOfDiv is limited to 2..3, so index starts at 1 or 2 and the loop
                 // always reaches 0.
-                for (index = Convert.ToInt32((decimal)(Numeric_NumOfDiv.Value - 1m)); index >= 0; index--)
+                for (index = Convert.ToInt32(Numeric_NumOfDiv.Value - 1m); index >= 0; index--)
                 {
                     Console.WriteLine("[处理] 处理第 " + Conversions.ToString(this.Numeric_NumOfDiv.Value - index) + " 个片段 (索引 " + Conversions.ToString(index) + ")...");
 
