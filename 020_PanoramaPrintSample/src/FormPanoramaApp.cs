@@ -2722,7 +2722,7 @@ namespace PanoramaPrintSample
             int status;
 
             Console.WriteLine("[等待] 等待打印机状态变为 Printing...");
-            while (Operators.ConditionalCompareObjectNotEqual(this.GetPrinterStatus(), 0x10002, false))
+            while (Operators.ConditionalCompareObjectNotEqual(this.GetPrinterStatus(), CommonDef.STATUS_USUALLY_PRINTING, false))
             {
                 if (this.xPrint_Cancel)
                 {
@@ -2742,7 +2742,7 @@ namespace PanoramaPrintSample
             Console.WriteLine("[等待] 打印机状态已变为 Printing");
             waitSeconds = 0;
             Console.WriteLine("[等待] 等待打印机状态变为 Idle...");
-            while (Operators.ConditionalCompareObjectEqual(this.GetPrinterStatus(), 0x10002, false))
+            while (Operators.ConditionalCompareObjectEqual(this.GetPrinterStatus(), CommonDef.STATUS_USUALLY_PRINTING, false))
             {
                 if (this.xPrint_Cancel)
                 {
@@ -2764,7 +2764,7 @@ namespace PanoramaPrintSample
             // Read once more after the loop. This value, not the loop's last one, decides success.
             status = Conversions.ToInteger(this.GetPrinterStatus());
             Console.WriteLine("[等待] 最终打印机状态: " + Conversions.ToString(status));
-            if ((status != 0x10001) && (status != 0x10020) && (status != 0x10040))
+            if ((status != CommonDef.STATUS_USUALLY_IDLE) && (status != CommonDef.STATUS_USUALLY_COOLING) && (status != CommonDef.STATUS_USUALLY_MOTCOOLING))
             {
                 Console.WriteLine("[错误] 打印机状态异常: " + Conversions.ToString(status));
                 return false;

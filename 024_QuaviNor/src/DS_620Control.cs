@@ -221,101 +221,101 @@ namespace QuaviNor
 			{
 				text = "ERROR!";
 			}
-			else if ((statusCode & 65536) != 0)
+			else if ((statusCode & CommonDef.GROUP_USUALLY) != 0)
 			{
 				switch (statusCode)
 				{
-				case 65537:
+				case CommonDef.STATUS_USUALLY_IDLE:
 					text = "空闲";
 					break;
-				case 65538:
+				case CommonDef.STATUS_USUALLY_PRINTING:
 					text = "打印中";
 					break;
-				case 65540:
+				case CommonDef.STATUS_USUALLY_STANDSTILL:
 					text = "暂停";
 					break;
-				case 65544:
+				case CommonDef.STATUS_USUALLY_PAPER_END:
 					text = "纸张结束";
 					break;
-				case 65552:
+				case CommonDef.STATUS_USUALLY_RIBBON_END:
 					text = "色彩结束";
 					break;
-				case 65568:
+				case CommonDef.STATUS_USUALLY_COOLING:
 					text = "头部冷却";
 					break;
-				case 65600:
+				case CommonDef.STATUS_USUALLY_MOTCOOLING:
 					text = "电机冷却";
 					break;
-				case 98304:
+				case CommonDef.STATUS_USUALLY_STANDBY_MODE:
 					text = "待机模式";
 					break;
 				}
 			}
-			else if ((statusCode & 131072) != 0)
+			else if ((statusCode & CommonDef.GROUP_SETTING) != 0)
 			{
 				switch (statusCode)
 				{
-				case 131073:
+				case CommonDef.STATUS_SETTING_COVER_OPEN:
 					text = "盖子打开";
 					break;
-				case 131074:
+				case CommonDef.STATUS_SETTING_PAPER_JAM:
 					text = "卡纸";
 					break;
-				case 131076:
+				case CommonDef.STATUS_SETTING_RIBBON_ERR:
 					text = "功能区错误";
 					break;
-				case 131080:
+				case CommonDef.STATUS_SETTING_PAPER_ERR:
 					text = "纸张定义错误";
 					break;
-				case 131088:
+				case CommonDef.STATUS_SETTING_DATA_ERR:
 					text = "数据错误";
 					break;
-				case 131104:
+				case CommonDef.STATUS_SETTING_SCRAPBOX_ERR:
 					text = "废料箱错误";
 					break;
 				}
 			}
-			else if ((statusCode & 262144) != 0)
+			else if ((statusCode & CommonDef.GROUP_HARDWARE) != 0)
 			{
 				switch (statusCode)
 				{
-				case 262145:
+				case CommonDef.STATUS_HARDWARE_ERR01:
 					text = "磁头电压错误";
 					break;
-				case 262146:
+				case CommonDef.STATUS_HARDWARE_ERR02:
 					text = "头部位置错误";
 					break;
-				case 262148:
+				case CommonDef.STATUS_HARDWARE_ERR03:
 					text = "风扇停止错误";
 					break;
-				case 262152:
+				case CommonDef.STATUS_HARDWARE_ERR04:
 					text = "刀具错误";
 					break;
-				case 262160:
+				case CommonDef.STATUS_HARDWARE_ERR05:
 					text = "夹辊错误";
 					break;
-				case 262176:
+				case CommonDef.STATUS_HARDWARE_ERR06:
 					text = "头部温度异常";
 					break;
-				case 262208:
+				case CommonDef.STATUS_HARDWARE_ERR07:
 					text = "介质温度异常";
 					break;
-				case 262272:
+				case CommonDef.STATUS_HARDWARE_ERR08:
 					text = "色带张力错误";
 					break;
-				case 262400:
+				case CommonDef.STATUS_HARDWARE_ERR09:
 					text = "RFID模块错误";
 					break;
-				case 262656:
+				case CommonDef.STATUS_HARDWARE_ERR10:
 					text = "电机温度异常";
 					break;
 				}
 			}
-			else if ((statusCode & 524288) != 0)
+			else if ((statusCode & CommonDef.GROUP_SYSTEM) != 0)
 			{
 				text = "系统错误";
 			}
-			else if ((statusCode & 1048576) != 0)
+			else if ((statusCode & CommonDef.GROUP_FLSHPROG) != 0)
 			{
 				text = "FLSH编程模式";
 			}
@@ -373,7 +373,7 @@ namespace QuaviNor
 			{
 				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			while (Operators.ConditionalCompareObjectNotEqual(obj, 65538, false))
+			while (Operators.ConditionalCompareObjectNotEqual(obj, CommonDef.STATUS_USUALLY_PRINTING, false))
 			{
 				if (this.xPrint_Cancel)
 				{
@@ -410,7 +410,7 @@ namespace QuaviNor
 			{
 				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			while (Operators.ConditionalCompareObjectEqual(obj, 65538, false))
+			while (Operators.ConditionalCompareObjectEqual(obj, CommonDef.STATUS_USUALLY_PRINTING, false))
 			{
 				if (this.xPrint_Cancel)
 				{
@@ -446,7 +446,7 @@ namespace QuaviNor
 				PrinterGlobal.sPortNo = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
 			int finalStatus = Conversions.ToInteger(obj);
-			return finalStatus == 65537 || finalStatus == 65568 || finalStatus == 65600;
+			return finalStatus == CommonDef.STATUS_USUALLY_IDLE || finalStatus == CommonDef.STATUS_USUALLY_COOLING || finalStatus == CommonDef.STATUS_USUALLY_MOTCOOLING;
 		}
 
 		private object CheckPanoramaEnable(bool wait)
