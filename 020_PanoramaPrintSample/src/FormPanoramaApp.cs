@@ -4018,11 +4018,11 @@ namespace PanoramaPrintSample
             }
             if (this.ComboBox_OverCoat.SelectedIndex == 0)
             {
-                controler.SetOvercoat(0);
+                controler.SetOvercoat(CommonDef.OVERCOAT_FINISH_GLOSSY);
             }
             else if (this.ComboBox_OverCoat.SelectedIndex == 1)
             {
-                controler.SetOvercoat(1);
+                controler.SetOvercoat(CommonDef.OVERCOAT_FINISH_MATTE1);
             }
             else
             {
@@ -4030,7 +4030,7 @@ namespace PanoramaPrintSample
                 // only for PRNTER_NAME_DS820 printers.
                 if (this.ComboBox_OverCoat.SelectedIndex == 2)
                 {
-                    controler.SetOvercoat(0x16);
+                    controler.SetOvercoat(CommonDef.OVERCOAT_FINISH_LUSTER);
                     return;
                 }
 
@@ -4041,11 +4041,11 @@ namespace PanoramaPrintSample
                 }
                 if (this.ComboBox_OverCoat.SelectedIndex == 4)
                 {
-                    controler.SetOvercoat(0x15);
+                    controler.SetOvercoat(CommonDef.OVERCOAT_FINISH_FINEMATTE);
                 }
                 else
                 {
-                    controler.SetOvercoat(0);
+                    controler.SetOvercoat(CommonDef.OVERCOAT_FINISH_GLOSSY);
                 }
             }
         }

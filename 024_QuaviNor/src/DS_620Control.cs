@@ -600,7 +600,7 @@ namespace QuaviNor
 		{
 			this.sPrintCtrl.SetResolution(300);
 			this.sPrintCtrl.SetHighDensityMode(0);
-			this.sPrintCtrl.SetOvercoat(0);
+			this.sPrintCtrl.SetOvercoat(CommonDef.OVERCOAT_FINISH_GLOSSY);
 		}
 
 		/// <summary>
