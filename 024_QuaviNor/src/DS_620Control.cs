@@ -74,12 +74,12 @@ namespace QuaviNor
 			{
 				// Picks the driver classes by process bitness, not by the OS, so a 32-bit process
 				// on 64-bit Windows gets the x86 classes.
-				int num = this.CheckEnvironment();
+				int bitness = this.CheckEnvironment();
 				if (Cx2APIWrapper.PrgEnv != null)
 				{
 					NewLateBinding.LateCall(Cx2APIWrapper.PrgEnv, null, "Dispose", new object[0], null, null, null, true);
 				}
-				if (num == 32)
+				if (bitness == 32)
 				{
 					PanoramaModule.PanoEnv = new ClassPanoramaModule_x86();
 					Cx2APIWrapper.PrgEnv = new ClassForDS620_x86();
@@ -611,7 +611,7 @@ namespace QuaviNor
 		{
 			int result = new int();
 
-			int num = 0;
+			int correctionResult = 0;
 		
 			this.sPrintCtrl.OpenPort(ref this.PrinterName_U, ref this.PortName);
 
@@ -627,7 +627,7 @@ namespace QuaviNor
 				hmdty = sensorHumidity;
 				temp = sensorTemp;
 			}
-			num = PanoramaModule.Pano_SetCorrectionParam(temp, hmdty, CorrFilename);
+			correctionResult = PanoramaModule.Pano_SetCorrectionParam(temp, hmdty, CorrFilename);
 			return result;
 		}
 
