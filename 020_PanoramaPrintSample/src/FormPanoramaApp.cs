@@ -2193,10 +2193,9 @@ namespace PanoramaPrintSample
                 }
                 this.ComboBox_OverCoat.SelectedIndex = Conversions.ToInteger(key.GetValue("OverCoat"));
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
+                ProjectData.SetProjectError(ex);
                 if (My.MyProject.Forms.DlgPortSelecter.PrinterName.Contains(CommonDef.PRNTER_NAME_DS820))
                 {
                     this.TextBox_ICCTblFilename.Text = this.GetICCTableName(this.sPrintCtrl.GetMediaClassString(), false);
@@ -2221,10 +2220,9 @@ namespace PanoramaPrintSample
             {
                 this.Numeric_NumOfDiv.Value = Conversions.ToInteger(key.GetValue("NumOfDiv"));
             }
-            catch (Exception exception4)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception4);
-                Exception exception2 = exception4;
+                ProjectData.SetProjectError(ex);
                 this.Numeric_NumOfDiv.Value = this.Numeric_NumOfDiv.Minimum;
                 ProjectData.ClearProjectError();
             }
@@ -3121,10 +3119,9 @@ namespace PanoramaPrintSample
                 DlgPortSelecter selecter1 = new DlgPortSelecter();
                 printerName = selecter1.PrinterName;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
+                ProjectData.SetProjectError(ex);
                 ProjectData.ClearProjectError();
             }
             this.InitializeAPIWithPrinter(printerName);
@@ -3218,10 +3215,9 @@ namespace PanoramaPrintSample
                                 Console.WriteLine("[打印机] 找到USB打印机: " + installedName + " (端口: " + installedPort + ")");
                             }
                         }
-                        catch (Exception exception1)
+                        catch (Exception ex)
                         {
-                            ProjectData.SetProjectError(exception1);
-                            Exception ex = exception1;
+                            ProjectData.SetProjectError(ex);
                             Console.WriteLine("[警告] 无法访问打印机: " + installedName + ", 错误: " + ex.Message);
                             ProjectData.ClearProjectError();
                         }
@@ -3283,10 +3279,9 @@ namespace PanoramaPrintSample
                         portName = GetPrinterPort.GetPortName(ref printerName);
                         Console.WriteLine("[打印机] 选择的打印机: " + printerName + " (端口: " + portName + ")");
                     }
-                    catch (Exception exception2)
+                    catch (Exception ex)
                     {
-                        ProjectData.SetProjectError(exception2);
-                        Exception ex = exception2;
+                        ProjectData.SetProjectError(ex);
                         Console.WriteLine("[错误] 获取打印机端口失败: " + printerName + ", 错误: " + ex.Message);
                         this.Label_PrinterName.Text = "Not connected";
                         this.Timer_Mon.Enabled = false;
@@ -3414,10 +3409,9 @@ namespace PanoramaPrintSample
                 splitToBmp.Dispose();
                 this.AdjustResolution(ref this.sBmpSrc);
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
+                ProjectData.SetProjectError(ex);
                 MessageBox.Show("Image file read failure." + ex.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 if (this.sBmpSrc != null)
                 {
@@ -3552,10 +3546,9 @@ namespace PanoramaPrintSample
                         temperature = Conversions.ToDouble(Label_CorrSensTempVal.Text);
                         humidity = Conversions.ToDouble(Label_CorrSensHumidVal.Text);
                     }
-                    catch (Exception exception1)
+                    catch (Exception ex)
                     {
-                        ProjectData.SetProjectError(exception1);
-                        Exception ex = exception1;
+                        ProjectData.SetProjectError(ex);
                         this.ErrorMessageOut(-7);
                         result = 0;
                         ProjectData.ClearProjectError();

@@ -334,8 +334,7 @@ namespace QuaviNor
                     // Any exception is shown in a message box and the port is reported as not
                     // connected.
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
-                    Interaction.MsgBox(ex2.ToString());
+                    Interaction.MsgBox(ex.ToString());
                     ProjectData.ClearProjectError();
                     connected = false;
                 }
