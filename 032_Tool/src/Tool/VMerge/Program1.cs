@@ -197,8 +197,8 @@ namespace Tool.VMerge
                 DateTime dtnow = DateTime.Now;
                 bool mergeSuccess=  DoMergeVideo_FFMPEG(videoInfoCache,lstLayer);
 
-                double f1 = (DateTime.Now - dtnow).TotalMilliseconds;
-                System.Loger.info($"完成完成，用时：{f1}ms");
+                double elapsedMs = (DateTime.Now - dtnow).TotalMilliseconds;
+                System.Loger.info($"完成完成，用时：{elapsedMs}ms");
                 
 
                 if (!mergeSuccess)
@@ -475,13 +475,13 @@ namespace Tool.VMerge
                 string palette = Path.Combine(Path.GetDirectoryName(outputFile), "palette.png");
 
                 // 第一步生成调色板，第二步使用调色板生成GIF
-                string p1 = $"-loglevel error -i \"{fileVideo}\" -vf \"scale={gif_wd}:{gif_ht},fps={frameRate},palettegen=max_colors={colorCount}\" -y \"{palette}\"";
-                string p2 = $"-loglevel error -i \"{fileVideo}\" -i \"{palette}\" -filter_complex \"[0:v]scale={gif_wd}:{gif_ht},fps={frameRate}[v];[v][1:v]paletteuse\" -y \"{outputFile}\"";
+                string paletteArgs = $"-loglevel error -i \"{fileVideo}\" -vf \"scale={gif_wd}:{gif_ht},fps={frameRate},palettegen=max_colors={colorCount}\" -y \"{palette}\"";
+                string gifArgs = $"-loglevel error -i \"{fileVideo}\" -i \"{palette}\" -filter_complex \"[0:v]scale={gif_wd}:{gif_ht},fps={frameRate}[v];[v][1:v]paletteuse\" -y \"{outputFile}\"";
 
                 // The second pass runs only if the palette pass succeeded, because it reads
                 // palette.png as its second input.
-                bool bSuccess =PhotoApp.ProcessHelper.CallExe_Hide_LogNone(AppDomain.CurrentDomain.BaseDirectory + "..\\img2vd\\ffmpeg.exe", p1, 120*1000)
-                && PhotoApp.ProcessHelper.CallExe_Hide_LogNone(AppDomain.CurrentDomain.BaseDirectory + "..\\img2vd\\ffmpeg.exe", p2, 120*1000);
+                bool bSuccess =PhotoApp.ProcessHelper.CallExe_Hide_LogNone(AppDomain.CurrentDomain.BaseDirectory + "..\\img2vd\\ffmpeg.exe", paletteArgs, 120*1000)
+                && PhotoApp.ProcessHelper.CallExe_Hide_LogNone(AppDomain.CurrentDomain.BaseDirectory + "..\\img2vd\\ffmpeg.exe", gifArgs, 120*1000);
                 if(!bSuccess)
                 {
                     System.Loger.info("GIF文件生成失败");
