@@ -1045,7 +1045,7 @@ namespace Demo.BadgePrint.WPF
 
         private void Button_Click_5(object sender, RoutedEventArgs e)
         {
-            var num = (sender as FrameworkElement).Tag.ToString();
+            var tag = (sender as FrameworkElement).Tag.ToString();
         }
 
         #endregion

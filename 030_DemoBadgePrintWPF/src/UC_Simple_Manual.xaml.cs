@@ -941,25 +941,25 @@ namespace Demo.BadgePrint.WPF
 
             try
             {
-                Bitmap image_clone_100 = ImgHelperExtUv.ToImgFromFile(img_file) as Bitmap;
-                var lb_108 = new LockBitmap(image_clone_100);
-                lb_108.LockBits();
-                var bitmap_108 = new bool[lb_108.Width, lb_108.Height];
+                Bitmap templateImage = ImgHelperExtUv.ToImgFromFile(img_file) as Bitmap;
+                var templateLock = new LockBitmap(templateImage);
+                templateLock.LockBits();
+                var materialMask = new bool[templateLock.Width, templateLock.Height];
                 // The outer ring of one pixel is skipped and stays false, so a hole that touches
                 // the image border is always closed at the edge. Any pixel with alpha above 0
                 // counts as template material, and holes are found from this mask.
-                for (int y = 1; y < lb_108.Height - 1; y++)
-                    for (int x = 1; x < lb_108.Width - 1; x++)
-                        bitmap_108[x, y] = lb_108.GetPixel(x, y).A > 0;
-                lb_108.UnlockBits();
-                image_clone_100.Dispose();
-                var list2 = ImgHelperExtUv.ColorBlockLock2_4_2DArray(bitmap_108);
+                for (int y = 1; y < templateLock.Height - 1; y++)
+                    for (int x = 1; x < templateLock.Width - 1; x++)
+                        materialMask[x, y] = templateLock.GetPixel(x, y).A > 0;
+                templateLock.UnlockBits();
+                templateImage.Dispose();
+                var holeBlocks = ImgHelperExtUv.ColorBlockLock2_4_2DArray(materialMask);
                 // Distinct removes duplicate bounding rectangles. Each rectangle is then grown by
                 // 3 px on every side, so a 40×40 block becomes 46×46 at (x-3, y-3).
-                var rectlst22 = list2.Select(a => ImgHelperExtUv.psToRect(a)).Distinct().ToList();
+                var holeRects = holeBlocks.Select(a => ImgHelperExtUv.psToRect(a)).Distinct().ToList();
                 int ext = 3;
                 List<Rectangle> rectslstmove = new List<Rectangle>();
-                var ret2 = rectlst22.Select(a => ImgHelperExtUv.InflateExt(a, ext, ext))
+                var ret2 = holeRects.Select(a => ImgHelperExtUv.InflateExt(a, ext, ext))
                     .ToList();
                 return ret2;
             }
