@@ -742,84 +742,84 @@ namespace Demo.BadgePrint.WPF
                 // asks for a 2:1 region.
                 var user_img_part_rect = ImgHelperB.GetScaledRectangle(new Rectangle(0, 0, img_user_size.Width, img_user_size.Height),
                     new Rectangle(0, 0, rect.Width * 10000, rect.Height * 10000));
-                Bitmap imgsetp1 = img_user_rs.Clone(user_img_part_rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                Bitmap userPart = img_user_rs.Clone(user_img_part_rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
                 //setp 2: 把模版按孔位分块
                 Bitmap img_templt = ImgHelperExtUv.ToImgFromFile(img_file) as Bitmap;
-                Bitmap imgsetp11 = img_templt.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                Bitmap templatePart = img_templt.Clone(rect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
                 //setp 3: 设置pic的压缩尺寸,目的是让孔位模具凸出来一部分因为会出现切图问题
-                Bitmap imgsetp111 = ImgHelperB.ResizeImg(imgsetp11, imgsetp1.Width);
-                // imgsetp111 is the template cut-out resized to imgsetp1's width, and the alpha
+                Bitmap templatePartResized = ImgHelperB.ResizeImg(templatePart, userPart.Width);
+                // templatePartResized is the template cut-out resized to userPart's width, and the alpha
                 // loop below indexes both bitmaps with the same (w, h). If the resize does not
-                // also produce imgsetp1's height, the reads run past the shorter image.
-                LockBitmap imgsetp1111 = new LockBitmap(imgsetp111);
-                imgsetp1111.LockBits(ImageLockMode.ReadWrite);
+                // also produce userPart's height, the reads run past the shorter image.
+                LockBitmap templateLock = new LockBitmap(templatePartResized);
+                templateLock.LockBits(ImageLockMode.ReadWrite);
 
                 //setp 4: 将用户图片按模版风格裁剪
-                LockBitmap imgsetp22 = new LockBitmap(imgsetp1);
-                imgsetp22.LockBits(ImageLockMode.ReadWrite);
-                for (int h = 0; h < imgsetp1111.Height; h++)
+                LockBitmap userLock = new LockBitmap(userPart);
+                userLock.LockBits(ImageLockMode.ReadWrite);
+                for (int h = 0; h < templateLock.Height; h++)
                 {
-                    for (int w = 0; w < imgsetp1111.Width; w++)
+                    for (int w = 0; w < templateLock.Width; w++)
                     {
                         // Each pixel of the user crop takes the template's alpha and keeps its own
                         // colour, so the photo takes on the hole's shape. A pixel where the
                         // template is transparent becomes transparent.
-                        byte alpha = imgsetp1111.GetPixel(w, h).A;
-                        var cr = imgsetp22.GetPixel(w, h);
-                        imgsetp22.SetPixel(w, h, Color.FromArgb(alpha, cr.R, cr.G, cr.B));
+                        byte alpha = templateLock.GetPixel(w, h).A;
+                        var cr = userLock.GetPixel(w, h);
+                        userLock.SetPixel(w, h, Color.FromArgb(alpha, cr.R, cr.G, cr.B));
                     }
                 }
                 //setp 5: 保留绘制+/-3格范围
                 int inflated_min = 3;
                 Color fill_col = Color.Black;//颜色不影响
-                Rectangle rtall = new Rectangle(0, 0, imgsetp22.Width, imgsetp22.Height);
+                Rectangle rtall = new Rectangle(0, 0, userLock.Width, userLock.Height);
                 // The rectangle starts as (0,0,0,0), and inflating it by 3 gives (-3,-3,6,6). That
                 // centres the ellipse offsets on the pixel being tested.
                 Rectangle inflated = new Rectangle();
                 inflated.Inflate(inflated_min, inflated_min);
                 var lst_pt_ellipse = RecChip.ImgHelperExtUv.GetPsInEllipse(inflated);
-                bool[,] isfill_matrix = new bool[imgsetp22.Width, imgsetp22.Height];
+                bool[,] isfill_matrix = new bool[userLock.Width, userLock.Height];
 
-                for (int h = 0; h < imgsetp22.Height; h++)
+                for (int h = 0; h < userLock.Height; h++)
                 {
-                    for (int w = 0; w < imgsetp22.Width; w++)
+                    for (int w = 0; w < userLock.Width; w++)
                     {
-                        bool ispx_in = imgsetp22.GetPixel(w, h).A > 0;
+                        bool ispx_in = userLock.GetPixel(w, h).A > 0;
                         if (!ispx_in) continue;
                         //看这个区域内的到的确定点有多少个是没有的，如果不全有，说明这个点需要作为核心点
                         bool isfillrange = lst_pt_ellipse.Select(a =>
-                        new Point(a.X + w, a.Y + h)).Any(a => rtall.Contains(a) && imgsetp22.GetPixel(a.X, a.Y).A == 0);
+                        new Point(a.X + w, a.Y + h)).Any(a => rtall.Contains(a) && userLock.GetPixel(a.X, a.Y).A == 0);
                         isfill_matrix[w, h] = isfillrange;
                     }
                 }
 
 
                 //设置那些范围内的像素
-                for (int h = 0; h < imgsetp22.Height; h++)
+                for (int h = 0; h < userLock.Height; h++)
                 {
-                    for (int w = 0; w < imgsetp22.Width; w++)
+                    for (int w = 0; w < userLock.Width; w++)
                     {
                         if (isfill_matrix[w, h])
                         {
-                            imgsetp22.SetPixel(w, h, fill_col);
+                            userLock.SetPixel(w, h, fill_col);
                         }
                     }
                 }
 
 
-                // Both bitmaps are unlocked before imgsetp1 is saved, so the saved file holds the
-                // pixels written through imgsetp22.
-                imgsetp22.UnlockBits();
-                imgsetp1111.UnlockBits();
+                // Both bitmaps are unlocked before userPart is saved, so the saved file holds the
+                // pixels written through userLock.
+                userLock.UnlockBits();
+                templateLock.UnlockBits();
 
 
-                imgsetp1.Save(img_file_part_save);
+                userPart.Save(img_file_part_save);
                 img_templt.Dispose();
-                imgsetp11.Dispose();
-                imgsetp1.Dispose();
-                imgsetp111.Dispose();
+                templatePart.Dispose();
+                userPart.Dispose();
+                templatePartResized.Dispose();
                 img_user_rs.Dispose();
 
                 return true;
