@@ -766,8 +766,8 @@ namespace Service.BadgePrint.Local
 
                 Log("文件已注册: " + fileKey + " -> " + localPath + ", URL: " + filesUrl);
 
-                string body2 = "{\"code\":0,\"msg\":\"success\",\"data\":{\"url\":\"" + filesUrl + "\",\"key\":\"" + fileKey + "\"}}";
-                SendHttpJsonResponse(stream, 200, body2);
+                string responseJson = "{\"code\":0,\"msg\":\"success\",\"data\":{\"url\":\"" + filesUrl + "\",\"key\":\"" + fileKey + "\"}}";
+                SendHttpJsonResponse(stream, 200, responseJson);
             }
             catch (Exception ex)
             {
