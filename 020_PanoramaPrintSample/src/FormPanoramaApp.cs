@@ -240,17 +240,17 @@ namespace PanoramaPrintSample
                 // The setter moves the handler from the old control to the new one, so reassigning
                 // the property (as LoadSourceFile does for PictureBox_SrcImg) keeps events
                 // attached.
-                EventHandler value2 = new EventHandler(this.TextBox_SrcImgFilename_TextChanged);
+                EventHandler handler = new EventHandler(this.TextBox_SrcImgFilename_TextChanged);
                 TextBox _TextBox_SrcImgFilename = this._TextBox_SrcImgFilename;
                 if (_TextBox_SrcImgFilename != null)
                 {
-                    _TextBox_SrcImgFilename.TextChanged -= value2;
+                    _TextBox_SrcImgFilename.TextChanged -= handler;
                 }
                 this._TextBox_SrcImgFilename = value;
                 _TextBox_SrcImgFilename = this._TextBox_SrcImgFilename;
                 if (_TextBox_SrcImgFilename != null)
                 {
-                    _TextBox_SrcImgFilename.TextChanged += value2;
+                    _TextBox_SrcImgFilename.TextChanged += handler;
                 }
             }
         }
@@ -264,17 +264,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Button_SrcImgFilename_Click);
+                EventHandler handler = new EventHandler(this.Button_SrcImgFilename_Click);
                 Button _Button_SrcImgFilename = this._Button_SrcImgFilename;
                 if (_Button_SrcImgFilename != null)
                 {
-                    _Button_SrcImgFilename.Click -= value2;
+                    _Button_SrcImgFilename.Click -= handler;
                 }
                 this._Button_SrcImgFilename = value;
                 _Button_SrcImgFilename = this._Button_SrcImgFilename;
                 if (_Button_SrcImgFilename != null)
                 {
-                    _Button_SrcImgFilename.Click += value2;
+                    _Button_SrcImgFilename.Click += handler;
                 }
             }
         }
@@ -288,17 +288,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Button_LUTTblFilename_Click);
+                EventHandler handler = new EventHandler(this.Button_LUTTblFilename_Click);
                 Button _Button_LUTTblFilename = this._Button_LUTTblFilename;
                 if (_Button_LUTTblFilename != null)
                 {
-                    _Button_LUTTblFilename.Click -= value2;
+                    _Button_LUTTblFilename.Click -= handler;
                 }
                 this._Button_LUTTblFilename = value;
                 _Button_LUTTblFilename = this._Button_LUTTblFilename;
                 if (_Button_LUTTblFilename != null)
                 {
-                    _Button_LUTTblFilename.Click += value2;
+                    _Button_LUTTblFilename.Click += handler;
                 }
             }
         }
@@ -312,17 +312,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Button_ICCTblFilename_Click);
+                EventHandler handler = new EventHandler(this.Button_ICCTblFilename_Click);
                 Button _Button_ICCTblFilename = this._Button_ICCTblFilename;
                 if (_Button_ICCTblFilename != null)
                 {
-                    _Button_ICCTblFilename.Click -= value2;
+                    _Button_ICCTblFilename.Click -= handler;
                 }
                 this._Button_ICCTblFilename = value;
                 _Button_ICCTblFilename = this._Button_ICCTblFilename;
                 if (_Button_ICCTblFilename != null)
                 {
-                    _Button_ICCTblFilename.Click += value2;
+                    _Button_ICCTblFilename.Click += handler;
                 }
             }
         }
@@ -518,17 +518,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.PortSettingRToolStripMenuItem_Click);
+                EventHandler handler = new EventHandler(this.PortSettingRToolStripMenuItem_Click);
                 ToolStripMenuItem _PortSettingRToolStripMenuItem = this._PortSettingRToolStripMenuItem;
                 if (_PortSettingRToolStripMenuItem != null)
                 {
-                    _PortSettingRToolStripMenuItem.Click -= value2;
+                    _PortSettingRToolStripMenuItem.Click -= handler;
                 }
                 this._PortSettingRToolStripMenuItem = value;
                 _PortSettingRToolStripMenuItem = this._PortSettingRToolStripMenuItem;
                 if (_PortSettingRToolStripMenuItem != null)
                 {
-                    _PortSettingRToolStripMenuItem.Click += value2;
+                    _PortSettingRToolStripMenuItem.Click += handler;
                 }
             }
         }
@@ -555,17 +555,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.ExitxToolStripMenu_File_Exit_Click);
+                EventHandler handler = new EventHandler(this.ExitxToolStripMenu_File_Exit_Click);
                 ToolStripMenuItem _ExitxToolStripMenu_File_Exit = this._ExitxToolStripMenu_File_Exit;
                 if (_ExitxToolStripMenu_File_Exit != null)
                 {
-                    _ExitxToolStripMenu_File_Exit.Click -= value2;
+                    _ExitxToolStripMenu_File_Exit.Click -= handler;
                 }
                 this._ExitxToolStripMenu_File_Exit = value;
                 _ExitxToolStripMenu_File_Exit = this._ExitxToolStripMenu_File_Exit;
                 if (_ExitxToolStripMenu_File_Exit != null)
                 {
-                    _ExitxToolStripMenu_File_Exit.Click += value2;
+                    _ExitxToolStripMenu_File_Exit.Click += handler;
                 }
             }
         }
@@ -579,17 +579,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Timer_Mon_Tick);
+                EventHandler handler = new EventHandler(this.Timer_Mon_Tick);
                 global::System.Windows.Forms.Timer _Timer_Mon = this._Timer_Mon;
                 if (_Timer_Mon != null)
                 {
-                    _Timer_Mon.Tick -= value2;
+                    _Timer_Mon.Tick -= handler;
                 }
                 this._Timer_Mon = value;
                 _Timer_Mon = this._Timer_Mon;
                 if (_Timer_Mon != null)
                 {
-                    _Timer_Mon.Tick += value2;
+                    _Timer_Mon.Tick += handler;
                 }
             }
         }
@@ -618,17 +618,17 @@ namespace PanoramaPrintSample
             {
                 // Uses Numeric_NumOfDiv_ValueChanged, so a humidity change also clears the divided
                 // strips.
-                EventHandler value2 = new EventHandler(this.Numeric_NumOfDiv_ValueChanged);
+                EventHandler handler = new EventHandler(this.Numeric_NumOfDiv_ValueChanged);
                 NumericUpDown _Numeric_CorrImmHumidVal = this._Numeric_CorrImmHumidVal;
                 if (_Numeric_CorrImmHumidVal != null)
                 {
-                    _Numeric_CorrImmHumidVal.ValueChanged -= value2;
+                    _Numeric_CorrImmHumidVal.ValueChanged -= handler;
                 }
                 this._Numeric_CorrImmHumidVal = value;
                 _Numeric_CorrImmHumidVal = this._Numeric_CorrImmHumidVal;
                 if (_Numeric_CorrImmHumidVal != null)
                 {
-                    _Numeric_CorrImmHumidVal.ValueChanged += value2;
+                    _Numeric_CorrImmHumidVal.ValueChanged += handler;
                 }
             }
         }
@@ -655,17 +655,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Numeric_NumOfDiv_ValueChanged);
+                EventHandler handler = new EventHandler(this.Numeric_NumOfDiv_ValueChanged);
                 NumericUpDown _Numeric_CorrImmTempVal = this._Numeric_CorrImmTempVal;
                 if (_Numeric_CorrImmTempVal != null)
                 {
-                    _Numeric_CorrImmTempVal.ValueChanged -= value2;
+                    _Numeric_CorrImmTempVal.ValueChanged -= handler;
                 }
                 this._Numeric_CorrImmTempVal = value;
                 _Numeric_CorrImmTempVal = this._Numeric_CorrImmTempVal;
                 if (_Numeric_CorrImmTempVal != null)
                 {
-                    _Numeric_CorrImmTempVal.ValueChanged += value2;
+                    _Numeric_CorrImmTempVal.ValueChanged += handler;
                 }
             }
         }
@@ -694,17 +694,17 @@ namespace PanoramaPrintSample
             {
                 // Shares the sensor radio's handler, so either radio refreshes the correction
                 // controls.
-                EventHandler value2 = new EventHandler(this.Radio_CorrSensorValue_CheckedChanged);
+                EventHandler handler = new EventHandler(this.Radio_CorrSensorValue_CheckedChanged);
                 RadioButton _Radio_CorrImmValue = this._Radio_CorrImmValue;
                 if (_Radio_CorrImmValue != null)
                 {
-                    _Radio_CorrImmValue.CheckedChanged -= value2;
+                    _Radio_CorrImmValue.CheckedChanged -= handler;
                 }
                 this._Radio_CorrImmValue = value;
                 _Radio_CorrImmValue = this._Radio_CorrImmValue;
                 if (_Radio_CorrImmValue != null)
                 {
-                    _Radio_CorrImmValue.CheckedChanged += value2;
+                    _Radio_CorrImmValue.CheckedChanged += handler;
                 }
             }
         }
@@ -718,17 +718,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Radio_CorrSensorValue_CheckedChanged);
+                EventHandler handler = new EventHandler(this.Radio_CorrSensorValue_CheckedChanged);
                 RadioButton _Radio_CorrSensorValue = this._Radio_CorrSensorValue;
                 if (_Radio_CorrSensorValue != null)
                 {
-                    _Radio_CorrSensorValue.CheckedChanged -= value2;
+                    _Radio_CorrSensorValue.CheckedChanged -= handler;
                 }
                 this._Radio_CorrSensorValue = value;
                 _Radio_CorrSensorValue = this._Radio_CorrSensorValue;
                 if (_Radio_CorrSensorValue != null)
                 {
-                    _Radio_CorrSensorValue.CheckedChanged += value2;
+                    _Radio_CorrSensorValue.CheckedChanged += handler;
                 }
             }
         }
@@ -846,17 +846,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Button_CorrTblFilename_Click);
+                EventHandler handler = new EventHandler(this.Button_CorrTblFilename_Click);
                 Button _Button_CorrTblFilename = this._Button_CorrTblFilename;
                 if (_Button_CorrTblFilename != null)
                 {
-                    _Button_CorrTblFilename.Click -= value2;
+                    _Button_CorrTblFilename.Click -= handler;
                 }
                 this._Button_CorrTblFilename = value;
                 _Button_CorrTblFilename = this._Button_CorrTblFilename;
                 if (_Button_CorrTblFilename != null)
                 {
-                    _Button_CorrTblFilename.Click += value2;
+                    _Button_CorrTblFilename.Click += handler;
                 }
             }
         }
@@ -909,17 +909,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Button_ProcAndPrint_Click);
+                EventHandler handler = new EventHandler(this.Button_ProcAndPrint_Click);
                 Button _Button_ProcAndPrint = this._Button_ProcAndPrint;
                 if (_Button_ProcAndPrint != null)
                 {
-                    _Button_ProcAndPrint.Click -= value2;
+                    _Button_ProcAndPrint.Click -= handler;
                 }
                 this._Button_ProcAndPrint = value;
                 _Button_ProcAndPrint = this._Button_ProcAndPrint;
                 if (_Button_ProcAndPrint != null)
                 {
-                    _Button_ProcAndPrint.Click += value2;
+                    _Button_ProcAndPrint.Click += handler;
                 }
             }
         }
@@ -933,17 +933,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Button2_Click);
+                EventHandler handler = new EventHandler(this.Button2_Click);
                 Button _Button2 = this._Button2;
                 if (_Button2 != null)
                 {
-                    _Button2.Click -= value2;
+                    _Button2.Click -= handler;
                 }
                 this._Button2 = value;
                 _Button2 = this._Button2;
                 if (_Button2 != null)
                 {
-                    _Button2.Click += value2;
+                    _Button2.Click += handler;
                 }
             }
         }
@@ -1048,17 +1048,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.Numeric_NumOfDiv_ValueChanged);
+                EventHandler handler = new EventHandler(this.Numeric_NumOfDiv_ValueChanged);
                 NumericUpDown _Numeric_NumOfDiv = this._Numeric_NumOfDiv;
                 if (_Numeric_NumOfDiv != null)
                 {
-                    _Numeric_NumOfDiv.ValueChanged -= value2;
+                    _Numeric_NumOfDiv.ValueChanged -= handler;
                 }
                 this._Numeric_NumOfDiv = value;
                 _Numeric_NumOfDiv = this._Numeric_NumOfDiv;
                 if (_Numeric_NumOfDiv != null)
                 {
-                    _Numeric_NumOfDiv.ValueChanged += value2;
+                    _Numeric_NumOfDiv.ValueChanged += handler;
                 }
             }
         }
@@ -1098,17 +1098,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.ComboBox_Resolution_SelectedIndexChanged);
+                EventHandler handler = new EventHandler(this.ComboBox_Resolution_SelectedIndexChanged);
                 ComboBox _ComboBox_Resolution = this._ComboBox_Resolution;
                 if (_ComboBox_Resolution != null)
                 {
-                    _ComboBox_Resolution.SelectedIndexChanged -= value2;
+                    _ComboBox_Resolution.SelectedIndexChanged -= handler;
                 }
                 this._ComboBox_Resolution = value;
                 _ComboBox_Resolution = this._ComboBox_Resolution;
                 if (_ComboBox_Resolution != null)
                 {
-                    _ComboBox_Resolution.SelectedIndexChanged += value2;
+                    _ComboBox_Resolution.SelectedIndexChanged += handler;
                 }
             }
         }
@@ -1161,17 +1161,17 @@ namespace PanoramaPrintSample
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = new EventHandler(this.InitializeSettingsToolStripMenuItem_Click);
+                EventHandler handler = new EventHandler(this.InitializeSettingsToolStripMenuItem_Click);
                 ToolStripMenuItem _InitializeSettingsToolStripMenuItem = this._InitializeSettingsToolStripMenuItem;
                 if (_InitializeSettingsToolStripMenuItem != null)
                 {
-                    _InitializeSettingsToolStripMenuItem.Click -= value2;
+                    _InitializeSettingsToolStripMenuItem.Click -= handler;
                 }
                 this._InitializeSettingsToolStripMenuItem = value;
                 _InitializeSettingsToolStripMenuItem = this._InitializeSettingsToolStripMenuItem;
                 if (_InitializeSettingsToolStripMenuItem != null)
                 {
-                    _InitializeSettingsToolStripMenuItem.Click += value2;
+                    _InitializeSettingsToolStripMenuItem.Click += handler;
                 }
             }
         }
