@@ -3116,8 +3116,8 @@ namespace PanoramaPrintSample
             string printerName = "";
             try
             {
-                DlgPortSelecter selecter1 = new DlgPortSelecter();
-                printerName = selecter1.PrinterName;
+                DlgPortSelecter selecter = new DlgPortSelecter();
+                printerName = selecter.PrinterName;
             }
             catch (Exception ex)
             {
