@@ -294,32 +294,32 @@ namespace PanoramaPrintSample
         // ユーザー定義
         private int MakePortList()
         {
-            string name;
+            string portName;
             string str_device;
-            int max = 0;
+            int listedCount = 0;
 
             ComboBox_Port.Items.Clear();
             foreach (string device in PrinterSettings.InstalledPrinters)
             {
                 str_device = Conversions.ToString(device);
-                name = GetPrinterPort.GetPortName(ref str_device);
-                if (!string.IsNullOrEmpty(name))
+                portName = GetPrinterPort.GetPortName(ref str_device);
+                if (!string.IsNullOrEmpty(portName))
                 {
                     // Only printers whose port name contains "USB" (case-sensitive) are listed;
                     // printers with an empty or null port name are skipped.
-                    if (name.IndexOf("USB") >= 0)
+                    if (portName.IndexOf("USB") >= 0)
                     {
                         // Grow the table by one per match so that nameTbl[i] always names the
                         // printer shown at combo item i; OK_Button_Click depends on this pairing.
-                        Array.Resize(ref nameTbl, max + 1);
-                        nameTbl[max] = str_device;
+                        Array.Resize(ref nameTbl, listedCount + 1);
+                        nameTbl[listedCount] = str_device;
                         ComboBox_Port.Items.Add(str_device);
                         // checked throws OverflowException rather than letting the count wrap.
-                        max = checked(max + 1);
+                        listedCount = checked(listedCount + 1);
                     }
                 }
             }
-            if (max > 0)
+            if (listedCount > 0)
             {
                 // Preselect the first entry, so the DropDownList always has a valid SelectedIndex
                 // whenever the dialog stays open.
@@ -327,7 +327,7 @@ namespace PanoramaPrintSample
             }
             // The return value is the number of listed printers. When it is 0, nameTbl is never
             // assigned and the combo stays empty.
-            return max;
+            return listedCount;
         }
 
         // Exitでプロセスを終了(パノラマアプリの終了で使用)
