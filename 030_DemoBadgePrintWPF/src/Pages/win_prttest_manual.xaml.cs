@@ -136,8 +136,8 @@ namespace Demo.BadgePrint.WPF.Pages
         {
             // Only event code "01" counts as confirmation; any other status is ignored and leaves
             // the five-second warning to fire.
-            bool be00 = (e.@event == "01");
-            if (be00)
+            bool isPrintOk = (e.@event == "01");
+            if (isPrintOk)
             {
                 // A confirmation is accepted only when it carries the order id returned for this
                 // window's send; feedback for other jobs or arriving before the send finishes does
