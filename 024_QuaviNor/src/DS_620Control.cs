@@ -158,8 +158,7 @@ namespace QuaviNor
 			{
 				d = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[1]), typeof(int));
 			}
-			int result = Conversions.ToInteger(obj);
-			return result;
+			return Conversions.ToInteger(obj);
 		}
 
 		public int GetPICNmuber()
@@ -175,8 +174,7 @@ namespace QuaviNor
 			{
 				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			int result = Conversions.ToInteger(obj);
-			return result;
+			return Conversions.ToInteger(obj);
 		}
 
 		public int GetMediaCounterH_C()
@@ -192,8 +190,7 @@ namespace QuaviNor
 			{
 				this.DS620 = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(lateArgs[0]), typeof(int));
 			}
-			int result = Conversions.ToInteger(obj);
-			return result;
+			return Conversions.ToInteger(obj);
 		}
 
 		/// <summary>
