@@ -51,7 +51,7 @@ namespace PanoramaPrintSample
 
 			// Size is Stride * Height, so row padding is included. A 1001-pixel 24bpp row is 3003
 			// bytes, padded to a 3004-byte stride. Index pixels as y * Stride + x * bytesPerPixel.
-			this.m_rawData = new byte[checked((int)(m_bitmapData.Stride * m_bitmapData.Height - 1)) + 1];
+			this.m_rawData = new byte[checked(m_bitmapData.Stride * m_bitmapData.Height - 1) + 1];
 
 			Marshal.Copy(m_bitmapData.Scan0, m_rawData, 0, m_rawData.Length);
 
