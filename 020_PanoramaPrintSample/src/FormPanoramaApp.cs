@@ -3356,10 +3356,10 @@ namespace PanoramaPrintSample
             float verticalResolution = bmp.VerticalResolution;
             if ((horizontalResolution > this.RESOLUTION_LIMIT) | (verticalResolution > this.RESOLUTION_LIMIT))
             {
-                float width = (this.RESOLUTION_LIMIT / horizontalResolution) * ((float)bmp.Width);
+                float width = (this.RESOLUTION_LIMIT / horizontalResolution) * bmp.Width;
                 width -= width % 4f;
-                float height = (width / ((float)bmp.Width)) * ((float)bmp.Height);
-                Bitmap image = new Bitmap((int)Math.Round((double)width), (int)Math.Round((double)height));
+                float height = (width / bmp.Width) * bmp.Height;
+                Bitmap image = new Bitmap((int)Math.Round(width), (int)Math.Round(height));
                 // Marks the result as 600 dpi, so a second call leaves it unchanged.
                 image.SetResolution(this.RESOLUTION_LIMIT, this.RESOLUTION_LIMIT);
                 Graphics graphics = Graphics.FromImage(image);
