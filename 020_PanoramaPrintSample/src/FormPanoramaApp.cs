@@ -4186,7 +4186,7 @@ namespace PanoramaPrintSample
             }
             else
             {
-                this.OS_Version = 0;
+                this.OS_Version = OSV_NotCompatible;
             }
             if (IntPtr.Size == 4)
             {

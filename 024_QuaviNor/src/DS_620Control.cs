@@ -123,7 +123,7 @@ namespace QuaviNor
 			}
 			else
 			{
-				this.OS_Version = 0;
+				this.OS_Version = OSV_NotCompatible;
 			}
 			int result;
 			if (IntPtr.Size == 4)
