@@ -3549,7 +3549,7 @@ namespace PanoramaPrintSample
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        this.ErrorMessageOut(-7);
+                        this.ErrorMessageOut(ClassPanoramaCommon.ERR_INTERNAL_PROC);
                         result = 0;
                         ProjectData.ClearProjectError();
                         return result;
@@ -3736,99 +3736,99 @@ namespace PanoramaPrintSample
             string message = "Failed in panorama image process. \r\n";
             switch (res)
             {
-                case -1:
+                case ClassPanoramaCommon.ERR_FILE_OPEN:
                     message = message + "<< File open error. >>";
                     break;
 
-                case -2:
+                case ClassPanoramaCommon.ERR_NO_MEMORY:
                     message = message + "<< Memory not enough. >>";
                     break;
 
-                case -3:
+                case ClassPanoramaCommon.ERR_PARAM:
                     message = message + "<< Invalid parameter. >>";
                     break;
 
-                case -4:
+                case ClassPanoramaCommon.ERR_OBJ:
                     message = message + "<< Invalid state. >>";
                     break;
 
-                case -5:
+                case ClassPanoramaCommon.ERR_NO_DATA:
                     message = message + "<< No data. >>";
                     break;
 
-                case -6:
+                case ClassPanoramaCommon.ERR_INTERNAL_PARAM:
                     message = message + "<< Invalid internal parameter. >>";
                     break;
 
-                case -7:
+                case ClassPanoramaCommon.ERR_INTERNAL_PROC:
                     message = message + "<< Internal error. >>";
                     break;
 
-                case -8:
+                case ClassPanoramaCommon.ERR_NO_SUPPORT:
                     message = message + "<< Unsupported. >>";
                     break;
 
-                case -9:
+                case ClassPanoramaCommon.ERR_INTERNAL_NO_DUTY:
                     message = message + "<< No duty data. >>";
                     break;
 
-                case -10:
+                case ClassPanoramaCommon.ERR_INVALID_ENVIRONMENT:
                     message = message + "<< Invalid Environment. >>";
                     break;
 
-                case -101:
+                case ClassPanoramaCommon.ERR_ICCTBLFILE_OPEN:
                     message = message + "<< Invalid ICC table management file name or path. >>";
                     break;
 
-                case -105:
+                case ClassPanoramaCommon.ERR_ICCTBLFILE_NODATA:
                     message = message + "<< ICC table has no data. >>";
                     break;
 
-                case -110:
+                case ClassPanoramaCommon.ERR_ICCTBLFILE_FORMAT:
                     message = message + "<< Invalid ICC table file format. >>";
                     break;
 
-                case -201:
+                case ClassPanoramaCommon.ERR_ICCPROFILE_OPEN:
                     message = message + "<< ICC profile open error. >>";
                     break;
 
-                case -206:
+                case ClassPanoramaCommon.ERR_ICCPROFILE_INIT:
                     message = message + "<< Creating color transform has failed. >>";
                     break;
 
-                case -207:
+                case ClassPanoramaCommon.ERR_ICCPROFILE_PROC:
                     message = message + "<< Color conversion has failed. >>";
                     break;
 
-                case -300:
+                case ClassPanoramaCommon.ERR_LUTFILE_OPEN:
                     message = message + "<< Invalid Look-Up Table file name or path. >>";
                     break;
 
-                case -305:
+                case ClassPanoramaCommon.ERR_LUTFILE_NODATA:
                     message = message + "<< Look-Up Table file has no data. >>";
                     break;
 
-                case -310:
+                case ClassPanoramaCommon.ERR_LUTFILE_FORMAT:
                     message = message + "<< Invalid Look-Up Table file format. >>";
                     break;
 
-                case -311:
+                case ClassPanoramaCommon.ERR_LUTFILE_ELM_TOOSMALL:
                     message = message + "<< The element number of Look-Up Table file is too little. >>";
                     break;
 
-                case -400:
+                case ClassPanoramaCommon.ERR_CORRFILE_OPEN:
                     message = message + "<< Invalid correct table file name or path. >>";
                     break;
 
-                case -405:
+                case ClassPanoramaCommon.ERR_CORRFILE_NODATA:
                     message = message + "<< Correct table file has no data. >>";
                     break;
 
-                case -410:
+                case ClassPanoramaCommon.ERR_CORRFILE_FORMAT:
                     message = message + "<< Invalid correct table file format. >>";
                     break;
 
-                case -411:
+                case ClassPanoramaCommon.ERR_CORRFILE_DUPLICATE:
                     message = message + "<< Correct table file data has overlapped. >>";
                     break;
 
@@ -3847,99 +3847,99 @@ namespace PanoramaPrintSample
             string str = "";
             switch (res)
             {
-                case -1:
+                case ClassPanoramaCommon.ERR_FILE_OPEN:
                     str = "File open error.";
                     break;
 
-                case -2:
+                case ClassPanoramaCommon.ERR_NO_MEMORY:
                     str = "Memory not enough.";
                     break;
 
-                case -3:
+                case ClassPanoramaCommon.ERR_PARAM:
                     str = "Invalid parameter.";
                     break;
 
-                case -4:
+                case ClassPanoramaCommon.ERR_OBJ:
                     str = "Invalid state.";
                     break;
 
-                case -5:
+                case ClassPanoramaCommon.ERR_NO_DATA:
                     str = "No data.";
                     break;
 
-                case -6:
+                case ClassPanoramaCommon.ERR_INTERNAL_PARAM:
                     str = "Invalid internal parameter.";
                     break;
 
-                case -7:
+                case ClassPanoramaCommon.ERR_INTERNAL_PROC:
                     str = "Internal error.";
                     break;
 
-                case -8:
+                case ClassPanoramaCommon.ERR_NO_SUPPORT:
                     str = "Unsupported.";
                     break;
 
-                case -9:
+                case ClassPanoramaCommon.ERR_INTERNAL_NO_DUTY:
                     str = "No duty data.";
                     break;
 
-                case -10:
+                case ClassPanoramaCommon.ERR_INVALID_ENVIRONMENT:
                     str = "Invalid Environment.";
                     break;
 
-                case -101:
+                case ClassPanoramaCommon.ERR_ICCTBLFILE_OPEN:
                     str = "Invalid ICC table management file name or path.";
                     break;
 
-                case -105:
+                case ClassPanoramaCommon.ERR_ICCTBLFILE_NODATA:
                     str = "ICC table has no data.";
                     break;
 
-                case -110:
+                case ClassPanoramaCommon.ERR_ICCTBLFILE_FORMAT:
                     str = "Invalid ICC table file format.";
                     break;
 
-                case -201:
+                case ClassPanoramaCommon.ERR_ICCPROFILE_OPEN:
                     str = "ICC profile open error.";
                     break;
 
-                case -206:
+                case ClassPanoramaCommon.ERR_ICCPROFILE_INIT:
                     str = "Creating color transform has failed.";
                     break;
 
-                case -207:
+                case ClassPanoramaCommon.ERR_ICCPROFILE_PROC:
                     str = "Color conversion has failed.";
                     break;
 
-                case -300:
+                case ClassPanoramaCommon.ERR_LUTFILE_OPEN:
                     str = "Invalid Look-Up Table file name or path.";
                     break;
 
-                case -305:
+                case ClassPanoramaCommon.ERR_LUTFILE_NODATA:
                     str = "Look-Up Table file has no data.";
                     break;
 
-                case -310:
+                case ClassPanoramaCommon.ERR_LUTFILE_FORMAT:
                     str = "Invalid Look-Up Table file format.";
                     break;
 
-                case -311:
+                case ClassPanoramaCommon.ERR_LUTFILE_ELM_TOOSMALL:
                     str = "The element number of Look-Up Table file is too little.";
                     break;
 
-                case -400:
+                case ClassPanoramaCommon.ERR_CORRFILE_OPEN:
                     str = "Invalid correct table file name or path.";
                     break;
 
-                case -405:
+                case ClassPanoramaCommon.ERR_CORRFILE_NODATA:
                     str = "Correct table file has no data.";
                     break;
 
-                case -410:
+                case ClassPanoramaCommon.ERR_CORRFILE_FORMAT:
                     str = "Invalid correct table file format.";
                     break;
 
-                case -411:
+                case ClassPanoramaCommon.ERR_CORRFILE_DUPLICATE:
                     str = "Correct table file data has overlapped.";
                     break;
 
