@@ -23,12 +23,12 @@ namespace Tool.VMerge
                 }
                 // The fast path is the default; only the presence of enableold.txt in the
                 // program's base directory selects Program1.
-                bool isuse2=true;
+                bool useFastPath=true;
                 // BaseDirectory is concatenated without a separator, so the file is looked up
                 // directly in the program folder.
-                if (System.IO.File.Exists(System.AppDomain.CurrentDomain.BaseDirectory + "enableold.txt")) isuse2 = false;
+                if (System.IO.File.Exists(System.AppDomain.CurrentDomain.BaseDirectory + "enableold.txt")) useFastPath = false;
 
-                if (isuse2)
+                if (useFastPath)
                 {
             		System.Loger.info("开始进行高性能视频合成");
                     Program2.Main1(args);
