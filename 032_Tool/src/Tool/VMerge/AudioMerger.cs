@@ -48,7 +48,6 @@ namespace Tool.VMerge
                 {
                     // The input index idx maps each clip to its -i order. It has to stay aligned
                     // with layer_lst order, because [idx:a] refers to the idx-th -i input.
-                    var idx2 = idx;
                     var hasAudio = HasAudioStream(item.url);
                     if (hasAudio)
                     {
@@ -61,7 +60,7 @@ namespace Tool.VMerge
                         // The clip is trimmed to end - start seconds from its own start, then
                         // shifted to its place on the timeline. For example, start 2 and end 5
                         // keeps 3 s, placed at 2 s.
-                        sb.Append($"[{idx2}:a]atrim=start=0:end={trim_duration},adelay=delays={delays}[a{idx}];");
+                        sb.Append($"[{idx}:a]atrim=start=0:end={trim_duration},adelay=delays={delays}[a{idx}];");
                     }
                     else
                     {
