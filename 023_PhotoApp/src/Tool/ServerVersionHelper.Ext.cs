@@ -11,7 +11,7 @@ using PhotoApp.ModelsServer;
 namespace PhotoApp.Tool
 {
     /// <summary>
-    /// The event_ext handlers that EVENT_event_ext (ServerVersionHelper.3.cs) maps by name and no
+    /// The event_ext handlers that EVENT_event_ext (ServerVersionHelper.DownloadAndEventExt.cs) maps by name and no
     /// other piece holds, with the helpers they and their siblings share.
     /// </summary>
     public static partial class ServerVersionHelper
