@@ -20,12 +20,12 @@ namespace PhotoApp.Tool
         {
             if (File.Exists(toLocalPath))
             {
-                string text = Path.GetExtension(toLocalPath).ToLower();
+                string extension = Path.GetExtension(toLocalPath).ToLower();
                 bool invalid = false;
                 try
                 {
                     // The extension is lowercased first, so ".JPG" and ".jpg" take the same check.
-                    switch (text)
+                    switch (extension)
                     {
                         case ".jpg":
                         case ".jpeg":
@@ -52,8 +52,8 @@ namespace PhotoApp.Tool
                             {
                                 // Video files are only checked to hold at least 8 bytes; the
                                 // content is not inspected.
-                                byte[] array = new byte[8];
-                                if (fileStream.Read(array, 0, array.Length) < array.Length)
+                                byte[] header = new byte[8];
+                                if (fileStream.Read(header, 0, header.Length) < header.Length)
                                 {
                                     invalid = true;
                                 }
@@ -61,11 +61,11 @@ namespace PhotoApp.Tool
                             break;
                         case ".mp3":
                         case ".wav":
-                            using (FileStream fileStream2 = new FileStream(toLocalPath, FileMode.Open, FileAccess.Read))
+                            using (FileStream fileStream = new FileStream(toLocalPath, FileMode.Open, FileAccess.Read))
                             {
                                 // Audio files are only checked to hold at least 4 bytes.
-                                byte[] array2 = new byte[4];
-                                if (fileStream2.Read(array2, 0, array2.Length) < array2.Length)
+                                byte[] header = new byte[4];
+                                if (fileStream.Read(header, 0, header.Length) < header.Length)
                                 {
                                     invalid = true;
                                 }
@@ -138,28 +138,27 @@ namespace PhotoApp.Tool
         {
             try
             {
-                string text = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "api", "Qiniu", "domain.upload.txt");
+                string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "api", "Qiniu", "domain.upload.txt");
                 // Existing lines are kept and only the two keys are updated, so other settings in
                 // domain.upload.txt survive.
-                List<string> list = (File.Exists(text) ? File.ReadAllLines(text, Encoding.Default).ToList() : new List<string>());
-                SetQiniuUploadConfig(ref list, "GlobalUpHost", GetQiniuHost(globalUploadDomain));
-                string key = "use-global-upload-domain";
-                int num;
+                List<string> lines = (File.Exists(configPath) ? File.ReadAllLines(configPath, Encoding.Default).ToList() : new List<string>());
+                SetQiniuUploadConfig(ref lines, "GlobalUpHost", GetQiniuHost(globalUploadDomain));
+                int useGlobalUpload;
                 // The flag is 1 only when it is enabled and a domain is present; enabled with an
                 // empty domain writes 0.
                 if (globalUploadEnabled && !string.IsNullOrWhiteSpace(globalUploadDomain))
                 {
-                    num = 1;
+                    useGlobalUpload = 1;
                 }
                 else
                 {
-                    num = 0;
+                    useGlobalUpload = 0;
                 }
-                SetQiniuUploadConfig(ref list, key, num);
+                SetQiniuUploadConfig(ref lines, "use-global-upload-domain", useGlobalUpload);
                 // Errors while writing are only logged, so the in-memory domains may differ from
                 // the file afterwards.
-                FileNameHelper.CheckDir(text);
-                File.WriteAllLines(text, list, Encoding.Default);
+                FileNameHelper.CheckDir(configPath);
+                File.WriteAllLines(configPath, lines, Encoding.Default);
             }
             catch (Exception e)
             {
@@ -186,8 +185,8 @@ namespace PhotoApp.Tool
 
         private static string GetQiniuHost(string domain)
         {
-            Uri result;
-            return (!Uri.TryCreate(domain, UriKind.Absolute, out result)) ? (domain ?? string.Empty).Trim().Trim('/') : result.Authority;
+            Uri uri;
+            return (!Uri.TryCreate(domain, UriKind.Absolute, out uri)) ? (domain ?? string.Empty).Trim().Trim('/') : uri.Authority;
         }
 
         internal static string NormalizeQiniuAccessDomain(string domain)
@@ -201,7 +200,7 @@ namespace PhotoApp.Tool
             {
                 domain = "https://" + domain;
             }
-            return (!Uri.TryCreate(domain, UriKind.Absolute, out var result)) ? string.Empty : result.GetLeftPart(UriPartial.Authority).TrimEnd('/');
+            return (!Uri.TryCreate(domain, UriKind.Absolute, out var uri)) ? string.Empty : uri.GetLeftPart(UriPartial.Authority).TrimEnd('/');
         }
 
         /// <summary>
@@ -210,28 +209,28 @@ namespace PhotoApp.Tool
         /// </summary>
         private static bool IsQiniuAccessUrl(string url)
         {
-            if (!Uri.TryCreate(url, UriKind.Absolute, out var result))
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri))
             {
                 return false;
             }
-            return IsSameHost(result, qiniu_access_domain_normal) || IsSameHost(result, qiniu_upload_global_domain);
+            return IsSameHost(uri, qiniu_access_domain_normal) || IsSameHost(uri, qiniu_upload_global_domain);
         }
 
         private static bool IsSameHost(Uri source, string domain)
         {
-            return !string.IsNullOrWhiteSpace(domain) && Uri.TryCreate(domain, UriKind.Absolute, out var result) && string.Equals(source.Host, result.Host, StringComparison.OrdinalIgnoreCase);
+            return !string.IsNullOrWhiteSpace(domain) && Uri.TryCreate(domain, UriKind.Absolute, out var domainUri) && string.Equals(source.Host, domainUri.Host, StringComparison.OrdinalIgnoreCase);
         }
 
         private static string ReplaceQiniuAccessDomain(string sourceUrl, string targetDomain)
         {
-            if (string.IsNullOrWhiteSpace(targetDomain) || !Uri.TryCreate(sourceUrl, UriKind.Absolute, out var result) || !Uri.TryCreate(targetDomain, UriKind.Absolute, out var result2))
+            if (string.IsNullOrWhiteSpace(targetDomain) || !Uri.TryCreate(sourceUrl, UriKind.Absolute, out var sourceUri) || !Uri.TryCreate(targetDomain, UriKind.Absolute, out var targetUri))
             {
                 return sourceUrl;
             }
-            UriBuilder uriBuilder = new UriBuilder(result);
-            uriBuilder.Scheme = result2.Scheme;
-            uriBuilder.Host = result2.Host;
-            uriBuilder.Port = (result2.IsDefaultPort ? (-1) : result2.Port);
+            UriBuilder uriBuilder = new UriBuilder(sourceUri);
+            uriBuilder.Scheme = targetUri.Scheme;
+            uriBuilder.Host = targetUri.Host;
+            uriBuilder.Port = (targetUri.IsDefaultPort ? (-1) : targetUri.Port);
             return uriBuilder.Uri.AbsoluteUri;
         }
 
@@ -241,16 +240,16 @@ namespace PhotoApp.Tool
         /// </summary>
         private static List<string> GetQiniuDownloadUrls(string sourceUrl)
         {
-            List<string> list = new List<string>();
+            List<string> urls = new List<string>();
             if (IsQiniuAccessUrl(sourceUrl) && !string.IsNullOrWhiteSpace(qiniu_access_domain_normal))
             {
-                list.Add(ReplaceQiniuAccessDomain(sourceUrl, qiniu_access_domain_normal));
+                urls.Add(ReplaceQiniuAccessDomain(sourceUrl, qiniu_access_domain_normal));
             }
             else
             {
-                list.Add(sourceUrl);
+                urls.Add(sourceUrl);
             }
-            return list;
+            return urls;
         }
 
         internal static bool download_from_url(string imgurl, string toLocalPath, bool skipWhenExists = true, bool watchNetwork = true)
@@ -289,15 +288,13 @@ namespace PhotoApp.Tool
 					// download.
 					if (!skipWhenExists)
 					{
-						bool flag = File.Exists(toLocalPath);
-						if (flag)
+						if (File.Exists(toLocalPath))
 						{
 							StaticTool.Try_Delete(toLocalPath);
 						}
 						Loger.info("download", "开始下载：" + imgurl);
 						DownloadFileAsync(imgurl, toLocalPath, watchNetwork);
-						object obj = url_localfile_dict_locker;
-						lock (obj)
+						lock (url_localfile_dict_locker)
 						{
 							// The URL-to-path map is updated even when the download failed, so a
 							// later lookup can point at a path that does not exist; the
@@ -320,8 +317,7 @@ namespace PhotoApp.Tool
 						// Broken cached files are removed first, so the existence test that
 						// follows only accepts files that passed the check.
 						check_to_delete_unlivadfile(toLocalPath);
-						bool flag2 = File.Exists(toLocalPath) && skipWhenExists;
-						if (flag2)
+						if (File.Exists(toLocalPath) && skipWhenExists)
 						{
 							result = true;
 						}
@@ -329,19 +325,16 @@ namespace PhotoApp.Tool
 						{
 							// The map is read here without taking the lock that every writer
 							// holds.
-							bool flag3 = url_localfile_dict.ContainsKey(imgurl);
-							if (flag3)
+							if (url_localfile_dict.ContainsKey(imgurl))
 							{
-								string text = url_localfile_dict[imgurl];
-								bool flag4 = File.Exists(text);
-								if (flag4)
+								string cachedPath = url_localfile_dict[imgurl];
+								if (File.Exists(cachedPath))
 								{
 									// A cached copy from an earlier download is reused only when
 									// the target file does not already exist.
-									bool flag5 = !File.Exists(toLocalPath);
-									if (flag5)
+									if (!File.Exists(toLocalPath))
 									{
-										File.Copy(text, toLocalPath);
+										File.Copy(cachedPath, toLocalPath);
 										result = true;
 									}
 									else
@@ -349,8 +342,7 @@ namespace PhotoApp.Tool
 										StaticTool.Try_Delete(toLocalPath);
 										Loger.info("download", "开始下载.：" + imgurl);
 										DownloadFileAsync(imgurl, toLocalPath, watchNetwork);
-										object obj2 = url_localfile_dict_locker;
-										lock (obj2)
+										lock (url_localfile_dict_locker)
 										{
 											url_localfile_dict[imgurl] = toLocalPath;
 										}
@@ -370,8 +362,7 @@ namespace PhotoApp.Tool
 								{
 									Loger.info("download", "开始下载..：" + imgurl);
 									DownloadFileAsync(imgurl, toLocalPath, watchNetwork);
-									object obj3 = url_localfile_dict_locker;
-									lock (obj3)
+									lock (url_localfile_dict_locker)
 									{
 										url_localfile_dict[imgurl] = toLocalPath;
 									}
@@ -391,8 +382,7 @@ namespace PhotoApp.Tool
 							{
 								Loger.info("download", "开始下载...：" + imgurl);
 								DownloadFileAsync(imgurl, toLocalPath, watchNetwork);
-								object obj4 = url_localfile_dict_locker;
-								lock (obj4)
+								lock (url_localfile_dict_locker)
 								{
 									url_localfile_dict[imgurl] = toLocalPath;
 								}
@@ -479,7 +469,7 @@ namespace PhotoApp.Tool
                     // The delegate runs under TimeoutHelper with http_timeout_sec; if it reports a
                     // timeout the attempt is skipped even if the delegate later sets
                     // file_download_success.
-                    bool flag = TimeoutHelper.Excute(delegate
+                    bool completedInTime = TimeoutHelper.Excute(delegate
                     {
                         try
                         {
@@ -543,12 +533,11 @@ namespace PhotoApp.Tool
                                             {
                                                 FileInfo fileInfo = new FileInfo(outputFilePath_tmp);
                                                 long length = fileInfo.Length;
-                                                long? num2 = contentLength;
                                                 // Success needs the written length to equal
                                                 // Content-Length exactly; for example a header of
                                                 // 204800 with 102400 bytes on disk leaves
                                                 // file_download_success false.
-                                                if (length == num2.GetValueOrDefault() && num2.HasValue)
+                                                if (length == contentLength)
                                                 {
                                                     Loger.info($"下载结束，文件大小匹配，下载成功: {contentLength} 字节：" + currentUrl);
                                                     file_download_success = true;
@@ -570,7 +559,7 @@ namespace PhotoApp.Tool
                                         {
                                             if (httpResponseMessage != null)
                                             {
-                                                ((IDisposable)httpResponseMessage).Dispose();
+                                                httpResponseMessage.Dispose();
                                             }
                                         }
                                     }
@@ -582,7 +571,7 @@ namespace PhotoApp.Tool
                             Loger.error(e);
                         }
                     }, http_timeout_sec);
-                    if (!flag)
+                    if (!completedInTime)
                     {
                         Loger.error("下载文件超时：" + currentUrl + ",超时秒数：" + http_timeout_sec);
                         continue;
@@ -600,15 +589,14 @@ namespace PhotoApp.Tool
                         Loger.error("下载文件" + currentUrl + "失败:" + outputFilePath);
                         continue;
                     }
-                    int num = SimulateHelper.Simulate_Delay_Dn();
-                    if (num > 0)
+                    int delayMs = SimulateHelper.Simulate_Delay_Dn();
+                    if (delayMs > 0)
                     {
-                        Thread.Sleep(num);
+                        Thread.Sleep(delayMs);
                     }
                     // The temp file is moved over the target only after every check has passed, so
                     // a failed attempt leaves no output file behind.
-                    bool flag2 = StaticTool.Try_Move_To(outputFilePath_tmp, outputFilePath);
-                    if (flag2)
+                    if (StaticTool.Try_Move_To(outputFilePath_tmp, outputFilePath))
                     {
                         // A move that reports success with no file at the target falls through and
                         // the next attempt runs.
