@@ -138,11 +138,11 @@ namespace PhotoApp
                         diagnostics.StackTrace = ae.StackTrace;
                         // Errors are classified by the wrapped inner exception. A bare
                         // AggregateException with no inner one is classified by itself.
-                        var ex3 = ae.InnerException ?? ae;
-                        diagnostics.InnerExceptionMessage = ex3.Message;
+                        var actualEx = ae.InnerException ?? ae;
+                        diagnostics.InnerExceptionMessage = actualEx.Message;
 
                         // AggregateException may wrap HttpRequestException or WebException
-                        bool isAeNetError = ex3 is System.Net.Http.HttpRequestException || ex3 is System.Net.WebException;
+                        bool isAeNetError = actualEx is System.Net.Http.HttpRequestException || actualEx is System.Net.WebException;
                         Loger.error($"DevicePayPush第{nn + 1}次请求异常({(isAeNetError ? "网络异常" : "其他异常")})：" + ae);
                         if (isAeNetError)
                         {
@@ -168,8 +168,8 @@ namespace PhotoApp
                         {
                             // 其他异常类型，立即报错退出
                             diagnostics.ErrorType = ApiErrorType.LocalDataProcessingError;
-                            diagnostics.ErrorMessage = ex3.Message;
-                            diagnostics.UserFriendlyMessage = diagnostics.ErrorType.GetUserFriendlyMessage(url_pay_device, ex3.Message);
+                            diagnostics.ErrorMessage = actualEx.Message;
+                            diagnostics.UserFriendlyMessage = diagnostics.ErrorType.GetUserFriendlyMessage(url_pay_device, actualEx.Message);
                             diagnostics.Severity = diagnostics.ErrorType.GetSeverity();
                             swURL.Stop();
                             diagnostics.ResponseTimeMs = swURL.ElapsedMilliseconds;
@@ -177,18 +177,18 @@ namespace PhotoApp
                             return ApiResult<PayInfo>.CreateFailure(diagnostics);
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
                         // Exceptions other than AggregateException are reported as UnknownError
                         // with full exception details, and no further attempt is made.
-                        Loger.error(ex2);
+                        Loger.error(ex);
                         // 非网络异常：记录错误
                         diagnostics.ErrorType = ApiErrorType.UnknownError;
-                        diagnostics.ErrorMessage = ex2.Message;
-                        diagnostics.ExceptionType = ex2.GetType().FullName;
-                        diagnostics.ExceptionMessage = ex2.Message;
-                        diagnostics.StackTrace = ex2.StackTrace;
-                        diagnostics.UserFriendlyMessage = diagnostics.ErrorType.GetUserFriendlyMessage(url_pay_device, ex2.Message);
+                        diagnostics.ErrorMessage = ex.Message;
+                        diagnostics.ExceptionType = ex.GetType().FullName;
+                        diagnostics.ExceptionMessage = ex.Message;
+                        diagnostics.StackTrace = ex.StackTrace;
+                        diagnostics.UserFriendlyMessage = diagnostics.ErrorType.GetUserFriendlyMessage(url_pay_device, ex.Message);
                         diagnostics.Severity = diagnostics.ErrorType.GetSeverity();
                         swURL.Stop();
                         diagnostics.ResponseTimeMs = swURL.ElapsedMilliseconds;
