@@ -21,10 +21,10 @@ namespace PhotoApp
         /// 获取：ai任务结果的ai结果缓存键
         /// </summary>
         /// <param name="ginfo"></param>
-        /// <param name="_0_aiimgUrl_tmp"></param>
+        /// <param name="aiimgUrl"></param>
         /// <param name="mergename"></param>
         /// <returns></returns>
-        static string get_airesult_cache_key(GlobalInfoInst ginfo, string _0_aiimgUrl_tmp, string mergename, string _0_eleIdx,string _0_lstIdx)
+        static string get_airesult_cache_key(GlobalInfoInst ginfo, string aiimgUrl, string mergename, string eleIdx,string lstIdx)
         {
             // Key prefix "2-" leaves out the element and list indexes, so every slot sharing the
             // same image URL and merge name reuses one cached result; "1-" keys are per slot.
@@ -34,20 +34,20 @@ namespace PhotoApp
                 // whether the second AI pass starts from the first result.
                 if (!ginfo.SecondAIIsFirstResult)
                 {
-                    return "2-" + _0_aiimgUrl_tmp + "-" + mergename;
+                    return "2-" + aiimgUrl + "-" + mergename;
                 }
                 else
                 {
                     // _aiimgUrl_tmp.EndsWith(xx)\为了规避空字符\要先StaticTool.ValStr也可以空.EndsWith(xx)
-                    if (!StaticTool.ValStr(_0_aiimgUrl_tmp).ToLower().EndsWith(".mp4"))
+                    if (!StaticTool.ValStr(aiimgUrl).ToLower().EndsWith(".mp4"))
                     {
                         // Both branches build the same key today, so the .mp4 check does not
                         // change the result.
-                        return "1-" + _0_eleIdx + "-" +_0_lstIdx +"-" + _0_aiimgUrl_tmp + "-" + mergename;
+                        return "1-" + eleIdx + "-" +lstIdx +"-" + aiimgUrl + "-" + mergename;
                     }
                     else
                     {
-                        return "1-" + _0_eleIdx + "-" + _0_lstIdx +"-" + _0_aiimgUrl_tmp + "-" + mergename;
+                        return "1-" + eleIdx + "-" + lstIdx +"-" + aiimgUrl + "-" + mergename;
                     }
                 }
             }
@@ -55,10 +55,10 @@ namespace PhotoApp
             {
                 // Merge mode for client tasks uses the "2-" key. Per the existing comment, this
                 // lets images be uploaded early so the locally read URL includes them.
-                return "2-" + _0_aiimgUrl_tmp + "-" + mergename;
+                return "2-" + aiimgUrl + "-" + mergename;
             }
             // Example: element "0", list "3", URL "a.jpg", merge "m" gives "1-0-3-a.jpg-m".
-            return "1-" + _0_eleIdx +"-"+_0_lstIdx+ "-"+ _0_aiimgUrl_tmp + "-" + mergename;
+            return "1-" + eleIdx +"-"+lstIdx+ "-"+ aiimgUrl + "-" + mergename;
         }
 
         /// <summary>
@@ -302,14 +302,14 @@ namespace PhotoApp
                 {
                     return new List<string>();
                 }
-                dynamic a1 = JsonConvert.DeserializeObject(str);
-                if (a1 != null && a1.Btn != null)
+                dynamic json = JsonConvert.DeserializeObject(str);
+                if (json != null && json.Btn != null)
                 {
                     // A Btn value that is not an array makes the cast throw, and the method
                     // returns an empty list.
-                    var _jary = (JArray)a1.Btn;
+                    var buttons = (JArray)json.Btn;
 
-                    return _jary.Select(x => x.ToString()).ToList();
+                    return buttons.Select(x => x.ToString()).ToList();
                 }
                 return new List<string>();
             }
@@ -329,12 +329,12 @@ namespace PhotoApp
                 {
                     return new List<string>();
                 }
-                dynamic a1 = JsonConvert.DeserializeObject(str);
-                if (a1 != null && a1.SelectBtn != null)
+                dynamic json = JsonConvert.DeserializeObject(str);
+                if (json != null && json.SelectBtn != null)
                 {
-                    var _jary = (JArray)a1.SelectBtn;
+                    var buttons = (JArray)json.SelectBtn;
 
-                    return _jary.Select(x => x.ToString()).ToList();
+                    return buttons.Select(x => x.ToString()).ToList();
                 }
                 return new List<string>();
             }
