@@ -70,21 +70,21 @@ namespace PhotoApp
             // exception. Callers cannot tell a missing entry from an empty one.
             try
             {
-                System.Text.Json.JsonElement elem1 = StaticTool.GetPropertySafe(data_plat, groupname);
-                if (elem1.ValueKind == System.Text.Json.JsonValueKind.Array)
+                System.Text.Json.JsonElement groups = StaticTool.GetPropertySafe(data_plat, groupname);
+                if (groups.ValueKind == System.Text.Json.JsonValueKind.Array)
                 {
                     //拿到里面指定group的值 ，数量=参考图数量
-                    int count1 = elem1.GetArrayLength();
-                    if (groupidx >= 0 && groupidx < count1)
+                    int groupCount = groups.GetArrayLength();
+                    if (groupidx >= 0 && groupidx < groupCount)
                     {
                         // 认为是需要的group
                         //获取指定键的值
-                        string value1 = StaticTool.GetPropertySafe(elem1[groupidx], key).ToString();
+                        string value = StaticTool.GetPropertySafe(groups[groupidx], key).ToString();
                         // The key's value is stored as a JSON array written inside a string, so it
                         // is unwrapped by trimming the brackets and quotes and splitting on
                         // commas, the same way get_arr_fromdata_joinstr does.
-                        value1 = value1.Trim().TrimStart('[').TrimEnd(']');
-                        string[] strings = value1.Split(new string[] { "," }, StringSplitOptions.None);
+                        value = value.Trim().TrimStart('[').TrimEnd(']');
+                        string[] strings = value.Split(new string[] { "," }, StringSplitOptions.None);
                         var imglist = strings.Select(item => item.Trim(new char[] { '"' })).ToList();
                         if (idx >= 0 && idx < imglist.Count)
                         {
