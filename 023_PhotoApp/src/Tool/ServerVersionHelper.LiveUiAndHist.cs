@@ -244,33 +244,33 @@ namespace PhotoApp.Tool
                 var gridView = UI_INST_Uwp.uielement_uiitem_uicode_fe[uc_uicode].First() as Windows.UI.Xaml.Controls.GridView;
                 if (gridView == null) return false;
 
-                var b1 = true;
-                var b2 = true;
-                var b3 = true;
+                var histFilter1 = true;
+                var histFilter2 = true;
+                var histFilter3 = true;
                 // A missing filter key counts as "true", so a fresh setup shows every session;
                 // only an explicit non-"true" value narrows the list.
                 var sk = "hist-filter-1";
-                b1 = !GlobalInfo.key_val_dict.ContainsKey(sk) || (GlobalInfo.key_val_dict.ContainsKey(sk) &&
+                histFilter1 = !GlobalInfo.key_val_dict.ContainsKey(sk) || (GlobalInfo.key_val_dict.ContainsKey(sk) &&
                     StaticTool.ValStr(GlobalInfo.key_val_dict[sk]).ToLower() == "true");
                 sk = "hist-filter-2";
-                b2 = !GlobalInfo.key_val_dict.ContainsKey(sk) || (GlobalInfo.key_val_dict.ContainsKey(sk) &&
+                histFilter2 = !GlobalInfo.key_val_dict.ContainsKey(sk) || (GlobalInfo.key_val_dict.ContainsKey(sk) &&
                     StaticTool.ValStr(GlobalInfo.key_val_dict[sk]).ToLower() == "true");
                 sk = "hist-filter-3";
-                b3 = !GlobalInfo.key_val_dict.ContainsKey(sk) || (GlobalInfo.key_val_dict.ContainsKey(sk) &&
+                histFilter3 = !GlobalInfo.key_val_dict.ContainsKey(sk) || (GlobalInfo.key_val_dict.ContainsKey(sk) &&
                     StaticTool.ValStr(GlobalInfo.key_val_dict[sk]).ToLower() == "true");
 
                 List<HstInfo> lst_new = DataGetter_Uwp.get_hist_data(GlobalInfo.plat_is_screen_hor);
 
                 // Filtering runs only when at least one of the three flags is off.
-                if (!(b1 && b2 != false) || !b3)
+                if (!(histFilter1 && histFilter2) || !histFilter3)
                 {
                     // Filter 3 off keeps only sessions printed at least once.
-                    if (!b3) lst_new = lst_new.Where(a => a.PrintedCount > 0).ToList();
+                    if (!histFilter3) lst_new = lst_new.Where(a => a.PrintedCount > 0).ToList();
                     // Filter 2 off keeps only sessions whose state is past LayoutMergeDone; filter
                     // 1 off keeps only those past AigcDoing. The comparison uses the enum's
                     // integer order.
-                    if (!b2) lst_new = lst_new.Where(a => (int)a.ProcessState > (int)ContextProcessState.LayoutMergeDone).ToList();
-                    if (!b1) lst_new = lst_new.Where(a => (int)a.ProcessState > (int)ContextProcessState.AigcDoing).ToList();
+                    if (!histFilter2) lst_new = lst_new.Where(a => (int)a.ProcessState > (int)ContextProcessState.LayoutMergeDone).ToList();
+                    if (!histFilter1) lst_new = lst_new.Where(a => (int)a.ProcessState > (int)ContextProcessState.AigcDoing).ToList();
                 }
 
                 // Pinned sessions come first, newest pin first; the rest follow by GroupNo
