@@ -336,7 +336,7 @@ namespace PhotoApp.Tool
                         // Every shot is encoded at the same rate: the average of all shots,
                         // rounded up. For example, rates of 29.4 and 30.2 average 29.8, which
                         // gives 30.
-                        var sec = (int)Math.Ceiling((double)(sec_lst.Average()));
+                        var sec = (int)Math.Ceiling(sec_lst.Average());
                         x++;
                         // Skips any group that has left the live cache since the copy was made.
                         // The same check is repeated after the slow steps below.
@@ -440,12 +440,12 @@ namespace PhotoApp.Tool
                              var doRs = do_imgs_2_video(inputsavePath, inputlengthPath, sec, outputPath, outputPath_fmt_init, pho_ai_input_videopath_audio, out stdoutlog);
                             // The AVI and the temporary frame files are deleted whether encoding
                             // worked or not. Delete errors are ignored.
-                            foreach (var item3 in new string[] { outputPath, inputsavePath, inputlengthPath })
-                                if (File.Exists(item3))
+                            foreach (var path in new string[] { outputPath, inputsavePath, inputlengthPath })
+                                if (File.Exists(path))
                                 {
                                     try
                                     {
-                                        StaticTool.Try_Delete(item3);
+                                        StaticTool.Try_Delete(path);
                                     }
                                     catch (Exception ex)
                                     {
