@@ -420,7 +420,7 @@ namespace PhotoApp.Tool
                             fs.Dispose();
 
 
-                            // [空白图片优化-3] 使用临时文件+移动替代直接保存，避免文件被占用导致失败
+                            // 使用临时文件+移动替代直接保存，避免文件被占用导致失败
                             string tempOutPath = pathOut + ".tmp.png";
                             bmp.Save(tempOutPath);
                             bmp.Dispose();
@@ -434,7 +434,7 @@ namespace PhotoApp.Tool
                             if (!moveSuccess)
                             {
                                 Loger.error($"[空白图片优化-3] 白边处理后临时文件移动失败: {tempOutPath} -> {pathOut}");
-                                // P4-2修复: 清理临时文件，避免残留污染输出目录
+                                // 清理临时文件，避免残留污染输出目录
                                 try { if (File.Exists(tempOutPath)) File.Delete(tempOutPath); } catch (Exception exDel) { Loger.error($"[P4-2修复] 白边处理临时文件删除失败: {tempOutPath}, 错误: {exDel}"); }
                             }
                             else if (!File.Exists(pathOut))
