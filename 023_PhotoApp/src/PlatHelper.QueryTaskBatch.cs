@@ -101,7 +101,7 @@ public static partial class PlatHelper
                         string eleIdx = (string)obj["data"][x]["eleIdx"];
                         string aiimgUrl = (string)obj["data"][x]["aiimgUrl"];
                         string errorType = (string)obj["data"][x]["errorType"];
-                        string errorMessage2 = (string)obj["data"][x]["errorMessage"];
+                        string entryErrorMessage = (string)obj["data"][x]["errorMessage"];
                         var imgLayerList = PhotoApp.Tool.AiImageLayer.ParseFromResult((JToken)obj["data"][x], out var _imgLayerSuccess);
                         bool hasImgLayer = _imgLayerSuccess && PhotoApp.Tool.AiImageLayer.HasUsableBase(imgLayerList);
                         // When a usable layered result exists, its first layer's URL replaces
@@ -145,13 +145,13 @@ public static partial class PlatHelper
                             // case are reduced to one entry, so the same image is not handled
                             // twice.
                             reqUrl_lst = reqUrl_lst.Where(a => !string.IsNullOrWhiteSpace(a)).Distinct(System.StringComparer.OrdinalIgnoreCase).ToList();
-                            bool hasTerminalError = !string.IsNullOrWhiteSpace(errorType) || !string.IsNullOrWhiteSpace(errorMessage2);
+                            bool hasTerminalError = !string.IsNullOrWhiteSpace(errorType) || !string.IsNullOrWhiteSpace(entryErrorMessage);
                             // A task can carry an error and still usable media. When the error is
                             // judged recoverable, the error fields are cleared before the result
                             // is passed on.
-                            bool canRecoverTerminalError = CanRecoverStyleTaskMediaResult(errorType, errorMessage2, reqUrl_lst);
+                            bool canRecoverTerminalError = CanRecoverStyleTaskMediaResult(errorType, entryErrorMessage, reqUrl_lst);
                             string acceptedErrorType = canRecoverTerminalError ? null : errorType;
-                            string acceptedErrorMessage = canRecoverTerminalError ? null : errorMessage2;
+                            string acceptedErrorMessage = canRecoverTerminalError ? null : entryErrorMessage;
 
                             foreach (var item in reqUrl_lst)
                             {
@@ -194,7 +194,7 @@ public static partial class PlatHelper
                                 if (hasTerminalError && !canRecoverTerminalError)
                                 {
                                     string safeErrType = string.IsNullOrWhiteSpace(errorType) ? "-" : errorType.Trim();
-                                    string safeErrMsg = System.StaticTool.ValStr(errorMessage2);
+                                    string safeErrMsg = System.StaticTool.ValStr(entryErrorMessage);
                                     string terminalMsg = strCall + System.PepeLang.trans("合成失败，平台错误类型：") + safeErrType + System.PepeLang.trans("，说明：") + safeErrMsg;
                                     System.Loger.info_detail_group_api("API-" + inst.pho_group_set_filename.curr_pho_group_no + "-" + inst.curr_group_uid, string.Format("主动查询 到ai任务错误：{0}", JsonConvert.SerializeObject(obj["data"][x])));
                                     PublishStyleTaskFailed(inst, urlQuery, postParameters, terminalMsg, safeErrType, safeErrMsg);
