@@ -184,15 +184,15 @@ namespace PhotoApp
 
                     try
                     {
-                        var cache_path1 = FileNameHelper.absolutePath(@"{cache-dir-name}\init\" + groupno + FileNameHelper.GetFmtName("-1.jpg"));
-                        if (File.Exists(cache_path1))
+                        var initPath = FileNameHelper.absolutePath(@"{cache-dir-name}\init\" + groupno + FileNameHelper.GetFmtName("-1.jpg"));
+                        if (File.Exists(initPath))
                         {
                             // Swaps the folder and the suffix. For example, init\G1-1.jpg becomes
                             // httplocal\G1-NoAI.jpg. The copy overwrites any existing file, and a
                             // failure here is swallowed so it cannot fail the task.
-                            var cache_path2 = cache_path1.Replace("init", "httplocal").Replace("-1", "-NoAI");
-                            FileNameHelper.CheckDir(cache_path2);
-                            File.Copy(cache_path1, cache_path2, true);
+                            var noAiPath = initPath.Replace("init", "httplocal").Replace("-1", "-NoAI");
+                            FileNameHelper.CheckDir(noAiPath);
+                            File.Copy(initPath, noAiPath, true);
                         }
 
                     }
