@@ -207,11 +207,11 @@ namespace PhotoApp.Tool
             // "0" after about 200 ms without holding the calling thread.
             MainWindow.lasttime_fastkey_inpage_do = DateTime.Now;
             GlobalInfo.Instance.key_val_dict["fast-key-inpage-disable"] = "1";
-            Task.Run(new Action(() =>
+            Task.Run(() =>
             {
                 System.Threading.Thread.Sleep(200);
                 GlobalInfo.Instance.key_val_dict["fast-key-inpage-disable"] = "0";
-            }));
+            });
             return true;
         }
 
