@@ -110,16 +110,14 @@ namespace PhotoApp.Tool
                                     }
                                     catch (Exception dp)
                                     {
-                                        var eee = dp;
-                                        Loger.error($"资源包设置属性值异常：{eee?.ToString()},,key:{pname},val:{plat_set_val}");
+                                        Loger.error($"资源包设置属性值异常：{dp?.ToString()},,key:{pname},val:{plat_set_val}");
                                     }
                                 }
                                 objItem = null;
                             }
                             catch (Exception ex)
                             {
-                                var eee = ex;
-                                Loger.error(eee);
+                                Loger.error(ex);
                             }
                             finally
                             {
@@ -131,8 +129,7 @@ namespace PhotoApp.Tool
                 }
                 catch (Exception ex)
                 {
-                    var ee = ex;
-                    Loger.error(ee);
+                    Loger.error(ex);
                     continue;
                 }
                 finally
@@ -155,9 +152,7 @@ namespace PhotoApp.Tool
                     string plat_set_val = (string)StaticTool.GetValueByJsonKey(sett_glob_photype, "idx_video_file");
                     if (!string.IsNullOrWhiteSpace(plat_set_val))
                     {
-                        var ftmp = plat_set_val as string;
-
-                        ftmp = url_plat_to_local_path(plat_set_val);
+                        var ftmp = url_plat_to_local_path(plat_set_val);
                         StaticToolPart.SetPropertyValue(StaticTool.Get(uicode_item_insolu_dict, spaceNamePre + ("idx-img-" + 1)), p_item_file_path, ftmp);
 
                     }
@@ -210,7 +205,7 @@ namespace PhotoApp.Tool
 
             // The current category id is read back from the key/value store, so it falls back to
             // whatever was stored earlier unless only one category exists, in which case that
-            // category is forced at 185.
+            // category is forced above.
             GlobalInfo.Instance.curr_photype = (pho_type)StaticTool.ValInt(FileNameHelper.GetFmtName("{key:curr_photype}"));
             var curr_photype = GlobalInfo.Instance.curr_photype;
 
@@ -339,8 +334,8 @@ namespace PhotoApp.Tool
                     }
                 }
 
-                var COMMA = string.Join(",", loop_move_toread);
-                StaticToolPart.SetPropertyValue(StaticTool.Get(id_object_insolu_dict, spaceNamePre + "id-p-hide-lst-after-stylepageremoved"), p_param_target_uicode, COMMA);
+                var hide_codes = string.Join(",", loop_move_toread);
+                StaticToolPart.SetPropertyValue(StaticTool.Get(id_object_insolu_dict, spaceNamePre + "id-p-hide-lst-after-stylepageremoved"), p_param_target_uicode, hide_codes);
 
 
 
@@ -431,12 +426,12 @@ namespace PhotoApp.Tool
                     }
 
                     {
-                        uiitem_base item_left_menu_photype_lst = StaticTool.Get(MainWindow.solu_code_item_dict, sname + "content_group_container");
-                        if (item_left_menu_photype_lst != null)
+                        uiitem_base item_content_group_container = StaticTool.Get(MainWindow.solu_code_item_dict, sname + "content_group_container");
+                        if (item_content_group_container != null)
                         {
                             // The content group is replaced by the single prepared layout of the
                             // current category for this screen.
-                            await UI_INST_Uwp.SetPropertyValue_With_UiUpdateBegin(item_left_menu_photype_lst, p_elechilds, new System.Collections.Generic.List<uiitem_base>() { photype_lst[sname][curr_photype.GetHashCode()] });//异步，自动更新画面。
+                            await UI_INST_Uwp.SetPropertyValue_With_UiUpdateBegin(item_content_group_container, p_elechilds, new System.Collections.Generic.List<uiitem_base>() { photype_lst[sname][curr_photype.GetHashCode()] });//异步，自动更新画面。
 
 
                             var keycurr = sname + "container_cat-" + (curr_photype.GetHashCode()).ToString() + "_1";
