@@ -300,7 +300,7 @@ namespace PhotoApp
             // Elapsed time is measured from wall-clock DateTime, so a system clock change during
             // the call skews ResponseTimeMs.
             var sw = DateTime.Now;
-            string r = "";
+            string rspJson = "";
             try
             {
                 // Code 7 reports a finished print. The image URL travels in failCause and the
@@ -311,18 +311,18 @@ namespace PhotoApp
                 Loger.info_detail_group_api("API-" + groupno + "-" + p_curr_group_uid, "发送：准备向平台发送（上报打印完成）：" + sendJson);
 
                 // 使用PostCommonWithRetry获取响应
-                PostCommonWithRetry(url_print_finish, sendJson, p_curr_group_uid, out r, "PrintFinish", groupno);
+                PostCommonWithRetry(url_print_finish, sendJson, p_curr_group_uid, out rspJson, "PrintFinish", groupno);
 
                 diagnostics.ResponseTimeMs = (long)(DateTime.Now - sw).TotalMilliseconds;
-                diagnostics.ResponseBody = r;
+                diagnostics.ResponseBody = rspJson;
 
-                Loger.info_detail_group_api("API-" + groupno + "-" + p_curr_group_uid, "接收：准备向平台发送（上报打印完成）：" + r);
+                Loger.info_detail_group_api("API-" + groupno + "-" + p_curr_group_uid, "接收：准备向平台发送（上报打印完成）：" + rspJson);
 
                 // 解析响应
                 object msgObj;
                 // An empty or malformed reply returns here with the diagnostics filled in by the
                 // helper.
-                if (ErrorRecordService.CheckIsError_Json_EmptyOrFmtErr(r, url_print_finish, diagnostics, out msgObj))
+                if (ErrorRecordService.CheckIsError_Json_EmptyOrFmtErr(rspJson, url_print_finish, diagnostics, out msgObj))
                 {
                     return ApiResult<bool>.CreateFailure(diagnostics);
                 }
@@ -332,7 +332,7 @@ namespace PhotoApp
                 if (!success)
                 {
                     // Null joined messages become "未知错误" so the error text always has a reason.
-                    string msg = ExtractAllMsgJoinedFilterEmpty(r) ?? "未知错误";
+                    string msg = ExtractAllMsgJoinedFilterEmpty(rspJson) ?? "未知错误";
                     diagnostics.ErrorType = ApiErrorType.BusinessLogicError;
                     diagnostics.ErrorMessage = "上报打印完成失败: " + msg;
                     diagnostics.Severity = diagnostics.ErrorType.GetSeverity();
@@ -341,7 +341,7 @@ namespace PhotoApp
                     return ApiResult<bool>.CreateFailure(diagnostics);
                 }
 
-                Loger.info_detail_group_api("API-" + groupno + "-" + p_curr_group_uid, $"成功上报打印完成，耗时: {diagnostics.ResponseTimeMs}ms, 响应: {r}");
+                Loger.info_detail_group_api("API-" + groupno + "-" + p_curr_group_uid, $"成功上报打印完成，耗时: {diagnostics.ResponseTimeMs}ms, 响应: {rspJson}");
                 return ApiResult<bool>.CreateSuccess(true);
             }
             catch (Exception ex)
