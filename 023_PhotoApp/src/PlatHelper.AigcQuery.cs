@@ -133,18 +133,18 @@ namespace PhotoApp
                 // writes "enb:1" and "u17:a,b".
                 foreach (JProperty prop in jzone.Properties())
                 {
-                    var qy = prop.Name;
+                    var key = prop.Name;
                     var val = prop.Value.ToString();
                     if (prop.Value.Type == JTokenType.Array)
                     {
                         //如果是数组，选择多个上传域名添加为半角逗号分割文本
                         var arr = prop.Value.ToObject<string[]>();
-                        Set_CommonCfg(ref lns_exists, qy, string.Join(",", arr));
+                        Set_CommonCfg(ref lns_exists, key, string.Join(",", arr));
                     }
                     else
                     {
                         //如果是文本
-                        Set_CommonCfg(ref lns_exists, qy, val);
+                        Set_CommonCfg(ref lns_exists, key, val);
                     }
                 }
                 // This is written after the loop, so it always overrides any value of this key
