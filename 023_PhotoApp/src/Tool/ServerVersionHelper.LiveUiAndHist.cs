@@ -351,10 +351,10 @@ namespace PhotoApp.Tool
              {
                  // The scroll happens only when ItemsSource is a non-empty IList; the first item is
                  // the newest after sorting.
-                 var a = gridView.ItemsSource as IList<HstInfo>;
-                 if (a != null && a.Count > 0)
+                 var items = gridView.ItemsSource as IList<HstInfo>;
+                 if (items != null && items.Count > 0)
                  {
-                     gridView.ScrollIntoView(a[0]);
+                     gridView.ScrollIntoView(items[0]);
                  }
              });
             return true;
@@ -372,13 +372,13 @@ namespace PhotoApp.Tool
 
             StaticTool.begin_do_ui(gridView, () =>
             {
-                var a = gridView.ItemsSource as IList<HstInfo>;
-                if (a != null && a.Count > 0)
+                var items = gridView.ItemsSource as IList<HstInfo>;
+                if (items != null && items.Count > 0)
                 {
                     // The container of the first item is passed to the pointer-released handler so
                     // it is selected as if tapped.
-                    var b = gridView.ContainerFromItem(a[0]);
-                    UwpHistHelper.HistList_ItemContainer_PointerReleased(b, null);
+                    var container = gridView.ContainerFromItem(items[0]);
+                    UwpHistHelper.HistList_ItemContainer_PointerReleased(container, null);
                 }
             });
             return true;
