@@ -1110,7 +1110,7 @@ namespace PhotoApp.Tool
                 // To skip the editor, a forced group opacity change is sent for
                 // "img_real_1_next_tmplt-edit", referring to "events_after_click", and false is
                 // returned.
-                UI_INST.do_events((new do_event_info
+                UI_INST.do_events(new do_event_info
                 {
                     do_event = eventtype.do_event_ref,
                     do_event_delay = 0,
@@ -1119,7 +1119,7 @@ namespace PhotoApp.Tool
                         ref_event_name = "events_after_click",
                         target_uicode = "img_real_1_next_tmplt-edit"
                     }
-                }));
+                });
                 DataCache.EventResult[key] = false;
                 return false;
             }
