@@ -61,29 +61,29 @@ namespace PhotoApp.Tool
         /// </summary>
         internal static void GetAIImgTask(GcTask gctask, GlobalInfoInst ginfo)
         {
-            string tmpInfo = "";
+            string rspJson = "";
             while (true)
             {
-                var state = SecHelper.GetCommon(PlatHelper.url_device_clienttasklist, "", out tmpInfo);
-                if (string.IsNullOrEmpty(tmpInfo))
+                var state = SecHelper.GetCommon(PlatHelper.url_device_clienttasklist, "", out rspJson);
+                if (string.IsNullOrEmpty(rspJson))
                 {
                     Loger.info("获取AI合成任务Json返回值为空,GetAIImgTask中断"); //返回值null代表没有AB合成任务
                     return;
                 }
-                var tmpJAObj = JsonConvert.DeserializeObject<ClientTaskListModel>(tmpInfo);
+                var taskList = JsonConvert.DeserializeObject<ClientTaskListModel>(rspJson);
                 // A null deserialization result or a null data list is skipped here and by the
                 // check below, so polling goes on. An empty list
                 // is treated as "no client task" and clears IsClienttask before returning.
-                if (tmpJAObj != null && tmpJAObj.data != null && tmpJAObj.data.Count() == 0)
+                if (taskList != null && taskList.data != null && taskList.data.Count() == 0)
                 {
                     ginfo.IsClienttask = false;
                     return;
                 }
-                if (tmpJAObj != null && tmpJAObj.success && tmpJAObj.data != null)
+                if (taskList != null && taskList.success && taskList.data != null)
                 {
                     // Only the task whose taskId equals the current group uid counts. Tasks for
                     // other groups are ignored, and polling goes on.
-                    var item = tmpJAObj.data.FirstOrDefault(a => a.taskId == ginfo.curr_group_uid);
+                    var item = taskList.data.FirstOrDefault(a => a.taskId == ginfo.curr_group_uid);
                     if (item != null)
                     {
                         // The check is a plain substring match on the exact text {input:"$img$"},
@@ -91,13 +91,13 @@ namespace PhotoApp.Tool
                         // for character.
                         if (item.json.Contains("{input:\"$img$\"}"))
                         {
-                            var bosuccess = tmpJAObj.success;
+                            var bosuccess = taskList.success;
                             ginfo.SecondaiID = item.id;
                             // The first queue entry is split on '_' and parts 1 and 2 become
                             // LstIdx and EleIdx. For example, an entry "x_2_5" gives LstIdx 2 and
                             // EleIdx 5. The queue must hold at least one entry with three or more
                             // parts, or this throws.
-                            var firstOrDefault = ginfo.gc_task_ele_queue_dict.First().Split('_');
+                            var queueKeyParts = ginfo.gc_task_ele_queue_dict.First().Split('_');
                             // The result is marked IsSimulate and given a single image with Audit
                             // set to 1. The server image url is used both as ImgUrl and as that
                             // image's ImageUrl.
@@ -106,8 +106,8 @@ namespace PhotoApp.Tool
                                 Images = new List<GcResultItem>
                                     { new GcResultItem { ImageUrl = item.imgUrl, Audit = 1} },
                                 ImgUrl = item.imgUrl,
-                                LstIdx = firstOrDefault[1].ValInt(),
-                                EleIdx = firstOrDefault[2].ValInt(),
+                                LstIdx = queueKeyParts[1].ValInt(),
+                                EleIdx = queueKeyParts[2].ValInt(),
                                 IsSimulate = true
                             };
                             // The success result is handed on as the "aigc-server-success"
