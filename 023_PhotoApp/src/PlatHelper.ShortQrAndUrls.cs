@@ -29,12 +29,12 @@ namespace PhotoApp
             try
             {
                 if (string.IsNullOrWhiteSpace(str)) return true;
-                dynamic arr = JsonConvert.DeserializeObject(str);
-                if ((bool)(arr != null))
+                dynamic json = JsonConvert.DeserializeObject(str);
+                if ((bool)(json != null))
                 {
-                    dynamic tmp = arr.ImgBtnEnable;
-                    if (tmp != null)
-                        return (bool)tmp;
+                    dynamic imgBtnEnable = json.ImgBtnEnable;
+                    if (imgBtnEnable != null)
+                        return (bool)imgBtnEnable;
                 }
                 return true;//如果拿不到值默认true
             }
