@@ -299,7 +299,7 @@ namespace PhotoApp
 
             // Elapsed time is measured from wall-clock DateTime, so a system clock change during
             // the call skews ResponseTimeMs.
-            var sw = DateTime.Now;
+            var startTime = DateTime.Now;
             string rspJson = "";
             try
             {
@@ -313,7 +313,7 @@ namespace PhotoApp
                 // 使用PostCommonWithRetry获取响应
                 PostCommonWithRetry(url_print_finish, sendJson, p_curr_group_uid, out rspJson, "PrintFinish", groupno);
 
-                diagnostics.ResponseTimeMs = (long)(DateTime.Now - sw).TotalMilliseconds;
+                diagnostics.ResponseTimeMs = (long)(DateTime.Now - startTime).TotalMilliseconds;
                 diagnostics.ResponseBody = rspJson;
 
                 Loger.info_detail_group_api("API-" + groupno + "-" + p_curr_group_uid, "接收：准备向平台发送（上报打印完成）：" + rspJson);

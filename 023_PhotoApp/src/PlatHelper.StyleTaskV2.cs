@@ -41,7 +41,7 @@ namespace PhotoApp
                 LocalIpAddress = NetworkHelper.GetLocalIpAddress(),
                 IsNetworkAvailable = NetworkHelper.IsNetworkAvailable()
             };
-            var sw = DateTime.Now;
+            var startTime = DateTime.Now;
 
             string rspJson = "";
             string errmsg = "";
@@ -91,7 +91,7 @@ namespace PhotoApp
 
                         // Measured from before the first attempt, so the time includes earlier
                         // failed attempts and their 500 ms waits.
-                        errorDiag.ResponseTimeMs = (long)((DateTime.Now - sw).TotalMilliseconds);
+                        errorDiag.ResponseTimeMs = (long)((DateTime.Now - startTime).TotalMilliseconds);
                         errorDiag.ResponseBody = rspJson;
                         Loger.info_detail_group_api("API-" + groupno + "-" + curr_group_uid, "接收：准备向平台发送（请求Ai合成）：" + rspJson);
 
