@@ -38,17 +38,17 @@ namespace PhotoApp.Pages
 				// Defaults used when no config file exists: enabled, with a margin of 100.
 				this.cb_enable_aqq.IsChecked = new bool?(true);
 				this.tb_aq_margin.Text = "100";
-				string text = AppDomain.CurrentDomain.BaseDirectory + "cache-cfg\\tz.safeare.enable";
-                if (File.Exists(text))
+				string cfgPath = AppDomain.CurrentDomain.BaseDirectory + "cache-cfg\\tz.safeare.enable";
+                if (File.Exists(cfgPath))
 				{
 					// File format: line 1 is the margin, and any line equal to "enable:1" after
 					// trimming turns the area on. For example, "80\r\nenable:0" gives margin 80,
 					// disabled.
-					var array = File.ReadAllLines(text, Encoding.Default);
-					// An empty file makes array[0] throw. That is swallowed here, so the margin
+					var lines = File.ReadAllLines(cfgPath, Encoding.Default);
+					// An empty file makes lines[0] throw. That is swallowed here, so the margin
 					// keeps its default of 100.
-					try{this.tb_aq_margin.Text = array[0];}catch(Exception){}
-                    this.cb_enable_aqq.IsChecked =  new bool?(array.Any(a=>a.Trim()=="enable:1"));
+					try{this.tb_aq_margin.Text = lines[0];}catch(Exception){}
+                    this.cb_enable_aqq.IsChecked =  new bool?(lines.Any(a=>a.Trim()=="enable:1"));
 				}
                 // The opacity update is scheduled with a 50 delay so it runs after the checkbox
                 // state set above.
