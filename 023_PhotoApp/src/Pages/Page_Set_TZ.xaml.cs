@@ -86,8 +86,7 @@ namespace PhotoApp.Pages
 
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = this.save();
-			if (flag)
+			if (this.save())
 			{
 				// The page closes only after a successful save. On failure it stays open with a
 				// message.
