@@ -520,15 +520,15 @@ namespace PhotoApp.Pages
 				// The SDK returns zero on success. A failed item is counted as an error and is not
 				// released. A deleted item is released here, so each handle in the list is used
 				// once and must not be touched afterwards.
-				uint num = Edsdk.EdsDeleteDirectoryItem(_imageItems[i]);
-				bool _delAction = num != 0U;
+				uint err = Edsdk.EdsDeleteDirectoryItem(_imageItems[i]);
+				bool _delAction = err != 0U;
 				uint ErrID = 0U;
 
 				if (_delAction)
 				{
 					//删除容器对象的时候报错，就不要释放这个对象了
 					//小概率，同一个文件删除可能报错两次（未知原因）
-					ErrID = num;
+					ErrID = err;
 				}
 				else
 				{
@@ -762,30 +762,30 @@ namespace PhotoApp.Pages
 			dirInfo.szFileName = "";
 			dirInfo.Size = 0;
 
-			uint num = Edsdk.EdsGetChildCount(_volume, out count);
+			uint err = Edsdk.EdsGetChildCount(_volume, out count);
 
-			bool c = num != 0U;
+			bool c = err != 0U;
 			uint ret;
 			if (c)
 			{
-				ret = num;
+				ret = err;
 			}
 			else
 			{
 				IntPtr _childptr;
 				for (int i = 0; i < count; i++)
 				{
-					num = Edsdk.EdsGetChildAtIndex(_volume, i, out _childptr);
-					bool c2 = num != 0U;
+					err = Edsdk.EdsGetChildAtIndex(_volume, i, out _childptr);
+					bool c2 = err != 0U;
 					if (!c2)
 					{
 						//查看信息
-						num = Edsdk.EdsGetDirectoryItemInfo(_childptr, out dirInfo);
+						err = Edsdk.EdsGetDirectoryItemInfo(_childptr, out dirInfo);
 
-						bool c3 = num != 0U;
+						bool c3 = err != 0U;
 						if (c3)
 						{
-							return num;
+							return err;
 						}
 
 						//找到了就停止找了
@@ -819,15 +819,15 @@ namespace PhotoApp.Pages
 			fileCount = 0;
 			for (int i = 0; i < directory_count; i++)
 			{
-				int num2 = 0;
-				uint num = this.CountImagesByDirectory(ref directoryItem, i, ref num2, ref imageItems);
-				bool flag = num != 0U;
+				int folderImageCount = 0;
+				uint err = this.CountImagesByDirectory(ref directoryItem, i, ref folderImageCount, ref imageItems);
+				bool flag = err != 0U;
 				if (flag)
 				{
-					return num;
+					return err;
 				}
-				fileCount += num2;
-				fileNumber.filenum[i] = num2;
+				fileCount += folderImageCount;
+				fileNumber.filenum[i] = folderImageCount;
 			}
 			return 0U;
 		}
@@ -842,49 +842,49 @@ namespace PhotoApp.Pages
 			int childCount;
 
 			IntPtr directoryFolder;
-			uint num = Edsdk.EdsGetChildAtIndex(directoryItem, directoryNo, out directoryFolder);
+			uint err = Edsdk.EdsGetChildAtIndex(directoryItem, directoryNo, out directoryFolder);
 
-			bool flag = num != 0U;
+			bool flag = err != 0U;
 			uint ret;
 			if (flag)
 			{
-				ret = num;
+				ret = err;
 			}
 			else
 			{
 				Edsdk.EdsDirectoryItemInfo childInfo;
-				num = Edsdk.EdsGetDirectoryItemInfo(directoryFolder, out childInfo);
+				err = Edsdk.EdsGetDirectoryItemInfo(directoryFolder, out childInfo);
 
-				bool flag2 = num != 0U;
+				bool flag2 = err != 0U;
 				if (flag2)
 				{
-					ret = num;
+					ret = err;
 				}
 				else
 				{
-					int num2 = 0;
-					num = Edsdk.EdsGetChildCount(directoryFolder, out childCount);
-					bool flag3 = num != 0U;
+					int imageCounter = 0;
+					err = Edsdk.EdsGetChildCount(directoryFolder, out childCount);
+					bool flag3 = err != 0U;
 					if (flag3)
 					{
-						ret = num;
+						ret = err;
 					}
 					else
 					{
 						for (int j = 0; j < childCount; j++)
 						{
 							IntPtr childPtr;
-							num = Edsdk.EdsGetChildAtIndex(directoryFolder, j, out childPtr);
-							bool flag4 = num != 0U;
+							err = Edsdk.EdsGetChildAtIndex(directoryFolder, j, out childPtr);
+							bool flag4 = err != 0U;
 							if (flag4)
 							{
-								return num;
+								return err;
 							}
-							num = Edsdk.EdsGetDirectoryItemInfo(childPtr, out childInfo);
-							bool flag5 = num != 0U;
+							err = Edsdk.EdsGetDirectoryItemInfo(childPtr, out childInfo);
+							bool flag5 = err != 0U;
 							if (flag5)
 							{
-								return num;
+								return err;
 							}
 							// Only plain files are collected. image_count is set only when the
 							// whole folder was listed without error.
@@ -892,11 +892,11 @@ namespace PhotoApp.Pages
 							if (flag6)
 							{
 								imageItems.Add(childPtr);
-								num2++;
+								imageCounter++;
 							}
 						}
 
-						image_count = num2;
+						image_count = imageCounter;
 						ret = 0U;
 					}
 				}
