@@ -521,10 +521,9 @@ namespace PhotoApp.Pages
 				// released. A deleted item is released here, so each handle in the list is used
 				// once and must not be touched afterwards.
 				uint err = Edsdk.EdsDeleteDirectoryItem(_imageItems[i]);
-				bool _delAction = err != 0U;
 				uint ErrID = 0U;
 
-				if (_delAction)
+				if (err != 0U)
 				{
 					//删除容器对象的时候报错，就不要释放这个对象了
 					//小概率，同一个文件删除可能报错两次（未知原因）
@@ -602,8 +601,7 @@ namespace PhotoApp.Pages
 						// At most two card slots are read. A slot is marked usable only when its
 						// StorageType is nonzero.
 						var ok = Edsdk.EdsGetChildCount(camDirectory, out getIntLast);//获取存储卡数量
-						bool c = getIntLast > 0;
-						if (c)
+						if (getIntLast > 0)
 						{
 							IntPtr _vol;
 
@@ -611,20 +609,17 @@ namespace PhotoApp.Pages
 
 							Edsdk.EdsVolumeInfo volumeInfo;
 							ok = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
-							var c2 = volumeInfo.StorageType != 0;
-							if (c2)
+							if (volumeInfo.StorageType != 0)
 							{
 								camera_card_enable_dict[camDirectory][0] = true;
 								camera_card_volume_dict[camDirectory][0] = _vol;
 							}
 
-							var c3 = getIntLast > 1;
-							if (c3)
+							if (getIntLast > 1)
 							{
 								ok = Edsdk.EdsGetChildAtIndex(camDirectory, 1, out _vol);
 								ok = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
-								var c4 = volumeInfo.StorageType != 0;
-								if (c4)
+								if (volumeInfo.StorageType != 0)
 								{
 									camera_card_enable_dict[camDirectory][1] = true;
 									camera_card_volume_dict[camDirectory][1] = _vol;
@@ -764,9 +759,8 @@ namespace PhotoApp.Pages
 
 			uint err = Edsdk.EdsGetChildCount(_volume, out count);
 
-			bool c = err != 0U;
 			uint ret;
-			if (c)
+			if (err != 0U)
 			{
 				ret = err;
 			}
@@ -776,21 +770,18 @@ namespace PhotoApp.Pages
 				for (int i = 0; i < count; i++)
 				{
 					err = Edsdk.EdsGetChildAtIndex(_volume, i, out _childptr);
-					bool c2 = err != 0U;
-					if (!c2)
+					if (err == 0U)
 					{
 						//查看信息
 						err = Edsdk.EdsGetDirectoryItemInfo(_childptr, out dirInfo);
 
-						bool c3 = err != 0U;
-						if (c3)
+						if (err != 0U)
 						{
 							return err;
 						}
 
 						//找到了就停止找了
-						bool c4 = dirInfo.szFileName == "DCIM" && dirInfo.isFolder == 1;
-						if (c4)
+						if (dirInfo.szFileName == "DCIM" && dirInfo.isFolder == 1)
 						{
 							directoryItem = _childptr;
 							// Stop at the first match, so the DCIM handle is not released.
@@ -821,8 +812,7 @@ namespace PhotoApp.Pages
 			{
 				int folderImageCount = 0;
 				uint err = this.CountImagesByDirectory(ref directoryItem, i, ref folderImageCount, ref imageItems);
-				bool flag = err != 0U;
-				if (flag)
+				if (err != 0U)
 				{
 					return err;
 				}
@@ -844,9 +834,8 @@ namespace PhotoApp.Pages
 			IntPtr directoryFolder;
 			uint err = Edsdk.EdsGetChildAtIndex(directoryItem, directoryNo, out directoryFolder);
 
-			bool flag = err != 0U;
 			uint ret;
-			if (flag)
+			if (err != 0U)
 			{
 				ret = err;
 			}
@@ -855,8 +844,7 @@ namespace PhotoApp.Pages
 				Edsdk.EdsDirectoryItemInfo childInfo;
 				err = Edsdk.EdsGetDirectoryItemInfo(directoryFolder, out childInfo);
 
-				bool flag2 = err != 0U;
-				if (flag2)
+				if (err != 0U)
 				{
 					ret = err;
 				}
@@ -864,8 +852,7 @@ namespace PhotoApp.Pages
 				{
 					int imageCounter = 0;
 					err = Edsdk.EdsGetChildCount(directoryFolder, out childCount);
-					bool flag3 = err != 0U;
-					if (flag3)
+					if (err != 0U)
 					{
 						ret = err;
 					}
@@ -875,21 +862,18 @@ namespace PhotoApp.Pages
 						{
 							IntPtr childPtr;
 							err = Edsdk.EdsGetChildAtIndex(directoryFolder, j, out childPtr);
-							bool flag4 = err != 0U;
-							if (flag4)
+							if (err != 0U)
 							{
 								return err;
 							}
 							err = Edsdk.EdsGetDirectoryItemInfo(childPtr, out childInfo);
-							bool flag5 = err != 0U;
-							if (flag5)
+							if (err != 0U)
 							{
 								return err;
 							}
 							// Only plain files are collected. image_count is set only when the
 							// whole folder was listed without error.
-							bool flag6 = childInfo.isFolder == 0;
-							if (flag6)
+							if (childInfo.isFolder == 0)
 							{
 								imageItems.Add(childPtr);
 								imageCounter++;
