@@ -698,8 +698,8 @@ namespace PhotoApp.Pages
                 tb_print_fore_img.Text = StaticTool.ValStr(cfginfo.print_fore_img);
                 // The line-type values are used directly as combo indexes: 0 none, 1 solid, 2
                 // dashed, following the XAML order.
-                cb_gc_h_hv_linetype.SelectedIndex = (int)cfginfo.gc_linetype_h_hv;
-                cb_gc_v_linetype.SelectedIndex = (int)cfginfo.gc_linetype_v;
+                cb_gc_h_hv_linetype.SelectedIndex = cfginfo.gc_linetype_h_hv;
+                cb_gc_v_linetype.SelectedIndex = cfginfo.gc_linetype_v;
                 tb_max_copy.Text = StaticTool.ValStr(cfginfo.print_max_count);
                 cb_enable_print.IsChecked = cfginfo.print_enable;
                 cb_enable_print_animation.IsChecked = cfginfo.print_animation;

@@ -142,7 +142,7 @@ namespace PhotoApp.UC
             double aspect_ratio = 1;
             // The first child's declared height/width is only a fallback; the image size read
             // below and then an "item-size:" setting each override it in turn.
-            if (eles[0].width != 0 && eles[0].height != 0) aspect_ratio = (double)(eles[0].height / eles[0].width);
+            if (eles[0].width != 0 && eles[0].height != 0) aspect_ratio = eles[0].height / eles[0].width;
             uiitem_base? child1 = null;
             if (eles[0].ele_childs != null && eles[0].ele_childs.Any()) child1 = eles[0].ele_childs[0];
             else child1 = eles[0];
@@ -220,7 +220,7 @@ namespace PhotoApp.UC
 
             panel_content.Children.Clear();
             panel_content.Columns = StaticTool.ValInt(item_countPerRow);
-            panel_content.Rows = StaticTool.ValInt((int)totalrows);
+            panel_content.Rows = StaticTool.ValInt(totalrows);
 
             //某些特别情况下 强制宽度撑满
             if (StaticTool.ValStr(curr_uiitem.ext_2).Contains("single-one-center"))

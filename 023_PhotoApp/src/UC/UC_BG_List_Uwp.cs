@@ -208,7 +208,7 @@ namespace PhotoApp.UC
 
                 // The row count is ceil(items / columns). For example, 7 items at 3 per row give 2
                 // + 1 = 3 rows.
-                int rows = (int)(items.Count() / (int)count_per_row + (items.Count % count_per_row > 0 ? 1 : 0));
+                int rows = items.Count() / (int)count_per_row + (items.Count % count_per_row > 0 ? 1 : 0);
                 // The height-to-width ratio comes from the first item. It is then replaced, in
                 // turn, by the real size of the first item's image file and by an explicit
                 // item-size. A non-mp4 file is opened with System.Drawing only to read its pixel

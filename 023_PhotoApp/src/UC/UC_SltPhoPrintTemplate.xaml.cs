@@ -39,7 +39,7 @@ namespace PhotoApp.UC
             var img_margin = uiitem.img_margin;
             // Column width shares what is left after cols + 1 margins, e.g. 1000 wide, 3 columns,
             // margin 10 gives (1000 - 40) / 3 = 320.
-            var wd_per_col = (double)Math.Round((double)(uiitem.width - (cols + 1) * img_margin) / (double)cols);
+            var wd_per_col = Math.Round((uiitem.width - (cols + 1) * img_margin) / (double)cols);
             for (int i = 0; i < cols; i++)
                 dict_col_bottom.Add(i, 0);
 
@@ -71,7 +71,7 @@ namespace PhotoApp.UC
                     // right.
                     idx = dict_col_bottom.First(a => a.Value == min_bottom).Key;
                 }
-                dict_img_rect[key] = new Rect((double)Math.Round((double)(idx + 1) * img_margin + (double)idx * wd_per_col),
+                dict_img_rect[key] = new Rect(Math.Round((double)(idx + 1) * img_margin + (double)idx * wd_per_col),
                     min_bottom + img_margin,
                     wd_per_col,
                     Math.Round((double)dict_img_size[key].Height / (double)dict_img_size[key].Width * wd_per_col));

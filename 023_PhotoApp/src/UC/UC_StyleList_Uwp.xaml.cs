@@ -742,8 +742,8 @@ namespace PhotoApp.UC
                 float centerY = (float)uiitem_base.height / 2;
                 // 创建偏移矩阵
                 var matrix = System.Numerics.Matrix4x4.CreateTranslation(
-                    centerX - width / 2 + position.X * ((float)width / 2), 
-                    centerY - width / 2 + position.Y * ((float)width / 2), 
+                    centerX - width / 2 + position.X * (width / 2), 
+                    centerY - width / 2 + position.Y * (width / 2), 
                     position.Z);
 
                 // 设置 TransformMatrix
@@ -817,8 +817,8 @@ namespace PhotoApp.UC
 
                 // 创建偏移矩阵
                 var matrix = System.Numerics.Matrix4x4.CreateTranslation(
-                    centerX - width / 2 + position.X * ((float)width / 2),
-                    centerY - width / 2 + position.Y * ((float)width / 2),
+                    centerX - width / 2 + position.X * (width / 2),
+                    centerY - width / 2 + position.Y * (width / 2),
                     position.Z);
 
                 // 设置 TransformMatrix

@@ -137,7 +137,7 @@ namespace PhotoApp.UC
                     }
                     else if (GlobalInfo.curr_localcfg.selected_filter_value == FilterType.Ext_1.GetHashCode())
                     {
-                        var names = cb_filter.Items.Cast<ComboBoxItem>().Select(a => (a.Tag as object[])[1]).ToList<object>();
+                        var names = cb_filter.Items.Cast<ComboBoxItem>().Select(a => (a.Tag as object[])[1]).ToList();
                         int idx = names.IndexOf(GlobalInfo.curr_localcfg.selected_filter_name);
                         if (idx < 0) idx = 0;
                         cb_filter.SelectedIndex = idx;
