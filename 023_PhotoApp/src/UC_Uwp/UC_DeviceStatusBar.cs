@@ -205,9 +205,6 @@ namespace PhotoApp.UC_Uwp
                 var flyout = new Flyout();
                 flyout.Placement = global::Windows.UI.Xaml.Controls.Primitives.FlyoutPlacementMode.Top;
 
-                // flyout1 refers to the same object as flyout; returning either one is equivalent.
-                var flyout1 = flyout;
-
                 var flyoutContent = new Border
                 {
                     Background = new SolidColorBrush(Colors.White),
@@ -308,7 +305,7 @@ namespace PhotoApp.UC_Uwp
                     }
                 };
 
-                return flyout1;
+                return flyout;
             }
             catch (Exception ex)
             {

@@ -209,15 +209,14 @@ namespace PhotoApp.UC_Uwp
             var grid = new Grid();
             grid.Width = 200d;
             grid.Height = 150d;
-            var grid2 = grid;
-            var grid2tranform = new ScaleTransform
+            var gridTransform = new ScaleTransform
             {
                 ScaleX = 1.2,
                 ScaleY = 1.2,
                 CenterX = 100d,
                 CenterY = 75d
             };
-            grid2.RenderTransform = grid2tranform;
+            grid.RenderTransform = gridTransform;
             
             // An out-of-range thickness index yields an empty preview instead of throwing, so rows
             // beyond the ext_2 list stay blank.
