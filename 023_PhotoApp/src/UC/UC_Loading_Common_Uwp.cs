@@ -131,15 +131,15 @@ namespace PhotoApp.UC
                             {
                                 if (doneScl == 1)
                                 {
-                                    int n2 = 300;
+                                    int finishMs = 300;
 
                                     // Computed only while doneScl is still 1, so in practice once
-                                    // per run. n2 / slp is integer division: 300 / 30 = 10 ticks.
+                                    // per run. finishMs / slp is integer division: 300 / 30 = 10 ticks.
                                     // Each tick then adds slp * doneScl, so the remaining time is
                                     // covered in about 10 ticks, roughly 300 ms. Example: all =
                                     // 10000 and done = 4000 give (6000 / 10) / 30 = 20, so each
                                     // tick adds 600 ms and 10 ticks add 6000.
-                                    doneScl = ((_millsec_all - _millsec_done) / (n2 / slp)) / slp;
+                                    doneScl = ((_millsec_all - _millsec_done) / (finishMs / slp)) / slp;
                                 }
                             }
 

@@ -99,13 +99,13 @@ namespace PhotoApp.UC
                 // Items are rebuilt from scratch on each call, so repeated updates do not stack
                 // duplicates.
                 tb.Items.Clear();
-                string str1 = StaticTool.ValStr(this.curr_uiitem.text);
-                if (string.IsNullOrWhiteSpace(str1) == false)
+                string defaultText = StaticTool.ValStr(this.curr_uiitem.text);
+                if (string.IsNullOrWhiteSpace(defaultText) == false)
                 {
-                    tb.Items.Add(str1);
+                    tb.Items.Add(defaultText);
                     if (dirname1 != null && default_text_dict.ContainsKey(dirname1) == false)
                     {
-                        default_text_dict[dirname1] = str1;
+                        default_text_dict[dirname1] = defaultText;
                     }
                 }
 
