@@ -33,7 +33,7 @@ namespace PhotoApp.Pages
             brush_red = this.FindResource("brush_red") as Brush;
 
             border_donegroup.Background = brush_red;
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_List_Upload_Loaded;
             MsgManager.AddActionToSubscriber("refresh_taskstatus", OnRefreshUploadList);
         }
 
@@ -47,7 +47,7 @@ namespace PhotoApp.Pages
             win?.Close();
         }
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_List_Upload_Loaded(object sender, RoutedEventArgs e)
         {
             this.do_thread_action(() =>
             {

@@ -36,7 +36,7 @@ namespace PhotoApp.Pages
             // The payload is read but not used. The marker follows GlobalInfo.exists_new_version
             // whatever message arrives.
             MsgManager.SubscribeAdd(Enums.PubMsgType.DoEventCommon, this.OnMsgCommon);
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_Set_Loaded;
         }
 
         private void OnMsgCommon(object[] ps)
@@ -59,7 +59,7 @@ namespace PhotoApp.Pages
         string default_slt_item_tag = "";
         bool enable_focus_animation=false;
         Dictionary<string, FrameworkElement> cache_uc_lst = new Dictionary<string, FrameworkElement>();
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Loaded(object sender, RoutedEventArgs e)
         {
 
             if(Tool.CfgHelper.CanUseBadge) this.rb_tab_badge.Visibility = Visibility.Visible;

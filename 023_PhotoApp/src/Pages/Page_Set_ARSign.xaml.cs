@@ -30,7 +30,7 @@ namespace PhotoApp.Pages
 
 			PepeLang.trans(cb_arsign_photo_type);
 
-			this.Loaded += Page_Set_FileName_Loaded;
+			this.Loaded += Page_Set_ARSign_Loaded;
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace PhotoApp.Pages
 		/// Settings load on the UI thread. The camera card scan runs in the background because the
 		/// SDK calls can be slow.
 		/// </summary>
-		private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+		private void Page_Set_ARSign_Loaded(object sender, RoutedEventArgs e)
 		{
 			load();
 

@@ -29,10 +29,10 @@ namespace PhotoApp.Pages
             PepeLang.trans(cborder);
             PepeLang.trans(cbstyle);
             cb_3d_showborder.ToolTip = PepeLang.trans(StaticTool.ValStr(cb_3d_showborder.ToolTip));
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_Set_Background_Loaded;
         }
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Background_Loaded(object sender, RoutedEventArgs e)
         {
             load();
         }

@@ -30,7 +30,7 @@ namespace PhotoApp.Pages
             enable_focus_animation = p_enable_focus_animation;
             InitializeComponent();
             PepeLang.trans(this.gridroot);
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_Set_FileNameLimit_Loaded;
             this.Unloaded += Page_Set_FileNameLimit_Unloaded;
         }
 
@@ -46,7 +46,7 @@ namespace PhotoApp.Pages
             rect_focus.Opacity = 0;
         }
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_FileNameLimit_Loaded(object sender, RoutedEventArgs e)
         {
             if (enable_focus_animation)
             {

@@ -16,12 +16,12 @@ namespace PhotoApp.Pages
         public Page_Set_ListenDir()
         {
             InitializeComponent();
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_Set_ListenDir_Loaded;
         }
         public void SubscribeRemove()
         {
         }
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_ListenDir_Loaded(object sender, RoutedEventArgs e)
         {
             load();
         }

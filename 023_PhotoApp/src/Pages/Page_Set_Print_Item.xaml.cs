@@ -95,7 +95,7 @@ namespace PhotoApp.Pages
                 desc = PepeLang.trans("自定义"),
             });
             this.is_common = is_common;
-            Loaded += Page_Set_FileName_Loaded;
+            Loaded += Page_Set_Print_Item_Loaded;
             set_to_mode_simple();
         }
 
@@ -273,7 +273,7 @@ namespace PhotoApp.Pages
         }
         #endregion
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Print_Item_Loaded(object sender, RoutedEventArgs e)
         {
             load();
         }

@@ -22,10 +22,10 @@ namespace PhotoApp.Pages
 			this.gridroot.trans();
             this.group_arsign.trans();
             this.gridarsign.trans();
-			this.Loaded += new RoutedEventHandler(this.Page_Set_FileName_Loaded);
+			this.Loaded += new RoutedEventHandler(this.Page_Set_TZ_Loaded);
 		}
 
-		private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+		private void Page_Set_TZ_Loaded(object sender, RoutedEventArgs e)
 		{
 			this.load();
 		}

@@ -20,7 +20,7 @@ namespace PhotoApp.Pages
 
             PepeLang.trans(gridroot);
 
-            Loaded += Page_Set_FileName_Loaded;
+            Loaded += Page_Set_WebQR_Loaded;
         }
 
         public void SubscribeRemove()
@@ -28,7 +28,7 @@ namespace PhotoApp.Pages
          
         }
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_WebQR_Loaded(object sender, RoutedEventArgs e)
         {
             load();
         }

@@ -79,7 +79,7 @@ namespace PhotoApp.Pages
                                         ,tb_presskey_page_photype_confirm
 
                                     };
-            Loaded += Page_Set_FileName_Loaded;
+            Loaded += Page_Set_Lock_Loaded;
 
             // The subscription is not removed on Unloaded; the owner must call SubscribeRemove, or
             // the handler keeps running after the page is gone.
@@ -126,7 +126,7 @@ namespace PhotoApp.Pages
                 }
             });
         }
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Lock_Loaded(object sender, RoutedEventArgs e)
         {
             // The focus rectangle stays hidden until the 300ms delay has passed, so its size can
             // be read once layout is done.

@@ -116,7 +116,7 @@ namespace PhotoApp.Pages
                 this.is_common = is_common;
                 // Data is loaded in Loaded rather than here. Loaded can fire again when the
                 // control is re-attached, so load() must tolerate being repeated.
-                this.Loaded += Page_Set_FileName_Loaded;
+                this.Loaded += Page_Set_Print_Item2_Loaded;
                 // The layout is set to simple mode now and again at the end of load(), so the
                 // panel never shows detail fields before data arrives.
                 set_to_mode_simple();
@@ -522,7 +522,7 @@ namespace PhotoApp.Pages
         /// The focus animation runs once per construction. The flag is cleared so a later Loaded
         /// does not replay it.
         /// </summary>
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Print_Item2_Loaded(object sender, RoutedEventArgs e)
         {
             if (enable_focus_animation)
             {

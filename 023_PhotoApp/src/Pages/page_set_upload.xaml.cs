@@ -19,10 +19,10 @@ namespace PhotoApp.Pages
              
 
             PepeLang.trans(gridroot);
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_Set_Upload_Loaded;
         }
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Upload_Loaded(object sender, RoutedEventArgs e)
         {
             load();
         }
@@ -143,10 +143,10 @@ namespace PhotoApp.Pages
              
 
             PepeLang.trans(gridroot);
-            this.Loaded += Page_Set_FileName_Loaded;
+            this.Loaded += Page_Set_Upload_Simple_Loaded;
         }
 
-        private void Page_Set_FileName_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Upload_Simple_Loaded(object sender, RoutedEventArgs e)
         {
             load();
         }
