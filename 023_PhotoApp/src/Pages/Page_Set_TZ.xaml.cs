@@ -52,7 +52,7 @@ namespace PhotoApp.Pages
 				}
                 // The opacity update is scheduled with a 50 delay so it runs after the checkbox
                 // state set above.
-                StaticTool.begin_do_ui(this, ()=>{SetAudoDeviceEnable();}, 50);
+                StaticTool.begin_do_ui(this, ()=>{SetMarginBoxOpacity();}, 50);
                 result = true;
 			}
 			catch (Exception exception)
@@ -104,14 +104,14 @@ namespace PhotoApp.Pages
 
         private void cb_enable_ar_audio_Checked(object sender, RoutedEventArgs e)
         {
-            StaticTool.begin_do_ui(this, () => { SetAudoDeviceEnable(); }, 50);
+            StaticTool.begin_do_ui(this, () => { SetMarginBoxOpacity(); }, 50);
         }
 
         private void cb_enable_ar_audio_Unchecked(object sender, RoutedEventArgs e)
         {
-            StaticTool.begin_do_ui(this, () => { SetAudoDeviceEnable(); }, 50);
+            StaticTool.begin_do_ui(this, () => { SetMarginBoxOpacity(); }, 50);
         }
-        private void SetAudoDeviceEnable() 
+        private void SetMarginBoxOpacity() 
         {
             // Only an explicit false dims the margin box. A null state keeps full opacity.
             if(this.cb_enable_aqq.IsChecked == false)
