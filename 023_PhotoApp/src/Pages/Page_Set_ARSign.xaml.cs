@@ -597,11 +597,11 @@ namespace PhotoApp.Pages
 						camera_card_name_dict[camDirectory] = _cam.DeviceName;
 						camera_card_cam_dict[camDirectory] = _cam;
 
-						int getIntLast;
+						int cardCount;
 						// At most two card slots are read. A slot is marked usable only when its
 						// StorageType is nonzero.
-						var ok = Edsdk.EdsGetChildCount(camDirectory, out getIntLast);//获取存储卡数量
-						if (getIntLast > 0)
+						var ok = Edsdk.EdsGetChildCount(camDirectory, out cardCount);//获取存储卡数量
+						if (cardCount > 0)
 						{
 							IntPtr _vol;
 
@@ -615,7 +615,7 @@ namespace PhotoApp.Pages
 								camera_card_volume_dict[camDirectory][0] = _vol;
 							}
 
-							if (getIntLast > 1)
+							if (cardCount > 1)
 							{
 								ok = Edsdk.EdsGetChildAtIndex(camDirectory, 1, out _vol);
 								ok = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
