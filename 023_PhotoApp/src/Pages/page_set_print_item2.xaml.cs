@@ -40,8 +40,7 @@ namespace PhotoApp.Pages
             {
                 // The pool tip appears only when more than one printer in the group has its
                 // checkbox enabled. With one enabled printer, or none, it stays hidden.
-                var b = curr_printparaminfo_groups.Count(a => a.child_enable) > 1;
-                if (b)
+                if (curr_printparaminfo_groups.Count(a => a.child_enable) > 1)
                     bd_printpoolmode_tip.Visibility = Visibility.Visible;
                 else
                     bd_printpoolmode_tip.Visibility = Visibility.Collapsed;
@@ -1160,8 +1159,7 @@ namespace PhotoApp.Pages
             try
             {
                 var r = get_data_fromui();
-                var b = action_saveall(r, false);
-                if (b)
+                if (action_saveall(r, false))
                 {
                     action_refresh?.Invoke(r.id);
                     MsgManager.PublishMsgAsyn(PubMsgType.SysDataChanged_Prt, GlobalInfo.pho_group_set_prt);

@@ -57,8 +57,7 @@ namespace PhotoApp.UC
                     // A horizontal drag of more than 30 px counts as a swipe. Clearing mosue_down
                     // ensures that one press gives at most one step, however far the drag
                     // continues.
-                    var v = Math.Abs(pt.X - pt_mousedown.X) > 30;
-                    if (v)
+                    if (Math.Abs(pt.X - pt_mousedown.X) > 30)
                     {
                         mosue_down = false;
                         PageOperateType opt_result = PageOperateType.None;
