@@ -115,8 +115,8 @@ namespace PhotoApp.UC
                             // Until FinishCounter is called, a value formatted as "100..." is not
                             // shown. The display holds just below full and reaches 100% only after
                             // the work is reported done.
-                            var flg = !_is_end && pct_str.StartsWith("100");
-                            if (!flg)
+                            var holdBelowFull = !_is_end && pct_str.StartsWith("100");
+                            if (!holdBelowFull)
                             {
                                 if (curr_loadingInfo.UseNumberProgress)
                                 {
