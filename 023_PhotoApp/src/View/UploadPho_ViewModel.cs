@@ -368,7 +368,7 @@ namespace PhotoApp.View
             }
 
             ///生成二维码
-            bool rho = QR.ToQrImg(qrurl, destqr, (int)gl_info.pho_group_set_filename.qr_width, (int)gl_info.pho_group_set_filename.qr_padding, StaticTool.ToJoinStr(cfore), StaticTool.ToJoinStr(cback));
+            bool qrCreated = QR.ToQrImg(qrurl, destqr, (int)gl_info.pho_group_set_filename.qr_width, (int)gl_info.pho_group_set_filename.qr_padding, StaticTool.ToJoinStr(cfore), StaticTool.ToJoinStr(cback));
 
             UI_INST.do_events(
                 new List<do_event_info>()

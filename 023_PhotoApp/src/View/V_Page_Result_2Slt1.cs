@@ -488,9 +488,9 @@ namespace PhotoApp.View
                 object[] val = arg.subscriber_data;
                 curr_gc_result = val[0] as GcResult;
                 // The flag is compared as text, so "True" and "true" both count as success.
-                bool b = StaticTool.ValStr(val[1]).ToLower() == "true";
+                bool isSuccess = StaticTool.ValStr(val[1]).ToLower() == "true";
                 curr_glinfo = val[2] as GlobalInfoInst;
-                if (!b) return;
+                if (!isSuccess) return;
                 if (curr_glinfo == null) return;
                 if (curr_gc_result == null) return;
                 if (curr_gc_result.AiimgList == null) return;
@@ -605,8 +605,8 @@ namespace PhotoApp.View
                 // The selected index is turned into a URL by the map's key order. Index 0 is the
                 // first download and index 1 the second. An out-of-range index throws and is
                 // caught.
-                var list = localpath_url_dict.Keys.ToList();
-                var curr_url = localpath_url_dict[list[StaticTool.ValInt(curr_index)]];
+                var localPaths = localpath_url_dict.Keys.ToList();
+                var curr_url = localpath_url_dict[localPaths[StaticTool.ValInt(curr_index)]];
                 UI_INST.do_events(new List<do_event_info>
                 {
                     new do_event_info{
