@@ -226,10 +226,9 @@ namespace PhotoApp.UC_Uwp
                 return grid;
             }
             var tck = pen_thick[thickIndex] * 2;
-            var pentype = penType;
             
             // 根据penType创建不同的UI效果
-            if (pentype == 0)
+            if (penType == 0)
             {
                 var path = new Path();
                 path.StrokeStartLineCap = PenLineCap.Round;
@@ -241,7 +240,7 @@ namespace PhotoApp.UC_Uwp
                 path.HorizontalAlignment = HorizontalAlignment.Center;
                 grid.Children.Add(path);
             }
-            else if (pentype == 1)
+            else if (penType == 1)
             {
                 var path = new Path();
                 path.StrokeStartLineCap = PenLineCap.Round;
@@ -266,7 +265,7 @@ namespace PhotoApp.UC_Uwp
                 path2.Margin = new Thickness(-tck * 0.3, -tck * 0.3, 0, 0);
                 grid.Children.Add(path2);
             }
-            else if (pentype == 2)
+            else if (penType == 2)
             {
                 var path = new Path();
                 path.StrokeStartLineCap = PenLineCap.Round;
@@ -291,7 +290,7 @@ namespace PhotoApp.UC_Uwp
                 path2.Margin = new Thickness(-tck * 0.1, -tck * 0.1, 0, 0);
                 grid.Children.Add(path2);
             }
-            else if (pentype == 3)
+            else if (penType == 3)
             {
                 // 极端彩(四个线条堆叠)
                 double offset = tck / 4d;
