@@ -235,7 +235,7 @@ namespace PhotoApp.UC
                 if (disable_ani) enable = false;
                 ani_enable = enable;
 
-                StaticTool.begin_do_ui((FrameworkElement)this, () =>
+                StaticTool.begin_do_ui(this, () =>
                 {
                     if (enable)
                     {
@@ -260,7 +260,7 @@ namespace PhotoApp.UC
         public void SetWhiteBgEnable(bool enable)
         {
             whitebg_enable = enable;
-            StaticTool.begin_do_ui((FrameworkElement)this, () =>
+            StaticTool.begin_do_ui(this, () =>
             {
                 if (enable)
                     d3ForeBg.Background = StaticToolUwp.ToBrush_Uwp("255,255,255,255");
