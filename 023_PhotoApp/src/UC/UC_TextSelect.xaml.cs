@@ -34,7 +34,7 @@ namespace PhotoApp.UC
         public void UpdateToItemVal(object p_uiitem)
         {
             uiitem_base _uiitem = p_uiitem as uiitem_base;
-            if ((object)_uiitem == null)
+            if (_uiitem == null)
             {
                 _uiitem = curr_uiitem;
             }

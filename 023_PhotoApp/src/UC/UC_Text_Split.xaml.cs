@@ -27,7 +27,7 @@ namespace PhotoApp.UC
         public void UpdateToItemVal(object p_uiitem)
         {
             uiitem_base uiitem = p_uiitem as uiitem_base;
-            if ((object)uiitem == null)
+            if (uiitem == null)
             {
                 uiitem = curr_uiitem;
             }
