@@ -84,14 +84,14 @@ namespace PhotoApp.Pages
             // The subscription is not removed on Unloaded; the owner must call SubscribeRemove, or
             // the handler keeps running after the page is gone.
             MsgManager.SubscribeAdd(PubMsgType.PressKeyChanged, OnPressKeyChanged);
-            this.Unloaded += Page_Set_FileNameLimit_Unloaded;
+            this.Unloaded += Page_Set_Lock_Unloaded;
         }
 
         /// <summary>
         /// Only stops the focus animation and hides the rectangle; the message subscription stays
         /// in place.
         /// </summary>
-        private void Page_Set_FileNameLimit_Unloaded(object sender, RoutedEventArgs e)
+        private void Page_Set_Lock_Unloaded(object sender, RoutedEventArgs e)
         {
             //移除聚焦动画
             if (_focusStoryboard != null)

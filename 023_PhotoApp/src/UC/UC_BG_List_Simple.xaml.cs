@@ -43,10 +43,10 @@ namespace PhotoApp.UC
                 sv.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;
             }
 
-            Loaded += UC_BG_List_Loaded;
+            Loaded += UC_BG_List_Simple_Loaded;
         }
 
-        private void UC_BG_List_Loaded(object sender, RoutedEventArgs e)
+        private void UC_BG_List_Simple_Loaded(object sender, RoutedEventArgs e)
         {
         }
 
