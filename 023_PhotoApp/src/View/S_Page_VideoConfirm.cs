@@ -32,7 +32,7 @@ namespace PhotoApp.View
             };
             item_Page.ele_childs = new List<uiitem_base>();
             // Full-size background layer, added first so it is drawn beneath everything else.
-            uiitem_base item_T0000073 = new uiitem_base
+            uiitem_base item_bg = new uiitem_base
             {
                 id = "s2-7985bfdb-aaab-42cf-94b9-cb5fdb68e470",
                 uicode = "s2-pho_mul_bg-video-confirm",
@@ -44,7 +44,7 @@ namespace PhotoApp.View
                 file_path = "solu_assets\\screen-ver\\none.png",
                 space_name = "s2",
             };
-            item_Page.ele_childs.Add(item_T0000073);
+            item_Page.ele_childs.Add(item_bg);
             uiitem_base item_BG_Container_ViewBox = new uiitem_base
             {
                 id = "s2-f767d7e6-4137-4aa4-9e0d-4b6bfac42707",
@@ -56,7 +56,7 @@ namespace PhotoApp.View
                 fit_to_parent_scl = true,
                 ele_childs = new List<uiitem_base>(),
             };
-            uiitem_base item_T0000032 = new uiitem_base
+            uiitem_base item_content = new uiitem_base
             {
                 id = "s2-0a3dc191-8506-4c36-837e-c043806a2b80",
                 uicode = "s2-099a989d-4544-470e-9669-0a915170f651",
@@ -81,7 +81,7 @@ namespace PhotoApp.View
             // rebuilds the player. After 200 ms it slides this page out over 801 ms, leaving it
             // hidden. Only once that animation is done is the page deleted, so the delete never
             // cuts the transition short.
-            uiitem_base item_T0000049 = new uiitem_base
+            uiitem_base item_btn_home = new uiitem_base
             {
                 id = "s2-d0b3a0be-c888-4175-b9a6-2aa6ed6fbf70",
                 uicode = "s2-pho-close-video-confirm",
@@ -190,7 +190,7 @@ namespace PhotoApp.View
 
             // Back button. It shows the main photo page, then replays the retake handler. Going
             // back therefore also resets the shots and slides this page out.
-            uiitem_base item_T0000050 = new uiitem_base
+            uiitem_base item_btn_back = new uiitem_base
             {
                 id = "s2-1d506552-dccc-497a-9c8a-9a1e558987b4",
                 uicode = "s2-code-back-pho-video-confirm",
@@ -927,18 +927,18 @@ namespace PhotoApp.View
             // children lists set after construction. Child order here is draw order, so the
             // countdown is added last and stays on top.
             item_Page.ele_childs.Add(item_BG_Container_ViewBox);
-            item_BG_Container_ViewBox.ele_childs.Add(item_T0000032);
-            item_T0000032.ele_childs.Add(item_title_2_co);
-            item_T0000032.ele_childs.Add(item_T0000049);
-            item_T0000032.ele_childs.Add(item_T0000050);
-            item_T0000032.ele_childs.Add(item_row_1);
-            item_T0000032.ele_childs.Add(item_row_2);
-            item_T0000032.ele_childs.Add(item_img_next_copy);
-            item_T0000032.ele_childs.Add(item_mask_next_copy);
-            item_T0000032.ele_childs.Add(item_mask_next_copy_copy);
-            item_T0000032.ele_childs.Add(item_mask_next_copy_copy_copy);
-            item_T0000032.ele_childs.Add(item_mask2_next_copy_copy);
-            item_T0000032.space_name = "s2";
+            item_BG_Container_ViewBox.ele_childs.Add(item_content);
+            item_content.ele_childs.Add(item_title_2_co);
+            item_content.ele_childs.Add(item_btn_home);
+            item_content.ele_childs.Add(item_btn_back);
+            item_content.ele_childs.Add(item_row_1);
+            item_content.ele_childs.Add(item_row_2);
+            item_content.ele_childs.Add(item_img_next_copy);
+            item_content.ele_childs.Add(item_mask_next_copy);
+            item_content.ele_childs.Add(item_mask_next_copy_copy);
+            item_content.ele_childs.Add(item_mask_next_copy_copy_copy);
+            item_content.ele_childs.Add(item_mask2_next_copy_copy);
+            item_content.space_name = "s2";
             item_BG_Container_ViewBox.space_name = "s2";
             // Tags the centred container by name.
             item_BG_Container_ViewBox.ext_1 = "BG_Container_ViewBox";
