@@ -86,8 +86,8 @@ namespace PhotoApp.Pages
             Page_Set_Print_Item2 item0 = id_setitem_dict.Values.First();
             // The selected id must be one of the group's plans; an id from another group throws
             // KeyNotFoundException.
-            Page_Set_Print_Item2 item002 = id_setitem_dict[sltid];
-            vitrual_show(item002.grid_setdetail);
+            Page_Set_Print_Item2 selectedItem = id_setitem_dict[sltid];
+            vitrual_show(selectedItem.grid_setdetail);
             vitrual_show(item0.groupbox_soluname);
         }
 
