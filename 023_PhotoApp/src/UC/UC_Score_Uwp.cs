@@ -281,7 +281,7 @@ namespace PhotoApp.UC
         }
 
         /// <summary>
-        /// Live preview while dragging. Unlike update_score_value it does not snap: cc is
+        /// Live preview while dragging. Unlike update_score_value it does not snap: starCount is
         /// fractional, so a star lights up only once the marker passes its full step.
         /// </summary>
         private void check_light_animation(bool isFirstTime = false)
@@ -289,11 +289,11 @@ namespace PhotoApp.UC
             //鼠标拖动后图片left
             var left = Windows.UI.Xaml.Controls.Canvas.GetLeft(img_drag);
             //五角星个数0-5
-            var cc = left / width_item;
+            var starCount = left / width_item;
             //分数
             int score_add = StaticTool.RoundInt(left / width_item);
             // The marker is set to its current left position, so dragging moves it smoothly.
-            var w = width_item * cc + (0);
+            var w = width_item * starCount + (0);
             Windows.UI.Xaml.Controls.Canvas.SetLeft(img_drag, w);
             //手工添加“升级”边框+图片 
             bd_gold_done.Width = w + 60;
@@ -304,7 +304,7 @@ namespace PhotoApp.UC
             }
             for (int i = 0; i <= 5; i++)                                                 //显示0 - 5 星星
             {
-                if (i <= cc)
+                if (i <= starCount)
                 {
                     items_gold_ico[i].Visibility = Visibility.Visible;
                     items_gold_score[i].Visibility = Visibility.Visible;

@@ -896,10 +896,10 @@ namespace PhotoApp.UC
             {
                 if (!System.IO.File.Exists(model_imgpath)) return;
 
-                var test = System.Drawing.Image.FromFile(model_imgpath) as Bitmap;
+                var modelBitmap = System.Drawing.Image.FromFile(model_imgpath) as Bitmap;
                 // The recorded dimensions come from the resized bitmap, so they always match the
                 // bytes read back below.
-                var sbmp = System.ImgHelper.ResizeImg(test, 300,System.Drawing.Drawing2D.InterpolationMode.Default);
+                var sbmp = System.ImgHelper.ResizeImg(modelBitmap, 300,System.Drawing.Drawing2D.InterpolationMode.Default);
 
                 cachedSmallWidth = sbmp.Width;
                 cachedSmallHeight = sbmp.Height;
@@ -910,7 +910,7 @@ namespace PhotoApp.UC
                 sbmp.Save(small_path);
 
                 sbmp.Dispose();
-                test.Dispose();
+                modelBitmap.Dispose();
 
                 // 缓存小图字节数据
                 cachedSmallImageBytes = System.IO.File.ReadAllBytes(small_path);
