@@ -360,8 +360,8 @@ namespace PhotoApp.Pages
                     {
                         continue;
                     }
-                    string str2 = System.IO.File.ReadAllText(uv_cfg_path, System.Text.Encoding.UTF8);
-                    var uv_settings = Newtonsoft.Json.JsonConvert.DeserializeObject<Demo.BadgePrint.WPF.AppSettings>(str2);
+                    string uvJson = System.IO.File.ReadAllText(uv_cfg_path, System.Text.Encoding.UTF8);
+                    var uv_settings = Newtonsoft.Json.JsonConvert.DeserializeObject<Demo.BadgePrint.WPF.AppSettings>(uvJson);
                     if (!uv_settings.MainWindow.EnableUV)
                     {
                         continue;
