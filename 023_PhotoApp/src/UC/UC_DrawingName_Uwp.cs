@@ -641,18 +641,18 @@ namespace PhotoApp.UC
         {
             try
             {
-                var InkCanvas_1 = whiteboard;
+                var inkCanvas = whiteboard;
                 // Decorative strokes are added before rendering, so the saved PNG includes them.
                 ProcessStrokesByType(sender as InkPresenter, e as Windows.UI.Input.Inking.InkStrokesCollectedEventArgs);
-                int width = (int)InkCanvas_1.ActualWidth;
-                int height = (int)InkCanvas_1.ActualHeight;
+                int width = (int)inkCanvas.ActualWidth;
+                int height = (int)inkCanvas.ActualHeight;
 
                 // ActualWidth is 0 before the first layout pass, so the set Width is used instead.
                 // If both are 0, nothing is saved.
                 if (width == 0 || height == 0)
                 {
-                    width = (int)InkCanvas_1.Width;
-                    height = (int)InkCanvas_1.Height;
+                    width = (int)inkCanvas.Width;
+                    height = (int)inkCanvas.Height;
                     if (width == 0 || height == 0)
                     {
                         Loger.error($"Canvas size is invalid: width={width}, height={height}");
@@ -665,7 +665,7 @@ namespace PhotoApp.UC
 
                 var renderBitmap = new RenderTargetBitmap();
 
-                await renderBitmap.RenderAsync(InkCanvas_1);
+                await renderBitmap.RenderAsync(inkCanvas);
 
                 var pixels = await renderBitmap.GetPixelsAsync();
 
@@ -708,7 +708,7 @@ namespace PhotoApp.UC
 
                 // Follow-up events run only after the file has been written.
                 UI_INST.do_events(curr_uiitem.events_after_penup);
-                InkCanvas_1 = null;
+                inkCanvas = null;
                 renderBitmap = null;
                 pixels = null;
                 pixelsNew = null;
