@@ -114,7 +114,7 @@ namespace PhotoApp.UC
                 MsgManager.SubscribeAdd(Enums.PubMsgType.DoEventCommon, OnPenTypeChanged);
                 MsgManager.SubscribeAdd(Enums.PubMsgType.ResetDraw, OnResetDraw);
 
-                whiteboard.InkPresenter.StrokesCollected += Whiteboard_PreviewMouseUp;
+                whiteboard.InkPresenter.StrokesCollected += Whiteboard_StrokesCollected;
                 whiteboard.InkPresenter.StrokeInput.StrokeStarted += OnStrokeStarted;
                 whiteboard.InkPresenter.StrokeInput.StrokeContinued += OnStrokeContinued;
                 whiteboard.InkPresenter.StrokeInput.StrokeEnded += OnStrokeEnded;
@@ -637,7 +637,7 @@ namespace PhotoApp.UC
         /// Runs on StrokesCollected, not on a mouse event. It is async void, so every failure has
         /// to be caught and logged here or nothing would see it.
         /// </summary>
-        private async void Whiteboard_PreviewMouseUp(object sender, object e)
+        private async void Whiteboard_StrokesCollected(object sender, object e)
         {
             try
             {
@@ -974,7 +974,7 @@ namespace PhotoApp.UC
                 int width = (int)inkCanvas.ActualWidth;
                 int height = (int)inkCanvas.ActualHeight;
 
-                // Same size fallback as in Whiteboard_PreviewMouseUp.
+                // Same size fallback as in Whiteboard_StrokesCollected.
                 if (width == 0 || height == 0)
                 {
                     width = (int)inkCanvas.Width;
