@@ -19,7 +19,7 @@ namespace PhotoApp.UC
         {
             d3Back = new ImageBrush { Stretch = Stretch.Fill };
             gridroot = new Grid { Width = ui_width, Height = ui_height, Background = d3Back };
-            gridroot.PointerPressed += gridroot_MouseLeftButtonDown;
+            gridroot.PointerPressed += gridroot_PointerPressed;
 
             d3BackBorder = new Border { Width = ui_width, Height = ui_height };
             gridroot.Children.Add(d3BackBorder);
@@ -48,13 +48,13 @@ namespace PhotoApp.UC
                 RenderTransform = stf,
                 Child = ell,
             };
-            vb_ell.PointerPressed += vb_ell_MouseLeftButtonDown;
+            vb_ell.PointerPressed += vb_ell_PointerPressed;
             gridLine.Children.Add(vb_ell);
             gridroot.Children.Add(gridLine);
 
             Children.Add(gridroot);
-            PointerMoved += Window_PreviewMouseMove;
-            PointerReleased += Window_PreviewMouseUp;
+            PointerMoved += UC_PrintAni_Uwp_PointerMoved;
+            PointerReleased += UC_PrintAni_Uwp_PointerReleased;
             RegisterPropertyChangedCallback(WidthProperty, OnWidthChanged);
             RegisterPropertyChangedCallback(HeightProperty, OnWidthChanged);
 

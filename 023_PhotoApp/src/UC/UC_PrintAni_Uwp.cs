@@ -568,7 +568,7 @@ namespace PhotoApp.UC
         /// Starts a drag from the handle. The divider's current Offset is used as the base
         /// position, and the clip is snapped to it so any running animation is overtaken.
         /// </summary>
-        private void vb_ell_MouseLeftButtonDown(object sender, object e)
+        private void vb_ell_PointerPressed(object sender, object e)
         {
             if (!ani_enable) return;
             try
@@ -594,7 +594,7 @@ namespace PhotoApp.UC
             }
         }
 
-        private void Window_PreviewMouseMove(object sender, object e)
+        private void UC_PrintAni_Uwp_PointerMoved(object sender, object e)
         {
         }
         public void do_mousemove(double curr_x, double curr_y)
@@ -696,7 +696,7 @@ namespace PhotoApp.UC
                 Loger.error(ex);
             }
         }
-        private void Window_PreviewMouseUp(object sender, object e)
+        private void UC_PrintAni_Uwp_PointerReleased(object sender, object e)
         {
             if (!ani_enable) return;
 
@@ -708,7 +708,7 @@ namespace PhotoApp.UC
                 is_ell_pt_mouse_down = false;
             });
         }
-        private void gridroot_MouseLeftButtonDown(object sender, object e)
+        private void gridroot_PointerPressed(object sender, object e)
         {
 
         }

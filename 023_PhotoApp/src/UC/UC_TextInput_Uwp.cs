@@ -39,12 +39,12 @@ namespace PhotoApp.UC
                 tb.TextWrapping = TextWrapping.NoWrap;
                 tb.TextChanged += Tb_TextChanged;
                 tb.GotFocus += Tb_GotFocus;
-                tb.PointerPressed += Tb_MouseLeftButtonUp;
+                tb.PointerPressed += Tb_PointerPressed;
 
 
                 // Registered with handledEventsToo, because TextBox marks pointer presses handled
                 // and the plain subscription above may not fire.
-                this.tb.AddHandler(UIElement.PointerPressedEvent, new Windows.UI.Xaml.Input.PointerEventHandler(Tb_MouseLeftButtonUp), true);
+                this.tb.AddHandler(UIElement.PointerPressedEvent, new Windows.UI.Xaml.Input.PointerEventHandler(Tb_PointerPressed), true);
 
                 this.UpdateToItemVal(this.curr_uiitem);
 
@@ -156,7 +156,7 @@ namespace PhotoApp.UC
 
         }
 
-        private void Tb_MouseLeftButtonUp(object sender, object e)
+        private void Tb_PointerPressed(object sender, object e)
         {
             try
             {
