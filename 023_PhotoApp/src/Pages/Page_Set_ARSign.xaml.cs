@@ -501,7 +501,7 @@ namespace PhotoApp.Pages
 
 			List<IntPtr> imageItems = new List<IntPtr> { };
 
-			var ok = CountDirectory(camera, _volume, ref dcimDirectoryItem, out int directory_count);
+			var err = CountDirectory(camera, _volume, ref dcimDirectoryItem, out int directory_count);
 
 			FileNumber fileNumber = new FileNumber(directory_count);
 			fileNumber.DcimItem = dcimDirectoryItem;
@@ -600,15 +600,15 @@ namespace PhotoApp.Pages
 						int cardCount;
 						// At most two card slots are read. A slot is marked usable only when its
 						// StorageType is nonzero.
-						var ok = Edsdk.EdsGetChildCount(camDirectory, out cardCount);//获取存储卡数量
+						var err = Edsdk.EdsGetChildCount(camDirectory, out cardCount);//获取存储卡数量
 						if (cardCount > 0)
 						{
 							IntPtr _vol;
 
-							ok = Edsdk.EdsGetChildAtIndex(camDirectory, 0, out _vol);
+							err = Edsdk.EdsGetChildAtIndex(camDirectory, 0, out _vol);
 
 							Edsdk.EdsVolumeInfo volumeInfo;
-							ok = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
+							err = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
 							if (volumeInfo.StorageType != 0)
 							{
 								camera_card_enable_dict[camDirectory][0] = true;
@@ -617,8 +617,8 @@ namespace PhotoApp.Pages
 
 							if (cardCount > 1)
 							{
-								ok = Edsdk.EdsGetChildAtIndex(camDirectory, 1, out _vol);
-								ok = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
+								err = Edsdk.EdsGetChildAtIndex(camDirectory, 1, out _vol);
+								err = Edsdk.EdsGetVolumeInfo(_vol, out volumeInfo);
 								if (volumeInfo.StorageType != 0)
 								{
 									camera_card_enable_dict[camDirectory][1] = true;
