@@ -215,13 +215,13 @@ namespace PhotoApp
             {
                 this.begin_do_ui(() =>
                 {
-                    var dIIk = new param_info()
+                    var anim_param = new param_info()
                     {
                         animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                         visible_after_event = true,
                         animation_dur_millsec = 1000,
                     };
-                    AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_tip_container);
+                    AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, tb_tip_container);
                 }, 100);
             }
 
@@ -278,13 +278,13 @@ namespace PhotoApp
                         this.begin_do_ui(() => {
                             tb_upgrade_sizeall.Visibility = Visibility.Collapsed;
                             tb_upgrade_sizeall.Text = "( " + upgrade_filesize.ToString("F2") + " M )";
-                            var dIIk = new param_info()
+                            var anim_param = new param_info()
                             {
                                 animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                 visible_after_event = true,
 
                             };
-                            AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_upgrade_sizeall);
+                            AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, tb_upgrade_sizeall);
                         });
                     },
                     () => {
@@ -294,13 +294,13 @@ namespace PhotoApp
                                 tb_tip.Foreground = System.Windows.Media.Brushes.Red;
 
                                 tb_tip.Text = DalmeroLang.trans("获取最新版本失败");
-                                var dIIk = new param_info()
+                                var anim_param = new param_info()
                                 {
                                     animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                     visible_after_event = true,
                                     animation_dur_millsec = 1000,
                                 };
-                                AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_tip_container);
+                                AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, tb_tip_container);
                             });
                             Thread.Sleep(2000);
                         }
@@ -310,13 +310,13 @@ namespace PhotoApp
                         {
                             this.begin_do_ui(() => {
                                 tb_tip.Text = DalmeroLang.trans("当前已是最新版本");
-                                var dIIk = new param_info()
+                                var anim_param = new param_info()
                                 {
                                     animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                                     visible_after_event = true,
                                     animation_dur_millsec = 1000,
                                 };
-                                AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_tip_container);
+                                AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, tb_tip_container);
                             });
                             Thread.Sleep(2000);
                         }
@@ -343,13 +343,13 @@ namespace PhotoApp
             this.begin_do_ui(() => {
                 tb_tip.Visibility = Visibility.Collapsed;
                 tb_tip.Foreground = System.Windows.Media.Brushes.Red;
-                var dIIk = new param_info()
+                var anim_param = new param_info()
                 {
                     animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                     visible_after_event = true,
                     animation_dur_millsec = 1000,
                 };
-                AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_tip, null, () => {
+                AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, tb_tip, null, () => {
                     this.begin_do_ui(() => {
                         Environment.Exit(0);
                     }, delayMillSec: 1500);
@@ -414,13 +414,13 @@ namespace PhotoApp
             ele_animation_click(bd);
 
             this.do_ui(() => {
-                var dIIk = new param_info()
+                var anim_param = new param_info()
                 {
                     animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp,
                     visible_after_event = false,
                     animation_dur_millsec = 500,
                 };
-                AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, grid_readme);
+                AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, grid_readme);
             }, 100);
 
             this.do_thread_action(() => {
@@ -435,13 +435,13 @@ namespace PhotoApp
             ele_animation_click(bd);
 
             this.do_ui(() => {
-                var dIIk = new param_info()
+                var anim_param = new param_info()
                 {
                     animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Hide_ToUp,
                     visible_after_event = false,
                     animation_dur_millsec = 500,
                 };
-                AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, grid_readme);
+                AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, grid_readme);
             }, 100);
 
             this.do_thread_action(() => {
@@ -452,13 +452,13 @@ namespace PhotoApp
             grid_checking.Visibility = Visibility.Visible;
             tb_tip.Text = DalmeroLang.trans("正在升级中，") + "0%";
             this.begin_do_ui(() => {
-                var dIIk = new param_info()
+                var anim_param = new param_info()
                 {
                     animation_type = ShaderEffectType.Mengpai_Transition_LineReveal_Show_FromLeft,
                     visible_after_event = true,
                     animation_dur_millsec = 1000,
                 };
-                AnimationHelper.apply_animation_for_ui_withoutitem(dIIk, tb_tip_container);
+                AnimationHelper.apply_animation_for_ui_withoutitem(anim_param, tb_tip_container);
             }, 500);
         }
 
