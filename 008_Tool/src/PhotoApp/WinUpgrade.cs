@@ -129,8 +129,7 @@ namespace PhotoApp
             if (string.IsNullOrWhiteSpace(v))
                 return;
 
-            var vf = Regex.IsMatch(v[0].ToString(), "[a-z]", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            if (vf)
+            if (Regex.IsMatch(v[0].ToString(), "[a-z]", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
                 var strs = Regex.Split(v, "[\\s]+");
 
@@ -200,8 +199,7 @@ namespace PhotoApp
                     if (lines.Any())
                     {
                         DateTime v = DateTime.Now;
-                        bool b = DateTime.TryParse(lines[0], out v);
-                        if (b)
+                        if (DateTime.TryParse(lines[0], out v))
                         {
                             if(v> DateTime.Now)
                             {
@@ -379,8 +377,7 @@ namespace PhotoApp
 
         private void StackPanel_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var bb = grid_day7_check.Visibility == Visibility.Visible;
-            if (bb)
+            if (grid_day7_check.Visibility == Visibility.Visible)
             {
                 grid_day7_check.Visibility = Visibility.Collapsed;
                 grid_day7_check_not.Visibility = Visibility.Visible;
