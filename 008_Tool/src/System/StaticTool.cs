@@ -105,8 +105,7 @@ namespace System
             double rtn = obj.ValDb();
             // Math.Round defaults to banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4. Values
             // outside the int range do not survive the cast.
-            int x = (int)Math.Round(rtn);
-            return x;
+            return (int)Math.Round(rtn);
         }
         public static double ValDb(this object obj)
         {

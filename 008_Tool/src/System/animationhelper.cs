@@ -500,8 +500,7 @@ namespace System
 
                 // The same Storyboard instance is returned on every call with this text. It is not
                 // a copy.
-                var sb = key_storyboard_local_dict[param_text];
-                return sb;
+                return key_storyboard_local_dict[param_text];
             }
 
             #region Blurs
