@@ -388,8 +388,8 @@ namespace Tool.Upgrade3
                                         new Action<string, double>((f, download_pct) =>
                                         {
                                             file_download_pct[f] = download_pct;
-                                            var xx = file_download_pct.Values.Sum() * pct_per_item;
-                                            upgrade_pct = 35 + xx;
+                                            var download_pct_sum = file_download_pct.Values.Sum() * pct_per_item;
+                                            upgrade_pct = 35 + download_pct_sum;
                                             action_upgrade_pct_ok(upgrade_pct, "");
                                         })
                                         );
@@ -600,9 +600,9 @@ namespace Tool.Upgrade3
             try
             {
                 var lst_proc_name = new string[] { "tool.load", "tool.msg", "PhotoApp", "PhotoApp.Page","img2vd" };
-                foreach (var kt in lst_proc_name)
+                foreach (var proc_name in lst_proc_name)
                 {
-                    var procs_to_force = Process.GetProcessesByName(kt);
+                    var procs_to_force = Process.GetProcessesByName(proc_name);
                     if (procs_to_force.Length > 0)
                     {
                         foreach (var p in procs_to_force)
