@@ -33,18 +33,18 @@ namespace System
         /// </summary>
         public static double GetMonitorScaling(int screenIdx)
         {
-            int __screenIdx = -1;
+            int curr_idx = -1;
             foreach (var it in Screen.AllScreens)
             {
-                __screenIdx++;
-                if (__screenIdx == screenIdx)
+                curr_idx++;
+                if (curr_idx == screenIdx)
                 {
-                    uint xxx;
-                    uint yyy;
+                    uint dpiX;
+                    uint dpiY;
                     // The screen's centre point picks the monitor. A point outside every monitor
                     // resolves to the nearest one.
-                    GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(it.Bounds.Left + it.Bounds.Width / 2, it.Bounds.Top + it.Bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
-                    return Math.Round(xxx * 100d / 96d) / 100d;
+                    GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(it.Bounds.Left + it.Bounds.Width / 2, it.Bounds.Top + it.Bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out dpiX, out dpiY);
+                    return Math.Round(dpiX * 100d / 96d) / 100d;
                 }
             }
             return 1;
@@ -60,10 +60,10 @@ namespace System
                 if(it.DeviceName != screenName)
                     continue;
                 
-                uint xxx;
-                uint yyy;
-                GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(it.Bounds.Left + it.Bounds.Width / 2, it.Bounds.Top + it.Bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
-                return Math.Round(xxx * 100d / 96d) / 100d;
+                uint dpiX;
+                uint dpiY;
+                GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(it.Bounds.Left + it.Bounds.Width / 2, it.Bounds.Top + it.Bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out dpiX, out dpiY);
+                return Math.Round(dpiX * 100d / 96d) / 100d;
             }
             return 1;
         }
@@ -72,26 +72,26 @@ namespace System
         /// </summary>
         public static double GetMonitorScaling_Cursor()
         {
-            uint xxx;
-            uint yyy;
-            GetDpiForMonitor(MonitorFromPoint(System.Windows.Forms.Control.MousePosition, MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
-            return Math.Round(xxx * 100d / 96d) / 100d;
+            uint dpiX;
+            uint dpiY;
+            GetDpiForMonitor(MonitorFromPoint(System.Windows.Forms.Control.MousePosition, MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out dpiX, out dpiY);
+            return Math.Round(dpiX * 100d / 96d) / 100d;
         }
         public static double GetMonitorScaling(System.Drawing.Point keyPoint)
         {
-            uint xxx;
-            uint yyy;
-            GetDpiForMonitor(MonitorFromPoint(keyPoint, MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
-            return Math.Round(xxx * 100d / 96d) / 100d;
+            uint dpiX;
+            uint dpiY;
+            GetDpiForMonitor(MonitorFromPoint(keyPoint, MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out dpiX, out dpiY);
+            return Math.Round(dpiX * 100d / 96d) / 100d;
         }
         public static double GetMonitorScaling(Window win)
         {
-            uint xxx;
-            uint yyy;
+            uint dpiX;
+            uint dpiY;
             // The centre of the screen that holds the window's handle picks the monitor.
             var bounds = Screen.FromHandle(new WindowInteropHelper(win).Handle).Bounds;
-            GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out xxx, out yyy);
-            return Math.Round(xxx * 100d / 96d) / 100d;
+            GetDpiForMonitor(MonitorFromPoint(new System.Drawing.Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2), MONITOR_DEFAULTTONEAREST), MDT_EFFECTIVE_DPI, out dpiX, out dpiY);
+            return Math.Round(dpiX * 100d / 96d) / 100d;
         }
     }
 }
