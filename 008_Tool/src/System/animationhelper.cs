@@ -171,17 +171,17 @@ namespace System
                     // 1.25 s, and AutoReverse doubles that again.
                     var an = new SizeAnimationUsingKeyFrames { SpeedRatio = 0.8, AutoReverse = e.auto_reverse, RepeatBehavior = e.repeat_behavior, };
 
-                    string pp = "";
+                    string prop_path = "";
                     var i = 0;
                     // Builds an indexed path with one step per property. With Effect prepended,
                     // two properties give "(0).(1)." and the trim turns it into "(0).(1)".
-                    for (; i < p.animateProperty.Length; i++) pp += "(" + i.ToString() + ").";
-                    pp = pp.Trim('.');
+                    for (; i < p.animateProperty.Length; i++) prop_path += "(" + i.ToString() + ").";
+                    prop_path = prop_path.Trim('.');
 
                     // Sets the target property as an attached value on the animation, the same as
                     // Storyboard.SetTargetProperty. The indexes in the path refer to positions in
                     // animateProperty.
-                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(pp, p.animateProperty));//ok
+                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     // secs and vals are paired by index, so vals needs at least as many entries as
                     // secs. A speedtype other than easing or liner adds no frames at all.
                     for (var ss = 0; ss < p.secs.Length; ss++)
@@ -221,13 +221,13 @@ namespace System
                     var p = e as EffectParamPoint;
                     // The same construction as the Size branch, using Point key frames.
                     var an = new PointAnimationUsingKeyFrames { SpeedRatio = 0.8, AutoReverse = e.auto_reverse, RepeatBehavior = e.repeat_behavior, };
-                    string pp = "";
-                    for (var i = 0; i < p.animateProperty.Length; i++) pp += "(" + i.ToString() + ").";
-                    pp = pp.Trim('.');
+                    string prop_path = "";
+                    for (var i = 0; i < p.animateProperty.Length; i++) prop_path += "(" + i.ToString() + ").";
+                    prop_path = prop_path.Trim('.');
 
 
                     // The path is built the same way as in the Size branch.
-                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(pp, p.animateProperty));//ok
+                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     for (var ss = 0; ss < p.secs.Length; ss++)
                     {
                         if (p.speedtype == speedtype.easing)
@@ -266,13 +266,13 @@ namespace System
                     // parameter of another type gives null here, and the next line throws.
                     var p = e as EffectParamDouble;
                     var an = new DoubleAnimationUsingKeyFrames { SpeedRatio = 0.8, AutoReverse = e.auto_reverse, RepeatBehavior = e.repeat_behavior, };
-                    string pp = "";
-                    for (var i = 0; i < p.animateProperty.Length; i++) pp += "(" + i.ToString() + ").";
-                    pp = pp.Trim('.');
+                    string prop_path = "";
+                    for (var i = 0; i < p.animateProperty.Length; i++) prop_path += "(" + i.ToString() + ").";
+                    prop_path = prop_path.Trim('.');
 
 
                     // The path is built the same way as in the Size branch.
-                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(pp, p.animateProperty));//ok
+                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     for (var ss = 0; ss < p.secs.Length; ss++)
                     {
                         if (p.speedtype == speedtype.easing)
@@ -329,16 +329,16 @@ namespace System
                     var p = e as EffectParamSize;
                     var an = new SizeAnimationUsingKeyFrames { SpeedRatio = 0.8, AutoReverse = e.auto_reverse, RepeatBehavior = e.repeat_behavior, };
 
-                    string pp = "";
+                    string prop_path = "";
                     var i = 0;
                     // One indexed step per property, as in the shader variant.
-                    for (; i < p.animateProperty.Length; i++) pp += "(" + i.ToString() + ").";
-                    pp = pp.Trim('.');
+                    for (; i < p.animateProperty.Length; i++) prop_path += "(" + i.ToString() + ").";
+                    prop_path = prop_path.Trim('.');
 
 
 
 
-                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(pp, p.animateProperty));//ok
+                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     for (var ss = 0; ss < p.secs.Length; ss++)
                     {
                         if (p.speedtype == speedtype.easing)
@@ -373,12 +373,12 @@ namespace System
                 {
                     var p = e as EffectParamPoint;
                     var an = new PointAnimationUsingKeyFrames { SpeedRatio = 0.8, AutoReverse = e.auto_reverse, RepeatBehavior = e.repeat_behavior, };
-                    string pp = "";
-                    for (var i = 0; i < p.animateProperty.Length; i++) pp += "(" + i.ToString() + ").";
-                    pp = pp.Trim('.');
+                    string prop_path = "";
+                    for (var i = 0; i < p.animateProperty.Length; i++) prop_path += "(" + i.ToString() + ").";
+                    prop_path = prop_path.Trim('.');
 
 
-                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(pp, p.animateProperty));//ok
+                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     for (var ss = 0; ss < p.secs.Length; ss++)
                     {
                         if (p.speedtype == speedtype.easing)
@@ -414,12 +414,12 @@ namespace System
                 {
                     var p = e as EffectParamDouble;
                     var an = new DoubleAnimationUsingKeyFrames { SpeedRatio = 0.8, AutoReverse = e.auto_reverse, RepeatBehavior = e.repeat_behavior, };
-                    string pp = "";
-                    for (var i = 0; i < p.animateProperty.Length; i++) pp += "(" + i.ToString() + ").";
-                    pp = pp.Trim('.');
+                    string prop_path = "";
+                    for (var i = 0; i < p.animateProperty.Length; i++) prop_path += "(" + i.ToString() + ").";
+                    prop_path = prop_path.Trim('.');
 
 
-                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(pp, p.animateProperty));//ok
+                    an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     for (var ss = 0; ss < p.secs.Length; ss++)
                     {
                         if (p.speedtype == speedtype.easing)
