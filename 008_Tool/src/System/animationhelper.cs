@@ -184,21 +184,21 @@ namespace System
                     an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
                     // secs and vals are paired by index, so vals needs at least as many entries as
                     // secs. A speedtype other than easing or liner adds no frames at all.
-                    for (var ss = 0; ss < p.secs.Length; ss++)
+                    for (var frame_idx = 0; frame_idx < p.secs.Length; frame_idx++)
                     {
                         if (p.speedtype == speedtype.easing)
                         {
                             var key = new EasingSizeKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
 
                         }
                         else if (p.speedtype == speedtype.liner)
                         {
                             var key = new LinearSizeKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
                         }
 
@@ -228,21 +228,21 @@ namespace System
 
                     // The path is built the same way as in the Size branch.
                     an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
-                    for (var ss = 0; ss < p.secs.Length; ss++)
+                    for (var frame_idx = 0; frame_idx < p.secs.Length; frame_idx++)
                     {
                         if (p.speedtype == speedtype.easing)
                         {
                             var key = new EasingPointKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
 
                         }
                         else if (p.speedtype == speedtype.liner)
                         {
                             var key = new LinearPointKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
                         }
 
@@ -273,21 +273,21 @@ namespace System
 
                     // The path is built the same way as in the Size branch.
                     an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
-                    for (var ss = 0; ss < p.secs.Length; ss++)
+                    for (var frame_idx = 0; frame_idx < p.secs.Length; frame_idx++)
                     {
                         if (p.speedtype == speedtype.easing)
                         {
                             var key = new EasingDoubleKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
 
                         }
                         else if (p.speedtype == speedtype.liner)
                         {
                             var key = new LinearDoubleKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
                         }
 
@@ -339,21 +339,21 @@ namespace System
 
 
                     an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
-                    for (var ss = 0; ss < p.secs.Length; ss++)
+                    for (var frame_idx = 0; frame_idx < p.secs.Length; frame_idx++)
                     {
                         if (p.speedtype == speedtype.easing)
                         {
                             var key = new EasingSizeKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
 
                         }
                         else if (p.speedtype == speedtype.liner)
                         {
                             var key = new LinearSizeKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
                         }
 
@@ -379,21 +379,21 @@ namespace System
 
 
                     an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
-                    for (var ss = 0; ss < p.secs.Length; ss++)
+                    for (var frame_idx = 0; frame_idx < p.secs.Length; frame_idx++)
                     {
                         if (p.speedtype == speedtype.easing)
                         {
                             var key = new EasingPointKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
 
                         }
                         else if (p.speedtype == speedtype.liner)
                         {
                             var key = new LinearPointKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
                         }
 
@@ -420,21 +420,21 @@ namespace System
 
 
                     an.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath(prop_path, p.animateProperty));//ok
-                    for (var ss = 0; ss < p.secs.Length; ss++)
+                    for (var frame_idx = 0; frame_idx < p.secs.Length; frame_idx++)
                     {
                         if (p.speedtype == speedtype.easing)
                         {
                             var key = new EasingDoubleKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
 
                         }
                         else if (p.speedtype == speedtype.liner)
                         {
                             var key = new LinearDoubleKeyFrame();
-                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[ss]));
-                            key.Value = p.vals[ss];
+                            key.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(p.secs[frame_idx]));
+                            key.Value = p.vals[frame_idx];
                             an.KeyFrames.Add(key);
                         }
 
