@@ -763,26 +763,26 @@ namespace System
                 // Anchors refer to other items by uicode and use the first item registered under
                 // that code. That item must have been built before this one, or the anchor is
                 // skipped.
-                var rei = uicode_item.Get(s.relative_info_left.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_left.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
-                    left = rei.left + s.relative_info_left.rela_val;
+                    left = ref_item.left + s.relative_info_left.rela_val;
                     if (s.relative_info_left.rela_type == relative_type.right)
                     {
-                        left = rei.left + rei.width + s.relative_info_left.rela_val;
+                        left = ref_item.left + ref_item.width + s.relative_info_left.rela_val;
                     }
                     s.left = left;
                 }
             }
             if (s.relative_info_right != null && !string.IsNullOrWhiteSpace(s.relative_info_right.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_right.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_right.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
-                    rigth = rei.left + rei.width + s.relative_info_right.rela_val;
+                    rigth = ref_item.left + ref_item.width + s.relative_info_right.rela_val;
                     if (s.relative_info_right.rela_type == relative_type.left)
                     {
-                        rigth = rei.left + s.relative_info_right.rela_val;
+                        rigth = ref_item.left + s.relative_info_right.rela_val;
                     }
                     // A right anchor places the item by its initial width, not its current width.
                     s.left = rigth - s.width_init;
@@ -790,21 +790,21 @@ namespace System
             }
             if (s.relative_info_centerH != null && !string.IsNullOrWhiteSpace(s.relative_info_centerH.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_centerH.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_centerH.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
                     var val = 0d;
                     if (s.relative_info_centerH.rela_type == relative_type.left)
                     {
-                        val = rei.left + s.relative_info_centerH.rela_val;
+                        val = ref_item.left + s.relative_info_centerH.rela_val;
                     }
                     if (s.relative_info_centerH.rela_type == relative_type.right)
                     {
-                        val = rei.left + rei.width + s.relative_info_centerH.rela_val;
+                        val = ref_item.left + ref_item.width + s.relative_info_centerH.rela_val;
                     }
                     if (s.relative_info_centerH.rela_type == relative_type.centerH)
                     {
-                        val = rei.left + rei.width / 2 + s.relative_info_centerH.rela_val;
+                        val = ref_item.left + ref_item.width / 2 + s.relative_info_centerH.rela_val;
                     }
 
                     s.left = val - s.width / 2;
@@ -812,21 +812,21 @@ namespace System
             }
             if (s.relative_info_centerV != null && !string.IsNullOrWhiteSpace(s.relative_info_centerV.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_centerV.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_centerV.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
                     var val = 0d;
                     if (s.relative_info_centerV.rela_type == relative_type.top)
                     {
-                        val = rei.top + s.relative_info_centerV.rela_val;
+                        val = ref_item.top + s.relative_info_centerV.rela_val;
                     }
                     if (s.relative_info_centerV.rela_type == relative_type.bottom)
                     {
-                        val = rei.top + rei.height + s.relative_info_centerV.rela_val;
+                        val = ref_item.top + ref_item.height + s.relative_info_centerV.rela_val;
                     }
                     if (s.relative_info_centerV.rela_type == relative_type.centerV)
                     {
-                        val = rei.top + rei.height / 2 + s.relative_info_centerV.rela_val;
+                        val = ref_item.top + ref_item.height / 2 + s.relative_info_centerV.rela_val;
                     }
 
                     s.top = val - s.height / 2;
@@ -834,13 +834,13 @@ namespace System
             }
             if (s.relative_info_top != null && !string.IsNullOrWhiteSpace(s.relative_info_top.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_top.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_top.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
-                    var res = rei.top + s.relative_info_top.rela_val;
+                    var res = ref_item.top + s.relative_info_top.rela_val;
                     if (s.relative_info_top.rela_type == relative_type.bottom)
                     {
-                        res = rei.top + rei.height + s.relative_info_top.rela_val;
+                        res = ref_item.top + ref_item.height + s.relative_info_top.rela_val;
                     }
 
                     s.top = res;
@@ -850,13 +850,13 @@ namespace System
             // position.
             if (s.relative_info_bottom != null && !string.IsNullOrWhiteSpace(s.relative_info_bottom.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_bottom.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_bottom.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
-                    var res = rei.top + rei.height + s.relative_info_bottom.rela_val;
+                    var res = ref_item.top + ref_item.height + s.relative_info_bottom.rela_val;
                     if (s.relative_info_bottom.rela_type == relative_type.top)
                     {
-                        res = rei.top + s.relative_info_bottom.rela_val;
+                        res = ref_item.top + s.relative_info_bottom.rela_val;
                     }
                     s.top = res - s.height;
                 }
@@ -864,26 +864,26 @@ namespace System
             //需注意：宽自动低 
             if (s.relative_info_width != null && !string.IsNullOrWhiteSpace(s.relative_info_width.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_width.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_width.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
-                    s.width = rei.width + s.relative_info_width.rela_val;
+                    s.width = ref_item.width + s.relative_info_width.rela_val;
                     if (s.relative_info_width.rela_type == relative_type.height)
                     {
-                        s.width = rei.height + s.relative_info_width.rela_val;
+                        s.width = ref_item.height + s.relative_info_width.rela_val;
                     }
                 }
             }
             //需注意：高自动宽
             if (s.relative_info_height != null && !string.IsNullOrWhiteSpace(s.relative_info_height.ref_uicode))
             {
-                var rei = uicode_item.Get(s.relative_info_height.ref_uicode).FirstOrDefault();
-                if (rei != null)
+                var ref_item = uicode_item.Get(s.relative_info_height.ref_uicode).FirstOrDefault();
+                if (ref_item != null)
                 {
-                    s.height = rei.height + s.relative_info_height.rela_val;
+                    s.height = ref_item.height + s.relative_info_height.rela_val;
                     if (s.relative_info_height.rela_type == relative_type.width)
                     {
-                        s.height = rei.width + s.relative_info_height.rela_val;
+                        s.height = ref_item.width + s.relative_info_height.rela_val;
                     }
                 }
             }
