@@ -694,18 +694,18 @@ namespace System
             double newTop = s.top;
             double height = s.height;
 
-            var po = item_parent_dict[s.id];
+            var parent_item = item_parent_dict[s.id];
             #region Horizontal alignment
             switch (s.horizontalAlignment)
             {
                 case HorizontalAlignment.Center:
-                    newLeft += (po.width - s.width) / 2;
+                    newLeft += (parent_item.width - s.width) / 2;
                     break;
                 case HorizontalAlignment.Right:
-                    newLeft += po.width - s.width;
+                    newLeft += parent_item.width - s.width;
                     break;
                 case HorizontalAlignment.Stretch:
-                    var parentWidth = po.width;
+                    var parentWidth = parent_item.width;
                     break;
                 case HorizontalAlignment.Left:
                     break;
@@ -716,13 +716,13 @@ namespace System
             switch (s.verticalAlignment)
             {
                 case VerticalAlignment.Center:
-                    newTop += (po.height - s.height) / 2;
+                    newTop += (parent_item.height - s.height) / 2;
                     break;
                 case VerticalAlignment.Bottom:
-                    newTop += po.height - s.height;
+                    newTop += parent_item.height - s.height;
                     break;
                 case VerticalAlignment.Stretch:
-                    var parentHeight = po.height;
+                    var parentHeight = parent_item.height;
                     break;
                 case VerticalAlignment.Top:
                     break;
