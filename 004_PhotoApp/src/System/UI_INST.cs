@@ -753,7 +753,7 @@ namespace System
 
             var left = s.left;
             var width = s.width;
-            var rigth = left + width;
+            var right = left + width;
             var top = s.top;
             var height = s.height;
             var bottom = top + height;
@@ -779,13 +779,13 @@ namespace System
                 var ref_item = uicode_item.Get(s.relative_info_right.ref_uicode).FirstOrDefault();
                 if (ref_item != null)
                 {
-                    rigth = ref_item.left + ref_item.width + s.relative_info_right.rela_val;
+                    right = ref_item.left + ref_item.width + s.relative_info_right.rela_val;
                     if (s.relative_info_right.rela_type == relative_type.left)
                     {
-                        rigth = ref_item.left + s.relative_info_right.rela_val;
+                        right = ref_item.left + s.relative_info_right.rela_val;
                     }
                     // A right anchor places the item by its initial width, not its current width.
-                    s.left = rigth - s.width_init;
+                    s.left = right - s.width_init;
                 }
             }
             if (s.relative_info_centerH != null && !string.IsNullOrWhiteSpace(s.relative_info_centerH.ref_uicode))
