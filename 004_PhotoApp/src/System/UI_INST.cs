@@ -1185,13 +1185,13 @@ namespace System
                         // The live cut is given in camera pixels and is turned into fractions of
                         // the live frame. Example: a cut left of 160 in a 640-wide frame gives
                         // 0.25 of the fitted frame width.
-                        var wd = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Left / livesize.Width;
-                        var hi = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Top / livesize.Height;
-                        var wdd = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Width / livesize.Width;
-                        var hii = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Height / livesize.Height;
+                        var left_frac = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Left / livesize.Width;
+                        var top_frac = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Top / livesize.Height;
+                        var width_frac = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Width / livesize.Width;
+                        var height_frac = (double)GlobalInfo.curr_localcfg.Camera_Live_Cut_Height / livesize.Height;
 
                         var orirest = CalculateControlRect(new System.Windows.Size(s.width, s.height), new System.Windows.Size(livesize.Width, livesize.Height), s.stretch, s.horizontalAlignment, s.verticalAlignment);
-                        rest = new Rect(orirest.X + orirest.Width * wd, orirest.Y + orirest.Height * hi, orirest.Width * wdd, orirest.Height * hii);
+                        rest = new Rect(orirest.X + orirest.Width * left_frac, orirest.Y + orirest.Height * top_frac, orirest.Width * width_frac, orirest.Height * height_frac);
                         rest.Intersect(new Rect(0, 0, s.width, s.height));
                     }
                 }
