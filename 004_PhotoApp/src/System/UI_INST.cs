@@ -643,7 +643,6 @@ namespace System
             // is left to the wrapper.
             fe.Width = s.width;
             fe.Height = s.height;
-            var left1 = s.left;
             Canvas.SetLeft(fe, s.left);
             Canvas.SetTop(fe, s.top);
 
@@ -895,14 +894,10 @@ namespace System
                     s.cache_loc_size();
                     var par = item_parent_dict[s.id];
                     par.cache_loc_size();
-                    var parl = par.left + s.fit_to_parent_scl_left;
-                    s.left = parl;
-                    var part = par.top + s.fit_to_parent_scl_top;
-                    s.top = part;
-                    var parwd = par.width - s.fit_to_parent_scl_left - s.fit_to_parent_scl_right;
-                    s.width = parwd;
-                    var parht = par.height - s.fit_to_parent_scl_top - s.fit_to_parent_scl_bottom;
-                    s.height = parht;
+                    s.left = par.left + s.fit_to_parent_scl_left;
+                    s.top = par.top + s.fit_to_parent_scl_top;
+                    s.width = par.width - s.fit_to_parent_scl_left - s.fit_to_parent_scl_right;
+                    s.height = par.height - s.fit_to_parent_scl_top - s.fit_to_parent_scl_bottom;
                 }
             }
         }
@@ -1072,14 +1067,10 @@ namespace System
                     s.cache_loc_size();
                     var par = item_parent_dict[s.id];
                     par.cache_loc_size();
-                    var parl = par.left + s.fit_to_parent_scl_left;
-                    Canvas.SetLeft(fe, StaticTool.RoundInt(parl));
-                    var part = par.top + s.fit_to_parent_scl_top;
-                    Canvas.SetTop(fe, StaticTool.RoundInt(part));
-                    var parwd = par.width - s.fit_to_parent_scl_left - s.fit_to_parent_scl_right;
-                    fe.Width = StaticTool.RoundInt(parwd);
-                    var parht = par.height - s.fit_to_parent_scl_top - s.fit_to_parent_scl_bottom;
-                    fe.Height = StaticTool.RoundInt(parht);
+                    Canvas.SetLeft(fe, StaticTool.RoundInt(par.left + s.fit_to_parent_scl_left));
+                    Canvas.SetTop(fe, StaticTool.RoundInt(par.top + s.fit_to_parent_scl_top));
+                    fe.Width = StaticTool.RoundInt(par.width - s.fit_to_parent_scl_left - s.fit_to_parent_scl_right);
+                    fe.Height = StaticTool.RoundInt(par.height - s.fit_to_parent_scl_top - s.fit_to_parent_scl_bottom);
                 }
             }
 
