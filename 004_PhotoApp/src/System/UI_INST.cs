@@ -1219,12 +1219,12 @@ namespace System
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
             // calculate zoom ratio in both dimensions
             double containerRatio = containerSize.Width / controlSize.Width;
-            double scale1 = containerSize.Height / controlSize.Height;
+            double heightRatio = containerSize.Height / controlSize.Height;
 
             // calculate the necessary zoom ration
             // based on Stretch type
-            double ratio = Math.Min(containerRatio, scale1);
-            double maxRatio = Math.Max(containerRatio, scale1);
+            double ratio = Math.Min(containerRatio, heightRatio);
+            double maxRatio = Math.Max(containerRatio, heightRatio);
             double zoomX = 1;
             double zoomY = 1;
 
@@ -1234,7 +1234,7 @@ namespace System
             {
                 case Stretch.Fill:    // fill container
                     zoomX = containerRatio;
-                    zoomY = scale1;
+                    zoomY = heightRatio;
                     break;
 
                 case Stretch.Uniform:    // fit to container
