@@ -1543,28 +1543,28 @@ namespace System
                 {
                     bt = File.ReadAllBytes(imgpath);
                 }
-                var bxt = new BitmapImage();
+                var bitmap = new BitmapImage();
 
-                bxt.BeginInit();
+                bitmap.BeginInit();
                 // OnLoad with Freeze copies the pixels out, so the stream can be closed and the
                 // bitmap used across threads.
-                bxt.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
                 // Decode width comes only from ImgDecodeWidthDict; the decode_wd argument is not
                 // used when decoding.
                 if (ImgDecodeWidthDict.ContainsKey(imgpath) && ImgDecodeWidthDict[imgpath] > 0)
                 {
-                    bxt.DecodePixelWidth = ImgDecodeWidthDict[imgpath];
+                    bitmap.DecodePixelWidth = ImgDecodeWidthDict[imgpath];
                 }
 
                 var stream = new MemoryStream(bt);
-                bxt.StreamSource = stream;
-                bxt.EndInit();
-                bxt.Freeze();
+                bitmap.StreamSource = stream;
+                bitmap.EndInit();
+                bitmap.Freeze();
 
                 stream.Close();
                 stream.Dispose();
 
-                return bxt;
+                return bitmap;
 
             }
             catch (Exception ex)
