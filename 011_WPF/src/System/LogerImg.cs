@@ -34,14 +34,14 @@ namespace System
                     // 加时间戳，附加到文件
                     str = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + str.ToString();
                     // 生成文件保存目录
-                    var f2 = AppDomain.CurrentDomain.BaseDirectory + "log";
-                    if (!Directory.Exists(f2))
+                    var log_dir = AppDomain.CurrentDomain.BaseDirectory + "log";
+                    if (!Directory.Exists(log_dir))
                     {
-                        Directory.CreateDirectory(f2);
+                        Directory.CreateDirectory(log_dir);
                     }
                     // 文件路径
                     var fileName = "img-error-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    fileName = Path.Combine(f2, fileName);
+                    fileName = Path.Combine(log_dir, fileName);
                     // CreateText and AppendText both write UTF-8. The existence check only chooses
                     // between them, and AppendText would also create a missing file.
                     if (!File.Exists(fileName))
@@ -79,14 +79,14 @@ namespace System
                     // 加时间戳，附加到文件
                     str = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + str.ToString();
                     // 生成文件保存目录
-                    var f2 = AppDomain.CurrentDomain.BaseDirectory + "log";
-                    if (!Directory.Exists(f2))
+                    var log_dir = AppDomain.CurrentDomain.BaseDirectory + "log";
+                    if (!Directory.Exists(log_dir))
                     {
-                        Directory.CreateDirectory(f2);
+                        Directory.CreateDirectory(log_dir);
                     }
                     // 文件路径
                     var fileName = "img-info-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    fileName = Path.Combine(f2, fileName);
+                    fileName = Path.Combine(log_dir, fileName);
                     if (!File.Exists(fileName))
                     {
                         using (StreamWriter sw = File.CreateText(fileName))
@@ -122,14 +122,14 @@ namespace System
                     // 加时间戳，附加到文件
                     str = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + str.ToString();
                     // 生成文件保存目录
-                    var f2 = AppDomain.CurrentDomain.BaseDirectory + "log";
-                    if (!Directory.Exists(f2))
+                    var log_dir = AppDomain.CurrentDomain.BaseDirectory + "log";
+                    if (!Directory.Exists(log_dir))
                     {
-                        Directory.CreateDirectory(f2);
+                        Directory.CreateDirectory(log_dir);
                     }
                     // 文件路径
                     var fileName = "time-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    fileName = Path.Combine(f2, fileName);
+                    fileName = Path.Combine(log_dir, fileName);
                     if (!File.Exists(fileName))
                     {
                         using (StreamWriter sw = File.CreateText(fileName))
@@ -167,14 +167,14 @@ namespace System
                     // 加时间戳，附加到文件
                     str = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + str.ToString();
                     // 生成文件保存目录
-                    var f2 = AppDomain.CurrentDomain.BaseDirectory + "log";
-                    if (!Directory.Exists(f2))
+                    var log_dir = AppDomain.CurrentDomain.BaseDirectory + "log";
+                    if (!Directory.Exists(log_dir))
                     {
-                        Directory.CreateDirectory(f2);
+                        Directory.CreateDirectory(log_dir);
                     }
                     // 文件路径
                     var fileName = logcat + "-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
-                    fileName = Path.Combine(f2, fileName);
+                    fileName = Path.Combine(log_dir, fileName);
                     if (!File.Exists(fileName))
                     {
                         using (StreamWriter sw = File.CreateText(fileName))
