@@ -101,7 +101,7 @@ namespace PhotoApp
                 // point reaches only the outer catch.
                 DispatcherUnhandledException += App_DispatcherUnhandledException;
                 AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
-                // Closing windows never ends the process; closing mainwin2 only disposes the XAML
+                // Closing windows never ends the process; closing mainwin only disposes the XAML
                 // manager.
                 ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 Exit += App_Exit;
@@ -129,10 +129,10 @@ namespace PhotoApp
 
 
                 DateTime dt_beforeshow = System.DateTime.Now;
-                var mainwin2 = new WinUwpHist();
+                var mainwin = new WinUwpHist();
                 // Writes two lines to cache\hst.p, the window handle first and the process id
                 // second. A failure is only logged and startup continues.
-                mainwin2.Loaded += (a, b) =>
+                mainwin.Loaded += (a, b) =>
                 {
                     try
                     {
@@ -141,7 +141,7 @@ namespace PhotoApp
                         if(!Directory.Exists(folder)) Directory.CreateDirectory(folder);
 
 
-                        var helper = new System.Windows.Interop.WindowInteropHelper(mainwin2);
+                        var helper = new System.Windows.Interop.WindowInteropHelper(mainwin);
                         var handle = helper.Handle;
                         File.WriteAllLines(folder + "\\hst.p", new string[] {
                             handle.ToString(),
@@ -153,8 +153,8 @@ namespace PhotoApp
                     }
                 };
 
-                Application.Current.MainWindow = mainwin2;
-                mainwin2.Show();
+                Application.Current.MainWindow = mainwin;
+                mainwin.Show();
 
 
                 // The manager is created on the UI thread before Get_View builds the hosted
@@ -170,7 +170,7 @@ namespace PhotoApp
 
                 if (!start_from_host) initsize = 333;
 
-                if (is_hor) mainwin2.init(initsize, initsize); else mainwin2.init(initsize, initsize);
+                if (is_hor) mainwin.init(initsize, initsize); else mainwin.init(initsize, initsize);
 
 
 
@@ -212,23 +212,23 @@ namespace PhotoApp
 
                 Windows.UI.Xaml.UIElement uc_content = UI_INST_Uwp.Get_View(GlobalInfo.DefaultSolution.solu);
 
-                mainwin2.gridContainer.Children.Add(uc_content);
+                mainwin.gridContainer.Children.Add(uc_content);
 
-                Application.Current.MainWindow = mainwin2;
+                Application.Current.MainWindow = mainwin;
 
 
 
-                mainwin2.Closed += Mainwin2_Closed;
+                mainwin.Closed += Mainwin2_Closed;
 
-                UI_INST_Uwp.curr_win_hist_container = mainwin2.gridContainer;
-                UI_INST.curr_win_uwp_hist = mainwin2;
+                UI_INST_Uwp.curr_win_hist_container = mainwin.gridContainer;
+                UI_INST.curr_win_uwp_hist = mainwin;
 
                 if (!start_from_host)
                 {
                     // Standalone only: about 500 ms later the window is placed on the configured history screen.
                     StaticTool.begin_do_ui(this, () =>
                     {
-                        mainwin2.set_winloc(false);
+                        mainwin.set_winloc(false);
 
                     }, 500);
                 }
@@ -239,9 +239,9 @@ namespace PhotoApp
                 MainWindow winmain = new MainWindow();
                 UI_INST_Uwp.curr_win_uwp = new WinUwp();
 
-                // WinUwp shares mainwin2's grid, so code that targets curr_win_uwp draws into the
+                // WinUwp shares mainwin's grid, so code that targets curr_win_uwp draws into the
                 // history window.
-                UI_INST_Uwp.curr_win_uwp.gridContainer = mainwin2.gridContainer;
+                UI_INST_Uwp.curr_win_uwp.gridContainer = mainwin.gridContainer;
 
                 PhotoApp.MainWindow.reset_and_ready_cache_for_eles(GlobalInfo.DefaultSolution.solu);
                 PhotoApp.PlatHelper.load_context_global_cache();
