@@ -21,22 +21,22 @@ namespace System
             Type type = typeof(T);
             // The properties come from the runtime type of the source, not a declared type. A null
             // source throws here.
-            var newInstance = paramInstance.GetType();
+            var sourceType = paramInstance.GetType();
             T model = new T();
 
             // Copies only properties whose name and exact type match in T. Others keep T's
             // defaults. Reference values are shared with the source, not copied.
-            foreach (var pi in newInstance.GetProperties())
+            foreach (var pi in sourceType.GetProperties())
             {
                 //根据名称获取对应属性信息
-                System.Reflection.PropertyInfo archiveInstance = type.GetProperty(pi.Name);
+                System.Reflection.PropertyInfo targetProp = type.GetProperty(pi.Name);
                 //这里如果类型不想等也为空
-                if (archiveInstance != null && archiveInstance.CanWrite && archiveInstance.PropertyType == pi.PropertyType)
+                if (targetProp != null && targetProp.CanWrite && targetProp.PropertyType == pi.PropertyType)
                 {
                     //取当前属性值
                     object tempValue = pi.GetValue(paramInstance);
                     //给当前属性复制
-                    archiveInstance.SetValue(model, tempValue);
+                    targetProp.SetValue(model, tempValue);
                 }
             }
             return model;
