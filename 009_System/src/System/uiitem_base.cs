@@ -901,8 +901,7 @@ namespace System
                 {
                     return new Rectangle();
                 }
-                Rectangle rtt = new Rectangle(int.Parse(d[0]), int.Parse(d[1]), int.Parse(d[2]), int.Parse(d[3]));
-                return rtt;
+                return new Rectangle(int.Parse(d[0]), int.Parse(d[1]), int.Parse(d[2]), int.Parse(d[3]));
             }
         }
 
