@@ -132,8 +132,7 @@ namespace PhotoApp.UC
                 encoder.Save(ms);
                 // GDI+ needs the source stream open for the image's lifetime, so ms is left
                 // undisposed here.
-                Image viewimg = Image.FromStream(ms);
-                return viewimg;
+                return Image.FromStream(ms);
             }
             catch (Exception)
             {
