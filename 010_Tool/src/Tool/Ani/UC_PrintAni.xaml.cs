@@ -218,7 +218,7 @@ namespace Tool.Ani
                 // The sign of the whole drag sets the glide direction; a zero drag glides left.
                 var x = curr_x - pt_mouse_down.X;
                 // Glide distance in pixels when no speed can be measured.
-                int MS = 100;
+                int glide_px = 100;
                 if (time_locx_dict.Any())
                 {
                     var dtnow = DateTime.Now.AddSeconds(-1);
@@ -233,26 +233,26 @@ namespace Tool.Ani
                         var tt = ss.TotalSeconds;
                         if (tt > 0)
                         {
-                            var ps = (int)Math.Round(dl / tt);
+                            var px_per_sec = (int)Math.Round(dl / tt);
                             int sec = 200;
                             // Glide is min(1.5, speed/1000) * 200, at most 300 pixels. Example:
                             // 400 pixels in 0.5 s gives 800 px/s and a 160-pixel glide.
-                            MS = (int)Math.Round(Math.Min(1.5, ps / (1000.0)) * sec);
+                            glide_px = (int)Math.Round(Math.Min(1.5, px_per_sec / (1000.0)) * sec);
                         }
                     }
                 }
 
-                double two, dest;
+                double from_left, dest;
                 double ms_slide;
-                two = gridLine.Margin.Left;
+                from_left = gridLine.Margin.Left;
                 dest = 0;
                 if (x > 0)
                 {
-                    dest = two + MS;
+                    dest = from_left + glide_px;
                 }
                 else
                 {
-                    dest = two - MS;
+                    dest = from_left - glide_px;
                 }
                 dest = Math.Max(0, dest);
                 dest = Math.Min(wd_new-2, dest);
@@ -269,7 +269,7 @@ namespace Tool.Ani
 
                 var ta1p = sb_curr_part.Children[1] as ThicknessAnimation;
                 ta1p.Duration = new Duration(TimeSpan.FromMilliseconds((int)ms_slide));
-                ta1p.From = new Thickness(two, 0, 0, 0);
+                ta1p.From = new Thickness(from_left, 0, 0, 0);
                 ta1p.To = new Thickness(dest, 0, 0, 0);
                 sb_curr_part.Begin();
             }
