@@ -242,8 +242,8 @@ namespace PhotoApp
                             bd_no_upgrade.Visibility = Visibility.Collapsed;
                         });
                         do_upgrade(newVersion);
-                        var sss = newVersion.sizeall.ToString("F2");
-                        string text_tip = DalmeroLang.trans_fmt("( {0} 个更新文件，大小 {1} M）", newVersion.download_count, sss);
+                        var sizeall_str = newVersion.sizeall.ToString("F2");
+                        string text_tip = DalmeroLang.trans_fmt("( {0} 个更新文件，大小 {1} M）", newVersion.download_count, sizeall_str);
 
                         while (curr_readme_result == MessageBoxResult.None)
                         {
