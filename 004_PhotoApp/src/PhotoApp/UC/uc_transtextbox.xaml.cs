@@ -61,8 +61,7 @@ namespace PhotoApp.UC
                 // lowercased, which matters on case-sensitive lookups.
                 if (type.EndsWith(".ttf") || type.EndsWith(".ttc"))
                 {
-                    string p_file = type;
-                    string name = PhotoApp.Tool.FontHelper.GetFontNameFromTTF(p_file);
+                    string name = PhotoApp.Tool.FontHelper.GetFontNameFromTTF(type);
                     tb.FontFamily = new FontFamily(type + "#" + name);
                 }
                 else
