@@ -56,13 +56,13 @@ namespace PhotoApp.UC
 
             if (!string.IsNullOrWhiteSpace(uiitem.text_font))
             {
-                string type = uiitem.text_font.Trim().ToLower();
+                string font = uiitem.text_font.Trim().ToLower();
                 // For .ttf/.ttc files WPF needs "path#family name". Note the path here is
                 // lowercased, which matters on case-sensitive lookups.
-                if (type.EndsWith(".ttf") || type.EndsWith(".ttc"))
+                if (font.EndsWith(".ttf") || font.EndsWith(".ttc"))
                 {
-                    string name = PhotoApp.Tool.FontHelper.GetFontNameFromTTF(type);
-                    tb.FontFamily = new FontFamily(type + "#" + name);
+                    string name = PhotoApp.Tool.FontHelper.GetFontNameFromTTF(font);
+                    tb.FontFamily = new FontFamily(font + "#" + name);
                 }
                 else
                 {
