@@ -135,10 +135,9 @@ namespace PhotoApp.UC
                     spContainer.Children.Clear();
                     {
                         {
-                            string name = text;
-                            if (!string.IsNullOrWhiteSpace(name))
+                            if (!string.IsNullOrWhiteSpace(text))
                             {
-                                foreach (var c in name)
+                                foreach (var c in text)
                                 {
                                     OutlinedTextBlock twi = null;
                                     if (cache_tb_lst.Any())
