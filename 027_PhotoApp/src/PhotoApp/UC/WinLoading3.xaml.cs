@@ -79,9 +79,9 @@ namespace PhotoApp.UC
 
             // Scales the layout by the inverse of the monitor scaling, so a returned value of 1.5
             // draws the grid at 0.667.
-            var d = 1d / ScreenScalingHelper.GetMonitorScaling(s.DeviceName);
-            stf.ScaleX = d;
-            stf.ScaleY = d;
+            var layout_scale = 1d / ScreenScalingHelper.GetMonitorScaling(s.DeviceName);
+            stf.ScaleX = layout_scale;
+            stf.ScaleY = layout_scale;
 
             Task.Run(new Action(check_heatbeat));
 
@@ -323,8 +323,8 @@ namespace PhotoApp.UC
 
             var dpiX = mapDpi.HorizontalResolution;
 
-            var k = 96.0f / dpiX;
-            return new Rectangle((int)Math.Round(rect.X * k), (int)Math.Round(rect.Y * k), (int)Math.Round(rect.Width * k), (int)Math.Round(rect.Height * k));
+            var dpi_scale = 96.0f / dpiX;
+            return new Rectangle((int)Math.Round(rect.X * dpi_scale), (int)Math.Round(rect.Y * dpi_scale), (int)Math.Round(rect.Width * dpi_scale), (int)Math.Round(rect.Height * dpi_scale));
         }
 
         private void bdroot_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
