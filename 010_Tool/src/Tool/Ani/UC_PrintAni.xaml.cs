@@ -225,15 +225,15 @@ namespace Tool.Ani
                     var ls = (from a in time_locx_dict where a.Key >= dtnow select a).ToList();
                     if (ls.Any())
                     {
-                        var lsd = (from a in ls select a.Value).ToList();
+                        var xs = (from a in ls select a.Value).ToList();
                         // Speed is the spread of x over the spread of time, whatever the
                         // direction.
-                        var dl = lsd.Max() - lsd.Min();
-                        var ss = (from a in ls select a.Key).Max() - (from a in ls select a.Key).Min();
-                        var tt = ss.TotalSeconds;
-                        if (tt > 0)
+                        var x_spread = xs.Max() - xs.Min();
+                        var time_spread = (from a in ls select a.Key).Max() - (from a in ls select a.Key).Min();
+                        var spread_sec = time_spread.TotalSeconds;
+                        if (spread_sec > 0)
                         {
-                            var px_per_sec = (int)Math.Round(dl / tt);
+                            var px_per_sec = (int)Math.Round(x_spread / spread_sec);
                             int sec = 200;
                             // Glide is min(1.5, speed/1000) * 200, at most 300 pixels. Example:
                             // 400 pixels in 0.5 s gives 800 px/s and a 160-pixel glide.
