@@ -103,8 +103,8 @@ namespace Tool.Ani
                 timer_text = null;
             }
 
-            int slp = 30;
-            timer_text = new System.Timers.Timer(slp);
+            int tick_ms = 30;
+            timer_text = new System.Timers.Timer(tick_ms);
             timer_text.AutoReset = true;
             double doneScl = 1;
             // Elapsed runs off the UI thread, so every tb_text update goes through the Dispatcher.
@@ -114,10 +114,10 @@ namespace Tool.Ani
                 // A later StartCounter creates a new timer.
                 if (!CounterGo)
                 {
-                    var timer_text11 = a as System.Timers.Timer;
-                    timer_text11.Stop();
-                    timer_text11.Close();
-                    timer_text11.Dispose();
+                    var elapsed_timer = a as System.Timers.Timer;
+                    elapsed_timer.Stop();
+                    elapsed_timer.Close();
+                    elapsed_timer.Dispose();
                     return;
                 }
 
@@ -142,7 +142,7 @@ namespace Tool.Ani
                     // gives 10 ticks, and dividing by the 30 ms tick yields the step multiplier.
                     // For example, 9000 ms left gives 9000/10/30 = 30, so each tick adds 900 ms.
                     // The check on doneScl == 1 makes this happen only once after FinishCounter.
-                    doneScl = (_millsec_all - this._millsec_done) / (ms_end / 30) / slp;
+                    doneScl = (_millsec_all - this._millsec_done) / (ms_end / 30) / tick_ms;
                 }
 
                 // The final 100% is written here explicitly because the check above holds back any
@@ -170,18 +170,18 @@ namespace Tool.Ani
                         });
                     });
 
-                    System.Timers.Timer timer_text11 = a as System.Timers.Timer;
-                    timer_text11.Stop();
-                    timer_text11.Close();
-                    timer_text11.Dispose();
+                    System.Timers.Timer elapsed_timer = a as System.Timers.Timer;
+                    elapsed_timer.Stop();
+                    elapsed_timer.Close();
+                    elapsed_timer.Dispose();
                     return;
                 }
 
 
-                // Each tick adds slp * doneScl ms of simulated progress, which is 30 ms per tick
+                // Each tick adds tick_ms * doneScl ms of simulated progress, which is 30 ms per tick
                 // until the finish speed-up is set.
-                Thread.Sleep(slp);
-                this._millsec_done += slp * doneScl;
+                Thread.Sleep(tick_ms);
+                this._millsec_done += tick_ms * doneScl;
             };
             this.CounterGo = true;
             timer_text.Start();
