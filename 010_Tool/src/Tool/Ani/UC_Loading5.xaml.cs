@@ -142,7 +142,7 @@ namespace Tool.Ani
                     // gives 10 ticks, and dividing by the 30 ms tick yields the step multiplier.
                     // For example, 9000 ms left gives 9000/10/30 = 30, so each tick adds 900 ms.
                     // The check on doneScl == 1 makes this happen only once after FinishCounter.
-                    doneScl = (_millsec_all - this._millsec_done) / (ms_end / 30) / tick_ms;
+                    doneScl = (_millsec_all - this._millsec_done) / (ms_end / tick_ms) / tick_ms;
                 }
 
                 // The final 100% is written here explicitly because the check above holds back any
