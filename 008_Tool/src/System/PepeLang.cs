@@ -326,8 +326,8 @@ namespace System
             {
                 if (exceptItems == null)
                     exceptItems = new List<DependencyObject>();
-                var textList0 = gridroot.FindAllChildrenOfType<TextBlock>();
-                foreach (var it in textList0)
+                var textBlocks = gridroot.FindAllChildrenOfType<TextBlock>();
+                foreach (var it in textBlocks)
                 {
                     if (exceptItems.Contains(it))
                         continue;
@@ -425,9 +425,9 @@ namespace System
                     }
                 }
 
-                var textList = gridroot.FindAllChildrenOfType<ContentControl>();
+                var contentControls = gridroot.FindAllChildrenOfType<ContentControl>();
 
-                foreach (var item in textList)
+                foreach (var item in contentControls)
                 {
                     if (exceptItems.Contains(item))
                         continue;
