@@ -77,8 +77,8 @@ namespace System
                                 // Values that cannot be converted to the property type, such as
                                 // enums or nullables, are silently skipped. The remaining
                                 // properties are still applied.
-                                var cust = Convert.ChangeType(val, pi.PropertyType);
-                                pi.SetValue(rstinfo, cust);
+                                var converted = Convert.ChangeType(val, pi.PropertyType);
+                                pi.SetValue(rstinfo, converted);
                             }
                             catch (Exception exx)
                             {
