@@ -446,11 +446,11 @@ namespace System
             
             try
             {
-                var x = enumValue.GetType();
-                var t = x.GetMember(enumValue.ToString());
-                if (t != null && t.Length > 0)
+                var enumType = enumValue.GetType();
+                var members = enumType.GetMember(enumValue.ToString());
+                if (members != null && members.Length > 0)
                 {
-                    var attrs = t[0].GetCustomAttributes(typeof(DescriptionAttribute), false);
+                    var attrs = members[0].GetCustomAttributes(typeof(DescriptionAttribute), false);
                     // Only the first DescriptionAttribute is read. A combined flags value such as
                     // "A, B" has no member of that name and falls back to ToString.
                     if (attrs != null && attrs.Length > 0) return ((DescriptionAttribute)(attrs[0])).Description;
