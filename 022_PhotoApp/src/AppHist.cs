@@ -390,12 +390,12 @@ namespace PhotoApp
                 string[] datalist = uicodesstr.Split(new string[] { "\r\n", "\r", "\n" },StringSplitOptions.None);
 
                 string[] datalist2 = uicodesstr2.Split(new string[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
-                var ls = datalist.ToList();
-                ls.AddRange(datalist2);
+                var lines = datalist.ToList();
+                lines.AddRange(datalist2);
 
                 List<string> uicodes_to_replace = new List<string>();
 
-                foreach (string line in ls)
+                foreach (string line in lines)
                 {
              
                     if (string.IsNullOrWhiteSpace(line))
@@ -406,14 +406,14 @@ namespace PhotoApp
 
                     // A line needs at least three ':' parts, and the uicodes are the second part.
                     // For example, "x:a,b:y" marks a and b, while "x:a" is skipped.
-                    string[] ss = line.Split(':');
-                    if (ss.Length < 3)
+                    string[] parts = line.Split(':');
+                    if (parts.Length < 3)
                     {
                         continue;
                     }
 
                     // Blank codes are dropped, so "k:a,,b:z" yields a and b.
-                    List<string> uicodes = ss[1].Split(',').Where(a=>!string.IsNullOrWhiteSpace(a)).ToList();
+                    List<string> uicodes = parts[1].Split(',').Where(a=>!string.IsNullOrWhiteSpace(a)).ToList();
                     if (uicodes.Count > 0)
                     {
                         uicodes_to_replace.AddRange(uicodes);
@@ -567,10 +567,10 @@ namespace PhotoApp
         private bool enable_hor()
         {
             bool r = false;
-            var ss = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
-            if (ss != null)
+            var lock_cfg = LocalCfgGetter.GetCfg_Lock(GlobalInfo.file_localset_lock);
+            if (lock_cfg != null)
             {
-                r = ss.screenhist_ishor;
+                r = lock_cfg.screenhist_ishor;
             }
          
             return r;
