@@ -72,7 +72,7 @@ namespace PhotoApp.UC
             var s = Screen.FromPoint(pointLoc);
 
             // Screen bounds are in device pixels, while Top and Left are in 96-DPI units. At 144
-            // DPI, k = 0.667 and a 1920-wide screen becomes 1280.
+            // DPI, dpi_scale = 0.667 and a 1920-wide screen becomes 1280.
             var rect = CvtByDpi(s.Bounds);
             Top = rect.Y + rect.Height / 2 - this.Height / 2d;
             Left = rect.X + rect.Width / 2 - this.Width / 2d;
