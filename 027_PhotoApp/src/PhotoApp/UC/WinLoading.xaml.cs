@@ -39,10 +39,10 @@ namespace PhotoApp.UC
             WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
             this.Loaded += WinLoading_Loaded;
 
-            var s = Screen.FromPoint(pointLoc);
+            var screen = Screen.FromPoint(pointLoc);
             // Centred on the screen holding pointLoc, raised 80 units above centre.
-            Top = s.Bounds.Y + s.Bounds.Height / 2 - this.Height / 2d - 80;
-            Left = s.Bounds.X + s.Bounds.Width / 2 - this.Width / 2d;
+            Top = screen.Bounds.Y + screen.Bounds.Height / 2 - this.Height / 2d - 80;
+            Left = screen.Bounds.X + screen.Bounds.Width / 2 - this.Width / 2d;
 
 
             // Screen bounds are device pixels; dividing by the DPI ratio turns them into WPF
@@ -63,8 +63,8 @@ namespace PhotoApp.UC
                 while ((DateTime.Now - dtlast).TotalMilliseconds <= 3000)
                 {
                     System.Threading.Thread.Sleep(1100);
-                    var ps = System.Diagnostics.Process.GetProcessesByName("PhotoApp");
-                    if (ps.Length > 0)
+                    var photoapp_procs = System.Diagnostics.Process.GetProcessesByName("PhotoApp");
+                    if (photoapp_procs.Length > 0)
                     {
                         dtlast = DateTime.Now;
                     }

@@ -69,17 +69,17 @@ namespace PhotoApp.UC
 
             this.Loaded += WinLoading_Loaded;
 
-            var s = Screen.FromPoint(pointLoc);
+            var screen = Screen.FromPoint(pointLoc);
 
             // Screen bounds are in device pixels, while Top and Left are in 96-DPI units. At 144
             // DPI, dpi_scale = 0.667 and a 1920-wide screen becomes 1280.
-            var rect = CvtByDpi(s.Bounds);
+            var rect = CvtByDpi(screen.Bounds);
             Top = rect.Y + rect.Height / 2 - this.Height / 2d;
             Left = rect.X + rect.Width / 2 - this.Width / 2d;
 
             // Scales the layout by the inverse of the monitor scaling, so a returned value of 1.5
             // draws the grid at 0.667.
-            var layout_scale = 1d / ScreenScalingHelper.GetMonitorScaling(s.DeviceName);
+            var layout_scale = 1d / ScreenScalingHelper.GetMonitorScaling(screen.DeviceName);
             stf.ScaleX = layout_scale;
             stf.ScaleY = layout_scale;
 
@@ -104,8 +104,8 @@ namespace PhotoApp.UC
                 while ((DateTime.Now - dtlast).TotalMilliseconds <= 3000)
                 {
                     System.Threading.Thread.Sleep(1100);
-                    var ps = System.Diagnostics.Process.GetProcessesByName("PhotoApp");
-                    if (ps.Length > 0)
+                    var photoapp_procs = System.Diagnostics.Process.GetProcessesByName("PhotoApp");
+                    if (photoapp_procs.Length > 0)
                     {
                         dtlast = DateTime.Now;
                     }
