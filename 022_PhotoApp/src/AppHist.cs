@@ -218,7 +218,7 @@ namespace PhotoApp
 
 
 
-                mainwin.Closed += Mainwin2_Closed;
+                mainwin.Closed += Mainwin_Closed;
 
                 UI_INST_Uwp.curr_win_hist_container = mainwin.gridContainer;
                 UI_INST.curr_win_uwp_hist = mainwin;
@@ -642,7 +642,7 @@ namespace PhotoApp
             Loger.info("软件已退出");
         }
 
-        private void Mainwin2_Closed(object sender, EventArgs e)
+        private void Mainwin_Closed(object sender, EventArgs e)
         {
             try
             {
