@@ -1991,9 +1991,9 @@ namespace System
             // Builds an expression such as "3>=2" and evaluates it with DataTable.Compute. The
             // compare type must be one of the six listed signs; any other type makes IndexOf
             // return -1 and the lookup throws.
-            var strcalc1 = $"{GlobalInfo.curr_pho_idx}{compare_type_arr_sign[compare_type_arr.IndexOf(uiitem.compare_type)]}{val_str}";
-            Loger.ev(uiitem.id + " 条件计算：" + strcalc1);
-            return val_str != null && StaticTool.ValStr(dt_calc.Compute(strcalc1, "")).ToLower() == "true";
+            var strcalc = $"{GlobalInfo.curr_pho_idx}{compare_type_arr_sign[compare_type_arr.IndexOf(uiitem.compare_type)]}{val_str}";
+            Loger.ev(uiitem.id + " 条件计算：" + strcalc);
+            return val_str != null && StaticTool.ValStr(dt_calc.Compute(strcalc, "")).ToLower() == "true";
         }
         private static bool do_calc_counteradd(do_event_conditon uiitem, string val_str, int dict_v)
         {
@@ -2016,10 +2016,10 @@ namespace System
             var isstrcompare = true;
             try
             {
-                double aa = 0;
+                double parsed = 0;
                 // Values are compared as numbers only when both parse as double. Otherwise an
                 // ordinal-culture string compare is used, so "10" < "9" in that path.
-                if (double.TryParse(valstr, out aa) && double.TryParse(val_str, out aa))
+                if (double.TryParse(valstr, out parsed) && double.TryParse(val_str, out parsed))
                 {
                     var strcalc = $"{valstr}{compare_type_arr_sign[compare_type_arr.IndexOf(uiitem.compare_type)]}{val_str}";
                     Loger.ev(uiitem.id + " 条件计算：" + strcalc);
