@@ -1675,12 +1675,12 @@ namespace System
         public static FrameworkElement try_get_container(this UIElement fe)
         {
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
-            var fe1 = fe as FrameworkElement;
-            if (ele_container_dict.ContainsKey(fe1))
+            var framework_ele = fe as FrameworkElement;
+            if (ele_container_dict.ContainsKey(framework_ele))
             {
-                return ele_container_dict[fe1];
+                return ele_container_dict[framework_ele];
             }
-            return fe1;
+            return framework_ele;
         }
 
         private static void UI_INST_MediaEnded(object sender, RoutedEventArgs e)
