@@ -157,15 +157,15 @@ namespace System
                     log_last_info = msg;
                     log_last_all = msg;
                     String appPath = AppDomain.CurrentDomain.BaseDirectory;
-                    string ddir = appPath + dirname;
-                    if (!Directory.Exists(ddir))
+                    string log_dir = appPath + dirname;
+                    if (!Directory.Exists(log_dir))
                     {
-                        Directory.CreateDirectory(ddir);
+                        Directory.CreateDirectory(log_dir);
                     }
                     string fname = logcat;
                     if (enable_time_tail) fname += "-" + DateTime.Today.ToString("yyyyMMdd");
                     fname += ".txt";
-                    var path = System.IO.Path.Combine(ddir, fname);
+                    var path = System.IO.Path.Combine(log_dir, fname);
                     // The path is fixed at a category's first entry; saveall uses this stored
                     // path.
                     if (!log_arr_info.ContainsKey(logcat))
