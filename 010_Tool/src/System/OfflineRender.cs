@@ -72,12 +72,12 @@ namespace System
                 renderTargetBitmap.Render(uie);
 
 
-                PngBitmapEncoder p = new PngBitmapEncoder();
-                p.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
                 // Image.FromStream needs the stream open for the image's lifetime, so it is not
                 // disposed here.
                 MemoryStream ms = new MemoryStream();
-                p.Save(ms);
+                encoder.Save(ms);
 
                 return System.Drawing.Image.FromStream(ms);
 
@@ -131,7 +131,7 @@ namespace System
         /// </summary>
         private static PixelColor[,] GetPixels2(BitmapSource source)
         {
-            PixelColor[,] arry = new PixelColor[source.PixelWidth, source.PixelHeight];
+            PixelColor[,] pixels = new PixelColor[source.PixelWidth, source.PixelHeight];
 
             // Four bytes per pixel with no padding between rows.
             int stride = source.PixelWidth * 4;
@@ -145,7 +145,7 @@ namespace System
                 {
                     // Pbgra32 stores each pixel as blue, green, red, alpha.
                     int pos = x * stride + 4 * y;
-                    arry[y, x] = new PixelColor()
+                    pixels[y, x] = new PixelColor()
                     {
                         Alpha = data[pos + 3],
                         Red = data[pos + 2],
@@ -154,7 +154,7 @@ namespace System
                     };
                 }
             }
-            return arry;
+            return pixels;
         }
 
 
