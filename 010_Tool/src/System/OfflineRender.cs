@@ -123,13 +123,13 @@ namespace System
             
             encoder.Frames.Add(frame);
 
-            return GetPixels2(frame);
+            return GetPixels(frame);
         }
 
         /// <summary>
         /// Reads a 32-bit buffer into an array indexed [column,row].
         /// </summary>
-        private static PixelColor[,] GetPixels2(BitmapSource source)
+        private static PixelColor[,] GetPixels(BitmapSource source)
         {
             PixelColor[,] pixels = new PixelColor[source.PixelWidth, source.PixelHeight];
 
