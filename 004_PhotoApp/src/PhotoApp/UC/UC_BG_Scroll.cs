@@ -111,9 +111,9 @@ namespace PhotoApp.UC
 
                     // A WPF element can have only one logical parent, so it is detached from its
                     // previous panel before being added here.
-                    if ((uie as FrameworkElement).Parent is Panel pp)
+                    if ((uie as FrameworkElement).Parent is Panel parent_panel)
                     {
-                        pp.Children.Remove(uie);
+                        parent_panel.Children.Remove(uie);
                     }
 
 
