@@ -1688,12 +1688,12 @@ namespace System
 
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
 
-            var me = sender as MediaElement;
-            me.begin_do_ui(() =>
+            var media = sender as MediaElement;
+            media.begin_do_ui(() =>
             {
-                me.LoadedBehavior = MediaState.Manual;
-                me.Position = TimeSpan.Zero;
-                me.Play();
+                media.LoadedBehavior = MediaState.Manual;
+                media.Position = TimeSpan.Zero;
+                media.Play();
             });
 
         }
