@@ -1031,10 +1031,10 @@ namespace System
             if (eleold is UC_Viewbox_Corner_Visual)
             {
                 (eleold as UC_Viewbox_Corner_Visual).reset_operate(s);
-                var c = (eleold as UC_Viewbox_Corner_Visual).ContentEle;
-                if (c is UC_CutArea)
+                var content = (eleold as UC_Viewbox_Corner_Visual).ContentEle;
+                if (content is UC_CutArea)
                 {
-                    (c as UC_CutArea).update_area(s.Get_Cut_Rect());
+                    (content as UC_CutArea).update_area(s.Get_Cut_Rect());
                 }
             }
         }
