@@ -71,8 +71,8 @@ namespace PhotoApp
             this.Topmost = true;
             this.Loaded += WinActive_Loaded;
 
-            Bitmap newApi = new Bitmap(1, 1);
-            var rate = 96.0 / newApi.HorizontalResolution;
+            Bitmap dpi_probe = new Bitmap(1, 1);
+            var rate = 96.0 / dpi_probe.HorizontalResolution;
             stf.ScaleX = rate;
             stf.ScaleY = rate;
         }
