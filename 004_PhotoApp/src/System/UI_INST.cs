@@ -1106,13 +1106,13 @@ namespace System
             // to 38.
             if (containerRatio <= contentRatio)
             {
-                scaledWidth = (double)container.Width;
+                scaledWidth = container.Width;
                 scaledHeight = StaticTool.RoundInt(Math.Floor(scaledWidth * contentToContainerResolutionRatio));
                 scaledWidth = scaledHeight * contentRatio;
             }
             else
             {
-                scaledHeight = (double)container.Height;
+                scaledHeight = container.Height;
                 scaledWidth = StaticTool.RoundInt(Math.Floor(scaledHeight * contentRatio));
                 scaledHeight = scaledWidth * contentToContainerResolutionRatio;
             }
