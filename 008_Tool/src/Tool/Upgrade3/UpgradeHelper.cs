@@ -381,7 +381,6 @@ namespace Tool.Upgrade3
                                 //开始下载文件
                                 {
                                     var pcttmp = 65;
-                                    var idxtmp = 0;
                                     var pct_per_item = pcttmp / (double)task_hash_download_fromserver.Count;
                                     var file_download_pct = new Dictionary<string, double>();
                                     var downloadOk = await download_files_to_local(task_hash_download_fromserver, appDir, url_download_pre.Trim('/').Trim('/') + "/package/",
