@@ -331,11 +331,11 @@ namespace Tool.Upgrade3
                             action_upgrade_pct_ok(upgrade_pct, "");
                             bool update_local_ok = true;
                             {
-                                var pcttmp = 5;
-                                var idxtmp = 0;
+                                var step_pct = 5;
+                                var del_idx = 0;
                                 foreach (var f in task_hash_del_fromlocal)
                                 {
-                                    idxtmp++;
+                                    del_idx++;
                                     var del_path = Path.Combine(appDir, f.FilePath);
                                     try
                                     {
@@ -356,11 +356,11 @@ namespace Tool.Upgrade3
                                     }
                                     finally
                                     {
-                                        var pctadd = StaticTool.RoundInt(pcttmp * idxtmp / (double)task_hash_del_fromlocal.Count);
+                                        var pctadd = StaticTool.RoundInt(step_pct * del_idx / (double)task_hash_del_fromlocal.Count);
                                         upgrade_pct = 40 + pctadd;
                                     }
                                 }
-                                upgrade_pct = 30 + pcttmp;
+                                upgrade_pct = 30 + step_pct;
                                 action_upgrade_pct_ok(upgrade_pct, "");
                             }
 
@@ -380,8 +380,8 @@ namespace Tool.Upgrade3
                             {
                                 //开始下载文件
                                 {
-                                    var pcttmp = 65;
-                                    var pct_per_item = pcttmp / (double)task_hash_download_fromserver.Count;
+                                    var step_pct = 65;
+                                    var pct_per_item = step_pct / (double)task_hash_download_fromserver.Count;
                                     var file_download_pct = new Dictionary<string, double>();
                                     var downloadOk = await download_files_to_local(task_hash_download_fromserver, appDir, url_download_pre.Trim('/').Trim('/') + "/package/",
                                         new Action<string, double>((f, download_pct) =>
