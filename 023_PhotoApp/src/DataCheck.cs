@@ -27,10 +27,10 @@ namespace PhotoApp
             // Each pair holds the translated label used in messages and the property name read by
             // reflection.
             foreach (var item in new[] {
-                new ap<string,string>(PepeLang.trans("组内单张 - 原图 - 存储路径及名称 - 格式") ,"file_fullname_single_fmt" )
-                ,new ap<string,string>( PepeLang.trans("组内单张 - 缩略图 - 存储路径及名称 - 格式") ,"file_fullname_single_small_fmt" )
-                ,new ap<string,string>( PepeLang.trans("合成图 - 存储路径及名称 - 格式") ,"file_fullname_merge_fmt" )
-                ,new ap<string,string>( PepeLang.trans("存储路径及名称 - 格式") ,"file_fullname_qr_fmt" )
+                new LabelAndPropName<string,string>(PepeLang.trans("组内单张 - 原图 - 存储路径及名称 - 格式") ,"file_fullname_single_fmt" )
+                ,new LabelAndPropName<string,string>( PepeLang.trans("组内单张 - 缩略图 - 存储路径及名称 - 格式") ,"file_fullname_single_small_fmt" )
+                ,new LabelAndPropName<string,string>( PepeLang.trans("合成图 - 存储路径及名称 - 格式") ,"file_fullname_merge_fmt" )
+                ,new LabelAndPropName<string,string>( PepeLang.trans("存储路径及名称 - 格式") ,"file_fullname_qr_fmt" )
                 })
             {
                 var pval = StaticTool.GetPropertyValue<string>(info, item.pname);

@@ -115,21 +115,21 @@ namespace PhotoApp
 
                     var files = Directory.GetFiles(merge_path);
 
-                    List<j<string, string>> list = files.Select((Func<string, j<string, string>>)(a => new j<string, string>(a, a.Split(new char[1]
+                    List<PathAndName<string, string>> list = files.Select((Func<string, PathAndName<string, string>>)(a => new PathAndName<string, string>(a, a.Split(new char[1]
                     {
                 '\\'
 
-                    }).Last<string>()))).ToList<j<string, string>>();
+                    }).Last<string>()))).ToList<PathAndName<string, string>>();
                     // Keeps jpg, png or bmp files, drops QR and foreground companions, and orders
                     // newest first; within a folder this order becomes the album order for
                     // finished photos.
-                    List<j<string, string>> merge_items = list.Where((Func<j<string, string>, bool>)(a => !(!a.name.ToLower().EndsWith(".jpg") && !a.name.ToLower().EndsWith(".png")) || a.name.ToLower().EndsWith(".bmp"))).ToList<j<string, string>>().Where((Func<j<string, string>, bool>)(a => !a.name.ToLower().Contains("-qr.") && !a.name.ToLower().Contains("-fore."))).ToList<j<string, string>>().OrderByDescending<j<string, string>, DateTime>((Func<j<string, string>, DateTime>)(a => new FileInfo(a.f).CreationTime)).Distinct<j<string, string>>().ToList<j<string, string>>();
+                    List<PathAndName<string, string>> merge_items = list.Where((Func<PathAndName<string, string>, bool>)(a => !(!a.name.ToLower().EndsWith(".jpg") && !a.name.ToLower().EndsWith(".png")) || a.name.ToLower().EndsWith(".bmp"))).ToList<PathAndName<string, string>>().Where((Func<PathAndName<string, string>, bool>)(a => !a.name.ToLower().Contains("-qr.") && !a.name.ToLower().Contains("-fore."))).ToList<PathAndName<string, string>>().OrderByDescending<PathAndName<string, string>, DateTime>((Func<PathAndName<string, string>, DateTime>)(a => new FileInfo(a.f).CreationTime)).Distinct<PathAndName<string, string>>().ToList<PathAndName<string, string>>();
 
-                    List<PrintItemInfo> merge_item_list = Directory.GetFiles(merge_path).Select((Func<string, k<string, string, string>>)(a => new k<string, string, string>(a, a.Split(new char[]
+                    List<PrintItemInfo> merge_item_list = Directory.GetFiles(merge_path).Select((Func<string, PathNameCode<string, string, string>>)(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
                     {
                 '\\'
 
-                    }).Last<string>(), ""))).Where((Func<k<string, string, string>, bool>)(a => a.name.Contains("."))).Select((Func<k<string, string, string>, PrintItemInfo>)(a => new PrintItemInfo
+                    }).Last<string>(), ""))).Where((Func<PathNameCode<string, string, string>, bool>)(a => a.name.Contains("."))).Select((Func<PathNameCode<string, string, string>, PrintItemInfo>)(a => new PrintItemInfo
                     {
                         f = a.f,
                         name = a.name,
@@ -145,12 +145,12 @@ namespace PhotoApp
 
                     var mergeprint_files = Directory.GetFiles(merge_print_path);
 
-                    List<k<string, string, string>> list2 = mergeprint_files.Select((Func<string, k<string, string, string>>)(a => new k<string, string, string>(a, a.Split(new char[]
+                    List<PathNameCode<string, string, string>> list2 = mergeprint_files.Select((Func<string, PathNameCode<string, string, string>>)(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
                     {
                 '\\'
 
-                    }).Last<string>(), ""))).ToList<k<string, string, string>>();
-                    List<PrintItemInfo> list3 = list2.Where((Func<k<string, string, string>, bool>)(a => a.name.Contains("."))).Select((Func<k<string, string, string>, PrintItemInfo>)(a => new PrintItemInfo
+                    }).Last<string>(), ""))).ToList<PathNameCode<string, string, string>>();
+                    List<PrintItemInfo> list3 = list2.Where((Func<PathNameCode<string, string, string>, bool>)(a => a.name.Contains("."))).Select((Func<PathNameCode<string, string, string>, PrintItemInfo>)(a => new PrintItemInfo
                     {
                         f = a.f,
                         name = a.name,

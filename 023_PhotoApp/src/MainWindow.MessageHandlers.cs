@@ -157,7 +157,7 @@ namespace PhotoApp
 
 
                 // 调用转换方法
-                var q = new q<string, string, string, int, int, int, int>(ps.Length > 0 ? ps[0].ValStr() : "", ps.Length > 1 ? ps[1].ValStr() : "", ps.Length > 2 ? ps[2].ValStr() : "", 5000, 10000, centerPoint.X, centerPoint.Y);
+                var q = new TipMsgValues<string, string, string, int, int, int, int>(ps.Length > 0 ? ps[0].ValStr() : "", ps.Length > 1 ? ps[1].ValStr() : "", ps.Length > 2 ? ps[2].ValStr() : "", 5000, 10000, centerPoint.X, centerPoint.Y);
                 string data = JsonConvert.SerializeObject(q);
                 PipeMessageService.SendMessage_Msg(data);
             }

@@ -37,7 +37,7 @@ namespace PhotoApp
                 // so the body never carries JSON nulls for them. The constructor's argument order
                 // fixes the order of the fields in the body, so keep it in step with what the
                 // platform reads.
-                var pdataa = new ay<int, string, bh<string, string, string, string, double, string, string, string>>(7, StaticTool.ValStr(taskUid), new bh<string, string, string, string, double, string, string, string>(p_curr_group_uid, reportArInfo.imgUrl ?? "", reportArInfo.imgWidth ?? "0", reportArInfo.imgHeight ?? "0", reportArInfo.videoSize, reportArInfo.videoUrl ?? "", reportArInfo.videoImgUrl ?? "",reportArInfo.url_signimg??""));
+                var pdataa = new PlatMsgBody<int, string, ArResultData<string, string, string, string, double, string, string, string>>(7, StaticTool.ValStr(taskUid), new ArResultData<string, string, string, string, double, string, string, string>(p_curr_group_uid, reportArInfo.imgUrl ?? "", reportArInfo.imgWidth ?? "0", reportArInfo.imgHeight ?? "0", reportArInfo.videoSize, reportArInfo.videoUrl ?? "", reportArInfo.videoImgUrl ?? "",reportArInfo.url_signimg??""));
                 var dataa = Newtonsoft.Json.JsonConvert.SerializeObject(pdataa);
                 
                 diagnostics.RequestBody = dataa;
@@ -141,7 +141,7 @@ namespace PhotoApp
 
             try
             {
-                var pdataa = new ay<int, string, bi<string, double, string, string>>(7, StaticTool.ValStr(taskUid), new bi<string, double, string, string>(p_curr_group_uid, reportArInfo.videoSize, reportArInfo.videoUrl, reportArInfo.videoImgUrl));
+                var pdataa = new PlatMsgBody<int, string, VideoResultData<string, double, string, string>>(7, StaticTool.ValStr(taskUid), new VideoResultData<string, double, string, string>(p_curr_group_uid, reportArInfo.videoSize, reportArInfo.videoUrl, reportArInfo.videoImgUrl));
                 var dataa = Newtonsoft.Json.JsonConvert.SerializeObject(pdataa);
                 
                 diagnostics.RequestBody = dataa;
@@ -235,7 +235,7 @@ namespace PhotoApp
 
             try
             {
-                var pdataa = new ay<int, string, bi<string, double, string, string>>(7, StaticTool.ValStr(taskUid), new bi<string, double, string, string>(p_curr_group_uid, reportArInfo.videoSize, reportArInfo.videoUrl, reportArInfo.videoImgUrl));
+                var pdataa = new PlatMsgBody<int, string, VideoResultData<string, double, string, string>>(7, StaticTool.ValStr(taskUid), new VideoResultData<string, double, string, string>(p_curr_group_uid, reportArInfo.videoSize, reportArInfo.videoUrl, reportArInfo.videoImgUrl));
                 var dataa = Newtonsoft.Json.JsonConvert.SerializeObject(pdataa);
                 
                 diagnostics.RequestBody = dataa;

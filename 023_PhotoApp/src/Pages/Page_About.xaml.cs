@@ -50,7 +50,7 @@ namespace PhotoApp.Pages
             cb_lan.SelectionChanged -= Cb_lan_SelectionChanged;
             cb_lan.SelectedValuePath = "Key";
             cb_lan.DisplayMemberPath = "Value";
-            cb_lan.ItemsSource = PepeLang.lan_code_name_dict.Select(a => new al<string, string>(a.Key, a.Value)).ToList();
+            cb_lan.ItemsSource = PepeLang.lan_code_name_dict.Select(a => new LanguageItem<string, string>(a.Key, a.Value)).ToList();
             // Items are matched by Key against the active language code. If nothing matches, the
             // box stays without a selection.
             var cur_obj = cb_lan.Items.Cast<dynamic>().FirstOrDefault(x => x.Key == PepeLang.defaultLangCode);

@@ -965,7 +965,7 @@ namespace PhotoApp.Pages
                     // The chosen text is mapped back to its enum by comparing translated
                     // descriptions, so two types with the same translation would resolve to the
                     // first.
-                    var lst_phot = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new ab<pho_type, string>(a, PepeLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
+                    var lst_phot = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new PhoTypeItem<pho_type, string>(a, PepeLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
                     if (lst_phot.Count == 0 || !lst_phot.Any(a => a.value == sltstr))
                     {
                         return;

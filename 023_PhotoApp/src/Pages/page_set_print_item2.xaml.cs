@@ -1336,7 +1336,7 @@ namespace PhotoApp.Pages
                     if (tb_add_new_photype.SelectedItem != null)
                     {
                         var sltstr = StaticTool.ValStr(tb_add_new_photype.SelectedItem);
-                        var lst = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new ab<pho_type, String>(a, PepeLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
+                        var lst = ((pho_type[])Enum.GetValues(typeof(pho_type))).Select(a => new PhoTypeItem<pho_type, String>(a, PepeLang.trans(StaticTool.GetEnumDescription(a)))).ToList();
                         if (lst.Count == 0 || !lst.Any(a => a.value == sltstr))
                         {
                             return;

@@ -1559,7 +1559,7 @@ namespace System
 
             String strout = "";
 
-            var lst = new List<ar<string, string>>();
+            var lst = new List<PropNameValue<string, string>>();
 
             foreach (PropertyInfo property in properties)
             {
@@ -1569,7 +1569,7 @@ namespace System
 
                 string str = $"{propertyName}: {vvv}{Environment.NewLine}";
                 strout += str;
-                lst.Add(new ar<string, string>(propertyName, vvv.ToString()));
+                lst.Add(new PropNameValue<string, string>(propertyName, vvv.ToString()));
             }
 
             lst = lst.OrderBy(a => string.IsNullOrWhiteSpace(a.pvalue) ? 2 : 1).

@@ -117,12 +117,12 @@ namespace PhotoApp.Tool
                     // This builds an empty list of the pair type. Photo codes are added first and
                     // template codes second, so a code listed in both ends up with the template
                     // size.
-                    List<bp<string[], System.Windows.Size>> lst_tmp = new List<int>().Select(a => new bp<string[], System.Windows.Size>(new string[] { }, default(System.Windows.Size))).ToList();
-                    lst_tmp.Add(new bp<string[], System.Windows.Size>(codesPho, new System.Windows.Size(item_pho_wd, item_pho_ht)));
-                    lst_tmp.Add(new bp<string[], System.Windows.Size>(codesTemplate, new System.Windows.Size(template_wd, template_ht)));
+                    List<CodesWithSize<string[], System.Windows.Size>> lst_tmp = new List<int>().Select(a => new CodesWithSize<string[], System.Windows.Size>(new string[] { }, default(System.Windows.Size))).ToList();
+                    lst_tmp.Add(new CodesWithSize<string[], System.Windows.Size>(codesPho, new System.Windows.Size(item_pho_wd, item_pho_ht)));
+                    lst_tmp.Add(new CodesWithSize<string[], System.Windows.Size>(codesTemplate, new System.Windows.Size(template_wd, template_ht)));
 
 
-                    foreach (bp<string[], System.Windows.Size> pitem in lst_tmp)
+                    foreach (CodesWithSize<string[], System.Windows.Size> pitem in lst_tmp)
                     {
                         System.Windows.Size size = pitem.size;
 
