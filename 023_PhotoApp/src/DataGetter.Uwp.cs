@@ -115,26 +115,26 @@ namespace PhotoApp
 
                     var files = Directory.GetFiles(merge_path);
 
-                    List<PathAndName<string, string>> list = files.Select((Func<string, PathAndName<string, string>>)(a => new PathAndName<string, string>(a, a.Split(new char[1]
+                    List<PathAndName<string, string>> list = files.Select(a => new PathAndName<string, string>(a, a.Split(new char[1]
                     {
                 '\\'
 
-                    }).Last<string>()))).ToList<PathAndName<string, string>>();
+                    }).Last())).ToList();
                     // Keeps jpg, png or bmp files, drops QR and foreground companions, and orders
                     // newest first; within a folder this order becomes the album order for
                     // finished photos.
-                    List<PathAndName<string, string>> merge_items = list.Where((Func<PathAndName<string, string>, bool>)(a => !(!a.name.ToLower().EndsWith(".jpg") && !a.name.ToLower().EndsWith(".png")) || a.name.ToLower().EndsWith(".bmp"))).ToList<PathAndName<string, string>>().Where((Func<PathAndName<string, string>, bool>)(a => !a.name.ToLower().Contains("-qr.") && !a.name.ToLower().Contains("-fore."))).ToList<PathAndName<string, string>>().OrderByDescending<PathAndName<string, string>, DateTime>((Func<PathAndName<string, string>, DateTime>)(a => new FileInfo(a.f).CreationTime)).Distinct<PathAndName<string, string>>().ToList<PathAndName<string, string>>();
+                    List<PathAndName<string, string>> merge_items = list.Where(a => !(!a.name.ToLower().EndsWith(".jpg") && !a.name.ToLower().EndsWith(".png")) || a.name.ToLower().EndsWith(".bmp")).ToList().Where(a => !a.name.ToLower().Contains("-qr.") && !a.name.ToLower().Contains("-fore.")).ToList().OrderByDescending(a => new FileInfo(a.f).CreationTime).Distinct().ToList();
 
-                    List<PrintItemInfo> merge_item_list = Directory.GetFiles(merge_path).Select((Func<string, PathNameCode<string, string, string>>)(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
+                    List<PrintItemInfo> merge_item_list = Directory.GetFiles(merge_path).Select(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
                     {
                 '\\'
 
-                    }).Last<string>(), ""))).Where((Func<PathNameCode<string, string, string>, bool>)(a => a.name.Contains("."))).Select((Func<PathNameCode<string, string, string>, PrintItemInfo>)(a => new PrintItemInfo
+                    }).Last(), "")).Where(a => a.name.Contains(".")).Select(a => new PrintItemInfo
                     {
                         f = a.f,
                         name = a.name,
                         code = a.name.Substring(0, a.name.LastIndexOf("."))
-                    })).ToList<PrintItemInfo>();
+                    }).ToList();
                     // Keyed by file name without its last extension, so "A.jpg" and "A.png"
                     // collide and the one listed later wins.
                     Dictionary<string, PrintItemInfo> merge_dictionary = new Dictionary<string, PrintItemInfo>();
@@ -145,17 +145,17 @@ namespace PhotoApp
 
                     var mergeprint_files = Directory.GetFiles(merge_print_path);
 
-                    List<PathNameCode<string, string, string>> list2 = mergeprint_files.Select((Func<string, PathNameCode<string, string, string>>)(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
+                    List<PathNameCode<string, string, string>> list2 = mergeprint_files.Select(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
                     {
                 '\\'
 
-                    }).Last<string>(), ""))).ToList<PathNameCode<string, string, string>>();
-                    List<PrintItemInfo> list3 = list2.Where((Func<PathNameCode<string, string, string>, bool>)(a => a.name.Contains("."))).Select((Func<PathNameCode<string, string, string>, PrintItemInfo>)(a => new PrintItemInfo
+                    }).Last(), "")).ToList();
+                    List<PrintItemInfo> list3 = list2.Where(a => a.name.Contains(".")).Select(a => new PrintItemInfo
                     {
                         f = a.f,
                         name = a.name,
                         code = a.name.Substring(0, a.name.LastIndexOf("."))
-                    })).ToList<PrintItemInfo>();
+                    }).ToList();
                     Dictionary<string, PrintItemInfo> dictionary = new Dictionary<string, PrintItemInfo>();
                     foreach (var item in list3)
                     {
