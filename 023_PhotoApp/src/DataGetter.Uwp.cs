@@ -115,7 +115,7 @@ namespace PhotoApp
 
                     var files = Directory.GetFiles(merge_path);
 
-                    List<PathAndName<string, string>> list = files.Select(a => new PathAndName<string, string>(a, a.Split(new char[1]
+                    List<PathAndName<string, string>> merge_file_items = files.Select(a => new PathAndName<string, string>(a, a.Split(new char[1]
                     {
                 '\\'
 
@@ -123,7 +123,7 @@ namespace PhotoApp
                     // Keeps jpg, png or bmp files, drops QR and foreground companions, and orders
                     // newest first; within a folder this order becomes the album order for
                     // finished photos.
-                    List<PathAndName<string, string>> merge_items = list.Where(a => !(!a.name.ToLower().EndsWith(".jpg") && !a.name.ToLower().EndsWith(".png")) || a.name.ToLower().EndsWith(".bmp")).ToList().Where(a => !a.name.ToLower().Contains("-qr.") && !a.name.ToLower().Contains("-fore.")).ToList().OrderByDescending(a => new FileInfo(a.f).CreationTime).Distinct().ToList();
+                    List<PathAndName<string, string>> merge_items = merge_file_items.Where(a => !(!a.name.ToLower().EndsWith(".jpg") && !a.name.ToLower().EndsWith(".png")) || a.name.ToLower().EndsWith(".bmp")).ToList().Where(a => !a.name.ToLower().Contains("-qr.") && !a.name.ToLower().Contains("-fore.")).ToList().OrderByDescending(a => new FileInfo(a.f).CreationTime).Distinct().ToList();
 
                     List<PrintItemInfo> merge_item_list = Directory.GetFiles(merge_path).Select(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
                     {
@@ -145,21 +145,21 @@ namespace PhotoApp
 
                     var mergeprint_files = Directory.GetFiles(merge_print_path);
 
-                    List<PathNameCode<string, string, string>> list2 = mergeprint_files.Select(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
+                    List<PathNameCode<string, string, string>> mergeprint_file_items = mergeprint_files.Select(a => new PathNameCode<string, string, string>(a, a.Split(new char[]
                     {
                 '\\'
 
                     }).Last(), "")).ToList();
-                    List<PrintItemInfo> list3 = list2.Where(a => a.name.Contains(".")).Select(a => new PrintItemInfo
+                    List<PrintItemInfo> mergeprint_item_list = mergeprint_file_items.Where(a => a.name.Contains(".")).Select(a => new PrintItemInfo
                     {
                         f = a.f,
                         name = a.name,
                         code = a.name.Substring(0, a.name.LastIndexOf("."))
                     }).ToList();
-                    Dictionary<string, PrintItemInfo> dictionary = new Dictionary<string, PrintItemInfo>();
-                    foreach (var item in list3)
+                    Dictionary<string, PrintItemInfo> mergeprint_dictionary = new Dictionary<string, PrintItemInfo>();
+                    foreach (var item in mergeprint_item_list)
                     {
-                        dictionary[item.code] = item;
+                        mergeprint_dictionary[item.code] = item;
                     }
 
                     foreach (var a in merge_items)
@@ -231,7 +231,7 @@ namespace PhotoApp
                             VideoPathMerge = videoname,
                             ImgPathInitBlur100 = merge_file.Replace("\\merge\\", "\\thumb-blur\\init_100_").Replace(".BMP", ".jpg").Replace(".PNG", ".jpg"),
                             ImgPathMergeBlur100 = merge_file.Replace("\\merge\\", "\\thumb-blur\\result_100_").Replace(".BMP", ".jpg").Replace(".PNG", ".jpg"),
-                            ImgPathPrint = dictionary.ContainsKey(groupname) ? dictionary[groupname].f : "",
+                            ImgPathPrint = mergeprint_dictionary.ContainsKey(groupname) ? mergeprint_dictionary[groupname].f : "",
                             ImgPathMerge1 = Path.Combine(parent_folder, $"merge-ai\\{groupname}-1.jpg"),
                             ImgPathMerge2 = Path.Combine(parent_folder, $"merge-ai\\{groupname}-2.jpg"),
                             ImgPathMerge3 = Path.Combine(parent_folder, $"merge-ai\\{groupname}-3.jpg"),
