@@ -45,8 +45,7 @@ namespace PhotoApp {
             try {
                 // A false result from the call logger ends the event before any state is changed.
                 // In that case the caller receives false and no follow-up events are started.
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
@@ -115,8 +114,7 @@ namespace PhotoApp {
         /// <returns></returns>
         internal bool EVENT_do_animation(do_event_info ev_info, GlobalInfoInst glbinfo = null) {
             try {
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
@@ -186,8 +184,7 @@ namespace PhotoApp {
         /// <returns></returns>
         internal bool EVENT_pause_animation(do_event_info ev_info, GlobalInfoInst glbinfo = null) {
             try {
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
@@ -286,8 +283,7 @@ namespace PhotoApp {
         /// <returns></returns>
         internal bool EVENT_pause_animation_uwp(do_event_info ev_info, GlobalInfoInst glbinfo = null) {
             try {
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
@@ -357,8 +353,7 @@ namespace PhotoApp {
         /// <returns></returns>
         internal bool EVENT_resume_animation(do_event_info ev_info, GlobalInfoInst glbinfo = null) {
             try {
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
@@ -437,8 +432,7 @@ namespace PhotoApp {
         /// <returns></returns>
         internal bool EVENT_resume_animation_uwp(do_event_info ev_info, GlobalInfoInst glbinfo = null) {
             try {
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
@@ -494,8 +488,7 @@ namespace PhotoApp {
         /// <returns></returns>
         internal bool EVENT_stop_animation(do_event_info ev_info, GlobalInfoInst glbinfo = null) {
             try {
-                bool flag = LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info);
-                if (!flag) {
+                if (!LogMethodCall("事件ID：" + ev_info.id, MethodBase.GetCurrentMethod(), ev_info)) {
                     return false;
                 }
 
