@@ -1856,7 +1856,7 @@ namespace PhotoApp
                 var resultstytype = glbinfo.SecondaiID;
                 // The platform receives the foreground and background URLs paired by position with
                 // the placeholders $fg_img$ and $bg_img$, under the SecondaiID style.
-                var obj2 = new
+                var second_ai_request = new
                 {
                     id = resultstytype,
                     image_node_config =
@@ -1865,7 +1865,7 @@ namespace PhotoApp
                     new[] { tmp_merge_qr_url, tmp_bg_url }
                 };
 
-                var ai_ret_json_str = JsonConvert.SerializeObject(obj2, Formatting.Indented);
+                var ai_ret_json_str = JsonConvert.SerializeObject(second_ai_request, Formatting.Indented);
                 string ret_uri2 = "";
                 Loger.info_detail_group("API-" + PlatHelper.url_Post_device_clienttasklist, "准备向平台发送（二次AI接口）：" + ai_ret_json_str);
                 PlatHelper.PostCommonWithRetry(PlatHelper.url_Post_device_clienttasklist, ai_ret_json_str, glbinfo.curr_group_uid, out ret_uri2, "clienttasklist");
@@ -1958,15 +1958,15 @@ namespace PhotoApp
                 var ui_list_final = StaticTool.SearchObjectsWithAttribute<uiitem_base>(it).ToList();
                 if (ids_to_remove.Any())
                 {// 指定删除
-                    var list1 = ui_list_final.Where(a => ids_to_remove.Contains(StaticTool.ValStr(a.plat_id))).ToList();
-                    foreach (var item1 in list1)
+                    var items_to_hide = ui_list_final.Where(a => ids_to_remove.Contains(StaticTool.ValStr(a.plat_id))).ToList();
+                    foreach (var item1 in items_to_hide)
                         item1.visible = false;
                 }
                 // 查找整体背景图
-                var list2 = ui_list_final.FirstOrDefault(a => a.uicode == "bd-pho-tmplate");
-                if (list2 != null)
+                var bg_template_item = ui_list_final.FirstOrDefault(a => a.uicode == "bd-pho-tmplate");
+                if (bg_template_item != null)
                 {
-                    list2.visible = false;
+                    bg_template_item.visible = false;
                 }
             }
             catch (Exception ex)
