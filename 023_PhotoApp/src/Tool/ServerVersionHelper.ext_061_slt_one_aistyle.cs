@@ -820,8 +820,8 @@ namespace PhotoApp.Tool
                     double[] v_double_arr = new[] { 3.0 / 4.5, 3.0 / 3, 3.0 / 2 };
                     var sizetype_arr = new[] { "bg-pho-size-type-v", "bg-pho-size-type-hv", "bg-pho-size-type-h" };
                     var scl_wd_ht = width / height;
-                    var num2 = v_double_arr.OrderBy(a => Math.Abs(a - scl_wd_ht)).First();
-                    var idx = v_double_arr.ToList().IndexOf(num2);
+                    var nearest_ratio = v_double_arr.OrderBy(a => Math.Abs(a - scl_wd_ht)).First();
+                    var idx = v_double_arr.ToList().IndexOf(nearest_ratio);
                     var s = sizetype_arr[idx];
                     GlobalInfo.Instance.key_val_dict["bg-pho-size-type"] = s;
                     GlobalInfo.Instance.key_val_dict["pho-size-scale-wh"] = scl_wd_ht.ToString();
@@ -848,8 +848,8 @@ namespace PhotoApp.Tool
 
 
                         scl_wd_ht = width2 / height2;
-                        num2 = v_double_arr.OrderBy(a => Math.Abs(a - scl_wd_ht)).First();
-                        idx = v_double_arr.ToList().IndexOf(num2);
+                        nearest_ratio = v_double_arr.OrderBy(a => Math.Abs(a - scl_wd_ht)).First();
+                        idx = v_double_arr.ToList().IndexOf(nearest_ratio);
                         s = sizetype_arr[idx];
                         GlobalInfo.Instance.key_val_dict["bg-template-size-type"] = s;
                         GlobalInfo.Instance.key_val_dict["template-size-scale-wh"] = scl_wd_ht.ToString();
