@@ -295,19 +295,19 @@ namespace System
                         return "0";
                     }
 
-                    var num = inst.counter_add_val_dict[key]; //如果找不到base增量值，则不用加上base_val
+                    var counter_val = inst.counter_add_val_dict[key]; //如果找不到base增量值，则不用加上base_val
 
                     if (inst.counter_base_val_dict.ContainsKey(key)) //找到key对应的base增量值
-                        num += inst.counter_base_val_dict[key]; //v1.5.6  filename增量计数器  -------在这里把增量与基值相加后输出
+                        counter_val += inst.counter_base_val_dict[key]; //v1.5.6  filename增量计数器  -------在这里把增量与基值相加后输出
 
                     if (arrtmp.Length <= 2)
                     {
-                        return num.ToString();
+                        return counter_val.ToString();
                     }
                     else
                     {
                         var width = arrtmp[2].ValInt();
-                        return num.ToString().PadLeft(width, '0');
+                        return counter_val.ToString().PadLeft(width, '0');
                     }
                 }, RegexOptions.IgnoreCase);
 
@@ -324,13 +324,13 @@ namespace System
                         return "0";
                     }
 
-                    var num = inst.counter_add_val_dict[key];
+                    var counter_val = inst.counter_add_val_dict[key];
                     if (arrtmp.Length <= 3)
-                        return num.ToString();
+                        return counter_val.ToString();
                     else
                     {
                         var width = arrtmp[3].ValInt();
-                        return num.ToString().PadLeft(width, '0');
+                        return counter_val.ToString().PadLeft(width, '0');
                     }
                 }, RegexOptions.IgnoreCase);
 
