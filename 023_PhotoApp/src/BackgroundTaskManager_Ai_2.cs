@@ -1597,7 +1597,7 @@ namespace PhotoApp
                     // param.val is a colon-separated list of child indexes, such as "0:2". Each
                     // step descends one level. An index beyond the children stops that step but
                     // the loop continues with the next index.
-                    int[] tmp_int_index_arr = param.val.Split(':').Select<string, int>(a => StaticTool.ValInt(a)).ToArray();
+                    int[] tmp_int_index_arr = param.val.Split(':').Select(a => StaticTool.ValInt(a)).ToArray();
                     if (tmp_int_index_arr.Length > 0)
                     {
                         var ii = 0;
