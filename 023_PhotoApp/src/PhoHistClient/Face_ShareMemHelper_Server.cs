@@ -4,7 +4,7 @@ namespace PhotoApp.PhoHistClient
 {
     /// <summary>
     /// PhotoApp's end of the shared-memory channel to the face-recognition helper photo.face (not in
-    /// the first commit): sends on "Renvelor_SharedFace_ToClient", reads "Renvelor_SharedFace_ToServer".
+    /// this repository): sends on "Renvelor_SharedFace_ToClient", reads "Renvelor_SharedFace_ToServer".
     /// </summary>
     public class Face_ShareMemHelper_Server : ShareMemMsgChannel
     {

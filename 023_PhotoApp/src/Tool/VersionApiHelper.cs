@@ -7,7 +7,7 @@ using Tool.Upgrade3;
 
 namespace PhotoApp.Tool
 {
-    // VersionApiStatus: the first commit's enum (Branch/DynamicSolu/DynamicSoluHelper.SharedTypes.cs).
+    // VersionApiStatus is declared in Branch/DynamicSolu/DynamicSoluHelper.SharedTypes.cs.
     internal class VersionApiResult<T>
     {
         public VersionApiStatus Status { get; set; }
