@@ -87,14 +87,14 @@ namespace CameraControl.Devices.Example
                     return true;
                 }
 
-                // Example: ImageData of 1000 bytes with ImageDataPosition 12 gives num=12 and
-                // num2=988, which passes; a position equal to the length gives num2=0 and the
+                // Example: ImageData of 1000 bytes with ImageDataPosition 12 gives img_arr_idx=12 and
+                // img_arr_len=988, which passes; a position equal to the length gives img_arr_len=0 and the
                 // frame is dropped.
-                int num = viewData.ImageDataPosition;
-                int num2 = viewData.ImageData.Length - viewData.ImageDataPosition;
-                if (!(viewData.ImageData != null && num >= 0 && num2 > 0) || num + num2 > viewData.ImageData.Length)
+                int img_arr_idx = viewData.ImageDataPosition;
+                int img_arr_len = viewData.ImageData.Length - viewData.ImageDataPosition;
+                if (!(viewData.ImageData != null && img_arr_idx >= 0 && img_arr_len > 0) || img_arr_idx + img_arr_len > viewData.ImageData.Length)
                 {
-                    Loger.info("camera", $"无效的相机图像，放弃: img_arr_idx={num}, img_arr_len={num2}, total length={viewData.ImageData.Length}");
+                    Loger.info("camera", $"无效的相机图像，放弃: img_arr_idx={img_arr_idx}, img_arr_len={img_arr_len}, total length={viewData.ImageData.Length}");
                     return true;
                 }
 
