@@ -126,7 +126,7 @@ namespace System
         public override string ToString() => $"{{ codes = {codes}, size = {size} }}";
     }
 
-    /// <summary>PlatHelper.AppStrLoad: a platform message body, in the order code, uid, data of the other platform bodies (PlatHelper.8).</summary>
+    /// <summary>PlatHelper.AppStrLoad: a platform message body, in the order code, uid, data of the other platform bodies.</summary>
     public sealed class PlatMsgBody<T1, T2, T3>
     {
         public T1 code { get; }
