@@ -83,7 +83,7 @@ namespace PhotoApp
                 {
                     item.render_type = 0; //RenderOptions.BitmapScalingModeProperty
                     if (item.layer_type == layertype.Img ||
-                       (int)item.layer_type == 204)
+                       item.layer_type == layertype.Gif)
                     {
                         item.horizontalAlignment = System.HorizontalAlignment.Center;
                         item.verticalAlignment = System.VerticalAlignment.Center;
@@ -142,7 +142,7 @@ namespace PhotoApp
                     item.width_init = -1;
                     item.height_init = -1;
 
-                    if (item.layer_type == layertype.Img && (int)item.bg_img_file_type != 0)
+                    if (item.layer_type == layertype.Img && item.bg_img_file_type != bg_img_file_type.file_path_normal)
                     {
                         // Any non-init image source is resolved to a concrete path here and marked
                         // as init, so the renderer does not depend on runtime image sources.
@@ -157,7 +157,7 @@ namespace PhotoApp
                     item.can_scale = false;
                     item.can_delete = false;
 
-                    if ((int)item.layer_type == 205)
+                    if (item.layer_type == layertype.TextSelect)
                     {
                         item.layer_type = layertype.Text;
                         // Placeholder text that still equals the default text for that key is
@@ -170,7 +170,7 @@ namespace PhotoApp
                     }
                     // The measured on-screen size replaces the stored size for this text box;
                     // index 0 is width and index 1 is height.
-                    if ((int)item.layer_type == 800 && item.ext_1 == "TransTextBox")
+                    if (item.layer_type == layertype.Ext && item.ext_1 == "TransTextBox")
                     {
                         if (UC_Viewbox_Corner_Visual_Uwp.uicode_actualsize_transtextbox_dict.ContainsKey(item.uicode))
                         {

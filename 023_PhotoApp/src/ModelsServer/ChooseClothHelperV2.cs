@@ -661,7 +661,7 @@ namespace PhotoApp.ModelsServer
                     TitleImgPath = item.file_path,
                     EnablePromit = item.enable_promit,
                     PromitStr = item.prompt,
-                    IsImg = item.layer_type == layertype.Img || (int)item.layer_type == 204,
+                    IsImg = item.layer_type == layertype.Img || item.layer_type == layertype.Gif,
                     IsSelected = true
                 });
             }
