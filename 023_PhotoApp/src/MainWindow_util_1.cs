@@ -174,11 +174,11 @@ namespace PhotoApp
                     {
                         if (UC_Viewbox_Corner_Visual_Uwp.uicode_actualsize_transtextbox_dict.ContainsKey(item.uicode))
                         {
-                            float[] val1 = UC_Viewbox_Corner_Visual_Uwp.uicode_actualsize_transtextbox_dict[item.uicode];
-                            item.width = val1[0];
-                            item.width_init = val1[0];
-                            item.height = val1[1];
-                            item.height_init = val1[1];
+                            float[] actual_size = UC_Viewbox_Corner_Visual_Uwp.uicode_actualsize_transtextbox_dict[item.uicode];
+                            item.width = actual_size[0];
+                            item.width_init = actual_size[0];
+                            item.height = actual_size[1];
+                            item.height_init = actual_size[1];
                         }
 
                     }

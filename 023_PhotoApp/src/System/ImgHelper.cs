@@ -186,8 +186,8 @@ namespace System
             lock (imgfmt_codeinfo_dict_locker)
             {
                 if (imgfmt_codeinfo_dict.ContainsKey(format)) return imgfmt_codeinfo_dict[format];
-                System.Drawing.Imaging.ImageCodecInfo[] array = System.Drawing.Imaging.ImageCodecInfo.GetImageDecoders();
-                foreach (System.Drawing.Imaging.ImageCodecInfo imageCodecInfo in array)
+                System.Drawing.Imaging.ImageCodecInfo[] decoders = System.Drawing.Imaging.ImageCodecInfo.GetImageDecoders();
+                foreach (System.Drawing.Imaging.ImageCodecInfo imageCodecInfo in decoders)
                 {
                     if (imageCodecInfo.FormatID == format.Guid)
                     {

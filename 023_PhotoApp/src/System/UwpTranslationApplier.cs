@@ -96,14 +96,14 @@ namespace System
                 }
                 foreach (var it in item.Items)
                 {
-                    var item2 = it as global::Windows.UI.Xaml.Controls.ComboBoxItem;
-                    if (item2 != null)
+                    var combo_item = it as global::Windows.UI.Xaml.Controls.ComboBoxItem;
+                    if (combo_item != null)
                     {
-                        if (item2.Content != null && item2.Content.GetType().Name.ToLower() == "string")
+                        if (combo_item.Content != null && combo_item.Content.GetType().Name.ToLower() == "string")
                         {
-                            string contenttrans = getTextBeforeTrans(item2, StaticTool.ValStr(item2.Content));
+                            string contenttrans = getTextBeforeTrans(combo_item, StaticTool.ValStr(combo_item.Content));
                             setTextchangeGo(false);
-                            item2.Content = PepeLang.trans(contenttrans);
+                            combo_item.Content = PepeLang.trans(contenttrans);
                             setTextchangeGo(true);
                         }
                     }

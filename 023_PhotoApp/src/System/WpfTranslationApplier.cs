@@ -181,21 +181,21 @@ namespace System
                 // objects, are ignored.
                 foreach (var it in item.Items)
                 {
-                    var item2 = it as ComboBoxItem;
-                    if (item2 != null)
+                    var combo_item = it as ComboBoxItem;
+                    if (combo_item != null)
                     {
-                        if (item2.Content != null && item2.Content.GetType().Name.ToLower() == "string")
+                        if (combo_item.Content != null && combo_item.Content.GetType().Name.ToLower() == "string")
                         {
-                            string contenttrans = getTextBeforeTrans(item2, StaticTool.ValStr(item2.Content));
+                            string contenttrans = getTextBeforeTrans(combo_item, StaticTool.ValStr(combo_item.Content));
                             setTextchangeGo(false);
-                            item2.Content = PepeLang.trans(contenttrans);
+                            combo_item.Content = PepeLang.trans(contenttrans);
                             setTextchangeGo(true);
 
-                            string tooltiptrans = getTextBeforeTrans(item2, StaticTool.ValStr(item2.ToolTip));
+                            string tooltiptrans = getTextBeforeTrans(combo_item, StaticTool.ValStr(combo_item.ToolTip));
                             if (!string.IsNullOrWhiteSpace(tooltiptrans))
-                                item2.ToolTip = PepeLang.trans(tooltiptrans);
+                                combo_item.ToolTip = PepeLang.trans(tooltiptrans);
                             else
-                                item2.ToolTip = null;
+                                combo_item.ToolTip = null;
                         }
                     }
                 }
