@@ -1571,9 +1571,9 @@ namespace CameraControl.Devices.Example
             {
                 // A success in either step breaks out of the loop, so at most one photo is taken
                 // per call.
-                for (int num = 0; num < 2; num++)
+                for (int attempt = 0; attempt < 2; attempt++)
                 {
-                    if (num > 0) Thread.Sleep(300);
+                    if (attempt > 0) Thread.Sleep(300);
 
                     //[A] 自动对焦拍照
                     try
@@ -1654,7 +1654,7 @@ namespace CameraControl.Devices.Example
             else
             {
                 //[2--无对焦拍照代码]
-                for (int num1 = 0; num1 < 3; num1++)
+                for (int attempt = 0; attempt < 3; attempt++)
                 {
                     try
                     {
@@ -1771,7 +1771,7 @@ namespace CameraControl.Devices.Example
                 }
             }
             //[S3] 拍照]--------------------------------------
-            for (int num = 0; num < 3; num++)
+            for (int attempt = 0; attempt < 3; attempt++)
             {
                 // This flag file tells the web-camera driver to capture from the live stream
                 // without restarting it. It is written only when needRestartLive is false and
