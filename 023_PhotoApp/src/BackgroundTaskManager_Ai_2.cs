@@ -1418,15 +1418,15 @@ namespace PhotoApp
                 if (needForceCheck && File.Exists(tempFilePath))
                 {
                     // 使用Image和Graphics类进行图像处理
-                    string aaaa = AppDomain.CurrentDomain.BaseDirectory + "cache" + @"\" + Guid.NewGuid().ToString();
-                    FileNameHelper.CheckDir(aaaa);
-                    DownloadImageAsync(resultURL, aaaa);
+                    string tmp_img_path = AppDomain.CurrentDomain.BaseDirectory + "cache" + @"\" + Guid.NewGuid().ToString();
+                    FileNameHelper.CheckDir(tmp_img_path);
+                    DownloadImageAsync(resultURL, tmp_img_path);
                     bool rs;
                     try
                     {
                         // The bytes are loaded into memory before decoding, so that the same file
                         // can be overwritten by Save while image1 is still open.
-                        using (MemoryStream imageData = new MemoryStream(File.ReadAllBytes(aaaa)))
+                        using (MemoryStream imageData = new MemoryStream(File.ReadAllBytes(tmp_img_path)))
                         using (System.Drawing.Image image1 = System.Drawing.Image.FromStream(imageData))
                         using (System.Drawing.Image image2 = System.Drawing.Image.FromFile(tempFilePath))
                         using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image1))
@@ -1439,18 +1439,18 @@ namespace PhotoApp
                             g.DrawImage(image2, new System.Drawing.RectangleF(0, 0, image1.Width, image1.Height), new System.Drawing.RectangleF(0, 0, image2.Width, image2.Height), System.Drawing.GraphicsUnit.Pixel);
 
                             // 将图片保存到输出
-                            image1.Save(aaaa);
+                            image1.Save(tmp_img_path);
                         }
 
                         string filetmpname = "", ex_str2 = "";
                         // 上传图片
                         var filetmpname2 = print_path.Split('\\').Last();
                         var upload_rcd2 = Loop_Upload_Helper.do_qiniu_upload(GlobalInfo.qiniu_a_key, GlobalInfo.qiniu_s_key, GlobalInfo.qiniu_bucket,
-                                                         GlobalInfo.qiniu_uploaddir, GlobalInfo.qiniu_url, aaaa, filetmpname2,
+                                                         GlobalInfo.qiniu_uploaddir, GlobalInfo.qiniu_url, tmp_img_path, filetmpname2,
                                                          true, false, 1, 1, 100L, out filetmpname, out ex_str2, false, false);
                         if (!upload_rcd2)
                         {
-                            Loger.error("二次ai后附加边框的图片上传失败：" + aaaa);
+                            Loger.error("二次ai后附加边框的图片上传失败：" + tmp_img_path);
                         }
                         else
                         {
@@ -1464,18 +1464,18 @@ namespace PhotoApp
                     }
 
                     // 从缓存移动到打印路径，失败时清理临时文件
-                    rs = StaticTool.Try_Move_To(aaaa, print_path, 3, 500);
+                    rs = StaticTool.Try_Move_To(tmp_img_path, print_path, 3, 500);
                     if (!rs)
                     {
-                        Loger.error($"[空白图片优化-3] AI打印图临时文件移动失败: {aaaa} -> {print_path}");
+                        Loger.error($"[空白图片优化-3] AI打印图临时文件移动失败: {tmp_img_path} -> {print_path}");
                         try
                         {
-                            if (System.IO.File.Exists(aaaa))
-                                System.IO.File.Delete(aaaa);
+                            if (System.IO.File.Exists(tmp_img_path))
+                                System.IO.File.Delete(tmp_img_path);
                         }
                         catch (Exception ex)
                         {
-                            Loger.error($"[P4-2修复] AI临时文件删除失败: {aaaa}, 错误: {ex}");
+                            Loger.error($"[P4-2修复] AI临时文件删除失败: {tmp_img_path}, 错误: {ex}");
                         }
                     }
                     else if (!System.IO.File.Exists(print_path))

@@ -192,12 +192,12 @@ namespace PhotoApp.ModelsServer
                                             int cc = -1;
                                             foreach (var jit in imgsJun)
                                             {
-                                                var sss=(string)jit["Img"];
-                                                if (!string.IsNullOrEmpty(sss))
+                                                var img_url=(string)jit["Img"];
+                                                if (!string.IsNullOrEmpty(img_url))
                                                 {
                                                     cc++;
-                                                    lstImgsUrl.Add(sss);
-                                                    lstImgs.Add(FileNameHelper.absolutePath(sss));
+                                                    lstImgsUrl.Add(img_url);
+                                                    lstImgs.Add(FileNameHelper.absolutePath(img_url));
                                                     // The type tag is "<param index>_<count of non-empty
                                                     // images>", for example "2_0" and "2_1" for two
                                                     // images under param 2; empty Img entries are

@@ -253,7 +253,7 @@ namespace PhotoApp.Tool
             font_pho_large.Dispose();
             g.Dispose();
 
-            var aaa = ImgHelper. ToBytes(bitmap);
+            var img_bytes = ImgHelper. ToBytes(bitmap);
 
             bitmap.Dispose();
             ms.Dispose();
@@ -261,10 +261,10 @@ namespace PhotoApp.Tool
 
 
 
-            File.WriteAllBytes(curr_capturepho_savepath_full, aaa);
+            File.WriteAllBytes(curr_capturepho_savepath_full, img_bytes);
 
 
-            aaa = null;
+            img_bytes = null;
         }
     }
 
