@@ -1565,11 +1565,11 @@ namespace System
             {
                 string propertyName = property.Name;
                 object pvalue = property.GetValue(obj);
-                var vvv = pvalue == null ? "" : pvalue.ToString();
+                var value_text = pvalue == null ? "" : pvalue.ToString();
 
-                string str = $"{propertyName}: {vvv}{Environment.NewLine}";
+                string str = $"{propertyName}: {value_text}{Environment.NewLine}";
                 strout += str;
-                lst.Add(new PropNameValue<string, string>(propertyName, vvv.ToString()));
+                lst.Add(new PropNameValue<string, string>(propertyName, value_text.ToString()));
             }
 
             lst = lst.OrderBy(a => string.IsNullOrWhiteSpace(a.pvalue) ? 2 : 1).
