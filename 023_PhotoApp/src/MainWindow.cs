@@ -423,7 +423,7 @@ namespace PhotoApp
                                 var tar = (fe as IViewContainer).ContentEle as IListPage;
                                 if (tar != null)
                                 {
-                                    (tar as IListPage).refresh();
+                                    tar.refresh();
                                     Loger.ev(ev_info.id + "事件中，目标id对象" + ele.id + "成功执行了列表刷新。。");
                                 }
                                 else if (fe is IListPage)
@@ -497,7 +497,7 @@ namespace PhotoApp
                                 var tar = (fe as IViewContainer).ContentEle as IListPage;
                                 if (tar != null)
                                 {
-                                    (tar as IListPage).refresh();
+                                    tar.refresh();
                                     Loger.ev(ev_info.id + "事件中，目标id对象" + ele.id + "成功执行了列表刷新。。");
                                 }
                                 else if (fe is IListPage)

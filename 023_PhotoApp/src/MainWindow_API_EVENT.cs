@@ -124,7 +124,7 @@ namespace PhotoApp {
                                 continue;
                             }
 
-                            System.Windows.FrameworkElement target = (System.Windows.FrameworkElement)fe_target;
+                            System.Windows.FrameworkElement target = fe_target;
                             var target1 = target as UC_Viewbox_Corner_Visual;
                             if (target1 == null) {
                                 Loger.error($"disable_edit_mode时间中目标类型未找到！实际为{target.GetType()?.ToString()}");
@@ -181,7 +181,7 @@ namespace PhotoApp {
                                 continue;
                             }
 
-                            global::Windows.UI.Xaml.FrameworkElement target = (global::Windows.UI.Xaml.FrameworkElement)fe_target;
+                            global::Windows.UI.Xaml.FrameworkElement target = fe_target;
                             var target1 = target as UC_Viewbox_Corner_Visual_Uwp;
                             if (target1 == null) {
                                 Loger.error($"disable_edit_mode时间中目标类型未找到！实际为{target?.GetType()?.ToString()}");
@@ -238,7 +238,7 @@ namespace PhotoApp {
                                 continue;
                             }
 
-                            System.Windows.FrameworkElement target = (System.Windows.FrameworkElement)fe_target;
+                            System.Windows.FrameworkElement target = fe_target;
                             if (target is ICountDown) {
                                 (target as ICountDown).Count_Start();
                                 Loger.ev(ev_info.id + "事件中，成功启动了倒计时。");
@@ -297,7 +297,7 @@ namespace PhotoApp {
                                 continue;
                             }
 
-                            global::Windows.UI.Xaml.FrameworkElement target = (global::Windows.UI.Xaml.FrameworkElement)fe_target;
+                            global::Windows.UI.Xaml.FrameworkElement target = fe_target;
                             if (target is ICountDown) {
                                 (target as ICountDown).Count_Start();
                                 Loger.ev(ev_info.id + "事件中，成功启动了倒计时。");
@@ -356,7 +356,7 @@ namespace PhotoApp {
                                 continue;
                             }
 
-                            System.Windows.FrameworkElement target = (System.Windows.FrameworkElement)fe_target;
+                            System.Windows.FrameworkElement target = fe_target;
                             if (target is ICountDown) {
                                 (target as ICountDown).Count_Stop();
                                 Loger.ev(ev_info.id + "事件中，成功停止了倒计时。");
@@ -410,7 +410,7 @@ namespace PhotoApp {
                                 continue;
                             }
 
-                            global::Windows.UI.Xaml.FrameworkElement target = (global::Windows.UI.Xaml.FrameworkElement)fe_target;
+                            global::Windows.UI.Xaml.FrameworkElement target = fe_target;
                             if (target is ICountDown) {
                                 (target as ICountDown).Count_Stop();
                                 Loger.ev(ev_info.id + "事件中，成功停止了倒计时。");

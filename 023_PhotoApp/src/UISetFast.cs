@@ -686,7 +686,7 @@ namespace PhotoApp
                                 itm.can_rotate = false;
                                 itm.can_scale = false;
                                 if (UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(itm.uicode) && UI_INST_Uwp.uielement_uiitem_uicode_fe[itm.uicode].Any()) {
-                                    Windows.UI.Xaml.FrameworkElement forUpdateEle = UI_INST_Uwp.try_get_container(UI_INST_Uwp.uielement_uiitem_uicode_fe[itm.uicode].FirstOrDefault()) as Windows.UI.Xaml.FrameworkElement;
+                                    Windows.UI.Xaml.FrameworkElement forUpdateEle = UI_INST_Uwp.try_get_container(UI_INST_Uwp.uielement_uiitem_uicode_fe[itm.uicode].FirstOrDefault());
                                     if (forUpdateEle is UC.UC_Viewbox_Corner_Visual_Uwp)
                                         (forUpdateEle as UC.UC_Viewbox_Corner_Visual_Uwp).edit_disable();
                                 }
@@ -705,7 +705,7 @@ namespace PhotoApp
                                 itm.can_rotate = true;
                                 itm.can_scale = true;
                                 if (UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey(itm.uicode) && UI_INST_Uwp.uielement_uiitem_uicode_fe[itm.uicode].Any()) {
-                                    Windows.UI.Xaml.FrameworkElement forUpdateEle = UI_INST_Uwp.try_get_container(UI_INST_Uwp.uielement_uiitem_uicode_fe[itm.uicode].FirstOrDefault()) as Windows.UI.Xaml.FrameworkElement;
+                                    Windows.UI.Xaml.FrameworkElement forUpdateEle = UI_INST_Uwp.try_get_container(UI_INST_Uwp.uielement_uiitem_uicode_fe[itm.uicode].FirstOrDefault());
                                     if (forUpdateEle is UC.UC_Viewbox_Corner_Visual_Uwp)
                                         (forUpdateEle as UC.UC_Viewbox_Corner_Visual_Uwp).edit_enable();
                                 }

@@ -898,7 +898,7 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                     if (!has_border)
                         curr = sizex[1];
 
-                    UI_INST_Uwp.SetPropertyValue_With_Top(bgpanel, ServerVersionHelper.p_item_top, (object)curr);
+                    UI_INST_Uwp.SetPropertyValue_With_Top(bgpanel, ServerVersionHelper.p_item_top, curr);
                 }
                 Image imgbgblur = null;
                 if (UI_INST_Uwp.uielement_uiitem_uicode_fe.ContainsKey("img-hist-item-bg-blur"))
@@ -937,7 +937,7 @@ xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" >
                 {
                     Thread.Sleep(100);
                     //模糊化
-                    if (imgbgblur != null) System.ImgHelper.CaptureScreenAndBlur2(imgbgblur, windowHandle_Hist, (int)10.RoundInt(), (int)270.RoundInt());
+                    if (imgbgblur != null) System.ImgHelper.CaptureScreenAndBlur2(imgbgblur, windowHandle_Hist, 10.RoundInt(), 270.RoundInt());
                     System.UI_INST.do_events(gv_itm.events_after_sltone);
                 }));
             }

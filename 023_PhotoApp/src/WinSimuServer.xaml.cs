@@ -310,7 +310,7 @@ namespace PhotoApp
             {
                 // An unregistered "real_1_next" throws, and the empty catch hides the failure.
                 var p = UI_INST_Uwp.uielement_uiitem_uicode_item["real_1_next"].First();
-                var ele = UI_INST_Uwp.uielement_uiitem_uicode_fe["real_1_next"].First() as Windows.UI.Xaml.FrameworkElement;
+                var ele = UI_INST_Uwp.uielement_uiitem_uicode_fe["real_1_next"].First();
                 var real = (ele as IViewContainer).ContentEle as Windows.UI.Xaml.FrameworkElement;
                 real.Visibility = Windows.UI.Xaml.Visibility.Visible;
             }
@@ -358,7 +358,7 @@ namespace PhotoApp
             try
             {
                 var uicode = tbDebugUIcode.Text;
-                var ele = (UI_INST_Uwp.uielement_uiitem_uicode_fe[uicode].First() as Windows.UI.Xaml.FrameworkElement);
+                var ele = UI_INST_Uwp.uielement_uiitem_uicode_fe[uicode].First();
                 var win = new PhotoApp.Pages.WinUwpDevTree();
                 win.RefreshControlTree(ele);
                 win.Show();
@@ -523,7 +523,7 @@ namespace PhotoApp
                 }
 
                 // 获取元素
-                var targetElement = UI_INST_Uwp.uielement_uiitem_uicode_fe[uicode].First() as Windows.UI.Xaml.FrameworkElement;
+                var targetElement = UI_INST_Uwp.uielement_uiitem_uicode_fe[uicode].First();
 
                 // 异步截图并应用高斯模糊（快速版本：RenderTargetBitmap + 缩放）
                 byte[] blurredImageBytes = await CaptureAndBlurUwpElement_Fast(targetElement, blurRadius: 2, scaleDownWidth: 0);

@@ -248,7 +248,7 @@ namespace PhotoApp.Branch
         {
             StaticTool.begin_do_ui_directly_into_uwpqueue(async () =>
             {
-                var ele_real_container = UI_INST_Uwp.uielement_uiitem_uicode_fe["real_1_container"].FirstOrDefault() as FrameworkElement;
+                var ele_real_container = UI_INST_Uwp.uielement_uiitem_uicode_fe["real_1_container"].FirstOrDefault();
                 var ele_real = UI_INST_Uwp.uielement_uiitem_uicode_fe["real_1"].FirstOrDefault() as PhotoApp.UC.UC_TakePho_Uwp;
                 ele_real.live_ui_update_go = false;
 
@@ -300,7 +300,7 @@ namespace PhotoApp.Branch
         {
             StaticTool.begin_do_ui_directly_into_uwpqueue(() =>
             {
-                var ele_real_container = UI_INST_Uwp.uielement_uiitem_uicode_fe["print_lst_selector_container"].FirstOrDefault() as FrameworkElement;
+                var ele_real_container = UI_INST_Uwp.uielement_uiitem_uicode_fe["print_lst_selector_container"].FirstOrDefault();
 
                 AnimationHelper_Uwp.apply_animation_for_ui(new do_event_info
                 {

@@ -714,29 +714,29 @@ INSERT INTO task_step (
                                         for (int i = 0; i < task.Steps.Count; i++)
                                         {
                                             var s = task.Steps[i];
-                                            ((SQLiteParameter)cmd.Parameters["@mergename"]).Value = task.MergeName;
-                                            ((SQLiteParameter)cmd.Parameters["@step_index"]).Value = i;
-                                            ((SQLiteParameter)cmd.Parameters["@task_type"]).Value = s.TaskType;
-                                            ((SQLiteParameter)cmd.Parameters["@task_hide"]).Value = s.TaskHide ? 1 : 0;
-                                            ((SQLiteParameter)cmd.Parameters["@step_done_pct"]).Value = s.StepDonePct;
-                                            ((SQLiteParameter)cmd.Parameters["@step_remark"]).Value = s.StepRemark ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@step_msg"]).Value = s.StepMsg ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@enable"]).Value = s.Enable ? 1 : 0;
-                                            ((SQLiteParameter)cmd.Parameters["@result"]).Value = FormatNullableBool(s.Result);
-                                            ((SQLiteParameter)cmd.Parameters["@view_json"]).Value = s.ViewJson ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@rst_file"]).Value = s.RstFile ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@layout_idx"]).Value = s.LayoutIdx;
-                                            ((SQLiteParameter)cmd.Parameters["@api_name"]).Value = s.ApiName ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@request_json"]).Value = s.RequestJson ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@response_json"]).Value = s.ResponseJson ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@url_from"]).Value = s.UrlFrom ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@path_local"]).Value = s.PathLocal ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@idx_lst"]).Value = s.IdxLst;
-                                            ((SQLiteParameter)cmd.Parameters["@idx_ele"]).Value = s.IdxEle;
-                                            ((SQLiteParameter)cmd.Parameters["@pho_idx"]).Value = s.PhoIdx;
-                                            ((SQLiteParameter)cmd.Parameters["@file_path"]).Value = s.FilePath ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@file_url"]).Value = s.FileUrl ?? string.Empty;
-                                            ((SQLiteParameter)cmd.Parameters["@last_modify_time"]).Value = FormatDateTime(s.LastModifyTime);
+                                            cmd.Parameters["@mergename"].Value = task.MergeName;
+                                            cmd.Parameters["@step_index"].Value = i;
+                                            cmd.Parameters["@task_type"].Value = s.TaskType;
+                                            cmd.Parameters["@task_hide"].Value = s.TaskHide ? 1 : 0;
+                                            cmd.Parameters["@step_done_pct"].Value = s.StepDonePct;
+                                            cmd.Parameters["@step_remark"].Value = s.StepRemark ?? string.Empty;
+                                            cmd.Parameters["@step_msg"].Value = s.StepMsg ?? string.Empty;
+                                            cmd.Parameters["@enable"].Value = s.Enable ? 1 : 0;
+                                            cmd.Parameters["@result"].Value = FormatNullableBool(s.Result);
+                                            cmd.Parameters["@view_json"].Value = s.ViewJson ?? string.Empty;
+                                            cmd.Parameters["@rst_file"].Value = s.RstFile ?? string.Empty;
+                                            cmd.Parameters["@layout_idx"].Value = s.LayoutIdx;
+                                            cmd.Parameters["@api_name"].Value = s.ApiName ?? string.Empty;
+                                            cmd.Parameters["@request_json"].Value = s.RequestJson ?? string.Empty;
+                                            cmd.Parameters["@response_json"].Value = s.ResponseJson ?? string.Empty;
+                                            cmd.Parameters["@url_from"].Value = s.UrlFrom ?? string.Empty;
+                                            cmd.Parameters["@path_local"].Value = s.PathLocal ?? string.Empty;
+                                            cmd.Parameters["@idx_lst"].Value = s.IdxLst;
+                                            cmd.Parameters["@idx_ele"].Value = s.IdxEle;
+                                            cmd.Parameters["@pho_idx"].Value = s.PhoIdx;
+                                            cmd.Parameters["@file_path"].Value = s.FilePath ?? string.Empty;
+                                            cmd.Parameters["@file_url"].Value = s.FileUrl ?? string.Empty;
+                                            cmd.Parameters["@last_modify_time"].Value = FormatDateTime(s.LastModifyTime);
 
                                             cmd.ExecuteNonQuery();
                                         }

@@ -156,7 +156,7 @@ namespace PhotoApp.ModelsServer
 
             var printStyle = GlobalInfo.curr_print_style_lst[""].FirstOrDefault(a => a.aistyle_id == aiStyle);
             var printTmpltArr = GlobalInfo.curr_print_tmplt_lst[""].Where(a => a.aistyle_id == aiStyle).ToList();
-            var printItemInfo = printTmpltArr[(int)SltEffectIdx];
+            var printItemInfo = printTmpltArr[SltEffectIdx];
             int targetWidth = 0, targetHeight = 0;
             if (printItemInfo != null)
             {

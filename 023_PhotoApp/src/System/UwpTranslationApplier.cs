@@ -167,7 +167,7 @@ namespace System
                     }
                     else if (item.Content is global::Windows.UI.Xaml.DependencyObject)
                     {
-                        PepeLang.trans(item.Content as global::Windows.UI.Xaml.DependencyObject, (List<global::Windows.UI.Xaml.DependencyObject>)null);
+                        PepeLang.trans(item.Content as global::Windows.UI.Xaml.DependencyObject, null);
                     }
                 }
             }

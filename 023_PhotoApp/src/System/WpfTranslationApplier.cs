@@ -332,7 +332,7 @@ namespace System
                     {
                         // Element content gets a fresh translation pass with no exception list, so
                         // exceptItems does not carry into it.
-                        PepeLang.trans(item.Content as DependencyObject, (List<DependencyObject>)null);
+                        PepeLang.trans(item.Content as DependencyObject, null);
                     }
                 }
             }

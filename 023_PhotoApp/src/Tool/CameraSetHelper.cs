@@ -398,7 +398,7 @@ namespace PhotoApp.Tool
                 {
                     IntPtr ptr = Marshal.AllocHGlobal(256);
                     // The third and fourth arguments are parameter 0 and a data size of 4 bytes.
-                    uint err = EdsGetPropertyData(canon.Camera.Handle, (uint)set.PropId, 0, 4, ptr);
+                    uint err = EdsGetPropertyData(canon.Camera.Handle, set.PropId, 0, 4, ptr);
                     if (err == EDS_ERR_OK)
                     {
                         set.cc_option();

@@ -189,7 +189,7 @@ namespace PhotoApp.Tool
                                 p.Children.Remove(fe);
                                 opt_last.FeParent = p;
                                 opt_last.FeCurr = fe;
-                                (((FrameworkElement)p).DataContext as uiitem_base).ele_childs.Remove(item);
+                                (p.DataContext as uiitem_base).ele_childs.Remove(item);
                             }
                         });
                     }
@@ -213,7 +213,7 @@ namespace PhotoApp.Tool
                                 p.Children.Remove(fe);
                                 opt_last.FeParent = p;
                                 opt_last.FeCurr = fe;
-                                (((FrameworkElement)p).DataContext as uiitem_base).ele_childs.Remove(item);
+                                (p.DataContext as uiitem_base).ele_childs.Remove(item);
                             }
                         });
                     }
@@ -285,7 +285,7 @@ namespace PhotoApp.Tool
                     // Re-adds the same element to the panel it came from and restores its model in
                     // the parent's ele_childs.
                     opt_last.FeParent.Children.Add(opt_last.FeCurr);
-                    (((FrameworkElement)opt_last.FeParent).DataContext as uiitem_base).ele_childs.Add(opt_last.FeCurr.DataContext as uiitem_base);
+                    (opt_last.FeParent.DataContext as uiitem_base).ele_childs.Add(opt_last.FeCurr.DataContext as uiitem_base);
                 });
             }
             else if (opt_last.Operate == "add-ele")
@@ -294,7 +294,7 @@ namespace PhotoApp.Tool
                 StaticTool.begin_do_ui(opt_last.FeCurr, () =>
                 {
                     opt_last.FeParent.Children.Add(opt_last.FeCurr);
-                    (((FrameworkElement)opt_last.FeParent).DataContext as uiitem_base).ele_childs.Add(opt_last.FeCurr.DataContext as uiitem_base);
+                    (opt_last.FeParent.DataContext as uiitem_base).ele_childs.Add(opt_last.FeCurr.DataContext as uiitem_base);
                 });
             }
             else if (opt_last.Operate == "del-ele-visible")

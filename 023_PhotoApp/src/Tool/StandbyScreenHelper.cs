@@ -47,7 +47,7 @@ namespace PhotoApp.Tool
                 {
                     play_idx_curr = 0;
 
-                    ((MainWindow)MainWindow.winmain).EVENT_img_path_changed_uwp(new System.do_event_info
+                    MainWindow.winmain.EVENT_img_path_changed_uwp(new System.do_event_info
                     {
                         do_event_param = new System.param_info()
                         {

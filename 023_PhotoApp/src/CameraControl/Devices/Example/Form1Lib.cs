@@ -1381,7 +1381,7 @@ namespace CameraControl.Devices.Example
                     GlobalInfo.curr_camera_lst_dig = cameraAll.Select(a =>
                     {
                         var b = new CameraControl.Devices.Canon.CanonSDKBase();
-                        ((BaseCameraDevice)b).DeviceName = a.szDeviceDescription;
+                        b.DeviceName = a.szDeviceDescription;
                         return b;
                     }).Select<CameraControl.Devices.Canon.CanonSDKBase, ICameraDevice>(a => a).ToList();
 
@@ -1458,7 +1458,7 @@ namespace CameraControl.Devices.Example
                     GlobalInfo.curr_camera_lst_dig = cameraAll.Select(a =>
                     {
                         var b = new CameraControl.Devices.Canon.CanonSDKBase();
-                        ((BaseCameraDevice)b).DeviceName = a.szDeviceDescription;
+                        b.DeviceName = a.szDeviceDescription;
                         return b;
                     }).Select<CameraControl.Devices.Canon.CanonSDKBase, ICameraDevice>(a => a).ToList();
 
