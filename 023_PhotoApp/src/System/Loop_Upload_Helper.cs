@@ -132,9 +132,9 @@ namespace System
                     else
                         Thread.Sleep(2000);
                 }
-                catch (Exception eee)
+                catch (Exception ex)
                 {
-                    Loger.error(eee);
+                    Loger.error(ex);
                     Thread.Sleep(2000);
                 }
             }

@@ -188,9 +188,9 @@ namespace CameraControl.Devices.Example
                     MsgManager.PublishMsg(PubMsgType.Message, LogMessageType.Back_OK, PepeLang.trans("相机模块初始化成功！"));
                     
                 }
-                catch (Exception eee)
+                catch (Exception ex)
                 {
-                    Loger.info("camera", eee);
+                    Loger.info("camera", ex);
                 }
             }
             catch (Exception ee)
@@ -237,9 +237,9 @@ namespace CameraControl.Devices.Example
                       DeviceManager_CameraDisconnected_Canon);
                  });
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
-                Loger.info("camera", eee);
+                Loger.info("camera", ex);
             }
         }
 
@@ -270,9 +270,9 @@ namespace CameraControl.Devices.Example
                     Lib.CameraRemote.CameraRemoteHelper.Connect(host,port);
                 });
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
-                Loger.info("camera", eee);
+                Loger.info("camera", ex);
             }
         }
 
