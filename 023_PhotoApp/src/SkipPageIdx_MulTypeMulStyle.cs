@@ -85,8 +85,8 @@ namespace PhotoApp
                 {
                     ev.enable = false;
                 }
-                var cc2 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
-                var eva2 = cc2.events_after_loaded.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
+                var target_page_item = items.FirstOrDefault(a => a.uicode == target_page_uicode);
+                var eva2 = target_page_item.events_after_loaded.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_info>(a))
                     .Where(a => a.do_event == eventtype.event_ext && a.event_ext_name == "animation_local" && a.do_event_param != null && StaticTool.ValStr(a.do_event_param.target_uicode).Contains(target_page_uicode)).ToList();
                 foreach (var ev in eva2)
                 {
@@ -114,8 +114,8 @@ namespace PhotoApp
                     events.Insert(0, new do_event_info { do_event = eventtype.do_event_ref, do_event_param = new param_info { target_uicode = "img-start-draw", ref_event_name = "events_after_click" } });
                     aftercc.events = events;
                 }
-                var cc2 = items.FirstOrDefault(a => a.uicode == target_page_uicode);
-                var subses = cc2.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_conditon>(a))
+                var target_page_item = items.FirstOrDefault(a => a.uicode == target_page_uicode);
+                var subses = target_page_item.events_after_subscribe.SelectMany(a => StaticTool.SearchObjectsWithAttribute<do_event_conditon>(a))
                     .Where(a => a.target_cat== condition_target_cat.Subscriber && a.subscriber_type == "fastkey:page_photype_home").ToList();
                 foreach (var ev in subses)
                 {
