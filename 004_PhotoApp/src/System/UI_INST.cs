@@ -1702,7 +1702,7 @@ namespace System
         private static void Pb_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
-            (((sender as System.Windows.Forms.PictureBox).Parent as System.Windows.Forms.Form) as System.Windows.Forms.Form).Close();
+            ((sender as System.Windows.Forms.PictureBox).Parent as System.Windows.Forms.Form).Close();
         }
 
         internal static void Uc_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
