@@ -366,12 +366,12 @@ namespace System
                     }
                     else
                     {
-                        var content = get_text_before_trans(it, (it as TextBlock).Text.ValStr());
+                        var content = get_text_before_trans(it, it.Text.ValStr());
                         textchange_go = false;
                         it.Text = trans(content);
                         textchange_go = true;
 
-                        var tooltip = get_tooltip_before_trans(it, (it as TextBlock).ToolTip.ValStr());
+                        var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                         if (!string.IsNullOrWhiteSpace(tooltip))
                             it.ToolTip = trans(tooltip);
                         else
@@ -388,14 +388,14 @@ namespace System
                         continue;
                     }
 
-                    TextBox it = item as TextBox;
+                    TextBox it = item;
 
-                    var content = get_text_before_trans(it, (it as TextBox).Text.ValStr());
+                    var content = get_text_before_trans(it, it.Text.ValStr());
                     textchange_go = false;
                     it.Text = trans(content);
                     textchange_go = true;
 
-                    var tooltip = get_tooltip_before_trans(it, (it as TextBox).ToolTip.ValStr());
+                    var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                     if (!string.IsNullOrWhiteSpace(tooltip))
                         it.ToolTip = trans(tooltip);
                     else
@@ -408,7 +408,7 @@ namespace System
                         continue;
                     if (item.Tag.ValStr() == "trans-not")
                         continue;
-                    GroupBox it = item as GroupBox;
+                    GroupBox it = item;
                     // Only string headers are translated; headers holding elements are left alone.
                     if (it.Header != null && it.Header.GetType().Name.ToLower() == "string")
                     {
@@ -417,7 +417,7 @@ namespace System
                         it.Header = trans(content);
                         textchange_go = true;
 
-                        var tooltip = get_tooltip_before_trans(it, (it as GroupBox).ToolTip.ValStr());
+                        var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                         if (!string.IsNullOrWhiteSpace(tooltip))
                             it.ToolTip = trans(tooltip);
                         else
@@ -446,7 +446,7 @@ namespace System
                                 item.Content = trans(content);
                                 textchange_go = true;
 
-                                var tooltip = get_tooltip_before_trans(item, (item as ContentControl).ToolTip.ValStr());
+                                var tooltip = get_tooltip_before_trans(item, item.ToolTip.ValStr());
                                 if (!string.IsNullOrWhiteSpace(tooltip))
                                     item.ToolTip = trans(tooltip);
                                 else
@@ -470,16 +470,16 @@ namespace System
                 ContentControl item = gridroot as ContentControl;
                 // Content is converted to a string, so a tracked control whose content is an
                 // element would have it replaced by text.
-                var content = get_text_before_trans(item, (item as ContentControl).Content.ValStr());
+                var content = get_text_before_trans(item, item.Content.ValStr());
                 textchange_go = false;
-                (item as ContentControl).Content = trans(content);
+                item.Content = trans(content);
                 textchange_go = true;
 
-                var tooltip = get_tooltip_before_trans(item, (item as ContentControl).ToolTip.ValStr());
+                var tooltip = get_tooltip_before_trans(item, item.ToolTip.ValStr());
                 if (!string.IsNullOrWhiteSpace(tooltip))
-                    (item as ContentControl).ToolTip = trans(tooltip);
+                    item.ToolTip = trans(tooltip);
                 else
-                    (item as ContentControl).ToolTip = null;
+                    item.ToolTip = null;
                 return;
             }
 
@@ -487,12 +487,12 @@ namespace System
             {
                 var it = gridroot as TextBlock;
 
-                var content = get_text_before_trans(it, (it as TextBlock).Text.ValStr());
+                var content = get_text_before_trans(it, it.Text.ValStr());
                 textchange_go = false;
                 it.Text = trans(content);
                 textchange_go = true;
 
-                var tooltip = get_tooltip_before_trans(it, (it as TextBlock).ToolTip.ValStr());
+                var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                 if (!string.IsNullOrWhiteSpace(tooltip))
                     it.ToolTip = trans(tooltip);
                 else
@@ -503,12 +503,12 @@ namespace System
             {
                 var it = gridroot as Run;
 
-                var content = get_text_before_trans(it, (it as Run).Text.ValStr());
+                var content = get_text_before_trans(it, it.Text.ValStr());
                 textchange_go = false;
                 it.Text = trans(content);
                 textchange_go = true;
 
-                var tooltip = get_tooltip_before_trans(it, (it as Run).ToolTip.ValStr());
+                var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                 if (!string.IsNullOrWhiteSpace(tooltip))
                     it.ToolTip = trans(tooltip);
                 else
@@ -519,12 +519,12 @@ namespace System
             {
                 var it = gridroot as TextBox;
 
-                var content = get_text_before_trans(it, (it as TextBox).Text.ValStr());
+                var content = get_text_before_trans(it, it.Text.ValStr());
                 textchange_go = false;
                 it.Text = trans(content);
                 textchange_go = true;
 
-                var tooltip = get_tooltip_before_trans(it, (it as TextBox).ToolTip.ValStr());
+                var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                 if (!string.IsNullOrWhiteSpace(tooltip))
                     it.ToolTip = trans(tooltip);
                 else
@@ -535,12 +535,12 @@ namespace System
             {
                 var it = gridroot as HeaderedContentControl;
 
-                var content = get_text_before_trans(it, (it as HeaderedContentControl).Header.ValStr());
+                var content = get_text_before_trans(it, it.Header.ValStr());
                 textchange_go = false;
                 it.Header = trans(content);
                 textchange_go = true;
 
-                var tooltip = get_tooltip_before_trans(it, (it as HeaderedContentControl).ToolTip.ValStr());
+                var tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
                 if (!string.IsNullOrWhiteSpace(tooltip))
                     it.ToolTip = trans(tooltip);
                 else

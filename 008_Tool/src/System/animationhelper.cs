@@ -80,7 +80,7 @@ namespace System
             // Captured before GetAnimation swaps in the shader effect, so Completed can put the
             // element's own effect back.
             var effect_old = uc_new.Effect;
-            var uc_new_container = (System.Windows.UIElement)uc_new;
+            var uc_new_container = uc_new;
             // The element must be visible while the transition plays, whatever the final
             // visibility will be.
             uc_new_container.Visibility = System.Windows.Visibility.Visible;
