@@ -183,7 +183,7 @@ namespace Lib.MultiInput.ClothChoose
             // 2) 退到「视口 vs 内容」对比
             double viewportH = _scroll.ViewportHeight > 0
                 ? _scroll.ViewportHeight
-                : ((FrameworkElement)_scroll).ActualHeight;
+                : _scroll.ActualHeight;
 
             if (_scroll.Content is FrameworkElement content)
             {
@@ -231,7 +231,7 @@ namespace Lib.MultiInput.ClothChoose
         {
             double viewportH = _scroll.ViewportHeight > 0
                 ? _scroll.ViewportHeight
-                : ((FrameworkElement)_scroll).ActualHeight;
+                : _scroll.ActualHeight;
 
             if (_scroll.Content is FrameworkElement content)
             {

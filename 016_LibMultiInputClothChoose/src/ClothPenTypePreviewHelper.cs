@@ -277,10 +277,10 @@ namespace Lib.MultiInput.ClothChoose
             {
                 return new[]
                 {
-                    Color.FromArgb(255, (byte)65, (byte)202, (byte)117),
-                    Color.FromArgb(255, (byte)72, (byte)102, (byte)228),
-                    Color.FromArgb(255, (byte)238, (byte)121, (byte)166),
-                    Color.FromArgb(255, (byte)249, (byte)223, (byte)88)
+                    Color.FromArgb(255, 65, 202, 117),
+                    Color.FromArgb(255, 72, 102, 228),
+                    Color.FromArgb(255, 238, 121, 166),
+                    Color.FromArgb(255, 249, 223, 88)
                 };
             }
 

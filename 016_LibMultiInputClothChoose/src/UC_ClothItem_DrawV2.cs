@@ -1575,7 +1575,7 @@ namespace Lib.MultiInput.ClothChoose
             if (width <= 0 || height <= 0) return;
 
             var renderBitmap = new RenderTargetBitmap();
-            await renderBitmap.RenderAsync((UIElement)displayTarget);
+            await renderBitmap.RenderAsync(displayTarget);
             var pixelBuffer = await renderBitmap.GetPixelsAsync();
             using var stream = new InMemoryRandomAccessStream();
             var encoder = await BitmapEncoder.CreateAsync(BitmapEncoder.PngEncoderId, stream);

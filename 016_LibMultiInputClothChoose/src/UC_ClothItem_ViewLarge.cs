@@ -149,7 +149,7 @@ namespace Lib.MultiInput.ClothChoose
                 CornerRadius = new CornerRadius(radius),
                 IsHitTestVisible = false,
                 Background = bmp == null
-                    ? (Brush)ClothChooseTransparentUi.TransparentBrush
+                    ? ClothChooseTransparentUi.TransparentBrush
                     : new ImageBrush
                     {
                         ImageSource = bmp,
