@@ -105,7 +105,7 @@ namespace PhotoApp
                         uiitem.ele_childs.Add(uiinfo_new);
                         if (!UI_INST.uielement_uiitem_id_fe.ContainsKey(uiitem.id)) return;
                         var binded_ui = UI_INST.uielement_uiitem_id_fe[uiitem.id];
-                        var binded_panel_fe = (FrameworkElement)binded_ui;
+                        var binded_panel_fe = binded_ui;
                         Canvas cv = null;
                         // A container may wrap the background control in an IViewContainer or be
                         // the control itself. Only these two background types expose a canvas. Any
@@ -240,7 +240,7 @@ namespace PhotoApp
                         uiitem.ele_childs.Add(uiinfo_new);
                         if (!UI_INST_Uwp.uielement_uiitem_id_fe.ContainsKey(uiitem.id)) return;
                         var binded_ui = UI_INST_Uwp.uielement_uiitem_id_fe[uiitem.id];
-                        var binded_panel_fe = (Windows.UI.Xaml.FrameworkElement)binded_ui;
+                        var binded_panel_fe = binded_ui;
                         Windows.UI.Xaml.Controls.Canvas cv = null;
                         if (binded_panel_fe is IViewContainer)
                         {
@@ -268,7 +268,7 @@ namespace PhotoApp
                         Windows.UI.Xaml.Controls.Canvas.SetZIndex(ele, max_zindex);
 
                         ((ele as Windows.UI.Xaml.FrameworkElement).DataContext as uiitem_base).is_del_into_cache = false;//防止这个对象被删除
-                        ((Windows.UI.Xaml.Controls.Panel)cv).Children.Add(ele);
+                        cv.Children.Add(ele);
                         if (ev_info.do_event_param.visible_after_event == true)
                         {
                             ele.Visibility = Windows.UI.Xaml.Visibility.Visible;

@@ -305,9 +305,9 @@ namespace PhotoApp
                                             }
 
                                             Window temp_win_owner = null;
-                                            (win_view as ContentControl).Content ??= temp_uc;
+                                            win_view.Content ??= temp_uc;
 
-                                            if (GlobalInfo.WinViewLocationDict.ContainsValue((ContentControl)win_view) &&
+                                            if (GlobalInfo.WinViewLocationDict.ContainsValue(win_view) &&
                                                 UI_INST.IsFirstTime(temp_uc.ElementUI, ui_item_targeted: pageitem, isInit: true))
                                             {
                                                 AnimationHelper.apply_animation_for_ui(GetShowAnimationType(-1, pageitem),
@@ -364,10 +364,10 @@ namespace PhotoApp
                             var pre_page_uc =
                             (GlobalInfo.WinViewOwner.Count >= 2 ?
                             GlobalInfo.WinViewOwner.Values.ToList()[GlobalInfo.WinViewOwner.Count - 2] : null);
-                            if (pre_page_uc != null && pre_page_uc is Window && (pre_page_uc as Window).Visibility == Visibility.Visible)
+                            if (pre_page_uc != null && pre_page_uc is Window && pre_page_uc.Visibility == Visibility.Visible)
                                 StaticTool.begin_do_ui(this, () =>
                                 {
-                                    (pre_page_uc as Window).Close();
+                                    pre_page_uc.Close();
                                 }, 10);
                         }
                     }

@@ -283,10 +283,10 @@ namespace PhotoApp.Pages
                 foreach (var pattern in patterns)
                 {
                     var rect = new Rect(
-                        (double)pattern.PrintInfo.ModelX,
-                        (double)pattern.PrintInfo.ModelY,
-                        (double)pattern.PrintInfo.ModelWidth,
-                        (double)pattern.PrintInfo.ModelHeight);
+                        pattern.PrintInfo.ModelX,
+                        pattern.PrintInfo.ModelY,
+                        pattern.PrintInfo.ModelWidth,
+                        pattern.PrintInfo.ModelHeight);
                     //超出范围的就进行裁剪
                     if (rect.Right > canvasWidth)
                         rect.Width = Math.Max(0, canvasWidth - rect.X);

@@ -507,7 +507,7 @@ namespace PhotoApp.Tool
         {
             return UploadHelper.do_ext_set_upload_item_enable(ev_info,
                 glbinfo,
-                (Dictionary<string, List<uiitem_base>>)ServerVersionHelper.aicode_dynamicImg_dict,
+                ServerVersionHelper.aicode_dynamicImg_dict,
                 ServerVersionHelper.p_event_enable);
         }
 

@@ -164,7 +164,7 @@ namespace PhotoApp.Tool
                                                             // The payment is applied only when the task matches
                                                             // the current pay task on the instance. Late or
                                                             // abandoned payment results are logged and ignored.
-                                                            GlobalInfoInst ginfo = (GlobalInfoInst)GlobalInfo.Instance;
+                                                            GlobalInfoInst ginfo = GlobalInfo.Instance;
                                                             if (ginfo == null)
                                                             {
                                                                 Loger.error("未查询到" + taskUid + "的上下文缓存信息，不处理本次付款结果！！可能是用户丢弃的数据：" + rstinfo.arguments[0].data);
@@ -284,7 +284,7 @@ namespace PhotoApp.Tool
                                                             // go on to image handling.
                                                             if (!Step_WaitAiResult.IsMatchWaitedVideo(msg, rstinfo))//这个函数将会从socket收到结果中的视频结果提取出来，放到waitestep中的m3u8集合中，后续来处理
                                                             {
-                                                                GlobalInfoInst ginfo = (GlobalInfoInst)
+                                                                GlobalInfoInst ginfo =
                                                                    GlobalInfo.GetGlobalInfoBy_curr_group_uid(taskUid);
                                                                 if (ginfo == null)
                                                                 {

@@ -758,7 +758,7 @@ namespace PhotoApp.UC
                 Image img = (System.Linq.Enumerable.First(UI_INST_Uwp.uielement_uiitem_uicode_fe["img-lg-style-lt-1"])) as Image;
                 if (ele_img_curr != null)
                 {
-                    uiitem_base ele_currpos = (ele_img_curr as FrameworkElement).DataContext as uiitem_base;
+                    uiitem_base ele_currpos = ele_img_curr.DataContext as uiitem_base;
                     // The slot is identified by the uicode of its DataContext, which must be a
                     // uiitem_base.
                     if (ele_currpos.uicode == "img-lg-style-lt-1") img = (System.Linq.Enumerable.First(UI_INST_Uwp.uielement_uiitem_uicode_fe["img-lg-style-lt-2"])) as Image;

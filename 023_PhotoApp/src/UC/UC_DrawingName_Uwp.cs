@@ -686,8 +686,8 @@ namespace PhotoApp.UC
                       BitmapAlphaMode.Premultiplied,
                       (uint)renderBitmap.PixelWidth,
                       (uint)renderBitmap.PixelHeight,
-                      (double)last_save_dpi, // Or your specific DPI
-                      (double)last_save_dpi,
+                      last_save_dpi, // Or your specific DPI
+                      last_save_dpi,
                      pixelsNew.ToArray());
 
                 await encoder.FlushAsync();

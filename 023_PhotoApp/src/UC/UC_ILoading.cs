@@ -212,7 +212,7 @@ namespace PhotoApp.UC
     /// </summary>
     internal class UC_Loading5_Uwp : Windows.UI.Xaml.Controls.Grid, ILoading
     {
-        global::Tool.Ani.LoadingPInfo curr_loadingInfo = null as global::Tool.Ani.LoadingPInfo;
+        global::Tool.Ani.LoadingPInfo curr_loadingInfo = null;
         Windows.UI.Xaml.Controls.Viewbox vb = null;
         Windows.UI.Xaml.Controls.Canvas cv_sum = null;
         Windows.UI.Xaml.Controls.Canvas cv_rotate = null;

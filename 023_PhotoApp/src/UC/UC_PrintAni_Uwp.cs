@@ -458,7 +458,7 @@ namespace PhotoApp.UC
 
                 // Scales around the centre of a 60×60 box, so the handle grows in place rather
                 // than from its corner.
-                visual.CenterPoint = new Vector3((float)size.X / 2, (float)size.Y / 2, 0);
+                visual.CenterPoint = new Vector3(size.X / 2, size.Y / 2, 0);
                 visual.Scale = new Vector3(0.7f, 0.7f, 1.0f);
                 visual.Opacity = 0f;
 

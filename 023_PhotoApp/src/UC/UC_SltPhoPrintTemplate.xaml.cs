@@ -39,7 +39,7 @@ namespace PhotoApp.UC
             var img_margin = uiitem.img_margin;
             // Column width shares what is left after cols + 1 margins, e.g. 1000 wide, 3 columns,
             // margin 10 gives (1000 - 40) / 3 = 320.
-            var wd_per_col = Math.Round((uiitem.width - (cols + 1) * img_margin) / (double)cols);
+            var wd_per_col = Math.Round((uiitem.width - (cols + 1) * img_margin) / cols);
             for (int i = 0; i < cols; i++)
                 dict_col_bottom.Add(i, 0);
 

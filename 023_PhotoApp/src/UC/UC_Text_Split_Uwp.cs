@@ -154,7 +154,7 @@ namespace PhotoApp.UC
                     {
                         // The current blocks go back to the pool before Clear, so they can be
                         // reused and are not thrown away.
-                        foreach (TextBlock _tb in spContainer.Children) cache_tb_lst.Add(_tb as TextBlock);
+                        foreach (TextBlock _tb in spContainer.Children) cache_tb_lst.Add(_tb);
                         spContainer.Children.Clear();
                         if (!string.IsNullOrWhiteSpace(text))
                         {

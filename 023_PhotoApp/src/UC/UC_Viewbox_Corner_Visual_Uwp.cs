@@ -819,7 +819,7 @@ namespace PhotoApp.UC
                 if (this.curr_uiitem.corner_topLeft > 0 || this.curr_uiitem.corner_topRight > 0 || this.curr_uiitem.corner_bottomRight > 0 || this.curr_uiitem.corner_bottomLeft > 0)
                 {
                     ApplyRoundedCorners(
-                    (float)System.StaticTool.RoundInt(this.curr_uiitem.corner)
+                    System.StaticTool.RoundInt(this.curr_uiitem.corner)
                     );
                 }
 

@@ -936,11 +936,11 @@ namespace PhotoApp.UC
                     new Rectangle(0, 0, StaticTool.RoundInt(cv.Width), StaticTool.RoundInt(cv.Height)),
                     new Rectangle(0, 0, takeWd, takeHt));
 
-                this.gridct.ColumnDefinitions[0].Width = new GridLength((double)rightBottomRectangle.X, GridUnitType.Pixel);
-                this.gridct.ColumnDefinitions[1].Width = new GridLength((double)rightBottomRectangle.Width, GridUnitType.Pixel);
+                this.gridct.ColumnDefinitions[0].Width = new GridLength(rightBottomRectangle.X, GridUnitType.Pixel);
+                this.gridct.ColumnDefinitions[1].Width = new GridLength(rightBottomRectangle.Width, GridUnitType.Pixel);
 
-                this.gridct.RowDefinitions[0].Height = new GridLength((double)rightBottomRectangle.Y, GridUnitType.Pixel);
-                this.gridct.RowDefinitions[1].Height = new GridLength((double)rightBottomRectangle.Height, GridUnitType.Pixel);
+                this.gridct.RowDefinitions[0].Height = new GridLength(rightBottomRectangle.Y, GridUnitType.Pixel);
+                this.gridct.RowDefinitions[1].Height = new GridLength(rightBottomRectangle.Height, GridUnitType.Pixel);
 
                 reset_clip_rect_des();
             }

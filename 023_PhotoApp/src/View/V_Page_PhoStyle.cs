@@ -557,7 +557,7 @@ namespace PhotoApp.View
                                 // Last() is the selected-state container added just above. It
                                 // holds only if nothing is appended between that Add and this
                                 // line.
-                                uiitem_base ele = 列表.Last() as uiitem_base;
+                                uiitem_base ele = 列表.Last();
                                 ele.ele_childs = new List<uiitem_base>
                             {
                                  new uiitem_base()
