@@ -67,9 +67,9 @@ namespace QuaviNor
 			{
 				// The orange copy is drawn 2 pixels down and right first, and the gray text on top
 				// leaves it showing as an offset edge.
-				graphics.DrawString(str, font, brush2, (float)(x + 2), (float)(y + 2));
+				graphics.DrawString(str, font, brush2, x + 2, y + 2);
 			}
-			graphics.DrawString(str, font, brush, (float)x, (float)y);
+			graphics.DrawString(str, font, brush, x, y);
 			font.Dispose();
 		}
 
@@ -81,9 +81,9 @@ namespace QuaviNor
 			Brush brush2 = Brushes.Orange;
 			checked
 			{
-				gc.DrawString(str, font, brush2, (float)(x + 2), (float)(y + 2));
+				gc.DrawString(str, font, brush2, x + 2, y + 2);
 			}
-			gc.DrawString(str, font, brush, (float)x, (float)y);
+			gc.DrawString(str, font, brush, x, y);
 			font.Dispose();
 		}
 

@@ -544,7 +544,7 @@ namespace QuaviNor
 				{
 					ClassPanoramaCommon.StructPanoramaImageParam structPanoramaImageParam;
 					// 2 * 300 = 600 pixels of overlap, the same value DevidePanoramaImage uses.
-					structPanoramaImageParam.overlapWidth = (uint)((int)Math.Round(unchecked((double)this.Numeric_OverlapWidth * 300.0)));
+					structPanoramaImageParam.overlapWidth = (uint)((int)Math.Round(unchecked(this.Numeric_OverlapWidth * 300.0)));
 					structPanoramaImageParam.srcWidth = (uint)this.PAPER_SIZE_WIDTH;
 					structPanoramaImageParam.srcHeight = (uint)this.PAPER_SIZE_HEIGHT;
 					this.PrintSetting();
@@ -642,7 +642,7 @@ namespace QuaviNor
 				int result;
 				ClassPanoramaCommon.StructDivideParam structDivideParam;
 				structDivideParam.numOfDiv = (uint)d;
-				structDivideParam.overlapWidth = (uint)((int)Math.Round(unchecked((double)this.Numeric_OverlapWidth * 300.0)));
+				structDivideParam.overlapWidth = (uint)((int)Math.Round(unchecked(this.Numeric_OverlapWidth * 300.0)));
 				structDivideParam.srcWidth = (uint)this.sBmpSrc.Width;
 				structDivideParam.srcHeight = (uint)this.sBmpSrc.Height;
 				structDivideParam.dstWidth = (uint)this.PAPER_SIZE_WIDTH;
