@@ -252,8 +252,8 @@ namespace Demo.BadgePrint.WPF
                 ing.Dispose();
                 this.Dispatcher.Invoke(() =>
                 {
-                    cvtmplt.Width = (double)imgsize.Width;
-                    cvtmplt.Height = (double)imgsize.Height;
+                    cvtmplt.Width = imgsize.Width;
+                    cvtmplt.Height = imgsize.Height;
                     // Old hole elements are removed before the new set is added, so reloading
                     // never stacks two sets of holes.
                     cvtmplt_content.Children.Clear();

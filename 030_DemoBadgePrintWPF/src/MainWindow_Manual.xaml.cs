@@ -53,14 +53,14 @@ namespace Demo.BadgePrint.WPF
             {
                 System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(file_user));
                 imguser.Source = bitmapImage;
-                tb_size_user.Text = (int)bitmapImage.PixelWidth + " × " + (int)bitmapImage.PixelHeight;
+                tb_size_user.Text = bitmapImage.PixelWidth + " × " + bitmapImage.PixelHeight;
                 tb_des_user.Text = file_user;
             }
             if (File.Exists(file_templt))
             {
                 System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(file_templt));
                 imgtmplt.Source = bitmapImage;
-                tb_size_tmplt.Text = (int)bitmapImage.PixelWidth + " × " + (int)bitmapImage.PixelHeight;
+                tb_size_tmplt.Text = bitmapImage.PixelWidth + " × " + bitmapImage.PixelHeight;
                 tb_des_tmplt.Text = file_templt;
                 Task.Run(load_tmplt);
             }
@@ -81,7 +81,7 @@ namespace Demo.BadgePrint.WPF
                 file_user = openFileDialog.FileName;
                 System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(file_user));
                 imguser.Source = bitmapImage;
-                tb_size_user.Text = (int)bitmapImage.PixelWidth + " × " + (int)bitmapImage.PixelHeight;
+                tb_size_user.Text = bitmapImage.PixelWidth + " × " + bitmapImage.PixelHeight;
                 tb_des_user.Text = file_user;
 
                 // load_tmplt runs off the UI thread, so the save is marshalled back with Invoke
@@ -207,7 +207,7 @@ namespace Demo.BadgePrint.WPF
                 file_templt = openFileDialog.FileName;
                 System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(file_templt));
                 imgtmplt.Source = bitmapImage;
-                tb_size_tmplt.Text = (int)bitmapImage.PixelWidth + " × " + (int)bitmapImage.PixelHeight;
+                tb_size_tmplt.Text = bitmapImage.PixelWidth + " × " + bitmapImage.PixelHeight;
                 tb_des_tmplt.Text = file_templt;
 
                 Task.Run(() =>

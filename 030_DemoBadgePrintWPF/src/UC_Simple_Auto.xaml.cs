@@ -1213,7 +1213,7 @@ namespace Demo.BadgePrint.WPF
         {
             try
             {
-                var popup = (System.Windows.Controls.Primitives.Popup)this.popupBatchSet;
+                var popup = this.popupBatchSet;
                 if (popup?.Child is FrameworkElement child)
                 {
                     System.UiTransExt.trans(child);

@@ -123,7 +123,7 @@ namespace Demo.BadgePrint.WPF.Pages
                                     Byte cA = img_templt_new2_lock.GetPixel(x, y).A;//透明度
                                     Color cPixel = img_new_lock.GetPixel(x, y);
 
-                                    Color mypixelcolor3 = Color.FromArgb(cA, (int)cPixel.R, (int)cPixel.G, (int)cPixel.B);
+                                    Color mypixelcolor3 = Color.FromArgb(cA, cPixel.R, cPixel.G, cPixel.B);
                                     img_new_lock.SetPixel(x, y, mypixelcolor3);
                                 }
                             }
