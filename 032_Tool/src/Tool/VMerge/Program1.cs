@@ -958,7 +958,7 @@ namespace Tool.VMerge
                         Rectangle destRect = new Rectangle((int)layer.x, (int)layer.y, (int)layer.w, (int)layer.h);
                         gCommon.DrawImage(img, destRect, new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
                         destRect.Intersect(new Rectangle(0, 0, imgCommon.Width, imgCommon.Height));
-                        System.Drawing.Bitmap bmpnew = (System.Drawing.Bitmap)imgCommon.Clone(destRect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                        System.Drawing.Bitmap bmpnew = imgCommon.Clone(destRect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                         cache_path_map[file] = bmpnew;
                         img= bmpnew;
                     }
@@ -985,7 +985,7 @@ namespace Tool.VMerge
                         Rectangle destRect = new Rectangle((int)layer.x, (int)layer.y, (int)layer.w, (int)layer.h);
                         gCommon.DrawImage(imgGif, destRect, new Rectangle(0, 0, imgGif.Width, imgGif.Height), GraphicsUnit.Pixel);
                         destRect.Intersect(new Rectangle(0, 0, imgCommon.Width, imgCommon.Height));
-                        System.Drawing.Bitmap bmpnew = (System.Drawing.Bitmap)imgCommon.Clone(destRect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                        System.Drawing.Bitmap bmpnew = imgCommon.Clone(destRect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                         cache_path_map[file] = bmpnew;
                         imgGif = bmpnew;
                     }
@@ -1027,7 +1027,7 @@ namespace Tool.VMerge
                 Rectangle destRect = new Rectangle((int)layer.x, (int)layer.y, (int)layer.w, (int)layer.h);
                 gCommon.DrawImage(imgVideo, destRect, new Rectangle(0, 0, imgVideo.Width, imgVideo.Height), GraphicsUnit.Pixel);
                 destRect.Intersect(new Rectangle(0, 0, imgCommon.Width, imgCommon.Height));
-                System.Drawing.Bitmap bmpnew = (System.Drawing.Bitmap)imgCommon.Clone(destRect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                System.Drawing.Bitmap bmpnew = imgCommon.Clone(destRect, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 cache_path_map[file] = bmpnew;
                 imgVideo = bmpnew;
                 gtmp.DrawImage(cache_path_map[file], destRect, new Rectangle(0, 0, cache_path_map[file].Width, cache_path_map[file].Height), GraphicsUnit.Pixel);
@@ -1396,7 +1396,7 @@ namespace Tool.VMerge
                 int frameIndex = (int)Math.Round((double)(pos_millsec % cache.DurationMillsec) / cache.DurationMillsec * cache.BitmapFrames.Count);
                 frameIndex = Math.Min(frameIndex, cache.BitmapFrames.Count - 1);
 
-                return (Bitmap)(cache.BitmapFrames[frameIndex]);
+                return cache.BitmapFrames[frameIndex];
             }
             catch (Exception ex)
             {
