@@ -490,14 +490,14 @@ namespace PhotoApp
                 }
 
                 // GIF elements only count when GIF-to-video is turned on. A GIF element must be
-                // visible and be a web layer or layer type 204.
+                // visible and be a media or GIF layer.
                 bool gif_to_video_enabled = Tool.CfgHelper.GetCommonSetVal("enable_tmplt_gif_to_video", "") == "1";
                 if (gif_to_video_enabled)
                 {
                     bool has_video_gif_element = StaticTool.SearchObjectsWithAttribute<uiitem_base>(itemMakeInfo.view)
                         .Any(a => a != null
                             && a.visible
-                            && (a.layer_type == layertype.Media || (int)a.layer_type == 204)
+                            && (a.layer_type == layertype.Media || a.layer_type == layertype.Gif)
                             && a.file_path.ValStr().EndsWith(".gif", StringComparison.OrdinalIgnoreCase));
                     if (has_video_gif_element)
                     {
