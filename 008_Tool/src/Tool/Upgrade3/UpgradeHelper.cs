@@ -657,6 +657,11 @@ namespace Tool.Upgrade3
                         Thread.Sleep(200);
                         ok = true;
 					}
+                    if (ok && (new FileInfo(path_target).Length != f.FileSize || !string.Equals(PackHelper.GetFileMd5(path_target), f.HashValue, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        Loger.info(HELP_WORD, ("下载的文件与文件列表的大小或校验值不符：" + f.FilePath));
+                        ok = false;
+                    }
                     if (!ok) return false;
                     action_after_downpct?.Invoke(f.FilePath, 1);
                 }
