@@ -287,6 +287,8 @@ namespace Tool.Upgrade3
 				    {
                         Thread.Sleep(200);
 				    }
+                    //没有需要升级处理的文件（或文件列表读取失败），跳过本次升级
+                    if (task_hash_download_fromserver.Count == 0 && task_hash_del_fromlocal.Count == 0) return;
                     //准备关闭应用关联的进程
                     Loger.info(HELP_WORD, ("准备关闭应用关联的进程"));
                     var ok = forceCloseApp();
