@@ -266,7 +266,7 @@ namespace PhotoApp.Tool
                         break;
                     case FilterType.Ext_1:
                         // filterExtName is used only here. Other filter types ignore it, and a
-                        // blank name leaves the result zero-filled.
+                        // blank or unknown name passes the pixels through unchanged.
                         ApplyFilterByName_Ext1(filterExtName, rgbBytes, resultBytes, originalPixelCount, actualBytesPerPixel);
                         break;
                     default:
@@ -305,7 +305,7 @@ namespace PhotoApp.Tool
         /// <param name="bytesPerPixel">Bytes per pixel</param>
         private static void ApplyFilterByName_Ext1(string filterName, byte[] source, byte[] result, int pixelCount, int bytesPerPixel)
         {
-            if (string.IsNullOrWhiteSpace(filterName)) return;
+            if (string.IsNullOrWhiteSpace(filterName)) { Buffer.BlockCopy(source, 0, result, 0, source.Length); return; }
             // The palette for a name is decoded from disk only when the name differs from the
             // previous call. Repeated frames with the same filter reuse the cached arrays.
             if (filterName != last_effect_name)
@@ -314,8 +314,8 @@ namespace PhotoApp.Tool
                 last_effect_name = filterName;
             }
             // If the name has no segment, or the cache files are missing, the load returns null.
-            // The result buffer is then left untouched, still zero-filled from ApplyFilter.
-            if (last_effect_palete == null) return;
+            // The source pixels are then copied through unchanged.
+            if (last_effect_palete == null) { Buffer.BlockCopy(source, 0, result, 0, source.Length); return; }
 
             // 根据 CPU 核心数动态分块，减少线程竞争
             int partitions = Environment.ProcessorCount * 4;
