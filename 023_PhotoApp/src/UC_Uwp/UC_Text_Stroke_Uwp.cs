@@ -15,7 +15,7 @@ namespace PhotoApp.UC_Uwp
     {
         private readonly StackPanel spContainer;
         private readonly Viewbox vb;
-        private readonly uiitem_base curr_uiitem = null;
+        private uiitem_base curr_uiitem = null;
         private FontFamily text_font_family = new FontFamily("Microsoft YaHei");
         private Brush text_font_textcolor = new SolidColorBrush(Windows.UI.Colors.Black);
         private int text_split = 0;
@@ -50,6 +50,7 @@ namespace PhotoApp.UC_Uwp
             try
             {
                 var uiitem = p_uiitem as uiitem_base ?? curr_uiitem;  //兼容调试
+                curr_uiitem = uiitem;
                 Canvas.SetLeft(this, uiitem.left);
                 Canvas.SetTop(this, uiitem.top);
                 Visibility = uiitem.visible ? Windows.UI.Xaml.Visibility.Visible : Windows.UI.Xaml.Visibility.Collapsed;
@@ -77,9 +78,11 @@ namespace PhotoApp.UC_Uwp
                     if (pss[0] == "stroke-thick") stroke_thick = StaticTool.ValInt(pss[1]);
                 }
                 // Without a positive stroke-thick the text is never set here, so the control stays
-                // empty until UpdateText is called directly.
+                // empty until UpdateText is called directly. Otherwise the blocks are rebuilt even
+                // for the same caption, so new styling is applied.
                 if (stroke_thick > 0)
                 {
+                    text_last = null;
                     UpdateText(PepeLang.trans(uiitem.text.GetFmtName(uiitem.text_fmt)));
                 }
             }
@@ -94,7 +97,7 @@ namespace PhotoApp.UC_Uwp
             {
                 text = PepeLang.trans(StaticTool.ValStr(text).GetFmtName(""));
                 // Unchanged text is skipped, so repeated updates do not rebuild the character
-                // blocks.
+                // blocks; UpdateToItemVal clears text_last first to force a rebuild.
                 if (text == text_last) return;
                 text_last = text;
                 // The margin is copied now because the UI work below runs later on the dispatcher.
