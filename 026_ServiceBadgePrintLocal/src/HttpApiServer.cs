@@ -175,7 +175,7 @@ namespace Service.BadgePrint.Local
                         result = HandleStats();
                         break;
                     case "/api/clear":
-                        result = HandleClear();
+                        result = HandleClear(request);
                         break;
                     case "/api/ping":
                         result = ApiResponse.Success("pong");
@@ -321,8 +321,17 @@ namespace Service.BadgePrint.Local
         /// <summary>
         /// GET /api/clear - 清空所有记录
         /// </summary>
-        private ApiResponse HandleClear()
+        private ApiResponse HandleClear(HttpListenerRequest request)
         {
+            string origin = request.Headers["Origin"];
+            bool fromWebPage = origin != null
+                && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+                    || origin.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
+            if (!request.IsLocal || fromWebPage)
+            {
+                return ApiResponse.Error("仅允许本机清空记录", 403);
+            }
+
             if (PrintRecordDatabase.ClearAll(out string err))
             {
                 return ApiResponse.Success("清空成功");

@@ -159,6 +159,8 @@ namespace Tests.BadgeService
                 string report = JsonConvert.SerializeObject(new { guid, status = 2, mergeresult_loc_x = 5, mergeresult_loc_y = 6, mergeresult_loc_w = 70, mergeresult_loc_h = 80, mergeresult_usb = "usb9" });
                 Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/report", report).Body)["code"]);
                 Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/report", report).Body)["code"]);
+                // a clear sent by a web page (it carries the page's Origin) is refused and keeps the records
+                Assert.Equal(403, (int)JObject.Parse(Http(port, "GET", "/api/clear", origin: "http://example.com").Body)["code"]);
 
                 var list = JObject.Parse(Http(port, "GET", "/api/list?status=2&limit=50").Body);
                 var row = list["data"].Single(r => (string)r["Guid"] == guid);
@@ -264,7 +266,7 @@ namespace Tests.BadgeService
         internal class HttpResult { public string Status; public byte[] Raw; public string Body => Encoding.UTF8.GetString(Raw); }
 
         /// <summary>One HTTP/1.1 request on 127.0.0.1 with Connection: close; reads to the end.</summary>
-        internal static HttpResult Http(int port, string method, string path, string body = null)
+        internal static HttpResult Http(int port, string method, string path, string body = null, string origin = null)
         {
             using (var c = new TcpClient())
             {
@@ -272,7 +274,7 @@ namespace Tests.BadgeService
                 c.ReceiveTimeout = 15000;
                 var s = c.GetStream();
                 byte[] b = Encoding.UTF8.GetBytes(body ?? "");
-                string head = $"{method} {path} HTTP/1.1\r\nHost: 127.0.0.1:{port}\r\nConnection: close\r\n" +
+                string head = $"{method} {path} HTTP/1.1\r\nHost: 127.0.0.1:{port}\r\nConnection: close\r\n" + (origin != null ? $"Origin: {origin}\r\n" : "") +
                               (body != null ? $"Content-Type: application/json\r\nContent-Length: {b.Length}\r\n" : "") + "\r\n";
                 byte[] hb = Encoding.UTF8.GetBytes(head);
                 s.Write(hb, 0, hb.Length);
