@@ -22,9 +22,10 @@ public static class BusinessLogService
 
     /// <summary>
     /// Returns false when the text is not a JSON object. A record Seq does not take (server down, wrong
-    /// API key) throws: the audit sink sends at once and reports the failure.
+    /// API key) throws: the audit sink sends at once and reports the failure. A level given (Debug, Info,
+    /// Warning or Error, any case) is the record's level; without one the record's Severity decides.
     /// </summary>
-    public static bool UploadErrorLogFromJson(string json)
+    public static bool UploadErrorLogFromJson(string json, string? level = null)
     {
         JObject record;
         try
@@ -51,7 +52,9 @@ public static class BusinessLogService
                 object? value = prop.Value is JValue v ? v.Value : prop.Value.ToString(Formatting.None);
                 log = log.ForContext(prop.Name, value);
             }
-            log.Write(LevelOf(record["Severity"]), "[{ErrorType}] {ErrorMessage}",
+            var eventLevel = level == null ? LevelOf(record["Severity"])
+                : level.ToLower() == "info" ? LogEventLevel.Information : (LogEventLevel)Enum.Parse(typeof(LogEventLevel), level, true);
+            log.Write(eventLevel, "[{ErrorType}] {ErrorMessage}",
                 (record["ErrorType"] as JValue)?.Value, (record["ErrorMessage"] as JValue)?.Value);
         }
         return true;

@@ -106,7 +106,7 @@ static class Program
             {
                 // A false result and a thrown exception both map to exit code 3; only the success
                 // path writes to stdout.
-                var result = BusinessLogService.UploadErrorLogFromJson(jsonData);
+                var result = BusinessLogService.UploadErrorLogFromJson(jsonData, parsed.Item3);
 
                 if (result)
                 {

@@ -88,6 +88,9 @@ namespace Tests.LogUpload
             Assert.Equal(0, code);
             Assert.Contains("SUCCESS", output);
             AssertRecordArrived();
+            // the level given on the command line is the level the record is sent at
+            Assert.Equal(0, Run(ApiKey, "--json", B64(Record), "--level", "Warning").code);
+            Assert.Equal("Warning", (string)seq.Events.Last()["@l"]);
         }
 
         [Fact]
