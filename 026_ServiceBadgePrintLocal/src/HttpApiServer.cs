@@ -319,10 +319,15 @@ namespace Service.BadgePrint.Local
         }
 
         /// <summary>
-        /// GET /api/clear - 清空所有记录
+        /// POST /api/clear - 清空所有记录
         /// </summary>
         private ApiResponse HandleClear(HttpListenerRequest request)
         {
+            if (request.HttpMethod != "POST")
+            {
+                return ApiResponse.Error("请使用POST方法");
+            }
+
             string origin = request.Headers["Origin"];
             bool fromWebPage = origin != null
                 && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)

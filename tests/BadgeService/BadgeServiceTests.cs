@@ -159,8 +159,9 @@ namespace Tests.BadgeService
                 string report = JsonConvert.SerializeObject(new { guid, status = 2, mergeresult_loc_x = 5, mergeresult_loc_y = 6, mergeresult_loc_w = 70, mergeresult_loc_h = 80, mergeresult_usb = "usb9" });
                 Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/report", report).Body)["code"]);
                 Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/report", report).Body)["code"]);
-                // a clear sent by a web page (it carries the page's Origin) is refused and keeps the records
-                Assert.Equal(403, (int)JObject.Parse(Http(port, "GET", "/api/clear", origin: "http://example.com").Body)["code"]);
+                // a clear sent by a web page (it carries the page's Origin), or as a plain GET, is refused and keeps the records
+                Assert.Equal(403, (int)JObject.Parse(Http(port, "POST", "/api/clear", "", "http://example.com").Body)["code"]);
+                Assert.Equal(1, (int)JObject.Parse(Http(port, "GET", "/api/clear").Body)["code"]);
 
                 var list = JObject.Parse(Http(port, "GET", "/api/list?status=2&limit=50").Body);
                 var row = list["data"].Single(r => (string)r["Guid"] == guid);
@@ -168,7 +169,7 @@ namespace Tests.BadgeService
                 var stats = JObject.Parse(Http(port, "GET", "/api/stats").Body)["data"];
                 Assert.True((int)stats["completed"] >= 1 && (int)stats["total"] >= (int)stats["completed"]);
 
-                Assert.Equal(0, (int)JObject.Parse(Http(port, "GET", "/api/clear").Body)["code"]);
+                Assert.Equal(0, (int)JObject.Parse(Http(port, "POST", "/api/clear", "").Body)["code"]);
                 Assert.Equal(0, (int)JObject.Parse(Http(port, "GET", "/api/stats").Body)["data"]["total"]);
             }
             finally
