@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Animation;
@@ -58,17 +60,19 @@ namespace PhotoApp.Tool
         //Get Animation
         public static AnimationClock GetAnimationClock(DependencyObject obj, DependencyProperty dp)
         {
-            // The storage property is looked up on Animatable, not on obj's own type. If the
-            // member is absent, propInfo is null and the method returns null instead of throwing.
-            PropertyInfo propInfo = typeof(Animatable).GetProperty("InternalAnimationStorage", BindingFlags.Instance | BindingFlags.NonPublic);
+            // WPF keeps each animated property's clocks in the internal AnimationStorage, found
+            // through its static GetStorage(obj, dp). If the member is absent, the lookup gives
+            // null and the method returns null instead of throwing.
+            Type storageType = typeof(Animatable).Assembly.GetType("System.Windows.Media.Animation.AnimationStorage");
+            MethodInfo getStorage = storageType?.GetMethod("GetStorage", BindingFlags.Static | BindingFlags.NonPublic);
 
-            object internalAS = propInfo?.GetValue(obj);
+            object internalAS = getStorage?.Invoke(null, new object[] { obj, dp });
             if (internalAS != null)
             {
-                MethodInfo methodInfo = internalAS.GetType().GetMethod("GetCurrentTimeCore", BindingFlags.Instance | BindingFlags.NonPublic);
-                // If the invoked method returns something other than an AnimationClock, the cast
-                // yields null and the property counts as not animated.
-                AnimationClock ac = methodInfo?.Invoke(internalAS, new object[] { dp }) as AnimationClock;
+                object clocks = storageType.GetField("_animationClocks", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(internalAS);
+                // The first clock applied to the property is returned; a property held only by a
+                // snapshot value or a trigger layer has no clock list and counts as not animated.
+                AnimationClock ac = (clocks?.GetType().GetMethod("ToArray")?.Invoke(clocks, null) as AnimationClock[])?.FirstOrDefault();
                 return ac;
             }
 
