@@ -153,6 +153,18 @@ public static partial class PlatHelper
                             string acceptedErrorType = canRecoverTerminalError ? null : errorType;
                             string acceptedErrorMessage = canRecoverTerminalError ? null : entryErrorMessage;
 
+                            // An unrecoverable error fails the task whether or not the entry
+                            // carries URLs, and none of its URLs is delivered.
+                            if (hasTerminalError && !canRecoverTerminalError)
+                            {
+                                string safeErrType = string.IsNullOrWhiteSpace(errorType) ? "-" : errorType.Trim();
+                                string safeErrMsg = System.StaticTool.ValStr(entryErrorMessage);
+                                string terminalMsg = strCall + System.PepeLang.trans("合成失败，平台错误类型：") + safeErrType + System.PepeLang.trans("，说明：") + safeErrMsg;
+                                System.Loger.info_detail_group_api("API-" + inst.pho_group_set_filename.curr_pho_group_no + "-" + inst.curr_group_uid, string.Format("主动查询 到ai任务错误：{0}", JsonConvert.SerializeObject(obj["data"][x])));
+                                PublishStyleTaskFailed(inst, urlQuery, postParameters, terminalMsg, safeErrType, safeErrMsg);
+                                continue;
+                            }
+
                             foreach (var item in reqUrl_lst)
                             {
                                 string cacheKey = get_airesult_cache_key(inst, item, strCall, eleIdx, lstIdx);
@@ -187,18 +199,6 @@ public static partial class PlatHelper
                                 if (canRecoverTerminalError)
                                 {
                                     System.Loger.info_detail_group_api("API-" + inst.pho_group_set_filename.curr_pho_group_no + "-" + inst.curr_group_uid, "主动查询收到平台空引用错误，但同时存在可用媒体结果，启用客户端兜底继续下载校验。taskid:" + taskUid + ", result:" + item);
-                                }
-                                // An unrecoverable error fails the task once for each URL in the
-                                // list. With no URLs the loop body never runs, so the error goes
-                                // unreported here.
-                                if (hasTerminalError && !canRecoverTerminalError)
-                                {
-                                    string safeErrType = string.IsNullOrWhiteSpace(errorType) ? "-" : errorType.Trim();
-                                    string safeErrMsg = System.StaticTool.ValStr(entryErrorMessage);
-                                    string terminalMsg = strCall + System.PepeLang.trans("合成失败，平台错误类型：") + safeErrType + System.PepeLang.trans("，说明：") + safeErrMsg;
-                                    System.Loger.info_detail_group_api("API-" + inst.pho_group_set_filename.curr_pho_group_no + "-" + inst.curr_group_uid, string.Format("主动查询 到ai任务错误：{0}", JsonConvert.SerializeObject(obj["data"][x])));
-                                    PublishStyleTaskFailed(inst, urlQuery, postParameters, terminalMsg, safeErrType, safeErrMsg);
-                                    continue;
                                 }
                                 // Claiming ensures each result for an element/list index is
                                 // consumed once, even across repeated polls.
