@@ -62,7 +62,9 @@ namespace PhotoApp
                     }
                 }
             }
-            Storyboard anitmp = null;
+            // The local storyboard named by the event's val_text is played on each element of the
+            // group; an unknown name leaves it null.
+            AnimationHelper.key_storyboard_local_dict.TryGetValue(StaticTool.ValStr(ev_info.do_event_param?.val_text), out Storyboard anitmp);
             foreach (string curr_uicode in tcodes)
             {
                 if (UI_INST.uielement_uiitem_uicode_fe.ContainsKey(curr_uicode))
