@@ -36,9 +36,10 @@ namespace PhotoApp.Pages
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             OpenWaterPrint = cb_enable_printNFC.IsChecked.Value;
-            // A missing file aborts before the overcoat is mapped, the event fires or the window
-            // closes, but OpenWaterPrint has already been overwritten from the checkbox.
-            if (System.IO.File.Exists(imgpath.Text))
+            // With watermark printing on, a missing file aborts before the overcoat is mapped, the
+            // event fires or the window closes, but OpenWaterPrint has already been overwritten
+            // from the checkbox. With it off, the path is taken as typed.
+            if (!OpenWaterPrint || System.IO.File.Exists(imgpath.Text))
                 ImgUrl = imgpath.Text;
             else
             {
