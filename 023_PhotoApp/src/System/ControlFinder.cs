@@ -12,8 +12,9 @@ namespace System
     class ControlFinder
     {
         /// <summary>
-        /// Walks the WPF visual tree depth first. The parent is added when it matches T, and so is
-        /// each matching child. The result can be empty but is never null.
+        /// Walks the WPF visual tree depth first. The parent is added when it matches T, and each
+        /// matching descendant is added once, by its own call. The result can be empty but is
+        /// never null.
         /// </summary>
         public static List<T> FindAllChildrenOfType<T>(DependencyObject parent) where T : DependencyObject
         {
@@ -27,21 +28,16 @@ namespace System
             }
             int childrenCount = VisualTreeHelper.GetChildrenCount(parent);
             // A GroupBox with no visual children yet, for example before its template is applied,
-            // is searched through its Content instead. The result of that search is returned
-            // directly.
+            // is searched through its Content instead, after the GroupBox itself.
             if (childrenCount == 0)
             {
                 //visual报错的会直接退出 尝试通过 content 控件的形式
                 if (parent is GroupBox && (parent as GroupBox).Content != null)
-                    return FindAllChildrenOfType<T>((parent as GroupBox).Content as DependencyObject);
+                    foundControls.AddRange(FindAllChildrenOfType<T>((parent as GroupBox).Content as DependencyObject));
             }
             for (int i = 0; i < childrenCount; i++)
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T)
-                {
-                    foundControls.Add((T)child);
-                }
                 foundControls.AddRange(FindAllChildrenOfType<T>(child));
             }
             return foundControls;
