@@ -124,18 +124,19 @@ namespace PhotoApp.Camera
         {
             if(timer_UpdateReuslt != null)
             {
-                timer_UpdateReuslt.Abort();
                 timer_UpdateReuslt = null;
             }
             timer_UpdateReuslt = new Thread(() =>
             {
-                while (true)
+                while (timer_UpdateReuslt == Thread.CurrentThread)
                 {
-                    // The result region is polled every 10 ms on a dedicated thread.
+                    // The result region is polled every 10 ms on a dedicated thread, until
+                    // another thread replaces it or the helper closes.
                     Thread.Sleep(10);
                     UpdateResultTimer_Tick(null, null);
                 }
             });
+            timer_UpdateReuslt.IsBackground = true;
             timer_UpdateReuslt.Start();
         }
 
@@ -168,7 +169,7 @@ namespace PhotoApp.Camera
         {
             try
             {
-                timer_UpdateReuslt?.Abort();
+                timer_UpdateReuslt = null;
                 sharedMemoryTask?.Dispose();
                 sharedMemoryResult?.Dispose();
                 // Every process named vdcutoutlib is killed, including any not started by this
