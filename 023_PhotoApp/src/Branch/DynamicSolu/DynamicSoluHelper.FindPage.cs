@@ -53,13 +53,15 @@ namespace PhotoApp.Branch.DynamicSolu
                         else if (chi.layer_type == layertype.BG_Container)
                         {
                             // For a video group, data is a JSON array of strings, whereas for an
-                            // image it is a single path.
+                            // image it is a single path. Each path becomes a video layer the size
+                            // of the group.
                             Newtonsoft.Json.Linq.JArray videolist = ele.value.data;
                             var listVideo = new List<string>();
                             foreach (var item in videolist)
                             {
                                 listVideo.Add((string)item);
                             }
+                            chi.ele_childs = listVideo.ConvertAll(v => new uiitem_base() { layer_type = layertype.Media, file_path = v, width = chi.width, height = chi.height });
                         }
                         re.ele_childs.Add(chi);
                     }
