@@ -3708,7 +3708,7 @@ namespace PanoramaPrintSample
                     else
                     {
                         Console.WriteLine("[错误] 设置全景打印参数失败");
-                        break;
+                        return false;
                     }
                 }
             }

@@ -254,6 +254,18 @@ namespace Tests.Panorama
                     ((ComboBox)Find(form, "ComboBox_Resolution")).SelectedIndex = 1;
                     ((Button)Find(form, "Button_ProcAndPrint")).PerformClick();
                     Assert.Equal(3, NewPdfs(before, 3).Length);
+                    // A panorama setting the printer refuses (its strip count is full) ends the print at
+                    // once; it does not wait for a Printing status until Cancel.
+                    var sent = typeof(DnpPrinterStandIn).GetField("StripsSent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                    sent.SetValue(null, 400);
+                    bool cancelled = false;
+                    var cancel = new System.Windows.Forms.Timer { Interval = 10000 };
+                    cancel.Tick += delegate { cancel.Stop(); cancelled = true; ((Button)Find(form, "Button2")).PerformClick(); };
+                    cancel.Start();
+                    ((Button)Find(form, "Button_ProcAndPrint")).PerformClick();
+                    cancel.Stop();
+                    sent.SetValue(null, 0);
+                    Assert.False(cancelled, "the print waited until Cancel");
                     // File > Exit stores the settings (and then ends the process, so it is not clicked here).
                     typeof(FormPanoramaApp).GetMethod("StoreReg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
                     form.Close();
