@@ -45,7 +45,7 @@ namespace QuaviNor
         public static extern bool OpenPrinter([MarshalAs(UnmanagedType.LPWStr)] string src, ref IntPtr hPrinter, int pd);
 
         [DllImport("winspool.Drv", CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.StdCall, EntryPoint = "EnumJobsA", SetLastError = true)]
-        public static extern int EnumJobs(int hPrinter, int FirstJob, int NoJobs, int Level, ref IntPtr pJob, int cdBuf, ref int pcbNeeded, ref int pcReturned);
+        public static extern int EnumJobs(IntPtr hPrinter, int FirstJob, int NoJobs, int Level, IntPtr pJob, int cdBuf, ref int pcbNeeded, ref int pcReturned);
 
         [DllImport("winspool.Drv", CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.StdCall, EntryPoint = "ClosePrinter", SetLastError = true)]
         public static extern bool ClosePrinter(IntPtr hPrinter);
