@@ -98,6 +98,7 @@ namespace PhotoApp.UC
             // keeps whatever it held.
             if (stroke_thick > 0)
             {
+                text_last = null;
                 // The item's format is applied here, and UpdateText then formats again with an
                 // empty pattern.
                 UpdateText(FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt));
@@ -113,8 +114,9 @@ namespace PhotoApp.UC
        
         public async void UpdateText(string text)
         {
-            // As in UC_Text_Split, unchanged text returns early, and the pooled blocks are reused
-            // for each character.
+            // As in UC_Text_Split, unchanged text returns early (UpdateToItemVal clears text_last
+            // first, so new styling is applied), and the pooled blocks are reused for each
+            // character.
             text = FileNameHelper.GetFmtName(text.ValStr(), "");
             if (text == text_last)
                 return;
