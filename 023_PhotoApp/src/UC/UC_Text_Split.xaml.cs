@@ -51,6 +51,7 @@ namespace PhotoApp.UC
             // unparsable text gives a gap of zero.
             text_split = StaticTool.ValStr(curr_uiitem.ext_2).Replace("text-split:", "").ValInt();
             var text = FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt);
+            text_last = null;
             UpdateText(text);
             if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Left) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
             else if ((HorizontalAlignment)uiitem.horizontalAlignment == HorizontalAlignment.Right) vb.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
@@ -121,7 +122,7 @@ namespace PhotoApp.UC
         string text_last = "";
         /// <summary>
         /// Repeat calls with the same formatted text return at once, so the row is rebuilt only
-        /// when the text changes.
+        /// when the text changes or UpdateToItemVal clears text_last to apply new styling.
         /// </summary>
         public async void UpdateText(string text)
         {
