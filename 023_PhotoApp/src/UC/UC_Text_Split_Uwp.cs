@@ -117,6 +117,7 @@ namespace PhotoApp.UC
 
                 var text = System.PepeLang.trans(FileNameHelper.GetFmtName(a.text, a.text_fmt));
 
+                text_last = null;
                 UpdateText(text);
 
                 //vb前置的对齐控制
@@ -141,8 +142,8 @@ namespace PhotoApp.UC
             {
                 text = StaticTool.ValStr(text).GetFmtName("");
 
-                // Unchanged text is skipped, so colour, font or spacing changes only show once the
-                // text itself changes.
+                // Unchanged text is skipped; UpdateToItemVal clears text_last first, so colour, font
+                // or spacing changes still rebuild the row.
                 if (text == text_last) return;
                 text_last = text;
 
