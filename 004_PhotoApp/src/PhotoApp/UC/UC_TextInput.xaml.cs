@@ -445,6 +445,7 @@ namespace PhotoApp.UC
             this.text_split = uiitem.ext_2.ValStr().Replace("text-split:", "").ValInt();
 
 			string txt = FileNameHelper.GetFmtName(uiitem.text, uiitem.text_fmt);
+            text_last = null; // colour, font or gap may have changed, so the same text is rebuilt too
             this.UpdateText(txt);
           
             if (uiitem.horizontalAlignment == System.HorizontalAlignment.Left)
@@ -531,7 +532,8 @@ namespace PhotoApp.UC
         public async void UpdateText(string text)
         {
             text = FileNameHelper.GetFmtName(text.ValStr(), "");
-            // Unchanged text returns early, so repeated updates do not rebuild the characters.
+            // Unchanged text returns early, so repeated updates do not rebuild the characters;
+            // UpdateToItemVal clears text_last first, so its styling always reaches them.
             if (text == text_last)
                 return;
 
