@@ -240,11 +240,13 @@ namespace System
                 try
                 {
                     // Each call pushes the due time forward. If a worker for the key is already
-                    // waiting, it picks up the new time and no second worker starts.
+                    // waiting, it picks up the new time and no second worker starts. A worker
+                    // clears its flag once past its due time, so a call then starts a new one.
                     plan_to_pub_camera_list_change_time[key] = DateTime.Now.AddMilliseconds(delayMillSec);
                     if (plan_to_pub_camera_list_change_time_taskgoing.ContainsKey(key) && plan_to_pub_camera_list_change_time_taskgoing[key]) return;
                     Task.Run(new Action(() =>
                     {
+                        bool handed_over = false;
                         try
                         {
                             // The busy flag is set on the worker thread, so two calls close
@@ -264,6 +266,15 @@ namespace System
                                 }
                                 else
                                 {
+                                    // Checked again under the lock: a call since then moved the
+                                    // due time, so keep waiting. Otherwise this worker takes no
+                                    // more calls, and a call from here on starts a new worker.
+                                    lock (DelayToPubCameraListChanged_locker)
+                                    {
+                                        if (DateTime.Now < plan_to_pub_camera_list_change_time[key]) continue;
+                                        plan_to_pub_camera_list_change_time_taskgoing[key] = false;
+                                        handed_over = true;
+                                    }
                                     try
                                     {
                                         action?.Invoke();
@@ -277,7 +288,7 @@ namespace System
                         }
                         finally
                         {
-                            plan_to_pub_camera_list_change_time_taskgoing[key] = false;
+                            if (!handed_over) plan_to_pub_camera_list_change_time_taskgoing[key] = false;
                         }
                     }));
                 }

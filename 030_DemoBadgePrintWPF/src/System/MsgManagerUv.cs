@@ -108,10 +108,12 @@ namespace System
                 // 500ms delay run the action at about 800ms.
                 plan_to_pub_camera_list_change_time[key] = DateTime.Now.AddMilliseconds(delayMillSec);
                 // Only one waiting worker per key; later calls just move its deadline and return.
+                // A worker clears its flag once past its deadline, so a call then starts a new one.
                 if (plan_to_pub_camera_list_change_time_taskgoing.ContainsKey(key) && plan_to_pub_camera_list_change_time_taskgoing[key]) return;
                 plan_to_pub_camera_list_change_time_taskgoing[key] = true;
                 System.Threading.Tasks.Task.Run(new Action(() =>
                 {
+                    bool handed_over = false;
                     try
                     {
                         while (true)
@@ -124,6 +126,15 @@ namespace System
                             }
                             else //到了执行时间，延迟时间到了之前这段时间里没有再次请求public
                             {
+                                // Checked again under the lock: a call since then moved the
+                                // deadline, so keep waiting. Otherwise this worker takes no more
+                                // calls, and a call from here on starts a new worker.
+                                lock (DelayToPubCameraListChanged_locker)
+                                {
+                                    if (DateTime.Now < plan_to_pub_camera_list_change_time[key]) continue;
+                                    plan_to_pub_camera_list_change_time_taskgoing[key] = false;
+                                    handed_over = true;
+                                }
                                 try
                                 {
                                     // The action runs once per quiet period, on a thread-pool
@@ -138,7 +149,7 @@ namespace System
                             }
                         }
                     }
-                    finally { plan_to_pub_camera_list_change_time_taskgoing[key] = false; }
+                    finally { if (!handed_over) plan_to_pub_camera_list_change_time_taskgoing[key] = false; }
                 }));
             }
 
