@@ -319,6 +319,19 @@ namespace Service.BadgePrint.Local
         }
 
         /// <summary>
+        /// True for a request from this machine that no web page sent (a page's request carries an
+        /// http(s) Origin).
+        /// </summary>
+        private static bool IsLocalNotWebPage(HttpListenerRequest request)
+        {
+            string origin = request.Headers["Origin"];
+            bool fromWebPage = origin != null
+                && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+                    || origin.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
+            return request.IsLocal && !fromWebPage;
+        }
+
+        /// <summary>
         /// POST /api/clear - 清空所有记录
         /// </summary>
         private ApiResponse HandleClear(HttpListenerRequest request)
@@ -328,11 +341,7 @@ namespace Service.BadgePrint.Local
                 return ApiResponse.Error("请使用POST方法");
             }
 
-            string origin = request.Headers["Origin"];
-            bool fromWebPage = origin != null
-                && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
-                    || origin.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
-            if (!request.IsLocal || fromWebPage)
+            if (!IsLocalNotWebPage(request))
             {
                 return ApiResponse.Error("仅允许本机清空记录", 403);
             }
@@ -380,11 +389,7 @@ namespace Service.BadgePrint.Local
                     return ApiResponse.Error("path 参数为空");
                 }
 
-                string origin = request.Headers["Origin"];
-                bool fromWebPage = origin != null
-                    && (origin.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
-                        || origin.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
-                if (!request.IsLocal || fromWebPage)
+                if (!IsLocalNotWebPage(request))
                 {
                     return ApiResponse.Error("仅允许本机注册文件", 403);
                 }
