@@ -100,7 +100,7 @@ namespace PhotoApp.Branch.DynamicSolu
                         }
                         else if (eleType == "video-group")
                         {
-                            uia_ele.layer_type = layertype.Media;
+                            uia_ele.layer_type = layertype.BG_Container;
                         }
 
                         // 层级
@@ -129,7 +129,7 @@ namespace PhotoApp.Branch.DynamicSolu
                             // 图片路径
                             uia_ele.file_path = (string)element.data.value;
                         }
-                        else if (uia_ele.layer_type == layertype.Media)
+                        else if (uia_ele.layer_type == layertype.BG_Container)
                         {
                             // 视频序列目录
                             JArray jarr = element.data.value;
@@ -138,6 +138,7 @@ namespace PhotoApp.Branch.DynamicSolu
                             {
                                 photo_seqs.Add((string)j);
                             }
+                            uia_ele.ele_childs = photo_seqs.ConvertAll(v => new uiitem_base() { layer_type = layertype.Media, file_path = v, width = uia_ele.width, height = uia_ele.height });
                         }
 
                         page_item.ele_childs.Add(uia_ele);
