@@ -202,7 +202,7 @@ namespace PhotoApp.View
                                             // the home handler enables again; if a step of the
                                             // cycle is added, it must be added to both lists.
                                             id = "s2-47ddd6e2-99d8-4e55-9dfa-5b93684ad3ad",
-                                            do_event = eventtype.do_animation,
+                                            do_event = eventtype.disable_do_event,
                                             is_asyn  = false,
                                             do_event_param = new param_info()
                                             {
@@ -703,7 +703,7 @@ namespace PhotoApp.View
                              // the later delays (600, 700, 1000 and 2100 ms) spread the restore
                              // over about two seconds.
                              id = "s2-id-enable-loop-event",
-                             do_event = eventtype.do_animation,
+                             do_event = eventtype.enable_doevent,
                              do_event_delay = 500,
                              do_event_param = new param_info()
                              {
