@@ -170,7 +170,7 @@ new do_event_info { id = "ev-check-startdraw", do_event = eventtype.event_ext, i
 val = "do-not-continue-if-not-success",
 val_text = "before-startdraw"
 }, event_name = "阻塞执行：当接收到指定的信号，才继续执行该事件的后续事件，do-not-continue-if-not-success 如果当前未完成确认，则放弃后续事件的执行", event_ext_name = "stop-to-check-common"  },
-new do_event_info{ id = "47ddd6e2-99d8-4e55-9dfa-5b93684ad3ad", do_event = eventtype.stop_animation, is_asyn = false, do_event_param = new param_info{
+new do_event_info{ id = "47ddd6e2-99d8-4e55-9dfa-5b93684ad3ad", do_event = eventtype.disable_do_event, is_asyn = false, do_event_param = new param_info{
 id = "580fcca6-1d6d-4cd7-9d00-56e164bd70dc", 
 target_uicode = "id-ev-idx-ani-1,id-ev-idx-ani-2,id-ev-idx-ani-3,id-ev-idx-ani-4,id-ev-idx-ani-5" 
 }, event_name="停止循环动画" },
@@ -1236,7 +1236,7 @@ id = "7ffd6d5c-25bf-4917-b987-b071249f97e3",
 val = "1000"
 }, event_name = "更新socket数据获取频率", event_ext_name = "update-socket-interval"  },
 new do_event_info { id = "1e13853c-f91e-4854-bec7-be13e09c5d97", do_event = eventtype.event_ext, do_event_delay = 500, event_name = "暂停所有loading,避免浪费资源", event_ext_name = "pause-loading"  },
-new do_event_info { id = "id-enable-loop-event", do_event = eventtype.do_animation, do_event_delay = 500, do_event_param = new param_info{
+new do_event_info { id = "id-enable-loop-event", do_event = eventtype.enable_doevent, do_event_delay = 500, do_event_param = new param_info{
 id = "ad8bbd35-9f16-473d-a892-0e1fffdd2b75", 
 target_uicode = "id-ev-idx-ani-1,id-ev-idx-ani-2,id-ev-idx-ani-3,id-ev-idx-ani-4,id-ev-idx-ani-5"
 }, event_name = "恢复循环动画，稍微延迟，避免影响其他页面的过渡动画" },
