@@ -187,7 +187,7 @@ namespace PhotoApp.View
                                             , new do_event_info()
                                             {
                                                 id = "99259d5b-8f4e-4d05-80e8-4ccdfd0a1a1d"
-                                                ,do_event = eventtype.stop_animation
+                                                ,do_event = eventtype.disable_do_event
                                                 ,do_event_param = new param_info(){ id = "eb9d51c7-7cc7-4e31-8074-4bafb91207cb",target_uicode = "id-ev-idx-ani-1,id-ev-idx-ani-2,id-ev-idx-ani-3,id-ev-idx-ani-4,id-ev-idx-ani-5" }
                                                 , is_asyn = false
                                                 ,event_name = "停止循环动画"
@@ -1302,7 +1302,7 @@ namespace PhotoApp.View
                                 ,do_event_delay = 500,event_name="暂停所有loading,避免浪费资源",event_ext_name="pause-loading"
                             },new do_event_info()
                             {
-                                 id = "id-enable-loop-event",do_event_delay = 500,do_event = eventtype.do_animation
+                                 id = "id-enable-loop-event",do_event_delay = 500,do_event = eventtype.enable_doevent
                                 ,do_event_param = new param_info(){id="ef6c1449-6f6b-44f0-864d-91ca2dc4496b",target_uicode = "id-ev-idx-ani-1,id-ev-idx-ani-2,id-ev-idx-ani-3,id-ev-idx-ani-4,id-ev-idx-ani-5"}
                                 ,event_name = "恢复循环动画，稍微延迟，避免影响其他页面的过渡动画"
                             },new do_event_info()
