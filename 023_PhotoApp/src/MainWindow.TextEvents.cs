@@ -56,7 +56,8 @@ namespace PhotoApp
                     var needdo_items = new List<uiitem_base>();
 
                     // Each code is resolved against only one dictionary, in this priority: item
-                    // id, then item code, then event id, then the all-id table. A code present in
+                    // id, then item code, then event id (with the events nested under it, as
+                    // disable_do_event takes them), then the all-id table. A code present in
                     // several tables is treated as the first match only.
                     if (solu_id_item_dict.ContainsKey(tcode_2))
                     {
@@ -69,6 +70,7 @@ namespace PhotoApp
                     else if (solu_evid_events_dict.ContainsKey(tcode_2))
                     {
                         needdo_evs.AddRange(solu_evid_events_dict[tcode_2]);
+                        if (solu_allid_events_dict.ContainsKey(tcode_2)) needdo_evs.AddRange(solu_allid_events_dict[tcode_2]);
                     }
                     else if (solu_allid_events_dict.ContainsKey(tcode_2))
                     {
