@@ -485,9 +485,9 @@ namespace PhotoApp
                     template_ht = tmp_ht,
                     pinfo = StaticTool.DeepCopy(pinfo),//拷贝出一个副本，来实现 打印参数的临时化，而不影响原始的默认打印机参数
 
-                    cut_type = aistyle.cut_type,
-                    isClient = aistyle.isClient,
-                    aiStyle = aistyle.aistyle_id,
+                    cut_type = aistyle?.cut_type ?? 0,
+                    isClient = aistyle?.isClient ?? false,
+                    aiStyle = aiStyle,
 
                 };
                 PrintFlowDiagnostics.LogQueue("EVENT_print-before-enqueue", item, pinfo, null);
