@@ -477,8 +477,8 @@ namespace PhotoApp
                         pcount = 1,
                         template_wd = wd,
                         template_ht = ht,
-                        cut_type = print_set.cut_type,
-                        isClient = print_set.isClient,
+                        cut_type = print_set?.cut_type ?? 0,
+                        isClient = print_set?.isClient ?? false,
                         pho_type = glbinfo.curr_photype.GetHashCode(),
                     };
                     data_ret[4] = img;
