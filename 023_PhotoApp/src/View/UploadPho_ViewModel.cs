@@ -148,8 +148,9 @@ namespace PhotoApp.View
             }
             catch (Exception ex)
             {
-                // An exception stops the loop, and wait_pho_result_count stays at the full count,
-                // so later results can never match it.
+                // An exception stops the loop and drops the batch, so later camera shots are not
+                // counted as its results.
+                wait_pho_result_count = 0;
                 Loger.error(ex);
             }
             finally
