@@ -67,6 +67,9 @@ namespace PhotoApp.Camera
         {
             try
             {
+                // An image longer than the 1048572-byte payload is refused before the state is
+                // touched, so the region stays free for later frames; the error shows in the box.
+                if (imgBs.Length > SHARED_MEMORY_SIZE - sizeof(int)) throw new ArgumentException("image too long for shared memory: " + imgBs.Length);
                 using (var accessor = sharedMemoryTask.CreateViewAccessor())
                 {
                     int state = accessor.ReadInt32(0);
@@ -77,8 +80,6 @@ namespace PhotoApp.Camera
                     {
                         bool isWriteReady = true;
                         accessor.Write(0, DataStatus.WriteReady.GetHashCode());
-                        // An image longer than 1048572 bytes throws here. The state is then left
-                        // as WriteReady, and the error is shown in a message box.
                         accessor.WriteArray(sizeof(int), imgBs, 0, imgBs.Length);
                         bool isWriteDone = true;
                         accessor.Write(0, DataStatus.WriteDone.GetHashCode());
