@@ -108,10 +108,11 @@ namespace System
                     string[] types = StaticTool.ValStr(cdev.conditions[0].subscriber_type).Split(new char[] { ',' });
                     if (!types.Contains(msgtype)) continue;
                     if (cdev.events == null || cdev.events.Count == 0) continue;
-                    // The arguments are written onto the shared event objects, so a later publish
-                    // overwrites what an earlier one left there.
-                    cdev.events.ForEach(a => a.subscriber_data = args);
-                    UI_INST.do_events(new List<condition_event_info>() { cdev }, false);
+                    // Each publish runs its own copy of the events carrying its arguments, so a
+                    // later publish cannot overwrite what handlers of this one still read.
+                    var cdev_run = new condition_event_info { conditions = cdev.conditions, events = StaticTool.DeepCopy(cdev.events) };
+                    cdev_run.events.ForEach(a => a.subscriber_data = args);
+                    UI_INST.do_events(new List<condition_event_info>() { cdev_run }, false);
                 }
             }
             // Only the first condition of each item decides whether it is a subscriber trigger.
@@ -165,10 +166,11 @@ namespace System
                     string[] types = StaticTool.ValStr(cdev.conditions[0].subscriber_type).Split(new char[] { ',' });
                     if (!types.Contains(msgtype)) continue;
                     if (cdev.events == null || cdev.events.Count == 0) continue;
-                    cdev.events.ForEach(a => a.subscriber_data = args);
+                    var cdev_run = new condition_event_info { conditions = cdev.conditions, events = StaticTool.DeepCopy(cdev.events) };
+                    cdev_run.events.ForEach(a => a.subscriber_data = args);
                     StaticTool.do_thread_from_pool(new Action(() =>
                     {
-                        UI_INST.do_events(new List<condition_event_info>() { cdev }, true);
+                        UI_INST.do_events(new List<condition_event_info>() { cdev_run }, true);
                     }), 0);
                 }
             }
