@@ -42,6 +42,7 @@ namespace CameraControl.Devices.Example
         static int crnum = 0;
         private static int idxtmp = 0;
         private static byte[] pic_last_in_video_tmp = null;
+        private readonly object photo_captured_locker = new object();
 
         /// <summary>
         /// The photo paths are stored before dispatching on the camera type. The capture handlers
@@ -1402,13 +1403,12 @@ namespace CameraControl.Devices.Example
         private void DeviceManager_PhotoCaptured(object sender, PhotoCapturedEventArgs eventArgs)
         {
             // The capture event is handed to a pool thread so the device manager's event thread is
-            // not held up by the file transfer, filtering and pipeline work. As a result
-            // PhotoCaptured runs concurrently with the UI, and the shared curr_capturepho_* fields
-            // can be read while another call is setting them.
+            // not held up by the file transfer, filtering and pipeline work. The handlers run one
+            // at a time, because they share the curr_capturepho_* byte and path fields.
             Task.Run(() => {
                 // Any exception from the handler stays inside the task, because PhotoCaptured
                 // catches and logs everything itself.
-                PhotoCaptured(eventArgs);
+                lock (photo_captured_locker) PhotoCaptured(eventArgs);
             });
         }
 
