@@ -117,19 +117,17 @@ namespace System
         }
 
         /// <summary>
-        /// The property is looked up by reflection. If no public TemplatedParent exists on the
-        /// runtime type, the result is false, which means not templated.
+        /// UWP elements have no public TemplatedParent. The root of a control's template has no
+        /// Parent in the object tree (only Content or Children values get one), yet its visual
+        /// parent is that Control; such an element counts as templated.
         /// </summary>
         private static bool HasTemplatedParent(global::Windows.UI.Xaml.FrameworkElement element)
         {
             if (element == null)
                 return false;
 
-            PropertyInfo prop = element.GetType().GetProperty("TemplatedParent");
-            if (prop == null)
-                return false;
-
-            return prop.GetValue(element, null) != null;
+            return element.Parent == null
+                && global::Windows.UI.Xaml.Media.VisualTreeHelper.GetParent(element) is global::Windows.UI.Xaml.Controls.Control;
         }
     }
 }
