@@ -41,11 +41,11 @@ namespace System
                 }
 
                 string tooltiptrans = getTextBeforeTrans(ctrl, StaticTool.ValStr(ctrl.ToolTip));
-                // A null, empty or whitespace tooltip is normalised to null instead of being
-                // translated.
-                if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                // A tooltip element is left as it is. Otherwise a null, empty or whitespace tooltip
+                // is normalised to null instead of being translated.
+                if (!(ctrl.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                     ctrl.ToolTip = PepeLang.trans(tooltiptrans);
-                else
+                else if (!(ctrl.ToolTip is DependencyObject))
                     ctrl.ToolTip = null;
                 return;
             }
@@ -62,9 +62,9 @@ namespace System
                 }
 
                 string tooltiptrans = getTextBeforeTrans(ctrl, StaticTool.ValStr(ctrl.ToolTip));
-                if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                if (!(ctrl.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                     ctrl.ToolTip = PepeLang.trans(tooltiptrans);
-                else
+                else if (!(ctrl.ToolTip is DependencyObject))
                     ctrl.ToolTip = null;
                 return;
             }
@@ -80,9 +80,9 @@ namespace System
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(textBlock, StaticTool.ValStr(textBlock.ToolTip));
-                if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                if (!(textBlock.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                     textBlock.ToolTip = PepeLang.trans(tooltiptrans);
-                else
+                else if (!(textBlock.ToolTip is DependencyObject))
                     textBlock.ToolTip = null;
                 return;
             }
@@ -96,9 +96,9 @@ namespace System
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(run, StaticTool.ValStr(run.ToolTip));
-                if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                if (!(run.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                     run.ToolTip = PepeLang.trans(tooltiptrans);
-                else
+                else if (!(run.ToolTip is DependencyObject))
                     run.ToolTip = null;
                 return;
             }
@@ -112,9 +112,9 @@ namespace System
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(textBox, StaticTool.ValStr(textBox.ToolTip));
-                if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                if (!(textBox.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                     textBox.ToolTip = PepeLang.trans(tooltiptrans);
-                else
+                else if (!(textBox.ToolTip is DependencyObject))
                     textBox.ToolTip = null;
                 return;
             }
@@ -155,9 +155,9 @@ namespace System
                         setTextchangeGo(true);
 
                         string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
-                        if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                        if (!(item.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                             item.ToolTip = PepeLang.trans(tooltiptrans);
-                        else
+                        else if (!(item.ToolTip is DependencyObject))
                             item.ToolTip = null;
                     }
                 }
@@ -192,9 +192,9 @@ namespace System
                             setTextchangeGo(true);
 
                             string tooltiptrans = getTextBeforeTrans(combo_item, StaticTool.ValStr(combo_item.ToolTip));
-                            if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                            if (!(combo_item.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                                 combo_item.ToolTip = PepeLang.trans(tooltiptrans);
-                            else
+                            else if (!(combo_item.ToolTip is DependencyObject))
                                 combo_item.ToolTip = null;
                         }
                     }
@@ -229,9 +229,9 @@ namespace System
                             setTextchangeGo(true);
 
                             string tooltiptrans = getTextBeforeTrans(run, StaticTool.ValStr(run.ToolTip));
-                            if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                            if (!(run.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                                 run.ToolTip = PepeLang.trans(tooltiptrans);
-                            else
+                            else if (!(run.ToolTip is DependencyObject))
                                 run.ToolTip = null;
                         }
                     }
@@ -244,9 +244,9 @@ namespace System
                     setTextchangeGo(true);
 
                     string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
-                    if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                    if (!(item.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                         item.ToolTip = PepeLang.trans(tooltiptrans);
-                    else
+                    else if (!(item.ToolTip is DependencyObject))
                         item.ToolTip = null;
                 }
             }
@@ -265,9 +265,9 @@ namespace System
                 setTextchangeGo(true);
 
                 string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
-                if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                if (!(item.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                     item.ToolTip = PepeLang.trans(tooltiptrans);
-                else
+                else if (!(item.ToolTip is DependencyObject))
                     item.ToolTip = null;
             }
 
@@ -289,9 +289,9 @@ namespace System
                     setTextchangeGo(true);
 
                     string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
-                    if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                    if (!(item.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                         item.ToolTip = PepeLang.trans(tooltiptrans);
-                    else
+                    else if (!(item.ToolTip is DependencyObject))
                         item.ToolTip = null;
                 }
             }
@@ -323,9 +323,9 @@ namespace System
                         setTextchangeGo(true);
 
                         string tooltiptrans = getTextBeforeTrans(item, StaticTool.ValStr(item.ToolTip));
-                        if (!string.IsNullOrWhiteSpace(tooltiptrans))
+                        if (!(item.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(tooltiptrans))
                             item.ToolTip = PepeLang.trans(tooltiptrans);
-                        else
+                        else if (!(item.ToolTip is DependencyObject))
                             item.ToolTip = null;
                     }
                     else if (item.Content is DependencyObject)
