@@ -337,12 +337,13 @@ namespace System
                         textchange_go = true;
 
                         var it_str_tooltip = get_tooltip_before_trans(it, it.ToolTip.ValStr());
-                        // An empty or whitespace-only source tooltip makes the tooltip null.
-                        if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                        // A tooltip element is left as it is. Otherwise an empty or whitespace-only
+                        // source tooltip makes the tooltip null.
+                        if (!(it.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                         {
                             it.ToolTip = it_str_tooltip.trans();
                         }
-                        else
+                        else if (!(it.ToolTip is DependencyObject))
                         {
                             it.ToolTip = null;
                         }
@@ -375,11 +376,11 @@ namespace System
                             textchange_go = true;
 
                             var it_str_tooltip = get_tooltip_before_trans(run, run.ToolTip.ValStr());
-                            if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                            if (!(run.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                             {
                                 run.ToolTip = it_str_tooltip.trans();
                             }
-                            else
+                            else if (!(run.ToolTip is DependencyObject))
                             {
                                 run.ToolTip = null;
                             }
@@ -388,11 +389,11 @@ namespace System
                     }
 
                     var obj_str_tooltip = get_tooltip_before_trans(obj, obj.ToolTip.ValStr());
-                    if (!string.IsNullOrWhiteSpace(obj_str_tooltip))
+                    if (!(obj.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(obj_str_tooltip))
                     {
                         obj.ToolTip = obj_str_tooltip.trans();
                     }
-                    else
+                    else if (!(obj.ToolTip is DependencyObject))
                     {
                         obj.ToolTip = null;
                     }
@@ -405,11 +406,11 @@ namespace System
                     textchange_go = true;
 
                     var it_str_tooltip = get_tooltip_before_trans(obj, obj.ToolTip.ValStr());
-                    if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                    if (!(obj.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                     {
                         obj.ToolTip = it_str_tooltip.trans();
                     }
-                    else
+                    else if (!(obj.ToolTip is DependencyObject))
                     {
                         obj.ToolTip = null;
                     }
@@ -426,11 +427,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(obj, obj.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(obj.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     obj.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(obj.ToolTip is DependencyObject))
                 {
                     obj.ToolTip = null;
                 }
@@ -450,11 +451,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(obj, obj.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(obj.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     obj.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(obj.ToolTip is DependencyObject))
                 {
                     obj.ToolTip = null;
                 }
@@ -478,11 +479,11 @@ namespace System
                             textchange_go = true;
 
                             var it_str_tooltip = get_tooltip_before_trans(obj, obj.ToolTip.ValStr());
-                            if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                            if (!(obj.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                             {
                                 obj.ToolTip = it_str_tooltip.trans();
                             }
-                            else
+                            else if (!(obj.ToolTip is DependencyObject))
                             {
                                 obj.ToolTip = null;
                             }
@@ -512,11 +513,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(content_control, content_control.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(content_control.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     content_control.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(content_control.ToolTip is DependencyObject))
                 {
                     content_control.ToolTip = null;
                 }
@@ -531,11 +532,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(text_block, text_block.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(text_block.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     text_block.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(text_block.ToolTip is DependencyObject))
                 {
                     text_block.ToolTip = null;
                 }
@@ -550,11 +551,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(run, run.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(run.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     run.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(run.ToolTip is DependencyObject))
                 {
                     run.ToolTip = null;
                 }
@@ -569,11 +570,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(text_box, text_box.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(text_box.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     text_box.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(text_box.ToolTip is DependencyObject))
                 {
                     text_box.ToolTip = null;
                 }
@@ -589,11 +590,11 @@ namespace System
                 textchange_go = true;
 
                 var it_str_tooltip = get_tooltip_before_trans(headered_content_control, headered_content_control.ToolTip.ValStr());
-                if (!string.IsNullOrWhiteSpace(it_str_tooltip))
+                if (!(headered_content_control.ToolTip is DependencyObject) && !string.IsNullOrWhiteSpace(it_str_tooltip))
                 {
                     headered_content_control.ToolTip = it_str_tooltip.trans();
                 }
-                else
+                else if (!(headered_content_control.ToolTip is DependencyObject))
                 {
                     headered_content_control.ToolTip = null;
                 }
