@@ -144,7 +144,7 @@ namespace PhotoApp.Tool
                 else if (requirement.PropertyType.IsClass)
                     resultSb.AppendLine(whiteSpace + requirement.Name + " =  " + (requirement_value == null ? "null" : get_property_joinstr(requirement_value, level + 1)) + " , ");
                 else if (requirement.PropertyType.IsValueType && !requirement.PropertyType.IsGenericTypeDefinition)
-                    resultSb.AppendLine(string.Format("{0}{1} = new {2}(){3}, ", whiteSpace, requirement.Name, requirement.PropertyType.Name, requirement_value));
+                    resultSb.AppendLine(string.Format("{0}{1} = ({2})System.ComponentModel.TypeDescriptor.GetConverter(typeof({2})).ConvertFromInvariantString(@\"{3}\"), ", whiteSpace, requirement.Name, requirement_value.GetType().FullName, System.ComponentModel.TypeDescriptor.GetConverter(requirement_value).ConvertToInvariantString(requirement_value)));
                 else
                 {
                     MessageBox.Show("error");
