@@ -1190,8 +1190,8 @@ namespace System
                 Point[] largestContour = contours[maxIndex];
 
                 // 膨胀前景掩码以获取外边框区域
-                int dilation_size = 10;
-                // This method dilates by a fixed 10 pixels: a 21x21 ellipse.
+                int dilation_size = borderSize;
+                // This method dilates by borderSize pixels: a (2*borderSize+1)-wide ellipse.
                 Mat kernel = Cv2.GetStructuringElement(MorphShapes.Ellipse, new OpenCvSharp.Size(2 * dilation_size + 1, 2 * dilation_size + 1));
                 Mat dilatedMask = new Mat();
                 Cv2.Dilate(foregroundMask, dilatedMask, kernel);
@@ -1222,8 +1222,8 @@ namespace System
                 // 创建一个空的RGBA图像用于绘制最终结果
                 Mat resultImage = new Mat(src.Size(), MatType.CV_8UC4, new Scalar(0, 0, 0, 0));
 
-                // 绘制扩展边框（红色）
-                Scalar edgeColor = new Scalar(0, 0, 255, 255); // BGR + Alpha
+                // 绘制扩展边框（border_color）
+                Scalar edgeColor = new Scalar(border_color.B, border_color.G, border_color.R, 255); // BGR + Alpha
                 // This outlines the largest dilated contour with a stroke dilation_size pixels
                 // wide. Other separate shapes get no border.
                 Cv2.DrawContours(resultImage, new[] { dilatedMaxContour }, -1, edgeColor, dilation_size, LineTypes.AntiAlias);
