@@ -58,8 +58,9 @@ namespace Demo.BadgePrint.WPF
                     if (a > 0)
                         System.Threading.Thread.Sleep(1000);
                     Process objProc = Process.Start(proc_start);
-                    objProc.WaitForExit();
+                    // Read before waiting, so output larger than the pipe buffer cannot block it.
                     string objResult = objProc.StandardOutput.ReadToEnd();
+                    objProc.WaitForExit();
                     LogerUv.info("七牛云上传输出：" + objResult);
 
                     if (string.IsNullOrWhiteSpace(objResult))
