@@ -996,8 +996,9 @@ namespace Demo.BadgePrint.WPF.Tool
                     if (!ok)
                     {
                         // On a failed merge the cursor steps back, so the next automatic task gets
-                        // the same slot.
+                        // the same slot, and the task goes back to 0 to be merged again next pass.
                         if (enable_auto_loc) global_queue_loc_idx--;
+                        if (itemtodo.status == 0.1f) { itemtodo.status = 0f; update_device_data(new List<ImportPrtTaskInfo> { itemtodo }); }
                         continue;
                     }
 
