@@ -274,8 +274,9 @@ namespace Demo.BadgePrint.WPF
                 return;
             }
 
-            // The file is not checked as an image here; a file that fails to decode throws from
-            // the BitmapImage constructor below.
+            // A file that does not load as an image is refused before the template path changes.
+            var checkrst = ImgHelperB.IsFileValidImg(dialog.FileName);
+            if (checkrst != ImgErrorType.Valid) { MessageBox.Show("模版图无效：" + checkrst.GetEnumDescriptionUv()); return; }
             file_templt = dialog.FileName;
 
             var bimg = new BitmapImage(new Uri(file_templt));
