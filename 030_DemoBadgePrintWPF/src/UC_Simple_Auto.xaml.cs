@@ -379,6 +379,9 @@ namespace Demo.BadgePrint.WPF
             var dlg = new Microsoft.Win32.OpenFileDialog();
             bool? res = dlg.ShowDialog();
             if (!res.GetValueOrDefault()) return;
+            // A file that does not load as an image is refused before old copies are deleted.
+            var checkrst = ImgHelperB.IsFileValidImg(dlg.FileName);
+            if (checkrst != ImgErrorType.Valid) { MessageBoxTrans.Show("模版图无效：{0}".trans_fmt(checkrst.GetEnumDescriptionUv())); return; }
 
             file_templt = dlg.FileName;
 
