@@ -406,6 +406,9 @@ namespace Demo.BadgePrint.WPF
             var result = dg.ShowDialog();
             if (result != true)
                 return;
+            // A file that does not load as an image is refused before old copies are deleted.
+            var checkrst = ImgHelperB.IsFileValidImg(dg.FileName);
+            if (checkrst != ImgErrorType.Valid) { MessageBoxTrans.Show("模版图无效：{0}".trans_fmt(checkrst.GetEnumDescriptionUv())); return; }
 
             file_templt = dg.FileName;
             //复制到单独目录
