@@ -92,6 +92,8 @@ namespace Demo.BadgePrint.WPF
             OpenFileDialog dlg = new OpenFileDialog();
             if (dlg.ShowDialog() == true)
             {
+                var checkrst = ImgHelperB.IsFileValidImg(dlg.FileName);
+                if (checkrst != ImgErrorType.Valid) { MessageBox.Show("用户图无效：" + checkrst.GetEnumDescriptionUv()); return; }
                 this.file_user = dlg.FileName;
                 BitmapImage bim = new BitmapImage(new Uri(this.file_user));
                 imguser.Source = bim;
@@ -226,6 +228,8 @@ namespace Demo.BadgePrint.WPF
             OpenFileDialog dlg = new OpenFileDialog();
             if (dlg.ShowDialog() == true)
             {
+                var checkrst = ImgHelperB.IsFileValidImg(dlg.FileName);
+                if (checkrst != ImgErrorType.Valid) { MessageBox.Show("模版图无效：" + checkrst.GetEnumDescriptionUv()); return; }
                 this.file_templt = dlg.FileName;
                 BitmapImage bim = new BitmapImage(new Uri(this.file_templt));
                 imgtmplt.Source = bim;
