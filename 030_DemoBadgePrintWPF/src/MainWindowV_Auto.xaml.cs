@@ -88,7 +88,8 @@ namespace Demo.BadgePrint.WPF
         {
             var app = new Microsoft.Win32.OpenFileDialog();
             if (app.ShowDialog() != true) return;
-
+            var checkrst = ImgHelperB.IsFileValidImg(app.FileName);
+            if (checkrst != ImgErrorType.Valid) { MessageBoxTrans.Show(UiTransExt.trans_fmt("用户图无效：{0}", checkrst.GetEnumDescriptionUv())); return; }
 
             file_user = app.FileName;
             var tmpltimg = new BitmapImage(new Uri(file_user));
@@ -219,6 +220,8 @@ namespace Demo.BadgePrint.WPF
         {
             var app = new Microsoft.Win32.OpenFileDialog();
             if (app.ShowDialog() != true) return;
+            var checkrst = ImgHelperB.IsFileValidImg(app.FileName);
+            if (checkrst != ImgErrorType.Valid) { MessageBoxTrans.Show(UiTransExt.trans_fmt("模版图无效：{0}", checkrst.GetEnumDescriptionUv())); return; }
 
             file_templt = app.FileName;
             var tmpltimg = new BitmapImage(new Uri(file_templt));
