@@ -78,6 +78,8 @@ namespace Demo.BadgePrint.WPF
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             if (openFileDialog.ShowDialog() == true)
             {
+                var checkrst = ImgHelperB.IsFileValidImg(openFileDialog.FileName);
+                if (checkrst != ImgErrorType.Valid) { MessageBoxTrans.Show("用户图无效：{0}".trans_fmt(checkrst.GetEnumDescriptionUv())); return; }
                 file_user = openFileDialog.FileName;
                 System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(file_user));
                 imguser.Source = bitmapImage;
@@ -204,6 +206,8 @@ namespace Demo.BadgePrint.WPF
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             if (openFileDialog.ShowDialog() == true)
             {
+                var checkrst = ImgHelperB.IsFileValidImg(openFileDialog.FileName);
+                if (checkrst != ImgErrorType.Valid) { MessageBoxTrans.Show("模版图无效：{0}".trans_fmt(checkrst.GetEnumDescriptionUv())); return; }
                 file_templt = openFileDialog.FileName;
                 System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(file_templt));
                 imgtmplt.Source = bitmapImage;
