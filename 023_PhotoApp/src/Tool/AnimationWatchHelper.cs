@@ -57,15 +57,16 @@ namespace PhotoApp.Tool
 
     public static class AnimationStorage
     {
+        // WPF keeps each animated property's clocks in the internal AnimationStorage, found
+        // through its static GetStorage(obj, dp). Both are looked up once, not for each property.
+        private static readonly Type storageType = typeof(Animatable).Assembly.GetType("System.Windows.Media.Animation.AnimationStorage");
+        private static readonly MethodInfo getStorage = storageType?.GetMethod("GetStorage", BindingFlags.Static | BindingFlags.NonPublic);
+
         //Get Animation
         public static AnimationClock GetAnimationClock(DependencyObject obj, DependencyProperty dp)
         {
-            // WPF keeps each animated property's clocks in the internal AnimationStorage, found
-            // through its static GetStorage(obj, dp). If the member is absent, the lookup gives
-            // null and the method returns null instead of throwing.
-            Type storageType = typeof(Animatable).Assembly.GetType("System.Windows.Media.Animation.AnimationStorage");
-            MethodInfo getStorage = storageType?.GetMethod("GetStorage", BindingFlags.Static | BindingFlags.NonPublic);
-
+            // If the member is absent, the lookup gives null and the method returns null instead
+            // of throwing.
             object internalAS = getStorage?.Invoke(null, new object[] { obj, dp });
             if (internalAS != null)
             {
